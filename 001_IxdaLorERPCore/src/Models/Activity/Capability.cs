@@ -1,0 +1,26 @@
+namespace IxdaLor.ERP.Core.Models.Activity;
+
+/// <summary>Functional capabilities the UI drops or promotes per activity domain.</summary>
+public enum Capability
+{
+    /// <summary>
+    /// No explicit values are given, so Always is 0, the value of an unset Capability.
+    /// </summary>
+    Always,
+    Inventory,
+    BatchExpiry,
+    Barcode,
+    PackagingUnits,
+    RetailPos,
+    SalesPricing,
+    Commissions,
+    Purchasing,
+    Returns,
+    AutoReorder,
+    DocumentPrinting,
+    Email,
+    HelpVideos,
+    AdvancedOps,
+    ForeignCurrencyBilling,
+    ShipDocuments
+}

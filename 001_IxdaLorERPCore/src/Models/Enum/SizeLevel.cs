@@ -1,0 +1,12 @@
+namespace IxdaLor.ERP.Core.Models.Enum;
+
+public enum SizeLevel
+{
+    /// <summary>
+    /// Title keys First and Second differ from the member names.
+    /// </summary>
+    [Title("First")]
+    Onelevel = 1,
+    [Title("Second")]
+    Towlevel = 2
+}

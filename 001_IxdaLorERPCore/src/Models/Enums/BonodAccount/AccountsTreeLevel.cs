@@ -1,0 +1,27 @@
+using IxdaLor.ERP.Core.Models.Enum;
+
+namespace IxdaLor.ERP.Core.Models.Enums.BonodAccount;
+
+public enum AccountsTreeLevel
+{
+    /// <summary>
+    /// Each value equals the ordinal in its name, from FirstLevel = 1 to SixthLevel = 6.
+    /// </summary>
+    [Title("FirstLevel")]
+    FirstLevel = 1,
+
+    [Title("SecondLevel")]
+    SecondLevel = 2,
+
+    [Title("ThirdLevel")]
+    ThirdLevel = 3,
+
+    [Title("FourthLevel")]
+    FourthLevel = 4,
+
+    [Title("FifthLevel")]
+    FifthLevel = 5,
+
+    [Title("SixthLevel")]
+    SixthLevel = 6
+}

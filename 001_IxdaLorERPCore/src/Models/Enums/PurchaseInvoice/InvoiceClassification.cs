@@ -1,0 +1,15 @@
+using IxdaLor.ERP.Core.Models.Enum;
+namespace IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice
+{
+    /// <summary>
+    /// Uses the same Title key "Initial" as InvoiceStatus.Initial, so both display the same text.
+    /// </summary>
+    public enum InvoiceClassification
+    {
+        [Title("Initial")]
+        Initial = 1,
+
+        [Title("Actual")]
+        Actual = 2
+    }
+}

@@ -1,0 +1,23 @@
+using IxdaLor.ERP.Core.Models.Enum;
+using IxdaLor.ERP.Core.Models.Enum.ItemMovements;
+using IxdaLor.ERP.Core.Models.ItemComponent.ItemBrand;
+using IxdaLor.ERP.Core.Models.ItemComponent.ItemMeasureUnit;
+using IxdaLor.ERP.Core.Models.Operation.Purchase;
+using IxdaLor.ERP.Core.Shared;
+
+namespace IxdaLor.ERP.Core.Models.ItemComponent.Categories
+{
+    /// <summary>
+    /// Inherits a category's fields and also holds the full tree plus a list for each level. These
+    /// are all public fields, so System.Text.Json skips them by default.
+    /// </summary>
+    public class PreloadModel: OutputModel
+    {
+        public OutputModel Categores = new OutputModel();
+        public List<OutputModel> FirstCategores = new List<OutputModel>();
+        public List<OutputModel> ScondCategores = new List<OutputModel>();
+        public List<OutputModel> ThirdCategores = new List<OutputModel>();
+        public List<KeyValuePair> categories = new List<KeyValuePair>();
+        public List<KeyValuePair> Secondcategories = new List<KeyValuePair>();
+    }
+}

@@ -1,0 +1,19 @@
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Metadata;
+using Microsoft.EntityFrameworkCore.Migrations;
+using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
+using IxdaLor.ERP.Core.Enums;
+using IxdaLor.ERP.Core.Messaging.Events;
+using IxdaLor.ERP.Infrastructure.Persistence;
+
+#nullable disable
+
+namespace IxdaLor.ERP.Infrastructure.Migrations
+{
+    /// <inheritdoc />
+    [DbContext(typeof(ERPDbContext))]
+    [Migration("20260510042844_BackfillSalesInvoicePayments")]
+    public partial class BackfillSalesInvoicePayments : Migration
+    {
+    }
+}

@@ -1,0 +1,14 @@
+#nullable disable
+
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Migrations;
+using IxdaLor.ERP.Infrastructure.DataContext;
+
+namespace IxdaLor.ERP.Infrastructure.Migrations
+{
+    [DbContext(typeof(ERPDbContext))]
+    [Migration("20260506123734_Recovery_Consolidated")]
+    public partial class Recovery_Consolidated : Migration
+    {
+    }
+}

@@ -1,0 +1,1805 @@
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Metadata;
+using Microsoft.EntityFrameworkCore.Migrations;
+using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
+using System;
+
+namespace IxdaLor.ERP.Infrastructure.Migrations
+{
+    /// <summary>
+    /// Binds this migration to ERPDbContext, so the migration tools apply it only to that context's
+    /// database and skip it for any other context in the assembly.
+    /// </summary>
+    [DbContext(typeof(ERPDbContext))]
+    [Migration("20201120044350_addColumninItemGrouSizelevel")]
+    public class addColumninItemGrouSizelevel : Migration
+    {
+        /// <summary>
+        /// Adds Sizelevel to ItemGroups as a non-nullable int. Existing rows get 0 from the
+        /// default. Without a default, adding a NOT NULL column to a table that already holds rows
+        /// is rejected by SQL Server.
+        /// </summary>
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+            // The default of 0 becomes a database default constraint. Inserts that leave the
+            // column out also receive 0, not only the rows present when the migration runs.
+            migrationBuilder.AddColumn<int>(
+                name: "Sizelevel",
+                table: "ItemGroups",
+                nullable: false,
+                defaultValue: 0);
+        }
+
+        /// <summary>
+        /// Reverses Up. Dropping the column discards every stored Sizelevel value, and running Up
+        /// again restores the column with 0 in every row rather than the old values.
+        /// </summary>
+        protected override void Down(MigrationBuilder migrationBuilder)
+        {
+            // Only the column on ItemGroups is dropped. Items keeps its own Sizelevel column,
+            // which this migration does not touch.
+            migrationBuilder.DropColumn(
+                name: "Sizelevel",
+                table: "ItemGroups");
+        }
+
+        /// <summary>
+        /// Snapshot of the whole model as it stands once this migration is applied. The tools
+        /// compare the current model with it when scaffolding the next migration, so any edit here
+        /// changes what later migrations generate, not this database. Entities are named by string,
+        /// not by CLR type, so the snapshot still compiles after domain classes are renamed or
+        /// moved.
+        /// </summary>
+        protected override void BuildTargetModel(ModelBuilder modelBuilder)
+        {
+            // These annotations apply to the whole model. MaxIdentifierLength 128 matches the SQL
+            // Server limit, and generated constraint and index names longer than that are
+            // shortened to fit. IdentityColumn is the strategy for integer keys; every key shown
+            // here is a Guid, which EF Core generates on add.
+            modelBuilder
+                .HasAnnotation("ProductVersion", "2.2.6-servicing-10079")
+                .HasAnnotation("Relational:MaxIdentifierLength", 128)
+                .HasAnnotation("SqlServer:ValueGenerationStrategy", SqlServerValueGenerationStrategy.IdentityColumn);
+
+            // Guid keys marked ValueGeneratedOnAdd receive a new Guid from EF Core when the entity
+            // is added, unless one is already set. The same holds for every entity below.
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.Account", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<Guid>("AccountsTreeId");
+
+                    // Every decimal(18, 3) column holds up to 15 digits before the point and 3
+                    // after. A value such as 1234.5678 is stored rounded to 1234.568, so totals
+                    // summed from stored rows can differ from totals computed in memory before
+                    // saving.
+                    b.Property<decimal>("Balance")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<bool>("IsActive");
+
+                    b.Property<string>("Name")
+                        .IsRequired()
+                        .HasMaxLength(1000);
+
+                    b.Property<string>("Number")
+                        .IsRequired()
+                        .HasMaxLength(255);
+
+                    // A Date column keeps no time of day. A DateTime of 2020-11-20 14:30 comes
+                    // back as midnight on that day.
+                    b.Property<DateTime>("RegisterDate")
+                        .HasColumnType("Date");
+
+                    b.Property<byte>("Type");
+
+                    // All entity declarations come before the relationship blocks further down.
+                    // Each relationship names its target entity by string, and that entity must
+                    // already be declared in the model.
+                    b.HasKey("Id");
+
+                    // Indexes on foreign key columns are created by convention for each
+                    // relationship. Removing a relationship below also removes the matching index
+                    // in the next generated migration.
+                    b.HasIndex("AccountsTreeId");
+
+                    b.ToTable("Accounts");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.AccountDetail", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<Guid>("AccountId");
+
+                    b.Property<decimal>("Balance")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<decimal>("Creditor")
+                        .HasColumnType("decimal(18, 3)");
+
+                    // Date has no column type here, so it maps to the provider's default datetime
+                    // type and keeps the time of day, unlike the Date-typed columns on other
+                    // tables.
+                    b.Property<DateTime>("Date");
+
+                    b.Property<decimal>("Debtor")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<string>("Note")
+                        .HasMaxLength(500);
+
+                    // Nullable, so an AccountDetail row may carry no operation number.
+                    // OperationType has no such option and is always stored.
+                    b.Property<int?>("OperationNumber");
+
+                    b.Property<int>("OperationType");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("AccountId");
+
+                    b.ToTable("AccountDetails");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.AccountsTree", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<bool>("CanDelete");
+
+                    b.Property<bool>("CanUserAddAccount");
+
+                    b.Property<int>("Level");
+
+                    b.Property<string>("Name")
+                        .IsRequired()
+                        .HasMaxLength(1000);
+
+                    b.Property<int>("Nature");
+
+                    b.Property<string>("Number")
+                        .IsRequired()
+                        .HasMaxLength(255);
+
+                    // A null ParentId marks a root of the accounts tree. The self-reference is
+                    // configured further down.
+                    b.Property<Guid?>("ParentId");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("ParentId");
+
+                    b.ToTable("AccountsTrees");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Bank", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<bool>("IsDeleted");
+
+                    b.Property<string>("Name")
+                        .HasMaxLength(100);
+
+                    b.HasKey("Id");
+
+                    b.ToTable("Banks");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Currency", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<string>("Code")
+                        .HasMaxLength(255);
+
+                    b.Property<decimal>("ExchangeRate")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<bool>("IsEditable");
+
+                    b.Property<string>("Name")
+                        .IsRequired()
+                        .HasMaxLength(1000);
+
+                    b.HasKey("Id");
+
+                    b.ToTable("Currencies");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.CustomerCommissions.CustomerCommission", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<Guid>("AccountId");
+
+                    b.Property<bool>("IsPaid");
+
+                    b.Property<Guid>("SalesInvoiceId");
+
+                    b.Property<decimal>("Value")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("AccountId");
+
+                    b.HasIndex("SalesInvoiceId");
+
+                    b.ToTable("CustomerCommissions");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Customers.Customer", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    // The unique index on AccountId further down allows at most one Customer per
+                    // Account. Inserting a second Customer for the same account violates the
+                    // index.
+                    b.Property<Guid>("AccountId");
+
+                    b.Property<decimal>("AllowedValue")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<string>("Email")
+                        .HasMaxLength(100);
+
+                    b.Property<bool>("IsCompletedData");
+
+                    b.Property<bool>("IsDeleted");
+
+                    b.Property<bool>("IsVIP");
+
+                    b.Property<int>("MaximumPaymentPeriod");
+
+                    b.Property<string>("Note")
+                        .HasMaxLength(500);
+
+                    b.Property<int>("Number");
+
+                    b.Property<string>("PhoneNumber")
+                        .HasMaxLength(50);
+
+                    b.Property<DateTime>("StartDate")
+                        .HasColumnType("Date");
+
+                    b.Property<byte>("Type");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("AccountId")
+                        .IsUnique();
+
+                    b.ToTable("Customers");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Expenses.Expense", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<Guid>("AccountId");
+
+                    b.Property<byte>("Classification");
+
+                    b.Property<bool>("IsDeleted");
+
+                    b.HasKey("Id");
+
+                    // Unique, so one Account backs at most one Expense. This matches the
+                    // one-to-one relationship declared below.
+                    b.HasIndex("AccountId")
+                        .IsUnique();
+
+                    b.ToTable("Expenses");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Group", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<string>("Name")
+                        .IsRequired()
+                        .HasMaxLength(1000);
+
+                    b.HasKey("Id");
+
+                    b.ToTable("Groups");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.GroupPermission", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<Guid>("GroupId");
+
+                    b.Property<Guid>("PermissionId");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("GroupId");
+
+                    b.HasIndex("PermissionId");
+
+                    b.ToTable("GroupPermissions");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Inventory", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    // float maps to a SQL Server real, which is approximate. Areas read back may
+                    // differ in the last digits from what was written.
+                    b.Property<float>("Area");
+
+                    b.Property<bool>("IsDefault");
+
+                    b.Property<bool>("IsDeleted");
+
+                    b.Property<string>("Name")
+                        .HasMaxLength(1000);
+
+                    // No length or column type is given, so this string maps to nvarchar(max) and
+                    // is nullable. It is not tied to Places by any relationship in this model.
+                    b.Property<string>("PlaseId");
+
+                    b.Property<decimal>("RentValue")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<DateTime>("StartDate")
+                        .HasColumnType("Date");
+
+                    b.HasKey("Id");
+
+                    b.ToTable("Inventories");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.InventoryDetails.InventoryDetail", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<int>("AvailableQuantity");
+
+                    b.Property<Guid>("InventoryId");
+
+                    b.Property<DateTime>("ItemExpiryDate")
+                        .HasColumnType("Date");
+
+                    b.Property<Guid>("ItemId");
+
+                    b.Property<decimal>("PurchaseExpenses")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<Guid>("PurchaseInvoicedetailId");
+
+                    b.Property<decimal>("PurchasePrice")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<byte>("State");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("InventoryId");
+
+                    b.HasIndex("ItemId");
+
+                    b.HasIndex("PurchaseInvoicedetailId");
+
+                    b.ToTable("InventoryDetails");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.InventoryMovementDetails.InventoryMovementDetail", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<Guid>("InventoryMovementId");
+
+                    b.Property<Guid>("ItemId");
+
+                    b.Property<int>("SizingBoxQuantity");
+
+                    b.Property<int>("SizingPieceQuantity");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("InventoryMovementId");
+
+                    b.HasIndex("ItemId");
+
+                    b.ToTable("InventoryMovementDetails");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.InventoryMovements.InventoryMovement", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<DateTime>("Date")
+                        .HasColumnType("Date");
+
+                    b.Property<Guid>("FromInventoryId");
+
+                    b.Property<string>("Note")
+                        .HasMaxLength(1000);
+
+                    b.Property<int>("Number");
+
+                    b.Property<Guid>("ToInventoryId");
+
+                    b.Property<Guid>("UserId");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("FromInventoryId");
+
+                    b.HasIndex("ToInventoryId");
+
+                    b.HasIndex("UserId");
+
+                    // The table name must match the existing table exactly. Changing it here alone
+                    // makes the next generated migration rename the table.
+                    b.ToTable("InventoryMovemens");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.ItemComponent.Category", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<string>("Name")
+                        .HasMaxLength(100);
+
+                    b.Property<Guid?>("ParentId");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("ParentId");
+
+                    b.ToTable("Categories");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.ItemComponent.Item", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<int>("BoxesBalaita");
+
+                    b.Property<int>("Boxescontainer20");
+
+                    b.Property<int>("Boxescontainer40");
+
+                    b.Property<Guid>("CategoryId");
+
+                    b.Property<string>("Country")
+                        .HasMaxLength(1000);
+
+                    b.Property<string>("Imagepath")
+                        .HasMaxLength(1000);
+
+                    b.Property<bool>("IsDeleted");
+
+                    b.Property<int>("ItemNumber");
+
+                    b.Property<int>("MinimumQuantity");
+
+                    b.Property<string>("Name")
+                        .IsRequired()
+                        .HasMaxLength(1000);
+
+                    b.Property<int>("NumberAlarmDays");
+
+                    // Items carries its own Sizelevel column, separate from the one this migration
+                    // adds to ItemGroups.
+                    b.Property<int>("Sizelevel");
+
+                    b.Property<string>("Tariff")
+                        .HasMaxLength(1000);
+
+                    b.Property<float>("Weightbox");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("CategoryId");
+
+                    b.ToTable("Items");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.ItemComponent.ItemMeasureUnit", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<string>("Barcode")
+                        .HasMaxLength(4000);
+
+                    b.Property<Guid>("ItemId");
+
+                    b.Property<Guid>("MeasureUnitId");
+
+                    b.Property<decimal>("Price")
+                        .HasColumnType("decimal(18, 3)");
+
+                    // Quantity is an int column. The max length set here has no bearing on the int
+                    // column that gets created.
+                    b.Property<int>("Quantity")
+                        .HasMaxLength(1000);
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("ItemId");
+
+                    b.HasIndex("MeasureUnitId");
+
+                    b.ToTable("ItemMeasureUnits");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.ItemComponent.ItemMovements.ItemMovement", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<DateTime>("Date")
+                        .HasColumnType("Date");
+
+                    b.Property<Guid>("ItemMeasureUnitId");
+
+                    b.Property<string>("Note")
+                        .HasMaxLength(1000);
+
+                    b.Property<int>("Quantity");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("ItemMeasureUnitId");
+
+                    b.ToTable("ItemMovements");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.ItemComponent.MeasureUnit", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<string>("Name")
+                        .HasMaxLength(255);
+
+                    b.HasKey("Id");
+
+                    b.ToTable("MeasureUnits");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.ItemDamageDetails.ItemDamageDetail", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<Guid>("InventoryId");
+
+                    b.Property<Guid>("ItemDamageId");
+
+                    b.Property<Guid>("ItemId");
+
+                    b.Property<int>("SizingBoxQuantity");
+
+                    b.Property<int>("SizingPieceQuantity");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("InventoryId");
+
+                    b.HasIndex("ItemDamageId");
+
+                    b.HasIndex("ItemId");
+
+                    b.ToTable("ItemDamageDetails");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.ItemDamages.ItemDamage", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<int>("DamageState");
+
+                    b.Property<DateTime>("Date")
+                        .HasColumnType("Date");
+
+                    b.Property<string>("Note")
+                        .HasMaxLength(1000);
+
+                    b.Property<int>("Number");
+
+                    b.Property<decimal>("TotalPrice")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<Guid>("UserId");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("UserId");
+
+                    b.ToTable("ItemDamages");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.ItemGroupItems.ItemGroupItem", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<Guid>("ItemGroupId");
+
+                    b.Property<Guid>("ItemId");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("ItemGroupId");
+
+                    b.HasIndex("ItemId");
+
+                    b.ToTable("ItemGroupItems");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.ItemGroups.ItemGroup", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<string>("Name")
+                        .HasMaxLength(255);
+
+                    // The column added by Up, recorded in the snapshot so the next migration does
+                    // not try to add it again.
+                    b.Property<int>("Sizelevel");
+
+                    b.HasKey("Id");
+
+                    b.ToTable("ItemGroups");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Marketers.Marketer", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<string>("CardNumber")
+                        .HasMaxLength(100);
+
+                    b.Property<byte>("Classification");
+
+                    b.Property<Guid>("CustomerId");
+
+                    b.Property<Guid>("MarketingAreaId");
+
+                    b.Property<string>("PassportNumber")
+                        .HasMaxLength(100);
+
+                    b.Property<Guid>("StreetId");
+
+                    b.HasKey("Id");
+
+                    // Unique, so each Customer has at most one Marketer. The same rule holds for
+                    // Market below.
+                    b.HasIndex("CustomerId")
+                        .IsUnique();
+
+                    b.HasIndex("MarketingAreaId");
+
+                    b.HasIndex("StreetId");
+
+                    b.ToTable("Marketers");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Markets.Market", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<byte>("Classification");
+
+                    b.Property<Guid>("CustomerId");
+
+                    b.Property<string>("OwnerName")
+                        .HasMaxLength(100);
+
+                    b.Property<Guid>("StreetId");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("CustomerId")
+                        .IsUnique();
+
+                    b.HasIndex("StreetId");
+
+                    b.ToTable("Markets");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.PaymentMethod", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<Guid>("AccountId");
+
+                    b.Property<string>("BankAccountNumber")
+                        .IsRequired()
+                        .HasMaxLength(1000);
+
+                    b.Property<Guid>("BankId");
+
+                    b.Property<bool>("IsDeleted");
+
+                    b.Property<int>("PaymentType");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("AccountId");
+
+                    b.HasIndex("BankId");
+
+                    b.ToTable("PaymentMethods");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Permission", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<string>("Name")
+                        .HasMaxLength(255);
+
+                    b.HasKey("Id");
+
+                    b.ToTable("Permissions");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Places.Place", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<string>("Name")
+                        .IsRequired()
+                        .HasMaxLength(1000);
+
+                    b.Property<Guid?>("ParentId");
+
+                    b.Property<int>("PlaceType");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("ParentId");
+
+                    b.ToTable("Places");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.PurchaseExpenses.PurchaseExpense", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<Guid>("ExpenseId");
+
+                    b.Property<Guid>("PurchaseInvoiceId");
+
+                    b.Property<decimal>("Value")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("ExpenseId");
+
+                    b.HasIndex("PurchaseInvoiceId");
+
+                    b.ToTable("PurchaseExpenses");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.PurchaseInvoices.PurchaseInvoice", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<int>("Classification");
+
+                    b.Property<Guid>("CurrencyId");
+
+                    // This column uses datetime, which keeps the time of day at about 3 ms
+                    // precision, unlike the Date-only columns beside it.
+                    b.Property<DateTime>("Date")
+                        .HasColumnType("datetime");
+
+                    b.Property<decimal>("ExchangeRate")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<DateTime>("ExpectedArravalDate")
+                        .HasColumnType("Date");
+
+                    b.Property<DateTime>("ExpectedExitDate")
+                        .HasColumnType("Date");
+
+                    b.Property<string>("ImagePath")
+                        .HasMaxLength(1000);
+
+                    b.Property<Guid>("InventoryId");
+
+                    b.Property<byte>("Month");
+
+                    b.Property<decimal>("NewExchangeRate")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<string>("Note")
+                        .HasMaxLength(4000);
+
+                    b.Property<int>("Number");
+
+                    b.Property<decimal>("PaidValue")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<Guid>("PaymentAccountId");
+
+                    b.Property<int>("PolicyNumber");
+
+                    b.Property<int>("Status");
+
+                    b.Property<DateTime>("SupplierInvoiceDate")
+                        .HasColumnType("Date");
+
+                    b.Property<string>("SupplierInvoiceNumber")
+                        .HasMaxLength(1000);
+
+                    b.Property<Guid>("TargetAccountId");
+
+                    b.Property<decimal>("Totel")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<decimal>("TotelExpenses")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<decimal>("TotelLiby")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<decimal>("TotelReduction")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<int>("Type");
+
+                    b.Property<Guid>("UserId");
+
+                    b.Property<int>("Year");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("CurrencyId");
+
+                    b.HasIndex("InventoryId");
+
+                    b.HasIndex("PaymentAccountId");
+
+                    b.HasIndex("TargetAccountId");
+
+                    b.HasIndex("UserId");
+
+                    b.ToTable("PurchaseInvoices");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.PurchaseInvoices.PurchaseInvoicedetail", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<DateTime>("ExpiryDate")
+                        .HasColumnType("Date");
+
+                    b.Property<Guid>("ItemMeasureUnitId");
+
+                    b.Property<decimal>("LibyPrice")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<decimal>("Price")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<Guid>("PurchaseInvoiceId");
+
+                    b.Property<int>("Quantity");
+
+                    b.Property<decimal>("Reduction")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<decimal>("TotalExpenses")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<decimal>("TotelReduction")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("ItemMeasureUnitId");
+
+                    b.HasIndex("PurchaseInvoiceId");
+
+                    b.ToTable("PurchaseInvoicedetails");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.RecoveredPurchaseDetails.RecoveredPurchaseDetail", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<Guid>("ItemMeasureUnitId");
+
+                    b.Property<decimal>("Price")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<int>("Quantity");
+
+                    b.Property<Guid>("RecoveredPurchaseId");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("ItemMeasureUnitId");
+
+                    b.HasIndex("RecoveredPurchaseId");
+
+                    b.ToTable("RecoveredPurchaseDetails");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.RecoveredPurchases.RecoveredPurchase", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<DateTime>("Date");
+
+                    b.Property<int>("Number");
+
+                    b.Property<Guid>("PurchaseInvoiceId");
+
+                    b.Property<decimal>("Totel")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<Guid>("UserId");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("PurchaseInvoiceId");
+
+                    b.HasIndex("UserId");
+
+                    b.ToTable("RecoveredPurchases");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.RecoveredSales.RecoveredSale", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<DateTime>("Date")
+                        .HasColumnType("Date");
+
+                    b.Property<int>("Number");
+
+                    b.Property<Guid>("SalesInvoiceId");
+
+                    b.Property<decimal>("Total")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<Guid>("UserId");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("SalesInvoiceId");
+
+                    b.HasIndex("UserId");
+
+                    b.ToTable("RecoveredSales");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.RecoveredSales.RecoveredSaleDetail", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<Guid>("ItemMeasureUnitId");
+
+                    // No column type is given for Price and TotalPrice, so the provider default
+                    // decimal precision applies, not the decimal(18, 3) used for prices elsewhere.
+                    b.Property<decimal>("Price");
+
+                    b.Property<int>("Quantity");
+
+                    b.Property<Guid>("RecoveredSaleId");
+
+                    b.Property<decimal>("TotalPrice");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("ItemMeasureUnitId");
+
+                    b.HasIndex("RecoveredSaleId");
+
+                    b.ToTable("RecoveredSaleDetails");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.SalesInvoices.SalesDetailLocation", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<Guid>("InventoryDetailId");
+
+                    b.Property<int>("OrderNumber");
+
+                    b.Property<int>("Quantity");
+
+                    b.Property<int>("RecoveredQuantity");
+
+                    b.Property<Guid>("SalesDetailId");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("InventoryDetailId");
+
+                    b.HasIndex("SalesDetailId");
+
+                    // The table name is singular and must stay as the database has it. Changing it
+                    // here scaffolds a rename.
+                    b.ToTable("SalesDetailLocation");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.SalesInvoices.SalesInvoice", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<DateTime>("Date");
+
+                    b.Property<Guid?>("MarketerAccountId");
+
+                    b.Property<decimal>("NetValue")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<string>("Note")
+                        .HasMaxLength(500);
+
+                    b.Property<int>("Number");
+
+                    b.Property<decimal>("PaidValue")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<Guid>("PaymentAccountId");
+
+                    b.Property<Guid>("TargetAccountId");
+
+                    b.Property<decimal>("TotalReduction")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<decimal>("TotalValue")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<int>("Type");
+
+                    b.Property<Guid>("UserId");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("MarketerAccountId");
+
+                    b.HasIndex("PaymentAccountId");
+
+                    b.HasIndex("TargetAccountId");
+
+                    b.HasIndex("UserId");
+
+                    b.ToTable("SalesInvoices");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.SalesInvoices.SalesInvoiceDetail", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<decimal>("InvoicePercentageReduction")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<Guid>("ItemMeasureUnitId");
+
+                    b.Property<decimal>("NetValue")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<decimal>("Price")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<int>("Quantity");
+
+                    b.Property<decimal>("Reduction")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<Guid>("SalesInvoiceId");
+
+                    b.Property<decimal>("TotalPrice")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("ItemMeasureUnitId");
+
+                    b.HasIndex("SalesInvoiceId");
+
+                    b.ToTable("SalesInvoiceDetails");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Supplier", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<Guid>("AccountId");
+
+                    b.Property<int>("Classification");
+
+                    b.Property<string>("Email")
+                        .HasMaxLength(1000);
+
+                    b.Property<string>("EnglishName")
+                        .HasMaxLength(1000);
+
+                    b.Property<bool>("IsDeleted");
+
+                    b.Property<string>("Note")
+                        .HasMaxLength(4000);
+
+                    b.Property<int>("Number");
+
+                    b.Property<string>("OwnarName")
+                        .IsRequired()
+                        .HasMaxLength(1000);
+
+                    b.Property<DateTime>("StartDate")
+                        .HasColumnType("Date");
+
+                    b.Property<Guid>("StreetId");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("AccountId")
+                        .IsUnique();
+
+                    b.HasIndex("StreetId");
+
+                    b.ToTable("Suppliers");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Treasuries.Treasury", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<Guid>("AccountId");
+
+                    b.Property<bool>("IsAvailable");
+
+                    b.Property<bool>("IsDelete");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("AccountId")
+                        .IsUnique();
+
+                    b.ToTable("Treasuries");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.User", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<Guid>("GroupId");
+
+                    b.Property<bool>("IsDelete");
+
+                    b.Property<string>("Name")
+                        .IsRequired()
+                        .HasMaxLength(100);
+
+                    b.Property<string>("Password")
+                        .IsRequired()
+                        .HasMaxLength(10);
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("GroupId");
+
+                    b.ToTable("Users");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.UserLogs.UserLog", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<DateTime>("Date");
+
+                    // nvarchar(max) puts no length limit on log descriptions.
+                    b.Property<string>("Description")
+                        .HasColumnType("nvarchar(max)");
+
+                    b.Property<byte>("ProcessType");
+
+                    b.Property<Guid>("UserId");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("UserId");
+
+                    b.ToTable("UserLogs");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Vouchers.Voucher", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<decimal>("Balance")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<Guid?>("BankId");
+
+                    b.Property<string>("CheckNumber")
+                        .HasMaxLength(50);
+
+                    b.Property<DateTime>("Date");
+
+                    b.Property<decimal>("Discount")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<string>("ImagePath")
+                        .HasMaxLength(255);
+
+                    b.Property<string>("Note")
+                        .HasMaxLength(500);
+
+                    b.Property<int>("Number");
+
+                    b.Property<decimal>("Paid")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<Guid>("PaymentAccountId");
+
+                    b.Property<Guid>("TargetAccountId");
+
+                    b.Property<byte>("Type");
+
+                    b.Property<Guid>("UserId");
+
+                    b.Property<decimal>("Value")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("BankId");
+
+                    b.HasIndex("PaymentAccountId");
+
+                    b.HasIndex("TargetAccountId");
+
+                    b.HasIndex("UserId");
+
+                    b.ToTable("Vouchers");
+                });
+
+            // From here on, each block adds relationships to an entity declared above. OnDelete
+            // decides what the database does to dependent rows when a principal row is deleted.
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.Account", b =>
+                {
+                    // Deleting an AccountsTree node deletes its Accounts, and through the cascade
+                    // below, their AccountDetails.
+                    b.HasOne("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.AccountsTree", "AccountsTree")
+                        .WithMany("Accounts")
+                        .HasForeignKey("AccountsTreeId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.AccountDetail", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.Account", "Account")
+                        .WithMany("AccountDetails")
+                        .HasForeignKey("AccountId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.AccountsTree", b =>
+                {
+                    // Optional self-reference with no OnDelete. The database default then takes no
+                    // action, so deleting a node that still has children fails unless the children
+                    // are re-parented or removed first. Category and Place follow the same rule.
+                    b.HasOne("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.AccountsTree", "Parent")
+                        .WithMany("Childerens")
+                        .HasForeignKey("ParentId");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.CustomerCommissions.CustomerCommission", b =>
+                {
+                    // Restrict stops an Account from being deleted while commissions still point
+                    // to it. The SalesInvoice side cascades, so commissions go only when their
+                    // invoice is deleted.
+                    b.HasOne("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.Account", "Account")
+                        .WithMany("CustomerCommissions")
+                        .HasForeignKey("AccountId")
+                        .OnDelete(DeleteBehavior.Restrict);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.SalesInvoices.SalesInvoice", "SalesInvoice")
+                        .WithMany("CustomerCommissions")
+                        .HasForeignKey("SalesInvoiceId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Customers.Customer", b =>
+                {
+                    // One-to-one. The foreign key lives on Customer, and deleting the Account
+                    // deletes the Customer, which in turn deletes its Marketer or Market.
+                    b.HasOne("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.Account", "Account")
+                        .WithOne("Customer")
+                        .HasForeignKey("IxdaLor.ERP.Core.Domains.Customers.Customer", "AccountId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Expenses.Expense", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.Account", "Account")
+                        .WithOne("Expenses")
+                        .HasForeignKey("IxdaLor.ERP.Core.Domains.Expenses.Expense", "AccountId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.GroupPermission", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.Group", "Group")
+                        .WithMany("Permissions")
+                        .HasForeignKey("GroupId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.Permission", "Permission")
+                        .WithMany("Permissions")
+                        .HasForeignKey("PermissionId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.InventoryDetails.InventoryDetail", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.Inventory", "Inventory")
+                        .WithMany("InventoryDetails")
+                        .HasForeignKey("InventoryId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.ItemComponent.Item", "Item")
+                        .WithMany("InventoryDetails")
+                        .HasForeignKey("ItemId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    // Restrict, so a PurchaseInvoicedetail cannot be deleted while stock rows
+                    // still refer to it. Because of this, deleting a PurchaseInvoice fails while
+                    // its detail lines have InventoryDetails, even though invoice-to-detail is a
+                    // cascade.
+                    b.HasOne("IxdaLor.ERP.Core.Domains.PurchaseInvoices.PurchaseInvoicedetail", "PurchaseInvoicedetail")
+                        .WithMany("InventoryDetails")
+                        .HasForeignKey("PurchaseInvoicedetailId")
+                        .OnDelete(DeleteBehavior.Restrict);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.InventoryMovementDetails.InventoryMovementDetail", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.InventoryMovements.InventoryMovement", "InventoryMovement")
+                        .WithMany("InventoryMovementDetails")
+                        .HasForeignKey("InventoryMovementId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.ItemComponent.Item", "Item")
+                        .WithMany("InventoryMovementDetails")
+                        .HasForeignKey("ItemId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.InventoryMovements.InventoryMovement", b =>
+                {
+                    // Both references to Inventory use Restrict. Two cascading paths from
+                    // Inventories to the same table are rejected by SQL Server, and an inventory
+                    // cannot be deleted while movements from or to it exist.
+                    b.HasOne("IxdaLor.ERP.Core.Domains.Inventory", "FromInventory")
+                        .WithMany("FromInventoryMovements")
+                        .HasForeignKey("FromInventoryId")
+                        .OnDelete(DeleteBehavior.Restrict);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.Inventory", "ToInventory")
+                        .WithMany("ToInventoryMovements")
+                        .HasForeignKey("ToInventoryId")
+                        .OnDelete(DeleteBehavior.Restrict);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.User", "User")
+                        .WithMany("InventoryMovements")
+                        .HasForeignKey("UserId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.ItemComponent.Category", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.ItemComponent.Category", "Parent")
+                        .WithMany("categories")
+                        .HasForeignKey("ParentId");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.ItemComponent.Item", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.ItemComponent.Category", "Category")
+                        .WithMany("Items")
+                        .HasForeignKey("CategoryId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.ItemComponent.ItemMeasureUnit", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.ItemComponent.Item", "Item")
+                        .WithMany("ItemMeasureUnits")
+                        .HasForeignKey("ItemId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.ItemComponent.MeasureUnit", "MeasureUnit")
+                        .WithMany("ItemMeasureUnits")
+                        .HasForeignKey("MeasureUnitId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.ItemComponent.ItemMovements.ItemMovement", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.ItemComponent.ItemMeasureUnit", "ItemMeasureUnit")
+                        .WithMany("ItemMovements")
+                        .HasForeignKey("ItemMeasureUnitId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.ItemDamageDetails.ItemDamageDetail", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.Inventory", "Inventory")
+                        .WithMany("ItemDamageDetails")
+                        .HasForeignKey("InventoryId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.ItemDamages.ItemDamage", "ItemDamage")
+                        .WithMany("ItemDamageDetails")
+                        .HasForeignKey("ItemDamageId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.ItemComponent.Item", "Item")
+                        .WithMany("ItemDamageDetails")
+                        .HasForeignKey("ItemId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.ItemDamages.ItemDamage", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.User", "User")
+                        .WithMany("ItemDamages")
+                        .HasForeignKey("UserId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.ItemGroupItems.ItemGroupItem", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.ItemGroups.ItemGroup", "ItemGroup")
+                        .WithMany("ItemGroupItems")
+                        .HasForeignKey("ItemGroupId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.ItemComponent.Item", "Item")
+                        .WithMany("ItemGroupItems")
+                        .HasForeignKey("ItemId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Marketers.Marketer", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.Customers.Customer", "Customer")
+                        .WithOne("Marketer")
+                        .HasForeignKey("IxdaLor.ERP.Core.Domains.Marketers.Marketer", "CustomerId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    // Marketer points to Place twice. MarketingArea is Restrict and Street
+                    // cascades, which leaves a single cascade path from Places to Marketers.
+                    b.HasOne("IxdaLor.ERP.Core.Domains.Places.Place", "MarketingArea")
+                        .WithMany("MarketingAreas")
+                        .HasForeignKey("MarketingAreaId")
+                        .OnDelete(DeleteBehavior.Restrict);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.Places.Place", "Street")
+                        .WithMany("MarketerStreets")
+                        .HasForeignKey("StreetId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Markets.Market", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.Customers.Customer", "Customer")
+                        .WithOne("Market")
+                        .HasForeignKey("IxdaLor.ERP.Core.Domains.Markets.Market", "CustomerId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.Places.Place", "Street")
+                        .WithMany("MarketStreets")
+                        .HasForeignKey("StreetId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.PaymentMethod", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.Account", "Account")
+                        .WithMany("PaymentMethods")
+                        .HasForeignKey("AccountId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.Bank", "Bank")
+                        .WithMany("PaymentMethods")
+                        .HasForeignKey("BankId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Places.Place", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.Places.Place", "Parent")
+                        .WithMany("Childrens")
+                        .HasForeignKey("ParentId");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.PurchaseExpenses.PurchaseExpense", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.Expenses.Expense", "Expense")
+                        .WithMany("PurchaseExpenses")
+                        .HasForeignKey("ExpenseId")
+                        .OnDelete(DeleteBehavior.Restrict);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.PurchaseInvoices.PurchaseInvoice", "PurchaseInvoice")
+                        .WithMany("PurchaseExpenses")
+                        .HasForeignKey("PurchaseInvoiceId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.PurchaseInvoices.PurchaseInvoice", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.Currency", "Currency")
+                        .WithMany("PurchaseInvoice")
+                        .HasForeignKey("CurrencyId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.Inventory", "Inventory")
+                        .WithMany("PurchaseInvoice")
+                        .HasForeignKey("InventoryId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    // PurchaseInvoice references Account twice. Only TargetAccount cascades;
+                    // PaymentAccount is Restrict, so a payment account with purchases cannot be
+                    // deleted.
+                    b.HasOne("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.Account", "PaymentAccount")
+                        .WithMany("PaymentAccountPurchases")
+                        .HasForeignKey("PaymentAccountId")
+                        .OnDelete(DeleteBehavior.Restrict);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.Account", "TargetAccount")
+                        .WithMany("TargetAccountPurchases")
+                        .HasForeignKey("TargetAccountId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.User", "User")
+                        .WithMany("PurchaseInvoice")
+                        .HasForeignKey("UserId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.PurchaseInvoices.PurchaseInvoicedetail", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.ItemComponent.ItemMeasureUnit", "ItemMeasureUnit")
+                        .WithMany("PurchaseInvoicedetail")
+                        .HasForeignKey("ItemMeasureUnitId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.PurchaseInvoices.PurchaseInvoice", "PurchaseInvoice")
+                        .WithMany("PurchaseInvoicedetails")
+                        .HasForeignKey("PurchaseInvoiceId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.RecoveredPurchaseDetails.RecoveredPurchaseDetail", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.ItemComponent.ItemMeasureUnit", "ItemMeasureUnit")
+                        .WithMany("RecoveredPurchaseDetalis")
+                        .HasForeignKey("ItemMeasureUnitId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.RecoveredPurchases.RecoveredPurchase", "RecoveredPurchase")
+                        .WithMany("RecoveredPurchaseDetails")
+                        .HasForeignKey("RecoveredPurchaseId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.RecoveredPurchases.RecoveredPurchase", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.PurchaseInvoices.PurchaseInvoice", "PurchaseInvoice")
+                        .WithMany("RecoveredPurchases")
+                        .HasForeignKey("PurchaseInvoiceId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    // Restrict on User, while PurchaseInvoice cascades. A user with recovered
+                    // purchases cannot be deleted, and the rows go only with their invoice.
+                    // RecoveredSale below uses the same split.
+                    b.HasOne("IxdaLor.ERP.Core.Domains.User", "User")
+                        .WithMany("RecoveredPurchases")
+                        .HasForeignKey("UserId")
+                        .OnDelete(DeleteBehavior.Restrict);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.RecoveredSales.RecoveredSale", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.SalesInvoices.SalesInvoice", "SalesInvoice")
+                        .WithMany("RecoveredSales")
+                        .HasForeignKey("SalesInvoiceId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.User", "User")
+                        .WithMany("RecoveredSales")
+                        .HasForeignKey("UserId")
+                        .OnDelete(DeleteBehavior.Restrict);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.RecoveredSales.RecoveredSaleDetail", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.ItemComponent.ItemMeasureUnit", "ItemMeasureUnit")
+                        .WithMany("RecoveredSaleDetails")
+                        .HasForeignKey("ItemMeasureUnitId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.RecoveredSales.RecoveredSale", "RecoveredSale")
+                        .WithMany("RecoveredSaleDetails")
+                        .HasForeignKey("RecoveredSaleId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.SalesInvoices.SalesDetailLocation", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.InventoryDetails.InventoryDetail", "InventoryDetail")
+                        .WithMany("SalesDetailLocations")
+                        .HasForeignKey("InventoryDetailId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    // Restrict, so a sales detail line with stock locations cannot be deleted
+                    // until those locations are removed. This also blocks deleting the
+                    // SalesInvoice that owns the line.
+                    b.HasOne("IxdaLor.ERP.Core.Domains.SalesInvoices.SalesInvoiceDetail", "SalesDetail")
+                        .WithMany("SalesDetailLocations")
+                        .HasForeignKey("SalesDetailId")
+                        .OnDelete(DeleteBehavior.Restrict);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.SalesInvoices.SalesInvoice", b =>
+                {
+                    // Optional reference with Restrict. A null MarketerAccountId means the sale
+                    // has no marketer, and an Account used as a marketer cannot be deleted while
+                    // sales name it.
+                    b.HasOne("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.Account", "MarketerAccount")
+                        .WithMany("MarketerAccountSales")
+                        .HasForeignKey("MarketerAccountId")
+                        .OnDelete(DeleteBehavior.Restrict);
+
+                    // Of the three Account references on SalesInvoice, only TargetAccount
+                    // cascades. PaymentAccount and MarketerAccount are Restrict, which keeps one
+                    // delete path from Accounts.
+                    b.HasOne("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.Account", "PaymentAccount")
+                        .WithMany("PaymentAccountSales")
+                        .HasForeignKey("PaymentAccountId")
+                        .OnDelete(DeleteBehavior.Restrict);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.Account", "TargetAccount")
+                        .WithMany("TargetAccountSales")
+                        .HasForeignKey("TargetAccountId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.User", "User")
+                        .WithMany("SalesInvoices")
+                        .HasForeignKey("UserId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.SalesInvoices.SalesInvoiceDetail", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.ItemComponent.ItemMeasureUnit", "ItemMeasureUnit")
+                        .WithMany("SalesInvoiceDetails")
+                        .HasForeignKey("ItemMeasureUnitId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.SalesInvoices.SalesInvoice", "SalesInvoice")
+                        .WithMany("SalesInvoiceDetails")
+                        .HasForeignKey("SalesInvoiceId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Supplier", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.Account", "Account")
+                        .WithOne("Supplier")
+                        .HasForeignKey("IxdaLor.ERP.Core.Domains.Supplier", "AccountId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    // Supplier uses StreetId as the key for its Place navigation. Deleting that
+                    // Place deletes its Suppliers and, through them, nothing further, since the
+                    // Account side is the principal.
+                    b.HasOne("IxdaLor.ERP.Core.Domains.Places.Place", "Place")
+                        .WithMany("Suppliers")
+                        .HasForeignKey("StreetId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Treasuries.Treasury", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.Account", "Account")
+                        .WithOne("Treasury")
+                        .HasForeignKey("IxdaLor.ERP.Core.Domains.Treasuries.Treasury", "AccountId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.User", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.Group", "Group")
+                        .WithMany("Users")
+                        .HasForeignKey("GroupId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.UserLogs.UserLog", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.User", "User")
+                        .WithMany("UserLogs")
+                        .HasForeignKey("UserId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Vouchers.Voucher", b =>
+                {
+                    // Optional Bank with no OnDelete. A null BankId is allowed, and deleting a
+                    // Bank that Vouchers still reference fails in the database unless BankId is
+                    // cleared first.
+                    b.HasOne("IxdaLor.ERP.Core.Domains.Bank", "Bank")
+                        .WithMany("Vouchers")
+                        .HasForeignKey("BankId");
+
+                    // PaymentAccount is Restrict and TargetAccount cascades, the same split as on
+                    // the invoice tables, so deleting a target account removes its vouchers while
+                    // a payment account in use cannot be deleted.
+                    b.HasOne("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.Account", "PaymentAccount")
+                        .WithMany("PaymentAccountVouchers")
+                        .HasForeignKey("PaymentAccountId")
+                        .OnDelete(DeleteBehavior.Restrict);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.Account", "TargetAccount")
+                        .WithMany("TargetAccountVouchers")
+                        .HasForeignKey("TargetAccountId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.User", "User")
+                        .WithMany("Vouchers")
+                        .HasForeignKey("UserId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+#pragma warning restore 612, 618
+        }
+    }
+}

@@ -1,0 +1,2103 @@
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Metadata;
+using Microsoft.EntityFrameworkCore.Migrations;
+using IxdaLor.ERP.Infrastructure.Data.EFCore;
+using System;
+
+namespace IxdaLor.ERP.Infrastructure.Migrations
+{
+    /// <summary>
+    /// Binds this migration to ERPDbContext, so the migration tools only pick it up for that
+    /// context and not for any other context in the assembly.
+    /// </summary>
+    [DbContext(typeof(ERPDbContext))]
+    [Migration("20220316130939_add-Indexing-To-ItemDamage")]
+    public class addIndexingToItemDamage : Migration
+    {
+        /// <summary>
+        /// Applies the schema change. On SQL Server, EF Core runs a migration's operations inside
+        /// one transaction, so if either index fails to build, neither is kept and the migration is
+        /// not recorded in the history table.
+        /// </summary>
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+            // Building this unique index fails if ItemDamages already holds two rows with the same
+            // Number. Any duplicates have to be renumbered or removed before the migration can
+            // apply. Number is a non-nullable int, so NULLs never take part in the uniqueness
+            // check. After this, any insert or update that repeats a Number is rejected by the
+            // database. Code that assigns the next number must expect that error if two saves race
+            // for the same value.
+            migrationBuilder.CreateIndex(
+                name: "IX_ItemDamages_Number",
+                table: "ItemDamages",
+                column: "Number",
+                unique: true);
+
+            // A plain, non-unique index, so many stock rows may share an expiry date.
+            // ItemExpiryDate is nullable, and rows with no expiry date are indexed too, so
+            // building it never fails on existing data.
+            migrationBuilder.CreateIndex(
+                name: "IX_InventoryDetails_ItemExpiryDate",
+                table: "InventoryDetails",
+                column: "ItemExpiryDate");
+        }
+
+        /// <summary>
+        /// Reverses Up. The two indexes are independent, so the order of the drops does not matter.
+        /// Dropping the unique index removes the database guard against repeated ItemDamages
+        /// numbers. Any duplicates inserted after the rollback will block re-applying Up until they
+        /// are cleaned up.
+        /// </summary>
+        protected override void Down(MigrationBuilder migrationBuilder)
+        {
+            // The name and table must match the ones used in Up exactly, or DropIndex fails
+            // because no index by that name exists.
+            migrationBuilder.DropIndex(
+                name: "IX_ItemDamages_Number",
+                table: "ItemDamages");
+
+            migrationBuilder.DropIndex(
+                name: "IX_InventoryDetails_ItemExpiryDate",
+                table: "InventoryDetails");
+        }
+
+        /// <summary>
+        /// Records the whole model as it stands after Up. The next migration is diffed against this
+        /// snapshot, so it must agree with Up: the unique Number index on ItemDamage and the
+        /// ItemExpiryDate index on InventoryDetail both appear below. If either were missing here,
+        /// the next migration would try to create it again.
+        /// </summary>
+        protected override void BuildTargetModel(ModelBuilder modelBuilder)
+        {
+            // MaxIdentifierLength 128 is the SQL Server limit on names. Longer index or key names
+            // are truncated to fit. IdentityColumn only affects integer keys. Every key below is a
+            // Guid, except the string key on Infos, so the setting has no effect on these tables.
+            modelBuilder
+                .HasAnnotation("ProductVersion", "2.2.6-servicing-10079")
+                .HasAnnotation("Relational:MaxIdentifierLength", 128)
+                .HasAnnotation("SqlServer:ValueGenerationStrategy", SqlServerValueGenerationStrategy.IdentityColumn);
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.Account", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    // Required because the type is a non-nullable Guid. Every account must belong
+                    // to an existing AccountsTree row, as enforced by the foreign key defined
+                    // further down.
+                    b.Property<Guid>("AccountsTreeId");
+
+                    // decimal(18, 3) keeps three decimal places and up to fifteen integer digits.
+                    // A value such as 12.3456 is stored as 12.346, so totals computed in code with
+                    // more places can differ slightly from what is read back.
+                    b.Property<decimal>("Balance")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<bool>("IsActive");
+
+                    b.Property<string>("Name")
+                        .IsRequired()
+                        .HasMaxLength(1000);
+
+                    b.Property<string>("Number")
+                        .IsRequired()
+                        .HasMaxLength(255);
+
+                    // The Date column type keeps no time of day. A value such as 14:30 on some day
+                    // is read back as midnight of that day, so comparisons with full timestamps in
+                    // code can be off by part of a day.
+                    b.Property<DateTime>("RegisterDate")
+                        .HasColumnType("Date");
+
+                    b.Property<byte>("Type");
+
+                    b.HasKey("Id");
+
+                    // Not unique, so one AccountsTree node can hold many accounts.
+                    b.HasIndex("AccountsTreeId");
+
+                    // Name is unique only together with Type. Two accounts may share a name if
+                    // their Types differ, but saving a second account with the same Name and Type
+                    // is rejected.
+                    b.HasIndex("Name", "Type")
+                        .IsUnique();
+
+                    b.ToTable("Accounts");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.AccountDetail", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<Guid>("AccountId");
+
+                    b.Property<decimal>("Balance")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<decimal>("Creditor")
+                        .HasColumnType("decimal(18, 3)");
+
+                    // No column type is given, so the time of day is kept here, unlike the
+                    // Date-typed columns elsewhere in this model.
+                    b.Property<DateTime>("Date");
+
+                    b.Property<decimal>("Debtor")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<string>("Note")
+                        .HasMaxLength(500);
+
+                    // Nullable, unlike OperationNumber on ItemMovement, so account entries may
+                    // exist with no linked operation number.
+                    b.Property<int?>("OperationNumber");
+
+                    b.Property<int>("OperationType");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("AccountId");
+
+                    b.ToTable("AccountDetails");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.AccountsTree", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<bool>("CanDelete");
+
+                    b.Property<bool>("CanUserAddAccount");
+
+                    b.Property<int>("Level");
+
+                    b.Property<string>("Name")
+                        .IsRequired()
+                        .HasMaxLength(1000);
+
+                    b.Property<int>("Nature");
+
+                    b.Property<string>("Number")
+                        .IsRequired()
+                        .HasMaxLength(255);
+
+                    // Nullable, so root nodes of the tree have no parent. The self-reference below
+                    // has no cascade, so the database does not remove child nodes when a parent is
+                    // deleted.
+                    b.Property<Guid?>("ParentId");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("ParentId");
+
+                    b.ToTable("AccountsTrees");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Bank", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<bool>("IsDeleted");
+
+                    b.Property<string>("Name")
+                        .IsRequired()
+                        .HasMaxLength(100);
+
+                    b.HasKey("Id");
+
+                    // Bank names are unique. A second bank with the same name is rejected even if
+                    // the first one is marked IsDeleted, because the index does not exclude
+                    // deleted rows. The same holds for the other unique indexes on tables that
+                    // have an IsDeleted or IsDelete flag.
+                    b.HasIndex("Name")
+                        .IsUnique();
+
+                    b.ToTable("Banks");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.ClaimsMenuDetails.ClaimsMenuDetail", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<Guid>("ClaimsMenuId");
+
+                    b.Property<int>("Number");
+
+                    b.Property<bool>("Status");
+
+                    b.Property<Guid>("SupplierAccountId");
+
+                    b.Property<decimal>("Value")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("ClaimsMenuId");
+
+                    b.HasIndex("SupplierAccountId");
+
+                    b.ToTable("ClaimsMenuDetails");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.ClaimsMenus.ClaimsMenu", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<DateTime>("Date");
+
+                    b.Property<TimeSpan>("FromHour");
+
+                    b.Property<int>("Number");
+
+                    b.Property<TimeSpan>("ToHour");
+
+                    b.Property<decimal>("Value")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.HasKey("Id");
+
+                    b.ToTable("ClaimsMenus");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.CompanyInfos.Info", b =>
+                {
+                    // The key is a string rather than a Guid. It has to be supplied by the code
+                    // that creates the row, because nothing in this model gives it a default.
+                    b.Property<string>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    // nvarchar(max) has no length cap, so this column cannot be part of an index.
+                    b.Property<string>("Value")
+                        .HasColumnType("nvarchar(max)");
+
+                    b.HasKey("Id");
+
+                    b.ToTable("Infos");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Currency", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<string>("Code")
+                        .HasMaxLength(255);
+
+                    b.Property<decimal>("ExchangeRate")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<bool>("IsEditable");
+
+                    b.Property<string>("Name")
+                        .IsRequired()
+                        .HasMaxLength(1000);
+
+                    b.HasKey("Id");
+
+                    b.ToTable("Currencies");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.CustomerCommissions.CustomerCommission", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<Guid>("AccountId");
+
+                    b.Property<bool>("IsPaid");
+
+                    b.Property<Guid>("SalesInvoiceId");
+
+                    b.Property<decimal>("Value")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("AccountId");
+
+                    b.HasIndex("SalesInvoiceId");
+
+                    b.ToTable("CustomerCommissions");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Customers.Customer", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<Guid>("AccountId");
+
+                    b.Property<decimal>("AllowedValue")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<string>("Email")
+                        .HasMaxLength(100);
+
+                    b.Property<bool>("IsCompletedData");
+
+                    b.Property<bool>("IsDeleted");
+
+                    b.Property<bool>("IsVIP");
+
+                    b.Property<int>("MaximumPaymentPeriod");
+
+                    b.Property<string>("Note")
+                        .HasMaxLength(500);
+
+                    b.Property<int>("Number");
+
+                    b.Property<string>("PhoneNumber")
+                        .HasMaxLength(50);
+
+                    b.Property<string>("SecondPhoneNumber")
+                        .HasMaxLength(50);
+
+                    b.Property<DateTime>("StartDate")
+                        .HasColumnType("Date");
+
+                    b.Property<byte>("Type");
+
+                    b.HasKey("Id");
+
+                    // A unique index on the foreign key is what makes the relationship to Account
+                    // one-to-one. Each account can back at most one customer. Expense, Supplier
+                    // and Treasury below follow the same rule.
+                    b.HasIndex("AccountId")
+                        .IsUnique();
+
+                    b.ToTable("Customers");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Expenses.Expense", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<Guid>("AccountId");
+
+                    b.Property<byte>("Classification");
+
+                    b.Property<bool>("IsDeleted");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("AccountId")
+                        .IsUnique();
+
+                    b.ToTable("Expenses");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.FastMenus.FastMenu", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<string>("Name")
+                        .HasMaxLength(255);
+
+                    b.HasKey("Id");
+
+                    b.ToTable("FastMenus");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.FastMenusItems.FastMenuItem", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<Guid>("FastMenuId");
+
+                    b.Property<Guid>("ItemId");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("FastMenuId");
+
+                    b.HasIndex("ItemId");
+
+                    b.ToTable("FastMenuItems");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Group", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<string>("Name")
+                        .IsRequired()
+                        .HasMaxLength(1000);
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("Name")
+                        .IsUnique();
+
+                    b.ToTable("Groups");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.GroupPermission", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<Guid>("GroupId");
+
+                    b.Property<Guid>("PermissionId");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("GroupId");
+
+                    b.HasIndex("PermissionId");
+
+                    b.ToTable("GroupPermissions");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Inventory", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<float>("Area");
+
+                    b.Property<bool>("IsDefault");
+
+                    b.Property<bool>("IsDeleted");
+
+                    b.Property<string>("Name")
+                        .IsRequired()
+                        .HasMaxLength(1000);
+
+                    // This is a plain string with no relationship configured, so the database does
+                    // not check it against Places.
+                    b.Property<string>("PlaseId");
+
+                    b.Property<decimal>("RentValue")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<DateTime>("StartDate")
+                        .HasColumnType("Date");
+
+                    b.HasKey("Id");
+
+                    // Inventory names are unique, including those of rows flagged as deleted.
+                    b.HasIndex("Name")
+                        .IsUnique();
+
+                    b.ToTable("Inventories");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.InventoryDetails.InventoryDetail", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<int>("AvailableQuantity");
+
+                    b.Property<Guid>("InventoryId");
+
+                    // Nullable, so stock without an expiry date is stored as NULL. Queries that
+                    // filter or sort on this column by date must handle those rows separately,
+                    // because a NULL never satisfies a date comparison.
+                    b.Property<DateTime?>("ItemExpiryDate");
+
+                    b.Property<Guid>("ItemId");
+
+                    // decimal(18, 9) leaves nine digits before the point, so the largest storable
+                    // value is 999,999,999.999999999. Values larger than that fail with an
+                    // overflow when saved. The same limit applies to PurchaseOutReduction and
+                    // PurchasePrice.
+                    b.Property<decimal>("PurchaseExpenses")
+                        .HasColumnType("decimal(18, 9)");
+
+                    b.Property<Guid>("PurchaseInvoicedetailId");
+
+                    b.Property<decimal>("PurchaseOutReduction")
+                        .HasColumnType("decimal(18, 9)");
+
+                    b.Property<decimal>("PurchasePrice")
+                        .HasColumnType("decimal(18, 9)");
+
+                    b.Property<byte>("State");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("InventoryId");
+
+                    // Matches the index created in Up. Removing this line without also reversing
+                    // Up would make the next migration drop the index.
+                    b.HasIndex("ItemExpiryDate");
+
+                    b.HasIndex("ItemId");
+
+                    b.HasIndex("PurchaseInvoicedetailId");
+
+                    b.ToTable("InventoryDetails");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.InventoryMovementDetails.InventoryMovementDetail", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<Guid>("InventoryMovementId");
+
+                    b.Property<Guid>("ItemId");
+
+                    b.Property<int>("SizingBoxQuantity");
+
+                    b.Property<int>("SizingPieceQuantity");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("InventoryMovementId");
+
+                    b.HasIndex("ItemId");
+
+                    b.ToTable("InventoryMovementDetails");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.InventoryMovements.InventoryMovement", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<DateTime>("Date")
+                        .HasColumnType("Date");
+
+                    b.Property<Guid>("FromInventoryId");
+
+                    b.Property<string>("Note")
+                        .HasMaxLength(1000);
+
+                    b.Property<int>("Number");
+
+                    b.Property<Guid>("ToInventoryId");
+
+                    b.Property<Guid>("UserId");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("FromInventoryId");
+
+                    b.HasIndex("ToInventoryId");
+
+                    b.HasIndex("UserId");
+
+                    // Table names are matched exactly. Any other migration or raw SQL against this
+                    // table must use the spelling given here.
+                    b.ToTable("InventoryMovemens");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.ItemComponent.Category", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<string>("Name")
+                        .IsRequired()
+                        .HasMaxLength(100);
+
+                    b.Property<Guid?>("ParentId");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("ParentId");
+
+                    b.ToTable("Categories");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.ItemComponent.Item", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<bool>("AlertInPurchase");
+
+                    b.Property<bool>("AlertInSales");
+
+                    b.Property<int>("BoxesBalaita");
+
+                    b.Property<int>("Boxescontainer20");
+
+                    b.Property<int>("Boxescontainer40");
+
+                    b.Property<Guid>("CategoryId");
+
+                    b.Property<string>("Country")
+                        .HasMaxLength(1000);
+
+                    b.Property<byte[]>("Image");
+
+                    b.Property<bool>("IsDeleted");
+
+                    b.Property<int>("ItemNumber");
+
+                    b.Property<int>("MinimumQuantity");
+
+                    b.Property<string>("Name")
+                        .IsRequired()
+                        .HasMaxLength(1000);
+
+                    b.Property<int>("NumberAlarmDays");
+
+                    b.Property<int>("Sizelevel");
+
+                    b.Property<string>("Tariff")
+                        .HasMaxLength(1000);
+
+                    b.Property<float>("Weightbox");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("CategoryId");
+
+                    // ItemNumber and Name are each unique across all items, including items
+                    // flagged as deleted.
+                    b.HasIndex("ItemNumber")
+                        .IsUnique();
+
+                    b.HasIndex("Name")
+                        .IsUnique();
+
+                    // A composite, non-unique index. It is useful for lookups by Country, or by
+                    // Country together with Tariff, but not by Tariff alone.
+                    b.HasIndex("Country", "Tariff");
+
+                    b.ToTable("Items");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.ItemComponent.ItemMeasureUnit", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    // The index here is not unique, so two measure units may carry the same
+                    // barcode. A lookup by barcode can return more than one row.
+                    b.Property<string>("Barcode")
+                        .HasMaxLength(4000);
+
+                    b.Property<Guid>("ItemId");
+
+                    b.Property<Guid>("MeasureUnitId");
+
+                    b.Property<decimal>("Price")
+                        .HasColumnType("decimal(18, 3)");
+
+                    // Quantity is an int, so the length setting has no effect on how the column is
+                    // stored.
+                    b.Property<int>("Quantity")
+                        .HasMaxLength(1000);
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("Barcode");
+
+                    b.HasIndex("ItemId");
+
+                    b.HasIndex("MeasureUnitId");
+
+                    b.ToTable("ItemMeasureUnits");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.ItemComponent.ItemMovements.ItemMovement", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<DateTime>("Date")
+                        .HasColumnType("Date");
+
+                    b.Property<Guid>("ItemMeasureUnitId");
+
+                    b.Property<int>("ItemMovementType");
+
+                    b.Property<int>("OperationNumber");
+
+                    b.Property<int>("Quantity");
+
+                    b.Property<string>("TargetAccountName")
+                        .HasMaxLength(1000);
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("ItemMeasureUnitId");
+
+                    // Column order puts Date first. Filters on a date range are served by this
+                    // index, while a filter on ItemMovementType alone is not.
+                    b.HasIndex("Date", "ItemMovementType");
+
+                    b.ToTable("ItemMovements");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.ItemComponent.MeasureUnit", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<string>("Name")
+                        .IsRequired()
+                        .HasMaxLength(255);
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("Name")
+                        .IsUnique();
+
+                    b.ToTable("MeasureUnits");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.ItemDamageDetails.ItemDamageDetail", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<Guid>("InventoryId");
+
+                    b.Property<Guid>("ItemDamageId");
+
+                    b.Property<Guid>("ItemId");
+
+                    b.Property<int>("SizingBoxQuantity");
+
+                    b.Property<int>("SizingPieceQuantity");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("InventoryId");
+
+                    b.HasIndex("ItemDamageId");
+
+                    b.HasIndex("ItemId");
+
+                    b.ToTable("ItemDamageDetails");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.ItemDamages.ItemDamage", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<int>("DamageState");
+
+                    b.Property<DateTime>("Date")
+                        .HasColumnType("Date");
+
+                    b.Property<string>("Note")
+                        .HasMaxLength(1000);
+
+                    // Must be unique across all rows, as enforced by the index below. The database
+                    // does not assign it, so whatever code creates an ItemDamage must supply a
+                    // value that is not already taken.
+                    b.Property<int>("Number");
+
+                    b.Property<decimal>("TotalPrice")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<Guid>("UserId");
+
+                    b.HasKey("Id");
+
+                    // Matches the unique index created in Up. It makes Number a second unique key
+                    // for ItemDamages next to Id.
+                    b.HasIndex("Number")
+                        .IsUnique();
+
+                    b.HasIndex("UserId");
+
+                    b.ToTable("ItemDamages");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.ItemGroupItems.ItemGroupItem", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<Guid>("ItemGroupId");
+
+                    b.Property<Guid>("ItemId");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("ItemGroupId");
+
+                    b.HasIndex("ItemId");
+
+                    b.ToTable("ItemGroupItems");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.ItemGroups.ItemGroup", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<string>("Name")
+                        .HasMaxLength(255);
+
+                    b.Property<int>("Quantity");
+
+                    b.Property<int>("Sizelevel");
+
+                    b.HasKey("Id");
+
+                    b.ToTable("ItemGroups");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Marketers.Marketer", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<string>("CardNumber")
+                        .HasMaxLength(100);
+
+                    b.Property<byte>("Classification");
+
+                    b.Property<Guid>("CustomerId");
+
+                    b.Property<Guid>("MarketingAreaId");
+
+                    b.Property<string>("PassportNumber")
+                        .HasMaxLength(100);
+
+                    b.Property<Guid>("StreetId");
+
+                    b.HasKey("Id");
+
+                    // The unique CustomerId makes Marketer one-to-one with Customer. The same
+                    // pattern is used for Market.
+                    b.HasIndex("CustomerId")
+                        .IsUnique();
+
+                    b.HasIndex("MarketingAreaId");
+
+                    b.HasIndex("StreetId");
+
+                    b.ToTable("Marketers");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Markets.Market", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<byte>("Classification");
+
+                    b.Property<Guid>("CustomerId");
+
+                    b.Property<string>("OwnerName")
+                        .HasMaxLength(100);
+
+                    b.Property<Guid>("StreetId");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("CustomerId")
+                        .IsUnique();
+
+                    b.HasIndex("StreetId");
+
+                    b.ToTable("Markets");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.PaymentMethod", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<Guid>("AccountId");
+
+                    b.Property<string>("BankAccountNumber")
+                        .IsRequired()
+                        .HasMaxLength(1000);
+
+                    b.Property<Guid>("BankId");
+
+                    b.Property<bool>("IsDeleted");
+
+                    b.Property<int>("PaymentType");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("AccountId");
+
+                    // Bank account numbers are unique across all payment methods, including those
+                    // flagged as deleted.
+                    b.HasIndex("BankAccountNumber")
+                        .IsUnique();
+
+                    b.HasIndex("BankId");
+
+                    b.ToTable("PaymentMethods");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Permission", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<string>("Name")
+                        .HasMaxLength(255);
+
+                    b.HasKey("Id");
+
+                    b.ToTable("Permissions");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Places.Place", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<string>("Name")
+                        .IsRequired()
+                        .HasMaxLength(1000);
+
+                    b.Property<Guid?>("ParentId");
+
+                    b.Property<int>("PlaceType");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("ParentId");
+
+                    // A place name is unique only under the same parent, so the same street name
+                    // can occur in different areas.
+                    b.HasIndex("Name", "ParentId")
+                        .IsUnique();
+
+                    b.ToTable("Places");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.PurchaseExpenses.PurchaseExpense", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<Guid>("ExpenseId");
+
+                    b.Property<Guid>("PurchaseInvoiceId");
+
+                    b.Property<decimal>("Value")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("ExpenseId");
+
+                    b.HasIndex("PurchaseInvoiceId");
+
+                    b.ToTable("PurchaseExpenses");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.PurchaseInvoices.PurchaseInvoice", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<int>("Classification");
+
+                    b.Property<Guid>("CurrencyId");
+
+                    // Stored as the SQL Server datetime type, which has a smaller range and
+                    // coarser fractional seconds than the datetime2 used by the unconfigured
+                    // DateTime columns. Dates before 1753 cannot be stored here.
+                    b.Property<DateTime>("Date")
+                        .HasColumnType("datetime");
+
+                    b.Property<decimal>("ExchangeRate")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<DateTime>("ExpectedArravalDate")
+                        .HasColumnType("Date");
+
+                    b.Property<DateTime>("ExpectedExitDate")
+                        .HasColumnType("Date");
+
+                    b.Property<string>("ImagePath")
+                        .HasMaxLength(1000);
+
+                    b.Property<Guid>("InventoryId");
+
+                    b.Property<bool>("IsCertified");
+
+                    b.Property<byte>("Month");
+
+                    b.Property<decimal>("NewExchangeRate")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<string>("Note")
+                        .HasMaxLength(4000);
+
+                    b.Property<int>("Number");
+
+                    b.Property<decimal>("PaidValue")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<Guid>("PaymentAccountId");
+
+                    b.Property<int>("PolicyNumber");
+
+                    b.Property<int>("Status");
+
+                    b.Property<DateTime>("SupplierInvoiceDate")
+                        .HasColumnType("Date");
+
+                    b.Property<string>("SupplierInvoiceNumber")
+                        .HasMaxLength(1000);
+
+                    b.Property<Guid>("TargetAccountId");
+
+                    b.Property<decimal>("Totel")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<decimal>("TotelExpenses")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<decimal>("TotelLiby")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<decimal>("TotelReduction")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<int>("Type");
+
+                    b.Property<Guid>("UserId");
+
+                    b.Property<int>("Year");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("CurrencyId");
+
+                    b.HasIndex("InventoryId");
+
+                    b.HasIndex("PaymentAccountId");
+
+                    b.HasIndex("TargetAccountId");
+
+                    b.HasIndex("UserId");
+
+                    b.ToTable("PurchaseInvoices");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.PurchaseInvoices.PurchaseInvoicedetail", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<DateTime?>("ExpiryDate");
+
+                    b.Property<Guid>("ItemMeasureUnitId");
+
+                    b.Property<decimal>("LibyPrice")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<decimal>("Price")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<Guid>("PurchaseInvoiceId");
+
+                    b.Property<int>("Quantity");
+
+                    b.Property<decimal>("Reduction")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<decimal>("TotalExpenses")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<decimal>("TotelReduction")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("ItemMeasureUnitId");
+
+                    b.HasIndex("PurchaseInvoiceId");
+
+                    b.ToTable("PurchaseInvoicedetails");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.RecoveredPurchaseDetails.RecoveredPurchaseDetail", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<Guid>("ItemMeasureUnitId");
+
+                    b.Property<decimal>("Price")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<int>("Quantity");
+
+                    b.Property<Guid>("RecoveredPurchaseId");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("ItemMeasureUnitId");
+
+                    b.HasIndex("RecoveredPurchaseId");
+
+                    b.ToTable("RecoveredPurchaseDetails");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.RecoveredPurchases.RecoveredPurchase", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<DateTime>("Date");
+
+                    b.Property<int>("Number");
+
+                    b.Property<Guid>("PurchaseInvoiceId");
+
+                    b.Property<decimal>("Totel")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<Guid>("UserId");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("PurchaseInvoiceId");
+
+                    b.HasIndex("UserId");
+
+                    b.ToTable("RecoveredPurchases");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.RecoveredSales.RecoveredSale", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<DateTime>("Date")
+                        .HasColumnType("Date");
+
+                    b.Property<int>("Number");
+
+                    b.Property<Guid>("SalesInvoiceId");
+
+                    b.Property<decimal>("Total")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<Guid>("UserId");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("SalesInvoiceId");
+
+                    b.HasIndex("UserId");
+
+                    b.ToTable("RecoveredSales");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.RecoveredSales.RecoveredSaleDetail", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<Guid>("ItemMeasureUnitId");
+
+                    // No precision is configured, so the SQL Server provider falls back to
+                    // decimal(18, 2). Prices here keep two decimal places, while the decimal(18,
+                    // 3) columns elsewhere keep three. Copying 1.005 from a three-place column
+                    // into this one stores 1.01.
+                    b.Property<decimal>("Price");
+
+                    b.Property<int>("Quantity");
+
+                    b.Property<Guid>("RecoveredSaleId");
+
+                    // Also stored with the provider's default precision of two decimal places, so
+                    // this total can differ in the last place from the three-place totals on other
+                    // tables.
+                    b.Property<decimal>("TotalPrice");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("ItemMeasureUnitId");
+
+                    b.HasIndex("RecoveredSaleId");
+
+                    b.ToTable("RecoveredSaleDetails");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.SalesInvoices.SalesDetailLocation", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<Guid>("InventoryDetailId");
+
+                    b.Property<int>("OrderNumber");
+
+                    b.Property<int>("Quantity");
+
+                    b.Property<int>("RecoveredQuantity");
+
+                    b.Property<Guid>("SalesDetailId");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("InventoryDetailId");
+
+                    b.HasIndex("SalesDetailId");
+
+                    // The table name is singular, unlike the other tables. Raw SQL must use this
+                    // exact name.
+                    b.ToTable("SalesDetailLocation");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.SalesInvoices.SalesInvoice", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<DateTime>("Date");
+
+                    // Nullable, so a sales invoice may have no marketer account.
+                    b.Property<Guid?>("MarketerAccountId");
+
+                    b.Property<decimal>("NetValue")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<string>("Note")
+                        .HasMaxLength(500);
+
+                    b.Property<int>("Number");
+
+                    b.Property<decimal>("PaidValue")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<Guid>("PaymentAccountId");
+
+                    b.Property<Guid>("TargetAccountId");
+
+                    b.Property<decimal>("TotalReduction")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<decimal>("TotalValue")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<int>("Type");
+
+                    b.Property<Guid>("UserId");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("MarketerAccountId");
+
+                    b.HasIndex("PaymentAccountId");
+
+                    b.HasIndex("TargetAccountId");
+
+                    b.HasIndex("UserId");
+
+                    b.ToTable("SalesInvoices");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.SalesInvoices.SalesInvoiceDetail", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<decimal>("InvoicePercentageReduction")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<Guid>("ItemMeasureUnitId");
+
+                    b.Property<decimal>("NetValue")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<decimal>("Price")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<int>("Quantity");
+
+                    b.Property<decimal>("Reduction")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<Guid>("SalesInvoiceId");
+
+                    b.Property<decimal>("TotalPrice")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("ItemMeasureUnitId");
+
+                    b.HasIndex("SalesInvoiceId");
+
+                    b.ToTable("SalesInvoiceDetails");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Sessions.Session", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    // Nullable, so a session with no end date is still open as far as the schema
+                    // is concerned.
+                    b.Property<DateTime?>("EndDate");
+
+                    b.Property<decimal>("InitialValue")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<DateTime>("StartDate");
+
+                    b.Property<Guid>("UserId");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("UserId");
+
+                    b.ToTable("Sessions");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Sessions.SessionDetail", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<DateTime>("Date");
+
+                    b.Property<int>("OperationType");
+
+                    b.Property<Guid>("PaymentAccountId");
+
+                    b.Property<Guid>("SessionId");
+
+                    b.Property<decimal>("Value")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("PaymentAccountId");
+
+                    b.HasIndex("SessionId");
+
+                    b.ToTable("SessionDetails");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Supplier", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<Guid>("AccountId");
+
+                    b.Property<int>("Classification");
+
+                    b.Property<string>("Email")
+                        .HasMaxLength(1000);
+
+                    b.Property<string>("EnglishName")
+                        .HasMaxLength(1000);
+
+                    b.Property<bool>("IsDeleted");
+
+                    b.Property<string>("Note")
+                        .HasMaxLength(4000);
+
+                    b.Property<int>("Number");
+
+                    b.Property<string>("OwnarName")
+                        .HasMaxLength(1000);
+
+                    b.Property<string>("PhoneNumber")
+                        .HasMaxLength(50);
+
+                    b.Property<string>("SecondPhoneNumber")
+                        .HasMaxLength(50);
+
+                    b.Property<DateTime>("StartDate")
+                        .HasColumnType("Date");
+
+                    b.Property<Guid>("StreetId");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("AccountId")
+                        .IsUnique();
+
+                    b.HasIndex("StreetId");
+
+                    b.ToTable("Suppliers");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Treasuries.Treasury", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<Guid>("AccountId");
+
+                    b.Property<bool>("IsAvailable");
+
+                    b.Property<bool>("IsDelete");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("AccountId")
+                        .IsUnique();
+
+                    b.ToTable("Treasuries");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.User", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<Guid>("GroupId");
+
+                    b.Property<bool>("IsDelete");
+
+                    b.Property<string>("Name")
+                        .IsRequired()
+                        .HasMaxLength(100);
+
+                    b.Property<int>("Number");
+
+                    // Limited to ten characters. Any value stored here must fit that length, or
+                    // the save fails.
+                    b.Property<string>("Password")
+                        .IsRequired()
+                        .HasMaxLength(10);
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("GroupId");
+
+                    // User names are unique, including those of users flagged as deleted.
+                    b.HasIndex("Name")
+                        .IsUnique();
+
+                    b.ToTable("Users");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.UserLogs.UserLog", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<DateTime>("Date");
+
+                    b.Property<string>("Description")
+                        .HasColumnType("nvarchar(max)");
+
+                    b.Property<byte>("ProcessType");
+
+                    b.Property<Guid>("UserId");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("UserId");
+
+                    b.ToTable("UserLogs");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Vouchers.Voucher", b =>
+                {
+                    b.Property<Guid>("Id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<decimal>("Balance")
+                        .HasColumnType("decimal(18, 3)");
+
+                    // Nullable, so vouchers that do not involve a bank leave this empty.
+                    b.Property<Guid?>("BankId");
+
+                    b.Property<string>("CheckNumber")
+                        .HasMaxLength(50);
+
+                    b.Property<DateTime>("Date");
+
+                    b.Property<decimal>("Discount")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<string>("ImagePath")
+                        .HasMaxLength(255);
+
+                    b.Property<bool>("IsCancel");
+
+                    b.Property<string>("Note")
+                        .HasMaxLength(500);
+
+                    b.Property<int>("Number");
+
+                    b.Property<decimal>("Paid")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.Property<Guid>("PaymentAccountId");
+
+                    b.Property<Guid>("TargetAccountId");
+
+                    b.Property<byte>("Type");
+
+                    b.Property<Guid>("UserId");
+
+                    b.Property<decimal>("Value")
+                        .HasColumnType("decimal(18, 3)");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("BankId");
+
+                    b.HasIndex("PaymentAccountId");
+
+                    b.HasIndex("TargetAccountId");
+
+                    b.HasIndex("UserId");
+
+                    b.ToTable("Vouchers");
+                });
+
+            // Relationships are listed after all entities so that every target type already exists
+            // when it is referenced.
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.Account", b =>
+                {
+                    // Cascade means deleting an AccountsTree node also deletes its accounts, and
+                    // through them every row that cascades from Account.
+                    b.HasOne("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.AccountsTree", "AccountsTree")
+                        .WithMany("Accounts")
+                        .HasForeignKey("AccountsTreeId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.AccountDetail", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.Account", "Account")
+                        .WithMany("AccountDetails")
+                        .HasForeignKey("AccountId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.AccountsTree", b =>
+                {
+                    // No delete behavior is given for this optional self-reference. The database
+                    // therefore does not cascade: deleting a node that still has children fails
+                    // until the children are moved or removed. Category and Place below follow the
+                    // same rule.
+                    b.HasOne("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.AccountsTree", "Parent")
+                        .WithMany("Childerens")
+                        .HasForeignKey("ParentId");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.ClaimsMenuDetails.ClaimsMenuDetail", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.ClaimsMenus.ClaimsMenu", "ClaimsMenu")
+                        .WithMany("ClaimsMenuDetails")
+                        .HasForeignKey("ClaimsMenuId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.Account", "SupplierAccount")
+                        .WithMany("ClaimsMenuDetails")
+                        .HasForeignKey("SupplierAccountId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.CustomerCommissions.CustomerCommission", b =>
+                {
+                    // Restrict means an account cannot be deleted while commissions still point to
+                    // it. The commissions must be removed or reassigned first.
+                    b.HasOne("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.Account", "Account")
+                        .WithMany("CustomerCommissions")
+                        .HasForeignKey("AccountId")
+                        .OnDelete(DeleteBehavior.Restrict);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.SalesInvoices.SalesInvoice", "SalesInvoice")
+                        .WithMany("CustomerCommissions")
+                        .HasForeignKey("SalesInvoiceId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Customers.Customer", b =>
+                {
+                    // One-to-one, with Customer as the dependent side. Deleting the account
+                    // removes its customer, and through the customer also its Marketer or Market
+                    // row.
+                    b.HasOne("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.Account", "Account")
+                        .WithOne("Customer")
+                        .HasForeignKey("IxdaLor.ERP.Core.Domains.Customers.Customer", "AccountId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Expenses.Expense", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.Account", "Account")
+                        .WithOne("Expenses")
+                        .HasForeignKey("IxdaLor.ERP.Core.Domains.Expenses.Expense", "AccountId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.FastMenusItems.FastMenuItem", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.FastMenus.FastMenu", "FastMenu")
+                        .WithMany("FastMenuItems")
+                        .HasForeignKey("FastMenuId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.ItemComponent.Item", "Item")
+                        .WithMany("FastMenuItems")
+                        .HasForeignKey("ItemId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.GroupPermission", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.Group", "Group")
+                        .WithMany("Permissions")
+                        .HasForeignKey("GroupId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.Permission", "Permission")
+                        .WithMany("Permissions")
+                        .HasForeignKey("PermissionId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.InventoryDetails.InventoryDetail", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.Inventory", "Inventory")
+                        .WithMany("InventoryDetails")
+                        .HasForeignKey("InventoryId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.ItemComponent.Item", "Item")
+                        .WithMany("InventoryDetails")
+                        .HasForeignKey("ItemId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    // Restrict keeps a purchase invoice line from being deleted while stock rows
+                    // still reference it. Deleting a purchase invoice therefore fails, despite the
+                    // cascade to its lines, whenever any of those lines has stock.
+                    b.HasOne("IxdaLor.ERP.Core.Domains.PurchaseInvoices.PurchaseInvoicedetail", "PurchaseInvoicedetail")
+                        .WithMany("InventoryDetails")
+                        .HasForeignKey("PurchaseInvoicedetailId")
+                        .OnDelete(DeleteBehavior.Restrict);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.InventoryMovementDetails.InventoryMovementDetail", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.InventoryMovements.InventoryMovement", "InventoryMovement")
+                        .WithMany("InventoryMovementDetails")
+                        .HasForeignKey("InventoryMovementId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.ItemComponent.Item", "Item")
+                        .WithMany("InventoryMovementDetails")
+                        .HasForeignKey("ItemId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.InventoryMovements.InventoryMovement", b =>
+                {
+                    // Both inventory links use Restrict. An inventory that appears as either the
+                    // source or the target of a movement cannot be deleted.
+                    b.HasOne("IxdaLor.ERP.Core.Domains.Inventory", "FromInventory")
+                        .WithMany("FromInventoryMovements")
+                        .HasForeignKey("FromInventoryId")
+                        .OnDelete(DeleteBehavior.Restrict);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.Inventory", "ToInventory")
+                        .WithMany("ToInventoryMovements")
+                        .HasForeignKey("ToInventoryId")
+                        .OnDelete(DeleteBehavior.Restrict);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.User", "User")
+                        .WithMany("InventoryMovements")
+                        .HasForeignKey("UserId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.ItemComponent.Category", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.ItemComponent.Category", "Parent")
+                        .WithMany("categories")
+                        .HasForeignKey("ParentId");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.ItemComponent.Item", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.ItemComponent.Category", "Category")
+                        .WithMany("Items")
+                        .HasForeignKey("CategoryId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.ItemComponent.ItemMeasureUnit", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.ItemComponent.Item", "Item")
+                        .WithMany("ItemMeasureUnits")
+                        .HasForeignKey("ItemId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.ItemComponent.MeasureUnit", "MeasureUnit")
+                        .WithMany("ItemMeasureUnits")
+                        .HasForeignKey("MeasureUnitId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.ItemComponent.ItemMovements.ItemMovement", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.ItemComponent.ItemMeasureUnit", "ItemMeasureUnit")
+                        .WithMany("ItemMovements")
+                        .HasForeignKey("ItemMeasureUnitId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.ItemDamageDetails.ItemDamageDetail", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.Inventory", "Inventory")
+                        .WithMany("ItemDamageDetails")
+                        .HasForeignKey("InventoryId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.ItemDamages.ItemDamage", "ItemDamage")
+                        .WithMany("ItemDamageDetails")
+                        .HasForeignKey("ItemDamageId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.ItemComponent.Item", "Item")
+                        .WithMany("ItemDamageDetails")
+                        .HasForeignKey("ItemId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.ItemDamages.ItemDamage", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.User", "User")
+                        .WithMany("ItemDamages")
+                        .HasForeignKey("UserId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.ItemGroupItems.ItemGroupItem", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.ItemGroups.ItemGroup", "ItemGroup")
+                        .WithMany("ItemGroupItems")
+                        .HasForeignKey("ItemGroupId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.ItemComponent.Item", "Item")
+                        .WithMany("ItemGroupItems")
+                        .HasForeignKey("ItemId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Marketers.Marketer", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.Customers.Customer", "Customer")
+                        .WithOne("Marketer")
+                        .HasForeignKey("IxdaLor.ERP.Core.Domains.Marketers.Marketer", "CustomerId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    // MarketingArea uses Restrict while Street cascades. Deleting a Place used as
+                    // a street removes its marketers, but deleting one used as a marketing area
+                    // fails while marketers still refer to it.
+                    b.HasOne("IxdaLor.ERP.Core.Domains.Places.Place", "MarketingArea")
+                        .WithMany("MarketingAreas")
+                        .HasForeignKey("MarketingAreaId")
+                        .OnDelete(DeleteBehavior.Restrict);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.Places.Place", "Street")
+                        .WithMany("MarketerStreets")
+                        .HasForeignKey("StreetId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Markets.Market", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.Customers.Customer", "Customer")
+                        .WithOne("Market")
+                        .HasForeignKey("IxdaLor.ERP.Core.Domains.Markets.Market", "CustomerId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.Places.Place", "Street")
+                        .WithMany("MarketStreets")
+                        .HasForeignKey("StreetId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.PaymentMethod", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.Account", "Account")
+                        .WithMany("PaymentMethods")
+                        .HasForeignKey("AccountId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.Bank", "Bank")
+                        .WithMany("PaymentMethods")
+                        .HasForeignKey("BankId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Places.Place", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.Places.Place", "Parent")
+                        .WithMany("Childrens")
+                        .HasForeignKey("ParentId");
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.PurchaseExpenses.PurchaseExpense", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.Expenses.Expense", "Expense")
+                        .WithMany("PurchaseExpenses")
+                        .HasForeignKey("ExpenseId")
+                        .OnDelete(DeleteBehavior.Restrict);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.PurchaseInvoices.PurchaseInvoice", "PurchaseInvoice")
+                        .WithMany("PurchaseExpenses")
+                        .HasForeignKey("PurchaseInvoiceId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.PurchaseInvoices.PurchaseInvoice", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.Currency", "Currency")
+                        .WithMany("PurchaseInvoice")
+                        .HasForeignKey("CurrencyId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.Inventory", "Inventory")
+                        .WithMany("PurchaseInvoice")
+                        .HasForeignKey("InventoryId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    // The payment account uses Restrict while the target account cascades.
+                    // Deleting an account that some purchase invoice pays from fails. Deleting one
+                    // that is only a target removes those invoices together with their lines,
+                    // expenses and returns.
+                    b.HasOne("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.Account", "PaymentAccount")
+                        .WithMany("PaymentAccountPurchases")
+                        .HasForeignKey("PaymentAccountId")
+                        .OnDelete(DeleteBehavior.Restrict);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.Account", "TargetAccount")
+                        .WithMany("TargetAccountPurchases")
+                        .HasForeignKey("TargetAccountId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.User", "User")
+                        .WithMany("PurchaseInvoice")
+                        .HasForeignKey("UserId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.PurchaseInvoices.PurchaseInvoicedetail", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.ItemComponent.ItemMeasureUnit", "ItemMeasureUnit")
+                        .WithMany("PurchaseInvoicedetail")
+                        .HasForeignKey("ItemMeasureUnitId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.PurchaseInvoices.PurchaseInvoice", "PurchaseInvoice")
+                        .WithMany("PurchaseInvoicedetails")
+                        .HasForeignKey("PurchaseInvoiceId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.RecoveredPurchaseDetails.RecoveredPurchaseDetail", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.ItemComponent.ItemMeasureUnit", "ItemMeasureUnit")
+                        .WithMany("RecoveredPurchaseDetalis")
+                        .HasForeignKey("ItemMeasureUnitId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.RecoveredPurchases.RecoveredPurchase", "RecoveredPurchase")
+                        .WithMany("RecoveredPurchaseDetails")
+                        .HasForeignKey("RecoveredPurchaseId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.RecoveredPurchases.RecoveredPurchase", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.PurchaseInvoices.PurchaseInvoice", "PurchaseInvoice")
+                        .WithMany("RecoveredPurchases")
+                        .HasForeignKey("PurchaseInvoiceId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    // Restrict on the user means a user who recorded purchase returns cannot be
+                    // deleted while those returns exist, even though most other user links
+                    // cascade. RecoveredSale below follows the same rule.
+                    b.HasOne("IxdaLor.ERP.Core.Domains.User", "User")
+                        .WithMany("RecoveredPurchases")
+                        .HasForeignKey("UserId")
+                        .OnDelete(DeleteBehavior.Restrict);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.RecoveredSales.RecoveredSale", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.SalesInvoices.SalesInvoice", "SalesInvoice")
+                        .WithMany("RecoveredSales")
+                        .HasForeignKey("SalesInvoiceId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.User", "User")
+                        .WithMany("RecoveredSales")
+                        .HasForeignKey("UserId")
+                        .OnDelete(DeleteBehavior.Restrict);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.RecoveredSales.RecoveredSaleDetail", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.ItemComponent.ItemMeasureUnit", "ItemMeasureUnit")
+                        .WithMany("RecoveredSaleDetails")
+                        .HasForeignKey("ItemMeasureUnitId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.RecoveredSales.RecoveredSale", "RecoveredSale")
+                        .WithMany("RecoveredSaleDetails")
+                        .HasForeignKey("RecoveredSaleId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.SalesInvoices.SalesDetailLocation", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.InventoryDetails.InventoryDetail", "InventoryDetail")
+                        .WithMany("SalesDetailLocations")
+                        .HasForeignKey("InventoryDetailId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    // Restrict on the sales line means deleting a sales invoice fails if any of
+                    // its lines still has location rows, even though the invoice-to-line link
+                    // cascades.
+                    b.HasOne("IxdaLor.ERP.Core.Domains.SalesInvoices.SalesInvoiceDetail", "SalesDetail")
+                        .WithMany("SalesDetailLocations")
+                        .HasForeignKey("SalesDetailId")
+                        .OnDelete(DeleteBehavior.Restrict);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.SalesInvoices.SalesInvoice", b =>
+                {
+                    // Only the target account cascades here. An account used as a marketer or
+                    // payment account on any sale cannot be deleted until those sales are gone.
+                    b.HasOne("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.Account", "MarketerAccount")
+                        .WithMany("MarketerAccountSales")
+                        .HasForeignKey("MarketerAccountId")
+                        .OnDelete(DeleteBehavior.Restrict);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.Account", "PaymentAccount")
+                        .WithMany("PaymentAccountSales")
+                        .HasForeignKey("PaymentAccountId")
+                        .OnDelete(DeleteBehavior.Restrict);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.Account", "TargetAccount")
+                        .WithMany("TargetAccountSales")
+                        .HasForeignKey("TargetAccountId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.User", "User")
+                        .WithMany("SalesInvoices")
+                        .HasForeignKey("UserId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.SalesInvoices.SalesInvoiceDetail", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.ItemComponent.ItemMeasureUnit", "ItemMeasureUnit")
+                        .WithMany("SalesInvoiceDetails")
+                        .HasForeignKey("ItemMeasureUnitId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.SalesInvoices.SalesInvoice", "SalesInvoice")
+                        .WithMany("SalesInvoiceDetails")
+                        .HasForeignKey("SalesInvoiceId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Sessions.Session", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.User", "User")
+                        .WithMany("Sessions")
+                        .HasForeignKey("UserId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Sessions.SessionDetail", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.Account", "PaymentAccount")
+                        .WithMany("SessionDetails")
+                        .HasForeignKey("PaymentAccountId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.Sessions.Session", "Session")
+                        .WithMany("SessionDetails")
+                        .HasForeignKey("SessionId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Supplier", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.Account", "Account")
+                        .WithOne("Supplier")
+                        .HasForeignKey("IxdaLor.ERP.Core.Domains.Supplier", "AccountId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    // The foreign key column is StreetId, while the navigation is named Place.
+                    // Queries must use the property name shown here.
+                    b.HasOne("IxdaLor.ERP.Core.Domains.Places.Place", "Place")
+                        .WithMany("Suppliers")
+                        .HasForeignKey("StreetId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Treasuries.Treasury", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.Account", "Account")
+                        .WithOne("Treasury")
+                        .HasForeignKey("IxdaLor.ERP.Core.Domains.Treasuries.Treasury", "AccountId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.User", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.Group", "Group")
+                        .WithMany("Users")
+                        .HasForeignKey("GroupId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.UserLogs.UserLog", b =>
+                {
+                    b.HasOne("IxdaLor.ERP.Core.Domains.User", "User")
+                        .WithMany("UserLogs")
+                        .HasForeignKey("UserId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("IxdaLor.ERP.Core.Domains.Vouchers.Voucher", b =>
+                {
+                    // Optional, with no delete behavior given, so deleting a bank still referenced
+                    // by vouchers is not cascaded by the database and fails.
+                    b.HasOne("IxdaLor.ERP.Core.Domains.Bank", "Bank")
+                        .WithMany("Vouchers")
+                        .HasForeignKey("BankId");
+
+                    // The payment account uses Restrict and the target account cascades, the same
+                    // split as on invoices. Deleting a target account also deletes its vouchers.
+                    b.HasOne("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.Account", "PaymentAccount")
+                        .WithMany("PaymentAccountVouchers")
+                        .HasForeignKey("PaymentAccountId")
+                        .OnDelete(DeleteBehavior.Restrict);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount.Account", "TargetAccount")
+                        .WithMany("TargetAccountVouchers")
+                        .HasForeignKey("TargetAccountId")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    b.HasOne("IxdaLor.ERP.Core.Domains.User", "User")
+                        .WithMany("Vouchers")
+                        .HasForeignKey("UserId")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+        }
+    }
+}

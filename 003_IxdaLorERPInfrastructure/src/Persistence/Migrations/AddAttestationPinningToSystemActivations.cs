@@ -1,0 +1,8 @@
+#nullable disable
+
+namespace IxdaLor.ERP.Infrastructure.Persistence.Migrations
+{
+    public partial class AddAttestationPinningToSystemActivations : Microsoft.EntityFrameworkCore.Migrations.Migration
+    {
+    }
+}

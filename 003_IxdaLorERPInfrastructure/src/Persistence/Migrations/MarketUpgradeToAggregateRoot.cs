@@ -1,0 +1,15 @@
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Migrations;
+using IxdaLor.ERP.Infrastructure.Persistence;
+
+#nullable disable
+
+namespace IxdaLor.ERP.Infrastructure.Persistence.Migrations
+{
+    /// <inheritdoc />
+    [DbContext(typeof(ERPDbContext))]
+    [Migration("20260526211439_MarketUpgradeToAggregateRoot")]
+    public partial class MarketUpgradeToAggregateRoot : Migration
+    {
+    }
+}

@@ -1,0 +1,437 @@
+using LinqKit;
+using Microsoft.EntityFrameworkCore;
+using IxdaLor.ERP.Application.IRepositories;
+using IxdaLor.ERP.Core.Entities.ItemComponent;
+using IxdaLor.ERP.Core.Models.ItemComponent;
+using IxdaLor.ERP.Core.Models.ItemComponent.Item;
+using IxdaLor.ERP.Core.Models.ItemComponent.ItemMovement;
+using IxdaLor.ERP.Core.Models.ItemComponent.ItemSpareFilterWork;
+using IxdaLor.ERP.Core.Models.Pagination;
+using System.Linq.Expressions;
+using IxdaLor.ERP.Core.Models.Enum;
+using System.Runtime.CompilerServices;
+using IxdaLor.ERP.Core.Entities.ItemComponent.PrepareOrder;
+using IxdaLor.ERP.Core.Entities.TransferOrder;
+using IxdaLor.ERP.Core.Models.ItemComponent.TransferOrder;
+using IxdaLor.ERP.Core.Entities;
+using Microsoft.Data.SqlClient.DataClassification;
+using Microsoft.EntityFrameworkCore.Internal;
+using IxdaLor.ERP.Core.Entities.Accounting.JournalVoucher;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using IxdaLor.ERP.Core.Models.OriginalNumber;
+using IxdaLor.ERP.Core.Entities.JournalVoucher;
+using IxdaLor.ERP.Application.ServiceContract;
+using IxdaLor.ERP.Core.Shared;
+using IxdaLor.ERP.Core.Entities.OrigenNumbers;
+using OperationResult;
+using IxdaLor.ERP.Core.Models.Enums.ItemDamages;
+
+namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
+{
+    public partial class ItemRepository : Repository<Item>, IItemRepository
+    {
+        public async Task<PaginationModel<Core.Models.ItemComponent.Item.IndexModel>> GetPaginateItemAsync(FilterModel model, Expression<Func<Item, bool>> predicate = null)
+        {
+            // CurrentPage is 1-based: page 3 with PageSize 20 skips 40 rows. A page below 1 yields
+            // a negative skip.
+            var skip = (model.CurrentPage - 1) * model.PageSize;
+            // A null predicate means every item, including deleted ones, since no IsDeleted filter
+            // is applied here.
+            var items = _context.Items.AsNoTracking().Include(i => i.Category).Where(predicate ?? (i => true));
+            // The total is counted from the filtered query before paging, so it reflects all
+            // matches, not just the returned page.
+            var total = await items.CountAsync();
+            var data = await items.Select(i => new Core.Models.ItemComponent.Item.IndexModel
+            {
+                Id = i.Id,
+                Name = i.Name,
+                Number = i.ItemNumber,
+                Country = i.Country,
+                Sizelevel = i.Sizelevel,
+                CategoryName = i.Category.Name,
+                Tariff = i.Tariff,
+                IsSizing = i.IsSizing
+            }).OrderBy(i => i.Number).Skip(skip).Take(model.PageSize).ToListAsync();
+            return new PaginationModel<Core.Models.ItemComponent.Item.IndexModel>() { Data = data, Total = total};
+        }
+
+        public async Task<IEnumerable<TResult>> GetPurchaseItemByNameAsync<TResult>(string itemName, Expression<Func<Item, TResult>> target)
+        {
+            IQueryable<Item> items = _context.Items.AsNoTracking().Where(i => i.IsDeleted == false).OrderBy(i => i.Name);
+
+            if (!string.IsNullOrWhiteSpace(itemName))
+            {
+                // Compares against NameLower, so a match depends on that column being kept as the
+                // lowercase form of Name.
+                items = items.Where(c => c.NameLower.Contains(itemName.ToLower()));
+            }
+
+            // Capped at 20 results, ordered by name.
+            return await items
+                .Select(target)
+                .Take(20)
+                .ToListAsync();
+        }
+
+        public async Task<IEnumerable<TResult>> GetPurchaseItemByNameOrBarcodeAsync<TResult>(string term, Expression<Func<Item, TResult>> target)
+        {
+            IQueryable<Item> items = _context.Items.AsNoTracking().Where(i => i.IsDeleted == false).OrderBy(i => i.Name);
+
+            if (!string.IsNullOrWhiteSpace(term))
+            {
+                var t = term.ToLower();
+                // Name matching is case-insensitive against the stored NameLower column, while
+                // barcodes must match the raw term exactly, on either the unit's Barcode or any of
+                // its BarcodesV2 values.
+                items = items.Where(c => c.NameLower.Contains(t) || c.ItemMeasureUnits.Any(mu => mu.Barcode == term || mu.BarcodesV2.Any(b => b.Value == term)));
+            }
+
+            return await items
+            .Select(target)
+            .Take(20)
+            .ToListAsync();
+        }
+
+        public async Task<List<MeasureUnitWQuntityModel>> GetPurchaseModelItem(string itemName)
+        {
+            try
+            {
+                // itemName is ignored: every non-deleted item is returned with all of its units
+                // and no row limit.
+                return await _context.Items.AsNoTracking().Where(i => i.IsDeleted == false).Select(item => new MeasureUnitWQuntityModel
+                {
+                    AlertInPurchase = item.AlertInPurchase,
+                    Item = new KeyValuePair()
+                    {
+                        Key = item.Id,
+                        Value = item.Name,
+                    },
+                    ItemMeasureUnit = item.ItemMeasureUnits.Select(itemUnit => new Core.Models.ItemComponent.ItemMeasureUnit.ItemMeasureUnitModel
+                    {
+                        MeasureUnit = new KeyValuePair()
+                        {
+                            Key = itemUnit.MeasureUnit.Id,
+                            Value = itemUnit.MeasureUnit.Name,
+                        },
+                        Quantity = itemUnit.Quantity,
+                        Price = itemUnit.Price,
+                        LastPurchasePrice = itemUnit.LastPurchasePrice,
+                        SecondPrice = itemUnit.SecondPrice,
+                        ThirdPrice = itemUnit.ThirdPrice,
+                    }).ToList(),
+                })
+                .ToListAsync();
+            }
+            catch (System.Exception)
+            {
+                throw;
+            }
+        }
+
+        public async Task<ICollection<MeasureUnitWQuntityModelCostom>> GetPurchaseItem(string itemName)
+        {
+            // Passing null for the status delegates to the three-argument overload; the status
+            // value is not used by that overload's query.
+            return await GetPurchaseItem(itemName, null, default);
+        }
+
+        public async Task<ICollection<MeasureUnitWQuntityModelCostom>> GetPurchaseItem(string itemName, CancellationToken cancellationToken = default)
+        {
+            return await GetPurchaseItem(itemName, null, cancellationToken);
+        }
+
+        public async Task<ICollection<MeasureUnitWQuntityModelCostom>> GetItemByNameAsync(string itemName, CancellationToken cancellationToken = default)
+        {
+
+            // No empty-term guard: a null itemName fails when ToLower is called on it, and an
+            // empty one matches every item. No row limit is applied.
+            var request = _context.Items.AsNoTracking()
+                .Where(i => i.Name.ToLower().Contains(itemName.ToLower()))
+                .Include(item => item.ItemMeasureUnits)
+                .ThenInclude(itemMeasureUnits => itemMeasureUnits.MeasureUnit)
+                .Where(i => !i.IsDeleted)
+                .OrderBy(i => i.Name)
+                .Select(item => new MeasureUnitWQuntityModelCostom
+                {
+                    Item = new KeyValuePair()
+                    {
+                        Key = item.Id,
+                        Value = item.Name,
+                    },
+                    AlertInPurchase = item.AlertInPurchase,
+                    IsSizing=item.IsSizing,
+                    OrigenNumber=item.OrigenNumber.Name,
+                    ItemColor=item.ItemColor,
+                    ItemSize=item.ItemSize,
+                    ItemMeasureUnit = item.ItemMeasureUnits.Select(itemUnit => new Core.Models.ItemComponent.ItemMeasureUnit.ItemMeasureUnitCostom
+                    {
+                        MeasureUnit = new Core.Models.ItemComponent.MeasureUnit.MeasureUnitModel
+                        {
+                            MeasureUnit = new KeyValuePair()
+                            {
+                                Key = itemUnit.MeasureUnit.Id,
+                                Value = itemUnit.MeasureUnit.Name,
+                            },
+                            Barcode = itemUnit.BarcodesV2.Where(c => c.IsDefault).Select(c => c.Value).FirstOrDefault(),
+                            SalsePrice = itemUnit.Price,
+                            QuantityOfBox = itemUnit.Quantity,
+                            SecondPrice= itemUnit.SecondPrice,
+                            ThirdPrice= itemUnit.ThirdPrice,
+                        },
+                        Quantity = itemUnit.Quantity,
+                        Price = itemUnit.Price,
+                        LastPurchasePrice = itemUnit.LastPurchasePrice,
+                    }).ToList(),
+                }).ToListAsync();
+            return await request;
+        }
+
+        public async Task<ICollection<MeasureUnitWQuntityModelCostom>> GetPurchaseItem(string itemName, ItemStatus? itemStatus, CancellationToken cancellationToken = default)
+        {
+
+            IQueryable<Item> items = _context.Items.AsNoTracking()
+                 .Include(i => i.OrigenNumber)
+                .Where(i => i.IsDeleted == false).OrderBy(i => i.Name);
+
+            if (!string.IsNullOrWhiteSpace(itemName))
+            {
+                items = items.Where(c => c.Name.ToLower().Contains(itemName.ToLower()));
+            }
+
+            // Capped at 30 items, ordered by name.
+            return await items.Select(item => new MeasureUnitWQuntityModelCostom
+            {
+                Item = new KeyValuePair()
+                {
+                    Key = item.Id,
+                    Value = item.Name,                   
+                },
+                AlertInPurchase = item.AlertInPurchase,
+                IsSizing = item.IsSizing,
+                OrigenNumber = item.OrigenNumber.Name,
+                ItemColor = item.ItemColor,
+                ItemSize = item.ItemSize,
+                DisplayText = item.Name,
+               
+                ItemMeasureUnit = item.ItemMeasureUnits.Select(itemUnit => new Core.Models.ItemComponent.ItemMeasureUnit.ItemMeasureUnitCostom
+                {
+                    MeasureUnit = new Core.Models.ItemComponent.MeasureUnit.MeasureUnitModel
+                    {
+                        MeasureUnit = new KeyValuePair()
+                        {
+                            Key = itemUnit.MeasureUnit.Id,
+                            Value = itemUnit.MeasureUnit.Name,
+                        },
+                        Barcode = itemUnit.BarcodesV2.Where(c => c.IsDefault).Select(c => c.Value).FirstOrDefault(),
+                        SalsePrice = itemUnit.Price,
+                        QuantityOfBox = itemUnit.Quantity,
+                        SecondPrice = itemUnit.SecondPrice,
+                        ThirdPrice = itemUnit.ThirdPrice,
+                    },
+                    Quantity = itemUnit.Quantity,
+                    Price = itemUnit.Price,
+                    LastPurchasePrice = itemUnit.LastPurchasePrice,
+                }).ToList(),
+            }).Take(30).ToListAsync();
+        }
+
+        public async Task<IEnumerable<MeasureUnitWQuntityModelCostom>> GetPurchaseItem(string itemName, ProductSearch productSearch)
+        {
+
+            IQueryable<Item> items = _context.Items.AsNoTracking()
+               .Include(i => i.OrigenNumber)
+              .Where(i => i.IsDeleted == false).OrderBy(i => i.Name);
+
+            // Only WithItems and WithOriginNumber narrow the results; any other ProductSearch
+            // value returns the first 30 non-deleted items unfiltered.
+            if (productSearch == ProductSearch.WithItems)
+            {
+                if (!string.IsNullOrWhiteSpace(itemName))
+                {
+                    items = items.Where(c => c.Name.ToLower().Contains(itemName.ToLower()));
+                }
+            }
+            else if (productSearch == ProductSearch.WithOriginNumber)
+            {
+                if (!string.IsNullOrWhiteSpace(itemName))
+                {
+                    items = items.Where(c => c.OrigenNumber.Name.ToLower().Contains(itemName.ToLower()));
+                }
+            }            
+           
+
+            return await items.Select(item => new MeasureUnitWQuntityModelCostom
+            {
+                Item = new KeyValuePair()
+                {
+                    Key = item.Id,
+                    Value = item.Name,
+                },
+                AlertInPurchase = item.AlertInPurchase,
+                IsSizing = item.IsSizing,
+                OrigenNumber = item.OrigenNumber.Name,
+                ItemColor = item.ItemColor,
+                ItemSize = item.ItemSize,
+                DisplayText = (int)productSearch == (int)ProductSearch.WithItems ? item.Name : item.OrigenNumber.Name,
+                
+                ItemMeasureUnit = item.ItemMeasureUnits.Select(itemUnit => new Core.Models.ItemComponent.ItemMeasureUnit.ItemMeasureUnitCostom
+                {
+                    MeasureUnit = new Core.Models.ItemComponent.MeasureUnit.MeasureUnitModel
+                    {
+                        MeasureUnit = new KeyValuePair()
+                        {
+                            Key = itemUnit.MeasureUnit.Id,
+                            Value = itemUnit.MeasureUnit.Name,
+                        },
+                        Barcode = itemUnit.BarcodesV2.Where(c => c.IsDefault).Select(c => c.Value).FirstOrDefault(),
+                        SalsePrice = itemUnit.Price,
+                        QuantityOfBox = itemUnit.Quantity,
+                        SecondPrice = itemUnit.SecondPrice,
+                        ThirdPrice = itemUnit.ThirdPrice,
+                    },
+                    Quantity = itemUnit.Quantity,
+                    Price = itemUnit.Price,
+                    LastPurchasePrice = itemUnit.LastPurchasePrice,
+                }).ToList(),
+            }).Take(30).ToListAsync();
+        }
+
+        public async Task<IEnumerable<TResult>> GetPurchaseOrigenNumber<TResult>(string origenNumber, Expression<Func<Item, TResult>> target)
+        {
+            IQueryable<Item> items = _context.Items.AsNoTracking().Where(i => i.IsDeleted == false).OrderBy(i => i.Name);
+
+            if (!string.IsNullOrWhiteSpace(origenNumber))
+            {
+                // Items without an origin number are dropped by this filter once a search term is
+                // given.
+                items = items.Where(c => c.OrigenNumber.Name.ToLower().Contains(origenNumber.ToLower()));
+            }
+
+            return await items
+                .Select(target)
+                .Take(30)
+                .ToListAsync();
+        }
+
+        public async Task<IEnumerable<TResult>> GetNameCatalogAsync<TResult>(string search, int take, Expression<Func<Item, TResult>> target)
+        {
+            // Unlike the other searches this query is tracked, since AsNoTracking is not used.
+            IQueryable<Item> items = _context.Items.Where(i => !i.IsDeleted);
+
+            if (!string.IsNullOrWhiteSpace(search))
+            {
+                string term = search.Trim();
+                // No case folding is applied here, so case sensitivity follows the database
+                // collation. ItemNumber is matched as text, so a search of 12 also finds 312 and
+                // 1200.
+                items = items.Where(i => i.Name.Contains(term) || (i.EnglishName != null && i.EnglishName.Contains(term)) || i.ItemNumber.ToString().Contains(term));
+            }
+
+            // Take runs before Select, so the limit is on items; a take of zero returns nothing.
+            return await items.OrderBy(i => i.Name).Take(take).Select(target).ToListAsync();
+        }
+
+        public async Task<IEnumerable<TResult>> GetSalesItems<TResult>(string itemNameOrBarcode, Expression<Func<Item, TResult>> target)
+        {
+            IQueryable<Item> items = _context.Items.Include(i => i.ItemMeasureUnits)
+                                      .ThenInclude(im => im.MeasureUnit)
+                                      .Where(i => !i.IsDeleted)
+                                      .OrderBy(i => i.Name);
+
+            if (!string.IsNullOrWhiteSpace(itemNameOrBarcode))
+            {
+                items = items.Where
+                    (i => i.Name.ToLower()
+                    .Contains(itemNameOrBarcode.ToLower())
+                    || i.ItemMeasureUnits
+                        .Any(im => im.BarcodesV2.Any(b => b.Value.ToLower().Trim() == itemNameOrBarcode.ToLower().Trim())));
+            }
+
+            // Capped at 10 results, ordered by name.
+            return await items.Select(target).Take(10).ToListAsync();
+        }
+
+        public async Task<IEnumerable<MovementOutputModel>> SearchPrepareOrderAsync(MovementFilterModel model)
+        {
+            IQueryable<Item> items = _context.Items.Where(i => !i.IsDeleted);
+
+            if (!string.IsNullOrWhiteSpace(model.ItemName))
+            {
+                items = items.Where(i => i.Name.ToLower().Contains(model.ItemName.ToLower()));
+            }
+
+            if (!string.IsNullOrWhiteSpace(model.OrigenNumber))
+            {
+                // Matches OrigenNumberId exactly against the given string, unlike the name
+                // filters, which match substrings.
+                items = items.Where(i => i.ItemOrigenNumbers.Any(ion => ion.OrigenNumberId == model.OrigenNumber));
+            }
+
+            if (model.ItemCategoryId!=null)
+            {
+                items = items.Where(i => i.CategoryId == model.ItemCategoryId);
+            }
+
+            if (model.VehicleId != null)
+            {
+                // The vehicle link table depends on Status: sales use ItemVehSales and purchases
+                // use ItemVehPurchases. With any other Status the VehicleId filter is not applied
+                // at all.
+                if(model.Status==(int)ItemStatus.Sales)
+                    items = items.Where(i => _context.ItemVehSales.Any(iv => iv.ItemId == i.Id && iv.VehicleId==model.VehicleId));
+                else if (model.Status == (int)ItemStatus.Purchase)
+                    items = items.Where(i => _context.ItemVehPurchases.Any(iv => iv.ItemId == i.Id && iv.VehicleId == model.VehicleId));
+            }
+
+            if (model.Status == (int)ItemStatus.Sales)
+            {
+                // An item whose AlertInSaleTypeId is WithStock passes only if at least one of its
+                // units has TotalQuantity above zero; other items pass unconditionally, since the
+                // 1.Equals(1) branch is always true and keeps the conditional translatable to SQL.
+                items = items.Where(i => i.AlertInSaleTypeId == (int)ItemAlertTypeStatus.WithStock ? i.ItemMeasureUnits.Any(iv => iv.TotalQuantity > 0) : 1.Equals(1));
+                items = items.Where(i => i.OutOfStock == false);
+            }
+            else if (model.Status == (int)ItemStatus.Purchase)
+            {
+                items = items.Where(i => i.IsDeleted == false);
+                // Same stock rule as the sales branch, keyed on AlertInPurchaseTypeId instead:
+                // WithStock items need a unit with TotalQuantity above zero, all others pass.
+                items = items.Where(i => i.AlertInPurchaseTypeId == (int)ItemAlertTypeStatus.WithStock ? i.ItemMeasureUnits.Any(iv => iv.TotalQuantity > 0) : 1.Equals(1));
+            }
+
+            // At most 30 rows, ordered by name; the limit is applied before projection, so only
+            // those items are shaped.
+            return await items.OrderBy(i => i.Name).Take(30)
+                .Select(i => new MovementOutputModel()
+                {
+                    Id = i.Id,
+                    Code = i.ItemNumber,
+                    Name = i.Name,
+                    CurrentBalance = i.ItemMeasureUnits.Sum(j => j.TotalQuantity),
+                    EnglishName = i.EnglishName,
+                    Color = new KeyValuePairModel
+                    {
+                        Key = i.ItemColor.Id,
+                        Value = i.ItemColor.Name
+                    },                    
+
+                    Size = new KeyValuePairModel
+                    {
+                        Key = i.ItemSize.Id,
+                        Value = i.ItemSize.Name
+                    },
+                    OriginNumbers = i.ItemOrigenNumbers.Select(ion => new OriginNumbers
+                    {
+                        Key = ion.OriginNumber.Id,
+                        Value = ion.OriginNumber.Name
+                    }).ToList()
+                })
+                .ToListAsync();
+        }
+
+    }
+}

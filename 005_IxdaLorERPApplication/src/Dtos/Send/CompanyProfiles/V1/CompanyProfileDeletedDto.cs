@@ -1,0 +1,25 @@
+using IxdaLor.ERP.Application.Events;
+using IxdaLor.ERP.Core.Models.Enums.UserLogs;
+using IxdaLor.ERP.Core.Resources;
+using System.Text.Json.Serialization;
+
+namespace IxdaLor.ERP.Application.Dtos.Send.CompanyProfiles.V1
+{
+    /// <summary>
+    /// The payload has no serialized fields of its own beyond the event identity, because the only
+    /// data member is ignored in JSON.
+    /// </summary>
+    public class CompanyProfileDeletedDto : IAuditableEvent, IEventPayload
+    {
+        public string AggregateType => "CompanyProfile";
+        public string EventType => "Deleted";
+        public int Version => 1;
+
+        [JsonIgnore]
+        public string DeletedName { get; set; }
+
+        public LogProcessType AuditProcessType => LogProcessType.Delete;
+
+        public string BuildAuditDescription() => string.Format(Messages.DeleteMessageName, "هوية تجارية", DeletedName);
+    }
+}

@@ -1,0 +1,7 @@
+using IxdaLor.ERP.Core.Models.Currencies;
+using IxdaLor.ERP.Core.Shared;
+using IxdaLor.ERP.Application.Abstractions.Messaging;
+
+namespace IxdaLor.ERP.Application.Handlers.Currency.Queries.GetCurrency;
+
+public record GetCurrencyQuery(Guid Id) : IQuery<OutputModel>;

@@ -1,0 +1,6 @@
+namespace IxdaLor.ERP.Application.Handlers.Item.Queries.GetItem;
+
+/// <summary>
+/// Asks for one item's extended details by Id.
+/// </summary>
+public record GetItemQuery(Guid Id) : IQuery<ExtendOutputModel>;

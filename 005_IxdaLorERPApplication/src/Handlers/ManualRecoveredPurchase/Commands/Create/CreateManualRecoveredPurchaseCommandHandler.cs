@@ -1,0 +1,26 @@
+using IxdaLor.ERP.Application.Abstractions.Messaging;
+using IxdaLor.ERP.Application.Application;
+using IxdaLor.ERP.Application.Business.ManualRecoveredPurchases;
+using IxdaLor.ERP.Core.Models.ManualRecoveredPurchases;
+using IxdaLor.ERP.Core.Shared;
+
+namespace IxdaLor.ERP.Application.Handlers.ManualRecoveredPurchase.Commands.Create;
+
+public class CreateManualRecoveredPurchaseCommandHandler : ICommandHandler<CreateManualRecoveredPurchaseCommand, CreatedModel>
+{
+    private readonly ApplicationParameters _parameters;
+
+    public CreateManualRecoveredPurchaseCommandHandler(ApplicationParameters parameters)
+    {
+        _parameters = parameters;
+    }
+
+    public Task<Response<CreatedModel>> Handle(CreateManualRecoveredPurchaseCommand request,
+        CancellationToken cancellationToken)
+    {
+        // A new business object is built per request from the injected parameters, so no state is
+        // kept between calls.
+        var business = new ManualRecoveredPurchaseBusiness(_parameters);
+        return business.CreateAsync(request.Input);
+    }
+}

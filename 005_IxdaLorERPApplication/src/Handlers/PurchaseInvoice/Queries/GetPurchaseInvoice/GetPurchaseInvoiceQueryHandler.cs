@@ -1,0 +1,24 @@
+using IxdaLor.ERP.Application.Abstractions.Messaging;
+using IxdaLor.ERP.Application.Application;
+using IxdaLor.ERP.Application.Business.PurchaseInvoices;
+using IxdaLor.ERP.Core;
+using IxdaLor.ERP.Core.Models.PurchaseInvoices;
+using IxdaLor.ERP.Core.Shared;
+
+namespace IxdaLor.ERP.Application.Handlers.PurchaseInvoice.Queries.GetPurchaseInvoice;
+
+public class GetPurchaseInvoiceQueryHandler : IQueryHandler<GetPurchaseInvoiceQuery , ExtendOutputModel>
+{
+    private readonly ApplicationParameters _parameters;
+    public GetPurchaseInvoiceQueryHandler(ApplicationParameters parameters) => _parameters = parameters;
+
+    public async Task<Response<ExtendOutputModel>> Handle(GetPurchaseInvoiceQuery request, CancellationToken cancellationToken)
+    {
+        if (!_parameters.CurrentUser.HasPermission(EnumPermission.ReadAndOpen))
+            return Response.Fail(ResponseState.Forbidden);
+
+        var business = new PurchaseInvoiceBusiness(_parameters);
+
+        return await business.GetPurchaseWithDetailsById(request.Id);
+    }
+}

@@ -1,0 +1,9 @@
+using MediatR;
+using IxdaLor.ERP.Application.Abstractions.Messaging;
+using IxdaLor.ERP.Core.Models.RecoveredPurchases;
+using IxdaLor.ERP.Core.Shared;
+namespace IxdaLor.ERP.Application.Handlers.RecoveredPurchase.Commands.Create;
+
+
+
+public record CreateRecoveredPurchaseCommand(InputModel Input) : ICommand;

@@ -1,0 +1,59 @@
+using IxdaLor.ERP.Application.Abstractions.Messaging;
+using IxdaLor.ERP.Application.Contracts;
+using IxdaLor.ERP.Application.IBusiness.SalesInvoices;
+using IxdaLor.ERP.Application.IRepositories;
+using IxdaLor.ERP.Core.Shared;
+
+namespace IxdaLor.ERP.Application.Handlers.Sales.Commands.Create;
+
+/// <summary>
+/// Fills in the defaults the business layer relies on before creating a posted invoice.
+/// </summary>
+public class CreateSalesInvoiceCommandHandler(
+    ISalesInvoiceBusiness business,
+    IUnitOfWork unitOfWork,
+    ICurrentUser currentUser
+) : ICommandHandler<CreateSalesInvoiceCommand, KeyValuePair<int, string>>
+{
+    public async Task<Response<KeyValuePair<int, string>>> Handle(
+        CreateSalesInvoiceCommand request,
+        CancellationToken cancellationToken)
+    {
+        // An empty UserId means the client left it unset, so the invoice is attributed to the
+        // caller.
+        if (request.Input.UserId == Guid.Empty)
+            request.Input.UserId = currentUser.Id;
+
+        // Auto-attach to the cashier's open POS session when the client didn't
+        // specify one and the sale is paid in cash.
+        bool isCashSale = request.Input.PaidValue > 0
+            || (request.Input.Payments?.Any(p => p.Value > 0) == true);
+
+        // A client-supplied SessionId is kept as is. Credit-only sales, where nothing is paid, are
+        // never linked to a session.
+        if (request.Input.SessionId == Guid.Empty && isCashSale)
+        {
+            // Only the current user's open session qualifies, not one opened by another cashier on
+            // the branch.
+            var sessionId = await unitOfWork.Sessions.GetOpenSessionIdAsync(currentUser.Id);
+            if (sessionId is null)
+            {
+                // Auto-open a session so the first sale doesn't silently go
+                // unattributed to any session.
+                var session = new Core.Entities.Sessions.Session(
+                    currentUser.Id, openingBalance: 0, branchId: currentUser.RequireAuthenticated().CurrentBranchId);
+                // The new session opens with a zero balance, on the caller's current branch.
+                await unitOfWork.Sessions.AddAsync(session);
+                // The session is saved before the invoice is created, so the invoice never points
+                // at an unsaved session.
+                await unitOfWork.CompleteAsync();
+                sessionId = session.Id;
+            }
+            // The value is non-null here, because either an open session was found or one was just
+            // created.
+            request.Input.SessionId = sessionId.Value;
+        }
+
+        return await business.CreateAsync(request.Input);
+    }
+}

@@ -1,0 +1,50 @@
+using MediatR;
+using IxdaLor.ERP.Application.Abstractions.Messaging;
+using IxdaLor.ERP.Application.IBusiness.SalesInvoices;
+using IxdaLor.ERP.Core.Shared;
+
+namespace IxdaLor.ERP.Application.Handlers.Sales.Commands.SetCertified;
+
+/// <summary>
+/// معالج أمر اعتماد فاتورة مبيعات
+/// </summary>
+public class SetCertifiedSalesInvoiceCommandHandler : ICommandHandler<SetCertifiedSalesInvoiceCommand, KeyValuePair<int, string>>
+{
+    #region Properties
+
+    /// <summary>
+    /// This is the sole dependency. Handle passes the input and the id to SetCertifiedAsync in that
+    /// argument order and returns its response as is.
+    /// </summary>
+    private readonly ISalesInvoiceBusiness _business;
+
+    #endregion //Properties
+
+    #region Constructors
+
+    /// <summary>
+    /// تهيئة نسخة جديدة من معالج الأمر
+    /// </summary>
+    /// <param name="business">منطق العمل لفواتير المبيعات</param>
+    public SetCertifiedSalesInvoiceCommandHandler(ISalesInvoiceBusiness business)
+    {
+        // The handler keeps no state of its own, so a single instance can serve any number of
+        // certify requests.
+        _business = business;
+    }
+
+    #endregion //Constructors
+
+    #region Methods
+
+    /// <summary>
+    /// معالجة أمر اعتماد فاتورة المبيعات
+    /// </summary>
+    /// <param name="request">الأمر</param>
+    /// <param name="cancellationToken">رمز الإلغاء</param>
+    /// <returns>نتيجة عملية الاعتماد</returns>
+    public Task<Response<KeyValuePair<int, string>>> Handle(SetCertifiedSalesInvoiceCommand request, CancellationToken cancellationToken)
+        => _business.SetCertifiedAsync(request.Input, request.Id);
+
+    #endregion //Methods
+}

@@ -1,0 +1,18 @@
+using IxdaLor.ERP.Application.Abstractions.Messaging;
+using IxdaLor.ERP.Application.IBusiness.SalesInvoices;
+using IxdaLor.ERP.Core.Models.AccountingModels.AccountModels;
+
+namespace IxdaLor.ERP.Application.Handlers.Sales.Queries.SearchAccounts;
+
+public record SearchSalesAccountsQuery(string Name) : IQuery<IEnumerable<CustomerAccountModel>>;
+
+public class SearchSalesAccountsQueryHandler(ISalesInvoiceBusiness _business)
+: IQueryHandler<SearchSalesAccountsQuery, IEnumerable<CustomerAccountModel>>
+{
+    /// <summary>
+    /// A null name becomes an empty string, so the business layer never receives null.
+    /// </summary>
+    public Task<Response<IEnumerable<CustomerAccountModel>>> Handle(SearchSalesAccountsQuery request
+        , CancellationToken cancellationToken)
+        => _business.SearchAccountsAsync(request.Name ?? string.Empty);
+}

@@ -1,0 +1,53 @@
+using MediatR;
+using IxdaLor.ERP.Application.Abstractions.Messaging;
+using IxdaLor.ERP.Application.Contracts;
+using IxdaLor.ERP.Application.IRepositories;
+using IxdaLor.ERP.Core;
+using IxdaLor.ERP.Core.Extensions;
+using IxdaLor.ERP.Core.Models.Supplier;
+using IxdaLor.ERP.Core.Resources;
+using IxdaLor.ERP.Core.Shared;
+
+
+namespace IxdaLor.ERP.Application.Handlers.Supplier.Queries.GetSupplier
+{
+    /// <summary>
+    /// Loads one supplier by id, or returns NotFound when none matches.
+    /// </summary>
+    public class GetSupplierQueryHandler : IQueryHandler<GetSupplierQuery, OutputModel>
+    {
+        private readonly IUnitOfWork _unitOfWork;
+        private readonly ICurrentUser _currentUser;
+
+        public GetSupplierQueryHandler(
+
+            IUnitOfWork unitOfWork,
+
+
+
+            ICurrentUser currentUser
+        )
+        {
+            _unitOfWork = unitOfWork;
+
+            this._currentUser = currentUser;
+        }
+
+        public async Task<Response<OutputModel>> Handle(GetSupplierQuery request, CancellationToken cancellationToken)
+        {
+
+            if (!_currentUser.HasPermission(EnumPermission.GetSupplier))
+                return Response.Fail<OutputModel>(ResponseState.UnAuthorized, Messages.DontHavePermission);
+
+            // No ignoreDeleted argument is passed here, so deleted suppliers are treated by the
+            // repository's default.
+            var supplier = await _unitOfWork.Suppliers.FindAsync(request.Id);
+
+            if (supplier is null)
+                return Response.Fail<OutputModel>(ResponseState.NotFound, Messages.SupplierNotFound);
+
+            return Response.Success(supplier.ToModel());
+        }
+    }
+
+}

@@ -1,0 +1,11 @@
+using IxdaLor.ERP.Application.Abstractions.Messaging;
+using IxdaLor.ERP.Core.Models.Enums.Vouchers;
+using IxdaLor.ERP.Core.Models.Voucher;
+
+namespace IxdaLor.ERP.Application.Handlers.Voucher.Queries.GetVouchers;
+
+public record GetVouchersQuery
+(
+    VoucherType Type,
+    FilterModel Filter
+) : IQuery<IEnumerable<OutputModel>>;

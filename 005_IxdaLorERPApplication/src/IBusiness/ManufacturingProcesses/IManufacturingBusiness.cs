@@ -1,0 +1,26 @@
+using IxdaLor.ERP.Core.Models.Enums.ManufacturingProcess;
+using IxdaLor.ERP.Core.Models.ItemComponent.Item;
+using IxdaLor.ERP.Core.Models.ManufacturingProcesses;
+using IxdaLor.ERP.Core.Shared;
+
+namespace IxdaLor.ERP.Application.IBusiness.ManufacturingProcesses
+{
+    public interface IManufacturingBusiness
+    {
+        Task<Response<PreloadModel>> LoadAsync();
+        Task<Response<IEnumerable<OutputModel>>> IndexAsync(FilterModel model);
+        Task<Response<OutputModel>> GetByIdAsync(Guid id);
+        Task<Response<KeyValuePair>> CreateAsync(InputModel model);
+        Task<Response<KeyValuePair>> UpdateAsync(Guid id, InputModel model);
+        /// <summary>
+        /// The bool in the response reports whether the process was deleted.
+        /// </summary>
+        Task<Response<bool>> DeleteAsync(Guid id);
+        /// <summary>
+        /// detailType is optional; null leaves the detail type unfiltered.
+        /// </summary>
+        Task<Response<ICollection<MeasureUnitWQuntityModelCostom>>> FilterItemMAsync(string itemSearchValue, DetailType? detailType = null);
+        Task<Response<IEnumerable<KeyValuePair>>> GetPaymentMethodsAsync();
+        Task<Response<IEnumerable<KeyValuePair>>> GetUsersAsync();
+    }
+}

@@ -1,0 +1,7 @@
+using MediatR;
+using IxdaLor.ERP.Core.Models.ItemComponent;
+using IxdaLor.ERP.Core.Shared;
+
+namespace IxdaLor.ERP.Application.Requests.Item;
+
+public record IndexRequest : IRequest<Response<ItemComponent.Item.PreloadModel>>;

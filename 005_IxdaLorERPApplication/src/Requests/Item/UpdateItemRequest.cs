@@ -1,0 +1,7 @@
+using MediatR;
+using IxdaLor.ERP.Core.Models.ItemComponent;
+using IxdaLor.ERP.Core.Shared;
+
+namespace IxdaLor.ERP.Application.Requests.Item;
+
+public record UpdateItemRequest(Guid Id, ItemComponent.Item.EditModel Input) : IRequest<Response<ExtendOutputModel>>;

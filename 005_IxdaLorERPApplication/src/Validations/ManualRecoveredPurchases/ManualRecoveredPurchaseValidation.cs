@@ -1,0 +1,51 @@
+using IxdaLor.ERP.Application.Application;
+using IxdaLor.ERP.Application.IRepositories;
+using IxdaLor.ERP.Core;
+using IxdaLor.ERP.Core.Models.ManualRecoveredPurchases;
+using IxdaLor.ERP.Core.Resources;
+using IxdaLor.ERP.Core.Shared;
+using IxdaLor.ERP.Core.Validations;
+
+namespace IxdaLor.ERP.Application.Validations.ManualRecoveredPurchases
+{
+    /// <summary>
+    /// Validates a manual recovered purchase; only a create check is provided here.
+    /// </summary>
+    public class ManualRecoveredPurchaseValidation : BaseValidation
+    {
+        private readonly IUnitOfWork _unitOfWork;
+        public ManualRecoveredPurchaseValidation(ApplicationParameters parameters)
+            : base(parameters.CurrentUser)
+        {
+            _unitOfWork = parameters.UnitOfWork;
+        }
+        public async Task<bool> IsCorrectAsync(InputModel model, EnumPermission permission)
+        {
+            if (!await base.IsCorrectAsync(permission, false))
+                return await Task.FromResult(false);
+            // A number of zero or less fails here, before the repository is asked whether the
+            // number is already used.
+            if (!await ValidatePropertyAsync(model))
+                return await Task.FromResult(false);
+            // Any existing recovered purchase with this number is a duplicate, because no id is
+            // passed to exclude a record.
+            if (await _unitOfWork.ManualRecoveredPurchases.IsNumberExistAsync(model.Number))
+            {
+                Response = Response.Fail(ResponseState.Warning, Messages.RecoveredPurchaseInvoiceNumberExist);
+                return await Task.FromResult(false);
+            }
+            return await Task.FromResult(true);
+        }
+        private async Task<bool> ValidatePropertyAsync(InputModel model)
+        {
+            // The number must be above zero.
+            await Validator.MoreThanZero(model.Number, nameof(model.Number), Titles.RecoveredPurchase);
+            if (Validator.Errors.Keys.Count > 0)
+            {
+                Response = Response.Fail(Validator, ResponseState.Error);
+                return await Task.FromResult(false);
+            }
+            return await Task.FromResult(true);
+        }
+    }
+}
