@@ -13,6 +13,7 @@ namespace IxdaLor.ERP.Core.Shared
         Unauthorized,   //ليس مصرح في النظام
         Unavailable,    //خدمة غير متوفرة
         Unacceptable,   //دخول غير مقبول
-        Conflict        //هناك تعارض بين البيانات
+        Conflict,       //هناك تعارض بين البيانات
+        NoState         //لا حالة: نتيجة لم تحمل حالة
     }
 }
