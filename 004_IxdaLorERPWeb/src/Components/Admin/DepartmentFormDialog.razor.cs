@@ -10,6 +10,8 @@ public partial class DepartmentFormDialog : ComponentBase
 {
     [CascadingParameter] private IMudDialogInstance MudDialog { get; set; } = default!;
     [Parameter] public Guid? Id { get; set; }
+    /// <summary>Editing an existing row when its id is given, adding otherwise.</summary>
+    private bool IsEdit => Id.HasValue;
     /// <summary>اسم الفرع عند التعديل.</summary>
     [Parameter] public string? InitialName { get; set; }
     [Inject] private ISnackbar Snackbar { get; set; } = default!;

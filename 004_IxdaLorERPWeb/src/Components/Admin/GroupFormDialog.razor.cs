@@ -14,6 +14,8 @@ public partial class GroupFormDialog
 {
     [CascadingParameter] MudBlazor.IMudDialogInstance MudDialog { get; set; } = null!;
     [Parameter] public Guid? Id { get; set; }
+    /// <summary>Editing an existing row when its id is given, adding otherwise.</summary>
+    private bool IsEdit => Id.HasValue;
 
     [Inject] ISnackbar Snackbar { get; set; } = null!;
     [Inject] IGroupApi Api { get; set; } = null!;

@@ -14,6 +14,8 @@ namespace IxdaLor.ERP.Web.Components.Admin
         [CascadingParameter] private IMudDialogInstance MudDialog { get; set; } = default!;
 
         [Parameter] public Guid? Id { get; set; }
+        /// <summary>Editing an existing row when its id is given, adding otherwise.</summary>
+        private bool IsEdit => Id.HasValue;
 
         [Inject] private ISnackbar Snackbar { get; set; } = default!;
         [Inject] private IUserApi Api { get; set; } = default!;

@@ -22,6 +22,8 @@ public partial class ItemFormDialog : ComponentBase
     /// category fallback and save all branch on it.
     /// </summary>
     [Parameter] public Guid? ItemId { get; set; }
+    /// <summary>Editing an existing row when its id is given, adding otherwise.</summary>
+    private bool IsEdit => ItemId.HasValue;
 
     [Inject] ISnackbar Snackbar { get; set; } = default!;
     [Inject] IMeasureUnitApi MeasureUnitApi { get; set; } = default!;

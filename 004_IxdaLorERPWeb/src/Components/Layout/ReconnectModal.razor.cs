@@ -12,8 +12,9 @@ namespace IxdaLor.ERP.Web.Components.Layout {
             __builder.OpenElement(0, "script");
             __builder.AddAttribute(1, "type", "module");
             // Assets resolves this path to the published static-asset URL, so the script file must
-            // keep this name and location.
-            __builder.AddAttribute(2, "src", Assets["Components/Layout/ReconnectModal.razor.js"]);
+            // keep this name and location. It lives in wwwroot: a .razor.js file beside a component
+            // written in C# only is refused by the build (BLAZOR106).
+            __builder.AddAttribute(2, "src", Assets["js/reconnect-modal.js"]);
             // The script and every element in the markup carry this same bare attribute. Blazor
             // scoped styles select on it, so new elements need it too.
             __builder.AddAttribute(3, "b-43rcz8pyys");

@@ -10,6 +10,8 @@ public partial class CustomerFormDialog
     [Inject] private ISnackbar Snackbar { get; set; } = default!;
     [Inject] private ICustomerApi Api { get; set; } = default!;
     [Parameter] public Guid? Id { get; set; }
+    /// <summary>Editing an existing row when its id is given, adding otherwise.</summary>
+    private bool IsEdit => Id.HasValue;
     [Parameter] public CustomerForm? Existing { get; set; }
 
     private MudForm _form = default!;

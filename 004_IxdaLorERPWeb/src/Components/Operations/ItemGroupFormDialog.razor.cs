@@ -8,6 +8,8 @@ public partial class ItemGroupFormDialog : ComponentBase
 {
     [CascadingParameter] private IMudDialogInstance MudDialog { get; set; } = default!;
     [Parameter] public Guid? Id { get; set; }
+    /// <summary>Editing an existing row when its id is given, adding otherwise.</summary>
+    private bool IsEdit => Id.HasValue;
     [Parameter] public ItemGroupForm? Existing { get; set; }
 
     [Inject] private ISnackbar Snackbar { get; set; } = default!;

@@ -19,6 +19,8 @@ public partial class MarketFormDialog : ComponentBase
 
     /// <summary>معرّف السوق للتعديل (null = إنشاء).</summary>
     [Parameter] public Guid? Id { get; set; }
+    /// <summary>Editing an existing row when its id is given, adding otherwise.</summary>
+    private bool IsEdit => Id.HasValue;
 
     /// <summary>البيانات الحالية (للتعديل).</summary>
     [Parameter] public MarketDetail? Existing { get; set; }

@@ -11,6 +11,8 @@ public partial class MarketerFormDialog : ComponentBase
 {
     [CascadingParameter] IMudDialogInstance MudDialog { get; set; } = default!;
     [Parameter] public Guid? Id { get; set; }
+    /// <summary>Editing an existing row when its id is given, adding otherwise.</summary>
+    private bool IsEdit => Id.HasValue;
     [Parameter] public MarketerDetail? Existing { get; set; }
     [Parameter] public int SuggestedNumber { get; set; }
 

@@ -10,6 +10,8 @@ namespace IxdaLor.ERP.Web.Components.Operations
     {
         [CascadingParameter] private IMudDialogInstance MudDialog { get; set; } = default!;
         [Parameter] public Guid? Id { get; set; }
+        /// <summary>Editing an existing row when its id is given, adding otherwise.</summary>
+        private bool IsEdit => Id.HasValue;
         [Parameter] public WarehouseForm? Existing { get; set; }
 
         [Inject] private ISnackbar Snackbar { get; set; } = default!;

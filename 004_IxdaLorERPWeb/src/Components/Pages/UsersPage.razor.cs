@@ -42,7 +42,7 @@ public partial class UsersPage
     /// </summary>
     private async Task OpenAsync(Guid? id)
     {
-        var parameters = new DialogParameters<UserFormDialog> { [x => x.Id] = id };
+        var parameters = new DialogParameters<UserFormDialog> { { x => x.Id, id } };
         var dialog = await DialogService.ShowAsync<UserFormDialog>(id.HasValue ? "تعديل مستخدم" : "إضافة مستخدم", parameters, DialogPresets.Medium);
         var result = await dialog.Result;
         // The list is only reloaded when the dialog closes with a non-cancelled result, so closing

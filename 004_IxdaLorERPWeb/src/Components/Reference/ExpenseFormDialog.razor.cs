@@ -21,6 +21,8 @@ public partial class ExpenseFormDialog : ComponentBase
 
     [CascadingParameter] private MudBlazor.IMudDialogInstance MudDialog { get; set; } = default!;
     [Parameter] public Guid? Id { get; set; }
+    /// <summary>Editing an existing row when its id is given, adding otherwise.</summary>
+    private bool IsEdit => Id.HasValue;
     [Parameter] public ExpenseRow? Existing { get; set; }
     [Inject] private MudBlazor.ISnackbar Snackbar { get; set; } = default!;
     [Inject] private IExpenseApi Api { get; set; } = default!;
@@ -120,13 +122,13 @@ public partial class ExpenseFormDialog : ComponentBase
                             field.AddAttribute(55, "ChildContent", (RenderFragment)(options =>
                             {
                                 options.OpenComponent<MudSelectItem<ExpenseClassification>>(56);
-                                options.AddComponentParameter(57, "Value", ExpenseClassification.General);
+                                options.AddComponentParameter(57, "Value", ExpenseClassification.GeneralExpenses);
                                 options.AddAttribute(58, "ChildContent", (RenderFragment)(label =>
                                     label.AddMarkupContent(59, "مصروفات عامة")));
                                 options.CloseComponent();
 
                                 options.OpenComponent<MudSelectItem<ExpenseClassification>>(61);
-                                options.AddComponentParameter(62, "Value", ExpenseClassification.Shipping);
+                                options.AddComponentParameter(62, "Value", ExpenseClassification.ShippingExpenses);
                                 options.AddAttribute(63, "ChildContent", (RenderFragment)(label =>
                                     label.AddMarkupContent(64, "مصاريف الشحن")));
                                 options.CloseComponent();

@@ -38,6 +38,8 @@ public partial class ReferenceFormDialog : ComponentBase
 
     /// <summary>Null = add mode; a value = edit that row.</summary>
     [Parameter] public Guid? Id { get; set; }
+    /// <summary>Editing an existing row when its id is given, adding otherwise.</summary>
+    private bool IsEdit => Id.HasValue;
 
     /// <summary>Pre-filled name.</summary>
     [Parameter] public string? InitialName { get; set; }

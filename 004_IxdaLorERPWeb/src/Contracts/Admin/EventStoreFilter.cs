@@ -37,3 +37,16 @@ public sealed class AggregateTypeStat
     public string AggregateType { get; set; } = string.Empty;
     public int Count { get; set; }
 }
+
+/// <summary>One stored event as browsed; Payload is the event's JSON text.</summary>
+public sealed class EventStoreRow
+{
+    public Guid Id { get; set; }
+    public Guid AggregateId { get; set; }
+    public string AggregateType { get; set; } = string.Empty;
+    public string EventType { get; set; } = string.Empty;
+    public string? DisplayName { get; set; }
+    public long SequenceNumber { get; set; }
+    public DateTime CreatedAt { get; set; }
+    public string Payload { get; set; } = string.Empty;
+}

@@ -30,3 +30,35 @@ public sealed class ForgotPasswordRequest
     /// </summary>
     public string Username { get; set; } = string.Empty;
 }
+
+/// <summary>Sign-in body (POST api/Auth/login).</summary>
+public sealed class LoginRequest
+{
+    public string Username { get; set; } = string.Empty;
+    public string Password { get; set; } = string.Empty;
+}
+
+/// <summary>The session handed back by login, refresh and branch switch.</summary>
+public sealed class LoginResult
+{
+    public string Token { get; set; } = string.Empty;
+    public string RefreshToken { get; set; } = string.Empty;
+    public LoginUser? User { get; set; }
+}
+
+/// <summary>Reset with the code sent by mail (POST api/Auth/reset-password).</summary>
+public sealed class ResetPasswordRequest
+{
+    public string Username { get; set; } = string.Empty;
+    public string Code { get; set; } = string.Empty;
+    public string NewPassword { get; set; } = string.Empty;
+}
+
+/// <summary>The signed-in user's own password change (POST api/Auth/change-password).</summary>
+public sealed class ChangePasswordRequest
+{
+    public string CurrentPassword { get; set; } = string.Empty;
+    public string NewPassword { get; set; } = string.Empty;
+    public string ConfirmNewPassword { get; set; } = string.Empty;
+    public string? Email { get; set; }
+}

@@ -126,3 +126,39 @@ public sealed class ItemDetail
     public bool IsSizing { get; set; }
     public bool IsMovement { get; set; }
 }
+
+/// <summary>One row of the item list (Items of ItemPreload).</summary>
+public sealed class ItemRow
+{
+    public Guid Id { get; set; }
+    public string? Name { get; set; }
+    public int Number { get; set; }
+    public string? CategoryName { get; set; }
+    public string? Country { get; set; }
+    public string? Tariff { get; set; }
+}
+
+/// <summary>One measure-unit row of the item form; Id is empty for a new row.</summary>
+public sealed class ItemMeasureUnitForm
+{
+    public Guid Id { get; set; }
+    public Guid MeasureUnitId { get; set; }
+    public int Quantity { get; set; }
+    public decimal Price { get; set; }
+    public decimal SecondPrice { get; set; }
+    public decimal ThirdPrice { get; set; }
+    public string? Barcode { get; set; }
+}
+
+/// <summary>One measure-unit row of an item as read back.</summary>
+public sealed class ItemMeasureUnitDetail
+{
+    public Guid Id { get; set; }
+    public Guid MeasureUnitId { get; set; }
+    public string? MeasureUnitName { get; set; }
+    public int Quantity { get; set; }
+    public decimal Price { get; set; }
+    public decimal SecondPrice { get; set; }
+    public decimal ThirdPrice { get; set; }
+    public string? Barcode { get; set; }
+}

@@ -84,3 +84,21 @@ public sealed class PurchaseInvoiceForm
     public List<PurchaseInvoiceLineForm> PurchaseInvoicedetails { get; set; } = new();
     public List<PurchaseExpenseForm> PurchaseExpenses { get; set; } = new();
 }
+
+/// <summary>A payment or treasury account offered for paying an invoice.</summary>
+public sealed class PaymentAccountOption
+{
+    public Guid Id { get; set; }
+    public string? Number { get; set; }
+    public string? Name { get; set; }
+    public decimal Balance { get; set; }
+}
+
+/// <summary>A currency offered on an invoice, with its exchange rate.</summary>
+public sealed class CurrencyOption
+{
+    public Guid Id { get; set; }
+    public string? Name { get; set; }
+    public string? Code { get; set; }
+    public decimal ExchangeRate { get; set; }
+}

@@ -71,3 +71,16 @@ public sealed class SalesInvoiceForm
     public List<SalesPaymentForm> Payments { get; set; } = new();
     public List<SalesInvoiceLineForm> InvoiceDetails { get; set; } = new();
 }
+
+/// <summary>One sales invoice line (SalesInvoiceDetail.InputModel).</summary>
+public sealed class SalesInvoiceLineForm
+{
+    public Guid ItemId { get; set; }
+    public string? ItemName { get; set; }
+    public Guid MeasureUnitId { get; set; }
+    public decimal Quantity { get; set; }
+    public decimal Price { get; set; }
+    public decimal TotalPrice { get; set; }
+    public decimal Reduction { get; set; }
+    public decimal NetValue { get; set; }
+}

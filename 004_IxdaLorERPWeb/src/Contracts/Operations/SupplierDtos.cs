@@ -91,3 +91,10 @@ public sealed class SupplierFilter
         return "?" + string.Join("&", parts);
     }
 }
+
+/// <summary>One supplier row of the list.</summary>
+public sealed class SupplierRow
+{
+    public Guid Id { get; set; }
+    public string? Name { get; set; }
+}

@@ -16,3 +16,12 @@ public sealed class CurrencyForm
     /// </summary>
     public decimal ExchangeRate { get; set; } = 1m;
 }
+
+/// <summary>One currency row of the preload list.</summary>
+public sealed class CurrencyRow
+{
+    public Guid Id { get; set; }
+    public string? Name { get; set; }
+    public string? Code { get; set; }
+    public decimal ExchangeRate { get; set; }
+}

@@ -43,22 +43,25 @@ public abstract class ApiClientBase
     /// A network failure or timeout never escapes: it becomes a Fail. When the access token is
     /// near expiry the refresh token renews it first; a 401 that survives renewal raises the
     /// session-expired notification.
-    /// <paramref name="renew"/> is false only on the renewal call itself.
+    /// <paramref name="renew"/> is false only on the renewal call itself; <paramref name="auth"/>
+    /// false sends no token and renews nothing (sign-in and sign-out).
     /// </summary>
     protected async Task<ApiResult<T>> SendAsync<T>(
         HttpRequestMessage request,
         CancellationToken ct = default,
-        bool renew = true)
+        bool renew = true,
+        bool auth = true)
     {
         await _tokenStore.EnsureLoadedAsync();
 
         // renew is false on the renewal call itself, so a refresh never triggers another refresh;
         // without a refresh token there is nothing to renew with.
-        var canRenew = renew && CanRenew;
+        var canRenew = auth && renew && CanRenew;
         if (canRenew && JwtParser.IsExpiringWithin(_tokenStore.Token, RenewalMargin))
             await TryRenewAsync(_tokenStore.Token, ct);
 
-        ApplyAuthorization(request);
+        if (auth)
+            ApplyAuthorization(request);
         // The copy is taken before sending because HttpClient may dispose the request content once
         // sent. It is null when renewal is off or the body cannot be read, and then a 401 is
         // returned as it is.
@@ -87,17 +90,18 @@ public abstract class ApiClientBase
         }
         catch (HttpRequestException)
         {
-            return ApiResult<T>.Fail("تعذّر الاتصال بالخادم", ResponseState.InternalError);
+            return ApiResult<T>.Fail("تعذّر الاتصال بالخادم", ResponseState.Unavailable);
         }
         catch (TaskCanceledException)
         {
             // HttpClient reports its timeout as TaskCanceledException, and so does a cancelled ct;
             // both end up as this timeout Fail.
-            return ApiResult<T>.Fail("انتهت مهلة الطلب", ResponseState.InternalError);
+            return ApiResult<T>.Fail("انتهت مهلة الطلب", ResponseState.Unavailable);
         }
 
-        // Reached only if the retry also got 401, or no retry was possible.
-        if (res.StatusCode == HttpStatusCode.Unauthorized)
+        // Reached only if the retry also got 401, or no retry was possible. A call sent without a
+        // token has no session to expire.
+        if (auth && res.StatusCode == HttpStatusCode.Unauthorized)
             _tokenStore.NotifySessionExpired();
         // Checked on every response, success or not, so the forced change is noticed on any call.
         if (res.Headers.Contains("X-Must-Change-Password"))
@@ -231,33 +235,33 @@ public abstract class ApiClientBase
                 ? body.State
                 : res.StatusCode switch
                 {
-                    HttpStatusCode.Unauthorized => ResponseState.Unauthenticated,
+                    HttpStatusCode.Unauthorized => ResponseState.Unauthorized,
                     HttpStatusCode.Forbidden => ResponseState.Forbidden,
                     HttpStatusCode.NotFound => ResponseState.NotFound,
-                    HttpStatusCode.Conflict => ResponseState.Concurrency,
+                    HttpStatusCode.Conflict => ResponseState.Conflict,
                     _ => ResponseState.BadRequest
                 };
             return ApiResult<T>.Fail(body.Message ?? StateText(state), state, fieldErrors);
         }
 
-        // With no envelope, an unmapped status (for example 500 or 502) counts as InternalError.
+        // With no envelope, an unmapped status (for example 500 or 502) counts as Unavailable.
         var mapped = res.StatusCode switch
         {
-            HttpStatusCode.Unauthorized => ResponseState.Unauthenticated,
+            HttpStatusCode.Unauthorized => ResponseState.Unauthorized,
             HttpStatusCode.Forbidden => ResponseState.Forbidden,
             HttpStatusCode.NotFound => ResponseState.NotFound,
-            HttpStatusCode.Conflict => ResponseState.Concurrency,
-            _ => ResponseState.InternalError
+            HttpStatusCode.Conflict => ResponseState.Conflict,
+            _ => ResponseState.Unavailable
         };
         return ApiResult<T>.Fail(StateText(mapped), mapped);
     }
 
     private static string StateText(ResponseState state) => state switch
     {
-        ResponseState.Unauthenticated => "انتهت الجلسة، يُرجى تسجيل الدخول",
+        ResponseState.Unauthorized => "انتهت الجلسة، يُرجى تسجيل الدخول",
         ResponseState.Forbidden => "ليست لديك الصلاحية لإتمام العملية",
         ResponseState.NotFound => "العنصر غير موجود",
-        ResponseState.Concurrency => "تعارض في البيانات، يُرجى المحاولة مجدداً",
+        ResponseState.Conflict => "تعارض في البيانات، يُرجى المحاولة مجدداً",
         _ => "تعذّر تنفيذ العملية"
     };
 

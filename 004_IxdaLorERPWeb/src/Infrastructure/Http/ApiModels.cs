@@ -14,7 +14,10 @@ public sealed class ApiResponse<T>
 
     public bool IsValid { get; set; }
 
-    public ResponseState State { get; set; }
+    /// <summary>
+    /// An envelope that carries no state reads as NoState, not as Valid (zero).
+    /// </summary>
+    public ResponseState State { get; set; } = ResponseState.NoState;
 
     /// <summary>
     /// Preferred over Details when both are present and Errors is not empty.

@@ -9,7 +9,9 @@ namespace IxdaLor.ERP.Web.Services.Auth;
 // عميل Auth: تسجيل الدخول/الخروج/تجديد الجلسة.
 public sealed class AuthApi : ApiClientBase, IAuthApi
 {
-    private TokenStore _ts;
+    private readonly TokenStore _ts;
+
+    public AuthApi(HttpClient http, TokenStore ts) : base(http, ts) { _ts = ts; }
 
     /// <summary>
     /// auth: false sends the request without the stored access token, since none is needed to sign

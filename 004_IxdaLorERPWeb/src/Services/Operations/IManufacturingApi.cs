@@ -8,7 +8,7 @@ public interface IManufacturingApi
     /// <summary>
     /// Both dates are optional, so either end of the range can be left open.
     /// </summary>
-    Task<ApiResult<List<ManufacturingRow>>> ListAsync(DateTime? from, DateTime? to, CancellationToken ct = default);
+    Task<ApiResult<List<ManufacturingRow>>> ListAsync(DateTime? from = null, DateTime? to = null, CancellationToken ct = default);
     Task<ApiResult<ManufacturingRow>> GetAsync(Guid id, CancellationToken ct = default);
     Task<ApiResult<ManufacturingPreload>> PreloadAsync(CancellationToken ct = default);
     /// <summary>
