@@ -1,7 +1,8 @@
 // Stand-in for Microsoft.Reporting.NETCore (not the real report engine, which is not served here):
 // LocalReport keeps the data sources and parameters it is handed and renders them as a plain PDF
-// (title, parameters, one table per data source) through PlainPdfReport. It does not read the
-// report definition's layout: ReportPath only has to name an existing file and gives the title.
+// (title, parameters, one table per data source), laid out by PlainReportLayout and painted by
+// PlainPdfReport. It does not read the report definition: ReportPath only has to name an existing
+// file, whose name is the title.
 using System.Data;
 
 namespace Microsoft.Reporting.NETCore;
