@@ -1,5 +1,5 @@
-// Stand-in for Microsoft.Reporting.NETCore's PDF rendering (not the real report engine): paints the
-// pages PlainReportLayout lays out on A4 into a PDF with PdfSharpCore.
+// Stand-in for Microsoft.Reporting.NETCore's PDF rendering (not the real report engine): paints a
+// LocalReport's pages, laid out on A4, into a PDF with PdfSharpCore.
 using PdfSharpCore;
 using PdfSharpCore.Drawing;
 using PdfSharpCore.Pdf;
@@ -10,8 +10,7 @@ internal static class PlainPdfReport
 {
     private static readonly string FontFamily = OperatingSystem.IsWindows() ? "Arial" : "DejaVu Sans";
 
-    public static byte[] Render(string title, IEnumerable<(string Name, string Value)> parameters,
-        IEnumerable<(string Name, object Value)> dataSources)
+    public static byte[] Render(LocalReport report)
     {
         var fonts = new Dictionary<(double, bool), XFont>();
         XFont Font(double size, bool bold)
@@ -24,11 +23,11 @@ internal static class PlainPdfReport
         var size = PageSizeConverter.ToSize(PageSize.A4);
         List<List<ReportBox>> pages;
         using (var measuring = XGraphics.CreateMeasureContext(size, XGraphicsUnit.Point, XPageDirection.Downwards))
-            pages = PlainReportLayout.Pages(title, parameters, dataSources, size.Width, size.Height,
+            pages = report.Layout(size.Width, size.Height,
                 (text, fontSize, bold) => measuring.MeasureString(text, Font(fontSize, bold)).Width);
 
         using var document = new PdfDocument();
-        document.Info.Title = title;
+        document.Info.Title = Path.GetFileNameWithoutExtension(report.ReportPath);
         foreach (var boxes in pages)
         {
             var page = document.AddPage();
