@@ -1,6 +1,5 @@
 using IxdaLor.ERP.Core.Entities.ItemComponent;
 using IxdaLor.ERP.Core.Models.ItemComponent.Categories;
-using KeyValuePair = IxdaLor.ERP.Core.Shared.KeyValuePair;
 using System.Linq.Expressions;
 
 namespace IxdaLor.ERP.Core.Extensions

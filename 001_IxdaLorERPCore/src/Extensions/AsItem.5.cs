@@ -13,7 +13,7 @@ namespace IxdaLor.ERP.Core.Extensions
     /// Packaging units are measure units with Quantity above 1, ordered by Quantity ascending; for
     /// packs of 6, 12 and 24 the first is 6, and Skip(1) gives 12 as the second.
     /// </summary>
-    public static class AsItem
+    public static partial class AsItem
     {
         // Inline projection for CatalogSyncItemModel (projects on SQL)
         public static System.Linq.Expressions.Expression<Func<Entities.ItemComponent.Item, CatalogSyncItemModel>> CatalogSyncModel(IQueryable<Entities.InventoryDetails.InventoryDetail> sellable)

@@ -2,6 +2,7 @@ using IxdaLor.ERP.Core.Entities.ItemComponent;
 using IxdaLor.ERP.Core.Extensions;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
 using IxdaLor.ERP.Core.Models.ItemGroups;
+using OutputModel = IxdaLor.ERP.Core.Models.ItemComponent.Item.OutputModel;
 using IxdaLor.ERP.Core.Shared;
 using System;
 using System.Collections.Generic;

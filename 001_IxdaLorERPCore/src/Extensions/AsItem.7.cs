@@ -3,6 +3,7 @@ using IxdaLor.ERP.Core.Entities.ItemComponent;
 using IxdaLor.ERP.Core.Models.FastMenus;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
 using IxdaLor.ERP.Core.Models.PurchaseFirstProductos;
+using OutputModel = IxdaLor.ERP.Core.Models.ItemComponent.Item.OutputModel;
 
 
 namespace IxdaLor.ERP.Core.Extensions

@@ -8,7 +8,7 @@ using System.Linq.Expressions;
 
 namespace IxdaLor.ERP.Core.Extensions
 {
-    public static class AsItem
+    public static partial class AsItem
     {
         /// <summary>
         /// Returned as an expression tree rather than a delegate, so a LINQ provider can translate

@@ -3,6 +3,7 @@ using IxdaLor.ERP.Core.Entities.ItemComponent;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
 using IxdaLor.ERP.Core.Models.ItemComponent.ItemMeasureUnit;
 using OutputModel = IxdaLor.ERP.Core.Models.ItemComponent.ItemMeasureUnit.OutputModel;
+using ImportInputModel = IxdaLor.ERP.Core.Models.ItemComponent.ItemMeasureUnit.ImportInputModel;
 
 
 namespace IxdaLor.ERP.Core.Extensions

@@ -1,6 +1,4 @@
 using IxdaLor.ERP.Core.Entities.InventoryMovementDetails;
-using IxdaLor.ERP.Core.Entities.Inventories;
-using IxdaLor.ERP.Core.Entities.Users;
 using System;
 using System.Collections.Generic;
 

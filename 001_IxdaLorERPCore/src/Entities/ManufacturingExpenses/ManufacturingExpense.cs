@@ -1,7 +1,6 @@
 using IxdaLor.ERP.Core.Entities.AccountingComponent.BonodAccount;
 using IxdaLor.ERP.Core.Entities.Expenses;
 using IxdaLor.ERP.Core.Entities.ManufacturingProcesses;
-using IxdaLor.ERP.Core.Models.Enums.Balances;
 using IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice;
 using System;
 using System.Linq;

@@ -1,12 +1,10 @@
 using IxdaLor.ERP.Core.Domains.Departments;
 using IxdaLor.ERP.Core.Entities.AccountingComponent.BonodAccount;
 using IxdaLor.ERP.Core.Entities.PurchaseInvoices;
-using IxdaLor.ERP.Core.Specifications;
 using IxdaLor.ERP.Core.Entities.RecoveredPurchaseDetails;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using IxdaLor.ERP.Core.Entities.MoneyRefundForPurchaseInvoices;
 
 namespace IxdaLor.ERP.Core.Entities.RecoveredPurchases
 {

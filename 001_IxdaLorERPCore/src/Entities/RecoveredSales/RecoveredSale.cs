@@ -2,7 +2,6 @@ using IxdaLor.ERP.Core.Domains.Departments;
 using IxdaLor.ERP.Core.Entities.AccountingComponent.BonodAccount;
 using IxdaLor.ERP.Core.Entities.PurchaseInvoices;
 using IxdaLor.ERP.Core.Entities.SalesInvoices;
-using IxdaLor.ERP.Core.Specifications;
 using System;
 using System.Collections.Generic;
 using System.Linq;

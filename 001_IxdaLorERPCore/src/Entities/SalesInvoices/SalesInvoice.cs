@@ -3,7 +3,6 @@ using IxdaLor.ERP.Core.Entities.CustomerCommissions;
 using IxdaLor.ERP.Core.Entities.ItemComponent;
 using IxdaLor.ERP.Core.Entities.RecoveredSales;
 using IxdaLor.ERP.Core.Domains.Departments;
-using IxdaLor.ERP.Core.Domains.Customers;
 using IxdaLor.ERP.Core.Domains.Ships;
 using IxdaLor.ERP.Core.Domains.Ports;
 using IxdaLor.ERP.Core.Models.Enums;
@@ -11,19 +10,9 @@ using IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice;
 using IxdaLor.ERP.Core.Models.Enums.SalesInvoice;
 using IxdaLor.ERP.Core.Models.SalesInvoice;
 using IxdaLor.ERP.Core.Models.SalesInvoiceDetail;
-using IxdaLor.ERP.Core.Repositories.AccountingComponent.RepositorisBonodAccount;
-using IxdaLor.ERP.Core.Repositories.ItemComponent.Repositories.Quries;
-using IxdaLor.ERP.Core.Repositories.Sales;
-using IxdaLor.ERP.Core.Repositories.SystemSetting.RepositorisUser;
-using IxdaLor.ERP.Core.Specifications;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using IxdaLor.ERP.Core.Entities.AccountingComponent.BudgetAccounting;
-using IxdaLor.ERP.Core.Repositories.AccountingComponent.RepositorisBudget;
-using IxdaLor.ERP.Core.Repositories.AccountingComponent.RepositorisJournalEntry;
-using IxdaLor.ERP.Core.Repositories.SystemSetting.Repositories.Queries;
-using IxdaLor.ERP.Core.SystemSetting;
 
 namespace IxdaLor.ERP.Core.Entities.SalesInvoices
 {

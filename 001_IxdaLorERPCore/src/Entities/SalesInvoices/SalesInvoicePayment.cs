@@ -1,5 +1,3 @@
-using IxdaLor.ERP.Core.Domains.ProductionOrders;
-using IxdaLor.ERP.Core.Domains.Warehouses;
 using IxdaLor.ERP.Core.Entities.AccountingComponent.BonodAccount;
 using System;
 

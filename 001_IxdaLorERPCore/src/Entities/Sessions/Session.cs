@@ -1,3 +1,5 @@
+using IxdaLor.ERP.Core.Domains.Departments;
+
 namespace IxdaLor.ERP.Core.Entities.Sessions
 {
     /// <summary>

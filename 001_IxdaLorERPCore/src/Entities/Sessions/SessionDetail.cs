@@ -1,3 +1,6 @@
+using IxdaLor.ERP.Core.Entities.AccountingComponent.BonodAccount;
+using IxdaLor.ERP.Core.Models.Enums.BonodAccount;
+
 namespace IxdaLor.ERP.Core.Entities.Sessions
 {
     public class SessionDetail

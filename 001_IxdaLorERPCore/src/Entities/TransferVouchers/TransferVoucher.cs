@@ -1,3 +1,6 @@
+using IxdaLor.ERP.Core.Domains.Departments;
+using IxdaLor.ERP.Core.Entities.AccountingComponent.BonodAccount;
+using IxdaLor.ERP.Core.Models.Enums.Vouchers;
 using IxdaLor.ERP.Core.Entities.ItemComponent;
 
 namespace IxdaLor.ERP.Core.Entities.TransferVouchers

@@ -1,3 +1,6 @@
+using IxdaLor.ERP.Core.Domains.Departments;
+using IxdaLor.ERP.Core.Entities.AccountingComponent.BonodAccount;
+
 namespace IxdaLor.ERP.Core.Entities.Treasuries
 {
     /// <summary>

@@ -1,3 +1,5 @@
+using IxdaLor.ERP.Core.Domains.Departments;
+using IxdaLor.ERP.Core.Models.Enums.UserLogs;
 using IxdaLor.ERP.Core.Entities.Events;
 
 namespace IxdaLor.ERP.Core.Entities.UserLogs

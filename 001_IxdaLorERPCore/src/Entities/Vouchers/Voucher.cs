@@ -1,3 +1,8 @@
+using IxdaLor.ERP.Core.Domains.Departments;
+using IxdaLor.ERP.Core.Entities.AccountingComponent.BonodAccount;
+using IxdaLor.ERP.Core.Models.Enums.BonodAccount;
+using IxdaLor.ERP.Core.Models.Enums.Vouchers;
+
 namespace IxdaLor.ERP.Core.Entities.Vouchers
 {
     public class Voucher : AggregateRoot

@@ -3,7 +3,6 @@ using System;
 using System.Linq.Expressions;
 using IxdaLor.ERP.Core.Models.Enums.BonodAccount;
 using IxdaLor.ERP.Core.Shared;
-using IxdaLor.ERP.Core.Models.BalanceSheets;
 
 namespace IxdaLor.ERP.Core.Extensions.BalanceSheets
 {

@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
-using static IxdaLor.ERP.Core.Shared.ApiConstants;
 
 namespace IxdaLor.ERP.Core.Extensions.GeneralExtentions
 {

@@ -2,7 +2,6 @@ using IxdaLor.ERP.Core.Entities;
 using System;
 using System.Linq.Expressions;
 using IxdaLor.ERP.Core.Shared;
-using static IxdaLor.ERP.Core.Shared.ApiConstants;
 using IxdaLor.ERP.Core.Models.Inventorys;
 
 namespace IxdaLor.ERP.Core.Extensions.GeneralExtentions

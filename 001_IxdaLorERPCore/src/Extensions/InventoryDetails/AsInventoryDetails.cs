@@ -1,6 +1,4 @@
-using IxdaLor.ERP.Core.Entities.Categories;
 using IxdaLor.ERP.Core.Entities.InventoryDetails;
-using IxdaLor.ERP.Core.Models.Categories;
 using IxdaLor.ERP.Core.Models.InventoryDetails;
 using IxdaLor.ERP.Core.Shared;
 using System.Linq.Expressions;

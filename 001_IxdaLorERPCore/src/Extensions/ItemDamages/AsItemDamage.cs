@@ -5,6 +5,7 @@ using IxdaLor.ERP.Core.Entities.ItemDamages;
 using IxdaLor.ERP.Core.Models.ItemDamages;
 using System.Linq.Expressions;
 using IxdaLor.ERP.Core.Models.InventoryDetails;
+using OutputModel = IxdaLor.ERP.Core.Models.ItemDamages.OutputModel;
 using IxdaLor.ERP.Core.Extension;
 using IxdaLor.ERP.Core.Shared;
 

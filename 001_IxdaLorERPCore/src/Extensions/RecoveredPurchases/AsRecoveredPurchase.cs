@@ -1,6 +1,5 @@
 using IxdaLor.ERP.Core.Entities.RecoveredPurchaseDetails;
 using IxdaLor.ERP.Core.Entities.RecoveredPurchases;
-using IxdaLor.ERP.Core.Entities.Users;
 using IxdaLor.ERP.Core.Extensions.PurchaseInvoices;
 using IxdaLor.ERP.Core.Extensions.RecoveredPurchaseDetails;
 using IxdaLor.ERP.Core.Models.RecoveredPurchases;

@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
-using KeyValuePair = IxdaLor.ERP.Core.Shared.KeyValuePair;
 
 namespace IxdaLor.ERP.Core.Extensions.Shortcomings
 {

@@ -19,3 +19,16 @@ public enum SalesBatchAllocationMode : byte
     [Title("SalesBatchAllocationAutoFefo")]
     AutoFefo = 3
 }
+
+/// <summary>
+/// دوال مساعدة على <see cref="SalesBatchAllocationMode"/>.
+/// </summary>
+public static class SalesBatchAllocationModeExtensions
+{
+    /// <summary>
+    /// هل الوضع تلقائي (لا يتدخل المستخدم باختيار التشغيلات)؟
+    /// </summary>
+    public static bool IsAutomatic(this SalesBatchAllocationMode mode) =>
+        mode == SalesBatchAllocationMode.Auto
+        || mode == SalesBatchAllocationMode.AutoFefo;
+}

@@ -1,4 +1,3 @@
-using IxdaLor.ERP.Core.Models.Enum.Damages;
 using IxdaLor.ERP.Core.Models.ItemComponent.ItemMeasureUnit;
 using IxdaLor.ERP.Core.Shared;
 

@@ -1,4 +1,3 @@
-using IxdaLor.ERP.Core.Entities.Discounts;
 using IxdaLor.ERP.Core.Models.Enums.Market;
 using IxdaLor.ERP.Core.Shared;
 using System;

@@ -1,5 +1,4 @@
 using IxdaLor.ERP.Core.Models.Enums.Supplier;
-using IxdaLor.ERP.Core.Models.SD;
 using System;
 
 namespace IxdaLor.ERP.Core.Models.Supplier

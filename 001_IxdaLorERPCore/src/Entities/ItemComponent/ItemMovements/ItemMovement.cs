@@ -1,5 +1,4 @@
 using IxdaLor.ERP.Core.Domains.Departments;
-using IxdaLor.ERP.Core.Entities.Inventories;
 using IxdaLor.ERP.Core.Entities.ItemComponent;
 using IxdaLor.ERP.Core.Models.Enum.ItemMovements;
 using System;

@@ -1,6 +1,7 @@
 using IxdaLor.ERP.Core.Entities.AccountingComponent.BonodAccount;
 using IxdaLor.ERP.Core.Models.AccountingModels.AccountModels;
 using IxdaLor.ERP.Core.Models.AccountingModels.AccountsTreeModels;
+using OutputModel = IxdaLor.ERP.Core.Models.AccountingModels.AccountsTreeModels.OutputModel;
 using System.Linq.Expressions;
 
 namespace IxdaLor.ERP.Core.Extensions.AccountAndBonod.AccountsTrees;

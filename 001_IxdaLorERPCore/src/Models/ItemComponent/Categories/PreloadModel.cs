@@ -1,8 +1,6 @@
 using IxdaLor.ERP.Core.Models.Enum;
 using IxdaLor.ERP.Core.Models.Enum.ItemMovements;
-using IxdaLor.ERP.Core.Models.ItemComponent.ItemBrand;
 using IxdaLor.ERP.Core.Models.ItemComponent.ItemMeasureUnit;
-using IxdaLor.ERP.Core.Models.Operation.Purchase;
 using IxdaLor.ERP.Core.Shared;
 
 namespace IxdaLor.ERP.Core.Models.ItemComponent.Categories
