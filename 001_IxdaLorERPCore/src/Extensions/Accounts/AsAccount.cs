@@ -26,7 +26,7 @@ namespace IxdaLor.ERP.Core.Extensions.Accounts
 					Name = account.Name,
 					Type = account.Type,
 					DefaultSaleType = account.Customer != null ? account.Customer.DefaultSaleType : null,
-					PriceLevel = account.Customer != null ? account.Customer.PriceLevel : 1,
+					PriceLevel = account.Customer != null ? account.Customer.PriceLevel : (byte)1,
 				};
 			}
 		}

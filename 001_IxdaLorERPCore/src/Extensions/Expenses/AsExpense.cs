@@ -74,6 +74,6 @@ namespace IxdaLor.ERP.Core.Extensions.Expenses
         /// classifications are excluded.
         /// </summary>
         public static Expression<Func<Expense, bool>> GetPurchaseExpense
-          => c => !c.IsDeleted && c.Classification == ExpenseClassifications.Classification.ShippingExpenses;
+          => c => !c.IsDeleted && c.Classification == Models.Enums.ExpenseClassifications.Classification.ShippingExpenses;
     }
 }

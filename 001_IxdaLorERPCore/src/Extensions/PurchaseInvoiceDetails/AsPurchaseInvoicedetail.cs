@@ -1,6 +1,7 @@
 using IxdaLor.ERP.Core.Entities.PurchaseInvoices;
 using IxdaLor.ERP.Core.Models.ItemComponent.ItemMeasureUnit;
 using IxdaLor.ERP.Core.Models.PurchaseInvoicedetails;
+using OutputModel = IxdaLor.ERP.Core.Models.PurchaseInvoicedetails.OutputModel;
 using IxdaLor.ERP.Core.Shared;
 using System;
 using System.Collections;
@@ -79,7 +80,8 @@ namespace IxdaLor.ERP.Core.Extensions.PurchaseInvoiceDetails
                    TotallItemPriceLiby=u.LibyPrice* u.Quantity,
                    Barcode = u.ItemMeasureUnit.BarcodesV2.Where(b => b.IsDefault == true).Select(b => b.Value).FirstOrDefault()
                    ?? u.ItemMeasureUnit.BarcodesV2.Select(b => b.Value).FirstOrDefault(),
-                   MeasureUnitSalsePrice=u.ItemMeasureUnit.Price
+                   MeasureUnitSalsePrice=u.ItemMeasureUnit.Price,
+                   IsSizing = u.ItemMeasureUnit.Item.IsSizing
 
                 };
             }
@@ -119,7 +121,8 @@ namespace IxdaLor.ERP.Core.Extensions.PurchaseInvoiceDetails
                    Expenses=u.TotalExpenses,
                     LibyPrice=u.LibyPrice,
                      TotallItemPriceLiby= u.LibyPrice * u.Quantity,
-                    Id=u.Id
+                    Id=u.Id,
+                    IsSizing = u.ItemMeasureUnit.Item.IsSizing
                    
                 };
             }

@@ -4,9 +4,9 @@ namespace IxdaLor.ERP.Core.Models.Activity;
 public enum Capability
 {
     /// <summary>
-    /// No explicit values are given, so Always is 0, the value of an unset Capability.
+    /// No explicit values are given, so Universal is 0, the value of an unset Capability.
     /// </summary>
-    Always,
+    Universal,
     Inventory,
     BatchExpiry,
     Barcode,

@@ -15,6 +15,6 @@ namespace IxdaLor.ERP.Core.Models.RecoveredPurchases
         decimal TotelPrice { get; set; }
         Guid UserId { get; set; }
         DateTime Date { get; set; }
-        List<InputModel> RecoveredPurchaseDetails { get; set; }
+        List<RecoveredPurchaseDetails.InputModel> RecoveredPurchaseDetails { get; set; }
     }
 }

@@ -27,7 +27,7 @@ public static class AsAccountsTree
                 Level = a.Level,
                 IsEditable = a.CanDelete,
                 ParentAccount = a.Parent == null ? null : ToModel(a.Parent),
-                Childrens = []
+                Childrens = new List<OutputModel>()
             };
         }
     }
