@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using System.Runtime.CompilerServices;
 
 namespace TalroNex.MVVM.ViewModel;
 
@@ -11,7 +12,13 @@ public class NotifyPropertyChanged : INotifyPropertyChanged
     
     #region Public Methods
     
-    public void OnPropertyChange(object sender, string propertyName)
+    /// <summary>
+    /// Raises the change for this object; with no name given, the calling member's name is used.
+    /// </summary>
+    public void OnPropertyChange([CallerMemberName] string propertyName = null)
+        => OnPropertyChange(this, propertyName);
+
+    public void OnPropertyChange(object sender, [CallerMemberName] string propertyName = null)
     {
         // The sender is passed through as given, so callers decide which object the event reports.
         PropertyChanged?.Invoke(sender, new PropertyChangedEventArgs(propertyName));
