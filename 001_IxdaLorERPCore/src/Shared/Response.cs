@@ -34,6 +34,15 @@ namespace IxdaLor.ERP.Core.Shared
 
         public static Response Fail(SharesValidation validator, ResponseState state = ResponseState.BadRequest) => new Response(validator.Errors, state);
 
+        public static Response<TModel> Fail<TModel>(ResponseState state, string message = null) => Fail(state, message);
+
+        public static Response<TModel> Fail<TModel>(string message, ResponseState state = ResponseState.BadRequest) => Fail(state, message);
+
+        /// <summary>
+        /// The same result typed for a method that returns a model; the model is left default.
+        /// </summary>
+        public Response<TModel> To<TModel>() => new Response<TModel>(this);
+
         public static Response<TModel> Success<TModel>(TModel model, string message)
         {
             var response = Response.Success(message);
@@ -172,6 +181,14 @@ namespace IxdaLor.ERP.Core.Shared
             InnerResponse = response;
             Model = model;
         }
+
+        public static Response<TModel> Fail(ResponseState state, string message = null) => Response.Fail(state, message);
+
+        public static Response<TModel> Success(TModel model, string message = null) => Response.Success(model, message);
+
+        public static Response<TModel> SuccessCreate(TModel model) => Response.SuccessCreate(model);
+
+        public static Response<TModel> SuccessEdit(TModel model) => Response.SuccessEdit(model);
 
         private Response InnerResponse { get; }
 
