@@ -46,19 +46,19 @@ public class AccountTreeReportBusiness : Business, IAccountTreeReportBusiness
     public async Task<Response<Core.Models.AccountingModels.AccountTreeReport.OutputModel>> LoadAccountTreeReportAsync(Guid? departmentId)
     {
         // چک نال بودن کاربر و کاربر مسدود نباشد و حاضر در گروه باشد
-        if (!await _validation.IsCorrectAsync(Core.EnumPermission.بازبینیگزارششجرهحسابات))
+        if (!await _validation.IsCorrectAsync(Core.EnumPermission.ViewAccountTreeReport))
         {
             return _validation.Response;
         }
 
         // ارزش موجودی کالا به قیمت میانگین
-        decimal inventoryAsAveragePrice = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.CalculationByAveragePrice);
+        decimal inventoryAsAveragePrice = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.Average);
 
         // ارزش موجودی کالا به آخرین قیمت
-        decimal inventoryAsLastPrice = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.CalculationByLastPrice);
+        decimal inventoryAsLastPrice = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.LastPrice);
 
         // ارزش موجودی کالا به قیمت واقعی
-        decimal inventoryAsRealPrice = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.CalculationByRealPrice);
+        decimal inventoryAsRealPrice = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.RealPrice);
 
         // دریافت مجموع بندری و تشریفاتی خریدها
         decimal totalOfPortProcedurePurchaseInvoice = await UnitOfWork.PurchaseInvoice.GetTotalOfPortProcedurePurchaseInvoice();

@@ -36,7 +36,7 @@ public class AccountsTreeBusiness : Business
     public async Task<Response<ICollection<OutputModel>>> IndexAsync()
     {
         // اعتبارسنجی کاربر مجاز به عملیات، عضویت در گروه، غیر مسدودی بودن، نال چک
-        if (!await _validation.IsCorrectAsync(Core.EnumPermission.بازبینیشجرهحسابات))
+        if (!await _validation.IsCorrectAsync(Core.EnumPermission.ViewAccountTree))
         {
             return _validation.Response;
         }
@@ -53,7 +53,7 @@ public class AccountsTreeBusiness : Business
     public async Task<Response<OutputModel>> FinAsync(Guid id)
     {
         // اعتبارسنجی کاربر مجاز به عملیات، عضویت در گروه، غیر مسدودی بودن، نال چک
-        if (!await _validation.IsCorrectAsync(id, Core.EnumPermission.بازبینیشجرهحسابات))
+        if (!await _validation.IsCorrectAsync(id, Core.EnumPermission.ViewAccountTree))
         {
             return _validation.Response;
         }
@@ -70,7 +70,7 @@ public class AccountsTreeBusiness : Business
     public async Task<Response<OutputModel>> CreateAsync(Guid parentId, InputModel model)
     {
         // اعتبارسنجی کاربر مجاز به عملیات، عضویت در گروه، غیر مسدودی بودن و مدل
-        if (!await _validation.IsCorrectAsync(model, Core.EnumPermission.درجشاخهحسابات))
+        if (!await _validation.IsCorrectAsync(model, Core.EnumPermission.AddAccountTree))
         {
             return _validation.Response;
         }
@@ -81,13 +81,13 @@ public class AccountsTreeBusiness : Business
         // بررسی نال چک بودن شاخه والد
         if (parentAccount is null)
         {
-            return Response.Fail(Core.Shared.ResponseState.دادهیافتنشد, Messages.AccountsTreeNotFound);
+            return Response.Fail(Core.Shared.ResponseState.NotFound, Messages.AccountsTreeNotFound);
         }
 
         // چک وضعیت براساس سطح شش
-        if (parentAccount.Level == AccountsTreeLevel.سطشش)
+        if (parentAccount.Level == AccountsTreeLevel.SixthLevel)
         {
-            return Response.Fail(Core.Shared.ResponseState.عملیاتغیرمجاز, Messages.UnacceptableAccountsSeventhLevel);
+            return Response.Fail(Core.Shared.ResponseState.Unacceptable, Messages.UnacceptableAccountsSeventhLevel);
         }
 
         // شماره های زیر مجموعه های والد
@@ -96,7 +96,7 @@ public class AccountsTreeBusiness : Business
         // بررسی تکمیل ظرفیت زیر مجموعه های والد
         if (parentChilderensNumber.Count >= 99)
         {
-            return Response.Fail(ResponseState.عملیاتغیرمجاز, string.Format(Messages.AccountsTreeFull, parentAccount.Name));
+            return Response.Fail(ResponseState.Unacceptable, string.Format(Messages.AccountsTreeFull, parentAccount.Name));
         }
 
         // یافتن اولین شماره آزاد زیر مجموعه والد
@@ -131,7 +131,7 @@ public class AccountsTreeBusiness : Business
     /// <returns></returns>
     public async Task<Response<OutputModel>> EditAsync(Guid id, InputModel model)
     {
-        if (!await _validation.IsCorrectAsync(id, model, Core.EnumPermission.ویرایششاخهحسابات))
+        if (!await _validation.IsCorrectAsync(id, model, Core.EnumPermission.EditAccountTree))
         {
             return _validation.Response;
         }
@@ -139,7 +139,7 @@ public class AccountsTreeBusiness : Business
         AccountsTree accountTree = await UnitOfWork.AccountsTrees.FindAsync(id);
         if (accountTree is null)
         {
-            return Response.Fail(Core.Shared.ResponseState.دادهیافتنشد, Messages.AccountsTreeNotFound);
+            return Response.Fail(Core.Shared.ResponseState.NotFound, Messages.AccountsTreeNotFound);
         }
 
         var oldName = accountTree.Name;
@@ -157,7 +157,7 @@ public class AccountsTreeBusiness : Business
     /// <returns></returns>
     public async Task<Response<OutputModel>> DeleteAsync(Guid id)
     {
-        if (!await _validation.IsCorrectAsync(id, Core.EnumPermission.حذفشاخهحسابات))
+        if (!await _validation.IsCorrectAsync(id, Core.EnumPermission.DeleteAccountTree))
         {
             return _validation.Response;
         }
@@ -165,17 +165,17 @@ public class AccountsTreeBusiness : Business
         AccountsTree account = _validation.AccountsTree;
         if (!account.CanDelete)
         {
-            return Response.Fail(Core.Shared.ResponseState.عملیاتغیرمجاز, Messages.CannotRemoveBaseAccountTree);
+            return Response.Fail(Core.Shared.ResponseState.Unacceptable, Messages.CannotRemoveBaseAccountTree);
         }
 
         if (await UnitOfWork.AccountsTrees.HasChilderens(id))
         {
-            return Response.Fail(Core.Shared.ResponseState.عملیاتغیرمجاز, Messages.CannotRemoveAccountTree);
+            return Response.Fail(Core.Shared.ResponseState.Unacceptable, Messages.CannotRemoveAccountTree);
         }
 
         if (await UnitOfWork.AccountsTrees.HasAccounts(id))
         {
-            return Response.Fail(Core.Shared.ResponseState.عملیاتغیرمجاز, Messages.CannotRemoveAccountTreeHasAccount);
+            return Response.Fail(Core.Shared.ResponseState.Unacceptable, Messages.CannotRemoveAccountTreeHasAccount);
         }
 
         await UnitOfWork.AccountsTrees.RemoveAsync(account);

@@ -26,7 +26,7 @@ public class BankBusiness : Business
 
     public async Task<Response<PreloadModel>> IndexAsync()
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.CheckCollectionRead))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewBank))
         {
             return _validation.Response;
         }
@@ -42,7 +42,7 @@ public class BankBusiness : Business
 
     public async Task<Response<OutputModel>> CreateAsync(InputModel model)
     {
-        if (!await _validation.IsCorrectAsync(model, EnumPermission.CheckCollectionAddNew))
+        if (!await _validation.IsCorrectAsync(model, EnumPermission.AddBank))
         {
             return _validation.Response;
         }
@@ -74,7 +74,7 @@ public class BankBusiness : Business
 
     public async Task<Response<OutputModel>> EditAsync(Guid id, InputModel model)
     {
-        if (!await _validation.IsCorrectAsync(id, model, EnumPermission.CheckCollectionEdit))
+        if (!await _validation.IsCorrectAsync(id, model, EnumPermission.EditBank))
         {
             return _validation.Response;
         }
@@ -114,7 +114,7 @@ public class BankBusiness : Business
     public async Task<Response> DeleteAsync(Guid id)
     {
         // Deleting also checks the subscription status, unlike create and edit.
-        if (!await _validation.IsCorrectAsync(EnumPermission.CheckCollectionDelete, checkSubscriptionStatus: true))
+        if (!await _validation.IsCorrectAsync(EnumPermission.DeleteBank, checkSubscriptionStatus: true))
         {
             return _validation.Response;
         }
@@ -129,7 +129,7 @@ public class BankBusiness : Business
         // changed.
         if (await UnitOfWork.Banks.HasPaymentMethodsAsync(id))
         {
-            return Response.Fail(ResponseState.HasChild, Messages.BankHasItem);
+            return Response.Fail(ResponseState.Unacceptable, Messages.BankHasItem);
         }
 
         // Remove marks the bank deleted instead of erasing it, which is why lookups check
@@ -144,7 +144,7 @@ public class BankBusiness : Business
 
     public async Task<Response<OutputModel>> FindAsync(Guid id)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.CheckCollectionRead))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewBank))
         {
             return _validation.Response;
         }

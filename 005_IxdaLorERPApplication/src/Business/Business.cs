@@ -40,7 +40,7 @@ public abstract class Business
     {
         if (!CurrentUser.HasPermission(permission))
         {
-            return Response.Fail(ResponseState.AccessDenied);
+            return Response.Fail(ResponseState.Forbidden);
         }
 
         // The guard supplies its own failure response through the out parameter, which is returned

@@ -27,7 +27,7 @@ public class CompanyProfileBusiness : Business
     public async Task<Response<ICollection<OutputModel>>> IndexAsync(string? searchTerm = null)
     {
         // Reading profiles needs the subscription status check as well as the read permission.
-        if (!await _validation.IsCorrectAsync(EnumPermission.CheckConfigurationAndCompanyProfilesRead, checkSubscriptionStatus: true))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewCompanyProfile, checkSubscriptionStatus: true))
         {
             return _validation.Response;
         }
@@ -39,7 +39,7 @@ public class CompanyProfileBusiness : Business
 
     public async Task<Response<OutputModel>> CreateAsync(InputModel model)
     {
-        if (!await _validation.IsCorrectAsync(model, EnumPermission.CheckConfigurationAndCompanyProfilesAddNew))
+        if (!await _validation.IsCorrectAsync(model, EnumPermission.AddCompanyProfile))
         {
             return _validation.Response;
         }
@@ -76,7 +76,7 @@ public class CompanyProfileBusiness : Business
 
     public async Task<Response<OutputModel>> EditAsync(Guid id, InputModel model)
     {
-        if (!await _validation.IsCorrectAsync(id, model, EnumPermission.CheckConfigurationAndCompanyProfilesEdit))
+        if (!await _validation.IsCorrectAsync(id, model, EnumPermission.EditCompanyProfile))
         {
             return _validation.Response;
         }
@@ -129,7 +129,7 @@ public class CompanyProfileBusiness : Business
 
     public async Task<Response> DeleteAsync(Guid id)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.CheckConfigurationAndCompanyProfilesDelete, checkSubscriptionStatus: true))
+        if (!await _validation.IsCorrectAsync(EnumPermission.DeleteCompanyProfile, checkSubscriptionStatus: true))
         {
             return _validation.Response;
         }

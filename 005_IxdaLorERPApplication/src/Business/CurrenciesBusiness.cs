@@ -30,7 +30,7 @@ namespace IxdaLor.ERP.Application.Business
         #region Index
         public async Task<Response<PreloadModel>> IndexAsync()
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ShowCurrencies, false))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewCurrecy, false))
             {
                 return _validation.Response;
             }
@@ -41,7 +41,7 @@ namespace IxdaLor.ERP.Application.Business
         #region Create
         public async Task<Response<OutputModel>> CreateAsync(InputModel model)
         {
-            if (!await _validation.IsCorrectAsync(model, EnumPermission.AddCurrency))
+            if (!await _validation.IsCorrectAsync(model, EnumPermission.AddCurrecy))
             {
                 return _validation.Response;
             }
@@ -74,7 +74,7 @@ namespace IxdaLor.ERP.Application.Business
         #region Edit
         public async Task<Response<OutputModel>> EditAsync(Guid id, InputModel model)
         {
-            if (!await _validation.IsCorrectAsync(id, model, EnumPermission.EditCurrency))
+            if (!await _validation.IsCorrectAsync(id, model, EnumPermission.EditCurrecy))
             {
                 return _validation.Response;
             }
@@ -84,7 +84,7 @@ namespace IxdaLor.ERP.Application.Business
             // Soft-deleted currencies are treated as missing, so they cannot be edited.
             if (currency == null || currency.IsDeleted)
             {
-                return Core.Shared.Response.Fail(ResponseState.Failed, Messages.CurrencyNotFound);
+                return Core.Shared.Response.Fail(ResponseState.BadRequest, Messages.CurrencyNotFound);
             }
             // The old name is captured before Modify overwrites it, because the updated event
             // carries it.
@@ -121,7 +121,7 @@ namespace IxdaLor.ERP.Application.Business
         #region Delete
         public async Task<Response> DeleteAsync(Guid id)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.DeleteCurrency, id))
+            if (!await _validation.IsCorrectAsync(EnumPermission.DeleteCurrecy, id))
             {
                 return _validation.Response;
             }
@@ -130,7 +130,7 @@ namespace IxdaLor.ERP.Application.Business
             // second deleted event.
             if (currency == null || currency.IsDeleted)
             {
-                return Core.Shared.Response.Fail(ResponseState.Failed, Messages.CurrencyNotFound);
+                return Core.Shared.Response.Fail(ResponseState.BadRequest, Messages.CurrencyNotFound);
             }
 
             // The delete is soft: the entity is marked removed and kept, and the event continues
@@ -146,7 +146,7 @@ namespace IxdaLor.ERP.Application.Business
 
         public async Task<Response<OutputModel>> FindAsync(Guid id)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ShowCurrencies, false))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewCurrecy, false))
             {
                 return _validation.Response;
             }
@@ -154,7 +154,7 @@ namespace IxdaLor.ERP.Application.Business
             var client = await UnitOfWork.Currencies.FindAsync(id, false);
             if (client == null)
             {
-                return Core.Shared.Response.Fail(ResponseState.Failed, Messages.CurrencyNotFound);
+                return Core.Shared.Response.Fail(ResponseState.BadRequest, Messages.CurrencyNotFound);
             }
             return Core.Shared.Response.Success(client.ToModel());
         }

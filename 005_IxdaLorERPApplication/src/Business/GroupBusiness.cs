@@ -71,14 +71,14 @@ namespace IxdaLor.ERP.Application.Business
             var group = await UnitOfWork.Groups.FindAsync(id, true);
             if (group == null || group.IsDeleted)
             {
-                return Core.Shared.Response.Fail(ResponseState.Failed, Messages.GroupNotFound);
+                return Core.Shared.Response.Fail(ResponseState.BadRequest, Messages.GroupNotFound);
             }
 
             // The check reads the stored name, so an edit cannot rename the system group away
             // first.
             if (group.Name == "مجموعة النظام")
             {
-                return Core.Shared.Response.Fail(ResponseState.ValidationFailed, Messages.CannotMakeProccessOnSystemGroup);
+                return Core.Shared.Response.Fail(ResponseState.BadRequest, Messages.CannotMakeProccessOnSystemGroup);
             }
 
             var permissions = (await UnitOfWork.Permissions.SearechByNamesAsync(model.PermissionNames)).Select(p => new GroupPermission(p)).ToList();
@@ -101,7 +101,7 @@ namespace IxdaLor.ERP.Application.Business
 
         public async Task<Response<OutputModel>> FindAsync(Guid id)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ShowGroup, false))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewGroup, false))
             {
                 return _validation.Response;
             }
@@ -109,7 +109,7 @@ namespace IxdaLor.ERP.Application.Business
             var group = await UnitOfWork.Groups.FindAsync(id, true);
             if (group == null || group.IsDeleted)
             {
-                return Core.Shared.Response.Fail(ResponseState.Failed, Messages.GroupNotFound);
+                return Core.Shared.Response.Fail(ResponseState.BadRequest, Messages.GroupNotFound);
             }
 
             return Core.Shared.Response.Success(group.ToModel());
@@ -121,7 +121,7 @@ namespace IxdaLor.ERP.Application.Business
 
         public async Task<Response<List<KeyValuePair>>> IndexAsync()
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ShowGroup, false))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewGroup, false))
             {
                 return _validation.Response;
             }
@@ -145,12 +145,12 @@ namespace IxdaLor.ERP.Application.Business
             {
                 // Delete reports the generic not-found message, while edit and find use the
                 // group-specific one.
-                return Core.Shared.Response.Fail(ResponseState.Failed, Core.Resources.Messages.NotFound);
+                return Core.Shared.Response.Fail(ResponseState.BadRequest, Core.Resources.Messages.NotFound);
             }
 
             if (group.Name == "مجموعة النظام")
             {
-                return Core.Shared.Response.Fail(ResponseState.ValidationFailed, Core.Resources.Messages.CannotMakeProccessOnSystemGroup);
+                return Core.Shared.Response.Fail(ResponseState.BadRequest, Core.Resources.Messages.CannotMakeProccessOnSystemGroup);
             }
 
             // The delete is soft; a group that is already removed was rejected above, so each

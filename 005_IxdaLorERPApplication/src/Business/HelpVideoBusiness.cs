@@ -42,7 +42,7 @@ public class HelpVideoBusiness : Business
     /// </summary>
     public async Task<Response<ICollection<Core.Models.HelpVideos.GridRow>>> IndexAsync(Core.Models.HelpVideos.FilterModel model)
     {
-        if (!await _validation.IsCorrectAsync(Core.EnumPermission.AdministrationHelpVideosReader))
+        if (!await _validation.IsCorrectAsync(Core.EnumPermission.ViewHelpVideo))
         {
             return _validation.Response!;
         }
@@ -56,7 +56,7 @@ public class HelpVideoBusiness : Business
     /// </summary>
     public async Task<Response<ICollection<OutputModel>>> GetByScreenAsync(string screenKey)
     {
-        if (!await _validation.IsCorrectAsync(Core.EnumPermission.AdministrationHelpVideosReader))
+        if (!await _validation.IsCorrectAsync(Core.EnumPermission.ViewHelpVideo))
         {
             return _validation.Response!;
         }
@@ -84,14 +84,14 @@ public class HelpVideoBusiness : Business
     {
         // With no settings service the domain stays null; with settings but no stored value it
         // defaults to ActivityDomain.All.
-        var companyDomain = _settings?.Get<ActivityDomain>("ActivityDomain", ActivityDomain.All);
+        var companyDomain = _settings?.Get<ActivityDomain>("ActivityDomain", ActivityDomain.General);
         return Response.Success<ICollection<OutputModel>>(
             (await UnitOfWork.HelpVideos.GetByScreenAsync(screenKey, companyDomain)).ToList());
     }
 
     public async Task<Response<OutputModel>> CreateAsync(InputModel model)
     {
-        if (!await _validation.IsCorrectAsync(model, Core.EnumPermission.AdministrationHelpVideosCreate))
+        if (!await _validation.IsCorrectAsync(model, Core.EnumPermission.AddHelpVideo))
         {
             return _validation.Response!;
         }
@@ -114,14 +114,14 @@ public class HelpVideoBusiness : Business
         }
         catch (UniqueConstraintException)
         {
-            return Response.Fail(ResponseState.Exist, Messages.HelpVideoExists);
+            return Response.Fail(ResponseState.Conflict, Messages.HelpVideoExists);
         }
         return Response.SuccessCreate(helpVideo.ToModel());
     }
 
     public async Task<Response<OutputModel>> EditAsync(Guid id, InputModel model)
     {
-        if (!await _validation.IsCorrectAsync(id, model, Core.EnumPermission.AdministrationHelpVideosUpdate))
+        if (!await _validation.IsCorrectAsync(id, model, Core.EnumPermission.EditHelpVideo))
         {
             return _validation.Response!;
         }
@@ -163,14 +163,14 @@ public class HelpVideoBusiness : Business
         }
         catch (UniqueConstraintException)
         {
-            return Response.Fail(ResponseState.Exist, Messages.HelpVideoExists);
+            return Response.Fail(ResponseState.Conflict, Messages.HelpVideoExists);
         }
         return Response.SuccessEdit(helpVideo.ToModel());
     }
 
     public async Task<Response> DeleteAsync(Guid id)
     {
-        if (!await _validation.IsCorrectAsync(Core.EnumPermission.AdministrationHelpVideosDelete))
+        if (!await _validation.IsCorrectAsync(Core.EnumPermission.DeleteHelpVideo))
         {
             return _validation.Response!;
         }
@@ -193,7 +193,7 @@ public class HelpVideoBusiness : Business
 
     public async Task<Response<OutputModel>> FindAsync(Guid id)
     {
-        if (!await _validation.IsCorrectAsync(Core.EnumPermission.AdministrationHelpVideosReader))
+        if (!await _validation.IsCorrectAsync(Core.EnumPermission.ViewHelpVideo))
         {
             return _validation.Response!;
         }

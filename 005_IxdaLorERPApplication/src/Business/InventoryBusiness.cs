@@ -59,7 +59,7 @@ namespace IxdaLor.ERP.Application.Business
 
         public async Task<Response<PreloadModel>> LoadAsync()
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ViewIventory))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewInventory))
             { return _validation.Response!; }
 
             var filter = new FilterModel();
@@ -72,7 +72,7 @@ namespace IxdaLor.ERP.Application.Business
         }
         public async Task<Response<PreloadModel>> IndxAsync()
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ViewIventory))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewInventory))
             { return _validation.Response!; }
             Guid? _branchId = _departmentFilterService is not null && _departmentFilterService.ShouldApplyFilter() 
                 ? _departmentFilterService.GetFilterDepartmentId() : null;
@@ -83,7 +83,7 @@ namespace IxdaLor.ERP.Application.Business
 
         public async Task<Response<OutputModel>> CreateAsync(InputModel model)
         {
-            if (!await _validation.IsCorrectAsync(model, EnumPermission.CreateInventory))
+            if (!await _validation.IsCorrectAsync(model, EnumPermission.AddInventory))
             { return _validation.Response!; }
 
             var department = await UnitOfWork.Departments.FindAsync(model.DepartmentId);
@@ -161,7 +161,7 @@ namespace IxdaLor.ERP.Application.Business
         }
         public async Task<Response<IEnumerable<OutputModel>?>> IndexAsync(FilterModel model)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ViewIventory))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewInventory))
             { return _validation.Response!; }
 
             if (_departmentFilterService is not null && _departmentFilterService.ShouldApplyFilter())
@@ -174,7 +174,7 @@ namespace IxdaLor.ERP.Application.Business
 
         public async Task<Response<OutputModel?>> FindAsync(Guid id)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ViewIventory))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewInventory))
                 return _validation.Response!;
 
             var inventory = await UnitOfWork.Inventory.FindAsync(id, true);
@@ -186,7 +186,7 @@ namespace IxdaLor.ERP.Application.Business
 
         public async Task<Response<Core.Models.InventoryDetails.PreloadModel>> IndexDetailsAsync()
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ViewIventory))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewInventory))
             { return _validation.Response!; }
 
             var departmentInventroy = await UnitOfWork.Inventory.GetAllByDepartmentIdAsync(_user.DepartmentId);
@@ -194,7 +194,7 @@ namespace IxdaLor.ERP.Application.Business
         }
         public async Task<Response<IEnumerable<Core.Models.InventoryDetails.OutputModel>?>> IndexDetailsAsync(Core.Models.InventoryDetails.FilterModel model)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ViewIventory))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewInventory))
             { return _validation.Response!; }
 
             return Response.Success(await UnitOfWork.InventoryDetails.SearchAsync(model));
@@ -202,7 +202,7 @@ namespace IxdaLor.ERP.Application.Business
         public async Task<Response<ICollection<Core.Models.InventoryDetails.OutputModel>>> GetExpirationAlertItemAsync(bool isExpiry)
         {
 
-            if (!await _validation.IsCorrectAsync(EnumPermission.ExpatingNotifications))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewExpirationItem))
             { return _validation.Response!; }
 
             return Response.Success<ICollection<Core.Models.InventoryDetails.OutputModel>>(new List<Core.Models.InventoryDetails.OutputModel>(
@@ -213,11 +213,11 @@ namespace IxdaLor.ERP.Application.Business
 
         public async Task<Response<ICollection<KeyValuePair>>> GetByDepartmentAsync(Guid departmentId)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ViewIventory))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewInventory))
             { return _validation.Response!; }
             if (!_user.IsMainDepartment && departmentId != _user.CurrentBranchId)
                 return Response<ICollection<KeyValuePair>>.Fail(
-                    ResponseState.ValidationError,
+                    ResponseState.BadRequest,
                     Messages.CrossDepartmentOperationNotAllowed);
 
             var result = await UnitOfWork.Inventory.GetByDepartmentAcrossBranchesAsync(departmentId);
@@ -228,21 +228,21 @@ namespace IxdaLor.ERP.Application.Business
 
         public async Task<Response<List<PurchaseItemModel>>> FilterItemAsync(string itemSeacrchValue)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ViewIventory))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewInventory))
             { return _validation.Response!; }
             return Response.Success((await UnitOfWork.Item.GetPurchaseItemByNameAsync(itemSeacrchValue, AsItem.PurchaseBarcodeModel)).ToList());
         }
 
         public async Task<Response<List<PurchaseItemModel>>> FilterItemByNameOrBarcodeAsync(string itemSeacrchValue)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ViewIventory))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewInventory))
             { return _validation.Response!; }
             return Response.Success((await UnitOfWork.Item.GetPurchaseItemByNameOrBarcodeAsync(itemSeacrchValue, AsItem.PurchaseBarcodeModel)).ToList());
         }
 
         public async Task<Response<PurchaseItemModel?>> GetItemByBarCodeAsync(string itemBarcode)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ViewIventory))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewInventory))
             { return _validation.Response!; }
 
             var existingItem = await UnitOfWork.Item.GetItemByBarCodeAsync(itemBarcode, AsItem.PurchaseItemModel);
@@ -257,7 +257,7 @@ namespace IxdaLor.ERP.Application.Business
                 Guid inventoryId,
                 Guid itemMeasureUnitId)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ViewIventory))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewInventory))
                 return _validation.Response!;
 
             var imu = await UnitOfWork.ItemMeasureUnit.FindAsync(itemMeasureUnitId);
@@ -278,7 +278,7 @@ namespace IxdaLor.ERP.Application.Business
 
         public async Task<Response<bool>> SetAsDefaultAsync(Guid inventoryId)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.CreateInventory))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddInventory))
             { return _validation.Response!; }
 
             var oldInventory = await UnitOfWork.Inventory.GetDefaultInventoryAsync();
@@ -301,7 +301,7 @@ namespace IxdaLor.ERP.Application.Business
 
         public async Task<Response<Core.Models.RecoveredPurchases.ExtendOutputModel?>> CreateRecoveredPurchaseAsync(Core.Models.InventoryDetails.RecoveredPurchaseInputModel model)
         {
-            if (!await _validationCreateRecoveredPurchaseAsync.IsCorrectAsync(EnumPermission.ViewIventory))
+            if (!await _validationCreateRecoveredPurchaseAsync.IsCorrectAsync(EnumPermission.ViewInventory))
                 return _validationCreateRecoveredPurchaseAsync.Response!;
             if (!WriteGuard.CanPerformFinancialOperation(out var blocked))
                 return blocked;
@@ -326,7 +326,7 @@ namespace IxdaLor.ERP.Application.Business
             var newRecoveredPurchaseDetail = new RecoveredPurchaseDetail(itemMeasureUnit!, invoiceDetail.AvailableQuantity, invoiceDetail.PurchaseOutReduction);
 
             //2.step
-            var productItemMovement = new ItemMovement(invoiceDetail.PurchaseInvoicedetail.ItemMeasureUnit, invoiceDetail.AvailableQuantity, targetAccount.Name.ToString(), ItemMovementType.Recovered, number, invoiceDetail.PurchaseInvoicedetail.ItemMeasureUnit.Price * invoiceDetail.AvailableQuantity,
+            var productItemMovement = new ItemMovement(invoiceDetail.PurchaseInvoicedetail.ItemMeasureUnit, invoiceDetail.AvailableQuantity, targetAccount.Name.ToString(), ItemMovementType.RecoveredPurchase, number, invoiceDetail.PurchaseInvoicedetail.ItemMeasureUnit.Price * invoiceDetail.AvailableQuantity,
                 CurrentUser.CurrentBranchId!.Value);
             decimal onHand = await UnitOfWork.InventoryDetails.GetGlobalOnHandBaseQuantityAsync(invoiceDetail.ItemId);
 
@@ -350,7 +350,7 @@ namespace IxdaLor.ERP.Application.Business
             decimal paymentNewBalance;
             if (model.PaidValue > 0)
             {
-                var paymentNewBalanceModel = new CalculateBalanceModel { AccountId = paymentAccount.Id, ProcessType = AccountNature.Debit, Value = model.PaidValue };
+                var paymentNewBalanceModel = new CalculateBalanceModel { AccountId = paymentAccount.Id, ProcessType = AccountNature.Debtor, Value = model.PaidValue };
                 paymentNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(paymentNewBalanceModel);
                 var paymentDetailNumber = await UnitOfWork.AccountDetails.GetMaxNumber(paymentAccount.Id);
                 await AddWalletStampedDetailAsync(new AccountDetail(paymentDetailNumber, model.PaidValue, decimal.Zero, Messages.PaidRecoveredPurchaseValue, OperationType.RecoveredPurchase, number, paymentNewBalance, paymentAccount, user, CurrentUser.RequireAuthenticated().CurrentBranchId, recoveredPurchase.Date));
@@ -359,7 +359,7 @@ namespace IxdaLor.ERP.Application.Business
             //7.step
             #region recoveredPurchas
             var recoveredPurchasAccount = await UnitOfWork.Accounts.GetByNumberAsync("30300001");
-                var recoveredPurchasNewBalanceModel = new CalculateBalanceModel { AccountId = recoveredPurchasAccount!.Id, ProcessType = AccountNature.Credit, Value = totelRecoveryQuantity * invoiceDetail.PurchaseOutReduction };
+                var recoveredPurchasNewBalanceModel = new CalculateBalanceModel { AccountId = recoveredPurchasAccount!.Id, ProcessType = AccountNature.Creditor, Value = totelRecoveryQuantity * invoiceDetail.PurchaseOutReduction };
                 var recoveredPurchasNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(recoveredPurchasNewBalanceModel);
                 var recoveredPurchasDetailNumber = await UnitOfWork.AccountDetails.GetMaxNumber(recoveredPurchasAccount.Id);
                 await AddWalletStampedDetailAsync(new AccountDetail(recoveredPurchasDetailNumber, decimal.Zero, totelRecoveryQuantity * invoiceDetail.PurchaseOutReduction, Messages.RequiredRecoveredPurchaseValue, OperationType.RecoveredPurchase, number, recoveredPurchasNewBalance, recoveredPurchasAccount, user, CurrentUser.RequireAuthenticated().CurrentBranchId, recoveredPurchase.Date));
@@ -370,7 +370,7 @@ namespace IxdaLor.ERP.Application.Business
 
             if (reminder > decimal.Zero)
             {
-                var newBalanceModel = new CalculateBalanceModel { AccountId = targetAccount.Id, ProcessType = AccountNature.Debit, Value = reminder };
+                var newBalanceModel = new CalculateBalanceModel { AccountId = targetAccount.Id, ProcessType = AccountNature.Debtor, Value = reminder };
                 paymentNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(newBalanceModel);
                 var reminderDetailNumber = await UnitOfWork.AccountDetails.GetMaxNumber(targetAccount.Id);
                 await AddWalletStampedDetailAsync(new AccountDetail(reminderDetailNumber, reminder, decimal.Zero, Messages.ReminderRequiredRecoveredPurchaseValue, OperationType.RecoveredPurchase, number, paymentNewBalance, targetAccount, user, CurrentUser.RequireAuthenticated().CurrentBranchId, recoveredPurchase.Date));
@@ -379,13 +379,13 @@ namespace IxdaLor.ERP.Application.Business
             #endregion paymentAccount
 
             //14.step
-            var price = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.WeightedAverage);
+            var price = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.Average);
 
-            var inventoryDetailHistory = new InventoryDetailAccountingHistory(OperationType.PurchaseInvoice, 1, price - (totelRecoveryQuantity * invoiceDetail.PurchaseOutReduction));
+            var inventoryDetailHistory = new InventoryDetailAccountingHistory(OperationType.PurchaseBill, 1, price - (totelRecoveryQuantity * invoiceDetail.PurchaseOutReduction));
             await UnitOfWork.InventoryDetailAccountingHistories.AddAsync(inventoryDetailHistory);
             await UnitOfWork.RecoveredPurchases.AddAsync(recoveredPurchase);
 
-            await UnitOfWork.UserLogs.AddAsync(new UserLog(CurrentUser.Id, LogProcessType.Insert, string.Format(Messages.InsertMessageNumber, "فاتورة مسترد شراء", recoveredPurchase.Number)));
+            await UnitOfWork.UserLogs.AddAsync(new UserLog(CurrentUser.Id, LogProcessType.Add, string.Format(Messages.InsertMessageNumber, "فاتورة مسترد شراء", recoveredPurchase.Number)));
 
             await UnitOfWork.CompleteAsync();
             return Response.SuccessCreate(recoveredPurchase.ToExtendModel());
@@ -393,7 +393,7 @@ namespace IxdaLor.ERP.Application.Business
 
         public async Task<Response<IEnumerable<KeyValuePair>>> PrelodRecoveredPurchaseAsync()
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ViewIventory))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewInventory))
             { return _validation.Response!; }
 
             return Response.Success(await UnitOfWork.Accounts.GetAccountsAsync(null, AsAccount.KeyVal, AsAccount.GetPaymentAndTreasuryAccounts));
@@ -401,7 +401,7 @@ namespace IxdaLor.ERP.Application.Business
 
         public async Task<Response> UpdateExpirationDateAsync(Guid InventoryDetailId, DateTime? dateTime)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ViewIventory))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewInventory))
             { return _validation.Response!; }
 
             var item = await UnitOfWork.InventoryDetails.FindAsync(InventoryDetailId);

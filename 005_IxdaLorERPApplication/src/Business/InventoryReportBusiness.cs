@@ -27,7 +27,7 @@ namespace IxdaLor.ERP.Application.Business
         {
             // The permission check runs before any query, so a user who fails it gets the
             // validation's response and no data is read.
-            if (!await _validation.IsCorrectAsync(EnumPermission.ItemsThatNotAvailableInMainInventoryAndAvailableInOther, false))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewItem, false))
             {
                 return (Response<IEnumerable<DailySalesReportModel>>)_validation.Response;
             }

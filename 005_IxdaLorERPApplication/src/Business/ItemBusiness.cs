@@ -42,7 +42,7 @@ namespace IxdaLor.ERP.Application.Business
         }
         public async Task<Response<PreloadModel>> IndexAsync()
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ItemRead))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewItem))
                 return _validation.Response;
             var paginatedItems = await UnitOfWork.Item.GetPaginateItemAsync(new FilterModel(), AsItem.IgnoreDeleted);
             var firstCategory = await UnitOfWork.Category.GetChildCategoryAsync();
@@ -60,7 +60,7 @@ namespace IxdaLor.ERP.Application.Business
         }
         public virtual async Task<Response<PreloadModel>> SearchAsync(FilterModel model)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ItemRead))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewItem))
                 return _validation.Response;
             var paginatedItems = await UnitOfWork.Item.SearchAsync(model, AsItem.IgnoreDeleted);
             return Response.Success(new PreloadModel()
@@ -71,14 +71,14 @@ namespace IxdaLor.ERP.Application.Business
         }
         public async Task<Response<List<OutputModel>>> GatAllItemAsync()
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ItemRead))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewItem))
                 return _validation.Response;
             var items = await UnitOfWork.Item.GetAllItemAsync(AsItem.IgnoreDeleted);
             return Response.Success(items.ToModels().ToList());
         }
         public async Task<Response<Preload>> PreloadAsync()
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ItemCreate))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddItem))
                 return _validation.Response;
             var categoryIn = await UnitOfWork.Category.GetParntCategoryAsync("0dc0841c-21f4-488e-956c-08d86ef29889");
             var meagreUnit = await UnitOfWork.MeasureUnit.GetAllAsync(AsMeasureUnit.KeyValuePair);
@@ -93,15 +93,15 @@ namespace IxdaLor.ERP.Application.Business
         }
         public async Task<Response<List<IxdaLor.ERP.Core.Shared.KeyValuePair>>> GetChildCategoryAsync(Guid? id)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ItemRead)
-                && !await _validation.IsCorrectAsync(EnumPermission.ItemCreate))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewItem)
+                && !await _validation.IsCorrectAsync(EnumPermission.AddItem))
                 return _validation.Response;
             var childCategory = await UnitOfWork.Category.GetChildCategoryAsync(id);
             return Response.Success(childCategory.ToListKeyPair());
         }
         public virtual async Task<Response<OutputModel>> CreateAsync(InputModel model)
         {
-            if (!await _validation.IsCorrectAsync(model, EnumPermission.ItemCreate))
+            if (!await _validation.IsCorrectAsync(model, EnumPermission.AddItem))
                 return _validation.Response;
 
             var category = await UnitOfWork.Category.FindAsync(model.CategoryId);
@@ -122,7 +122,7 @@ namespace IxdaLor.ERP.Application.Business
             if (itemMeasureUnits.Count > 1)
                 if (itemMeasureUnits[0].MeasureUnit == itemMeasureUnits[1].MeasureUnit)
                 {
-                    return Response.Fail<OutputModel>(ResponseState.Duplicate, Messages.ChengeMeasureunit);
+                    return Response.Fail<OutputModel>(ResponseState.Conflict, Messages.ChengeMeasureunit);
                 }
 
             if (itemMeasureUnits.Count > 1)
@@ -141,9 +141,9 @@ namespace IxdaLor.ERP.Application.Business
                 model.Sizelevel, model.AlertInPurchase, model.IsSizing, model.AlertInSales
                , locker
                , OrigenNumber
-               , ItemColor.Unknown
-               , ItemSize.Unknown, ItemType.Umnone,
-               IxdaLor.ERP.Core.Models.Enum.ItemStatus.Primary);
+               , ItemColor.None
+               , ItemSize.None, ItemType.None,
+               IxdaLor.ERP.Core.Models.Enum.ItemStatus.RawMaterial);
             await UnitOfWork.Item.AddAsync(Item);
             await Item.ToCreatedDto().PersistAsync(Item.Id, 1, CurrentUser, UnitOfWork);
             Item.SetSequence(1);
@@ -159,7 +159,7 @@ namespace IxdaLor.ERP.Application.Business
             foreach (var model in inputModel.ItemsRows)
             {
                 var ItemNumber = itemNumbers[numberIndex++];
-                if (!await _validation.IsCorrectAsync(model, EnumPermission.ItemCreate))
+                if (!await _validation.IsCorrectAsync(model, EnumPermission.AddItem))
                     return _validation.Response;
 
                 var category = await UnitOfWork.Category.FindAsync(model.CategoryId, true);
@@ -180,7 +180,7 @@ namespace IxdaLor.ERP.Application.Business
                 if (itemMeasureUnits.Count > 1)
                     if (itemMeasureUnits[0].MeasureUnit == itemMeasureUnits[1].MeasureUnit)
                     {
-                        return Response.Fail<Core.Models.ItemComponent.Products.OutputModel>(ResponseState.Duplicate, Messages.ChengeMeasureunit);
+                        return Response.Fail<Core.Models.ItemComponent.Products.OutputModel>(ResponseState.Conflict, Messages.ChengeMeasureunit);
                     }
 
                 if (itemMeasureUnits.Count > 1)
@@ -199,8 +199,8 @@ namespace IxdaLor.ERP.Application.Business
                , OrigenNumber
                , model.ItemColor
                , model.ItemSize
-               , ItemType.Umtask,
-               IxdaLor.ERP.Core.Models.Enum.ItemStatus.Primary);
+               , ItemType.None,
+               IxdaLor.ERP.Core.Models.Enum.ItemStatus.RawMaterial);
 
                 Items.Add(item);
             }
@@ -230,10 +230,10 @@ namespace IxdaLor.ERP.Application.Business
         }
         public async Task<Response<AddRangeOutPutModel>> CreateRanageAsync(List<ImportInputModel> models)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ItemCreate))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddItem))
                 return _validation.Response;
             var measureUnitList = (await UnitOfWork.MeasureUnit.GetAllAsync()).ToList();
-            var categories = await UnitOfWork.Category.GetAllAsync(CategoryLevel.Third, AsCategory.KeyValuePair);
+            var categories = await UnitOfWork.Category.GetAllAsync(CategoryLevel.Thirdlevel, AsCategory.KeyValuePair);
             var defaultCategoryName = categories.FirstOrDefault(c => c.Id == new Guid("0dc0841c-21f4-488e-956c-08d86ef29889"))?.Name ?? categories.FirstOrDefault()?.Name;
             List<ImportInputModel> inputModels = new List<ImportInputModel>();
             int NextItemNumber = await UnitOfWork.Item.GetNextItemNumberAsync();
@@ -379,12 +379,12 @@ namespace IxdaLor.ERP.Application.Business
                     model.Weightbox, model.Boxescontainer20, model.Boxescontainer40,
                     null, model.Tariff, model.MinimumQuantity,
                     model.BoxesBalaita, itemMeasureUnits, categories.Where(c => c.Name.ToLower() == model.CategoryName.ToLower()).FirstOrDefault(), model.ItemNumber, 10,
-                    itemMeasureUnits.Count == 1 ? SizeLevel.OneLevel : SizeLevel.TwoLevel, false, false, false
+                    itemMeasureUnits.Count == 1 ? SizeLevel.Onelevel : SizeLevel.Towlevel, false, false, false
                     , null
                     , null
-                    , ItemColor.Unknown
-                    , ItemSize.Unknown, ItemType.Umnone,
-                    IxdaLor.ERP.Core.Models.Enum.ItemStatus.Primary));
+                    , ItemColor.None
+                    , ItemSize.None, ItemType.None,
+                    IxdaLor.ERP.Core.Models.Enum.ItemStatus.RawMaterial));
 
                 ValidObjecCount++;
 
@@ -404,7 +404,7 @@ namespace IxdaLor.ERP.Application.Business
         }
         public virtual async Task<Response<ExtendOutputModel>> EditAsync(Guid id, EditModel model)
         {
-            if (!await _validation.IsCorrectAsync(id, model, EnumPermission.ItemUpdate))
+            if (!await _validation.IsCorrectAsync(id, model, EnumPermission.EditItem))
                 return _validation.Response;
             var item = await UnitOfWork.Item.FindAsync(id, true);
             if (item == null)
@@ -416,7 +416,7 @@ namespace IxdaLor.ERP.Application.Business
                 {
                     if (!string.IsNullOrWhiteSpace(model.ItemMeasureUnits[0].Barcode) ||
                         !string.IsNullOrWhiteSpace(model.ItemMeasureUnits[1].Barcode))
-                        return Response.Fail<ExtendOutputModel>(ResponseState.Duplicate, Messages.ChengeBarcode);
+                        return Response.Fail<ExtendOutputModel>(ResponseState.Conflict, Messages.ChengeBarcode);
                 }
             foreach (var itemMeasureUnit in model.ItemMeasureUnits)
             {
@@ -438,7 +438,7 @@ namespace IxdaLor.ERP.Application.Business
             if (itemMeasureUnits.Count > 1)
                 if (itemMeasureUnits[0].MeasureUnit == itemMeasureUnits[1].MeasureUnit)
                 {
-                    return Response.Fail<ExtendOutputModel>(ResponseState.Duplicate, Messages.ChengeMeasureunit);
+                    return Response.Fail<ExtendOutputModel>(ResponseState.Conflict, Messages.ChengeMeasureunit);
                 }
 
             var category = await UnitOfWork.Category.FindAsync(model.CategoryId);
@@ -452,13 +452,13 @@ namespace IxdaLor.ERP.Application.Business
             {
                 item.Modify(model.Name, model.Country, model.Weightbox, model.Boxescontainer20, model.Boxescontainer40, model.Image, model.Tariff, model.MinimumQuantity,
                     model.BoxesBalaita, itemMeasureUnits, category, model.ItemNumber, model.Sizelevel, model.NumberAlarmDays, model.AlertInPurchase, model.IsSizing, model.AlertInSales, locker, OrigenNumber
-                , IxdaLor.ERP.Core.Models.Enum.ItemStatus.Primary);
+                , IxdaLor.ERP.Core.Models.Enum.ItemStatus.RawMaterial);
             }
             else
             {
                 item.Modify(model.Name, model.Country, model.Weightbox, model.Boxescontainer20, model.Boxescontainer40, model.Image, model.Tariff, model.MinimumQuantity,
                     model.BoxesBalaita, category, model.ItemNumber, model.NumberAlarmDays, model.AlertInPurchase, model.IsSizing, model.AlertInSales, locker, OrigenNumber
-                , IxdaLor.ERP.Core.Models.Enum.ItemStatus.Primary);
+                , IxdaLor.ERP.Core.Models.Enum.ItemStatus.RawMaterial);
             }
             await item.ToUpdatedDto(oldName).PersistAsync(item.Id, item.NextSequence(), CurrentUser, UnitOfWork);
             await UnitOfWork.CompleteAsync();
@@ -472,7 +472,7 @@ namespace IxdaLor.ERP.Application.Business
         }
         public virtual async Task<Response<byte[]>> DeleteAsync(Guid itemId)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ItemDelete))
+            if (!await _validation.IsCorrectAsync(EnumPermission.DeleteItem))
                 return _validation.Response;
             var item = await UnitOfWork.Item.FindAsync(itemId, true);
             if (item == null)
@@ -492,7 +492,7 @@ namespace IxdaLor.ERP.Application.Business
         }
         public virtual async Task<Response<ExtendOutputModel>> FindAsync(Guid id)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ItemRead))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewItem))
                 return _validation.Response;
 
             var item = await UnitOfWork.Item.FindAsync(id, true);
@@ -503,7 +503,7 @@ namespace IxdaLor.ERP.Application.Business
         }
         public async Task<Response<ItemMeasureUnit>> GetItemMeasureUnitAsync(Guid itemMeasureUnitId)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ItemRead))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewItem))
                 return _validation.Response;
             var item = await UnitOfWork.ItemMeasureUnit.FindAsync(itemMeasureUnitId, true);
             if (item == null)
@@ -512,11 +512,11 @@ namespace IxdaLor.ERP.Application.Business
         }
         public async Task<Response> UpdateItemMeasureUnitBarcodesAsync(Guid itemMeasureUnitId, List<Guid> barcodeIds, List<string> barcodeValues, Guid defaultBarcodeId, string? defaultBarcodeValue = null)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ItemUpdate))
+            if (!await _validation.IsCorrectAsync(EnumPermission.EditItem))
                 return _validation.Response;
 
             if (barcodeIds == null || barcodeValues == null || barcodeIds.Count != barcodeValues.Count)
-                return Response.Fail(ResponseState.Duplicate, "قائمة المعرفات والقيم غير متطابقة");
+                return Response.Fail(ResponseState.Conflict, "قائمة المعرفات والقيم غير متطابقة");
 
 
             var item = await UnitOfWork.ItemMeasureUnit.FindAsync(itemMeasureUnitId, true);
@@ -591,7 +591,7 @@ namespace IxdaLor.ERP.Application.Business
         }
         public async Task<Response<ExportOutputModel>> ExportAsync()
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ItemRead))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewItem))
                 return _validation.Response;
             var items = await UnitOfWork.Item.GetAllItemAsync(AsItem.IgnoreDeleted);
             var allItems = items;
@@ -611,7 +611,7 @@ namespace IxdaLor.ERP.Application.Business
         }
         public async Task<Response<PurchaseItemModel>> GetItemByBarCodeAsync(string itemBarcode)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.RecordPurchaseInvoicescreate))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddPurchaseInvoice))
                 return _validation.Response;
             var item = await UnitOfWork.Item.GetItemByBarCodeAsync(itemBarcode, AsItem.PurchaseItemModel);
             if (item == null)
@@ -620,14 +620,14 @@ namespace IxdaLor.ERP.Application.Business
         }
         public async Task<Response<List<IxdaLor.ERP.Core.Shared.KeyValuePair>>> GetItemsByBarCodeAsync(string itemBarcode)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.RecordPurchaseInvoicescreate))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddPurchaseInvoice))
                 return _validation.Response;
             var items = await UnitOfWork.Item.GetItemsByBarCodeAsync(itemBarcode);
             return Response.Success(items.ToList());
         }
         public async Task<Response<bool>> IsBarcodeExistAsync(string itemBarcode)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ItemCreate))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddItem))
                 return _validation.Response;
             var response = await UnitOfWork.Item.IsBarcodeExistAsync(itemBarcode);
             return Response.Success(response);
@@ -635,28 +635,28 @@ namespace IxdaLor.ERP.Application.Business
         }
         public async Task<Response<CategoryInItemPurchaseListModle>> GetParntCategoryAsync(string thirdName)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ItemCreate))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddItem))
                 return _validation.Response;
             var category = await UnitOfWork.Category.GetParntCategoryByNameAsync(thirdName);
             return Response.Success(category);
         }
         public async Task<Response<List<IxdaLor.ERP.Core.Shared.KeyValuePair>>> FilterLockerAsync(string lockerSeacrchValue)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ItemCreate))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddItem))
                 return _validation.Response;
             var locker = await UnitOfWork.Lockers.GetAsync(lockerSeacrchValue);
             return Response.Success(locker.ToListKeyPair());
         }
         public async Task<Response<List<IxdaLor.ERP.Core.Shared.KeyValuePair>>> FilterOrigenNumberAsync(string OrigenNumberSeacrchValue)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ItemCreate))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddItem))
                 return _validation.Response;
             var response = await UnitOfWork.OrigenNumbers.GetAsync(OrigenNumberSeacrchValue);
             return Response.Success(response.ToListKeyPair());
         }
         public async Task<Response> CreateNewBarcodeAsync(Guid id, string newPieceBarcode, string newBoxBarcode)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ItemUpdate))
+            if (!await _validation.IsCorrectAsync(EnumPermission.EditItem))
                 return _validation.Response;
 
             var item = await UnitOfWork.Item.FindAsync(id, true);
@@ -666,12 +666,12 @@ namespace IxdaLor.ERP.Application.Business
             var pieceBarcode = newPieceBarcode?.Trim();
             var boxBarcode = newBoxBarcode?.Trim();
             if (string.IsNullOrWhiteSpace(pieceBarcode) && string.IsNullOrWhiteSpace(boxBarcode))
-                return Response.Fail(ResponseState.Duplicate, "أدخل باركوداً واحداً على الأقل");
+                return Response.Fail(ResponseState.Conflict, "أدخل باركوداً واحداً على الأقل");
 
             var isTwoLevels = item.ItemMeasureUnits.Count > 1;
 
             if (isTwoLevels && string.Equals(pieceBarcode, boxBarcode, StringComparison.OrdinalIgnoreCase) && !string.IsNullOrWhiteSpace(pieceBarcode))
-                return Response.Fail(ResponseState.Duplicate, Messages.ChengeBarcode);
+                return Response.Fail(ResponseState.Conflict, Messages.ChengeBarcode);
 
             var oldName = item.Name;
 
@@ -694,7 +694,7 @@ namespace IxdaLor.ERP.Application.Business
                     u.BarcodesV2.Any(b => IsSameBarcode(b, barcode)));
 
                 if (duplicateBarcode)
-                    return Response.Fail(ResponseState.Duplicate, Messages.ChengeBarcode);
+                    return Response.Fail(ResponseState.Conflict, Messages.ChengeBarcode);
             }
 
             var barcodeUpdated = false;
@@ -747,7 +747,7 @@ namespace IxdaLor.ERP.Application.Business
         }
         public async Task<Response<List<ItemMeasureUnitBarcodsModel>>> GetItemBarcodesAsync(Guid itemId)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ItemRead))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewItem))
                 return _validation.Response;
 
             var barcodes = await UnitOfWork.ItemMeasureUnit.GetBarcodsByItemIdAsync(itemId);

@@ -34,7 +34,7 @@ namespace IxdaLor.ERP.Application.Business
 
         public async Task<Response<PreloadModel>> IndexAsync()
         {
-            var permissions = EnumPermission.PaymentMethod_View;
+            var permissions = EnumPermission.ViewPaymentMethod;
             if (!await _validation.IsCorrectAsync(permissions))
                 return _validation.Response!;
             var paymentMethods = await UnitOfWork!.PaymentMethods.SearchAsync(new FilterModel(), AsPaymentMethod.IgnoreDeleted);
@@ -48,7 +48,7 @@ namespace IxdaLor.ERP.Application.Business
 
         public async Task<Response<OutputModel>> CreateAsync(Guid bankId, InputModel model)
         {
-            var permissions = EnumPermission.PaymentMethod_Create;
+            var permissions = EnumPermission.AddPaymentMethod;
             if (!await _validation.IsCorrectAsync(model, permissions, bankId ))
                 return _validation.Response!;
             
@@ -64,7 +64,7 @@ namespace IxdaLor.ERP.Application.Business
             {
                 AccountsTreeNumber = "10202",
                 Name = model.Name,
-                AccountType = AccountType.PaymentMethodType,
+                AccountType = AccountType.PaymentMethod,
                 IsActive = true,
             };
 
@@ -77,7 +77,7 @@ namespace IxdaLor.ERP.Application.Business
             // The child suffix is padded to five digits, so 99999 is the last number that fits.
             if (maxNumber > 99999)
             {
-                return Response.Fail(ResponseState.InvalidData, Messages.AccountsTreeIsFull);
+                return Response.Fail(ResponseState.BadRequest, Messages.AccountsTreeIsFull);
             }
             // Example: tree number 10202 and maxNumber 42 give account number "1020200042".
             String number = $@"{accountTree.Number}{maxNumber.ToString().PadLeft(5, '0')}";
@@ -91,7 +91,7 @@ namespace IxdaLor.ERP.Application.Business
                 baseCurrency: await UnitOfWork.Currencies.GetBaseCurrencyAsync());
             if (account == null)
             {
-                return Response.Fail(ResponseState.InvalidData, Messages.AccountsTreeIsFull + Titles.Bank);
+                return Response.Fail(ResponseState.BadRequest, Messages.AccountsTreeIsFull + Titles.Bank);
             }
 
             // Add the payment method before publishing the account-created event, so both are
@@ -103,7 +103,7 @@ namespace IxdaLor.ERP.Application.Business
             await account.ToCreatedDto().PersistAsync(account.Id, 1L, CurrentUser, UnitOfWork);
             account.SetSequence(1L);
             await UnitOfWork.UserLogs.AddAsync(
-                new UserLog(CurrentUser.Id, LogProcessType.AddProcess,
+                new UserLog(CurrentUser.Id, LogProcessType.Add,
                 $"{string.Format(Messages.InsertMessageName, "طريقة دفع", paymentMethod.Account.Name)}"));
             // One CompleteAsync saves the payment method, account, event and log row together.
             await UnitOfWork.CompleteAsync();
@@ -112,7 +112,7 @@ namespace IxdaLor.ERP.Application.Business
 
         public async Task<Response<OutputModel>> EditAsync(Guid paymentMethodId, Guid bankId, InputModel model)
         {
-            var permissions = EnumPermission.PaymentMethod_Modify;
+            var permissions = EnumPermission.EditPaymentMethod;
             if (!await _validation.IsCorrectAsync(paymentMethodId, model, permissions, bankId))
                 return _validation.Response!;
 
@@ -141,7 +141,7 @@ namespace IxdaLor.ERP.Application.Business
             paymentMethod.Modify(bank, model.BankAccountNumber, model.DiscountPercentage);
 
             await UnitOfWork.UserLogs.AddAsync(
-                new UserLog(CurrentUser.Id, LogProcessType.UpdateProcess,
+                new UserLog(CurrentUser.Id, LogProcessType.Edit,
                 $"{string.Format(Messages.UpdateMessage, "طريقة دفع", oldName, paymentMethod.Account.Name)}"));
             await UnitOfWork.CompleteAsync();
             return Response.SuccessEdit(paymentMethod.ToModel());
@@ -149,7 +149,7 @@ namespace IxdaLor.ERP.Application.Business
 
         public async Task<Response> DeleteAsync(Guid paymentMethodId)
         {
-            var permissions = EnumPermission.PaymentMethod_Delete;
+            var permissions = EnumPermission.DeletePaymentMethod;
             // Only the permission is validated; a missing or already deleted id is answered with
             // NotFound below.
             if (!await _validation.IsCorrectAsync(permissions ) )
@@ -166,7 +166,7 @@ namespace IxdaLor.ERP.Application.Business
             paymentMethod.Account.Disable();
             await paymentMethod.Account.ToDisabledDto().PersistAsync(paymentMethod.Account.Id, paymentMethod.Account.NextSequence(), CurrentUser, UnitOfWork);
             await UnitOfWork.UserLogs.AddAsync(
-                new UserLog(CurrentUser.Id, LogProcessType.DeleteProcess,
+                new UserLog(CurrentUser.Id, LogProcessType.Delete,
                 $"{string.Format(Messages.DeleteMessageName, "طريقة دفع", paymentMethod.Account.Name)}"));
             await UnitOfWork.CompleteAsync();
             return Response.SuccessDelete();
@@ -174,7 +174,7 @@ namespace IxdaLor.ERP.Application.Business
 
         public async Task<Response<OutputModel>> FindAsync(Guid paymentMethodId)
         {
-            var permissions = EnumPermission.PaymentMethod_View;
+            var permissions = EnumPermission.ViewPaymentMethod;
             if (!await _validation.IsCorrectAsync(permissions))
                 return _validation.Response!;
             var paymentMethod = await UnitOfWork!.PaymentMethods.FindAsync(paymentMethodId, true);

@@ -32,7 +32,7 @@ namespace IxdaLor.ERP.Application.Business
         /// </summary>
         public async Task<Response<ICollection<OutputModel>>> IndexAsync(string? searchTerm = null)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.Port_View, true))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewPort, true))
                 return _validation.Response!;
             var ports = await UnitOfWork!.Ports.SearchAsync(searchTerm);
             return Response.Success((ICollection<OutputModel>)ports.ToList());
@@ -40,7 +40,7 @@ namespace IxdaLor.ERP.Application.Business
 
         public async Task<Response<OutputModel>> CreateAsync(InputModel model)
         {
-            if (!await _validation.IsCorrectAsync(model, EnumPermission.Port_Create))
+            if (!await _validation.IsCorrectAsync(model, EnumPermission.AddPort))
                 return _validation.Response!;
             var port = new Port(model.Name, model.EnglishName, CurrentUser.Id);
             await UnitOfWork!.Ports.AddAsync(port);
@@ -56,14 +56,14 @@ namespace IxdaLor.ERP.Application.Business
             }
             catch (UniqueConstraintException)
             {
-                return Response.Fail(ResponseState.ExceptionOccured, Core.Resources.Messages.PortExists);
+                return Response.Fail(ResponseState.Unavailable, Core.Resources.Messages.PortExists);
             }
             return Response.SuccessCreate(port.ToModel());
         }
 
         public async Task<Response<OutputModel>> EditAsync(Guid id, InputModel model)
         {
-            if (!await _validation.IsCorrectAsync(id, model, EnumPermission.Port_Modify))
+            if (!await _validation.IsCorrectAsync(id, model, EnumPermission.EditPort))
                 return _validation.Response!;
             var port = await UnitOfWork!.Ports.FindAsync(id);
             if (port == null || port.IsDeleted)
@@ -93,14 +93,14 @@ namespace IxdaLor.ERP.Application.Business
             }
             catch (UniqueConstraintException)
             {
-                return Response.Fail(ResponseState.ExceptionOccured, Core.Resources.Messages.PortExists);
+                return Response.Fail(ResponseState.Unavailable, Core.Resources.Messages.PortExists);
             }
             return Response.SuccessEdit(port.ToModel());
         }
 
         public async Task<Response> DeleteAsync(Guid id)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.Port_Delete, true))
+            if (!await _validation.IsCorrectAsync(EnumPermission.DeletePort, true))
                 return _validation.Response!;
             var port = await UnitOfWork!.Ports.FindAsync(id);
             if (port == null || port.IsDeleted)
@@ -115,7 +115,7 @@ namespace IxdaLor.ERP.Application.Business
 
         public async Task<Response<OutputModel>> FindAsync(Guid id)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.Port_View, true))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewPort, true))
                 return _validation.Response!;
             var port = await UnitOfWork!.Ports.FindAsync(id);
             // Soft-deleted ports are reported as NotFound, as in EditAsync and DeleteAsync.

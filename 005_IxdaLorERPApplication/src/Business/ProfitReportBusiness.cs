@@ -79,7 +79,7 @@ namespace IxdaLor.ERP.Application.Business
 
         public async Task<Response<ProfitDrillOutputModel>> GetEarnedDiscountDrillAsync(FilterModel model)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.GetChartOfAccount, false))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewAccountTree, false))
                 return _validation.Response;
 
             await ApplyDepartmentFilterAsync(model);
@@ -89,7 +89,7 @@ namespace IxdaLor.ERP.Application.Business
 
         public async Task<Response<ProfitDrillOutputModel>> GetAllowedDiscountDrillAsync(FilterModel model)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.GetChartOfAccount, false))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewAccountTree, false))
                 return _validation.Response;
 
             await ApplyDepartmentFilterAsync(model);
@@ -99,7 +99,7 @@ namespace IxdaLor.ERP.Application.Business
 
         public async Task<Response<ProfitDrillOutputModel>> GetWagesAndSalariesDrillAsync(FilterModel model)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.GetChartOfAccount, false))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewAccountTree, false))
                 return _validation.Response;
 
             await ApplyDepartmentFilterAsync(model);
@@ -109,7 +109,7 @@ namespace IxdaLor.ERP.Application.Business
 
         public async Task<Response<ProfitDrillOutputModel>> GetGeneralExpensesDrillAsync(FilterModel model)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.GetChartOfAccount, false))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewAccountTree, false))
                 return _validation.Response;
 
             await ApplyDepartmentFilterAsync(model);
@@ -119,7 +119,7 @@ namespace IxdaLor.ERP.Application.Business
 
         public async Task<Response<ProfitDrillOutputModel>> GetDamagesDrillAsync(FilterModel model)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.GetChartOfAccount, false))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewAccountTree, false))
                 return _validation.Response;
 
             await ApplyDepartmentFilterAsync(model);
@@ -129,7 +129,7 @@ namespace IxdaLor.ERP.Application.Business
 
         public async Task<Response<ProfitDrillOutputModel>> GetAdjustmentsDrillAsync(FilterModel model)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.GetChartOfAccount, false))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewAccountTree, false))
                 return _validation.Response;
 
             await ApplyDepartmentFilterAsync(model);
@@ -165,7 +165,7 @@ namespace IxdaLor.ERP.Application.Business
 
         public async Task<Response<OutputModel>> LoadProfitReportAsync(FilterModel model)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.GetChartOfAccount, false))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewAccountTree, false))
                 return _validation.Response;
 
             await ApplyDepartmentFilterAsync(model);

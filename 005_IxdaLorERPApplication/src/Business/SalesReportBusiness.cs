@@ -24,7 +24,7 @@ namespace IxdaLor.ERP.Application.Business
 
         public async Task<Response<IEnumerable<DailySalesReportModel>>> GetDailySalesReportAsync(FilterModel model)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.GetSales))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewSalesInvoice))
                 return _validation.Response;
 
             if (_departmentFilterService != null && _departmentFilterService.ShouldApplyFilter())

@@ -27,7 +27,7 @@ namespace IxdaLor.ERP.Application.Business
 
         public async Task<Response<PaginationModel<SessionOutPutModel>>> SearchAsync(SessionFilterModel filterModel)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.GetSession))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewSession))
                 return _validation.Response;
 
             if (_departmentFilterService != null && _departmentFilterService.ShouldApplyFilter())
@@ -75,21 +75,21 @@ namespace IxdaLor.ERP.Application.Business
 
         public async Task<Response<PaginationModel<SessionDetailOutputModel>>> SearchSessionDetailAsync(SessionDetailFilterModel model)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.GetSession))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewSession))
                 return _validation.Response;
 
             return Response.Success(await UnitOfWork.SessionDetails.SearchAsync(model));
         }
         public async Task<Response<SessionDetailReportModel>> GetSessionReportAsync(Guid sessionId)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.GetSession))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewSession))
                 return _validation.Response;
 
             return Response.Success(await UnitOfWork.SessionDetails.GetSessionReportAsync(sessionId));
         }
         public async Task<Response<SessionDetailReportModel>> GetSessionReportV2Async(SessionDetailFilterModelV2 modelV2)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.GetSession))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewSession))
                 return _validation.Response;
 
             return Response.Success(await UnitOfWork.SessionDetails.GetSessionReportV2Async(modelV2));
@@ -97,7 +97,7 @@ namespace IxdaLor.ERP.Application.Business
 
         public async Task<Response<SessionDetailReportModel>> GetSessionReportV3Async(SessionDetailFilterModelV2 modelV2)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.GetSession))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewSession))
                 return _validation.Response;
 
             return Response.Success(await UnitOfWork.SessionDetails.GetSessionReportV3Async(modelV2));

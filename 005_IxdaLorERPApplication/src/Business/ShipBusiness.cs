@@ -33,7 +33,7 @@ public class ShipBusiness : Business
 
     public async Task<Response<ICollection<OutputModel>>> IndexAsync(string? searchTerm = null)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.ShipViewAll))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewShip))
             return _validation.Response!;
 
         var ships = await UnitOfWork.Ships.SearchAsync(searchTerm);
@@ -42,7 +42,7 @@ public class ShipBusiness : Business
 
     public async Task<Response<OutputModel>> CreateAsync(InputModel model)
     {
-        if (!await _validation.IsCorrectAsync(model, EnumPermission.ShipCreate))
+        if (!await _validation.IsCorrectAsync(model, EnumPermission.AddShip))
             return _validation.Response!;
 
         var ship = new Ship(model.Name, model.Number, model.OwnerName, model.ReferenceNumber, CurrentUser.Id);
@@ -74,7 +74,7 @@ public class ShipBusiness : Business
 
     public async Task<Response<OutputModel>> EditAsync(Guid id, InputModel model)
     {
-        if (!await _validation.IsCorrectAsync(id, model, EnumPermission.ShipEdit))
+        if (!await _validation.IsCorrectAsync(id, model, EnumPermission.EditShip))
             return _validation.Response!;
 
         var ship = await UnitOfWork.Ships.FindAsync(id);
@@ -120,7 +120,7 @@ public class ShipBusiness : Business
     /// </summary>
     public async Task<Response> DeleteAsync(Guid id)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.ShipDelete))
+        if (!await _validation.IsCorrectAsync(EnumPermission.DeleteShip))
             return _validation.Response!;
 
         var ship = await UnitOfWork.Ships.FindAsync(id);
@@ -143,7 +143,7 @@ public class ShipBusiness : Business
 
     public async Task<Response<OutputModel>> FindAsync(Guid id)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.ShipViewAll))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewShip))
             return _validation.Response!;
 
         var ship = await UnitOfWork.Ships.FindAsync(id);

@@ -26,7 +26,7 @@ public class ShipChandlingCatalogBusiness : Business
     public async Task<Response<ICollection<ItemNameRow>>> GetItemsAsync(string? search)
     {
         // Read access to the catalogue uses the item view permission; no search term is required.
-        if (!CurrentUser.HasPermission(EnumPermission.ItemViewAll))
+        if (!CurrentUser.HasPermission(EnumPermission.ViewItem))
             return Response.Fail<ICollection<ItemNameRow>>(ResponseState.Forbidden);
 
         // The search returns at most SearchTake (300) rows, so a broad or empty search can leave
@@ -51,7 +51,7 @@ public class ShipChandlingCatalogBusiness : Business
     /// </summary>
     public async Task<Response<int>> SaveItemNamesAsync(ICollection<EnglishNameEdit>? edits)
     {
-        if (!CurrentUser.HasPermission(EnumPermission.ItemEdit))
+        if (!CurrentUser.HasPermission(EnumPermission.EditItem))
             return Response.Fail<int>(ResponseState.Forbidden);
 
         // A null or empty batch is a successful no-op that reports zero changes and never touches
@@ -103,7 +103,7 @@ public class ShipChandlingCatalogBusiness : Business
     /// </summary>
     public async Task<Response<ICollection<MeasureUnitNameRow>>> GetMeasureUnitsAsync()
     {
-        if (!CurrentUser.HasPermission(EnumPermission.ItemViewAll))
+        if (!CurrentUser.HasPermission(EnumPermission.ViewItem))
             return Response.Fail<ICollection<MeasureUnitNameRow>>(ResponseState.Forbidden);
 
         var measureUnits = await UnitOfWork.MeasureUnit.GetAllAsync(m => new MeasureUnitNameRow
@@ -124,7 +124,7 @@ public class ShipChandlingCatalogBusiness : Business
     {
         // Saving unit names needs the measure unit edit permission, while viewing them uses the
         // item view permission.
-        if (!CurrentUser.HasPermission(EnumPermission.MeasureUnitEdit))
+        if (!CurrentUser.HasPermission(EnumPermission.EditMeasureUnit))
             return Response.Fail<int>(ResponseState.Forbidden);
 
         if (edits is null || edits.Count == 0)

@@ -25,7 +25,7 @@ public class ShipInvoiceBusiness : Business
     public async Task<Response<ICollection<ShipInvoiceRow>>> IndexAsync(ShipInvoiceFilterModel model)
     {
         // صلاحية عرض الفواتير العامة نفسها
-        if (!CurrentUser.HasPermission(EnumPermission.SalesInvoiceViewAll))
+        if (!CurrentUser.HasPermission(EnumPermission.ViewSalesInvoice))
             return Response.Fail<ICollection<ShipInvoiceRow>>(ResponseState.Forbidden);
 
         var invoices = await UnitOfWork.ShipInvoices.SearchAsync(model);
@@ -40,7 +40,7 @@ public class ShipInvoiceBusiness : Business
     public async Task<Response> ApplyShipDocumentAsync(Guid salesInvoiceId, ShipDocumentInputModel model)
     {
         // المستخدم الذي يملك صلاحية تعديل الفاتورة العامة يستطيع تعبئة بياناتها
-        if (!CurrentUser.HasPermission(EnumPermission.SalesInvoiceEdit))
+        if (!CurrentUser.HasPermission(EnumPermission.EditSalesInvoice))
             return Response.Fail(ResponseState.Forbidden);
 
         var salesInvoice = await UnitOfWork.SalesInvoices.FindAsync(salesInvoiceId);
@@ -117,7 +117,7 @@ public class ShipInvoiceBusiness : Business
             // Choosing a currency needs a positive exchange rate, so 0 or a negative value is
             // rejected as unprocessable.
             if (model.ExchangeRate is not { } rate || rate <= 0)
-                return Response.Fail(ResponseState.UnprocessableEntity, Messages.ExchangeRateRequired);
+                return Response.Fail(ResponseState.Unacceptable, Messages.ExchangeRateRequired);
 
             salesInvoice.SetCurrency(currencyEntity, model.ExchangeRate);
         }

@@ -29,7 +29,7 @@ namespace IxdaLor.ERP.Application.Business
 		/// </summary>
 		public async Task<Response<ICollection<ShipVoucherRow>>> IndexAsync(ShipVoucherFilterModel model)
 		{
-			if (!CurrentUser.HasPermission(EnumPermission.ShipVoucherIndex))
+			if (!CurrentUser.HasPermission(EnumPermission.ViewShip))
 			{
 				return Response.Fail(ResponseState.Unauthorized);
 			}
@@ -45,7 +45,7 @@ namespace IxdaLor.ERP.Application.Business
 			Guid voucherId,
 			VoucherCurrencyInputModel model)
 		{
-			if (!CurrentUser.HasPermission(EnumPermission.ShipVoucherEdit))
+			if (!CurrentUser.HasPermission(EnumPermission.EditShip))
 			{
 				return Response.Fail(ResponseState.Unauthorized);
 			}
@@ -63,7 +63,7 @@ namespace IxdaLor.ERP.Application.Business
 
 			if (voucher.IsCancel)
 			{
-				return Response.Fail(ResponseState.Warning, Messages.CannotCancelvoucher);
+				return Response.Fail(ResponseState.BadRequest, Messages.CannotCancelvoucher);
 			}
 
 			if (!WriteGuard.CanPerformFinancialOperation(out var writeBlock))
@@ -91,7 +91,7 @@ namespace IxdaLor.ERP.Application.Business
 
 				if (model.ExchangeRate is not > 0)
 				{
-					return Response.Fail(ResponseState.Error, Messages.ExchangeRateRequired);
+					return Response.Fail(ResponseState.BadRequest, Messages.ExchangeRateRequired);
 				}
 
 				voucher.SetCurrency(currency, model.ExchangeRate, model.ForeignValue);
@@ -103,7 +103,7 @@ namespace IxdaLor.ERP.Application.Business
 			}
 			else
 			{
-				return Response.Fail(ResponseState.Error, Messages.CurrencyNotFound);
+				return Response.Fail(ResponseState.BadRequest, Messages.CurrencyNotFound);
 			}
 
 			await voucher.ToUpdatedDto().PersistAsync(voucher.Id, voucher.NextSequence(), CurrentUser, UnitOfWork, null);

@@ -41,7 +41,7 @@ namespace IxdaLor.ERP.Application.Business
 
 		public async Task<Response<PreloadModel>> IndexAsync()
 		{
-			if (!await _validation.IsCorrectAsync(EnumPermission.UserIndex)) return _validation.Response;
+			if (!await _validation.IsCorrectAsync(EnumPermission.ViewUser)) return _validation.Response;
 
 			var groups = await UnitOfWork.Groups.GetAllAsync(AsGroup.KeyValuePair);
 
@@ -56,7 +56,7 @@ namespace IxdaLor.ERP.Application.Business
 
 		public async Task<Response<int>> GetMaxNumberAsync()
 		{
-			if (!await _validation.IsCorrectAsync(EnumPermission.UserCreate)) return _validation.Response;
+			if (!await _validation.IsCorrectAsync(EnumPermission.AddUser)) return _validation.Response;
 
 			var maxNumber = await UnitOfWork.Users.GetMaxNumberAsync();
 
@@ -65,7 +65,7 @@ namespace IxdaLor.ERP.Application.Business
 
 		public async Task<Response<OutputModel>> CreateAsync(InputModel model)
 		{
-			if (!await _validation.IsCorrectAsync(model, EnumPermission.UserCreate)) return _validation.Response;
+			if (!await _validation.IsCorrectAsync(model, EnumPermission.AddUser)) return _validation.Response;
 
 			var group = await UnitOfWork.Groups.FindAsync(model.GroupId, true);
 
@@ -96,7 +96,7 @@ namespace IxdaLor.ERP.Application.Business
 
 		public async Task<Response<OutputModel>> EditAsync(Guid id, InputModel model)
 		{
-			if (!await _validation.IsCorrectAsync(id, model, EnumPermission.UserEdit)) return _validation.Response;
+			if (!await _validation.IsCorrectAsync(id, model, EnumPermission.EditUser)) return _validation.Response;
 
 			var group = await UnitOfWork.Groups.FindAsync(model.GroupId, true);
 
@@ -138,7 +138,7 @@ namespace IxdaLor.ERP.Application.Business
 
 		public async Task<Response<PreloadModelV2>> LoadAsync(Guid id)
 		{
-			if (!await _validation.IsCorrectAsync(EnumPermission.UserAccessEdit)) return _validation.Response;
+			if (!await _validation.IsCorrectAsync(EnumPermission.EditUser)) return _validation.Response;
 
 			var users = await UnitOfWork.Users.GetUsersAsync(id);
 
@@ -147,15 +147,15 @@ namespace IxdaLor.ERP.Application.Business
 
 		public async Task<Response> DeleteAsync(Guid id)
 		{
-			if (!await _validation.IsCorrectAsync(EnumPermission.UserDelete)) return _validation.Response;
+			if (!await _validation.IsCorrectAsync(EnumPermission.DeleteUser)) return _validation.Response;
 
 			var user = await UnitOfWork.Users.FindAsync(id, true);
 
 			if (user == null) return Response.Fail(ResponseState.NotFound, Messages.UserNotFound);
 
-			if (user.Name == "مستخدم النظام") return Response.Fail(ResponseState.Error, Messages.CannotRemoveSystemUser);
+			if (user.Name == "مستخدم النظام") return Response.Fail(ResponseState.BadRequest, Messages.CannotRemoveSystemUser);
 
-			if (user.Id == CurrentUser.Id) return Response.Fail(ResponseState.Error, Messages.CannotRemoveLoginUser);
+			if (user.Id == CurrentUser.Id) return Response.Fail(ResponseState.BadRequest, Messages.CannotRemoveLoginUser);
 
 			user.Delete();
 
@@ -177,12 +177,12 @@ namespace IxdaLor.ERP.Application.Business
 
 			if (!_passwordHasher.Verify(user.Password, model.Password?.Trim()))
 			{
-				return Response.Fail(ResponseState.Warning, Messages.PasswordNotValid);
+				return Response.Fail(ResponseState.BadRequest, Messages.PasswordNotValid);
 			}
 
 			if (model.NewPassword.Trim() != model.ConfirmNewPassword.Trim())
 			{
-				return Response.Fail(ResponseState.Warning, Messages.NewPassNotConfirmed);
+				return Response.Fail(ResponseState.BadRequest, Messages.NewPassNotConfirmed);
 			}
 
 			if (!await _validation.IsCorrectPasswordAsync(model.NewPassword))

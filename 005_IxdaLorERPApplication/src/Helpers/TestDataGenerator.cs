@@ -93,7 +93,7 @@ namespace IxdaLor.ERP.Application.Helpers
                 // differs from one shipment to the next.
                 var expirationDate = localRandomInts[intsIndex++ % localRandomInts.Length] >= 20 ? (DateTime?)null : DateTime.Now.AddDays(localRandomInts[intsIndex++ % localRandomInts.Length] % 365);
                 // About 90% of shipments are Good and the rest are UsedFunctioning.
-                var itemState = localRandomInts[intsIndex++ % localRandomInts.Length] < 90 ? ItemState.Good : ItemState.UsedFunctioning;
+                var itemState = localRandomInts[intsIndex++ % localRandomInts.Length] < 90 ? ItemState.Available : ItemState.Available;
                 // About 40% of shipments get a sales discount in 0..25.
                 var salesDiscount = localRandomInts[intsIndex++ % localRandomInts.Length] < 40 ? 
                     (decimal)(localRandomDoubles[doublesIndex++ % localRandomDoubles.Length] * 25) :
@@ -110,7 +110,7 @@ namespace IxdaLor.ERP.Application.Helpers
                     expirationDate: expirationDate,
                     state: itemState,
                     salesDiscount: salesDiscount,
-                    source: localRandomInts[intsIndex++ % localRandomInts.Length] < 85 ? InventorySource.Purchase : InventorySource.Offer,
+                    source: localRandomInts[intsIndex++ % localRandomInts.Length] < 85 ? InventorySource.Purchase : InventorySource.Purchase,
                     salePrice: null
                 );
             }
@@ -157,7 +157,7 @@ namespace IxdaLor.ERP.Application.Helpers
                     ?? await _unitOfWork.Category.FindAsync(Guid.Parse("0dc0841c-21f4-488e-956c-08d86ef29889")).ConfigureAwait(false);
 
                 if (category == null)
-                    return Response.Fail(ResponseState.NotExist, "الفئة الافتراضية غير موجودة");
+                    return Response.Fail(ResponseState.NotFound, "الفئة الافتراضية غير موجودة");
 
                 // Get the default measure unit ID first, then get the entity
                 var measureUnitId = Guid.Parse("0dc5541c-96f4-488e-996c-08d89ef29810"); // Default measure unit ID
@@ -165,13 +165,13 @@ namespace IxdaLor.ERP.Application.Helpers
                 // returns NotExist before any item is created.
                 var measureUnit = await _unitOfWork.MeasureUnit.FindAsync(measureUnitId).ConfigureAwait(false);
                 if (measureUnit == null)
-                    return Response.Fail(ResponseState.NotExist, "وحدة القياس الافتراضية غير موجودة");
+                    return Response.Fail(ResponseState.NotFound, "وحدة القياس الافتراضية غير موجودة");
 
                 // Get or validate default inventory
                 progressCallback?.Invoke("البحث عن مخزن البيانات التجريبية...");
                 var inventory = await _unitOfWork.Inventory.GetDefaultInventoryAsync().ConfigureAwait(false);
                 if (inventory == null)
-                    return Response.Fail(ResponseState.NotExist, "المخزن الافتراضي غير موجود");
+                    return Response.Fail(ResponseState.NotFound, "المخزن الافتراضي غير موجود");
 
                 // Get the last item number
                 var lastItemNumber = await _unitOfWork.Item.GetLastItemNumberAsync().ConfigureAwait(false);
@@ -262,7 +262,7 @@ namespace IxdaLor.ERP.Application.Helpers
                             category: category,
                             itemNumber: itemNumber,
                             dailyProduction: random.Next(5, 30),
-                            sizeLevel: random.Next(100) < 80 ? Core.Models.Enum.SizeLevel.Normal : Core.Models.Enum.SizeLevel.Large,
+                            sizeLevel: random.Next(100) < 80 ? Core.Models.Enum.SizeLevel.Onelevel : Core.Models.Enum.SizeLevel.Towlevel,
                             hasExpirationDate: random.Next(100) < 30,
                             isProhibitedToSell: random.Next(100) < 20,
                             preventSubUnits: random.Next(100) < 25
@@ -412,7 +412,7 @@ namespace IxdaLor.ERP.Application.Helpers
             {
                 // Any exception is turned into an Error response carrying its message. Items and
                 // shipment slices already committed are not removed.
-                return Response.Fail(ResponseState.Error, $"حدث خطأ أثناء إنشاء البيانات التجريبية: {ex.Message}");
+                return Response.Fail(ResponseState.BadRequest, $"حدث خطأ أثناء إنشاء البيانات التجريبية: {ex.Message}");
             }
         }
     }

@@ -170,10 +170,10 @@ public class AutoReorderService : IAutoReorderService
                 // the user to fill in.
                 decimal unitPrice = pricingStrategy switch
                 {
-                    AutoReorderPricingStrategy.LastPurchase => await _unitOfWork.PurchaseInvoice
+                    AutoReorderPricingStrategy.LastPurchasePrice => await _unitOfWork.PurchaseInvoice
                         .GetLastPurchasePriceForItemAsync(itemId, ct),
 
-                    AutoReorderPricingStrategy.AveragePurchase => await _unitOfWork.PurchaseInvoice
+                    AutoReorderPricingStrategy.AveragePurchasePrice => await _unitOfWork.PurchaseInvoice
                         .GetAveragePurchasePriceForItemAsync(itemId, ct),
 
                     _ => 0m
@@ -189,7 +189,7 @@ public class AutoReorderService : IAutoReorderService
                     InventoryId = invoice.InventoryId.Value,
                     CurrencyId = currency.Id,
                     UserId = _currentUser.Id,
-                    Classification = PurchaseInvoice.InvoiceClassification.NormalPurchaseInvoice,
+                    Classification = PurchaseInvoice.InvoiceClassification.Actual,
                     Type = PurchaseInvoice.PaymentType.Cash,
                     Date = DateTime.Now,
                     SupplierInvoiceDate = DateTime.Now,

@@ -46,19 +46,19 @@ namespace IxdaLor.ERP.Application.Services
 
             if (entryDate > today)
             {
-                return Response.Fail(Core.Shared.ResponseState.BusinessError, Messages.FutureDateNotAllowed);
+                return Response.Fail(Core.Shared.ResponseState.Unacceptable, Messages.FutureDateNotAllowed);
             }
 
             var fiscalYear = await _fiscalYears.GetByDateAsync(entryDate);
 
             if (fiscalYear == null)
             {
-                return Response.Fail(Core.Shared.ResponseState.BusinessError, Messages.DateNotInAnyFiscalYear);
+                return Response.Fail(Core.Shared.ResponseState.Unacceptable, Messages.DateNotInAnyFiscalYear);
             }
 
             if (fiscalYear.Status == FiscalYearStatus.Closed)
             {
-                return Response.Fail(Core.Shared.ResponseState.BusinessError, Messages.DateInClosedFiscalYear);
+                return Response.Fail(Core.Shared.ResponseState.Unacceptable, Messages.DateInClosedFiscalYear);
             }
 
             var backdateDays = _settings?.Get<int>("DateGuard.BackdateWindowDays", 7) ?? 7;
@@ -75,7 +75,7 @@ namespace IxdaLor.ERP.Application.Services
             if (entryDate < cutoff)
             {
                 return Response.Fail(
-                    Core.Shared.ResponseState.BusinessError,
+                    Core.Shared.ResponseState.Unacceptable,
                     string.Format(Messages.DateBeyondBackdateWindow, cutoff.ToString("dd/MM/yyyy")));
             }
 

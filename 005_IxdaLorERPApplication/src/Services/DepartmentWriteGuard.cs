@@ -36,7 +36,7 @@ public sealed class DepartmentWriteGuard : IDepartmentWriteGuard
         // Only requires an authenticated user; the branch itself is not compared here.
         if (_currentUser is not IAuthenticatedUser)
         {
-            failResponse = Response.Fail(ResponseState.BusinessError, Messages.NoBranchSelected);
+            failResponse = Response.Fail(ResponseState.Unacceptable, Messages.NoBranchSelected);
             return false;
         }
 
@@ -60,14 +60,14 @@ public sealed class DepartmentWriteGuard : IDepartmentWriteGuard
         // Ownership check requires an authenticated department context.
         if (_currentUser is not IAuthenticatedUser auth)
         {
-            failResponse = Response.Fail(ResponseState.BusinessError, Messages.NoBranchSelected);
+            failResponse = Response.Fail(ResponseState.Unacceptable, Messages.NoBranchSelected);
             return false;
         }
 
         // A caller may only write entities stamped with its own current branch.
         if (entityDepartmentId.Value != auth.CurrentBranchId)
         {
-            failResponse = Response.Fail(ResponseState.BusinessError, Messages.CrossDepartmentOperationNotAllowed);
+            failResponse = Response.Fail(ResponseState.Unacceptable, Messages.CrossDepartmentOperationNotAllowed);
             return false;
         }
 

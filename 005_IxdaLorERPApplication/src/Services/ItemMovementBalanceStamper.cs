@@ -39,7 +39,7 @@ public static class ItemMovementBalanceStamper
 
             // Skip movements without a measure unit or without a known direction.
             if (movement.ItemMeasureUnit == null ||
-                !movement.ItemMovementType.TryGetSign(out var sign))
+                !ItemMovementDirection.TryGetSign(movement.ItemMovementType, out var sign))
             {
                 // Skipped movements neither get balances nor change the running value for their
                 // item.

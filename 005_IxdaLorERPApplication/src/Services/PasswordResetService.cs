@@ -125,19 +125,19 @@ public class PasswordResetService(
 			_passwordPolicy.RequireSpecialCharacter);
 		if (validator.Errors.Count > 0)
 		{
-			return Response.Fail(validator, ResponseState.ValidationError);
+			return Response.Fail(validator, ResponseState.BadRequest);
 		}
 
 		if (string.IsNullOrWhiteSpace(username) || string.IsNullOrWhiteSpace(code))
 		{
-			return Response.Fail(ResponseState.ValidationError, GenericResetFailureMessage);
+			return Response.Fail(ResponseState.BadRequest, GenericResetFailureMessage);
 		}
 
 		var user = await _unitOfWork.Users.FindByNameAsync(username.Trim());
 		if (user is null)
 		{
 			// نفس الرسالة كما لو أن الرمز خاطئ — لا تمييز بين الحالتين.
-			return Response.Fail(ResponseState.ValidationError, GenericResetFailureMessage);
+			return Response.Fail(ResponseState.BadRequest, GenericResetFailureMessage);
 		}
 
 		var now = DateTime.Now;
@@ -161,7 +161,7 @@ public class PasswordResetService(
 				t.RegisterFailedAttempt();
 			await _unitOfWork.CompleteAsync();
 
-			return Response.Fail(ResponseState.ValidationError, GenericResetFailureMessage);
+			return Response.Fail(ResponseState.BadRequest, GenericResetFailureMessage);
 		}
 
 		// --- النجاح: نُجري كل الإجراءات بقول واحد ---
@@ -179,7 +179,7 @@ public class PasswordResetService(
 
 		await _unitOfWork.UserLogs.AddAsync(new UserLog(
 			user.Id,
-			LogProcessType.UpdatingWithinScreen,
+			LogProcessType.Edit,
 			string.Format(Messages.PasswordRecoveredByEmailCode, user.Name)));
 
 		// Token use, invalidation, session revocation, the password change and the log are saved
@@ -194,7 +194,7 @@ public class PasswordResetService(
 	/// </summary>
 	public async Task<Response<string>> AdminResetAsync(Guid userId, CancellationToken ct = default)
 	{
-		if (!_currentUser.HasPermission(EnumPermission.Manage))
+		if (!_currentUser.HasPermission(EnumPermission.EditSetting))
 		{
 			return Response.Fail(ResponseState.Forbidden);
 		}
@@ -219,7 +219,7 @@ public class PasswordResetService(
 		// Logged under the acting administrator, not the affected user.
 		await _unitOfWork.UserLogs.AddAsync(new UserLog(
 			_currentUser.Id,
-			LogProcessType.UpdatingWithinScreen,
+			LogProcessType.Edit,
 			string.Format(Messages.PasswordResetToTemporary, user.Name)));
 
 		await _unitOfWork.CompleteAsync();

@@ -18,7 +18,7 @@ public class AccountReportsBusiness : Business
 
     public async Task<Response<OutputModel>> LoadProfitReportAsync(FilterModel model)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.ShowProfitReport))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewProfitReport))
             return _validation.Response;
 
         await UnitOfWork.AccountDetails.GetAccountMonthlyReportsAsync(model);

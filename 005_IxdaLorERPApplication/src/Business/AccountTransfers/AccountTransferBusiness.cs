@@ -17,7 +17,7 @@ using IxdaLor.ERP.Core.Shared;
 
 namespace IxdaLor.ERP.Application.Business.AccountTransfers;
 
-public class AccountTransferBusiness : Application.Business.Business
+public class AccountTransferBusiness : IxdaLor.ERP.Application.Business.Business
 {
 
     private readonly AccountTransferValidation _validation;
@@ -32,7 +32,7 @@ public class AccountTransferBusiness : Application.Business.Business
     public async Task<Response<Core.Models.AccountTransfer.PreLoadModel>> PreloadAsync()
     {
 
-        if (!await _validation.IsCorrectAsync(EnumPermission.doTransfer))
+        if (!await _validation.IsCorrectAsync(EnumPermission.AddAccountTransfer))
         {
             return (Response<Core.Models.AccountTransfer.PreLoadModel>)_validation.Response;
         }
@@ -51,7 +51,7 @@ public class AccountTransferBusiness : Application.Business.Business
     public async Task<Response<IEnumerable<CustomModel>>> SearchAccountsAsync(string accountName)
     {
 
-        if (!await _validation.IsCorrectAsync(EnumPermission.doTransfer))
+        if (!await _validation.IsCorrectAsync(EnumPermission.AddAccountTransfer))
         {
             return (Response<IEnumerable<CustomModel>>)_validation.Response;
         }
@@ -61,7 +61,7 @@ public class AccountTransferBusiness : Application.Business.Business
 
     public async Task<Response<IEnumerable<Core.Models.AccountTransfer.OutputModel>>> IndexAsync(Core.Models.AccountTransfer.FilterModel model)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.viewTransfers))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewAccountTransfer))
         {
             return (Response<IEnumerable<Core.Models.AccountTransfer.OutputModel>>)_validation.Response;
         }
@@ -72,7 +72,7 @@ public class AccountTransferBusiness : Application.Business.Business
     public async Task<Response<Core.Models.AccountTransfer.OutputModel>> LoadEditAsync(Guid id)
     {
 
-        if (!await _validation.IsCorrectAsync(EnumPermission.editTransfers))
+        if (!await _validation.IsCorrectAsync(EnumPermission.EditAccountTransfer))
         {
             return (Response<Core.Models.AccountTransfer.OutputModel>)_validation.Response;
         }
@@ -89,11 +89,11 @@ public class AccountTransferBusiness : Application.Business.Business
 
     public async Task<Response<Core.Models.AccountTransfer.OutputModel>> CreateAsync(Core.Models.AccountTransfer.InputModel model)
     {
-        var precondition = await EnsurePreconditionsAsync(EnumPermission.doTransfer, model.Date);
+        var precondition = await EnsurePreconditionsAsync(EnumPermission.AddAccountTransfer, model.Date);
         if (precondition.HasValue)
             return (Response<Core.Models.AccountTransfer.OutputModel>)precondition.Value;
 
-        if (!await _validation.IsCorrectAsync(model, EnumPermission.doTransfer))
+        if (!await _validation.IsCorrectAsync(model, EnumPermission.AddAccountTransfer))
         {
             return (Response<Core.Models.AccountTransfer.OutputModel>)_validation.Response;
         }
@@ -128,7 +128,7 @@ public class AccountTransferBusiness : Application.Business.Business
             return (Response<Core.Models.AccountTransfer.OutputModel>)Response.Fail(ResponseState.BadRequest, Messages.CurrencyNotFound);
         }
 
-        await PostAsync(debitAccount, creditAccount, model.Value, model.Number, model.Date, user, OperationType.transferDiposite, "سند تحويل بين حسابين", denar);
+        await PostAsync(debitAccount, creditAccount, model.Value, model.Number, model.Date, user, OperationType.AccountTransfer, "سند تحويل بين حسابين", denar);
 
         var transfer = new AccountTransfer(model.Number, model.Date, model.Value, model.Note, debitAccount, creditAccount, user);
         transfer.SetDepartmentId(CurrentUser.CurrentBranchId!.Value);
@@ -145,7 +145,7 @@ public class AccountTransferBusiness : Application.Business.Business
 
     public async Task<Response<Core.Models.AccountTransfer.OutputModel>> EditAsync(Guid id, Core.Models.AccountTransfer.InputModel model)
     {
-        var precondition = await EnsurePreconditionsAsync(EnumPermission.editTransfers, model.Date);
+        var precondition = await EnsurePreconditionsAsync(EnumPermission.EditAccountTransfer, model.Date);
         if (precondition.HasValue)
             return (Response<Core.Models.AccountTransfer.OutputModel>)precondition.Value;
 
@@ -158,13 +158,13 @@ public class AccountTransferBusiness : Application.Business.Business
 
         if (transfer.IsCancel)
         {
-            return (Response<Core.Models.AccountTransfer.OutputModel>)Response.Fail(ResponseState.UnProcessableEntity, Messages.CannotCancelvoucher);
+            return (Response<Core.Models.AccountTransfer.OutputModel>)Response.Fail(ResponseState.Unacceptable, Messages.CannotCancelvoucher);
         }
 
         if (!WriteGuard.CheckOwnership(transfer.DepartmentId, out var guardResult))
             return (Response<Core.Models.AccountTransfer.OutputModel>)guardResult;
 
-        if (!await _validation.IsCorrectAsync(id, model, EnumPermission.editTransfers))
+        if (!await _validation.IsCorrectAsync(id, model, EnumPermission.EditAccountTransfer))
         {
             return (Response<Core.Models.AccountTransfer.OutputModel>)_validation.Response;
         }
@@ -202,10 +202,10 @@ public class AccountTransferBusiness : Application.Business.Business
 
         await UnitOfWork.ExecuteInTransactionAsync(async () =>
         {
-            await PostAsync(transfer.CreditAccount, transfer.DebitAccount, transfer.Value, transfer.Number, transfer.Date, user, OperationType.reverseTransfer, "عكس سند تحويل (تعديل)", denar);
+            await PostAsync(transfer.CreditAccount, transfer.DebitAccount, transfer.Value, transfer.Number, transfer.Date, user, OperationType.UpdateAccountTransfer, "عكس سند تحويل (تعديل)", denar);
             await UnitOfWork.CompleteAsync();
 
-            await PostAsync(newDebit, newCredit, model.Value, model.Number, model.Date, user, OperationType.reverseTransfer, "سند تحويل (بعد التعديل)", denar);
+            await PostAsync(newDebit, newCredit, model.Value, model.Number, model.Date, user, OperationType.UpdateAccountTransfer, "سند تحويل (بعد التعديل)", denar);
 
             transfer.Modify(model.Value, model.Note, model.Date, newDebit, newCredit, user);
 
@@ -219,7 +219,7 @@ public class AccountTransferBusiness : Application.Business.Business
 
     public async Task<Response> CancelAsync(Guid id)
     {
-        var precondition = await EnsurePreconditionsAsync(EnumPermission.cancelTransfers);
+        var precondition = await EnsurePreconditionsAsync(EnumPermission.DeleteAccountTransfer);
         if (precondition.HasValue)
             return precondition.Value;
 
@@ -235,7 +235,7 @@ public class AccountTransferBusiness : Application.Business.Business
 
         if (transfer.IsCancel)
         {
-            return Response.Fail(ResponseState.UnProcessableEntity, Messages.CannotCancelvoucher);
+            return Response.Fail(ResponseState.Unacceptable, Messages.CannotCancelvoucher);
         }
 
         var user = await UnitOfWork.Users.FindAsync(transfer.UserId);
@@ -252,7 +252,7 @@ public class AccountTransferBusiness : Application.Business.Business
             return Response.Fail(ResponseState.BadRequest, Messages.CurrencyNotFound);
         }
 
-        await PostAsync(transfer.CreditAccount, transfer.DebitAccount, transfer.Value, transfer.Number, transfer.Date, user, OperationType.cancelTransfer, "إلغاء سند تحويل", denar);
+        await PostAsync(transfer.CreditAccount, transfer.DebitAccount, transfer.Value, transfer.Number, transfer.Date, user, OperationType.CancelAccountTransfer, "إلغاء سند تحويل", denar);
 
         transfer.Modify(true);
 
@@ -269,7 +269,7 @@ public class AccountTransferBusiness : Application.Business.Business
         var debitBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(new CalculateBalanceModel
         {
             AccountId = debitAccount.Id,
-            ProcessType = AccountNature.debit,
+            ProcessType = AccountNature.Debtor,
             Value = value
         });
 
@@ -291,7 +291,7 @@ public class AccountTransferBusiness : Application.Business.Business
         var creditBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(new CalculateBalanceModel
         {
             AccountId = creditAccount.Id,
-            ProcessType = AccountNature.credit,
+            ProcessType = AccountNature.Creditor,
             Value = value
         });
 

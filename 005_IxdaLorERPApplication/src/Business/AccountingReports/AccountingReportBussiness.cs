@@ -33,9 +33,9 @@ public class AccountingReportBussiness : Business
         Guid? departmentId, bool excludeInternal, bool crossBranches)
     {
         if (crossBranches && !CurrentUser.IsMainDepartment)
-            return Response.Fail(ResponseState.ValidationFailed, Messages.CrossDepartmentOperationNotAllowed);
+            return Response.Fail(ResponseState.BadRequest, Messages.CrossDepartmentOperationNotAllowed);
 
-        if (!await _validation.IsCorrectAsync(EnumPermission.ShowSummerizingTreeAccount))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewAccountTreeReport))
             return _validation.Response;
 
         var accountTreeFirstLevel = await UnitOfWork.AccountsTrees.GetFirstLevelBalanceAsync(AsTrailBalance.FirstLevelPredicate, departmentId, excludeInternal, crossBranches);

@@ -32,7 +32,7 @@ public class AccountBusiness : Business
 
     public async Task<Response<ICollection<AccountsTreeModels.OutputModel>>> LoadAsync()
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.ShowCurrentAccountTree))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewAccountTree))
             return _validation.Response;
 
         var tree = await UnitOfWork.AccountsTrees.GetAccountsTreeAsync();
@@ -41,7 +41,7 @@ public class AccountBusiness : Business
 
     public async Task<Response<OutputAccountModel>> CreateAsync(InputModel model)
     {
-        if (!await _validation.IsCorrectAsync(model, EnumPermission.InsertAccount))
+        if (!await _validation.IsCorrectAsync(model, EnumPermission.AddAccount))
             return _validation.Response;
 
         return await _mediator.Send(new CreateAccountCommand(model));
@@ -62,7 +62,7 @@ public class AccountBusiness : Business
 
     public async Task<Response<PaginationModel<OutputAccountModel>>> SearchAsync(Guid accountTreeId, FilterModel model)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.ShowCurrentAccountTree))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewAccountTree))
             return _validation.Response;
 
         var pagination = await UnitOfWork.Accounts.SearchAsync(accountTreeId, model, AsAccount.OutputModel);
@@ -71,7 +71,7 @@ public class AccountBusiness : Business
 
     public async Task<Response<PaginationModel<OutputAccountModel>>> SearchAsync(string accountTreeNumber, FilterModel model)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.ShowAccount))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewAccount))
             return _validation.Response;
 
         var pagination = await UnitOfWork.Accounts.SearchAsync(accountTreeNumber, model, AsAccount.OutputModel);
@@ -80,7 +80,7 @@ public class AccountBusiness : Business
 
     public async Task<Response<ICollection<AccountDetailModels.OutputModel>>> GetAccountDetails(Guid id, AccountDetailModels.FilterModel model)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.ShowCurrentAccountTree))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewAccountTree))
             return _validation.Response;
 
         var accountDetailOutputModels = (await UnitOfWork.AccountDetails.GetAccountDetailsByAccountId(id, model)).ToList();
@@ -89,7 +89,7 @@ public class AccountBusiness : Business
 
     public async Task<Response<ICollection<WalletOptionModel>>> GetAccountWalletsAsync(Guid accountId)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.ShowCurrentAccountTree))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewAccountTree))
             return _validation.Response;
 
         var wallets = (await UnitOfWork.Accounts.GetAccountWalletsAsync(accountId)).ToList();

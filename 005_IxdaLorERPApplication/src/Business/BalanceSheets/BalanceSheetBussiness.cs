@@ -36,10 +36,10 @@ namespace IxdaLor.ERP.Application.Business.BalanceSheets
             // Consolidated views across branches are limited to main-department users, and this
             // check runs before any permission lookup or query.
             if (crossBranches && !CurrentUser.IsMainDepartment)
-                return Response.Fail(ResponseState.Error, Messages.CrossDepartmentOperationNotAllowed);
+                return Response.Fail(ResponseState.BadRequest, Messages.CrossDepartmentOperationNotAllowed);
 
             // The report is not restricted by the period start date.
-            if (!await _validation.IsCorrectAsync(EnumPermission.ViewBalanceSheet, checkStartDate: false))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewAccountingReport, checkStartDate: false))
                 return _validation.Response!;
 
             var accountTreeFirstLevel = await UnitOfWork.AccountsTrees.GetFirstLevelBalanceAsync(

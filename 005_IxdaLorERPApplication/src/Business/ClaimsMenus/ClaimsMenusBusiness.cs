@@ -87,7 +87,7 @@ public class ClaimsMenusBusiness : Business
 
         // The log entry is added before CompleteAsync so the list and its log are written in the
         // same save.
-        await UnitOfWork.UserLogs.AddAsync(new UserLog(_userId, LogProcessType.Insert,
+        await UnitOfWork.UserLogs.AddAsync(new UserLog(_userId, LogProcessType.Add,
             string.Format(Messages.InsertMessageNumber, "مطالبة", ClaimsMenus.Number)));
 
         await UnitOfWork.CompleteAsync();
@@ -106,21 +106,21 @@ public class ClaimsMenusBusiness : Business
         var ClaimsMenus = await UnitOfWork.ClaimsMenus.FindAsync(id, false);
 
         if (ClaimsMenus == null)
-            return Response<OutputModel>.Fail(ResponseState.NotFoundOrDelete, Messages.ClaimsMenusnotfound);
+            return Response<OutputModel>.Fail(ResponseState.NotFound, Messages.ClaimsMenusnotfound);
 
         // A list that already holds claims cannot be edited; only an empty list accepts new date,
         // hours or value.
         var ClaimActive = await UnitOfWork.ClaimsMenuDetails.GetDetailsByClaimsMenusId(id);
         if (ClaimActive.Count > 0)
         {
-            return Response<OutputModel>.Fail(ResponseState.NotFoundOrDelete, Messages.CannotEditClaimsMenusItHaveDetails);
+            return Response<OutputModel>.Fail(ResponseState.NotFound, Messages.CannotEditClaimsMenusItHaveDetails);
         }
 
         ClaimsMenus.Modify(model.Date, model.FromHour, model.ToHour, model.Value);
 
 
 
-        await UnitOfWork.UserLogs.AddAsync(new UserLog(_userId, LogProcessType.Update,
+        await UnitOfWork.UserLogs.AddAsync(new UserLog(_userId, LogProcessType.Edit,
             string.Format(Messages.UpdateMessageNumber, "مطالبة", ClaimsMenus.Number)));
 
         await UnitOfWork.CompleteAsync();
@@ -139,7 +139,7 @@ public class ClaimsMenusBusiness : Business
         var ClaimsMenusItem = await UnitOfWork.ClaimsMenuDetails.FindAsync(claimId, false);
 
         if (ClaimsMenusItem == null)
-            return Response.Fail(ResponseState.NotFoundOrDelete, Messages.ClaimsMenusnotfound);
+            return Response.Fail(ResponseState.NotFound, Messages.ClaimsMenusnotfound);
 
         // The value is read before Modify so the log message can show both old and new amounts.
         var oldValue = ClaimsMenusItem.Value;
@@ -148,7 +148,7 @@ public class ClaimsMenusBusiness : Business
 
 
 
-        await UnitOfWork.UserLogs.AddAsync(new UserLog(_userId, LogProcessType.Update,
+        await UnitOfWork.UserLogs.AddAsync(new UserLog(_userId, LogProcessType.Edit,
             string.Format(Messages.UpdateMessageValue, "مطالبة مورد", ClaimsMenusItem.Number, oldValue, value)));
 
 
@@ -167,7 +167,7 @@ public class ClaimsMenusBusiness : Business
         var ClaimsMenusItem = await UnitOfWork.ClaimsMenuDetails.FindAsync(claimId, false);
 
         if (ClaimsMenusItem == null)
-            return Response<bool>.Fail(ResponseState.NotFoundOrDelete, Messages.ClaimsMenusnotfound);
+            return Response<bool>.Fail(ResponseState.NotFound, Messages.ClaimsMenusnotfound);
 
 
         // The status is a toggle: each call flips approval, and the log message is picked from the
@@ -182,7 +182,7 @@ public class ClaimsMenusBusiness : Business
         ClaimsMenusItem.Modify(newStatus);
 
 
-        await UnitOfWork.UserLogs.AddAsync(new UserLog(_userId, LogProcessType.Update,
+        await UnitOfWork.UserLogs.AddAsync(new UserLog(_userId, LogProcessType.Edit,
             message));
 
 
@@ -205,7 +205,7 @@ public class ClaimsMenusBusiness : Business
 
         if (Claim == null)
         {
-            return Response.Fail(ResponseState.NotFoundOrDelete, Messages.ClaimsMenusnotfound);
+            return Response.Fail(ResponseState.NotFound, Messages.ClaimsMenusnotfound);
         }
 
         // The target list is the one whose Number is exactly one higher; gaps in numbering are not
@@ -214,7 +214,7 @@ public class ClaimsMenusBusiness : Business
 
         if (ClaimsMenu == null)
         {
-            return Response.Fail(ResponseState.NotFoundOrDelete, Messages.NoClimToTransfareSupplier);
+            return Response.Fail(ResponseState.NotFound, Messages.NoClimToTransfareSupplier);
         }
 
         var oldClaimNumber = Claim.ClaimsMenu.Number;
@@ -229,7 +229,7 @@ public class ClaimsMenusBusiness : Business
 
         ClaimsMenu.Modify(ClaimsMenusItems);
 
-        await UnitOfWork.UserLogs.AddAsync(new UserLog(_userId, LogProcessType.Update,
+        await UnitOfWork.UserLogs.AddAsync(new UserLog(_userId, LogProcessType.Edit,
             string.Format(Messages.TransfareMessage, "مورد", "مطالبة", oldClaimNumber, "مطالبة", newClaimNumber)));
 
         // Removal and the new detail are saved together by the single CompleteAsync call, so the
@@ -250,7 +250,7 @@ public class ClaimsMenusBusiness : Business
         var ClaimsMenus = await UnitOfWork.ClaimsMenus.FindAsync(id);
 
         if (ClaimsMenus == null)
-            return Response<OutputModel>.Fail(ResponseState.NotFoundOrDelete, Messages.ClaimsMenusnotfound);
+            return Response<OutputModel>.Fail(ResponseState.NotFound, Messages.ClaimsMenusnotfound);
 
         return Response.Success(ClaimsMenus.ToModel());
     }
@@ -266,7 +266,7 @@ public class ClaimsMenusBusiness : Business
         var ClaimsMenus = await UnitOfWork.ClaimsMenus.FindAsync(id, false);
 
         if (ClaimsMenus == null)
-            return Response.Fail(ResponseState.NotFoundOrDelete, Messages.ClaimsMenusnotfound);
+            return Response.Fail(ResponseState.NotFound, Messages.ClaimsMenusnotfound);
 
         // The list is removed and logged in one save; the shown code does not check for claims it
         // still holds.
@@ -291,12 +291,12 @@ public class ClaimsMenusBusiness : Business
         var ClaimsMenusDetail = await UnitOfWork.ClaimsMenus.FindAsync(iClaimsMenuId, false);
 
         if (ClaimsMenusDetail == null)
-            return Response.Fail(ResponseState.NotFoundOrDelete, Messages.ClaimsMenusnotfound);
+            return Response.Fail(ResponseState.NotFound, Messages.ClaimsMenusnotfound);
 
         var ClaimsMenusItem = await UnitOfWork.ClaimsMenuDetails.FindAsync(ClaimsMenuDetailId, false);
 
         if (ClaimsMenusItem == null)
-            return Response.Fail(ResponseState.Delete, Messages.ClaimsMenusnotfound);
+            return Response.Fail(ResponseState.NotFound, Messages.ClaimsMenusnotfound);
 
         await UnitOfWork.ClaimsMenuDetails.RemoveAsync(ClaimsMenusItem);
 
@@ -319,7 +319,7 @@ public class ClaimsMenusBusiness : Business
         var supplier = await UnitOfWork.ClaimsMenus.GetSupplierAsync(searchType, number);
 
         if (supplier == null)
-            return Response.Fail(ResponseState.NotFoundOrDelete, Messages.SupplierNotExist);
+            return Response.Fail(ResponseState.NotFound, Messages.SupplierNotExist);
 
         return Response.Success(supplier);
     }
@@ -333,7 +333,7 @@ public class ClaimsMenusBusiness : Business
 
         var listItem = await UnitOfWork.ClaimsMenuDetails.GetDetailsByClaimsMenusId(id);
         if (listItem == null)
-            return Response.Fail(ResponseState.NotFoundOrDelete, Messages.ClaimsMenusnotfound);
+            return Response.Fail(ResponseState.NotFound, Messages.ClaimsMenusnotfound);
 
         return Response.Success(listItem);
     }
@@ -350,7 +350,7 @@ public class ClaimsMenusBusiness : Business
 
 
         if (claimsMenu == null)
-            return Response.Fail(ResponseState.NotFoundOrDelete, Messages.ClaimsMenusnotfound);
+            return Response.Fail(ResponseState.NotFound, Messages.ClaimsMenusnotfound);
 
 
         List<ClaimsMenuDetail> claimsMenuItems = [];
@@ -367,7 +367,7 @@ public class ClaimsMenusBusiness : Business
             // One unknown supplier aborts the whole batch before anything is saved, because
             // CompleteAsync is never reached and earlier claims stay only in the local list.
             if (supplier == null)
-                return Response.Fail(ResponseState.NotFoundOrDelete, Messages.SupplierNotFound);
+                return Response.Fail(ResponseState.NotFound, Messages.SupplierNotFound);
 
 
             claimsMenuItems.Add(new ClaimsMenuDetail(number, clim.Value, supplier));
@@ -377,7 +377,7 @@ public class ClaimsMenusBusiness : Business
 
         claimsMenu.Modify(claimsMenuItems);
 
-        await UnitOfWork.UserLogs.AddAsync(new UserLog(_userId, LogProcessType.Insert,
+        await UnitOfWork.UserLogs.AddAsync(new UserLog(_userId, LogProcessType.Add,
             string.Format(Messages.AddClaimInClaimsMenus, claimsMenu.Number)));
 
         await UnitOfWork.CompleteAsync();

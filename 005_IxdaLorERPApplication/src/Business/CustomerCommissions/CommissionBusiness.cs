@@ -46,7 +46,7 @@ namespace IxdaLor.ERP.Application.Business.CustomerCommissions
         public async Task<Response<PreLoadModel>> IndexAsync()
         {
             //-------------
-            if (!await _validation.IsCorrectAsync(EnumPermission.CommissionsSettlementView, false))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewCustomerCommission, false))
                 return (Response<PreLoadModel>)_validation.Response;
             //-------------
             var commissions = await UnitOfWork.CustomerCommissions
@@ -70,7 +70,7 @@ namespace IxdaLor.ERP.Application.Business.CustomerCommissions
         public async Task<Response<VoucherOutputModel>> ExchangeAsync(InputModel model)
         {
             //-------------
-            if (!await _validation.IsCorrectAsync(EnumPermission.CommissionsSettlment, false))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ExchangeCustomerCommission, false))
                 return (Response<VoucherOutputModel>)_validation.Response;
             //-------------
             if (!WriteGuard.CanPerformFinancialOperation(out var wgErr))
@@ -99,9 +99,9 @@ namespace IxdaLor.ERP.Application.Business.CustomerCommissions
                 totalValue += _commission.Value;
             }
             //-------------
-            int voucherNumber = await UnitOfWork.Vouchers.GetMaxNumberAsync(VoucherType.PaymentExchange);
+            int voucherNumber = await UnitOfWork.Vouchers.GetMaxNumberAsync(VoucherType.Exchange);
             //-------------
-            await AddDenarWalletStampedDetailAsync(paymentAccount, AccountNature.Creditor, decimal.Zero, totalValue, model.Note, OperationType.CommissionPayment, voucherNumber, user, DateTime.Now);
+            await AddDenarWalletStampedDetailAsync(paymentAccount, AccountNature.Creditor, decimal.Zero, totalValue, model.Note, OperationType.ExchangeVoucher, voucherNumber, user, DateTime.Now);
             //-------------
             var account = await UnitOfWork.Accounts.GetByNumberAsync("40500001");
             if (account is null)
@@ -112,11 +112,11 @@ namespace IxdaLor.ERP.Application.Business.CustomerCommissions
                 return (Response<VoucherOutputModel>)wgErr3;
 
             AccountDetail accountDetails =
-                await AddDenarWalletStampedDetailAsync(account, AccountNature.Debtor, totalValue, decimal.Zero, model.Note, OperationType.CommissionPayment, voucherNumber, user, DateTime.Now);
+                await AddDenarWalletStampedDetailAsync(account, AccountNature.Debtor, totalValue, decimal.Zero, model.Note, OperationType.ExchangeVoucher, voucherNumber, user, DateTime.Now);
 
             var voucher = new Voucher(
               voucherNumber,
-              VoucherType.PaymentExchange,
+              VoucherType.Exchange,
               DateTime.Now,
               totalValue,
               totalValue,
@@ -129,7 +129,7 @@ namespace IxdaLor.ERP.Application.Business.CustomerCommissions
               paymentAccount,
               user,
               null,
-              OperationType.CommissionPayment,
+              OperationType.ExchangeVoucher,
               voucherNumber.ToString(),
               (Guid)CurrentUser.CurrentBranchId
               );

@@ -32,12 +32,12 @@ public class CustomerBusiness : Business
 
     public async Task<Response<PreloadModel>> LoadAsync()
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.ViewCustomers, false))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewCustomer, false))
             return (Response<PreloadModel>)_validation.Response;
 
         // MaxNumber is returned along with the first page, so the client can suggest the next
         // customer number.
-        var maxNumber = await UnitOfWork.Customers.GetMaxNumberAsync(CustomerType.Common);
+        var maxNumber = await UnitOfWork.Customers.GetMaxNumberAsync(CustomerType.Customer);
         // An empty filter returns the default first page, and deleted customers are excluded.
         var pagination = await UnitOfWork.Customers.SearchAsync(new FilterModel(), AsCustomer.Model,
             AsCustomer.IgnoreDeleted, false);
@@ -53,14 +53,14 @@ public class CustomerBusiness : Business
 
     public async Task<Response<OutputModel>> CreateAsync(InputModel model)
     {
-        if (!await _validation.IsCorrectAsync(model, EnumPermission.AddCustomers))
+        if (!await _validation.IsCorrectAsync(model, EnumPermission.AddCustomer))
             return (Response<OutputModel>)_validation.Response;
 
         var accountData = new AccountData
         {
             AccountsTreeNumber = "10301",
             Name = model.Name,
-            AccountType = Core.Models.Enums.BonodAccount.AccountType.Child,
+            AccountType = Core.Models.Enums.BonodAccount.AccountType.Customer,
             IsActive = model.IsActive
         };
         var accountTree = await UnitOfWork.AccountsTrees.GetByNumberAsync(accountData.AccountsTreeNumber);
@@ -68,7 +68,7 @@ public class CustomerBusiness : Business
         // is full, and this is refused before any entity is built.
         var currentAccountCount = await UnitOfWork.AccountsTrees.GetChildAccountNumbersAsync(accountTree.Id) + 1;
         if (currentAccountCount > 99999)
-            return (Response<OutputModel>)Response.Fail(ResponseState.AlreadyExist, Messages.AccountsTreeIsFull);
+            return (Response<OutputModel>)Response.Fail(ResponseState.Conflict, Messages.AccountsTreeIsFull);
 
         // The account number is the tree number followed by the child count padded to five digits.
         // For tree 10301 and count 7 this gives "1030100007", so every number under the tree has
@@ -78,9 +78,9 @@ public class CustomerBusiness : Business
             accountData.IsActive, accountTree, default, await UnitOfWork.Currencies.GetBaseCurrencyAsync());
 
         if (account is null)
-            return (Response<OutputModel>)Response.Fail(ResponseState.AlreadyExist, Messages.AccountsTreeIsFull);
+            return (Response<OutputModel>)Response.Fail(ResponseState.Conflict, Messages.AccountsTreeIsFull);
 
-        var customer = new Customer(account, CustomerType.Common, model.AllowedValue,
+        var customer = new Customer(account, CustomerType.Customer, model.AllowedValue,
             model.MaximumPaymentPeriod, model.Number, model.PhoneNumber, model.IsVIP,
             model.IsCompletedData, model.Email, model.Note, model.StartDate, _userId,
             model.SecondPhoneNumber, model.DefaultSaleType, model.PriceLevel);
@@ -95,7 +95,7 @@ public class CustomerBusiness : Business
 
         // The customer carries the acting user's current branch.
         if (CurrentUser.CurrentBranchId is null)
-            return (Response<OutputModel>)Response.Fail(ResponseState.AlreadyExist, "لا فرع تشغيل محدَّد لإنشاء الزبون");
+            return (Response<OutputModel>)Response.Fail(ResponseState.Conflict, "لا فرع تشغيل محدَّد لإنشاء الزبون");
         // The branch check runs after AddAsync and the account event, but nothing is saved until
         // CompleteAsync. Returning here therefore persists neither the customer nor the event in
         // this call.
@@ -128,7 +128,7 @@ public class CustomerBusiness : Business
 
     public async Task<Response<int>> CreateListAsync(List<ImportExcelModel> models)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.AddCustomers, false))
+        if (!await _validation.IsCorrectAsync(EnumPermission.AddCustomer, false))
             return (Response<int>)_validation.Response;
 
         List<Customer> customers = [];
@@ -143,7 +143,7 @@ public class CustomerBusiness : Business
         // Unlike the single-create paths, this count is not incremented here. The loop increments
         // it before it is first used.
         var currentAccountCount = await UnitOfWork.AccountsTrees.GetChildAccountNumbersAsync(accountTree.Id);
-        var currentCustomerNumber = await UnitOfWork.Customers.GetMaxNumberAsync(CustomerType.Common);
+        var currentCustomerNumber = await UnitOfWork.Customers.GetMaxNumberAsync(CustomerType.Customer);
 
         foreach (var model in models)
         {
@@ -155,7 +155,7 @@ public class CustomerBusiness : Business
             {
                 AccountsTreeNumber = "10301",
                 Name = model.Name,
-                AccountType = Core.Models.Enums.BonodAccount.AccountType.Child,
+                AccountType = Core.Models.Enums.BonodAccount.AccountType.Customer,
                 IsActive = true
             };
 
@@ -163,16 +163,16 @@ public class CustomerBusiness : Business
             // in this batch are not yet saved, so a fresh count from the store would give the same
             // number to several rows. The limit of 99999 keeps the suffix at five digits.
             if (++currentAccountCount > 99999)
-                return (Response<int>)Response.Fail(ResponseState.AlreadyExist, Messages.AccountsTreeIsFull);
+                return (Response<int>)Response.Fail(ResponseState.Conflict, Messages.AccountsTreeIsFull);
 
             var accountNumber = $"{accountTree.Number}{currentAccountCount.ToString().PadLeft(5, '0')}";
             var account = new Account(accountData.Name, accountNumber, accountData.AccountType,
                 accountData.IsActive, accountTree, default, await UnitOfWork.Currencies.GetBaseCurrencyAsync());
 
             if (account is null)
-                return (Response<int>)Response.Fail(ResponseState.AlreadyExist, Messages.AccountsTreeIsFull);
+                return (Response<int>)Response.Fail(ResponseState.Conflict, Messages.AccountsTreeIsFull);
 
-            var customer = new Customer(account, CustomerType.Common, 0.000m, 0,
+            var customer = new Customer(account, CustomerType.Customer, 0.000m, 0,
                 currentCustomerNumber++, model.PhoneNumber, false, true, string.Empty, string.Empty,
                 date, _userId, model.SecondPhoneNumber);
 
@@ -185,7 +185,7 @@ public class CustomerBusiness : Business
 
             // Stamp the branch from the acting user's CurrentBranchId.
             if (CurrentUser.CurrentBranchId is null)
-                return (Response<int>)Response.Fail(ResponseState.AlreadyExist, "لا فرع تشغيل محدَّد لإنشاء الزبون");
+                return (Response<int>)Response.Fail(ResponseState.Conflict, "لا فرع تشغيل محدَّد لإنشاء الزبون");
             customer.SetDepartmentId(CurrentUser.CurrentBranchId.Value);
             await customer.ToCreatedDto().PersistAsync(customer.Id, 1, CurrentUser, UnitOfWork);
             customer.SetSequence(1);
@@ -207,32 +207,32 @@ public class CustomerBusiness : Business
     public async Task<Response<CustomerAccountModel>> ShortCreateAsync(string name, string? phoneNumber = default,
         Core.Models.Enums.PurchaseInvoice.PaymentType? defaultSaleType = default)
     {
-        if (!await _validation.IsCorrectAsync(name, EnumPermission.QuickAddCustomer))
+        if (!await _validation.IsCorrectAsync(name, EnumPermission.AddCustomer))
             return (Response<CustomerAccountModel>)_validation.Response;
 
         var accountData = new AccountData
         {
             AccountsTreeNumber = "10301",
             Name = name,
-            AccountType = Core.Models.Enums.BonodAccount.AccountType.Child,
+            AccountType = Core.Models.Enums.BonodAccount.AccountType.Customer,
             IsActive = true
         };
         var accountTree = await UnitOfWork.AccountsTrees.GetByNumberAsync(accountData.AccountsTreeNumber);
         var currentAccountCount = await UnitOfWork.AccountsTrees.GetChildAccountNumbersAsync(accountTree.Id) + 1;
         if (currentAccountCount > 99999)
-            return (Response<CustomerAccountModel>)Response.Fail(ResponseState.AlreadyExist, Messages.AccountsTreeIsFull);
+            return (Response<CustomerAccountModel>)Response.Fail(ResponseState.Conflict, Messages.AccountsTreeIsFull);
 
         var accountNumber = $"{accountTree.Number}{currentAccountCount.ToString().PadLeft(5, '0')}";
         var account = new Account(accountData.Name, accountNumber, accountData.AccountType,
             accountData.IsActive, accountTree, default, await UnitOfWork.Currencies.GetBaseCurrencyAsync());
 
         if (account is null)
-            return (Response<CustomerAccountModel>)Response.Fail(ResponseState.AlreadyExist, Messages.AccountsTreeIsFull);
+            return (Response<CustomerAccountModel>)Response.Fail(ResponseState.Conflict, Messages.AccountsTreeIsFull);
 
         // This uses the current maximum number as it stands, without adding one.
-        var customerNumber = await UnitOfWork.Customers.GetMaxNumberAsync(CustomerType.Common);
+        var customerNumber = await UnitOfWork.Customers.GetMaxNumberAsync(CustomerType.Customer);
         var customer = new Customer(account,
-            CustomerType.Common, 0.000m, 0,
+            CustomerType.Customer, 0.000m, 0,
             customerNumber, phoneNumber ?? string.Empty, true, true, string.Empty, string.Empty, DateTime.Now, _userId,
             null!, defaultSaleType);
 
@@ -242,7 +242,7 @@ public class CustomerBusiness : Business
         await account.ToCreatedDto().PersistAsync(account.Id, 1, CurrentUser, UnitOfWork);
         account.SetSequence(1);
         if (CurrentUser.CurrentBranchId is null)
-            return (Response<CustomerAccountModel>)Response.Fail(ResponseState.AlreadyExist, "لا فرع تشغيل محدَّد لإنشاء الزبون");
+            return (Response<CustomerAccountModel>)Response.Fail(ResponseState.Conflict, "لا فرع تشغيل محدَّد لإنشاء الزبون");
         customer.SetDepartmentId(CurrentUser.CurrentBranchId.Value);
         await customer.ToCreatedDto().PersistAsync(customer.Id, 1, CurrentUser, UnitOfWork);
         customer.SetSequence(1);
@@ -261,7 +261,7 @@ public class CustomerBusiness : Business
 
     public async Task<Response<OutputModel>> EditAsync(Guid id, InputModel model)
     {
-        if (!await _validation.IsCorrectAsync(id, model, EnumPermission.EditCustomers))
+        if (!await _validation.IsCorrectAsync(id, model, EnumPermission.EditCustomer))
             return (Response<OutputModel>)_validation.Response;
 
         var customer = await UnitOfWork.Customers.FindAsync(id, true);
@@ -270,7 +270,7 @@ public class CustomerBusiness : Business
         // Editing is refused for this one fixed account number, which the message ties to the cash
         // customer.
         if (customer.Account.Number == "1030100001")
-            return (Response<OutputModel>)Response.Fail(ResponseState.AlreadyExist, Messages.CanotEditCashCustomer);
+            return (Response<OutputModel>)Response.Fail(ResponseState.Conflict, Messages.CanotEditCashCustomer);
 
         // The old name is captured before Modify so that both updated events can carry it.
         var oldName = customer.Account.Name;
@@ -300,7 +300,7 @@ public class CustomerBusiness : Business
 
     public async Task<Response> DeleteAsync(Guid id)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.DeleteCustomers, false))
+        if (!await _validation.IsCorrectAsync(EnumPermission.DeleteCustomer, false))
             return _validation.Response;
 
         var customer = await UnitOfWork.Customers.FindAsync(id, true);
@@ -326,10 +326,10 @@ public class CustomerBusiness : Business
 
     public async Task<Response<PreloadModel>> SearchAsync(FilterModel model)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.ViewCustomers, false))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewCustomer, false))
             return (Response<PreloadModel>)_validation.Response;
 
-        var maxNumber = await UnitOfWork.Customers.GetMaxNumberAsync(CustomerType.Common);
+        var maxNumber = await UnitOfWork.Customers.GetMaxNumberAsync(CustomerType.Customer);
         var pagination = await UnitOfWork.Customers.SearchAsync(model, AsCustomer.Model,
             AsCustomer.IgnoreDeleted, false);
         
@@ -345,7 +345,7 @@ public class CustomerBusiness : Business
 
     public async Task<Response<OutputModel>> FindAsync(Guid id)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.ViewCustomers, false))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewCustomer, false))
             return (Response<OutputModel>)_validation.Response;
 
         var customer = await UnitOfWork.Customers.FindAsync(id, true);
@@ -359,10 +359,10 @@ public class CustomerBusiness : Business
     {
         // Reading the maximum number requires the add permission, because it is used when creating
         // a customer.
-        if (!await _validation.IsCorrectAsync(EnumPermission.AddCustomers, false))
+        if (!await _validation.IsCorrectAsync(EnumPermission.AddCustomer, false))
             return (Response<int>)_validation.Response;
 
-        var maxNumber = await UnitOfWork.Customers.GetMaxNumberAsync(CustomerType.Common);
+        var maxNumber = await UnitOfWork.Customers.GetMaxNumberAsync(CustomerType.Customer);
         return Response.Success(maxNumber);
     }
 }

@@ -32,7 +32,7 @@ public class ExpenseBusiness : Business
 
     public async Task<Response<IEnumerable<OutputModel>>> PreloadAsync()
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.ViewExpenses))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewExpense))
             return _validation.Response;
         var model = await UnitOfWork.Expenses.SearchAsync(AsExpense.Model, AsExpense.IgnoreDeleted);
         return Response.Success(model);
@@ -49,13 +49,13 @@ public class ExpenseBusiness : Business
         AccountData accountData = new();
         // Only the المشتريات classification goes under parent account 401; every other
         // classification goes under 402.
-        if (model.Classification == ExpenseClassifications.Classification.المشتريات)
+        if (model.Classification == ExpenseClassifications.Classification.ShippingExpenses)
         {
             accountData = new()
             {
                 AccountsTreeNumber = "401",
                 Name = model.Name,
-                AccountType = AccountType.General,
+                AccountType = AccountType.Expenses,
                 IsActive = true
             };
         }
@@ -65,7 +65,7 @@ public class ExpenseBusiness : Business
             {
                 AccountsTreeNumber = "402",
                 Name = model.Name,
-                AccountType = AccountType.General,
+                AccountType = AccountType.Expenses,
                 IsActive = true
             };
         }
@@ -79,7 +79,7 @@ public class ExpenseBusiness : Business
         // With 99,999 children already present, the next number would need six digits, so the
         // request fails instead.
         if (accountChildNumber > 99_999)
-            return Response.Fail(ResponseState.InvalidOrMissingData, Messages.AccountsTreeIsFull);
+            return Response.Fail(ResponseState.BadRequest, Messages.AccountsTreeIsFull);
         // The child number is zero-padded to five digits after the parent number; for example,
         // parent 401 with 12 children gives 40100013.
         var accountNumber = parentAccount.Number + accountChildNumber.ToString().PadLeft(5, '0');
@@ -157,7 +157,7 @@ public class ExpenseBusiness : Business
 
     public async Task<Response<OutputModel>> FindAsync(Guid ExpenseId)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.ViewExpenses))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewExpense))
             return _validation.Response;
         var expense = await UnitOfWork.Expenses.FindAsync(ExpenseId, true);
         if (expense == null)

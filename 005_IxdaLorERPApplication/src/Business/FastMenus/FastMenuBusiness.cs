@@ -39,7 +39,7 @@ public class FastMenuBusiness : Business
 
     public async Task<Response<List<OutputModel>>> IndexAsync()
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.ViewFastMenuDetails))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewFastMenu))
             return _validation.Response;
         var menus = await UnitOfWork.FastMenu.GetAllAsync(AsFastMenu.Model);
         return Response.Success(menus);
@@ -47,7 +47,7 @@ public class FastMenuBusiness : Business
 
     public async Task<Response<OutputModel>> CreateAsync(InputModel model)
     {
-        if (!await _validation.IsCorrectAsync(model, EnumPermission.CreateFastMenu))
+        if (!await _validation.IsCorrectAsync(model, EnumPermission.AddFastMenu))
             return _validation.Response;
 
         // The create event always carries sequence 1, and the entity is set to 1 right after, so
@@ -91,7 +91,7 @@ public class FastMenuBusiness : Business
 
     public async Task<Response<OutputModel>> FindAsync(Guid id)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.ViewFastMenuDetails))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewFastMenu))
             return _validation.Response;
         // Unlike Edit and Delete, this lookup passes true, so the loaded menu can differ in what
         // it includes.
@@ -142,7 +142,7 @@ public class FastMenuBusiness : Business
         // The item is looked up by item id alone, not within itemFastMenuId; the menu lookup above
         // only checks that the menu exists and supplies its name for the log.
         FastMenuItem? dbItem = await UnitOfWork.FastMenuItem.GetFastMenuItemByItemId(itemId);
-        if (dbItem == null) return Response.Fail(ResponseState.InvalidOrMissingData, Messages.ItemNotFound);
+        if (dbItem == null) return Response.Fail(ResponseState.BadRequest, Messages.ItemNotFound);
         await UnitOfWork.FastMenuItem.RemoveAsync(dbItem);
         // Item changes are written to the user log rather than to the outbox, so they raise no
         // sequenced events.
@@ -157,7 +157,7 @@ public class FastMenuBusiness : Business
     {
         // Search needs CreateFastMenu rather than a view permission, matching its use while adding
         // items.
-        if (!await _validation.IsCorrectAsync(EnumPermission.CreateFastMenu))
+        if (!await _validation.IsCorrectAsync(EnumPermission.AddFastMenu))
             return _validation.Response;
         var res = await UnitOfWork.Item.GetPurchaseItemByNameAsync(itemSeacrchValue, AsItem.FastMenuItemModel);
         return Response.Success(res.ToList());
@@ -165,7 +165,7 @@ public class FastMenuBusiness : Business
 
     public async Task<Response<FastMenuItemModel>> GetItemByBarCodeAsync(string itemBarcode)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.CreateFastMenu))
+        if (!await _validation.IsCorrectAsync(EnumPermission.AddFastMenu))
             return _validation.Response;
         var res = await UnitOfWork.Item.GetItemByBarCodeAsync(itemBarcode, AsItem.FastMenuItemModel);
         if (res == null) return Response.Fail<FastMenuItemModel>(ResponseState.NotFound, Messages.ItemNotFound);
@@ -174,7 +174,7 @@ public class FastMenuBusiness : Business
 
     public async Task<Response> CreateFastMenuAsync(IxdaLor.ERP.Core.Models.FastMenuItems.InputModel model)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.CreateFastMenu))
+        if (!await _validation.IsCorrectAsync(EnumPermission.AddFastMenu))
             return _validation.Response;
         var fastMenudb = await UnitOfWork.FastMenu.FindAsync(model.FastMenuId);
 
@@ -198,13 +198,13 @@ public class FastMenuBusiness : Business
         // Items are attached through the loaded menu entity, so they are saved when CompleteAsync
         // runs below.
         fastMenudb.Modify(listOfItems);
-        await UnitOfWork.UserLogs.AddAsync(new UserLog(_userId, LogProcessType.Create, string.Format(Messages.AddItemInFastMenu, fastMenudb.Name ), null));
+        await UnitOfWork.UserLogs.AddAsync(new UserLog(_userId, LogProcessType.Add, string.Format(Messages.AddItemInFastMenu, fastMenudb.Name ), null));
         await UnitOfWork.CompleteAsync();
         return Response.SuccessCreate();
     }
     public async Task<Response<List<KeyValuePair>>> GetItemsByFastMenuId(Guid id)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.ViewFastMenuDetails))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewFastMenu))
             return _validation.Response;
         var model = await UnitOfWork.FastMenuItem.GetItemsByFastMenuId(id);
         // A null result maps to a menu-not-found reply; an empty list is still returned as

@@ -52,9 +52,9 @@ namespace IxdaLor.ERP.Application.Business.IncomeStatements
         public async Task<Response<List<TrialBalanceModel>>> GetIncomeStatementAsync(Guid? departmentId, bool excludeInternal, bool crossBranches)
         {
             if (crossBranches && !CurrentUser.IsMainDepartment)
-                return Response<List<TrialBalanceModel>>.Fail(ResponseState.AccessDenied, Messages.CrossDepartmentOperationNotAllowed);
+                return Response<List<TrialBalanceModel>>.Fail(ResponseState.Forbidden, Messages.CrossDepartmentOperationNotAllowed);
 
-            if (!await _validation.IsCorrectAsync(EnumPermission.showIncomeStatement))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewIncomeStatment))
                 return _validation.Response!;
 
             var incomeStatement = await UnitOfWork.AccountsTrees.GetIncomeStatementAsync(departmentId, excludeInternal, crossBranches);
@@ -90,7 +90,7 @@ namespace IxdaLor.ERP.Application.Business.IncomeStatements
         /// </summary>
         public async Task<Response<bool>> SaveProfitAsync(decimal profit, Guid _userId)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.showIncomeStatement))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewIncomeStatment))
                 return _validation.Response!;
 
             var profitAccount = await UnitOfWork.Accounts.GetByNumberAsync("20300001")!;
@@ -119,7 +119,7 @@ namespace IxdaLor.ERP.Application.Business.IncomeStatements
                     creditoPart: profit < 0 ? profit : 0,
                     debtorPart: profit > 0 ? profit : 0,
                     details: Messages.TotalProfit,
-                    type: OperationType.InventoryProfit,
+                    type: OperationType.PrepareIncomeStatement,
                     relatedOperationType: -1,
                     balance: profitAccountNewBalance,
                     account: profitAccount,
@@ -153,7 +153,7 @@ namespace IxdaLor.ERP.Application.Business.IncomeStatements
         /// </summary>
         public async Task<Response<IEnumerable<InventoriesPriceModel>>> CalculateCurrentInventoriesPrice(CalculationType calculationType)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.showIncomeStatement))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewIncomeStatment))
                 return _validation.Response!;
 
             var lastPeriodProducts = await UnitOfWork.Accounts.GetByNumberAsync("50200001");
@@ -161,7 +161,7 @@ namespace IxdaLor.ERP.Application.Business.IncomeStatements
             if (lastPeriodProductsBalance > 0)
             {
                 return Response<IEnumerable<InventoriesPriceModel>>.Fail(
-                    state: ResponseState.InvalidData,
+                    state: ResponseState.BadRequest,
                     message: Messages.lastPeriodProductsIsCalculated + lastPeriodProductsBalance.ToString());
             }
 
@@ -175,7 +175,7 @@ namespace IxdaLor.ERP.Application.Business.IncomeStatements
         /// </summary>
         public async Task<Response<bool>> SaveEndingInventoryAsync(IEnumerable<InventoriesPriceModel> items, decimal itemsPrice, Guid _userId)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.showIncomeStatement))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewIncomeStatment))
                 return _validation.Response!;
 
             var user = await UnitOfWork.Users.FindAsync(_userId);
@@ -209,7 +209,7 @@ namespace IxdaLor.ERP.Application.Business.IncomeStatements
                 creditoPart: itemsPrice,
                 debtorPart: 0,
                 details: Messages.TotalItemsPrice,
-                type: OperationType.LastPeriodProductsIncomeStatement,
+                type: OperationType.PrepareIncomeStatement,
                 relatedOperationType: -1,
                 balance: periodProductsNewBalance,
                 account: lastPeriodProducts,

@@ -32,21 +32,21 @@ public class InternalSaleBusiness(ApplicationParameters parameters) : Business(p
     /// </summary>
     public async Task<Response<KeyValuePair<Guid, Guid>>> CreateAsync(InputModel model)
     {
-        var fail = await EnsurePreconditionsAsync(EnumPermission.InternalSalesCreate, model.Date);
+        var fail = await EnsurePreconditionsAsync(EnumPermission.AddInternalBranchSale, model.Date);
         if (fail.HasValue) return fail.Value;
 
-        if (!CurrentUser.HasPermission(EnumPermission.InternalSalesCreate))
-            return Response.Fail(ResponseState.NotAuthenticated, Messages.DontHavePermission);
+        if (!CurrentUser.HasPermission(EnumPermission.AddInternalBranchSale))
+            return Response.Fail(ResponseState.Unauthorized, Messages.DontHavePermission);
 
         if (model.Items == null || model.Items.Count == 0)
-            return Response.Fail(ResponseState.Validation, Messages.ValueMustBeGreatherThanZero);
+            return Response.Fail(ResponseState.BadRequest, Messages.ValueMustBeGreatherThanZero);
 
         if (model.SourceDepartmentId == model.TargetDepartmentId)
-            return Response.Fail(ResponseState.Validation, Messages.CrossDepartmentOperationNotAllowed);
+            return Response.Fail(ResponseState.BadRequest, Messages.CrossDepartmentOperationNotAllowed);
 
         // Ownership: only sources inventory we're authorized to assert (protect against cross-tenant).
         if (CurrentUser.CurrentBranchId.HasValue && model.SourceDepartmentId != CurrentUser.CurrentBranchId.Value)
-            return Response.Fail(ResponseState.NotAuthenticated, Messages.CrossDepartmentOperationNotAllowed);
+            return Response.Fail(ResponseState.Unauthorized, Messages.CrossDepartmentOperationNotAllowed);
 
         // Resolve inventories (source & target) scoped per branch
         var sourceInventory = await UnitOfWork.Inventory.FindAsync(model.SourceInventoryId);
@@ -91,13 +91,13 @@ public class InternalSaleBusiness(ApplicationParameters parameters) : Business(p
             var imu = await UnitOfWork.ItemMeasureUnit.FindAsync(itemInput.ItemMeasureUnitId);
             if (imu == null) return Response.Fail(ResponseState.NotFound, Messages.ItemMeasureunitnotfound);
             if (itemInput.Quantity <= 0 || itemInput.UnitPrice <= 0)
-                return Response.Fail(ResponseState.Validation, Messages.ValueMustBeGreatherThanZero);
+                return Response.Fail(ResponseState.BadRequest, Messages.ValueMustBeGreatherThanZero);
 
             var requiredBaseQuantity = itemInput.Quantity * imu.Quantity;
 
             var availableDetails = await UnitOfWork.InventoryDetails.GetByItemId(model.SourceInventoryId, imu.ItemId);
             if (availableDetails == null || !availableDetails.Any())
-                return Response.Fail(ResponseState.InsufficientStock,
+                return Response.Fail(ResponseState.Unacceptable,
                     string.Format(Messages.ItemQuantityNotAvailable, imu.Item?.Name));
 
             var salesDetailLocations = new List<SalesDetailLocation>();
@@ -128,7 +128,7 @@ public class InternalSaleBusiness(ApplicationParameters parameters) : Business(p
                     detail.ItemExpiryDate,
                     detail.State,
                     unitPrice: itemInput.UnitPrice / imu.Quantity,
-                    source: Core.Models.Enums.InventoryDetails.InventorySource.Purchased,
+                    source: Core.Models.Enums.InventoryDetails.InventorySource.Purchase,
                     originalCostBasisOverride: detail.OriginalCostBasis ?? detail.PurchasePrice
                 );
 
@@ -137,7 +137,7 @@ public class InternalSaleBusiness(ApplicationParameters parameters) : Business(p
             }
 
             if (requiredBaseQuantity > 0)
-                return Response.Fail(ResponseState.InsufficientStock,
+                return Response.Fail(ResponseState.Unacceptable,
                     string.Format(Messages.ItemQuantityNotAvailable, imu.Item?.Name));
 
             var lineTotal = itemInput.Quantity * itemInput.UnitPrice;
@@ -174,7 +174,7 @@ public class InternalSaleBusiness(ApplicationParameters parameters) : Business(p
                 imu,
                 itemInput.Quantity,
                 internalCustomer.Account?.Name ?? string.Empty,
-                ItemMovementType.Sales,
+                ItemMovementType.SaleBill,
                 salesInvoiceNumber,
                 lineTotal,
                 model.SourceDepartmentId);
@@ -185,7 +185,7 @@ public class InternalSaleBusiness(ApplicationParameters parameters) : Business(p
                 imu,
                 itemInput.Quantity,
                 internalSupplier.Account?.Name ?? string.Empty,
-                ItemMovementType.Purchase,
+                ItemMovementType.PurchaseBill,
                 purchaseInvoiceNumber,
                 lineTotal,
                 model.TargetDepartmentId);
@@ -196,7 +196,7 @@ public class InternalSaleBusiness(ApplicationParameters parameters) : Business(p
             runningOnHand[imu.ItemId] = beforeQty;
         }
 
-        if (totalSale <= 0) return Response.Fail(ResponseState.Validation, Messages.ValueMustBeGreatherThanZero);
+        if (totalSale <= 0) return Response.Fail(ResponseState.BadRequest, Messages.ValueMustBeGreatherThanZero);
 
         // ── Financial ledger postings ──────────────────────────────────────────────
         var salesAccount = await UnitOfWork.Accounts.GetByNumberAsync("30200001"); // فروش کلان
@@ -210,22 +210,22 @@ public class InternalSaleBusiness(ApplicationParameters parameters) : Business(p
 
         // Source dept: Credit Sales Account + Debit Internal Customer Account
         await CreateInvoiceAccountDetailAsync(salesAccount, totalSale, false,
-            model.SourceDepartmentId, OperationType.SalesInvoice, salesInvoiceNumber, user, saleNote, false, model.Date);
+            model.SourceDepartmentId, OperationType.SaleBill, salesInvoiceNumber, user, saleNote, false, model.Date);
 
         await CreateInvoiceAccountDetailAsync(internalCustomer.Account!, totalSale, true,
-            model.SourceDepartmentId, OperationType.SalesInvoice, salesInvoiceNumber, user, saleNote, true, model.Date);
+            model.SourceDepartmentId, OperationType.SaleBill, salesInvoiceNumber, user, saleNote, true, model.Date);
 
         // Target dept: Debit Purchases-for-Sale Account + Credit Internal Supplier Account
         await CreateInvoiceAccountDetailAsync(purchasesForSaleAccount, totalSale, true,
-            model.TargetDepartmentId, OperationType.PurchaseInvoice, purchaseInvoiceNumber, user, purchaseNote, true, model.Date);
+            model.TargetDepartmentId, OperationType.PurchaseBill, purchaseInvoiceNumber, user, purchaseNote, true, model.Date);
 
         await CreateInvoiceAccountDetailAsync(internalSupplier.Account!, totalSale, false,
-            model.TargetDepartmentId, OperationType.PurchaseInvoice, purchaseInvoiceNumber, user, purchaseNote, true, model.Date);
+            model.TargetDepartmentId, OperationType.PurchaseBill, purchaseInvoiceNumber, user, purchaseNote, true, model.Date);
 
         // ── Invoice entities ───────────────────────────────────────────────────────
         var salesInvoice = new Core.Entities.SalesInvoices.SalesInvoice(
             salesInvoiceNumber,
-            PaymentType.Credit,
+            PaymentType.Delayed,
             totalSale, 0m, totalSale, 0m,
             model.Date, model.Note,
             internalCustomer.Account!,
@@ -252,9 +252,9 @@ public class InternalSaleBusiness(ApplicationParameters parameters) : Business(p
             0m,
             model.Date,
             model.Date,
-            InvoiceStatus.Draft,
-            PaymentType.Credit,
-            InvoiceClassification.Domestic,
+            InvoiceStatus.Initial,
+            PaymentType.Delayed,
+            InvoiceClassification.Actual,
             salesInvoiceNumber.ToString(),
             string.Empty,
             model.Note ?? string.Empty,

@@ -54,8 +54,8 @@ namespace IxdaLor.ERP.Application.Business.InventoryAdjustments
         // Read access to the adjustment screen: either the create or the read permission.
         private bool CanReadAdjustmentScreen()
         {
-            return _user.HasPermission(EnumPermission.InventoryAdjustmentsCreate)
-                || _user.HasPermission(EnumPermission.InventoryAdjustmentsRead);
+            return _user.HasPermission(EnumPermission.AddInventoryAdjustment)
+                || _user.HasPermission(EnumPermission.ViewInventoryAdjustment);
         }
 
         /// <summary>
@@ -64,7 +64,7 @@ namespace IxdaLor.ERP.Application.Business.InventoryAdjustments
         public string GetDisplayMode()
         {
             if (_settings == null) return "PerBatch";
-            return _settings.Get<string>("InventoryAdjustment.DisplayMode", "PerBatch", SettingScope.Branch, _user.CurrentBranchId) ?? "PerBatch";
+            return _settings.Get<string>("InventoryAdjustment.DisplayMode", "PerBatch", SettingScope.Department, _user.CurrentBranchId) ?? "PerBatch";
         }
 
         /// <summary>
@@ -72,24 +72,24 @@ namespace IxdaLor.ERP.Application.Business.InventoryAdjustments
         /// </summary>
         public async Task<Response> ToggleDisplayModeAsync()
         {
-            if (!_user.HasPermission(EnumPermission.InventoryAdjustmentsToggleDisplayMode))
+            if (!_user.HasPermission(EnumPermission.AddInventoryAdjustment))
             {
                 return Response.Fail(ResponseState.Forbidden);
             }
 
             if (_settings == null)
             {
-                return Response.Fail(ResponseState.Failed, "خدمة الإعدادات غير متاحة في هذا السياق");
+                return Response.Fail(ResponseState.BadRequest, "خدمة الإعدادات غير متاحة في هذا السياق");
             }
 
             if (!_user.CurrentBranchId.HasValue)
             {
-                return Response.Fail(ResponseState.Failed, "لا فرع تشغيل محدَّد لكتابة الإعداد");
+                return Response.Fail(ResponseState.BadRequest, "لا فرع تشغيل محدَّد لكتابة الإعداد");
             }
 
             string currentMode = GetDisplayMode();
             string newMode = string.Equals(currentMode, "PerItem", StringComparison.OrdinalIgnoreCase) ? "PerBatch" : "PerItem";
-            await _settings.SetAsync<string>("InventoryAdjustment.DisplayMode", newMode, SettingScope.Branch, _user.CurrentBranchId);
+            await _settings.SetAsync<string>("InventoryAdjustment.DisplayMode", newMode, SettingScope.Department, _user.CurrentBranchId);
             return Response.SuccessEdit();
         }
 
@@ -196,10 +196,10 @@ namespace IxdaLor.ERP.Application.Business.InventoryAdjustments
 
         public async Task<Response> CreateAsync(InputModel model)
         {
-            var guard = await EnsurePreconditionsAsync(EnumPermission.InventoryAdjustmentsCreate, model.Date);
+            var guard = await EnsurePreconditionsAsync(EnumPermission.AddInventoryAdjustment, model.Date);
             if (guard is not null) return guard.Value;
 
-            if (!await _validation.IsCorrectAsync(model, EnumPermission.InventoryAdjustmentsCreate)) return _validation.Response;
+            if (!await _validation.IsCorrectAsync(model, EnumPermission.AddInventoryAdjustment)) return _validation.Response;
 
             var user = await UnitOfWork.Users.FindAsync(model.UserId, false);
             if (user is null) return Response.Fail(ResponseState.NotFound, Messages.UserNotFound);
@@ -251,7 +251,7 @@ namespace IxdaLor.ERP.Application.Business.InventoryAdjustments
                     itemMeasureUnit: itemMeasureUnit,
                     movementQuantity: itemDamageDetil.SizingPieceQuantity,
                     notes: string.Empty,
-                    itemMovementType: ItemMovementType.InventoryAdjustment,
+                    itemMovementType: ItemMovementType.Adjustment,
                     referenceId: number,
                     movementValue: lineValue,
                     departmentId: CurrentUser.CurrentBranchId.Value);
@@ -259,7 +259,7 @@ namespace IxdaLor.ERP.Application.Business.InventoryAdjustments
                 itemMovements.Add(movement);
             }
 
-            ItemDamage itemDamage = new(user, model.Note, number, itemDamageDetails, totalDocument, DamageState.Approved);
+            ItemDamage itemDamage = new(user, model.Note, number, itemDamageDetails, totalDocument, DamageState.Adjustment);
             await UnitOfWork.ItemDamages.AddAsync(itemDamage);
             await UnitOfWork.ItemMovements.AddRangeAsync(itemMovements);
             itemDamage.SetDepartmentId(_user.CurrentBranchId!.Value);
@@ -279,10 +279,10 @@ namespace IxdaLor.ERP.Application.Business.InventoryAdjustments
         /// </summary>
         public async Task<Response> CreateV2Async(InputModelV2 model)
         {
-            var guard = await EnsurePreconditionsAsync(EnumPermission.InventoryAdjustmentsCreate, DateTime.Now);
+            var guard = await EnsurePreconditionsAsync(EnumPermission.AddInventoryAdjustment, DateTime.Now);
             if (guard is not null) return guard.Value;
 
-            if (!await _validation.IsCorrectAsync(model, EnumPermission.InventoryAdjustmentsCreate)) return _validation.Response;
+            if (!await _validation.IsCorrectAsync(model, EnumPermission.AddInventoryAdjustment)) return _validation.Response;
 
             var user = await UnitOfWork.Users.FindAsync(model.UserId, false);
             if (user is null) return Response.Fail(ResponseState.NotFound, Messages.UserNotFound);
@@ -342,7 +342,7 @@ namespace IxdaLor.ERP.Application.Business.InventoryAdjustments
                             number: model.Number,
                             itemDamageDetails: new List<ItemDamageDetail> { detail },
                             totalPrice: lineValue,
-                            damageState: DamageState.Approved);
+                            damageState: DamageState.Adjustment);
                         await UnitOfWork.ItemDamages.AddAsync(itemDamage);
                     }
                     else
@@ -371,7 +371,7 @@ namespace IxdaLor.ERP.Application.Business.InventoryAdjustments
                         itemMeasureUnit: itemMeasureUnit,
                         movementQuantity: itemDamageDetil.SizingPieceQuantity,
                         notes: string.Empty,
-                        itemMovementType: ItemMovementType.InventoryAdjustment,
+                        itemMovementType: ItemMovementType.Adjustment,
                         referenceId: model.Number,
                         movementValue: lineValue,
                         departmentId: CurrentUser.CurrentBranchId!.Value);
@@ -424,7 +424,7 @@ namespace IxdaLor.ERP.Application.Business.InventoryAdjustments
         /// </summary>
         public async Task<Response> CreateV4Async(InputModelV4 model)
         {
-            var guard = await EnsurePreconditionsAsync(EnumPermission.InventoryAdjustmentsCreate, DateTime.Now);
+            var guard = await EnsurePreconditionsAsync(EnumPermission.AddInventoryAdjustment, DateTime.Now);
             if (guard is not null) return guard.Value;
 
             var user = await UnitOfWork.Users.FindAsync(model.UserId, false);
@@ -453,7 +453,7 @@ namespace IxdaLor.ERP.Application.Business.InventoryAdjustments
             decimal oldTotalQuantity = batches.Sum(b => b.AvailableQuantity);
             decimal delta = newTotalQuantity - oldTotalQuantity;
             // No change in quantity is rejected.
-            if (delta == 0) return Response.Fail(ResponseState.Failed, "لا تغيير في الكمية — لم يتم حفظ شيء.");
+            if (delta == 0) return Response.Fail(ResponseState.BadRequest, "لا تغيير في الكمية — لم يتم حفظ شيء.");
 
             decimal totalLineValue = 0;
             List<ItemMovement> itemMovements = new();
@@ -478,7 +478,7 @@ namespace IxdaLor.ERP.Application.Business.InventoryAdjustments
                         itemMeasureUnit: itemMeasureUnit,
                         movementQuantity: burn,
                         notes: string.Empty,
-                        itemMovementType: ItemMovementType.InventoryAdjustment,
+                        itemMovementType: ItemMovementType.Adjustment,
                         referenceId: model.Number,
                         movementValue: lineValue,
                         departmentId: CurrentUser.CurrentBranchId!.Value);
@@ -501,7 +501,7 @@ namespace IxdaLor.ERP.Application.Business.InventoryAdjustments
                     itemMeasureUnit: itemMeasureUnit,
                     movementQuantity: delta,
                     notes: string.Empty,
-                    itemMovementType: ItemMovementType.InventoryAdjustment,
+                    itemMovementType: ItemMovementType.Adjustment,
                     referenceId: model.Number,
                     movementValue: lineValue,
                     departmentId: CurrentUser.CurrentBranchId!.Value);
@@ -533,7 +533,7 @@ namespace IxdaLor.ERP.Application.Business.InventoryAdjustments
                                     model.NewSizingBoxQuantity, oldTotalQuantity)
                             },
                             totalPrice: totalLineValue,
-                            damageState: DamageState.Approved);
+                            damageState: DamageState.Adjustment);
                         await UnitOfWork.ItemDamages.AddAsync(itemDamage);
                     }
                     else
@@ -654,7 +654,7 @@ namespace IxdaLor.ERP.Application.Business.InventoryAdjustments
 
         public async Task<Response> UpdateExpirationDateAsync(Guid InventoryDetailId, DateTime? dateTime)
         {
-            var guard = await EnsurePreconditionsAsync(EnumPermission.InventoryAdjustmentsCreate);
+            var guard = await EnsurePreconditionsAsync(EnumPermission.AddInventoryAdjustment);
             if (guard is not null) return guard.Value;
 
             InventoryDetail inventoryDetail = await UnitOfWork.InventoryDetails.FindAsync(InventoryDetailId, true);

@@ -25,7 +25,7 @@ public class InventoryDetailAccountingHistoriesBusiness : Business
     /// </summary>
     public async Task<Response<PaginationModel<OutputModel>>> IndexAsync()
     {
-        if (! await _validation.IsCorrectAsync(EnumPermission.InventoryAccountingHistory))
+        if (! await _validation.IsCorrectAsync(EnumPermission.ViewInventoryDetailAccountingHistoriesIndex))
             return _validation.Response;
 
         // Lists with a default filter, so the page size and ordering come from the filter's
@@ -39,7 +39,7 @@ public class InventoryDetailAccountingHistoriesBusiness : Business
     /// <param name="model"></param>
     public async Task<Response<PaginationModel<OutputModel>>> SearchAsync(FilterModel model)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.InventoryAccountingHistory))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewInventoryDetailAccountingHistoriesIndex))
             return _validation.Response;
 
         // The caller's filter is passed through unchanged, with no department restriction applied

@@ -55,7 +55,7 @@ namespace IxdaLor.ERP.Application.Business.InventoryMovements
         /// </summary>
         public async Task<Response<PreloadModel>> PreloadAsync()
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.CreateInventoryMovements))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddInventoryMovement))
                 return _validation.Response;
             var inventorys = await UnitOfWork.Inventory.GetAllAsync<KeyValuePair>(Guid.Empty, AsInventory.KeyValuePair);
             var lastNumber = await UnitOfWork.InventoryMovements.GetLastInventoryMovementNumberAsync();
@@ -73,7 +73,7 @@ namespace IxdaLor.ERP.Application.Business.InventoryMovements
         /// </summary>
         public async Task<Response<ICollection<OutputModel>>> IndexAsync()
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ListInventoryMovements))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewInventoryMovement))
                 return _validation.Response;
             var model = new FilterModel();
 
@@ -93,7 +93,7 @@ namespace IxdaLor.ERP.Application.Business.InventoryMovements
         /// <param name="model"></param>
         public async Task<Response<ICollection<OutputModel>>> IndexAsync(FilterModel model)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ListInventoryMovements))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewInventoryMovement))
                 return _validation.Response;
 
             if (_departmentFilterService != null && _departmentFilterService.ShouldApplyFilter())
@@ -111,7 +111,7 @@ namespace IxdaLor.ERP.Application.Business.InventoryMovements
         public async Task<Response> CreateAsync(InputModel model)
         {
             // 1. Validation
-            if (!await _validation.IsCorrectAsync(model, EnumPermission.CreateInventoryMovements))
+            if (!await _validation.IsCorrectAsync(model, EnumPermission.AddInventoryMovement))
                 return _validation.Response;
 
             // Financial writes can be blocked globally, and that check runs before any data is
@@ -175,7 +175,7 @@ namespace IxdaLor.ERP.Application.Business.InventoryMovements
                 // shortage aborts the whole document before anything is saved.
                 if (frominventoryDatil.AvailableQuantity < newQuantity)
                 {
-                    return Response.Fail(ResponseState.Undefined,string.Format(Messages.QuantityForMovementNotAvailable, item.Name));
+                    return Response.Fail(ResponseState.Unavailable,string.Format(Messages.QuantityForMovementNotAvailable, item.Name));
                 }
 
                 // The decrement happens on the tracked entity. It only persists when CompleteAsync
@@ -247,7 +247,7 @@ namespace IxdaLor.ERP.Application.Business.InventoryMovements
                         baseUnit,
                         movementQuantity,
                         toInventory.Name,
-                        ItemMovementType.InventoryMovementOut,
+                        ItemMovementType.TransferOut,
                         number,
                         cost * -1,
                         CurrentUser.CurrentBranchId.Value
@@ -264,7 +264,7 @@ namespace IxdaLor.ERP.Application.Business.InventoryMovements
                         baseUnit,
                         movementQuantity,
                         fromInventory.Name,
-                        ItemMovementType.InventoryMovementIn,
+                        ItemMovementType.TransferIn,
                         number,
                         cost,
                         CurrentUser.CurrentBranchId.Value
@@ -308,7 +308,7 @@ namespace IxdaLor.ERP.Application.Business.InventoryMovements
         public async Task<Response<int>> GetLastInventoryMovementNumberAsync()
         {
             // 1. التحقق من الصلاحيات
-            if (!await _validation.IsCorrectAsync(EnumPermission.CreateInventoryMovements))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddInventoryMovement))
                 return _validation.Response;
             // 3. جلب آخر سند
             return Response.Success(await UnitOfWork.InventoryMovements.GetLastInventoryMovementNumberAsync() + 1);
@@ -321,7 +321,7 @@ namespace IxdaLor.ERP.Application.Business.InventoryMovements
         public async Task<Response<IEnumerable<CustomOutputModel>>> GetInventoryDetailsByInventoryId(Guid id)
         {
             // 1. التحقق من الصلاحيات
-            if (!await _validation.IsCorrectAsync(EnumPermission.CreateInventoryMovements))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddInventoryMovement))
                 return _validation.Response;
             // 3. جلب تفاصيل المخزون
             var inventoryDetails = await UnitOfWork.InventoryDetails.GetInventoryDetailsByInventoryId(id, AsInventoryDetails.IgnoreZeroQuantity);
@@ -339,7 +339,7 @@ namespace IxdaLor.ERP.Application.Business.InventoryMovements
         public async Task<Response<IEnumerable<DetailOutputModel>>> GetInventoryMovementDetailsById(Guid id)
         {
             // 1. التحقق من الصلاحيات
-            if (!await _validation.IsCorrectAsync(EnumPermission.ListInventoryMovements))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewInventoryMovement))
                 return _validation.Response;
             // 3. جلب تفاصيل المخزون
             var inventoryMovementDetails = await UnitOfWork.InventoryMovementDetails.GetInventoryMovementDetailsById(id);

@@ -46,7 +46,7 @@ namespace IxdaLor.ERP.Application.Business.ItemDamages
 
         public async Task<Response<PreloadModel>> PreloadAsync()
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.Permission_ManageItemDamages))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddItemDamage))
                 return _validation.Response;
 
             Guid? filterDeptId = _departmentFilterService != null && _departmentFilterService.ShouldApplyFilter()
@@ -64,12 +64,12 @@ namespace IxdaLor.ERP.Application.Business.ItemDamages
 
         public async Task<Response<IEnumerable<CustomDamageModel>>> GetInventoryDetailsByInventoryId(Guid id)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.Permission_ManageItemDamages))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddItemDamage))
                 return _validation.Response;
 
             var inventoryDetails = await UnitOfWork.InventoryDetails.GetInventoryDetailsByInventoryId(id, p => p.IgnoreZeroQuantity());
             if (inventoryDetails.Count() == 0)
-                return Response.Fail<IEnumerable<CustomDamageModel>>(ResponseState.Warning, Messages.inventoryIsEmpty);
+                return Response.Fail<IEnumerable<CustomDamageModel>>(ResponseState.BadRequest, Messages.inventoryIsEmpty);
 
             return Response.Success(inventoryDetails.ToDamageModels());
         }
@@ -77,16 +77,16 @@ namespace IxdaLor.ERP.Application.Business.ItemDamages
         public async Task<Response<decimal>> CreateAsync(InputModel model)
         {
             var guard = await EnsurePreconditionsAsync(
-                EnumPermission.Permission_ManageItemDamages,
+                EnumPermission.AddItemDamage,
                 documentDate: model.Date);
             if (guard != null) return guard.Value;
 
-            if (!await _validation.IsCorrectAsync(model, EnumPermission.Permission_ManageItemDamages))
+            if (!await _validation.IsCorrectAsync(model, EnumPermission.AddItemDamage))
                 return _validation.Response;
 
             var user = await UnitOfWork.Users.FindAsync(model.UserId);
             if (user == null)
-                return Response.Fail<decimal>(ResponseState.Warning, Messages.UserNotFound);
+                return Response.Fail<decimal>(ResponseState.BadRequest, Messages.UserNotFound);
 
             var number = await UnitOfWork.ItemDamages.GetNextItemDamageNumberAsync();
             var itemDamageDetails = new List<ItemDamageDetail>();
@@ -128,7 +128,7 @@ namespace IxdaLor.ERP.Application.Business.ItemDamages
                         pieceIMU,
                         itemDamageDetil.SizingPieceQuantity,
                         Messages.EmptyString,
-                        ItemMovementType.ItemDamage,
+                        ItemMovementType.Damage,
                         number,
                         itemDamageDetil.SizingPieceQuantity * itemMeasureUnit.Where(i => i.Quantity == 1).FirstOrDefault().Price * -1,
                         CurrentUser.CurrentBranchId!.Value);
@@ -140,7 +140,7 @@ namespace IxdaLor.ERP.Application.Business.ItemDamages
                         boxIMU,
                         itemDamageDetil.SizingBoxQuantity,
                         Messages.EmptyString,
-                        ItemMovementType.ItemDamage,
+                        ItemMovementType.Damage,
                         number,
                         itemDamageDetil.SizingBoxQuantity * itemMeasureUnit.Where(i => i.Quantity > 1).FirstOrDefault().Price * -1,
                         CurrentUser.CurrentBranchId!.Value);
@@ -157,13 +157,13 @@ namespace IxdaLor.ERP.Application.Business.ItemDamages
                 }
             }
 
-            var itemDamage = new ItemDamage(user, model.Note, number, itemDamageDetails, Total, Core.Models.Enums.ItemDamages.DamageState.BillIsApproved);
+            var itemDamage = new ItemDamage(user, model.Note, number, itemDamageDetails, Total, Core.Models.Enums.ItemDamages.DamageState.Damage);
 
             await UnitOfWork.ItemDamages.AddAsync(itemDamage);
             await UnitOfWork.ItemMovements.AddRangeAsync(itemMovements); // ledger rows
-            var averagePriceInventory = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.FIFO);
+            var averagePriceInventory = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.Average);
 
-            var bonod = new InventoryDetailAccountingHistory(OperationType.Destroy, number, averagePriceInventory - Total);
+            var bonod = new InventoryDetailAccountingHistory(OperationType.Damage, number, averagePriceInventory - Total);
 
             await UnitOfWork.InventoryDetailAccountingHistories.AddAsync(bonod);
 
@@ -178,7 +178,7 @@ namespace IxdaLor.ERP.Application.Business.ItemDamages
 
         public async Task<Response<ICollection<OutputModel>>> IndexAsync(FilterModel model)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.Permission_View_ManageItemDamages))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewItemDamage))
                 return _validation.Response;
 
             if (_departmentFilterService != null && _departmentFilterService.ShouldApplyFilter())
@@ -198,20 +198,20 @@ namespace IxdaLor.ERP.Application.Business.ItemDamages
 
         public async Task<Response<IEnumerable<Core.Models.ItemDamageDetils.OutputModel>>> GetItemDamageDetailsById(Guid id)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.Permission_View_ManageItemDamages))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewItemDamage))
                 return _validation.Response;
 
             var itemSizes = await UnitOfWork.ItemDamages.GetItemDamageDetailsById(id);
 
             if (itemSizes.Count() < 1)
-                return Response.Fail<IEnumerable<Core.Models.ItemDamageDetils.OutputModel>>(ResponseState.Warning, Messages.InventoryMovementNotFound);
+                return Response.Fail<IEnumerable<Core.Models.ItemDamageDetils.OutputModel>>(ResponseState.BadRequest, Messages.InventoryMovementNotFound);
 
             return Response.Success(itemSizes.ToOutputModel());
         }
 
         public async Task<Response<int>> GetLastItemDamageNumberAsync()
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.Permission_ManageItemDamages))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddItemDamage))
                 return _validation.Response;
             return Response.Success(await UnitOfWork.ItemDamages.GetLastItemDamageNumberAsync() + 1);
         }

@@ -38,7 +38,7 @@ namespace IxdaLor.ERP.Application.Business.ItemGroups
 
         public async Task<Response<OutputModel>> CreateAsync(InputModel model)
         {
-            if (!await _validation.IsCorrectAsync((IItemGroup)model, EnumPermission.CreateItemGroup)) return _validation.Response;
+            if (!await _validation.IsCorrectAsync((IItemGroup)model, EnumPermission.AddItemGroup)) return _validation.Response;
 
 
             var dto = new ItemGroup
@@ -66,12 +66,12 @@ namespace IxdaLor.ERP.Application.Business.ItemGroups
 
             var dto = await UnitOfWork.ItemGroups.FindAsync(id);
 
-            if (dto == null) return Response.Fail<OutputModel>(ResponseState.ItemNotFound, Messages.itemGroupnotfound);
+            if (dto == null) return Response.Fail<OutputModel>(ResponseState.NotFound, Messages.itemGroupnotfound);
 
             // A group that already has items cannot be edited, because changing its size level or
             // quantity would invalidate members that were admitted under the old rules.
             if((await UnitOfWork.ItemGroupItems.GetItemsByItemGroupId(id)).Count > 0) 
-                return Response.Fail<OutputModel>(ResponseState.ItemNotFound, Messages.CannotEditItemGroupItemsItHaveItems);
+                return Response.Fail<OutputModel>(ResponseState.NotFound, Messages.CannotEditItemGroupItemsItHaveItems);
 
             var oldName = dto.Name;
 
@@ -95,7 +95,7 @@ namespace IxdaLor.ERP.Application.Business.ItemGroups
             if (!await _validation.IsCorrectAsync(EnumPermission.ViewItemGroup)) return _validation.Response;
 
             var dto = await UnitOfWork.ItemGroups.FindAsync(id, true);
-            if (dto == null) return Response.Fail<OutputModel>(ResponseState.ItemNotFound, Messages.itemGroupnotfound);
+            if (dto == null) return Response.Fail<OutputModel>(ResponseState.NotFound, Messages.itemGroupnotfound);
             return Response.Success(dto!.ToModel());
         }
 
@@ -104,7 +104,7 @@ namespace IxdaLor.ERP.Application.Business.ItemGroups
             if (!await _validation.IsCorrectAsync(EnumPermission.DeleteItemGroup)) return _validation.Response;
 
             var dto = await UnitOfWork.ItemGroups.FindAsync(id);
-            if (dto == null) return Response.Fail(ResponseState.ItemNotFound, Messages.itemGroupnotfound);
+            if (dto == null) return Response.Fail(ResponseState.NotFound, Messages.itemGroupnotfound);
             await UnitOfWork.ItemGroups.RemoveAsync(dto);
 
             await dto.ToDeletedDto().PersistAsync(
@@ -121,12 +121,12 @@ namespace IxdaLor.ERP.Application.Business.ItemGroups
             if (!await _validation.IsCorrectAsync(EnumPermission.EditItemGroup)) return _validation.Response;
 
             var itemGroup = await UnitOfWork.ItemGroups.FindAsync(itemItemGroupId);
-            if (itemGroup == null) return Response.Fail(ResponseState.ItemNotFound, Messages.itemGroupnotfound);
+            if (itemGroup == null) return Response.Fail(ResponseState.NotFound, Messages.itemGroupnotfound);
             // The item-group link is looked up by item id alone, and the group found above is used
             // only for its name in the log message.
             var dto = await UnitOfWork.ItemGroupItems.GetItemGroupItemByItemId(itemId);
 
-            if (dto == null) return Response.Fail(ResponseState.UnableToComplete, Messages.ItemNotFound);
+            if (dto == null) return Response.Fail(ResponseState.Unavailable, Messages.ItemNotFound);
 
             await UnitOfWork.ItemGroupItems.RemoveAsync(dto);
             // Item add and remove operations go to the user log, not to sequenced events.
@@ -138,14 +138,14 @@ namespace IxdaLor.ERP.Application.Business.ItemGroups
         {
             // Item search and barcode lookup need CreateItemGroup, since they serve adding items
             // to a group.
-            if (!await _validation.IsCorrectAsync(EnumPermission.CreateItemGroup)) return _validation.Response;
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddItemGroup)) return _validation.Response;
             return Response.Success((await UnitOfWork.Item.GetPurchaseItemByNameAsync(itemSeacrchValue, x => x.ItemGroupItemModel)).ToList());
         }
         public async Task<Response<ItemGroupItemModel>> GetItemByBarCodeAsync(string itemBarcode)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.CreateItemGroup)) return _validation.Response;
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddItemGroup)) return _validation.Response;
             var model = await UnitOfWork.Item.GetItemByBarCodeAsync(itemBarcode, x => x.ItemGroupItemModel);
-            if (model == null) return Response.Fail<ItemGroupItemModel>(ResponseState.ItemNotFound, Messages.ItemNotFound);
+            if (model == null) return Response.Fail<ItemGroupItemModel>(ResponseState.NotFound, Messages.ItemNotFound);
             return Response.Success(model);
         }
         /// <summary>
@@ -154,34 +154,34 @@ namespace IxdaLor.ERP.Application.Business.ItemGroups
         /// </summary>
         public async Task<Response> CreateItemGroupAsync(ItemGroupInputModel model)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.CreateItemGroup)) return _validation.Response;
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddItemGroup)) return _validation.Response;
 
             var itemGroup = await UnitOfWork.ItemGroups.FindAsync(model.ItemGroupId);
 
-            if (itemGroup == null) return Response.Fail(ResponseState.ItemNotFound, Messages.itemGroupnotfound);
+            if (itemGroup == null) return Response.Fail(ResponseState.NotFound, Messages.itemGroupnotfound);
 
             var listItemGroupItem = new List<ItemGroupItem>();
             foreach (var item in model.Items)
             {
                 var Iteme = await UnitOfWork.Item.FindAsync(item.Key, true);
-                if (Iteme == null) return Response.Fail(ResponseState.ItemNotFound, Messages.itemGroupnotfound);
+                if (Iteme == null) return Response.Fail(ResponseState.NotFound, Messages.itemGroupnotfound);
                 // An item that already belongs to any item group is rejected, so an item is in at
                 // most one group.
                 if (await UnitOfWork.ItemGroupItems.IsExistAsync(item.Key))
-                    return Response.Fail(ResponseState.ItemNotFound, string.Format(Messages.itemExistInGroupItem, item.Value));
+                    return Response.Fail(ResponseState.NotFound, string.Format(Messages.itemExistInGroupItem, item.Value));
                 // Every item must have the same size level as the group.
                 if (Iteme.Sizelevel != itemGroup.Sizelevel)
-                    return Response.Fail(ResponseState.UnableToComplete, string.Format(Messages.Cann_tAdditemInGroupItem, item.Value));
+                    return Response.Fail(ResponseState.Unavailable, string.Format(Messages.Cann_tAdditemInGroupItem, item.Value));
                 // For Multi groups, the first measure-unit quantity above 1 must equal the group
                 // quantity. For example, a group of 12 accepts an item packed in 12 and rejects
                 // one packed in 6. An item with no unit above 1 yields 0 and matches only a
                 // quantity of 0.
-                if (itemGroup.Sizelevel == SizeLevel.Multi &&
+                if (itemGroup.Sizelevel == SizeLevel.Towlevel &&
                     Iteme.ItemMeasureUnits
                     .Where(i => i.Quantity > 1)
                     .Select(i => i.Quantity)
                     .FirstOrDefault() != itemGroup.Quantity)
-                    return Response.Fail(ResponseState.UnableToComplete, string.Format(Messages.CanntAdditemInGroupItemQuantity, item.Value));
+                    return Response.Fail(ResponseState.Unavailable, string.Format(Messages.CanntAdditemInGroupItemQuantity, item.Value));
 
 
                 listItemGroupItem.Add(new ItemGroupItem(Iteme));
@@ -189,7 +189,7 @@ namespace IxdaLor.ERP.Application.Business.ItemGroups
 
             // The collected items are handed to the group in one call after every item has passed.
             itemGroup.Modify(listItemGroupItem);
-            await UnitOfWork.UserLogs.AddAsync(new UserLog(_userId, LogProcessType.Create, string.Format(Messages.AddItemInItemGroup,itemGroup.Name), null));
+            await UnitOfWork.UserLogs.AddAsync(new UserLog(_userId, LogProcessType.Add, string.Format(Messages.AddItemInItemGroup,itemGroup.Name), null));
             await UnitOfWork.CompleteAsync();
             return Response.SuccessCreate();
         }
@@ -200,7 +200,7 @@ namespace IxdaLor.ERP.Application.Business.ItemGroups
             var dto = await UnitOfWork.ItemGroupItems.GetItemsByItemGroupId(id);
             // A group with no items can still return success with an empty list; the failure
             // applies only when the lookup returns null.
-            if (dto == null) return Response.Fail<List<KeyValuePair>>(ResponseState.ItemNotFound, Messages.itemGroupnotfound);
+            if (dto == null) return Response.Fail<List<KeyValuePair>>(ResponseState.NotFound, Messages.itemGroupnotfound);
             return Response.Success(dto!);
         }
     }

@@ -30,7 +30,7 @@ namespace IxdaLor.ERP.Application.Business.Lockers
         {
             // Creation is refused before anything is written if the caller lacks CreateLocker or
             // the model fails the locker checks.
-            if (!await _validation.IsCorrectAsync((ILocker)model, EnumPermission.CreateLocker)) return _validation.Response;
+            if (!await _validation.IsCorrectAsync((ILocker)model, EnumPermission.AddLocker)) return _validation.Response;
 
 
             var dto = new Locker
@@ -58,7 +58,7 @@ namespace IxdaLor.ERP.Application.Business.Lockers
 
             var dto = await UnitOfWork.Lockers.FindAsync(id, true);
 
-            if (dto == null) return Response.Fail<KeyValuePair>(ResponseState.ItemNotFound, Messages.Lockernotfound);
+            if (dto == null) return Response.Fail<KeyValuePair>(ResponseState.NotFound, Messages.Lockernotfound);
 
             // An identical name, compared case-sensitively, returns success without writing an
             // event, so renaming "Box" to "Box" does not advance the sequence, while "Box" to
@@ -88,7 +88,7 @@ namespace IxdaLor.ERP.Application.Business.Lockers
             if (!await _validation.IsCorrectAsync(EnumPermission.ViewLocker)) return _validation.Response;
 
             var dto = await UnitOfWork.Lockers.FindAsync(id, true);
-            if (dto == null) return Response.Fail<OutputModel>(ResponseState.ItemNotFound, Messages.Lockernotfound);
+            if (dto == null) return Response.Fail<OutputModel>(ResponseState.NotFound, Messages.Lockernotfound);
             return Response.Success(dto!.ToModel());
         }
 
@@ -97,10 +97,10 @@ namespace IxdaLor.ERP.Application.Business.Lockers
             if (!await _validation.IsCorrectAsync(EnumPermission.DeleteLocker)) return _validation.Response;
 
             var dto = await UnitOfWork.Lockers.FindAsync(id, true);
-            if (dto == null) return Response.Fail(ResponseState.ItemNotFound, Messages.Lockernotfound);
+            if (dto == null) return Response.Fail(ResponseState.NotFound, Messages.Lockernotfound);
             // A locker that still holds items is refused with UnableToComplete rather than
             // removed.
-            if(await UnitOfWork.Lockers.HasItemAsync(id)) return Response.Fail(ResponseState.UnableToComplete, Messages.LockerHasItem);
+            if(await UnitOfWork.Lockers.HasItemAsync(id)) return Response.Fail(ResponseState.Unavailable, Messages.LockerHasItem);
             await UnitOfWork.Lockers.RemoveAsync(dto);
 
             // The deleted event takes the next sequence number after the locker's last recorded

@@ -64,7 +64,7 @@ public class ManualRecoveredPurchaseBusiness : Business
 
     public async Task<Response<PreloadModel>> LoadAsync()
     {
-        var isCorrect = await _validation.IsCorrectAsync(EnumPermission.ManualRecoveredPurchaseIndexCreate);
+        var isCorrect = await _validation.IsCorrectAsync(EnumPermission.AddRecoveredPurchase);
 
         if (!isCorrect)
             return _validation.Response;
@@ -80,7 +80,7 @@ public class ManualRecoveredPurchaseBusiness : Business
 
     public async Task<Response<ICollection<KeyValuePair>>> FilterAccountMAsync(string? accountSeacrchValue)
     {
-        var isCorrect = await _validation.IsCorrectAsync(EnumPermission.ManualRecoveredPurchaseIndexCreate);
+        var isCorrect = await _validation.IsCorrectAsync(EnumPermission.AddRecoveredPurchase);
 
         if (!isCorrect)
             return _validation.Response;
@@ -92,7 +92,7 @@ public class ManualRecoveredPurchaseBusiness : Business
 
     public async Task<Response<ICollection<MeasureUnitWQuntityModelCostom>>> FilterItemMAsync(string? itemSeacrchValue, CancellationToken cancellationToken = default)
     {
-        var isCorrect = await _validation.IsCorrectAsync(EnumPermission.ManualRecoveredPurchaseIndexCreate);
+        var isCorrect = await _validation.IsCorrectAsync(EnumPermission.AddRecoveredPurchase);
 
         if (!isCorrect)
             return _validation.Response;
@@ -104,7 +104,7 @@ public class ManualRecoveredPurchaseBusiness : Business
 
     public async Task<Response<IEnumerable<MeasureUnitWQuntityModelCostom>>> GetItemsByBarcodeAsync(string? itemBarcode)
     {
-        var isCorrect = await _validation.IsCorrectAsync(EnumPermission.ManualRecoveredPurchaseIndexCreate);
+        var isCorrect = await _validation.IsCorrectAsync(EnumPermission.AddRecoveredPurchase);
 
         if (!isCorrect)
             return _validation.Response;
@@ -115,7 +115,7 @@ public class ManualRecoveredPurchaseBusiness : Business
 
     public async Task<Response<List<MeasureUnitModel>>> GetItemMeasureUnitsAsync(Guid itemId)
     {
-        var isCorrect = await _validation.IsCorrectAsync(EnumPermission.ManualRecoveredPurchaseIndexCreate);
+        var isCorrect = await _validation.IsCorrectAsync(EnumPermission.AddRecoveredPurchase);
         if (!isCorrect)
             return _validation.Response;
 
@@ -140,7 +140,7 @@ public class ManualRecoveredPurchaseBusiness : Business
 
     public async Task<Response<IEnumerable<OutputModel>>> IndexAsync()
     {
-        var isCorrect = await _validation.IsCorrectAsync(EnumPermission.ManualRecoveredPurchasesIndex);
+        var isCorrect = await _validation.IsCorrectAsync(EnumPermission.ViewRecoveredPurchase);
 
         if (!isCorrect)
             return _validation.Response;
@@ -152,7 +152,7 @@ public class ManualRecoveredPurchaseBusiness : Business
 
     public async Task<Response<IEnumerable<OutputModel>>> IndexAsync(FilterModel model)
     {
-        var isCorrect = await _validation.IsCorrectAsync(EnumPermission.ManualRecoveredPurchasesIndex);
+        var isCorrect = await _validation.IsCorrectAsync(EnumPermission.ViewRecoveredPurchase);
 
         if (!isCorrect)
             return _validation.Response;
@@ -163,13 +163,13 @@ public class ManualRecoveredPurchaseBusiness : Business
 
     public async Task<Response<CreatedModel>> CreateAsync(InputModel model)
     {
-        if (await EnsurePreconditionsAsync(EnumPermission.ManualRecoveredPurchaseIndexCreate, model.Date) is { } preconditionsBlocked)
+        if (await EnsurePreconditionsAsync(EnumPermission.AddRecoveredPurchase, model.Date) is { } preconditionsBlocked)
             return preconditionsBlocked;
 
         if (!IsManualModeEnabled)
             return Response.Fail<CreatedModel>(ResponseState.BadRequest, Messages.ManualRecoveredPurchaseModeDisabled);
 
-        var isCorrect = await _validation.IsCorrectAsync(model, EnumPermission.ManualRecoveredPurchaseIndexCreate);
+        var isCorrect = await _validation.IsCorrectAsync(model, EnumPermission.AddRecoveredPurchase);
 
         if (!isCorrect)
             return _validation.Response;
@@ -241,7 +241,7 @@ public class ManualRecoveredPurchaseBusiness : Business
             var paymentNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(new CalculateBalanceModel
             {
                 AccountId = paymentAccount!.Id,
-                ProcessType = AccountNature.Debit,
+                ProcessType = AccountNature.Debtor,
                 Value = model.PaidValue
             });
 
@@ -285,7 +285,7 @@ public class ManualRecoveredPurchaseBusiness : Business
         var recoveredPurchaseNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(new CalculateBalanceModel
         {
             AccountId = recoveredPurchase!.Id,
-            ProcessType = AccountNature.Credit,
+            ProcessType = AccountNature.Creditor,
             Value = model.Total
         });
 
@@ -320,7 +320,7 @@ public class ManualRecoveredPurchaseBusiness : Business
             var reminderNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(new CalculateBalanceModel
             {
                 AccountId = targetAccount.Id,
-                ProcessType = AccountNature.Debit,
+                ProcessType = AccountNature.Debtor,
                 Value = reminder
             });
 
@@ -383,7 +383,7 @@ public class ManualRecoveredPurchaseBusiness : Business
 
     public async Task<Response<OutputEditModel?>> GetForEditAsync(Guid id)
     {
-        var isCorrect = await _validation.IsCorrectAsync(EnumPermission.ManualRecoveredPurchaseIndexDelete);
+        var isCorrect = await _validation.IsCorrectAsync(EnumPermission.EditRecoveredPurchase);
 
         if (!isCorrect)
             return _validation.Response;
@@ -413,7 +413,7 @@ public class ManualRecoveredPurchaseBusiness : Business
 
     public async Task<Response<string>> EditAsync(Guid id, InputModel model)
     {
-        if (await EnsurePreconditionsAsync(EnumPermission.ManualRecoveredPurchaseIndexDelete, model.Date) is { } preconditionsBlocked)
+        if (await EnsurePreconditionsAsync(EnumPermission.EditRecoveredPurchase, model.Date) is { } preconditionsBlocked)
             return preconditionsBlocked;
 
         if (!IsManualModeEnabled)
@@ -588,7 +588,7 @@ public class ManualRecoveredPurchaseBusiness : Business
         {
             var umbrellaAccount = await UnitOfWork.Accounts.GetByNumberAsync("30300001");
 
-            await PostAdjustmentAsync(umbrellaAccount!, totalDelta > 0 ? AccountNature.Credit : AccountNature.Debit, Math.Abs(totalDelta), Messages.RecoveredPurchaseValueAfterUpdate);
+            await PostAdjustmentAsync(umbrellaAccount!, totalDelta > 0 ? AccountNature.Creditor : AccountNature.Debtor, Math.Abs(totalDelta), Messages.RecoveredPurchaseValueAfterUpdate);
         }
 
         // The recorded payment account may differ from the submitted one (both `null` for a
@@ -618,7 +618,7 @@ public class ManualRecoveredPurchaseBusiness : Business
 
             await PostAdjustmentAsync(
                 adjustedAccount,
-                adjustment > 0 ? AccountNature.Debit : AccountNature.Credit,
+                adjustment > 0 ? AccountNature.Debtor : AccountNature.Creditor,
                 Math.Abs(adjustment),
                 adjustment > 0 ? Messages.PaidValueFromUpdateRecoveredPurchase : Messages.RecoverPaidValueFromUpdateRecoveredPurchase);
 
@@ -634,7 +634,7 @@ public class ManualRecoveredPurchaseBusiness : Business
 
         if (reminderDelta != 0)
         {
-            await PostAdjustmentAsync(entity.TargetAccount, reminderDelta > 0 ? AccountNature.Debit : AccountNature.Credit, Math.Abs(reminderDelta), Messages.RequiredValueFromUpdateRecoveredPurchase);
+            await PostAdjustmentAsync(entity.TargetAccount, reminderDelta > 0 ? AccountNature.Debtor : AccountNature.Creditor, Math.Abs(reminderDelta), Messages.RequiredValueFromUpdateRecoveredPurchase);
         }
 
         entity.Modify(model.Total, model.Date, model.PaidValue, paymentAccount);
@@ -667,7 +667,7 @@ public class ManualRecoveredPurchaseBusiness : Business
         await UnitOfWork.InventoryDetailAccountingHistories.AddAsync(inventoryHistory);
         await UnitOfWork.CompleteAsync();
 
-        return Response.SuccessEdit<string>(paymentAccount is null ? entity.TargetAccount.Name : paymentAccount.Type == AccountType.DriverCash ? Titles.Cash : paymentAccount.Name);
+        return Response.SuccessEdit<string>(paymentAccount is null ? entity.TargetAccount.Name : paymentAccount.Type == AccountType.Treasury ? Titles.Cash : paymentAccount.Name);
 
         // Modifies the item movement of a changed detail row (same measure unit, e.g. its quantity
         // or price changed) and re-stamps its date; a missing movement is ignored.
@@ -689,7 +689,7 @@ public class ManualRecoveredPurchaseBusiness : Business
             if (!runningBalance.TryGetValue(account.Id, out var current))
                 current = await UnitOfWork.AccountDetails.GetBalanceByAccountIdAsync(account.Id);
 
-            current = nature == AccountNature.Debit ? current + value : current - value;
+            current = nature == AccountNature.Debtor ? current + value : current - value;
             runningBalance[account.Id] = current;
 
             return current;
@@ -721,8 +721,8 @@ public class ManualRecoveredPurchaseBusiness : Business
 
             var adjustmentDetail = new AccountDetail(
                 adjustmentNumber,
-                nature == AccountNature.Debit ? value : 0,
-                nature == AccountNature.Credit ? value : 0,
+                nature == AccountNature.Debtor ? value : 0,
+                nature == AccountNature.Creditor ? value : 0,
                 note,
                 OperationType.ManualRecoveredPurchase,
                 number,
@@ -836,7 +836,7 @@ public class ManualRecoveredPurchaseBusiness : Business
 
     public async Task<Response<IEnumerable<DetailOutputModel>>> GetDetailsAsync(Guid manualRecoveredPurchaseId)
     {
-        var isCorrect = await _validation.IsCorrectAsync(EnumPermission.ManualRecoveredPurchasesIndex);
+        var isCorrect = await _validation.IsCorrectAsync(EnumPermission.ViewRecoveredPurchase);
 
         if (!isCorrect)
             return _validation.Response;

@@ -53,7 +53,7 @@ namespace IxdaLor.ERP.Application.Business.ManualRecoveredSales
 
         public async Task<Response<PreloadModel>> LoadAsync()
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.Add)) return _validation.Response;
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddRecoveredSales)) return _validation.Response;
 
             var maxNumber = await UnitOfWork.ManualRecoveredSales.GetMaxNumber();
             var paymentAccounts = await UnitOfWork.Accounts.GetAccountsAsync((string?)null, AsAccount.KeyVal,
@@ -72,7 +72,7 @@ namespace IxdaLor.ERP.Application.Business.ManualRecoveredSales
 
         public async Task<Response<IEnumerable<CustomerAccountModel>>> SearchAccountsAsync(string accountName)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.Add)) return _validation.Response;
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddRecoveredSales)) return _validation.Response;
 
             return Response.Success(await UnitOfWork.Accounts.GetAccountsAsync
                 (accountName, AsAccount.CustomerModel, Core.Extensions.AccountAndBonod.Accounts.AsAccount.GetPurchaseAccount));
@@ -81,7 +81,7 @@ namespace IxdaLor.ERP.Application.Business.ManualRecoveredSales
         public async Task<Response<ICollection<MeasureUnitWQuntityModelCostom>>> FilterItemMAsync(
             string itemSeacrchValue, CancellationToken cancellationToken = default)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.Add)) return _validation.Response;
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddRecoveredSales)) return _validation.Response;
 
             return Response.Success(await UnitOfWork.Item.GetPurchaseItem(itemSeacrchValue, cancellationToken));
         }
@@ -89,7 +89,7 @@ namespace IxdaLor.ERP.Application.Business.ManualRecoveredSales
         public async Task<Response<IEnumerable<MeasureUnitWQuntityModelCostom>>> GetItemsByBarcodeAsync(
             string itemBarcode)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.Add)) return _validation.Response;
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddRecoveredSales)) return _validation.Response;
 
             var items = await UnitOfWork.Item.GetItemsByBarCodeAsync(itemBarcode, Guid.Empty);
             return Response.Success(items ?? new List<MeasureUnitWQuntityModelCostom>());
@@ -97,7 +97,7 @@ namespace IxdaLor.ERP.Application.Business.ManualRecoveredSales
 
         public async Task<Response<List<MeasureUnitModel>>> GetItemMeasureUnitsAsync(Guid itemId)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.Add)) return _validation.Response;
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddRecoveredSales)) return _validation.Response;
 
             var measureUnits = await UnitOfWork.ItemMeasureUnit.GetItemMeasureUnitByItemIdAsync(itemId);
             return Response.Success(measureUnits.ToList());
@@ -118,7 +118,7 @@ namespace IxdaLor.ERP.Application.Business.ManualRecoveredSales
 
         public async Task<Response<IEnumerable<OutputModel>>> IndexAsync()
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.Show)) return _validation.Response;
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewRecoveredSales)) return _validation.Response;
 
             var filterModel = new FilterModel { IncludeSubDepartments = true };
             await ApplyDepartmentFilterAsync(filterModel);
@@ -129,7 +129,7 @@ namespace IxdaLor.ERP.Application.Business.ManualRecoveredSales
 
         public async Task<Response<IEnumerable<OutputModel>>> IndexAsync(FilterModel model)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.Show)) return _validation.Response;
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewRecoveredSales)) return _validation.Response;
 
             await ApplyDepartmentFilterAsync(model);
 
@@ -143,13 +143,13 @@ namespace IxdaLor.ERP.Application.Business.ManualRecoveredSales
 
         public async Task<Response<CreatedModel>> CreateAsync(InputModel model)
         {
-            var preCheck = await EnsurePreconditionsAsync(EnumPermission.Add, model.Date);
+            var preCheck = await EnsurePreconditionsAsync(EnumPermission.AddRecoveredSales, model.Date);
             if (preCheck is not null) return preCheck.Value;
 
             if (!IsManualModeEnabled)
                 return Response.Fail(ResponseState.BadRequest, Messages.ManualRecoveredSaleModeDisabled);
 
-            if (!await _validation.IsCorrectAsync(model, EnumPermission.Add))
+            if (!await _validation.IsCorrectAsync(model, EnumPermission.AddRecoveredSales))
                 return _validation.Response;
 
             if (model.PaidValue < 0)
@@ -217,7 +217,7 @@ namespace IxdaLor.ERP.Application.Business.ManualRecoveredSales
                 {
                     AccountId = paymentAccount!.Id,
                     Value = model.PaidValue,
-                    ProcessType = AccountNature.Credit
+                    ProcessType = AccountNature.Creditor
                 });
                 var paymentWallet = await UnitOfWork.WalletResolver.EnsureDenarWalletAsync(paymentAccount!);
                 var paymentNumber = await UnitOfWork.AccountDetails.GetMaxNumber(paymentAccount!.Id);
@@ -244,7 +244,7 @@ namespace IxdaLor.ERP.Application.Business.ManualRecoveredSales
                 {
                     AccountId = recoveredSales!.Id,
                     Value = model.Total,
-                    ProcessType = AccountNature.Debit
+                    ProcessType = AccountNature.Debtor
                 });
             var recoveredSalesWallet = await UnitOfWork.WalletResolver.EnsureDenarWalletAsync(recoveredSales);
             var recoveredSalesNumber = await UnitOfWork.AccountDetails.GetMaxNumber(recoveredSales.Id);
@@ -267,7 +267,7 @@ namespace IxdaLor.ERP.Application.Business.ManualRecoveredSales
                     {
                         AccountId = targetAccount.Id,
                         Value = reminder,
-                        ProcessType = AccountNature.Credit
+                        ProcessType = AccountNature.Creditor
                     });
                 var customerWallet = await UnitOfWork.WalletResolver.EnsureDenarWalletAsync(targetAccount);
                 var customerNumber = await UnitOfWork.AccountDetails.GetMaxNumber(targetAccount.Id);
@@ -297,7 +297,7 @@ namespace IxdaLor.ERP.Application.Business.ManualRecoveredSales
             await UnitOfWork.CompleteAsync();
 
             var inventoriesPrice =
-                await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.AvgCost);
+                await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.Average);
             var history = new InventoryDetailAccountingHistory(OperationType.ManualRecoveredSale,
                 model.Number, inventoriesPrice);
             await UnitOfWork.InventoryDetailAccountingHistories.AddAsync(history);
@@ -316,14 +316,14 @@ namespace IxdaLor.ERP.Application.Business.ManualRecoveredSales
 
         public async Task<Response<OutputEditModel?>> GetForEditAsync(Guid id)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.Modify)) return _validation.Response;
+            if (!await _validation.IsCorrectAsync(EnumPermission.EditRecoveredSales)) return _validation.Response;
 
             return Response.Success(await UnitOfWork.ManualRecoveredSales.GetForEditAsync(id));
         }
 
         public async Task<Response<string>> EditAsync(Guid id, InputModel model)
         {
-            var preCheck = await EnsurePreconditionsAsync(EnumPermission.Modify, model.Date);
+            var preCheck = await EnsurePreconditionsAsync(EnumPermission.EditRecoveredSales, model.Date);
             if (preCheck is not null) return preCheck.Value;
 
             if (!IsManualModeEnabled)
@@ -484,7 +484,7 @@ namespace IxdaLor.ERP.Application.Business.ManualRecoveredSales
                 if (!runningBalance.TryGetValue(account.Id, out var balance))
                     balance = await UnitOfWork.AccountDetails.GetBalanceByAccountIdAsync(account.Id);
 
-                balance = nature == AccountNature.Debit ? balance + value : balance - value;
+                balance = nature == AccountNature.Debtor ? balance + value : balance - value;
                 runningBalance[account.Id] = balance;
                 return balance;
             }
@@ -506,7 +506,7 @@ namespace IxdaLor.ERP.Application.Business.ManualRecoveredSales
                 var number = await GetNumberAsync(account);
                 var newBalance = await ApplyBalanceAsync(account, nature, value);
                 var entry = new AccountDetail(number,
-                    nature == AccountNature.Debit ? value : 0, nature == AccountNature.Credit ? value : 0, note,
+                    nature == AccountNature.Debtor ? value : 0, nature == AccountNature.Creditor ? value : 0, note,
                     OperationType.ManualRecoveredSale, invoiceNumber, newBalance, account,
                     user, CurrentUser.CurrentBranchId!.Value, model.Date);
                 entry.SetWalletId(wallet.Id);
@@ -521,7 +521,7 @@ namespace IxdaLor.ERP.Application.Business.ManualRecoveredSales
             {
                 var recoveredSalesAccount = await UnitOfWork.Accounts.GetByNumberAsync("40600001");
                 await RecordEntryAsync(recoveredSalesAccount!,
-                    recoveredSalesDifference > 0 ? AccountNature.Debit : AccountNature.Credit,
+                    recoveredSalesDifference > 0 ? AccountNature.Debtor : AccountNature.Creditor,
                     Math.Abs(recoveredSalesDifference), Messages.RecoveredSaleValueAfterUpdate);
             }
 
@@ -540,7 +540,7 @@ namespace IxdaLor.ERP.Application.Business.ManualRecoveredSales
                 if (WriteGuard.CheckOwnership(account.DepartmentId, out ownershipResponse) == false)
                     return (Response<string>)ownershipResponse!;
 
-                await RecordEntryAsync(account, delta > 0 ? AccountNature.Credit : AccountNature.Debit,
+                await RecordEntryAsync(account, delta > 0 ? AccountNature.Creditor : AccountNature.Debtor,
                     Math.Abs(delta), delta > 0
                         ? Messages.PaidValueFromUpdateRecoveredSale
                         : Messages.RecoverPaidValueFromUpdateRecoveredSale);
@@ -551,7 +551,7 @@ namespace IxdaLor.ERP.Application.Business.ManualRecoveredSales
             var customerDifference = (model.Total - model.PaidValue) - (oldTotal - oldPaidValue);
             if (customerDifference != 0M)
                 await RecordEntryAsync(recoveredSales.TargetAccount,
-                    customerDifference > 0 ? AccountNature.Credit : AccountNature.Debit,
+                    customerDifference > 0 ? AccountNature.Creditor : AccountNature.Debtor,
                     Math.Abs(customerDifference), Messages.RequiredValueFromUpdateRecoveredSale);
 
             recoveredSales.Modify(model.Total, model.Date, model.PaidValue, paymentAccount);
@@ -568,14 +568,14 @@ namespace IxdaLor.ERP.Application.Business.ManualRecoveredSales
             await UnitOfWork.CompleteAsync();
 
             var inventoriesPrice =
-                await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.AvgCost);
+                await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.Average);
             var history = new InventoryDetailAccountingHistory(OperationType.ManualRecoveredSale,
                 invoiceNumber, inventoriesPrice);
             await UnitOfWork.InventoryDetailAccountingHistories.AddAsync(history);
             await UnitOfWork.CompleteAsync();
 
             var resultName = paymentAccount is not null
-                ? paymentAccount.Type == AccountType.Cash ? Titles.Cash : paymentAccount.Name
+                ? paymentAccount.Type == AccountType.Treasury ? Titles.Cash : paymentAccount.Name
                 : recoveredSales.TargetAccount.Name;
 
             return Response.SuccessEdit(resultName);
@@ -587,7 +587,7 @@ namespace IxdaLor.ERP.Application.Business.ManualRecoveredSales
 
         public async Task<Response<IEnumerable<DetailOutputModel>>> GetDetailsAsync(Guid manualRecoveredSaleId)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.Show)) return _validation.Response;
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewRecoveredSales)) return _validation.Response;
 
             return Response.Success(await UnitOfWork.ManualRecoveredSales
                 .GetDetailsAsync(manualRecoveredSaleId, AsManualRecoveredSaleDetail.Model));
@@ -635,7 +635,7 @@ namespace IxdaLor.ERP.Application.Business.ManualRecoveredSales
 
             var costPerBase = row.Price / measureUnit.Quantity;
             var inventoryDetail = new InventoryDetail(inventory, measureUnit.ItemId, baseQuantity, costPerBase,
-                0, row.ExpiryDate, ItemState.Available, costPerBase, InventorySource.ManualRecoveredSale);
+                0, row.ExpiryDate, ItemState.Available, costPerBase, InventorySource.SalesReturn);
 
             inventoryDetails.Add(inventoryDetail);
             details.Add(new ManualRecoveredSaleDetail(measureUnit.Id, row.Quantity, row.Price, row.TotalPrice,

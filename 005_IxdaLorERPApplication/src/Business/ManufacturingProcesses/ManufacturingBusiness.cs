@@ -53,7 +53,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
     /// </summary>
     public async Task<Response<PreloadModel>> LoadAsync()
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.ManufacturingProcesses, showWarehouseAlert: false))
+        if (!await _validation.IsCorrectAsync(EnumPermission.AddManufacturing, showWarehouseAlert: false))
             return _validation.Response;
         // فلترة المخازن حسب DepartmentId إذا كان مطلوباً
         Guid? filterDepartmentId = null;
@@ -80,7 +80,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
 
     public async Task<Response<IEnumerable<OutputModel>>> IndexAsync(FilterModel model)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.FinishedManufacturingProcesses, showWarehouseAlert: false))
+        if (!await _validation.IsCorrectAsync(EnumPermission.EditManufacturing, showWarehouseAlert: false))
             return _validation.Response;
 
         // فلترة حسب القسم (DepartmentId)
@@ -99,7 +99,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
 
     public async Task<Response<OutputModel>> GetByIdAsync(Guid id)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.FinishedManufacturingProcesses, showWarehouseAlert: false))
+        if (!await _validation.IsCorrectAsync(EnumPermission.EditManufacturing, showWarehouseAlert: false))
             return _validation.Response;
 
         // The entity is loaded with tracking even though this path only reads it.
@@ -112,7 +112,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
 
     public async Task<Response<KeyValuePair>> CreateAsync(InputModel model)
     {
-        if (!await _validation.IsCorrectAsync(model, EnumPermission.ManufacturingProcesses))
+        if (!await _validation.IsCorrectAsync(model, EnumPermission.AddManufacturing))
             return _validation.Response;
 
         if (!WriteGuard.CanPerformFinancialOperation(out var guardBlocked))
@@ -168,7 +168,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
             // The total is checked before any layer is decremented. This way a plain shortage is
             // rejected before the picking loop changes any tracked inventory detail.
             if (totalAvailableQuantity < requiredQuantity)
-                return Response.Fail(ResponseState.InvalidInput,
+                return Response.Fail(ResponseState.BadRequest,
                     $"الكمية المتاحة غير كافية للصنف {itemMeasureUnit.Item.Name} في المخزن المحدد. المتاح: {totalAvailableQuantity}, المطلوب: {requiredQuantity}");
 
             // إدارة FIFO: الأقدم أولاً
@@ -230,7 +230,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
             
             // التحقق النهائي من توفر الكمية الكافية
             if (remainingQuantity > 0)
-                return Response.Fail(ResponseState.InvalidInput, 
+                return Response.Fail(ResponseState.BadRequest, 
                     $"الكمية المتاحة غير كافية للصنف {itemMeasureUnit.Item.Name}. المتبقي: {remainingQuantity}");
 
             // إنشاء بند العملية مع المواقع
@@ -247,7 +247,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
                 itemMeasureUnit,                    // ItemMeasureUnit: الوحدة المختارة
                 detailModel.Quantity,               // Quantity: الكمية في الوحدة المختارة
                 "عملية تصنيع",                      // Note
-                ItemMovementType.CreateMainM,       // MovementType: خصم كحركة تصنيع (رقم 6)
+                ItemMovementType.Damage,       // MovementType: خصم كحركة تصنيع (رقم 6)
                 number,   // OperationTransactionId
                 totalItemMovementValue,             // Value: محسوب من سعر الشراء للمفردات
                 CurrentUser.CurrentBranchId!.Value  // BranchId (required)
@@ -310,13 +310,13 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
                 return Response.Fail(ResponseState.NotFound, "طريقة الدفع غير موجودة");
 
             // تحقق من نوع الدفع والمبلغ المدفوع
-            if (manufacturingExpenseModel.PaymentType == PaymentType.Urgent)
+            if (manufacturingExpenseModel.PaymentType == PaymentType.cash)
             {
                 // في حالة الدفع العاجل: يجب دفع كامل المبلغ (PaidValue == Value)
                 if (manufacturingExpenseModel.PaidValue != manufacturingExpenseModel.Value)
                     return Response.Fail(ResponseState.BadRequest, "في حالة الدفع العاجل، يجب أن يكون المبلغ المدفوع مساوياً للقيمة الكاملة");
             }
-            else if (manufacturingExpenseModel.PaymentType == PaymentType.Deferred)
+            else if (manufacturingExpenseModel.PaymentType == PaymentType.Delayed)
             {
                 // في حالة الدفع الأجل: يجب وجود حساب مستهدف (TargetAccount)
                 if (manufacturingExpenseModel.TargetAccount == null || manufacturingExpenseModel.TargetAccount.Key == Guid.Empty)
@@ -332,7 +332,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
             Account? targetAccount = null;
             // A target account is looked up only for deferred payment. For any other payment type
             // it stays null, even if the input carries one.
-            if (manufacturingExpenseModel.PaymentType == PaymentType.Deferred && manufacturingExpenseModel.TargetAccount != null)
+            if (manufacturingExpenseModel.PaymentType == PaymentType.Delayed && manufacturingExpenseModel.TargetAccount != null)
             {
                 targetAccount = await UnitOfWork.Accounts.FindAsync(manufacturingExpenseModel.TargetAccount.Key);
                 if (targetAccount == null)
@@ -361,21 +361,21 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
             var mainAccountData = new CalculateBalanceModel
             {
                 AccountId = expensesAccount!.Id,
-                ProcessType = AccountNature.Debiting,
+                ProcessType = AccountNature.Debtor,
                 Value = newManufacturingExpense.Value
             };
             var newBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(mainAccountData);
             
             // حفظ حركة الحساب الرئيسي
-            var mainVoucherNumber = await UnitOfWork.Vouchers.GetMaxNumberAsync(VoucherType.GeneralJournalVoucher);
+            var mainVoucherNumber = await UnitOfWork.Vouchers.GetMaxNumberAsync(VoucherType.Exchange);
             // في حالة الدفع الأجل مع حساب مستهدف: نضرب المصروف في الحساب المستهدف
-            var debitAccount = manufacturingExpenseModel.PaymentType == PaymentType.Deferred && targetAccount != null 
+            var debitAccount = manufacturingExpenseModel.PaymentType == PaymentType.Delayed && targetAccount != null 
                 ? targetAccount 
                 : expensesAccount;
             
             var mainVoucher = new Voucher(
                 mainVoucherNumber,
-                VoucherType.GeneralJournalVoucher,
+                VoucherType.Exchange,
                 DateTime.Now,
                 newManufacturingExpense.Value,          // Debtor (كامل القيمة)
                 newManufacturingExpense.PaidValue,      // Paid (المبلغ المدفوع)
@@ -388,7 +388,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
                 paymentAccount,                          // TargetAccount (حساب الدفع/الخزينة)
                 user,                                    // User
                 null,                                     // Bank
-                OperationType.ManufacturingExpense,           // OperationType
+                OperationType.ExchangeVoucher,           // OperationType
                 number.ToString(),     // OperationRefrence
                 CurrentUser.CurrentBranchId!.Value
             );
@@ -406,7 +406,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
                 newManufacturingExpense.Value,        // Debtor (كامل القيمة)
                 decimal.Zero,                          // Creditor (0 للمدين)
                 "مصروف عملية تصنيع رقم " + number.ToString(), // Note
-                OperationType.ManufacturingExpense,        // OperationType
+                OperationType.ExchangeVoucher,        // OperationType
                 mainVoucherNumber,                     // OperationNumber (رقم السند)
                 newBalance,                             // NewBalance
                 expensesAccount,                        // Account (الحساب المدين)
@@ -426,7 +426,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
                 await WalletTransactionPublisher.PublishTransactionAsync(expenseAccountDetail, expenseWallet, CurrentUser, UnitOfWork);
 
             // 2. حسابات أخرى (الجانب الدائن): Creditor
-            if (manufacturingExpenseModel.PaymentType == PaymentType.Deferred && targetAccount != null)
+            if (manufacturingExpenseModel.PaymentType == PaymentType.Delayed && targetAccount != null)
             {
                 // دفع أجل: سجل الدين في الحساب المستهدف
                 var totalDebt = newManufacturingExpense.Value - newManufacturingExpense.PaidValue;
@@ -437,7 +437,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
                     var targetAccountData = new CalculateBalanceModel
                     {
                         AccountId = targetAccount.Id,
-                        ProcessType = AccountNature.Crediting,
+                        ProcessType = AccountNature.Creditor,
                         Value = totalDebt
                     };
                     var targetNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(targetAccountData);
@@ -449,7 +449,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
                         decimal.Zero,                                  // Debtor (0 للدائن)
                         totalDebt,                                     // Creditor (الدين)
                         $"باقي مستحق - مصروف عملية تصنيع رقم {number}",  // Note
-                        OperationType.ManufacturingExpense,                // OperationType
+                        OperationType.ExchangeVoucher,                // OperationType
                         mainVoucherNumber,                             // OperationNumber (رقم السند)
                         targetNewBalance,                               // NewBalance
                         targetAccount,                                  // Account
@@ -472,7 +472,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
                 var paymentAccountData = new CalculateBalanceModel
                 {
                     AccountId = paymentAccount.Id,
-                    ProcessType = AccountNature.Crediting,
+                    ProcessType = AccountNature.Creditor,
                     Value = newManufacturingExpense.PaidValue
                 };
                 var paymentNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(paymentAccountData);
@@ -484,7 +484,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
                     decimal.Zero,                                 // Debtor (0 للدائن)
                     newManufacturingExpense.PaidValue,            // Creditor (المبلغ المدفوع)
                     "دفع - مصروف عملية تصنيع رقم " + number.ToString(), // Note
-                    OperationType.ManufacturingExpense,                 // OperationType
+                    OperationType.ExchangeVoucher,                 // OperationType
                     mainVoucherNumber,                            // OperationNumber (رقم السند)
                     paymentNewBalance,                            // NewBalance
                     paymentAccount,                               // Account
@@ -536,9 +536,9 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
                 actualCostPerUnit,
                 decimal.Zero,
                 null,
-                ItemState.LessShelfLife,
+                ItemState.NotGood,
                 decimal.Zero,
-                InventorySource.ManufacturingProcess,
+                InventorySource.Manufacturing,
                 null
             );
             inventoryDetailsToAdd.Add(inventoryDetail);
@@ -551,7 +551,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
                 itemMeasureUnit,                           // ItemMeasureUnit: الوحدة المختارة
                 detailModel.Quantity,                      // Quantity: الكمية في الوحدة المختارة
                 "عملية تصنيع",                             // Note
-                ItemMovementType.CreateMainMa,             // MovementType: إضافة إلى المخزن (رقم 2)
+                ItemMovementType.PurchaseBill,             // MovementType: إضافة إلى المخزن (رقم 2)
                 number,          // OperationTransactionId
                 actualCostPerUnit * producedQuantity,      // Value: التكلفة حسب كمية المفردة
                 CurrentUser.CurrentBranchId!.Value         // BranchId (required)
@@ -559,7 +559,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
         }
 
         // الحالة الافتراضية عند عدم تحديدها: مكتملة
-        var status = model.Status == ProcessStatus.Undefind ? ProcessStatus.Completed : model.Status;
+        var status = model.Status == ProcessStatus.Draft ? ProcessStatus.Completed : model.Status;
         var manufacturing = new Manufacturing(
                 user,
                 inventory,
@@ -627,7 +627,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
     /// </summary>
     public async Task<Response<KeyValuePair>> UpdateAsync(Guid id, InputModel model)
     {
-        if (!await _validation.IsCorrectAsync(model, EnumPermission.SpecialManufacturingOperation))
+        if (!await _validation.IsCorrectAsync(model, EnumPermission.AddManufacturing))
             return _validation.Response;
 
         if (!WriteGuard.CanPerformFinancialOperation(out var guardBlocked))
@@ -700,7 +700,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
 
                     // التحقق من توفر الكمية
                     if (inventoryDetailFromDb.AvailableQuantity < inventoryDetail.AvailableQuantity)
-                        return Response.Fail(ResponseState.InvalidInput, 
+                        return Response.Fail(ResponseState.BadRequest, 
                             $"الكمية المتاحة للمنتج النهائي {processDetail.ItemMeasureUnit.Item?.Name} غير كافية. المتاح: {inventoryDetailFromDb.AvailableQuantity}, المطلوب: {inventoryDetail.AvailableQuantity}");
                     
                     finishedProductInventoryDetails.Add(inventoryDetailFromDb);
@@ -718,7 +718,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
         // الخطوة 2: حذف حركات الصنف القديمة وما يرتبط بها
         var oldItemMeasureUnitIds = oldProcessDetails.Select(d => d.ItemMeasureUnitId).ToList();
         var oldItemMovements = await UnitOfWork.ItemMovements
-            .FindAllAsync(ItemMovementType.CreateMainM, process.Number, oldItemMeasureUnitIds);
+            .FindAllAsync(ItemMovementType.Damage, process.Number, oldItemMeasureUnitIds);
         
         // البحث أيضاً عن حركات الزيادة (CreateMainMa) للمنتجات التامة القديمة
         var oldFinishedProductMeasureUnitIds = oldProcessDetails
@@ -728,7 +728,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
         if (oldFinishedProductMeasureUnitIds.Any())
         {
             var oldFinishedProductMovements = await UnitOfWork.ItemMovements
-                .FindAllAsync(ItemMovementType.CreateMainMa, process.Number, oldFinishedProductMeasureUnitIds);
+                .FindAllAsync(ItemMovementType.PurchaseBill, process.Number, oldFinishedProductMeasureUnitIds);
             oldItemMovements.AddRange(oldFinishedProductMovements);
         }
         
@@ -746,7 +746,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
             // They are then narrowed to manufacturing-expense vouchers that reference this process
             // number as text.
             var vouchersEnumerable = await UnitOfWork.Vouchers.SearchAsync(
-                VoucherType.GeneralJournalVoucher,
+                VoucherType.Exchange,
                 new Core.Models.Voucher.FilterModel
                 {
                     StartDate = process.Date.Date,
@@ -755,7 +755,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
                 v => v
             );
             var relatedVouchers = vouchersEnumerable.Where(v =>
-                v.OperationType == OperationType.ManufacturingExpense &&
+                v.OperationType == OperationType.ExchangeVoucher &&
                 v.OperationRefrence == processNumberStr
             ).ToList();
             
@@ -771,22 +771,22 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
                         v.PaymentAccount.Id == oldExpense.PaymentAccountId &&
                         v.Value == oldExpense.Value &&
                         v.Paid == oldExpense.PaidValue &&
-                        ((oldExpense.PaymentType == PaymentType.Urgent && v.TargetAccount.Id == expenseAccount.Id) ||
-                         (oldExpense.PaymentType == PaymentType.Deferred && oldExpense.TargetAccountId.HasValue && v.TargetAccount.Id == oldExpense.TargetAccountId.Value))
+                        ((oldExpense.PaymentType == PaymentType.cash && v.TargetAccount.Id == expenseAccount.Id) ||
+                         (oldExpense.PaymentType == PaymentType.Delayed && oldExpense.TargetAccountId.HasValue && v.TargetAccount.Id == oldExpense.TargetAccountId.Value))
                     );
                     
                     if (voucher != null)
                     {
                         // عكس قيد المصروف الرئيسي (المدين)
                         expenseAccountDetail = await UnitOfWork.AccountDetails.GetSpecificAccountDetailAsync(
-                            expenseAccount.Id, OperationType.ManufacturingExpense, voucher.Number,voucher.Date);
+                            expenseAccount.Id, OperationType.ExchangeVoucher, voucher.Number,voucher.Date);
                         
                         if (expenseAccountDetail != null && expenseAccountDetail.Debtor > 0)
                         {
                             var reverseData = new CalculateBalanceModel
                             {
                                 AccountId = expenseAccount.Id,
-                                ProcessType = AccountNature.Crediting,
+                                ProcessType = AccountNature.Creditor,
                                 Value = expenseAccountDetail.Debtor
                             };
                             var expenseReverseBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(reverseData);
@@ -798,7 +798,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
                                 decimal.Zero,
                                 expenseAccountDetail.Debtor,
                                 "تسوية عكسية - مصروف عملية تصنيع رقم " + process.Number,
-                                OperationType.ManufacturingExpense,
+                                OperationType.ExchangeVoucher,
                                 voucher.Number,
                                 expenseReverseBalance,
                                 expenseAccount,
@@ -818,14 +818,14 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
                         if (oldExpense.PaidValue > 0)
                         {
                             var paymentReverseDetail = await UnitOfWork.AccountDetails.GetSpecificAccountDetailAsync(
-                                oldExpense.PaymentAccount.Id, OperationType.ManufacturingExpense, voucher.Number,voucher.Date);
+                                oldExpense.PaymentAccount.Id, OperationType.ExchangeVoucher, voucher.Number,voucher.Date);
                             
                             if (paymentReverseDetail != null && paymentReverseDetail.Creditor > 0)
                             {
                                 var reverseData = new CalculateBalanceModel
                                 {
                                     AccountId = oldExpense.PaymentAccount.Id,
-                                    ProcessType = AccountNature.Debiting,
+                                    ProcessType = AccountNature.Debtor,
                                     Value = paymentReverseDetail.Creditor
                                 };
                                 var paymentReverseBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(reverseData);
@@ -837,7 +837,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
                                     paymentReverseDetail.Creditor,
                                     decimal.Zero,
                                     "تسوية عكسية - دفع مصروف عملية تصنيع رقم " + process.Number,
-                                    OperationType.ManufacturingExpense,
+                                    OperationType.ExchangeVoucher,
                                     voucher.Number,
                                     paymentReverseBalance,
                                     oldExpense.PaymentAccount,
@@ -855,7 +855,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
                         }
                     
                         // عكس قيد الحساب المستهدف (في حالة الدفع الأجل)
-                        if (oldExpense.PaymentType == PaymentType.Deferred && oldExpense.TargetAccountId.HasValue)
+                        if (oldExpense.PaymentType == PaymentType.Delayed && oldExpense.TargetAccountId.HasValue)
                         {
                             var totalDebt = oldExpense.Value - oldExpense.PaidValue;
                             if (totalDebt > 0)
@@ -875,7 +875,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
                                     );
                                     
                                     var targetReverseDetail = targetDetails.FirstOrDefault(ad =>
-                                        ad.OperationType == OperationType.ManufacturingExpense &&
+                                        ad.OperationType == OperationType.ExchangeVoucher &&
                                         ad.OperationNumber == voucher.Number &&
                                         ad.Creditor > 0 &&
                                         ad.Note != null && ad.Note.Contains("باقي مستحق")
@@ -886,7 +886,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
                                         var reverseData = new CalculateBalanceModel
                                         {
                                             AccountId = targetAccount.Id,
-                                            ProcessType = AccountNature.Debiting,
+                                            ProcessType = AccountNature.Debtor,
                                             Value = targetReverseDetail.Creditor
                                         };
                                         var targetReverseBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(reverseData);
@@ -898,7 +898,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
                                             targetReverseDetail.Creditor,
                                             decimal.Zero,
                                             "تسوية عكسية - باقي مستحق مصروف عملية تصنيع رقم " + process.Number,
-                                            OperationType.ManufacturingExpense,
+                                            OperationType.ExchangeVoucher,
                                             voucher.Number,
                                             targetReverseBalance,
                                             targetAccount,
@@ -964,7 +964,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
             // التحقق من توفر الكمية الكافية أولاً
             var totalAvailableQuantity = inventoryDetails.Sum(id => id.AvailableQuantity);
             if (totalAvailableQuantity < requiredQuantity)
-                return Response.Fail(ResponseState.InvalidInput,
+                return Response.Fail(ResponseState.BadRequest,
                     $"الكمية المتاحة غير كافية للصنف {itemMeasureUnit.Item.Name} في المخزن المحدد. المتاح: {totalAvailableQuantity}, المطلوب: {requiredQuantity}");
 
             // إدارة FIFO: الأقدم أولاً
@@ -1016,7 +1016,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
             
             // التحقق النهائي من توفر الكمية الكافية
             if (remainingQuantity > 0)
-                return Response.Fail(ResponseState.InvalidInput, 
+                return Response.Fail(ResponseState.BadRequest, 
                     $"الكمية المتاحة غير كافية للصنف {itemMeasureUnit.Item.Name}. المتبقي: {remainingQuantity}");
 
             // إنشاء بند العملية مع المواقع
@@ -1030,7 +1030,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
                 itemMeasureUnit,
                 detailModel.Quantity,
                 "عملية تصنيع",
-                ItemMovementType.CreateMainM,
+                ItemMovementType.Damage,
                 model.Number,
                 totalItemMovementValue,
                 CurrentUser.CurrentBranchId!.Value  // BranchId (required)
@@ -1078,13 +1078,13 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
                 return Response.Fail(ResponseState.NotFound, "طريقة الدفع غير موجودة");
 
             // تحقق من نوع الدفع والمبلغ المدفوع
-            if (manufacturingExpenseModel.PaymentType == PaymentType.Urgent)
+            if (manufacturingExpenseModel.PaymentType == PaymentType.cash)
             {
                 // في حالة الدفع العاجل: يجب دفع كامل المبلغ (PaidValue == Value)
                 if (manufacturingExpenseModel.PaidValue != manufacturingExpenseModel.Value)
                     return Response.Fail(ResponseState.BadRequest, "في حالة الدفع العاجل، يجب أن يكون المبلغ المدفوع مساوياً للقيمة الكاملة");
             }
-            else if (manufacturingExpenseModel.PaymentType == PaymentType.Deferred)
+            else if (manufacturingExpenseModel.PaymentType == PaymentType.Delayed)
             {
                 // في حالة الدفع الأجل: يجب وجود حساب مستهدف (TargetAccount)
                 if (manufacturingExpenseModel.TargetAccount == null || manufacturingExpenseModel.TargetAccount.Key == Guid.Empty)
@@ -1098,7 +1098,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
 
             // جلب الحساب المستهدف إذا كان موجوداً
             Account? targetAccount = null;
-            if (manufacturingExpenseModel.PaymentType == PaymentType.Deferred && manufacturingExpenseModel.TargetAccount != null)
+            if (manufacturingExpenseModel.PaymentType == PaymentType.Delayed && manufacturingExpenseModel.TargetAccount != null)
             {
                 targetAccount = await UnitOfWork.Accounts.FindAsync(manufacturingExpenseModel.TargetAccount.Key);
                 if (targetAccount == null)
@@ -1124,21 +1124,21 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
             var mainAccountData = new CalculateBalanceModel
             {
                 AccountId = expensesAccount!.Id,
-                ProcessType = AccountNature.Debiting,
+                ProcessType = AccountNature.Debtor,
                 Value = newManufacturingExpense.Value
             };
             var newBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(mainAccountData);
             
             // حفظ حركة الحساب الرئيسي
-            var mainVoucherNumber = await UnitOfWork.Vouchers.GetMaxNumberAsync(VoucherType.GeneralJournalVoucher);
+            var mainVoucherNumber = await UnitOfWork.Vouchers.GetMaxNumberAsync(VoucherType.Exchange);
             // في حالة الدفع الأجل مع حساب مستهدف: نضرب المصروف في الحساب المستهدف
-            var debitAccount = manufacturingExpenseModel.PaymentType == PaymentType.Deferred && targetAccount != null 
+            var debitAccount = manufacturingExpenseModel.PaymentType == PaymentType.Delayed && targetAccount != null 
                 ? targetAccount 
                 : expensesAccount;
             
             var mainVoucher = new Voucher(
                 mainVoucherNumber,
-                VoucherType.GeneralJournalVoucher,
+                VoucherType.Exchange,
                 DateTime.Now,
                 newManufacturingExpense.Value,          // Debtor (كامل القيمة)
                 newManufacturingExpense.PaidValue,      // Paid (المبلغ المدفوع)
@@ -1151,7 +1151,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
                 paymentAccount,                          // TargetAccount (حساب الدفع/الخزينة)
                 user,                                    // User
                 null,                                     // Bank
-                OperationType.ManufacturingExpense,           // OperationType
+                OperationType.ExchangeVoucher,           // OperationType
                 model.Number.ToString(),     // OperationRefrence
                 CurrentUser.CurrentBranchId!.Value
             );
@@ -1167,7 +1167,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
                 newManufacturingExpense.Value,        // Debtor (كامل القيمة)
                 decimal.Zero,                          // Creditor (0 للمدين)
                 "مصروف عملية تصنيع رقم " + model.Number.ToString(), // Note
-                OperationType.ManufacturingExpense,        // OperationType
+                OperationType.ExchangeVoucher,        // OperationType
                 mainVoucherNumber,                     // OperationNumber (رقم السند)
                 newBalance,                             // NewBalance
                 expensesAccount,                        // Account (الحساب المدين)
@@ -1183,7 +1183,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
                 await WalletTransactionPublisher.PublishTransactionAsync(expenseReverseDetail, expenseWallet, CurrentUser, UnitOfWork);
 
             // حسابات أخرى (الجانب الدائن): Creditor
-            if (manufacturingExpenseModel.PaymentType == PaymentType.Deferred && targetAccount != null)
+            if (manufacturingExpenseModel.PaymentType == PaymentType.Delayed && targetAccount != null)
             {
                 // دفع أجل: سجل الدين في الحساب المستهدف
                 var totalDebt = newManufacturingExpense.Value - newManufacturingExpense.PaidValue;
@@ -1192,7 +1192,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
                     var targetAccountData = new CalculateBalanceModel
                     {
                         AccountId = targetAccount.Id,
-                        ProcessType = AccountNature.Crediting,
+                        ProcessType = AccountNature.Creditor,
                         Value = totalDebt
                     };
                     var targetNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(targetAccountData);
@@ -1204,7 +1204,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
                         decimal.Zero,                                  // Debtor (0 للدائن)
                         totalDebt,                                     // Creditor (الدين)
                         $"باقي مستحق - مصروف عملية تصنيع رقم {model.Number}",  // Note
-                        OperationType.ManufacturingExpense,                // OperationType
+                        OperationType.ExchangeVoucher,                // OperationType
                         mainVoucherNumber,                             // OperationNumber (رقم السند)
                         targetNewBalance,                               // NewBalance
                         targetAccount,                                  // Account
@@ -1226,7 +1226,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
                 var paymentAccountData = new CalculateBalanceModel
                 {
                     AccountId = paymentAccount.Id,
-                    ProcessType = AccountNature.Crediting,
+                    ProcessType = AccountNature.Creditor,
                     Value = newManufacturingExpense.PaidValue
                 };
                 var paymentNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(paymentAccountData);
@@ -1238,7 +1238,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
                     decimal.Zero,                                 // Debtor (0 للدائن)
                     newManufacturingExpense.PaidValue,            // Creditor (المبلغ المدفوع)
                     "دفع - مصروف عملية تصنيع رقم " + model.Number.ToString(), // Note
-                    OperationType.ManufacturingExpense,                 // OperationType
+                    OperationType.ExchangeVoucher,                 // OperationType
                     mainVoucherNumber,                            // OperationNumber (رقم السند)
                     paymentNewBalance,                            // NewBalance
                     paymentAccount,                               // Account
@@ -1285,9 +1285,9 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
                 actualCostPerUnit,
                 decimal.Zero,
                 null,
-                ItemState.LessShelfLife,
+                ItemState.NotGood,
                 decimal.Zero,
-                InventorySource.ManufacturingProcess,
+                InventorySource.Manufacturing,
                 null
             );
             newInventoryDetailsToAdd.Add(inventoryDetail);
@@ -1300,7 +1300,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
                 itemMeasureUnit,                           // ItemMeasureUnit: الوحدة المختارة
                 detailModel.Quantity,                      // Quantity: الكمية في الوحدة المختارة
                 "عملية تصنيع",                              // Note
-                ItemMovementType.CreateMainMa,             // MovementType (2)
+                ItemMovementType.PurchaseBill,             // MovementType (2)
                 model.Number,          // OperationTransactionId
                 actualCostPerUnit * producedQuantity,      // Value: التكلفة حسب كمية المفردة
                 CurrentUser.CurrentBranchId!.Value         // BranchId (required)
@@ -1399,7 +1399,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
 
     public async Task<Response<bool>> DeleteAsync(Guid id)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.DeleteManufacturingProcesses, showWarehouseAlert: false))
+        if (!await _validation.IsCorrectAsync(EnumPermission.DeleteManufacturing, showWarehouseAlert: false))
             return _validation.Response;
 
         if (!WriteGuard.CanPerformFinancialOperation(out var guardBlocked))
@@ -1464,7 +1464,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
         // حذف حركات الصنف المرتبطة
         var itemMeasureUnitIds = process.ProcessDetails.Select(d => d.ItemMeasureUnitId).ToList();
         var itemMovements = await UnitOfWork.ItemMovements
-            .FindAllAsync(ItemMovementType.CreateMainM, process.Number, itemMeasureUnitIds);
+            .FindAllAsync(ItemMovementType.Damage, process.Number, itemMeasureUnitIds);
         
         // البحث أيضاً عن حركات الزيادة (CreateMainMa) للمنتجات التامة
         var finishedProductMeasureUnitIds = process.ProcessDetails
@@ -1474,7 +1474,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
         if (finishedProductMeasureUnitIds.Any())
         {
             var finishedProductMovements = await UnitOfWork.ItemMovements
-                .FindAllAsync(ItemMovementType.CreateMainMa, process.Number, finishedProductMeasureUnitIds);
+                .FindAllAsync(ItemMovementType.PurchaseBill, process.Number, finishedProductMeasureUnitIds);
             itemMovements.AddRange(finishedProductMovements);
         }
         
@@ -1499,7 +1499,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
 
     public async Task<Response<ICollection<MeasureUnitWQuntityModelCostom>>> FilterItemMAsync(string? itemSearchValue, DetailType? detailType = null)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.ManufacturingProcesses, showWarehouseAlert: false))
+        if (!await _validation.IsCorrectAsync(EnumPermission.AddManufacturing, showWarehouseAlert: false))
             return _validation.Response;
 
         var items = await UnitOfWork.Item.GetPurchaseItem(itemSearchValue, CancellationToken.None);
@@ -1509,7 +1509,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
 
     public async Task<Response<IEnumerable<KeyValuePair>>> GetPaymentMethodsAsync()
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.ManufacturingProcesses, showWarehouseAlert: false))
+        if (!await _validation.IsCorrectAsync(EnumPermission.AddManufacturing, showWarehouseAlert: false))
             return _validation.Response;
 
         // Payment methods are limited to payment and treasury accounts, returned as key-value
@@ -1523,7 +1523,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
 
     public async Task<Response<IEnumerable<KeyValuePair>>> GetUsersAsync()
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.FinishedManufacturingProcesses, showWarehouseAlert: false))
+        if (!await _validation.IsCorrectAsync(EnumPermission.EditManufacturing, showWarehouseAlert: false))
             return _validation.Response;
 
         // Deleted users are excluded from the list.

@@ -41,12 +41,12 @@ namespace IxdaLor.ERP.Application.Business.Marketers
         {
             // The preload data is meant for the create form, so it needs create permission rather
             // than show permission.
-            if (!await _validation.IsCorrectAsync(EnumPermission.Create))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddMarketer))
                 return (Response<PreLoadModel>)_validation.Response;
 
             // The suggested number comes from customers of the Marketing type, because the number
             // is stored on the customer record.
-            var maxNumber = await UnitOfWork.Customers.GetMaxNumberAsync(Core.Models.Enums.Customers.CustomerType.Marketing);
+            var maxNumber = await UnitOfWork.Customers.GetMaxNumberAsync(Core.Models.Enums.Customers.CustomerType.Marketer);
             var cities = await UnitOfWork.Places.GetAllAsync(PlaceType.City, AsPlace.KeyValuePair);
             var preLoadModel = new PreLoadModel()
             {
@@ -61,7 +61,7 @@ namespace IxdaLor.ERP.Application.Business.Marketers
         /// </summary>
         public async Task<Response<PaginationModel<OutputModel>>> IndexAsync()
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.Show))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewMarketer))
                 return (Response<PaginationModel<OutputModel>>)_validation.Response;
 
             // With an empty filter the repository's defaults decide paging; deleted marketers are
@@ -76,7 +76,7 @@ namespace IxdaLor.ERP.Application.Business.Marketers
         /// </summary>
         public async Task<Response<PaginationModel<OutputModel>>> IndexAsync(FilterModel model)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.Show))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewMarketer))
                 return (Response<PaginationModel<OutputModel>>)_validation.Response;
 
             var marketersPagination = await UnitOfWork.Marketers.SearchAsync(model, AsMarketer.Model, AsMarketer.IgnoreDeleted);
@@ -90,22 +90,22 @@ namespace IxdaLor.ERP.Application.Business.Marketers
         /// </summary>
         public async Task<Response> CreateAsync(InputModel model)
         {
-            if (!await _validation.IsCorrectAsync(model, EnumPermission.Create))
+            if (!await _validation.IsCorrectAsync(model, EnumPermission.AddMarketer))
                 return _validation.Response;
 
             var street = await UnitOfWork.Places.FindAsync(model.StreetId);
             if (street == null)
-                return Response.Fail(ResponseState.InvalidValue, Messages.StreetNotFound);
+                return Response.Fail(ResponseState.BadRequest, Messages.StreetNotFound);
 
             var marketingArea = await UnitOfWork.Places.FindAsync(model.MarketingAreaId);
             if (marketingArea == null)
-                return Response.Fail(ResponseState.InvalidValue, Messages.MarketingAreaNotFound);
+                return Response.Fail(ResponseState.BadRequest, Messages.MarketingAreaNotFound);
 
             var accountData = new AccountData()
             {
                 AccountsTreeNumber = "10301",
                 Name = model.Name,
-                AccountType = AccountType.Moien,
+                AccountType = AccountType.Marketer,
                 IsActive = model.IsActive
             };
 
@@ -116,7 +116,7 @@ namespace IxdaLor.ERP.Application.Business.Marketers
             var accountNumber = await UnitOfWork.AccountsTrees.GetChildAccountNumbersAsync(accountTree.Id) + 1;
             // A tree node holds at most 99999 children, because the suffix has five digits.
             if (accountNumber > 99999)
-                return Response.Fail(ResponseState.BusinessConflict, Messages.AccountsTreeIsFull);
+                return Response.Fail(ResponseState.Conflict, Messages.AccountsTreeIsFull);
 
             // The account number is the tree's number followed by the child index padded to five
             // digits, e.g. tree 10301 with 41 existing children gives child 42 and "1030100042";
@@ -125,9 +125,9 @@ namespace IxdaLor.ERP.Application.Business.Marketers
 
             var account = new Account(accountData.Name, realAccountNumber, accountData.AccountType, accountData.IsActive, accountTree, currency: await UnitOfWork.Currencies.GetBaseCurrencyAsync());
             if (account == null)
-                return Response.Fail(ResponseState.BusinessConflict, Messages.AccountsTreeIsFull + Titles.Customers);
+                return Response.Fail(ResponseState.Conflict, Messages.AccountsTreeIsFull + Titles.Customers);
 
-            var customer = new Core.Entities.Customers.Customer(account, Core.Models.Enums.Customers.CustomerType.Marketing, model.AllowedValue, model
+            var customer = new Core.Entities.Customers.Customer(account, Core.Models.Enums.Customers.CustomerType.Marketer, model.AllowedValue, model
                 .MaximumPaymentPeriod, model.Number, model.PhoneNumber, model.IsVIP, model.IsCompletedData, model.Email, model
                 .Note, model.StartDate, CurrentUser.Id);
 
@@ -170,20 +170,20 @@ namespace IxdaLor.ERP.Application.Business.Marketers
         {
             // Edit validation receives the id as well, unlike create, so checks can exclude the
             // record being edited.
-            if (!await _validation.IsCorrectAsync(id, model, EnumPermission.Edit))
+            if (!await _validation.IsCorrectAsync(id, model, EnumPermission.EditMarketer))
                 return _validation.Response;
 
             var marketer = await UnitOfWork.Marketers.FindAsync(id, true);
             if (marketer == null)
-                return Response.Fail(ResponseState.InvalidValue, Messages.MarketerNotFound);
+                return Response.Fail(ResponseState.BadRequest, Messages.MarketerNotFound);
 
             var street = await UnitOfWork.Places.FindAsync(model.StreetId);
             if (street == null)
-                return Response.Fail(ResponseState.InvalidValue, Messages.StreetNotFound);
+                return Response.Fail(ResponseState.BadRequest, Messages.StreetNotFound);
 
             var marketingArea = await UnitOfWork.Places.FindAsync(model.MarketingAreaId);
             if (marketingArea == null)
-                return Response.Fail(ResponseState.InvalidValue, Messages.MarketingAreaNotFound);
+                return Response.Fail(ResponseState.BadRequest, Messages.MarketingAreaNotFound);
 
             // The name is captured before Modify so the update events can carry the previous
             // account name; all three updated events receive it.
@@ -216,12 +216,12 @@ namespace IxdaLor.ERP.Application.Business.Marketers
         {
             // Only the delete permission is checked here; no validation is run on the id, and a
             // missing marketer is reported below.
-            if (!await _validation.IsCorrectAsync(EnumPermission.Delete))
+            if (!await _validation.IsCorrectAsync(EnumPermission.DeleteMarketer))
                 return _validation.Response;
 
             var marketer = await UnitOfWork.Marketers.FindAsync(id, true);
             if (marketer == null)
-                return Response.Fail(ResponseState.InvalidValue, Messages.MarketerNotFound);
+                return Response.Fail(ResponseState.BadRequest, Messages.MarketerNotFound);
 
             // Deletion is logical: the account is disabled rather than removed, and the customer
             // and marketer are marked as removed by the current user.
@@ -247,7 +247,7 @@ namespace IxdaLor.ERP.Application.Business.Marketers
         {
             // Place lookups serve the create and edit forms but are gated by create permission
             // only.
-            if (!await _validation.IsCorrectAsync(EnumPermission.Create))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddMarketer))
                 return (Response<IEnumerable<KeyValuePair>>)_validation.Response;
             var places = await UnitOfWork.Places.GetByParentId(parentId, AsPlace.KeyValuePair);
 
@@ -261,10 +261,10 @@ namespace IxdaLor.ERP.Application.Business.Marketers
         /// </summary>
         public async Task<Response<IEnumerable<KeyValuePair>>> SearchAreaByName(string areaName)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.Create))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddMarketer))
                 return (Response<IEnumerable<KeyValuePair>>)_validation.Response;
 
-            var area = await UnitOfWork.Places.SearchAsync(areaName, PlaceType.Area, AsPlace.KeyValuePair);
+            var area = await UnitOfWork.Places.SearchAsync(areaName, PlaceType.Location, AsPlace.KeyValuePair);
 
             return Response.Success(area);
 
@@ -275,10 +275,10 @@ namespace IxdaLor.ERP.Application.Business.Marketers
         /// </summary>
         public async Task<Response<int>> GetMaxNumberAsync()
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.Create))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddMarketer))
                 return (Response<int>)_validation.Response;
 
-            var marketerNumber = await UnitOfWork.Customers.GetMaxNumberAsync(Core.Models.Enums.Customers.CustomerType.Marketing);
+            var marketerNumber = await UnitOfWork.Customers.GetMaxNumberAsync(Core.Models.Enums.Customers.CustomerType.Marketer);
             return Response.Success(marketerNumber);
         }
 
@@ -288,12 +288,12 @@ namespace IxdaLor.ERP.Application.Business.Marketers
         /// </summary>
         public async Task<Response<ExtendOutputModel>> FindAsync(Guid id)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.Show))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewMarketer))
                 return (Response<ExtendOutputModel>)_validation.Response;
 
             var marketer = await UnitOfWork.Marketers.FindAsync(id, true);
             if (marketer == null)
-                return (Response<ExtendOutputModel>)Response.Fail(ResponseState.InvalidValue, Messages.MarketerNotFound);
+                return (Response<ExtendOutputModel>)Response.Fail(ResponseState.BadRequest, Messages.MarketerNotFound);
             
             var marketerModel = marketer.ToExtendModel();
             // The city list is attached so the edit form can be filled without a separate

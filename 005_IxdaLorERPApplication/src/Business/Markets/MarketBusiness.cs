@@ -23,7 +23,7 @@ using IxdaLor.ERP.Application.Dtos.Send.Accounts.V1;
 
 namespace IxdaLor.ERP.Application.Business.Markets
 {
-    public class MarketBusiness : Business.Business
+    public class MarketBusiness : IxdaLor.ERP.Application.Business.Business
     {
         private readonly MarketValidation _validation;
         private readonly Guid _userId;
@@ -41,7 +41,7 @@ namespace IxdaLor.ERP.Application.Business.Markets
         /// </summary>
         public async Task<Response<PreLoadModel>> LoadAsync()
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.Add))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddMarket))
                 return _validation.Response;
 
             var number = await UnitOfWork.Customers.GetMaxNumberAsync(CustomerType.Marketer);
@@ -60,7 +60,7 @@ namespace IxdaLor.ERP.Application.Business.Markets
         /// </summary>
         public async Task<Response<PaginationModel<OutputModel>>> IndexAsync()
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.View))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewMarket))
                 return _validation.Response;
 
             return Response.Success(await UnitOfWork.Markets.SearchAsync(new(), AsMarket.Model, AsMarket.IgnoreDeleted));
@@ -68,7 +68,7 @@ namespace IxdaLor.ERP.Application.Business.Markets
 
         public async Task<Response<PaginationModel<OutputModel>>> IndexAsync(FilterModel model)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.View))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewMarket))
                 return _validation.Response;
 
             return Response.Success(await UnitOfWork.Markets.SearchAsync(model, AsMarket.Model, AsMarket.IgnoreDeleted));
@@ -80,7 +80,7 @@ namespace IxdaLor.ERP.Application.Business.Markets
         /// </summary>
         public async Task<Response> CreateAsync(InputModel model)
         {
-            if (!await _validation.IsCorrectAsync(model, EnumPermission.Add))
+            if (!await _validation.IsCorrectAsync(model, EnumPermission.AddMarket))
                 return _validation.Response;
 
             // The street must exist before any account number is taken.
@@ -93,7 +93,7 @@ namespace IxdaLor.ERP.Application.Business.Markets
             {
                 AccountsTreeNumber = "10301",
                 Name = model.Name,
-                AccountType = AccountType.Account,
+                AccountType = AccountType.Market,
                 IsActive = model.IsActive
             };
 
@@ -106,7 +106,7 @@ namespace IxdaLor.ERP.Application.Business.Markets
             // Index 100_000 would need six digits and break the fixed-width code, so a full tree
             // is refused before anything is created.
             if (childCounts > 99_999)
-                return Response.Fail(ResponseState.DuplicatedEntry, Messages.AccountsTreeIsFull);
+                return Response.Fail(ResponseState.Conflict, Messages.AccountsTreeIsFull);
 
             // The account code is the tree number followed by the child index padded to five
             // digits, so under tree 10301 the 12th child gets 1030100012; the 99_999 check above
@@ -122,7 +122,7 @@ namespace IxdaLor.ERP.Application.Business.Markets
                baseCurrency: await UnitOfWork.Currencies.GetBaseCurrencyAsync());
 
             if (account is null)
-                return Response.Fail(ResponseState.DuplicatedEntry, Messages.AccountsTreeIsFull);
+                return Response.Fail(ResponseState.Conflict, Messages.AccountsTreeIsFull);
 
             var customer = new Customer(
                 account: account,
@@ -175,7 +175,7 @@ namespace IxdaLor.ERP.Application.Business.Markets
 
         public async Task<Response> EditAsync(Guid id, InputModel model)
         {
-            if (!await _validation.IsCorrectAsync(id, model, EnumPermission.Edit))
+            if (!await _validation.IsCorrectAsync(id, model, EnumPermission.EditMarket))
                 return _validation.Response;
 
             var market = await UnitOfWork.Markets.FindAsync(id, true);
@@ -232,7 +232,7 @@ namespace IxdaLor.ERP.Application.Business.Markets
         {
             // Unlike edit, this permission check receives no id, so whether the market exists is
             // decided only by the lookup below.
-            if (!await _validation.IsCorrectAsync(EnumPermission.Delete))
+            if (!await _validation.IsCorrectAsync(EnumPermission.DeleteMarket))
                 return _validation.Response;
 
             var market = await UnitOfWork.Markets.FindAsync(id, true);
@@ -259,7 +259,7 @@ namespace IxdaLor.ERP.Application.Business.Markets
         {
             // Street and city lookups serve the add form, so they are gated by the Add permission
             // rather than View.
-            if (!await _validation.IsCorrectAsync(EnumPermission.Add))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddMarket))
                 return _validation.Response;
 
             return Response.Success(await UnitOfWork.Places.GetByParentId(parentId, AsPlace.KeyValuePair));
@@ -271,7 +271,7 @@ namespace IxdaLor.ERP.Application.Business.Markets
         /// </summary>
         public async Task<Response<int>> GetMaxNumberAsync()
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.Add))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddMarket))
                 return _validation.Response;
 
             return Response.Success(await UnitOfWork.Customers.GetMaxNumberAsync(CustomerType.Marketer));
@@ -279,7 +279,7 @@ namespace IxdaLor.ERP.Application.Business.Markets
 
         public async Task<Response<ExtendOutputModel>> FindAsync(Guid id)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.View))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewMarket))
                 return _validation.Response;
 
             // The market is loaded with the same flag that Edit and Delete pass, and cities are

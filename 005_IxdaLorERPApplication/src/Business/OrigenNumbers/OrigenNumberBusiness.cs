@@ -31,14 +31,14 @@ public class OrigenNumberBusiness : Business
 
     public async Task<Response<List<KeyValuePair>>> IndexAsync()
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.OrigenNumber)) return _validation.Response;
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewOrigenNumber)) return _validation.Response;
 
         return Response.Success(await UnitOfWork.OrigenNumbers.GetAllAsync(AsOrigenNumber.KeyValuePair));
     }
 
     public async Task<Response<OutputModel>> CreateAsync(InputModel model)
     {
-        if (!await _validation.IsCorrectAsync(model, EnumPermission.OrigenNumberCreate)) return _validation.Response;
+        if (!await _validation.IsCorrectAsync(model, EnumPermission.AddOrigenNumber)) return _validation.Response;
 
         var origenNumber = new OrigenNumber(model.Name, CurrentUser.Id);
         await UnitOfWork.OrigenNumbers.AddAsync(origenNumber);
@@ -57,7 +57,7 @@ public class OrigenNumberBusiness : Business
 
     public async Task<Response<KeyValuePair>> EditAsync(Guid id, InputModel model)
     {
-        if (!await _validation.IsCorrectAsync(id, model, EnumPermission.OrigenNumberEdit)) return _validation.Response;
+        if (!await _validation.IsCorrectAsync(id, model, EnumPermission.EditOrigenNumber)) return _validation.Response;
 
         var origenNumber = await UnitOfWork.OrigenNumbers.FindAsync(id, true);
 
@@ -81,7 +81,7 @@ public class OrigenNumberBusiness : Business
 
     public async Task<Response<OutputModel>> FindAsync(Guid id)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.OrigenNumber)) return _validation.Response;
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewOrigenNumber)) return _validation.Response;
 
         var origenNumber = await UnitOfWork.OrigenNumbers.FindAsync(id, true);
 
@@ -92,7 +92,7 @@ public class OrigenNumberBusiness : Business
 
     public async Task<Response> DeleteAsync(Guid id)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.OrigenNumberDelete)) return _validation.Response;
+        if (!await _validation.IsCorrectAsync(EnumPermission.DeleteOrigenNumber)) return _validation.Response;
 
         var origenNumber = await UnitOfWork.OrigenNumbers.FindAsync(id, true);
 

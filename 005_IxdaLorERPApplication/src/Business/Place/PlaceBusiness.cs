@@ -42,7 +42,7 @@ public class PlaceBusiness : Business
     #region OTHER
     public async Task<Response<PreloadModel>> IndexAsync()
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.AdministrationCountryCityLocationStreetSearch, false))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewPlace, false))
         {
             return _validation.Response!;
         }
@@ -69,7 +69,7 @@ public class PlaceBusiness : Business
 
     public async Task<Response<PreloadModel>> IndexAsync(Guid placeId)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.AdministrationCountryCityLocationStreetSearch, false))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewPlace, false))
         {
             return _validation.Response!;
         }
@@ -88,7 +88,7 @@ public class PlaceBusiness : Business
     /// </summary>
     public async Task<Response<Core.Models.Place.OutputModel>> CreateAsync(InputModel model)
     {
-        if (!await _validation.IsCorrectAsync(model, EnumPermission.AdministrationCountryCityLocationStreetAddNew))
+        if (!await _validation.IsCorrectAsync(model, EnumPermission.AddPlace))
         {
             return _validation.Response!;
         }
@@ -159,7 +159,7 @@ public class PlaceBusiness : Business
     /// </summary>
     public async Task<Response<Core.Models.Place.OutputModel>> EditAsync(Guid placeId, InputModel model)
     {
-        if (!await _validation.IsCorrectAsync(model, EnumPermission.AdministrationCountryCityLocationStreetUpdate))
+        if (!await _validation.IsCorrectAsync(model, EnumPermission.EditPlace))
         {
             return _validation.Response!;
         }
@@ -252,7 +252,7 @@ public class PlaceBusiness : Business
     /// </summary>
     public async Task<Response> DeleteAsync(Guid id)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.AdministrationCountryCityLocationStreetDelete, id))
+        if (!await _validation.IsCorrectAsync(EnumPermission.DeletePlace, id))
         {
             return _validation.Response!;
         }
@@ -290,7 +290,7 @@ public class PlaceBusiness : Business
     /// </summary>
     public async Task<Response<List<KeyValuePair>>> GetPlaces(Guid placeId)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.AdministrationCountryCityLocationStreetSearch, false))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewPlace, false))
         {
             return _validation.Response!;
         }
@@ -304,7 +304,7 @@ public class PlaceBusiness : Business
     /// </summary>
     public async Task<Response<KeyValuePair>> FindAsync(Guid placeId)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.AdministrationCountryCityLocationStreetSearch, false))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewPlace, false))
         {
             return _validation.Response!;
         }

@@ -55,7 +55,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseExpenses
         /// </summary>
         public async Task<Response<PreloadExpensesModel>> PreloadAsync()
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.PurchaseExpense, false))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddExpense, false))
             {
                 return _validation.Response;
             }
@@ -75,7 +75,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseExpenses
         }
         public async Task<Response<IEnumerable<KeyValuePair>>> GetExpensesAsync()
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.PurchaseExpense, false))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddExpense, false))
             {
                 return _validation.Response;
             }
@@ -88,7 +88,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseExpenses
 
         public async Task<Response<IEnumerable<KeyValuePair>>> GetPaymentMethodsAsync()
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.PurchaseExpense, false))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddExpense, false))
             {
                 return _validation.Response;
             }

@@ -28,7 +28,7 @@ public partial class FirstPurchaseInvoiceBusiness : Business
     public async Task<Response> SetCertifiedAsync(InputModel model, Guid id)
     {
         // ========== 1. التحقق من صحة البيانات والصلاحية ==========
-        if (!await _validation.IsCorrectAsync(model, Core.EnumPermission.SetPurchaseInvoicecertified))
+        if (!await _validation.IsCorrectAsync(model, Core.EnumPermission.EditPurchaseInvoice))
             return _validation.Response;
 
         // Financial writes can be blocked globally; this check comes before any record is read or
@@ -66,7 +66,7 @@ public partial class FirstPurchaseInvoiceBusiness : Business
         var purchaseExpenses = new List<PurchaseExpense>();
         // One status for the whole invoice: Closed when opening stock is carried, Pending
         // otherwise. With no detail lines it stays None.
-        var invoiceStatus = InvoiceStatus.None;
+        var invoiceStatus = InvoiceStatus.Initial;
         
         var currencePrice = currencies.ExchangeRate;
 
@@ -115,9 +115,9 @@ public partial class FirstPurchaseInvoiceBusiness : Business
                purchaseInvoiceDetail.TotelReduction, (model.TotelExpenses * (purchaseInvoiceDetail.Price * purchaseInvoiceDetail.Quantity / purchaseInvoice.Totel)),
                purchaseInvoiceDetail.Price, purchaseInvoiceDetail.ExpiryDate, purchaseInvoiceDetail.Reduction, purchaseInvoiceDetail.LibyPrice);
 
-            if (model.Classification == InvoiceClassification.CarryingInventoryFirst)
+            if (model.Classification == InvoiceClassification.Actual)
             {
-                invoiceStatus = InvoiceStatus.Closed;
+                invoiceStatus = InvoiceStatus.Received;
 
                 // Stock is held in base units: line quantity times the unit's pack size, such as 5
                 // cartons × 12 = 60.
@@ -143,28 +143,28 @@ public partial class FirstPurchaseInvoiceBusiness : Business
                     // unit is added as it stands.
                     inventoryDetails.Add(new InventoryDetail(inventory, itemMeasureUnit.ItemId, purchaseInvoicedetail, actualQuantity,
                         (price * currencePrice) + (purchaseInvoicedetail.TotalExpenses / actualQuantity),
-                        purchaseInvoicedetail.TotalExpenses / actualQuantity, purchaseInvoicedetail.ExpiryDate, ItemState.New, libyPrice));
+                        purchaseInvoicedetail.TotalExpenses / actualQuantity, purchaseInvoicedetail.ExpiryDate, ItemState.Available, libyPrice));
                 }
                 
                 // The movement value is per base unit yet multiplied by the line quantity in
                 // packs, and it is stored as a negative amount.
                 itemMovements.Add(new ItemMovement(itemMeasureUnit, purchaseInvoicedetail.Quantity, targetAccount.Name.ToString(),
-                    ItemMovementType.Purchase, model.Number, ((((price * currencePrice) + unitExpenses) * purchaseInvoicedetail.Quantity) * -1),
+                    ItemMovementType.FirstPeriodProductos, model.Number, ((((price * currencePrice) + unitExpenses) * purchaseInvoicedetail.Quantity) * -1),
                     (Guid)CurrentUser.CurrentBranchId));
             }
             else
-                invoiceStatus = InvoiceStatus.Pending;
+                invoiceStatus = InvoiceStatus.Initial;
         }
         // Ledger entries are posted only for opening-stock invoices: a debit of the paid value on
         // the chosen account and an equal credit on the share-capital account, so the two balance.
-        if (model.Classification == InvoiceClassification.CarryingInventoryFirst)
+        if (model.Classification == InvoiceClassification.Actual)
         {
             // The balance is computed before the entry is built, so the entry records the
             // account's running balance after this posting.
             var supplierNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(new CalculateBalanceModel
             {
                 AccountId = targetAccount.Id,
-                ProcessType = AccountNature.Debit,
+                ProcessType = AccountNature.Debtor,
                 Value = model.PaidValue,
             });
 
@@ -174,7 +174,7 @@ public partial class FirstPurchaseInvoiceBusiness : Business
                 await UnitOfWork.AccountDetails.GetMaxNumber(targetAccount.Id),
                 model.PaidValue, decimal.Zero,
                 Messages.BeginningInventoryValue,
-                OperationType.FirstPeriodInventory,
+                OperationType.StartedPurchaseBill,
                 model.Number,
                 supplierNewBalance,
                 targetAccount,
@@ -190,13 +190,13 @@ public partial class FirstPurchaseInvoiceBusiness : Business
             var purchasesForSaleNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(new CalculateBalanceModel
             {
                 AccountId = shareCapitalAccount.Id,
-                ProcessType = AccountNature.Credit,
+                ProcessType = AccountNature.Creditor,
                 Value = model.PaidValue,
             });
 
             var accountDetailPurchases = new AccountDetail(await UnitOfWork.AccountDetails.GetMaxNumber(shareCapitalAccount.Id), decimal.Zero, model.PaidValue,
             Messages.FirstPurchasePriceValue,
-            OperationType.FirstPeriodInventory, model.Number, purchasesForSaleNewBalance,
+            OperationType.StartedPurchaseBill, model.Number, purchasesForSaleNewBalance,
                 shareCapitalAccount,
                 user,
                 (Guid)CurrentUser.CurrentBranchId, model.Date);
@@ -223,14 +223,14 @@ public partial class FirstPurchaseInvoiceBusiness : Business
 
         // The history row stores the existing stock value plus this invoice's lots, valued by
         // available quantity times purchase price.
-        var inventoriesPrice = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.All);
+        var inventoriesPrice = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.Average);
 
         var allPurchasePrice = inventoryDetails.Sum(c => c.AvailableQuantity * c.PurchasePrice);
 
-        await UnitOfWork.InventoryDetailAccountingHistories.AddAsync(new InventoryDetailAccountingHistory(OperationType.PurchaseInvoice, model.Number,
+        await UnitOfWork.InventoryDetailAccountingHistories.AddAsync(new InventoryDetailAccountingHistory(OperationType.StartedPurchaseBill, model.Number,
             (allPurchasePrice + inventoriesPrice)));
 
-        await UnitOfWork.UserLogs.AddAsync(new UserLog(CurrentUser.Id, LogProcessType.Insert,
+        await UnitOfWork.UserLogs.AddAsync(new UserLog(CurrentUser.Id, LogProcessType.Add,
             string.Format(Messages.InsertMessageNumber, "فاتورة شراء ( بضاعة أول المدة) ", purchaseInvoice.Number), null));
 
         // All entries above are saved together here, so an early failure return leaves nothing

@@ -16,7 +16,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
         {
             // Permission and input validation run before any lookups, so a rejected request
             // touches no data.
-            if (!await _validation.IsCorrectAsync(model, EnumPermission.PurchaseBills))
+            if (!await _validation.IsCorrectAsync(model, EnumPermission.ViewPurchaseInvoice))
                 return _validation.Response!;
 
             // The financial-operation guard is checked once. The ownership checks below reuse the
@@ -26,7 +26,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
 
             var inventory = await UnitOfWork.Inventory.FindAsync(model.InventoryId);
             if (inventory == null)
-                return Response.Fail<(Guid, List<CustemExtendOutputModel>)>(ResponseState.NotFond, Core.Resources.Messages.InventoryNotFound);
+                return Response.Fail<(Guid, List<CustemExtendOutputModel>)>(ResponseState.NotFound, Core.Resources.Messages.InventoryNotFound);
             // The warehouse, the payment account and the target account must each belong to a
             // department the current user may write to. The currency and the user are only checked
             // for existence.
@@ -35,23 +35,23 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
 
             var paymentAccount = await UnitOfWork.Accounts.FindAsync(model.PaymentMethodId);
             if (paymentAccount == null)
-                return Response.Fail<(Guid, List<CustemExtendOutputModel>)>(ResponseState.NotFond, Core.Resources.Messages.PaymentMethodNotFound);
+                return Response.Fail<(Guid, List<CustemExtendOutputModel>)>(ResponseState.NotFound, Core.Resources.Messages.PaymentMethodNotFound);
             if (!WriteGuard.CheckOwnership(paymentAccount.DepartmentId, out fa))
                 return fa;
 
             var targetAccount = await UnitOfWork.Accounts.FindAsync(model.AccountId);
             if (targetAccount == null)
-                return Response.Fail<(Guid, List<CustemExtendOutputModel>)>(ResponseState.NotFond, Core.Resources.Messages.AccountsNotFound);
+                return Response.Fail<(Guid, List<CustemExtendOutputModel>)>(ResponseState.NotFound, Core.Resources.Messages.AccountsNotFound);
             if (!WriteGuard.CheckOwnership(targetAccount.DepartmentId, out fa))
                 return fa;
 
             var currencies = await UnitOfWork.Currencies.FindAsync(model.CurrencyId);
             if (currencies == null)
-                return Response.Fail<(Guid, List<CustemExtendOutputModel>)>(ResponseState.NotFond, Core.Resources.Messages.CurrencyNotFound);
+                return Response.Fail<(Guid, List<CustemExtendOutputModel>)>(ResponseState.NotFound, Core.Resources.Messages.CurrencyNotFound);
 
             var user = await UnitOfWork.Users.FindAsync(CurrentUser.Id);
             if (user == null)
-                return Response.Fail<(Guid, List<CustemExtendOutputModel>)>(ResponseState.NotFond, Core.Resources.Messages.CurrentUserNotFound);
+                return Response.Fail<(Guid, List<CustemExtendOutputModel>)>(ResponseState.NotFound, Core.Resources.Messages.CurrentUserNotFound);
 
             // The number is taken before the invoice is saved and is reused in the log message
             // below.
@@ -59,7 +59,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
 
             var purchaseInvoicedetails = new List<PurchaseInvoicedetail>();
             var purchaseExpenses = new List<PurchaseExpense>();
-            InvoiceStatus invoiceStatus = InvoiceStatus.Default;
+            InvoiceStatus invoiceStatus = InvoiceStatus.Initial;
 
             foreach (var purchaseInvoiceDetail in model.PurchaseInvoicedetails)
             {
@@ -128,7 +128,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
                 var itemMeasureUnit = await UnitOfWork.ItemMeasureUnit
                     .GetItemMeasureUnitByMeasureUnitIdItemId(purchaseInvoiceDetail.MeasureUnitId, purchaseInvoiceDetail.ItemId);
                 if (itemMeasureUnit == null)
-                    return Response.Fail<(Guid, List<CustemExtendOutputModel>)>(ResponseState.NotFond, Core.Resources.Messages.ItemMeasureunitnotfound);
+                    return Response.Fail<(Guid, List<CustemExtendOutputModel>)>(ResponseState.NotFound, Core.Resources.Messages.ItemMeasureunitnotfound);
 
                 var invoicedetail = new PurchaseInvoicedetail
                 (
@@ -148,13 +148,13 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
                 // The status is reassigned on every line, but it depends only on the invoice
                 // classification, so every line gives the same value. With no detail lines it
                 // stays Default.
-                if (model.Classification == InvoiceClassification.Stockinventory)
+                if (model.Classification == InvoiceClassification.Actual)
                 {
-                    invoiceStatus = InvoiceStatus.WarehouseRecorded;
+                    invoiceStatus = InvoiceStatus.Received;
                 }
                 else
                 {
-                    invoiceStatus = InvoiceStatus.Complete;
+                    invoiceStatus = InvoiceStatus.Received;
                 }
             }
 
@@ -190,7 +190,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
 
             await UnitOfWork.UserLogs.AddAsync( new Core.Entities.UserLogs.UserLog(
                                                     CurrentUser.Id,
-                                                    Core.Models.Enums.UserLogs.LogProcessType.Insert,
+                                                    Core.Models.Enums.UserLogs.LogProcessType.Add,
                                                     string.Format(Core.Resources.Messages.InsertMessageNumber, "فاتورة شراء ( بضاعة أول المدة) ", purchaseInvoice.Number)
                                                     ));
             // The invoice, its lines, the price changes and the log entry are all saved by this

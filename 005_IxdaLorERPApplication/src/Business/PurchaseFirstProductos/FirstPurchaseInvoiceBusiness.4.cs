@@ -23,7 +23,7 @@ public partial class FirstPurchaseInvoiceBusiness : Business
         // Checks run in this order: the model and the edit permission, then financial-period
         // access, then the invoice's existence and department ownership. Only after those does the
         // certification check run.
-        if (!await _validation.IsCorrectAsync(id, model, EnumPermission.CanEditPurchase))
+        if (!await _validation.IsCorrectAsync(id, model, EnumPermission.EditPurchaseInvoice))
             return _validation.Response;
 
         if (!WriteGuard.CanPerformFinancialOperation(out var denied))
@@ -33,28 +33,28 @@ public partial class FirstPurchaseInvoiceBusiness : Business
 
         var purchaseInvoice = await UnitOfWork.PurchaseInvoice.FindAsync(id, true);
         if (purchaseInvoice is null)
-            return Response.Fail(ResponseState.Error, Messages.PurchaseInvoiceNotFound);
+            return Response.Fail(ResponseState.BadRequest, Messages.PurchaseInvoiceNotFound);
         if (!WriteGuard.CheckOwnership(purchaseInvoice.DepartmentId, out denied))
         {
             return denied;
         }
         // Certified invoices cannot be edited through this method.
         if (purchaseInvoice.IsCertified)
-            return Response.Fail(ResponseState.Error, Messages.PurchaseInvoiceIsCertified);
+            return Response.Fail(ResponseState.BadRequest, Messages.PurchaseInvoiceIsCertified);
 
 
         // The payment account, currency and user are reloaded from their stored ids so that Modify
         // receives the entities themselves. A missing one stops the edit.
         var paymentAccount = await UnitOfWork.Accounts.FindAsync(purchaseInvoice.PaymentAccountId);
-        if (paymentAccount == null) return Response.Fail(ResponseState.Error, Messages.PaymentMethodNotFound);
+        if (paymentAccount == null) return Response.Fail(ResponseState.BadRequest, Messages.PaymentMethodNotFound);
 
         var targetAccount = purchaseInvoice.TargetAccount;
 
         var currencies = await UnitOfWork.Currencies.FindAsync(purchaseInvoice.CurrencyId);
-        if (currencies is null) return Response.Fail(ResponseState.Error, Messages.CurrencyNotFound);
+        if (currencies is null) return Response.Fail(ResponseState.BadRequest, Messages.CurrencyNotFound);
 
         var user = await UnitOfWork.Users.FindAsync(purchaseInvoice.UserId);
-        if (user is null) return Response.Fail(ResponseState.Error, Messages.CurrentUserNotFound);
+        if (user is null) return Response.Fail(ResponseState.BadRequest, Messages.CurrentUserNotFound);
 
         // Removals run before the incoming lines are applied. Ids that match no stored line are
         // ignored.
@@ -107,7 +107,7 @@ public partial class FirstPurchaseInvoiceBusiness : Business
             // error.
             var itemMeasurnit = await UnitOfWork.ItemMeasureUnit.GetItemMeasureUnitByMeasureUnitIdItemId(purchaseInvoiceDetail.MeasureUnitId, purchaseInvoiceDetail.ItemId);
             if (itemMeasurnit is null)
-                return Response.Fail(ResponseState.Error, Messages.ItemMeasureunitnotfound);
+                return Response.Fail(ResponseState.BadRequest, Messages.ItemMeasureunitnotfound);
 
             // Quantities are turned into base units so the prices below are per single unit. For
             // example, a box unit of 12 with Quantity 2 gives 24. At Price 60 and Reduction plus

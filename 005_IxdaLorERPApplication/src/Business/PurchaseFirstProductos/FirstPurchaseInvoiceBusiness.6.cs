@@ -19,7 +19,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
         {
             // On failure, _validation.Response holds the error, which is cast to this method's
             // response type and returned.
-            if (!await _validation.IsCorrectAsync(EnumPermission.Listar, false))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewPurchaseFirstProductos, false))
                 return (Response<ICollection<ItemMeasureUnitModel>>)_validation.Response;
 
             // The mapped units are copied into a new List before being wrapped in a success

@@ -34,7 +34,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
     {
         public async Task<Response> EditAsync(Guid id, EditModel model)
         {
-            if (!await _validation.IsCorrectAsync(id, model, EnumPermission.تعديل_فاتورة_مشتريات))
+            if (!await _validation.IsCorrectAsync(id, model, EnumPermission.EditPurchaseInvoice))
                 return _validation.Response;
 
             {
@@ -112,7 +112,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
                 // This is the purchase movement recorded for this line under the invoice's current
                 // number. It is removed together with the stock row.
                 var itemMovento = purchaseInvoiceDetail.ItemMeasureUnit.ItemMovements.Where(i =>
-                i.ItemMovementType == ItemMovementType.فاتورة_شراء && i.OperationNumber == purchaseInvoice.Number).FirstOrDefault();
+                i.ItemMovementType == ItemMovementType.FirstPeriodProductos && i.OperationNumber == purchaseInvoice.Number).FirstOrDefault();
 
                 await UnitOfWork.ItemMovements.RemoveAsync(itemMovento);
 
@@ -206,9 +206,9 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
                         itemMeasureUnit.ItemId,
                         quantity, purchasePrice * purchaseInvoice.ExchangeRate,
                         0, purchaseInvoiceDetail.ExpiryDate,
-                        ItemState.جيد,
+                        ItemState.Available,
                         purchaseOutReduction,
-                        InventorySource.مخزن
+                        InventorySource.Purchase
                     ));
 
 
@@ -225,7 +225,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
 
                     // The movement value is negative because goods come in against the supplier.
                     // The branch comes from the current user, which must have a branch set.
-                    itemMovements.Add(new ItemMovement(itemMeasureUnit, item.Quantity, targetAccount.Name!.ToString(), ItemMovementType.فاتورة_شراء, model.Number,
+                    itemMovements.Add(new ItemMovement(itemMeasureUnit, item.Quantity, targetAccount.Name!.ToString(), ItemMovementType.FirstPeriodProductos, model.Number,
                         purchaseInvoiceDetail.Price * item.Quantity * -1, (Guid)CurrentUser.CurrentBranchId!));
 
                     purchaseInvoice.PurchaseInvoicedetails.Add(item);
@@ -259,7 +259,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
                     inventoryDetailQuantity,
                     purchasePrice * purchaseInvoice.ExchangeRate,
                     purchaseInvoiceDetail.ExpiryDate,
-                    ItemState.جيد,
+                    ItemState.Available,
                     purchaseOutReduction
                     );
 
@@ -278,13 +278,13 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
                     // invoice number. That movement is rewritten with the new quantity, date and
                     // price.
                     purchaseInvoiceDetail1.ItemMeasureUnit.ItemMovements.Where(i =>
-                    i.ItemMovementType == ItemMovementType.فاتورة_شراء && i.OperationNumber == purchaseInvoice.Number)
+                    i.ItemMovementType == ItemMovementType.FirstPeriodProductos && i.OperationNumber == purchaseInvoice.Number)
                         .FirstOrDefault()!.Modfiy(
                          itemMeasureUnit,
                         purchaseInvoiceDetail.Quantity,
                         targetAccount.Name.ToString(),
                         model.Date,
-                        ItemMovementType.فاتورة_شراء,
+                        ItemMovementType.FirstPeriodProductos,
 
                         model.Number,
                         purchaseInvoiceDetail.Price
@@ -300,20 +300,20 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
             // give a supplier balance correction of 100.
             var differentRemaining = remaining - newRemaining;
             await FixAccountBalanceForCreditorAfterUpdate(user, purchaseInvoice, targetAccount, differentRemaining
-                , Messages.RecoveredPurchaseReminderAfterUpdate, Messages.PurchaseReminderAfterUpdate, OperationType.تحديث_فاتور_مشتريات);
+                , Messages.RecoveredPurchaseReminderAfterUpdate, Messages.PurchaseReminderAfterUpdate, OperationType.UpdateFirstPurchaseBill);
 
             var differentReduction = purchaseInvoice.TotelReduction - model.TotelReduction;
             // The earned-discount account is found by its fixed number, and its balance moves by
             // the change in the invoice reduction.
             var earnAccount = await UnitOfWork.Accounts.GetByNumberAsync("30100001");
             await FixAccountBalanceForCreditorAfterUpdate(user, purchaseInvoice, earnAccount, differentReduction
-                , Messages.RecoveredEarnedDiscountAfterUpdate, Messages.EarnedDiscountAfterUpdate, OperationType.تحديث_فاتور_مشتريات);
+                , Messages.RecoveredEarnedDiscountAfterUpdate, Messages.EarnedDiscountAfterUpdate, OperationType.UpdateFirstPurchaseBill);
 
 
             var differentPaidValue = purchaseInvoice.PaidValue - model.PaidValue;
 
             await FixAccountBalanceForCreditorAfterUpdate(user, purchaseInvoice, purchaseInvoice.PaymentAccount, differentPaidValue,
-                           Messages.RecoveredPaymentPurchaseNoteAfterUpdate, Messages.PaymentPurchaseNoteAfterUpdate, OperationType.تحديث_فاتور_مشتريات);
+                           Messages.RecoveredPaymentPurchaseNoteAfterUpdate, Messages.PaymentPurchaseNoteAfterUpdate, OperationType.UpdateFirstPurchaseBill);
 
             // A session entry is written only when the paid amount actually changes. It records
             // the old-minus-new difference against the payment account.
@@ -321,7 +321,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
             {
 
                 await UnitOfWork.SessionDetails.AddAsync(new SessionDetail(model.SessionId, paymentAccount.Id,
-                OperationType.تحديث_فاتور_مشتريات, differentPaidValue, model.Number));
+                OperationType.UpdateFirstPurchaseBill, differentPaidValue, model.Number));
 
             }
             var creditAccount = await UnitOfWork.Accounts.GetByNumberAsync("40400001");
@@ -332,7 +332,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
             var differenceValue = oldPruchaseValue - newPruchaseValue;
 
             await FixAccountBalanceForDebtorAfterUpdate(purchaseInvoice, creditAccount, differenceValue, Core.Resources.Messages.PurchaseInvoiceValueAfterUpdate,
-                Core.Resources.Messages.PurchaseInvoiceValueAfterUpdate, OperationType.تحديث_فاتور_مشتريات, user);
+                Core.Resources.Messages.PurchaseInvoiceValueAfterUpdate, OperationType.UpdateFirstPurchaseBill, user);
 
             // The number is kept before Modify so the log can show the old and new values side by
             // side.
@@ -375,14 +375,14 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
 
             // The stored stock total is computed before saving, so the value of the stock rows
             // created in this edit is added to it on top.
-            var totalAmount = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.CostPrice);
+            var totalAmount = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.RealPrice);
 
             var newInventoryDetailsTotalAmount = inventoryDetails.Sum(c => c.AvailableQuantity * c.PurchasePrice);
 
             await UnitOfWork.InventoryDetailAccountingHistories.AddAsync
-                (new InventoryDetailAccountingHistory(OperationType.تحديث_فاتور_مشتريات, purchaseInvoice.Number, totalAmount + newInventoryDetailsTotalAmount));
+                (new InventoryDetailAccountingHistory(OperationType.UpdateFirstPurchaseBill, purchaseInvoice.Number, totalAmount + newInventoryDetailsTotalAmount));
 
-            await UnitOfWork.UserLogs.AddAsync(new UserLog(CurrentUser.Id, LogProcessType.تعديل,
+            await UnitOfWork.UserLogs.AddAsync(new UserLog(CurrentUser.Id, LogProcessType.Edit,
             String.Format(Messages.UpdateMessage, "فاتورة شراء", oldNumber, model.Number)));
             // All removals, changes and new records are written in this single save. Any early
             // return before this line leaves nothing persisted.

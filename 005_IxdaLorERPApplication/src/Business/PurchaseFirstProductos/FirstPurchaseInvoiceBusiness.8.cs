@@ -38,7 +38,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
 
         public async Task<Response> EditSaveUnCertifiedAsync(Guid id, EditModel model)
         {
-            if (!await _validation.IsCorrectAsync(id, model, EnumPermission.PurchaseInvoice_Edit))
+            if (!await _validation.IsCorrectAsync(id, model, EnumPermission.EditPurchaseInvoice))
             {
                 return _validation.Response;
             }
@@ -51,7 +51,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
             var purchaseInvoice = await UnitOfWork.PurchaseInvoice.FindAsync(id, trackChanges: true);
             if (purchaseInvoice == null)
             {
-                return Response.Fail(ResponseState.ValidationFailed, Messages.PurchaseInvoiceNotFound);
+                return Response.Fail(ResponseState.BadRequest, Messages.PurchaseInvoiceNotFound);
             }
 
             // The invoice must belong to a department the caller owns.
@@ -59,32 +59,32 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
             // An invoice that already carries expenses cannot be edited here.
             if (purchaseInvoice.TotelExpenses > 0)
             {
-                return Response.Fail(ResponseState.ValidationFailed, Messages.CannotRemoveInvoiceHaveExpenses);
+                return Response.Fail(ResponseState.BadRequest, Messages.CannotRemoveInvoiceHaveExpenses);
             }
 
             var inventory = await UnitOfWork.Inventory.FindAsync(purchaseInvoice.InventoryId, trackChanges: false);
             if (inventory is null)
             {
-                return Response.Fail(ResponseState.ValidationFailed, Messages.InventoryNotFound);
+                return Response.Fail(ResponseState.BadRequest, Messages.InventoryNotFound);
             }
 
             var paymentAccount = await UnitOfWork.Accounts.FindAsync(purchaseInvoice.PaymentAccountId, trackChanges: false);
             if (paymentAccount is null)
             {
-                return Response.Fail(ResponseState.ValidationFailed, Messages.PaymentMethodNotFound);
+                return Response.Fail(ResponseState.BadRequest, Messages.PaymentMethodNotFound);
             }
 
             var targetAccount = purchaseInvoice.TargetAccount;
             var currencies = await UnitOfWork.Currencies.FindAsync(purchaseInvoice.CurrencyId, trackChanges: false);
             if (currencies is null)
             {
-                return Response.Fail(ResponseState.ValidationFailed, Messages.CurrencyNotFound);
+                return Response.Fail(ResponseState.BadRequest, Messages.CurrencyNotFound);
             }
 
             var user = await UnitOfWork.Users.FindAsync(purchaseInvoice.UserId, trackChanges: false);
             if (user is null)
             {
-                return Response.Fail(ResponseState.ValidationFailed, Messages.CurrentUserNotFound);
+                return Response.Fail(ResponseState.BadRequest, Messages.CurrentUserNotFound);
             }
 
             List<InventoryDetail> inventoryDetails = new();
@@ -108,7 +108,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
                         // because its quantity is no longer fully available.
                         if (oldInventoryDetail.AvailableQuantity < quantity)
                         {
-                            return Response.Fail(ResponseState.Failure, string.Format(Messages.saledfromItem, oldInventoryDetail.Item.Name));
+                            return Response.Fail(ResponseState.BadRequest, string.Format(Messages.saledfromItem, oldInventoryDetail.Item.Name));
                         }
                         await UnitOfWork.InventoryDetails.RemoveAsync(oldInventoryDetail);
                     }
@@ -117,7 +117,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
                     // The movement is matched by type and by the invoice's current number.
                     purchaseInvoiceDetails.Remove(purchaseInvoiceDetail);
 
-                    var itemMovement = purchaseInvoiceDetail.ItemMeasureUnit.ItemMovements.Where(i => i.ItemMovementType == ItemMovementType.PurchaseInvoice && i.OperationNumber == purchaseInvoice.Number).FirstOrDefault();
+                    var itemMovement = purchaseInvoiceDetail.ItemMeasureUnit.ItemMovements.Where(i => i.ItemMovementType == ItemMovementType.FirstPeriodProductos && i.OperationNumber == purchaseInvoice.Number).FirstOrDefault();
                     await UnitOfWork.ItemMovements.RemoveAsync(itemMovement);
                 }
             }
@@ -133,13 +133,13 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
                 var unitMeasureUnit1 = itemMeasurUnits.Where(m => m.Quantity == 1).FirstOrDefault();
                 if (unitMeasureUnit1 is null)
                 {
-                    return Response.Fail(ResponseState.ValidationFailed, Messages.ItemMeasureunitnotfound);
+                    return Response.Fail(ResponseState.BadRequest, Messages.ItemMeasureunitnotfound);
                 }
 
                 var maxUnitMeasureUnit = itemMeasurUnits.FirstOrDefault(m => m.MeasureUnitId == purchaseInvoiceDetail.MeasureUnitId);
                 if (maxUnitMeasureUnit is null)
                 {
-                    return Response.Fail(ResponseState.ValidationFailed, Messages.ItemMeasureunitnotfound);
+                    return Response.Fail(ResponseState.BadRequest, Messages.ItemMeasureunitnotfound);
                 }
 
 
@@ -150,7 +150,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
                     var unitMeasureUnit2 = itemMeasurUnits.Where(m => m.Quantity > 1).FirstOrDefault();
                     if (unitMeasureUnit2 is null)
                     {
-                        return Response.Fail(ResponseState.ValidationFailed, Messages.ItemMeasureunitnotfound);
+                        return Response.Fail(ResponseState.BadRequest, Messages.ItemMeasureunitnotfound);
                     }
 
                     // A zero sale price in the request keeps the unit's current price, so clients
@@ -184,7 +184,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
                 var itemMearureUnit = await UnitOfWork.ItemMeasureUnit.GetItemMeasureUnitByMeasureUnitIdItemId(purchaseInvoiceDetail.MeasureUnitId, purchaseInvoiceDetail.ItemId);
                 if (itemMearureUnit is null)
                 {
-                    return Response.Fail(ResponseState.ValidationFailed, Messages.ItemMeasureunitnotfound);
+                    return Response.Fail(ResponseState.BadRequest, Messages.ItemMeasureunitnotfound);
                 }
 
                 var quantity = itemMearureUnit.Quantity * purchaseInvoiceDetail.Quantity;
@@ -206,7 +206,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
                 {
                     // Stock cost is stored in local currency through the invoice's own exchange
                     // rate. Example: 0.75 at a rate of 5 gives 3.75 per unit.
-                    inventoryDetails.Add(new InventoryDetail(inventory, itemMearureUnit.ItemId, quantity, purchasePrice * purchaseInvoice.ExchangeRate, 0, purchaseInvoiceDetail.ExpiryDate, ItemState.Available, purchaseOutReduction, InventorySource.Stock));
+                    inventoryDetails.Add(new InventoryDetail(inventory, itemMearureUnit.ItemId, quantity, purchasePrice * purchaseInvoice.ExchangeRate, 0, purchaseInvoiceDetail.ExpiryDate, ItemState.Available, purchaseOutReduction, InventorySource.Purchase));
 
                     var oldpurchaseInvoiceDetail = purchaseInvoice.PurchaseInvoicedetails.Where(p => p.Id == purchaseInvoiceDetail.PurchaseInvoiceDetailsId).FirstOrDefault();
 
@@ -223,7 +223,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
 
                     // The movement value is negative, being price times quantity times -1, and it
                     // takes the new number from the request.
-                    itemMovements.Add(new ItemMovement(itemMearureUnit, purchaseInvoiceDetail.Quantity, targetAccount.Name.ToString(), ItemMovementType.PurchaseInvoice, model.Number, purchaseInvoiceDetail.Price * purchaseInvoiceDetail.Quantity * -1, CurrentUser.CurrentBranchId.Value));
+                    itemMovements.Add(new ItemMovement(itemMearureUnit, purchaseInvoiceDetail.Quantity, targetAccount.Name.ToString(), ItemMovementType.FirstPeriodProductos, model.Number, purchaseInvoiceDetail.Price * purchaseInvoiceDetail.Quantity * -1, CurrentUser.CurrentBranchId.Value));
                 }
                 else
                 {
@@ -241,15 +241,15 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
                     var quantityAferRemove = invnetoryDetail.AvailableQuantity - oneUnitialQuantityRatia;
                     if (quantityAferRemove < 0)
                     {
-                        return Response.Fail(ResponseState.Failure, string.Format(Messages.saledAllItem, invnetoryDetail.Item.Name));
+                        return Response.Fail(ResponseState.BadRequest, string.Format(Messages.saledAllItem, invnetoryDetail.Item.Name));
                     }
 
-                    inventoryDetails.Add(new InventoryDetail(inventory, itemMearureUnit.ItemId, quantity, purchasePrice * purchaseInvoice.ExchangeRate, 0, purchaseInvoiceDetail.ExpiryDate, ItemState.Available, purchaseOutReduction, InventorySource.Stock));
+                    inventoryDetails.Add(new InventoryDetail(inventory, itemMearureUnit.ItemId, quantity, purchasePrice * purchaseInvoice.ExchangeRate, 0, purchaseInvoiceDetail.ExpiryDate, ItemState.Available, purchaseOutReduction, InventorySource.Purchase));
 
                     presentPurchaseInvoiceDetail.Modify(itemMearureUnit, purchaseInvoiceDetail.Quantity, purchaseInvoiceDetail.TotelReduction, purchaseInvoiceDetail.Expenses, purchaseInvoiceDetail.Price, purchaseInvoiceDetail.ExpiryDate, purchaseInvoiceDetail.Reduction, purchaseInvoiceDetail.LibyPrice);
 
-                    presentPurchaseInvoiceDetail.ItemMeasureUnit.ItemMovements.Where(i => i.ItemMovementType == ItemMovementType.PurchaseInvoice && i.OperationNumber == purchaseInvoice.Number).FirstOrDefault()
-                    .Modfiy(itemMearureUnit, purchaseInvoiceDetail.Quantity, targetAccount.Name.ToString(), model.Date, ItemMovementType.PurchaseInvoice, model.Number, purchaseInvoiceDetail.Price);
+                    presentPurchaseInvoiceDetail.ItemMeasureUnit.ItemMovements.Where(i => i.ItemMovementType == ItemMovementType.FirstPeriodProductos && i.OperationNumber == purchaseInvoice.Number).FirstOrDefault()
+                    .Modfiy(itemMearureUnit, purchaseInvoiceDetail.Quantity, targetAccount.Name.ToString(), model.Date, ItemMovementType.FirstPeriodProductos, model.Number, purchaseInvoiceDetail.Price);
                 }
             }
 
@@ -263,7 +263,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
 
             // Ledger entries are posted only for on-account invoices; other classifications change
             // stock and the invoice here without any ledger entry.
-            if (model.Classification == InvoiceClassification.OnAccount)
+            if (model.Classification == InvoiceClassification.Actual)
             {
                 if (reminder > 0)
                 {
@@ -280,7 +280,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
                         0,
                         reminder,
                         Messages.SupplierPurchaseNote,
-                        OperationType.Purchase,
+                        OperationType.StartedPurchaseBill,
                         model.Number,
                         newBalance,
                         targetAccount,
@@ -310,7 +310,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
                         0,
                         TotelReductionWithCurrencyPrice,
                         Messages.EarnedDiscountPurchase,
-                        OperationType.Purchase,
+                        OperationType.StartedPurchaseBill,
                         model.Number,
                         newBalance,
                         earnedDiscountAccount,
@@ -340,7 +340,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
                     (model.TotelNet + model.TotelReduction) * currencePrice,
                     0,
                     Messages.PurchaseInvoiceValue,
-                    OperationType.Purchase,
+                    OperationType.StartedPurchaseBill,
                     model.Number,
                     purchasesForSaleBalance,
                     purchasesForSaleAccount,
@@ -366,7 +366,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
                         0,
                         totalExpenses + model.PaidValue,
                         Messages.PaymentPurchaseAndExpensesNote,
-                        OperationType.Purchase,
+                        OperationType.StartedPurchaseBill,
                         model.Number,
                         newBalance,
                         paymentAccount,
@@ -389,7 +389,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
                         0,
                         model.PaidValue,
                         Messages.PaymentPurchaseNote,
-                        OperationType.Purchase,
+                        OperationType.StartedPurchaseBill,
                         model.Number,
                         newBalance,
                         paymentAccount,
@@ -399,7 +399,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
 
                     await AddWalletStampedDetailAsync(cashAccountDetail, paymentAccount);
 
-                    await UnitOfWork.SessionDetails.AddAsync(new SessionDetail(model.SessionId, paymentAccount.Id, OperationType.Purchase, model.PaidValue, model.Number));
+                    await UnitOfWork.SessionDetails.AddAsync(new SessionDetail(model.SessionId, paymentAccount.Id, OperationType.StartedPurchaseBill, model.PaidValue, model.Number));
                 }
             }
 
@@ -438,13 +438,13 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
             await ItemMovementBalanceStamper.StampAsync(itemMovements, UnitOfWork.InventoryDetails);
             await UnitOfWork.ItemMovements.AddRangeAsync(itemMovements);
 
-            decimal inventoryCostNetPrice = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.Net);
+            decimal inventoryCostNetPrice = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.Average);
 
             decimal newInventoryCost = inventoryDetails.Sum(c => c.AvailableQuantity * c.PurchasePrice);
 
             // The history value is the stored net inventory cost read here plus the value of the
             // stock rows built in this call.
-            var oldAndcurrentInventoryHistories = new InventoryDetailAccountingHistory(OperationType.PurchaseInvoice, purchaseInvoice.Number, inventoryCostNetPrice + newInventoryCost);
+            var oldAndcurrentInventoryHistories = new InventoryDetailAccountingHistory(OperationType.StartedPurchaseBill, purchaseInvoice.Number, inventoryCostNetPrice + newInventoryCost);
             await UnitOfWork.InventoryDetailAccountingHistories.AddAsync(oldAndcurrentInventoryHistories);
 
             await UnitOfWork.UserLogs.AddAsync(new UserLog(CurrentUser.Id, LogProcessType.Edit, string.Format(IxdaLor.ERP.Core.Resources.Messages.UpdateMessage, "فاتورة شراء", oldNumber, model.Number), null));

@@ -35,7 +35,7 @@ using IxdaLor.ERP.Core.Validations;
 
 namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos;
 
-    public class FirstPurchaseInvoiceBusiness : Application.Business.Business
+    public partial class FirstPurchaseInvoiceBusiness : IxdaLor.ERP.Application.Business.Business
     {
         public FirstPurchaseInvoiceBusiness(ApplicationParameters parameters) : base(parameters)
         {
@@ -48,7 +48,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos;
 
         public async Task<Response<PreloadModel>> PreloadAsync()
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.FirstPurchaseInvoice, false))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddPurchaseFirstProductos, false))
                 return (Response<PreloadModel>)_validation.Response;
 
             var paymentAccounts = await UnitOfWork.Accounts.GetAccountsAsync<CustomModel>(null, AsAccount.CustomModel, AsAccount.GetPaymentAndTreasuryAccounts);
@@ -73,7 +73,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos;
 
         public async Task<Response> CreateCertifiedAsync(InputModel model)
         {
-            if (!await _validation.IsCorrectAsync(model, EnumPermission.FirstPurchaseInvoice))
+            if (!await _validation.IsCorrectAsync(model, EnumPermission.AddPurchaseFirstProductos))
                 return _validation.Response;
 
             // The financial-operation guard runs after input validation but before any lookup, so
@@ -83,7 +83,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos;
 
             var inventory = await UnitOfWork.Inventory.FindAsync(model.InventoryId);
             if (inventory == null)
-                return Response.Fail(ResponseState.Error, Messages.InventoryNotFound);
+                return Response.Fail(ResponseState.BadRequest, Messages.InventoryNotFound);
             // Each looked-up inventory and account must belong to a department the current user
             // may write to. Otherwise the guard's own response is returned.
             if (!WriteGuard.CheckOwnership(inventory.DepartmentId, out var invDeny))
@@ -91,25 +91,25 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos;
 
             var paymentAccount = await UnitOfWork.Accounts.FindAsync(model.PaymentMethodId);
             if (paymentAccount == null)
-                return Response.Fail(ResponseState.Error, Messages.PaymentMethodNotFound);
+                return Response.Fail(ResponseState.BadRequest, Messages.PaymentMethodNotFound);
             if (!WriteGuard.CheckOwnership(paymentAccount.DepartmentId, out var paymentDeny))
                 return paymentDeny;
 
             var targetAccount = await UnitOfWork.Accounts.FindAsync(model.AccountId);
             if (targetAccount == null)
-                return Response.Fail(ResponseState.Error, Messages.AccountsNotFound);
+                return Response.Fail(ResponseState.BadRequest, Messages.AccountsNotFound);
             if (!WriteGuard.CheckOwnership(targetAccount.DepartmentId, out var accDeny))
                 return accDeny;
 
             var currencies = await UnitOfWork.Currencies.FindAsync(model.CurrencyId);
             if (currencies == null)
-                return Response.Fail(ResponseState.Error, Messages.CurrencyNotFound);
+                return Response.Fail(ResponseState.BadRequest, Messages.CurrencyNotFound);
 
             // The user is loaded as an entity because the ledger entries and the invoice need the
             // user object itself, not just the id.
             var user = await UnitOfWork.Users.FindAsync(CurrentUser.Id);
             if (user == null)
-                return Response.Fail(ResponseState.Error, Messages.CurrentUserNotFound);
+                return Response.Fail(ResponseState.BadRequest, Messages.CurrentUserNotFound);
 
             // One number is taken here and reused for the invoice, every item movement, both
             // ledger entries and the stock value history, so they can be linked.
@@ -132,12 +132,12 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos;
                 // Get the one with Quantity == 1 from the list
                 var itemMeasureUnit = units.Where(c => c.Quantity == 1).FirstOrDefault();
                 if (itemMeasureUnit == null)
-                    return Response.Fail(ResponseState.Error, Messages.ItemMeasureunitnotfound);
+                    return Response.Fail(ResponseState.BadRequest, Messages.ItemMeasureunitnotfound);
 
                 // Get the selected measure unit (could be the same as itemMeasureUnit if Quantity == 1)
                 var itemMeasureUnitForSelected = units.FirstOrDefault(c => c.MeasureUnitId == purchaseInvoiceDetail.MeasureUnitId);
                 if (itemMeasureUnitForSelected == null)
-                    return Response.Fail(ResponseState.Error, Messages.ItemMeasureunitnotfound);
+                    return Response.Fail(ResponseState.BadRequest, Messages.ItemMeasureunitnotfound);
 
                 // Multi-unit item: modify Base (Quantity==1) and the larger
                 // unit (Quantity>1). Single-unit item: the same PiceSalePrice
@@ -147,7 +147,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos;
                         .Where(c => c.Quantity > 1)
                         .FirstOrDefault();
                     if (multiItemMeasureUnit == null)
-                        return Response.Fail(ResponseState.Error, Messages.ItemMeasureunitnotfound);
+                        return Response.Fail(ResponseState.BadRequest, Messages.ItemMeasureunitnotfound);
 
                     // A sale price of 0 on the input means "keep the current price", so each of
                     // the three price levels is only overwritten when a non-zero value is sent.
@@ -186,7 +186,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos;
 
                 var invoicedetail = await UnitOfWork.ItemMeasureUnit.GetItemMeasureUnitByMeasureUnitIdItemId(purchaseInvoiceDetail.MeasureUnitId, purchaseInvoiceDetail.ItemId);
                 if (invoicedetail == null)
-                    return Response.Fail(ResponseState.Error, Messages.ItemMeasureunitnotfound);
+                    return Response.Fail(ResponseState.BadRequest, Messages.ItemMeasureunitnotfound);
 
                 var invoicedetailRecord = new PurchaseInvoicedetail(
                     invoicedetail,
@@ -199,9 +199,9 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos;
                     purchaseInvoiceDetail.LibyPrice
                 );
                 purchaseInvoicedetails.Add(invoicedetailRecord);
-                if (model.Classification == InvoiceClassification.Certified)
+                if (model.Classification == InvoiceClassification.Actual)
                 {
-                    invoiceStatus = InvoiceStatus.Authorized;
+                    invoiceStatus = InvoiceStatus.Received;
                     // Worked example: a box unit of 12 pieces bought 5 times gives 60 base units.
                     // At a box price of 120, a line reduction of 10 and a total reduction of 20,
                     // the cost per piece is (600 - 10 - 20) / 60 = 9.5, and the public cost is 600
@@ -222,12 +222,12 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos;
                         // that is 9.5 * 5 + 0.5 = 48.
                         inventoryDetails.Add(new InventoryDetail(inventory: inventory,itemId:invoicedetail.ItemId,invoiceDetail:invoicedetailRecord,
                             (decimal)invoicedetail.Quantity * invoicedetailRecord.Quantity, itemPriceAfterRedactions*currencePrice+invoicedetailRecord.TotalExpenses/invoiceQuantity,
-                            invoicedetailRecord.TotalExpenses/invoiceQuantity, invoicedetailRecord.ExpiryDate, ItemState.New,itemPublicCost));
+                            invoicedetailRecord.TotalExpenses/invoiceQuantity, invoicedetailRecord.ExpiryDate, ItemState.Available,itemPublicCost));
                     }
                     // The movement value uses the same per-piece cost as the lot, times the line
                     // quantity, and is multiplied by -1 so it is stored as a negative amount.
                     itemMovements.Add(new ItemMovement(invoicedetail,invoicedetailRecord.Quantity,
-                        targetAccount.Name.ToString(), ItemMovementType.PurchaseInvoice, invoiceNumber,
+                        targetAccount.Name.ToString(), ItemMovementType.FirstPeriodProductos, invoiceNumber,
                         (itemPriceAfterRedactions * currencePrice +
                          invoicedetailRecord.TotalExpenses / invoiceQuantity) * invoicedetailRecord.Quantity *
                         decimal.MinusOne, CurrentUser.CurrentBranchId!.Value));
@@ -241,13 +241,13 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos;
             // The two ledger entries are written only for certified invoices. Both use PaidValue:
             // a debit on the chosen account and a credit on account 20200001, so the pair stays
             // balanced.
-            if (model.Classification == InvoiceClassification.Certified)
+            if (model.Classification == InvoiceClassification.Actual)
             {
                 
                 var accountDetailmodel = new CalculateBalanceModel()
                 {
                     AccountId = targetAccount.Id,
-                    ProcessType = AccountNature.Debit,
+                    ProcessType = AccountNature.Debtor,
                     Value = model.PaidValue
                 };
                 // The new balance and the running number are worked out per account before each
@@ -258,7 +258,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos;
                     debit: model.PaidValue,
                     credit: default,
                     noteAr: Messages.BeginningInventoryValue,
-                    type: OperationType.PU,
+                    type: OperationType.StartedPurchaseBill,
                    operationIdentity: invoiceNumber,newBalance: supplierNewBalance,
                     account: targetAccount,
                     user: user, branchId: CurrentUser.CurrentBranchId!.Value, dateMiladi: model.Date);
@@ -271,7 +271,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos;
                 var accountDetailmodel2 = new CalculateBalanceModel()
                 {
                     AccountId = shareCapitalAccount.Id,
-                    ProcessType = AccountNature.Credit,
+                    ProcessType = AccountNature.Creditor,
                     Value = model.PaidValue
                 };
                 var purchasesForSaleNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(accountDetailmodel2);
@@ -280,7 +280,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos;
                     debit: default,
                     credit: model.PaidValue,
                     noteAr: Messages.FirstPurchasePriceValue,
-                    type: OperationType.PU,
+                    type: OperationType.StartedPurchaseBill,
                     operationIdentity: invoiceNumber,
                     newBalance: purchasesForSaleNewBalance,
                     account: shareCapitalAccount,
@@ -307,13 +307,13 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos;
             
             // The stored stock value is read and the value of the lots created here is summed
             // separately, and the two totals are added for the history record.
-            var inventoryValue = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.PurchasePrice);
+            var inventoryValue = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.LastPrice);
             var inventoriValue = inventoryDetails.Sum(c=>c.AvailableQuantity*c.PurchasePrice);
-            var inventoryDetailAccountHistory = new InventoryDetailAccountingHistory(OperationType.PI, invoiceNumber, inventoriValue + inventoryValue);
+            var inventoryDetailAccountHistory = new InventoryDetailAccountingHistory(OperationType.StartedPurchaseBill, invoiceNumber, inventoriValue + inventoryValue);
             await UnitOfWork.InventoryDetailAccountingHistories.AddAsync(inventoryDetailAccountHistory);
 
             await UnitOfWork.UserLogs.AddAsync(new Core.Entities.UserLogs.UserLog(CurrentUser.Id,
-                LogProcessType.Insert,
+                LogProcessType.Add,
                 string.Format(Messages.InsertMessageNumber, "فاتورة شراء ( بضاعة أول المدة) ", purchaseInvoice.Number)));
 
             // Nothing is committed until this call. Any early return above leaves the unit of work

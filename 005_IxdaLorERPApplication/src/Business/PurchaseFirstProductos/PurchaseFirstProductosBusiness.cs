@@ -52,7 +52,7 @@ public class PurchaseFirstProductosBusiness(
     public async Task<Response<PreloadModel>> PreloadAsync()
     {
         // Validate user permissions
-        if (!await _validation.IsCorrectAsync(EnumPermission.PreloadPurchaseFirstProductos))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewPurchaseFirstProductos))
         {
             return _validation.Response!;
         }
@@ -83,7 +83,7 @@ public class PurchaseFirstProductosBusiness(
 
     public async Task<Response> CreateAsync(InputModel model)
     {
-        var isValid = await _validation.IsCorrectAsync(model,EnumPermission.PurchaseFirstProductos);
+        var isValid = await _validation.IsCorrectAsync(model,EnumPermission.AddPurchaseFirstProductos);
         if (!isValid)
             return _validation.Response!;
 
@@ -127,7 +127,7 @@ public class PurchaseFirstProductosBusiness(
         List<InventoryDetail> inventoryDetails = [];
         List<ItemMovement> itemMovements = [];
         List<PurchaseExpense> purchaseExpenses = [];
-        InvoiceStatus invoiceStatus = InvoiceStatus.Incomplete;
+        InvoiceStatus invoiceStatus = InvoiceStatus.Initial;
         var exchangeRate = currencies.ExchangeRate;
 
         foreach (var purchaseInvoiceDetail in model.PurchaseInvoicedetails)
@@ -153,9 +153,9 @@ public class PurchaseFirstProductosBusiness(
             );
             purchaseInvoicedetails.Add(piView);
 
-            if (model.Classification == InvoiceClassification.Direct)
+            if (model.Classification == InvoiceClassification.Actual)
             {
-                invoiceStatus = InvoiceStatus.Complete;
+                invoiceStatus = InvoiceStatus.Received;
 
                 var quantity = (decimal)im.Quantity * piView.Quantity;
                 decimal purchasePrice = 0;
@@ -172,20 +172,20 @@ public class PurchaseFirstProductosBusiness(
                         purchasePrice * exchangeRate + (piView.TotalExpenses / quantity),
                         piView.TotalExpenses / quantity,
                         piView.ExpiryDate,
-                        Core.Models.Enums.InventoryDetails.ItemState.New,
+                        Core.Models.Enums.InventoryDetails.ItemState.Available,
                         purchaseOutReduction
                     )
                     );
-                    itemMovements.Add(new ItemMovement(im, piView.Quantity, targetAccount.Name.ToString(), Core.Models.Enum.ItemMovements.ItemMovementType.Input, invoiceNumber, (purchasePrice * exchangeRate + (piView.TotalExpenses / quantity)) * ((decimal)im.Quantity * piView.Quantity * -1),CurrentUser.CurrentBranchId!.Value));
+                    itemMovements.Add(new ItemMovement(im, piView.Quantity, targetAccount.Name.ToString(), Core.Models.Enum.ItemMovements.ItemMovementType.FirstPeriodProductos, invoiceNumber, (purchasePrice * exchangeRate + (piView.TotalExpenses / quantity)) * ((decimal)im.Quantity * piView.Quantity * -1),CurrentUser.CurrentBranchId!.Value));
                 }
             }
             else
             {
-                invoiceStatus = InvoiceStatus.Pending;
+                invoiceStatus = InvoiceStatus.Initial;
             }
         }
 
-        if (model.Classification == InvoiceClassification.Direct)
+        if (model.Classification == InvoiceClassification.Actual)
         {
             IxdaLor.ERP.Core.Models.AccountingModels.AccountDetailModels.CalculateBalanceModel calculateBalance = new()
             {
@@ -203,7 +203,7 @@ public class PurchaseFirstProductosBusiness(
               debtorValue: model.PaidValue,
               creditorValue: 0,
               clarification: Messages.BeginningInventoryValue,
-              operationType: Core.Models.Enums.BonodAccount.OperationType.AutomaticVoucher,
+              operationType: Core.Models.Enums.BonodAccount.OperationType.StartedPurchaseBill,
               operationNumber: invoiceNumber,
               newBalance: newBalance,
               account: targetAccount,
@@ -241,7 +241,7 @@ public class PurchaseFirstProductosBusiness(
               debtorValue: 0,
               creditorValue: model.PaidValue,
               clarification: Messages.FirstPurchasePriceValue,
-              operationType: Core.Models.Enums.BonodAccount.OperationType.AutomaticVoucher,
+              operationType: Core.Models.Enums.BonodAccount.OperationType.StartedPurchaseBill,
               operationNumber: invoiceNumber,
               newBalance: newBalance2,
               account: accountOnCreditor,
@@ -291,11 +291,11 @@ public class PurchaseFirstProductosBusiness(
         await UnitOfWork.InventoryDetails.AddRangeAsync(inventoryDetails);
         await IxdaLor.ERP.Application.Services.ItemMovementBalanceStamper.StampAsync(itemMovements, UnitOfWork.InventoryDetails);
         await UnitOfWork.ItemMovements.AddRangeAsync(itemMovements);
-        var valuePoolAfterCreation = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(IxdaLor.ERP.Core.Models.Enums.InventoryDetails.CalculationType.Sale);
+        var valuePoolAfterCreation = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(IxdaLor.ERP.Core.Models.Enums.InventoryDetails.CalculationType.RealPrice);
         var totalValueAfterCreation = inventoryDetails.Sum(c => (c.AvailableQuantity * c.PurchasePrice));
-        var inventoryDetailAccountingHistory = new IxdaLor.ERP.Core.Entities.InventoryDetailAccountingHistories.InventoryDetailAccountingHistory(IxdaLor.ERP.Core.Models.Enums.BonodAccount.OperationType.AutomaticVoucher, invoiceNumber, valuePoolAfterCreation + totalValueAfterCreation);
+        var inventoryDetailAccountingHistory = new IxdaLor.ERP.Core.Entities.InventoryDetailAccountingHistories.InventoryDetailAccountingHistory(IxdaLor.ERP.Core.Models.Enums.BonodAccount.OperationType.StartedPurchaseBill, invoiceNumber, valuePoolAfterCreation + totalValueAfterCreation);
         await UnitOfWork.InventoryDetailAccountingHistories.AddAsync(inventoryDetailAccountingHistory);
-        await UnitOfWork.UserLogs.AddAsync(new UserLog(CurrentUser.Id, LogProcessType.Create, string.Format(Messages.InsertMessageNumber, "فاتورة شراء ( بضاعة أول المدة) ", model2.Number), null));
+        await UnitOfWork.UserLogs.AddAsync(new UserLog(CurrentUser.Id, LogProcessType.Add, string.Format(Messages.InsertMessageNumber, "فاتورة شراء ( بضاعة أول المدة) ", model2.Number), null));
         await UnitOfWork.CompleteAsync();
 
         return Response.SuccessCreate();
@@ -304,7 +304,7 @@ public class PurchaseFirstProductosBusiness(
     public async Task<Response<CustemExtendOutputModel>> GetExtendPurchaseWithDetailsById(Guid id)
     {
         // Validate user permissions
-        if (!await _validation.IsCorrectAsync(EnumPermission.ShowPurchaseFirstProductos))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewPurchaseFirstProductos))
         {
             return _validation.Response!;
         }
@@ -318,7 +318,7 @@ public class PurchaseFirstProductosBusiness(
 
     public async Task<Response> EditAsync(Guid id, EditModel model)
     {
-        var isValid = await _validation.IsCorrectAsync(id, model, EnumPermission.UpdatePurchaseFirstProductos);
+        var isValid = await _validation.IsCorrectAsync(id, model, EnumPermission.AddPurchaseFirstProductos);
         if(!isValid)
             return _validation.Response!;
 
@@ -371,7 +371,7 @@ public class PurchaseFirstProductosBusiness(
 
             await UnitOfWork.InventoryDetails.RemoveAsync(inventoryDetail);
             purchaseInvoiceDetails.Remove(purchaseInvoiceDetail);
-            var itemMovement = purchaseInvoiceDetail.ItemMeasureUnit.ItemMovements.Where(i => i.ItemMovementType == ItemMovementType.Input && i.OperationNumber == purchaseInvoice.Number).FirstOrDefault()!;
+            var itemMovement = purchaseInvoiceDetail.ItemMeasureUnit.ItemMovements.Where(i => i.ItemMovementType == ItemMovementType.FirstPeriodProductos && i.OperationNumber == purchaseInvoice.Number).FirstOrDefault()!;
             await UnitOfWork.ItemMovements.RemoveAsync(itemMovement);
         }
 
@@ -429,10 +429,10 @@ public class PurchaseFirstProductosBusiness(
                     purchasePrice * purchaseInvoice.ExchangeRate,
                     0,
                     purchaseInvoiceDetail.ExpiryDate,
-                    Core.Models.Enums.InventoryDetails.ItemState.New,
+                    Core.Models.Enums.InventoryDetails.ItemState.Available,
                     purchaseOutReduction
                     ));
-                itemMovements.Add(new ItemMovement(itemMeasureUnit, im.Quantity, targetAccount.Name.ToString(), ItemMovementType.Input, model.Number, purchaseInvoiceDetail.Price * im.Quantity * -1,CurrentUser.CurrentBranchId!.Value));
+                itemMovements.Add(new ItemMovement(itemMeasureUnit, im.Quantity, targetAccount.Name.ToString(), ItemMovementType.FirstPeriodProductos, model.Number, purchaseInvoiceDetail.Price * im.Quantity * -1,CurrentUser.CurrentBranchId!.Value));
                 purchaseInvoice.PurchaseInvoicedetails.Add(im);
             }
             else
@@ -450,7 +450,7 @@ public class PurchaseFirstProductosBusiness(
                     availableQauntity,
                     purchasePrice * purchaseInvoice.ExchangeRate,
                     purchaseInvoiceDetail.ExpiryDate,
-                    Core.Models.Enums.InventoryDetails.ItemState.New,
+                    Core.Models.Enums.InventoryDetails.ItemState.Available,
                     purchaseOutReduction
                     );
 
@@ -464,8 +464,8 @@ public class PurchaseFirstProductosBusiness(
                  purchaseInvoiceDetail.Reduction,
                  purchaseInvoiceDetail.LibyPrice
                );
-                var itemMovement = purchaseInvoiceDetail2.ItemMeasureUnit.ItemMovements.Where(i => i.ItemMovementType == ItemMovementType.Input && i.OperationNumber == purchaseInvoice.Number).FirstOrDefault()!;
-                itemMovement.Modfiy(itemMeasureUnit, purchaseInvoiceDetail.Quantity, targetAccount.Name.ToString(), model.Date, ItemMovementType.Input, model.Number, purchaseInvoiceDetail.Price);
+                var itemMovement = purchaseInvoiceDetail2.ItemMeasureUnit.ItemMovements.Where(i => i.ItemMovementType == ItemMovementType.FirstPeriodProductos && i.OperationNumber == purchaseInvoice.Number).FirstOrDefault()!;
+                itemMovement.Modfiy(itemMeasureUnit, purchaseInvoiceDetail.Quantity, targetAccount.Name.ToString(), model.Date, ItemMovementType.FirstPeriodProductos, model.Number, purchaseInvoiceDetail.Price);
             }
         }
 
@@ -521,13 +521,13 @@ public class PurchaseFirstProductosBusiness(
         
         await Services.ItemMovementBalanceStamper.StampAsync(itemMovements, UnitOfWork.InventoryDetails);
         await UnitOfWork.ItemMovements.AddRangeAsync(itemMovements);
-        await UnitOfWork.UserLogs.AddAsync(new UserLog(CurrentUser.Id, LogProcessType.Update, string.Format(Messages.UpdateMessage, "فاتورة شراء ( بضاعة أول المدة) ", oldNumber, model.Number), null));
+        await UnitOfWork.UserLogs.AddAsync(new UserLog(CurrentUser.Id, LogProcessType.Edit, string.Format(Messages.UpdateMessage, "فاتورة شراء ( بضاعة أول المدة) ", oldNumber, model.Number), null));
 
         await UnitOfWork.CompleteAsync();
 
         //calculate value pool after modify
-        var valuePoolAfterModify = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(IxdaLor.ERP.Core.Models.Enums.InventoryDetails.CalculationType.Sale);
-        var inventoryDetailAccountingHistory = new IxdaLor.ERP.Core.Entities.InventoryDetailAccountingHistories.InventoryDetailAccountingHistory(IxdaLor.ERP.Core.Models.Enums.BonodAccount.OperationType.AutomaticVoucher, purchaseInvoice.Number, valuePoolAfterModify);
+        var valuePoolAfterModify = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(IxdaLor.ERP.Core.Models.Enums.InventoryDetails.CalculationType.RealPrice);
+        var inventoryDetailAccountingHistory = new IxdaLor.ERP.Core.Entities.InventoryDetailAccountingHistories.InventoryDetailAccountingHistory(IxdaLor.ERP.Core.Models.Enums.BonodAccount.OperationType.StartedPurchaseBill, purchaseInvoice.Number, valuePoolAfterModify);
         await UnitOfWork.InventoryDetailAccountingHistories.AddAsync(inventoryDetailAccountingHistory);
         await UnitOfWork.CompleteAsync();
         return Response.SuccessEdit();
@@ -535,7 +535,7 @@ public class PurchaseFirstProductosBusiness(
 
     private async Task FixAccountBalanceForCreditorAfterUpdate(PurchaseInvoice purchaseInvoice, Account targetAccount, decimal newValue, string debtorMessage, string creditorMessage, User user)
     {
-        if (await UnitOfWork.AccountDetails.GetSpecificAccountDetailAsync(targetAccount.Id, OperationType.AutomaticVoucher, purchaseInvoice.Number, purchaseInvoice.Date) is not null)
+        if (await UnitOfWork.AccountDetails.GetSpecificAccountDetailAsync(targetAccount.Id, OperationType.StartedPurchaseBill, purchaseInvoice.Number, purchaseInvoice.Date) is not null)
         {
             var calculateBalanceValue = newValue;
             if (calculateBalanceValue == 0)
@@ -555,7 +555,7 @@ public class PurchaseFirstProductosBusiness(
                debtorValue: calculateBalanceValue > 0 ? Math.Abs(calculateBalanceValue) : 0,
                creditorValue: calculateBalanceValue < 0 ? Math.Abs(calculateBalanceValue) : 0,
                clarification: calculateBalanceValue>0?debtorMessage:creditorMessage,
-               operationType: OperationType.AutomaticVoucherUpdate,
+               operationType: OperationType.UpdateFirstPurchaseBill,
                operationNumber: purchaseInvoice.Number,
                newBalance: targetNewBalance,
                account: targetAccount,
@@ -593,7 +593,7 @@ public class PurchaseFirstProductosBusiness(
                    debtorValue: 0,
                    creditorValue: newValue,
                    clarification: creditorMessage,
-                   operationType: OperationType.AutomaticVoucherUpdate,
+                   operationType: OperationType.UpdateFirstPurchaseBill,
                    operationNumber: purchaseInvoice.Number,
                    newBalance: targetNewBalance,
                    account: targetAccount,
@@ -618,7 +618,7 @@ public class PurchaseFirstProductosBusiness(
 
     private async Task FixAccountBalanceForDebtorAfterUpdate(PurchaseInvoice purchaseInvoice, Account targetAccount, decimal newValue, string debtorMessage, string creditorMessage, User user)
     {
-        if (await UnitOfWork.AccountDetails.GetSpecificAccountDetailAsync(targetAccount.Id, OperationType.AutomaticVoucher, purchaseInvoice.Number, purchaseInvoice.Date) is not null)
+        if (await UnitOfWork.AccountDetails.GetSpecificAccountDetailAsync(targetAccount.Id, OperationType.StartedPurchaseBill, purchaseInvoice.Number, purchaseInvoice.Date) is not null)
         {
             var calculateBalanceValue = newValue;
             if (calculateBalanceValue == 0)
@@ -638,7 +638,7 @@ public class PurchaseFirstProductosBusiness(
                debtorValue: calculateBalanceValue < 0 ? Math.Abs(calculateBalanceValue) : 0,
                creditorValue: calculateBalanceValue > 0 ? Math.Abs(calculateBalanceValue) : 0,
                clarification: calculateBalanceValue < 0 ? debtorMessage : creditorMessage,
-               operationType: OperationType.AutomaticVoucherUpdate,
+               operationType: OperationType.UpdateFirstPurchaseBill,
                operationNumber: purchaseInvoice.Number,
                newBalance: targetNewBalance,
                account: targetAccount,
@@ -676,7 +676,7 @@ public class PurchaseFirstProductosBusiness(
                    debtorValue: newValue,
                    creditorValue: 0,
                    clarification: debtorMessage,
-                   operationType: OperationType.AutomaticVoucherUpdate,
+                   operationType: OperationType.UpdateFirstPurchaseBill,
                    operationNumber: purchaseInvoice.Number,
                    newBalance: targetNewBalance,
                    account: targetAccount,
@@ -705,7 +705,7 @@ public class PurchaseFirstProductosBusiness(
         var measureUnitPice = await UnitOfWork.MeasureUnit.FindAsync(Guid.Parse("0dc5541c-96f4-488e-996c-08d89ef29810"), asTrucking: false);
         var category = await UnitOfWork.Category.FindAsync(Guid.Parse("0dc0841c-21f4-488e-956c-08d86ef29889"), asTrucking: false);
         var itemNumber = await UnitOfWork.Item.GetNextItemNumberAsync();
-        var sizelevel = SizeLevel.Simple;
+        var sizelevel = SizeLevel.Onelevel;
         List<ItemMeasureUnit> itemMeasureUnits = [];
         List<Item> items = [];
         var quantityOfBox = 1;
@@ -713,7 +713,7 @@ public class PurchaseFirstProductosBusiness(
         foreach (var item in importNorroTixPurshaseInvoices)
         {
             var itemFind = await UnitOfWork.Item.GetItemBySameNameAsync<ImportModel>(item.ItemName, AsItem.VelvaniaImportModel);
-            sizelevel = SizeLevel.Simple;
+            sizelevel = SizeLevel.Onelevel;
             quantityOfBox = 1;
             itemMeasureUnits = [];
             itemMeasureUnit = measureUnitPice.ToKeyValuePair();
@@ -723,7 +723,7 @@ public class PurchaseFirstProductosBusiness(
                 var itemUnitsImportModelBox = itemFind.MeasureUnites.Where(i => i.Quantity > 1).FirstOrDefault();
                 if (itemUnitsImportModelBox is not null)
                 {
-                    sizelevel = SizeLevel.Wholsale;
+                    sizelevel = SizeLevel.Towlevel;
                     quantityOfBox = itemUnitsImportModelBox.Quantity;
                 }
 
@@ -746,7 +746,7 @@ public class PurchaseFirstProductosBusiness(
                     item.QuantityOfBox * item.SecondSalesPicePrice,
                     item.QuantityOfBox * item.ThiedSalesPicePrice, measureUnitBox, "", true, 0);
                 itemMeasureUnits.Add(im);
-                sizelevel = SizeLevel.Wholsale;
+                sizelevel = SizeLevel.Towlevel;
             }
 
             var im2 = new ItemMeasureUnit(1, item.SalesPicePrice, item.SecondSalesPicePrice, item.ThiedSalesPicePrice,
@@ -772,7 +772,7 @@ public class PurchaseFirstProductosBusiness(
     public async Task<Response> CreateJalnolixItemAsync(List<ItemWithUnitsJalnolixImportModel> importJalnolixPurshaseInvoices)
     {
         var itemNumber = await UnitOfWork.Item.GetNextItemNumberAsync();
-        var sizelevel = SizeLevel.Simple;
+        var sizelevel = SizeLevel.Onelevel;
         List<Item> items = [];
         // استخدام Try-Catch لتشخيص أي خطأ في قاعدة البيانات عند الحفظ النهائي
       
@@ -879,7 +879,7 @@ public class PurchaseFirstProductosBusiness(
                         
                         itemMeasureUnits.Add(smallItemMeasureUnit);
                         
-                        sizelevel = SizeLevel.Wholsale;
+                        sizelevel = SizeLevel.Towlevel;
                     }
                     else
                     {
@@ -911,7 +911,7 @@ public class PurchaseFirstProductosBusiness(
                             );
                             itemMeasureUnits.Add(singleItemMeasureUnit);
                             
-                            sizelevel = SizeLevel.Simple;
+                            sizelevel = SizeLevel.Onelevel;
                         }
                         else if (itemGroup.Items.FirstOrDefault() is var anyItem && anyItem != null)
                         {
@@ -938,7 +938,7 @@ public class PurchaseFirstProductosBusiness(
                             );
                             itemMeasureUnits.Add(fallbackItemMeasureUnit);
                             
-                            sizelevel = SizeLevel.Simple;
+                            sizelevel = SizeLevel.Onelevel;
                         }
                     }
                     
@@ -972,23 +972,23 @@ public class PurchaseFirstProductosBusiness(
                     // معالجة خاصة لخطأ التكرار (Primary Key or Unique Constraint)
                     if (sqlException.Number == 2601 || sqlException.Number == 2627)
                     {
-                        return Response.Fail(Core.Shared.ResponseState.Error, 
+                        return Response.Fail(Core.Shared.ResponseState.BadRequest, 
                             $"خطأ في قاعدة البيانات: مفتاح مكرر. {sqlException.Message}");
                     }
                     // معالجة خطأ القيود
                     else if (sqlException.Number == 547)
                     {
-                        return Response.Fail(Core.Shared.ResponseState.Error, 
+                        return Response.Fail(Core.Shared.ResponseState.BadRequest, 
                             $"خطأ في قاعدة البيانات: انتهاك قيد المفتاح الخارجي. {sqlException.Message}");
                     }
                 }
             }
-            return Response.Fail(Core.Shared.ResponseState.Error, 
+            return Response.Fail(Core.Shared.ResponseState.BadRequest, 
                 $"خطأ في حفظ البيانات: {dbEx.Message}. التفاصيل: {dbEx.InnerException?.Message ?? dbEx.ToString()}");
         }
         catch (Exception ex)
         {
-            return Response.Fail(Core.Shared.ResponseState.Error, 
+            return Response.Fail(Core.Shared.ResponseState.BadRequest, 
                 $"خطأ غير متوقع: {ex.Message}. التفاصيل: {ex.ToString()}");
         }
         
@@ -1002,7 +1002,7 @@ public class PurchaseFirstProductosBusiness(
         var measureUnitPice = await UnitOfWork.MeasureUnit.FindAsync(Guid.Parse("0dc5541c-96f4-488e-996c-08d89ef29810"), asTrucking: false);
         var category = await UnitOfWork.Category.FindAsync(Guid.Parse("0dc0841c-21f4-488e-956c-08d86ef29889"), asTrucking: false);
         var itemNumber = await UnitOfWork.Item.GetNextItemNumberAsync();
-        var sizelevel = SizeLevel.Simple;
+        var sizelevel = SizeLevel.Onelevel;
         List<ItemMeasureUnit> itemMeasureUnits = [];
         List<Item> items = [];
         var quantityOfBox = 1;
@@ -1061,7 +1061,7 @@ public class PurchaseFirstProductosBusiness(
     public async Task<Response<List<MeasureUnitWQuntityModel>>> FilterItemoldAsync(string itemSeacrchValue)
     {
         // Validate user permissions
-        if (!await _validation.IsCorrectAsync(EnumPermission.PurchaseFirstProductos))
+        if (!await _validation.IsCorrectAsync(EnumPermission.AddPurchaseFirstProductos))
         {
             return _validation.Response!;
         }
@@ -1073,7 +1073,7 @@ public class PurchaseFirstProductosBusiness(
     public async Task<Response<MeasureUnitWQuntityModel>> GetItemByBarCodeAsync(string itemBarcode)
     {
         // Validate user permissions
-        if (!await _validation.IsCorrectAsync(EnumPermission.PurchaseFirstProductos))
+        if (!await _validation.IsCorrectAsync(EnumPermission.AddPurchaseFirstProductos))
         {
             return _validation.Response!;
         }

@@ -9,35 +9,35 @@ public partial class PurchaseInvoiceBusiness
 	{
 		model.Date = ApplyCurrentTime(model.Date);
 
-		var preResponse = await EnsurePreconditionsAsync(EnumPermission.Edit, model.Date);
+		var preResponse = await EnsurePreconditionsAsync(EnumPermission.EditPurchaseInvoice, model.Date);
 		if (preResponse.HasValue) return preResponse.Value;
 
-		if (!await _validation.IsCorrectAsync(id, model, EnumPermission.Edit))
+		if (!await _validation.IsCorrectAsync(id, model, EnumPermission.EditPurchaseInvoice))
 			return _validation.Response;
 
 		var purchaseInvoice = await UnitOfWork.PurchaseInvoice.FindAsync(id, true);
-		if (purchaseInvoice == null) return Response.Fail(ResponseState.Error, Messages.PurchaseInvoiceNotFound);
+		if (purchaseInvoice == null) return Response.Fail(ResponseState.BadRequest, Messages.PurchaseInvoiceNotFound);
 
 		if (!WriteGuard.CheckOwnership(purchaseInvoice.DepartmentId, out var deniedEdit)) return deniedEdit;
 
 		if (purchaseInvoice.IsCertified)
-			return Response.Fail(ResponseState.Error, Messages.PurchaseInvoiceIsCertified);
+			return Response.Fail(ResponseState.BadRequest, Messages.PurchaseInvoiceIsCertified);
 
 		var inventory = await UnitOfWork.Inventory.FindAsync(model.InventoryId);
-		if (inventory == null) return Response.Fail(ResponseState.Error, Messages.InventoryNotFound);
+		if (inventory == null) return Response.Fail(ResponseState.BadRequest, Messages.InventoryNotFound);
 
 		var paymentAccount = await UnitOfWork.Accounts.FindAsync(model.PaymentMethodId);
-		if (paymentAccount == null) return Response.Fail(ResponseState.Error, Messages.PaymentMethodNotFound);
+		if (paymentAccount == null) return Response.Fail(ResponseState.BadRequest, Messages.PaymentMethodNotFound);
 
 		var oldTargetAccount = purchaseInvoice.TargetAccount;
 		var targetAccount = await UnitOfWork.Accounts.FindAsync(model.AccountId);
-		if (targetAccount == null) return Response.Fail(ResponseState.Error, Messages.AccountsNotFound);
+		if (targetAccount == null) return Response.Fail(ResponseState.BadRequest, Messages.AccountsNotFound);
 
 		var currencies = await UnitOfWork.Currencies.FindAsync(model.CurrencyId);
-		if (currencies == null) return Response.Fail(ResponseState.Error, Messages.CurrencyNotFound);
+		if (currencies == null) return Response.Fail(ResponseState.BadRequest, Messages.CurrencyNotFound);
 
 		var user = await UnitOfWork.Users.FindAsync(model.UserId);
-		if (user == null) return Response.Fail(ResponseState.Error, Messages.CurrentUserNotFound);
+		if (user == null) return Response.Fail(ResponseState.BadRequest, Messages.CurrentUserNotFound);
 
 		var purchaseInvoicedetails = new List<PurchaseInvoicedetail>();
 		var inventoryDetails = new List<InventoryDetail>();
@@ -50,7 +50,7 @@ public partial class PurchaseInvoiceBusiness
 		foreach (var purchaseExpense in model.PurchaseExpenses)
 		{
 			var expense = await UnitOfWork.Expenses.FindAsync(purchaseExpense.Expense.Key);
-			if (expense == null) return Response.Fail(ResponseState.Error, Messages.ExpenseNotFound);
+			if (expense == null) return Response.Fail(ResponseState.BadRequest, Messages.ExpenseNotFound);
 			var newPurchaseExpense = new PurchaseExpense(expense, purchaseExpense.Value);
 			purchaseExpenses.Add(newPurchaseExpense);
 
@@ -58,22 +58,22 @@ public partial class PurchaseInvoiceBusiness
 			var calculateBalanceModel = new CalculateBalanceModel
 			{
 				AccountId = expensesAccount!.Id,
-				ProcessType = AccountNature.Debit,
+				ProcessType = AccountNature.Debtor,
 				Value = newPurchaseExpense.Value
 			};
 			var expenseNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(calculateBalanceModel);
 
-			var VoucherNumber = await UnitOfWork.Vouchers.GetMaxNumberAsync(VoucherType.Bond);
-			var voucher = new Voucher(VoucherNumber, VoucherType.Bond, DateTime.Now,
+			var VoucherNumber = await UnitOfWork.Vouchers.GetMaxNumberAsync(VoucherType.Exchange);
+			var voucher = new Voucher(VoucherNumber, VoucherType.Exchange, DateTime.Now,
 				newPurchaseExpense.Value, newPurchaseExpense.Value, decimal.Zero,
 				null, expenseNewBalance, null, null,
-				expensesAccount, paymentAccount, user, null, OperationType.PurchaseExpense,
+				expensesAccount, paymentAccount, user, null, OperationType.ExchangeVoucher,
 				model.Number.ToString(), CurrentUser.CurrentBranchId!.Value, false);
 
 			var accountsDetailMaxNumber = await UnitOfWork.AccountDetails.GetMaxNumber(expensesAccount!.Id);
 			var accountNote = Messages.PurchaseExpenseNote + model.Number.ToString();
 			var accountDetail = new AccountDetail(accountsDetailMaxNumber, newPurchaseExpense.Value, decimal.Zero,
-				accountNote, OperationType.PurchaseExpense, VoucherNumber, expenseNewBalance,
+				accountNote, OperationType.ExchangeVoucher, VoucherNumber, expenseNewBalance,
 				expensesAccount, user, CurrentUser.CurrentBranchId!.Value, model.Date);
 
 			await AddWalletStampedDetailAsync(accountDetail);
@@ -83,13 +83,13 @@ public partial class PurchaseInvoiceBusiness
 		{
 			var itemMeasureUnitsByItemId = await UnitOfWork.ItemMeasureUnit.GetItemMeasureUnitsByItemId(purchaseInvoiceDetail.ItemId);
 			var strso = itemMeasureUnitsByItemId.Where(m => m.Quantity == 1).FirstOrDefault();
-			if (strso == null) return Response.Fail(ResponseState.Error, Messages.ItemMeasureunitnotfound);
+			if (strso == null) return Response.Fail(ResponseState.BadRequest, Messages.ItemMeasureunitnotfound);
 			var selectedItemMeasureUnits = itemMeasureUnitsByItemId.FirstOrDefault(m => m.MeasureUnitId == purchaseInvoiceDetail.MeasureUnitId);
-			if (selectedItemMeasureUnits == null) return Response.Fail(ResponseState.Error, Messages.ItemMeasureunitnotfound);
+			if (selectedItemMeasureUnits == null) return Response.Fail(ResponseState.BadRequest, Messages.ItemMeasureunitnotfound);
 			if (itemMeasureUnitsByItemId.Count() > 1)
 			{
 				var mm = itemMeasureUnitsByItemId.Where(m => m.Quantity > 1).FirstOrDefault();
-				if (mm == null) return Response.Fail(ResponseState.Error, Messages.ItemMeasureunitnotfound);
+				if (mm == null) return Response.Fail(ResponseState.BadRequest, Messages.ItemMeasureunitnotfound);
 				strso.ModifyPrice(purchaseInvoiceDetail.PiceSalePrice == 0M ? strso.Price : purchaseInvoiceDetail.PiceSalePrice,
 					purchaseInvoiceDetail.SecondPiceSalePrice == 0M ? strso.SecondPrice : purchaseInvoiceDetail.SecondPiceSalePrice,
 					purchaseInvoiceDetail.ThirdPiceSalePrice == 0M ? strso.ThirdPrice : purchaseInvoiceDetail.ThirdPiceSalePrice);
@@ -109,7 +109,7 @@ public partial class PurchaseInvoiceBusiness
 
 			var itemMeasureUnit = await UnitOfWork.ItemMeasureUnit
 				.GetItemMeasureUnitByMeasureUnitIdItemId(purchaseInvoiceDetail.MeasureUnitId, purchaseInvoiceDetail.ItemId);
-			if (itemMeasureUnit == null) return Response.Fail(ResponseState.Error, Messages.ItemMeasureunitnotfound);
+			if (itemMeasureUnit == null) return Response.Fail(ResponseState.BadRequest, Messages.ItemMeasureunitnotfound);
 
 			var detail = new PurchaseInvoicedetail(itemMeasureUnit, purchaseInvoiceDetail.Quantity,
 				purchaseInvoiceDetail.TotelReduction, purchaseInvoiceDetail.Expenses, purchaseInvoiceDetail.Price,
@@ -117,9 +117,9 @@ public partial class PurchaseInvoiceBusiness
 			purchaseInvoicedetails.Add(detail);
 
 			// Purchase classification: add stock and item movements
-			if (model.Classification == InvoiceClassification.Purchase)
+			if (model.Classification == InvoiceClassification.Actual)
 			{
-				invoiceStatus = InvoiceStatus.Approved;
+				invoiceStatus = InvoiceStatus.Received;
 				var pShare = (decimal)itemMeasureUnit.Quantity * detail.Quantity;
 				var pValue = detail.Price * detail.Quantity - purchaseInvoiceDetail.Reduction - detail.TotelReduction;
 				var mainUnitPrice = pValue / pShare;
@@ -129,12 +129,12 @@ public partial class PurchaseInvoiceBusiness
 					inventoryDetails.Add(new InventoryDetail(inventory, itemMeasureUnit.ItemId, detail,
 						pShare, mainUnitPrice * currencePrice + detail.TotalExpenses / pShare,
 						detail.TotalExpenses / pShare, detail.ExpiryDate,
-						ItemState.Favorable, exchange));
+						ItemState.Available, exchange));
 				}
 
 				var purchaseItemMovement = new ItemMovement(
 					itemMeasureUnit, detail.Quantity,
-					targetAccount.Name.ToString(), ItemMovementType.Purchase,
+					targetAccount.Name.ToString(), ItemMovementType.PurchaseBill,
 					model.Number,
 					(mainUnitPrice * currencePrice + detail.TotalExpenses / pShare) * detail.Quantity * -1,
 					CurrentUser.CurrentBranchId!.Value);
@@ -144,7 +144,7 @@ public partial class PurchaseInvoiceBusiness
 			}
 			else
 			{
-				invoiceStatus = InvoiceStatus.Pending;
+				invoiceStatus = InvoiceStatus.Initial;
 			}
 		}
 
@@ -152,7 +152,7 @@ public partial class PurchaseInvoiceBusiness
 		var totalExpenses = model.PurchaseExpenses.Sum(c => c.Value);
 		var reminder = model.TotalPurchaseLiby - model.PaidValue;
 
-		if (model.Classification == InvoiceClassification.Purchase)
+		if (model.Classification == InvoiceClassification.Actual)
 		{
 			var oldReminder = purchaseInvoice.TotelLiby - purchaseInvoice.PaidValue;
 
@@ -160,20 +160,20 @@ public partial class PurchaseInvoiceBusiness
 			if (oldTargetAccount!.Id != targetAccount!.Id)
 			{
 				if (oldReminder > 0)
-					await FixAccountBalanceForCreditorAfterUpdate(user, purchaseInvoice, oldTargetAccount!, oldReminder, Messages.RecoveredPurchaseReminderAfterUpdate, Messages.PurchaseReminderAfterUpdate, OperationType.UpdatePurchaseInvoice);
+					await FixAccountBalanceForCreditorAfterUpdate(user, purchaseInvoice, oldTargetAccount!, oldReminder, Messages.RecoveredPurchaseReminderAfterUpdate, Messages.PurchaseReminderAfterUpdate, OperationType.UpdatePurchaseBill);
 
 				if (reminder > 0)
 				{
 					var calculateBalanceModel = new CalculateBalanceModel
 					{
 						AccountId = targetAccount!.Id,
-						ProcessType = AccountNature.Credit,
+						ProcessType = AccountNature.Creditor,
 						Value = reminder
 					};
 					var supplierNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(calculateBalanceModel);
 					var maxNumber = await UnitOfWork.AccountDetails.GetMaxNumber(targetAccount!.Id);
 					var accountDetail = new AccountDetail(maxNumber, 0, reminder,
-						Messages.PurchaseReminderAfterUpdate, OperationType.UpdatePurchaseInvoice, purchaseInvoice.Number,
+						Messages.PurchaseReminderAfterUpdate, OperationType.UpdatePurchaseBill, purchaseInvoice.Number,
 						supplierNewBalance, targetAccount!, user, CurrentUser.CurrentBranchId!.Value, model.Date);
 					await AddWalletStampedDetailAsync(accountDetail);
 				}
@@ -184,13 +184,13 @@ public partial class PurchaseInvoiceBusiness
 				var calculateBalanceModel = new CalculateBalanceModel
 				{
 					AccountId = targetAccount!.Id,
-					ProcessType = AccountNature.Credit,
+					ProcessType = AccountNature.Creditor,
 					Value = reminder
 				};
 				var supplierNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(calculateBalanceModel);
 				var maxNumber = await UnitOfWork.AccountDetails.GetMaxNumber(targetAccount!.Id);
 				var accountDetail = new AccountDetail(maxNumber, 0, reminder,
-					Messages.SupplierPurchaseNote, OperationType.PurchaseInvoice, model.Number,
+					Messages.SupplierPurchaseNote, OperationType.PurchaseBill, model.Number,
 					supplierNewBalance, targetAccount!, user, CurrentUser.CurrentBranchId!.Value, model.Date);
 				await AddWalletStampedDetailAsync(accountDetail);
 			}
@@ -201,14 +201,14 @@ public partial class PurchaseInvoiceBusiness
 				var calculateBalanceDiscount = new CalculateBalanceModel
 				{
 					AccountId = earnedDiscountAccount.Id,
-					ProcessType = AccountNature.Credit,
+					ProcessType = AccountNature.Creditor,
 					Value = model.TotelReduction * currencies.ExchangeRate
 				};
 				var discNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(calculateBalanceDiscount);
 				var maxNumberDisc = await UnitOfWork.AccountDetails.GetMaxNumber(earnedDiscountAccount.Id);
 				var accountDetailDisc = new AccountDetail(maxNumberDisc, 0,
 					model.TotelReduction * currencies.ExchangeRate,
-					Messages.EarnedDiscountPurchase, OperationType.PurchaseInvoice, model.Number,
+					Messages.EarnedDiscountPurchase, OperationType.PurchaseBill, model.Number,
 					discNewBalance, earnedDiscountAccount, user, CurrentUser.CurrentBranchId!.Value, model.Date);
 				await AddWalletStampedDetailAsync(accountDetailDisc);
 			}
@@ -217,14 +217,14 @@ public partial class PurchaseInvoiceBusiness
 			var calculateBalancePurchase = new CalculateBalanceModel
 			{
 				AccountId = expensesAccount.Id,
-				ProcessType = AccountNature.Debit,
+				ProcessType = AccountNature.Debtor,
 				Value = (model.TotelNet + model.TotelReduction) * currencePrice
 			};
 			var purchaseNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(calculateBalancePurchase);
 			var maxNumberPurchase = await UnitOfWork.AccountDetails.GetMaxNumber(expensesAccount.Id);
 			var accountDetailDebit = new AccountDetail(maxNumberPurchase,
 				(model.TotelNet + model.TotelReduction) * currencePrice, 0,
-				Messages.PurchaseInvoiceValue, OperationType.PurchaseInvoice, model.Number,
+				Messages.PurchaseInvoiceValue, OperationType.PurchaseBill, model.Number,
 				purchaseNewBalance, expensesAccount, user, CurrentUser.CurrentBranchId!.Value, model.Date);
 			await AddWalletStampedDetailAsync(accountDetailDebit);
 
@@ -233,14 +233,14 @@ public partial class PurchaseInvoiceBusiness
 				var calculateBalancePayment = new CalculateBalanceModel
 				{
 					AccountId = paymentAccount!.Id,
-					ProcessType = AccountNature.Credit,
+					ProcessType = AccountNature.Creditor,
 					Value = totalExpenses + model.PaidValue
 				};
 				var paymentNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(calculateBalancePayment);
 				var maxNumberPayment = await UnitOfWork.AccountDetails.GetMaxNumber(paymentAccount!.Id);
 				var accountDetailPayment = new AccountDetail(maxNumberPayment, 0,
 					totalExpenses + model.PaidValue,
-					Messages.PaymentPurchaseAndExpensesNote, OperationType.PurchaseInvoice, model.Number,
+					Messages.PaymentPurchaseAndExpensesNote, OperationType.PurchaseBill, model.Number,
 					paymentNewBalance, paymentAccount!, user, CurrentUser.CurrentBranchId!.Value, model.Date);
 				await AddWalletStampedDetailAsync(accountDetailPayment);
 			}
@@ -249,14 +249,14 @@ public partial class PurchaseInvoiceBusiness
 				var calculateBalancePayment = new CalculateBalanceModel
 				{
 					AccountId = paymentAccount!.Id,
-					ProcessType = AccountNature.Credit,
+					ProcessType = AccountNature.Creditor,
 					Value = model.PaidValue
 				};
 				var paymentNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(calculateBalancePayment);
 				var maxNumberPayment = await UnitOfWork.AccountDetails.GetMaxNumber(paymentAccount!.Id);
 				var accountDetailPayment = new AccountDetail(maxNumberPayment, 0,
 					model.PaidValue,
-					Messages.PaymentPurchaseNote, OperationType.PurchaseInvoice, model.Number,
+					Messages.PaymentPurchaseNote, OperationType.PurchaseBill, model.Number,
 					paymentNewBalance, paymentAccount!, user, CurrentUser.CurrentBranchId!.Value, model.Date);
 				await AddWalletStampedDetailAsync(accountDetailPayment);
 			}
@@ -279,9 +279,9 @@ public partial class PurchaseInvoiceBusiness
         await UnitOfWork.ItemMovements.AddRangeAsync(itemMovements);
 
 		var inventoriesPurchasePrice = await UnitOfWork.InventoryDetails
-			.GetInventoriesPriceAsync(CalculationType.Purchase);
+			.GetInventoriesPriceAsync(CalculationType.LastPrice);
 		var inventoryTotalPrice = inventoryDetails.Sum(c => c.AvailableQuantity * c.PurchasePrice);
-		var newInventoryDetailMovement = new InventoryDetailAccountingHistory(OperationType.UpdatePurchaseInvoice,
+		var newInventoryDetailMovement = new InventoryDetailAccountingHistory(OperationType.UpdatePurchaseBill,
 			model.Number, inventoriesPurchasePrice + inventoryTotalPrice);
 		await UnitOfWork.InventoryDetailAccountingHistories.AddAsync(newInventoryDetailMovement);
 

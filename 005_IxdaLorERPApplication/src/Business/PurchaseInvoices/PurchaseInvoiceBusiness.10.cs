@@ -24,7 +24,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
         public async Task<Response> DeleteAsync(Guid id)
         {
             // A non-null result is the failure response to return as-is.
-            var precondition = await EnsurePreconditionsAsync(Core.EnumPermission.PurchaseInvoiceDelete);
+            var precondition = await EnsurePreconditionsAsync(Core.EnumPermission.DeletePurchaseInvoice);
             if (precondition != null)
                 return precondition.Value;
 
@@ -42,7 +42,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
             // A second delete of the same invoice is reported as a duplicate and not processed
             // again.
             if (purchaseInvoice.IsDeleted)
-                return Response.Fail(ResponseState.Duplicate, "تم حذف الفاتورة من قبل مستخدم اخر");
+                return Response.Fail(ResponseState.Conflict, "تم حذف الفاتورة من قبل مستخدم اخر");
 
             // An invoice with expenses recorded against it cannot be removed.
             if (purchaseInvoice.TotelExpenses > 0)
@@ -89,7 +89,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                     // because some were already sold or moved. Returning here happens before
                     // CompleteAsync, so earlier removals in this loop are not saved.
                     if (purchaseInvoiceDetail.AvailableQuantity < saledValue)
-                        return Response.Fail(ResponseState.InternalError, string.Format(Messages.saledfromItem, purchaseInvoiceDetail.Item.Name));
+                        return Response.Fail(ResponseState.Unavailable, string.Format(Messages.saledfromItem, purchaseInvoiceDetail.Item.Name));
 
                     PaidValue += purchaseInvoiceDetail.AvailableQuantity * purchaseInvoiceDetail.PurchaseOutReduction;
 
@@ -107,17 +107,17 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                 var paymentReductionNote = (PaidValue - PaidValue);
                 var newPurchaseInvoicePaymentPurchaseNote = (paymentPurchaseNote - paymentReductionNote);
 
-                await FixAccountBalanceForCreditorAfterUpdate(user, purchaseInvoice, targetAccount, newPurchaseInvoicePaymentPurchaseNote, Messages.RecoveredPurchaseReminderAfterDelete, Messages.PurchaseReminderAfterDelete, OperationType.PurchaseInvoiceDelete);
+                await FixAccountBalanceForCreditorAfterUpdate(user, purchaseInvoice, targetAccount, newPurchaseInvoicePaymentPurchaseNote, Messages.RecoveredPurchaseReminderAfterDelete, Messages.PurchaseReminderAfterDelete, OperationType.DeletePurchaseBill);
 
 
                 var totelNetReductaionReduced = purchaseInvoice.TotelReduction;
                 // The reduction account is found by its number instead of by an id held on the
                 // invoice.
                 var reductionAccount = await UnitOfWork.Accounts.GetByNumberAsync("30100001");
-                await FixAccountBalanceForCreditorAfterUpdate(user, purchaseInvoice, reductionAccount, totelNetReductaionReduced, Messages.RecoveredEarnedDiscountAfterDelete, Messages.EarnedDiscountAfterDelete, OperationType.PurchaseInvoiceDelete);
+                await FixAccountBalanceForCreditorAfterUpdate(user, purchaseInvoice, reductionAccount, totelNetReductaionReduced, Messages.RecoveredEarnedDiscountAfterDelete, Messages.EarnedDiscountAfterDelete, OperationType.DeletePurchaseBill);
 
                 var totelNetPaymentReduced = purchaseInvoice.PaidValue;
-                await FixAccountBalanceForCreditorAfterUpdate(user, purchaseInvoice, purchaseInvoice.PaymentAccount, totelNetPaymentReduced, Messages.RecoveredPaymentPurchaseNoteAfterDelete, Messages.PaymentPurchaseNoteAfterDelete, OperationType.PurchaseInvoiceDelete);
+                await FixAccountBalanceForCreditorAfterUpdate(user, purchaseInvoice, purchaseInvoice.PaymentAccount, totelNetPaymentReduced, Messages.RecoveredPaymentPurchaseNoteAfterDelete, Messages.PaymentPurchaseNoteAfterDelete, OperationType.DeletePurchaseBill);
 
                 var purchaseNote = await UnitOfWork.Accounts.GetByNumberAsync("40400001");
                 // Total plus reduction is converted at the invoice's own exchange rate. For
@@ -125,7 +125,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                 var paidValue = (purchaseInvoice.Totel + purchaseInvoice.TotelReduction) * purchaseInvoice.ExchangeRate;
                 var addedValue = decimal.Zero * purchaseInvoice.ExchangeRate;
                 var calcValue = paidValue - addedValue;
-                await FixAccountBalanceForDebtorAfterUpdate(purchaseInvoice, purchaseNote, calcValue, Messages.PurchaseInvoiceValueAfterDelete, Messages.PurchaseInvoiceValueAfterDelete, OperationType.PurchaseInvoiceDelete, user);
+                await FixAccountBalanceForDebtorAfterUpdate(purchaseInvoice, purchaseNote, calcValue, Messages.PurchaseInvoiceValueAfterDelete, Messages.PurchaseInvoiceValueAfterDelete, OperationType.DeletePurchaseBill, user);
             }
 
             // The header is rewritten with its amount fields set to zero and the final flag set to
@@ -244,7 +244,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
 
         public async Task<Response<List<Core.Models.ItemComponent.Item.ImportItemModelInPurchas>>> CreateRanageAsync(List<Core.Models.ItemComponent.Item.ImportItemModelInPurchas> models)
         {
-            var validationResult = await _validation.IsCorrectAsync(Core.EnumPermission.PurchaseInvoiceCreate);
+            var validationResult = await _validation.IsCorrectAsync(Core.EnumPermission.AddPurchaseInvoice);
             if (!validationResult)
                 return (Response<List<Core.Models.ItemComponent.Item.ImportItemModelInPurchas>>)_validation.Response;
 

@@ -214,7 +214,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                 invoice.TotelReduction,
                 invoice.Date,
                 invoice.SupplierInvoiceDate,
-                InvoiceStatus.Complete,
+                InvoiceStatus.Received,
                 invoice.Type,
                 invoice.Classification,
                 invoice.SupplierInvoiceNumber,

@@ -42,9 +42,9 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
     {
         public async Task<Response> Update(Guid id, PurchaseInvoiceUpdateModel model)
         {
-            var rejection = await EnsurePreconditionsAsync(EnumPermission.UpdatePurchaseInvoice, model.Date);
+            var rejection = await EnsurePreconditionsAsync(EnumPermission.EditPurchaseInvoice, model.Date);
             if (rejection is { } rejected) return rejected;
-            if (!await _validation.IsCorrectAsync(id, model, EnumPermission.UpdatePurchaseInvoice))
+            if (!await _validation.IsCorrectAsync(id, model, EnumPermission.EditPurchaseInvoice))
                 return _validation.Response;
             var purchaseInvoice = await UnitOfWork.PurchaseInvoice.FindAsync(id, true);
             if (purchaseInvoice is null)
@@ -189,7 +189,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                     // The batch cost is the net price per base unit converted at the invoice's
                     // exchange rate.
                     inventoryDetails.Add(new InventoryDetail(inventory, measureUnit.ItemId, quantity, (reduction / quantity) * purchaseInvoice.ExchangeRate
-                       , 0, updateInvoice.ExpiryDate, ItemState.New, reductionf));
+                       , 0, updateInvoice.ExpiryDate, ItemState.Available, reductionf));
                     var purchaseInvoicedetail =
                      new PurchaseInvoicedetail(
                         measureUnit,
@@ -205,7 +205,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                         measureUnit,
                         purchaseInvoicedetail.Quantity,
                         account.Name.ToString(),
-                        ItemMovementType.Purchase,
+                        ItemMovementType.PurchaseBill,
                         model.Number,
                          updateInvoice.Price * purchaseInvoicedetail.Quantity * -1,
                          CurrentUser.CurrentBranchId.Value);
@@ -219,7 +219,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                 if (existingInventoryDetail == null)
                 {
                     inventoryDetails.Add(new InventoryDetail(inventory, measureUnit.ItemId, quantity, (reduction / quantity) * purchaseInvoice.ExchangeRate
-                        , 0, updateInvoice.ExpiryDate, ItemState.New, reductionf));
+                        , 0, updateInvoice.ExpiryDate, ItemState.Available, reductionf));
                     purchaseInvoiceDetail.Modify(
                         measureUnit,
                         updateInvoice.Quantity,
@@ -234,7 +234,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                         measureUnit,
                         updateInvoice.Quantity,
                         account.Name.ToString(),
-                        ItemMovementType.Purchase,
+                        ItemMovementType.PurchaseBill,
                         model.Number,
                         updateInvoice.Price * purchaseInvoiceDetail.Quantity * -1,
                         CurrentUser.CurrentBranchId.Value);
@@ -257,7 +257,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                         measureUnit.ItemId,
                         avliq,
                         (reduction / quantity) * purchaseInvoice.ExchangeRate,
-                        updateInvoice.ExpiryDate, ItemState.New, reductionf);
+                        updateInvoice.ExpiryDate, ItemState.Available, reductionf);
                     purchaseInvoiceDetail.Modify(
                         measureUnit,
                         updateInvoice.Quantity,
@@ -275,7 +275,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                       updateInvoice.Quantity,
                       account.Name.ToString(),
                       model.Date,
-                      ItemMovementType.Purchase,
+                      ItemMovementType.PurchaseBill,
                           model.Number,
                     updateInvoice.Price);
                 }
@@ -296,7 +296,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                     totelNet,
                     Messages.RecoveredPurchaseReminderAfterUpdate,
                     Messages.PurchaseReminderAfterUpdate,
-                    OperationType.ReceiveBill);
+                    OperationType.UpdatePurchaseBill);
                 if (oldPayment > 0)
                 {
                     var balance = await UnitOfWork.AccountDetails.CalculateNewBalance(new CalculateBalanceModel
@@ -307,7 +307,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                     });
                     var balanceIteam = balance;
                     var maxIteam = await UnitOfWork.AccountDetails.GetMaxNumber(account.Id);
-                    await AddWalletStampedDetailAsync(new AccountDetail(maxIteam, 0, oldPayment, Messages.PurchaseReminderAfterUpdate, OperationType.ReceiveBill, purchaseInvoice.Number
+                    await AddWalletStampedDetailAsync(new AccountDetail(maxIteam, 0, oldPayment, Messages.PurchaseReminderAfterUpdate, OperationType.UpdatePurchaseBill, purchaseInvoice.Number
                                              , balanceIteam, account, user, CurrentUser.CurrentBranchId.Value, model.Date));
                 }
             }
@@ -323,7 +323,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                     total,
                     Messages.RecoveredPurchaseReminderAfterUpdate,
                     Messages.PurchaseReminderAfterUpdate,
-                    OperationType.ReceiveBill);
+                    OperationType.UpdatePurchaseBill);
             }
             // The earned-discount account is adjusted by how much the invoice discount changed.
             var oldTotelReduction = purchaseInvoice.TotelReduction - model.TotelReduction;
@@ -336,7 +336,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                     oldTotelReduction,
                     Messages.RecoveredEarnedDiscountAfterUpdate,
                     Messages.EarnedDiscountAfterUpdate,
-                    OperationType.ReceiveBill);
+                    OperationType.UpdatePurchaseBill);
             // The payment account is adjusted by the change in paid value. A session entry is
             // written only when that change is not zero.
             var OldDifference = purchaseInvoice.PaidValue - model.PaidValue;
@@ -347,10 +347,10 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                     OldDifference,
                     Messages.RecoveredPaymentPurchaseNoteAfterUpdate,
                     Messages.PaymentPurchaseNoteAfterUpdate,
-                    OperationType.ReceiveBill);
+                    OperationType.UpdatePurchaseBill);
             // The session entry records the change under the invoice's existing payment account.
             // The payment account is never switched by this method.
-            if (OldDifference != 0) await UnitOfWork.SessionDetails.AddAsync(new SessionDetail(model.SessionId, oldPaymentAccount.Id, OperationType.ReceiveBill, OldDifference, model.Number));
+            if (OldDifference != 0) await UnitOfWork.SessionDetails.AddAsync(new SessionDetail(model.SessionId, oldPaymentAccount.Id, OperationType.UpdatePurchaseBill, OldDifference, model.Number));
             var inventoryAccount =
                 await UnitOfWork.Accounts.GetByNumberAsync("40400001");
             // The inventory account is adjusted by the change in gross local value, old total
@@ -364,7 +364,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                   totel,
                   Messages.PurchaseInvoiceValueAfterUpdate,
                   Messages.PurchaseInvoiceValueAfterUpdate,
-                  OperationType.ReceiveBill, user);
+                  OperationType.UpdatePurchaseBill, user);
             var oldNumber = purchaseInvoice.Number;
             // The number, date, status, classification, stored exchange rate and expenses are kept
             // from the invoice. The new exchange rate and the other fields come from the model.
@@ -390,7 +390,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
             // saved in a second commit. A failure between the two leaves the update without its
             // history row.
             await UnitOfWork.CompleteAsync();
-            var inventoryDetail = new InventoryDetailAccountingHistory(OperationType.ReceiveBill, purchaseInvoice.Number, oldInventoryValue + newInventoryValue);
+            var inventoryDetail = new InventoryDetailAccountingHistory(OperationType.UpdatePurchaseBill, purchaseInvoice.Number, oldInventoryValue + newInventoryValue);
             await UnitOfWork.InventoryDetailAccountingHistories.AddAsync(inventoryDetail);
             await UnitOfWork.CompleteAsync();
             return Response.SuccessEdit();

@@ -30,11 +30,11 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
             model.Date = ApplyCurrentTime(model.Date);
 
             // Apply precondition permission and date window validation
-            var preconditionError = await EnsurePreconditionsAsync(EnumPermission.CanAddPurchaseInvoiceInward, model.Date);
+            var preconditionError = await EnsurePreconditionsAsync(EnumPermission.AddPurchaseInvoice, model.Date);
             if (preconditionError is not null)
                 return preconditionError.Value;
 
-            if (!await _validation.IsCorrectAsync(model, EnumPermission.CanAddPurchaseInvoiceInward))
+            if (!await _validation.IsCorrectAsync(model, EnumPermission.AddPurchaseInvoice))
                 return _validation.Response;
 
 
@@ -92,7 +92,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
             List<Voucher> vouchers = new();
 
             // status
-            InvoiceStatus invoiceStatus = InvoiceStatus.Certified;
+            InvoiceStatus invoiceStatus = InvoiceStatus.Received;
 
             decimal currencePrice = currencies.ExchangeRate;
             // add new purchase expenses
@@ -110,23 +110,23 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                 Account? expensesAccount = await UnitOfWork.Accounts.FindAsync(expense.AccountId);
 
                 // apply new value
-                CalculateBalanceModel expenseBalanceModel = new() { AccountId = expensesAccount!.Id, ProcessType = AccountNature.Debit, Value = newPurchaseExpense.Value };
+                CalculateBalanceModel expenseBalanceModel = new() { AccountId = expensesAccount!.Id, ProcessType = AccountNature.Debtor, Value = newPurchaseExpense.Value };
                 decimal expenseNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(expenseBalanceModel);
 
                 // insert voucher
-                var ex = await UnitOfWork.Vouchers.GetMaxNumberAsync(Core.Models.Enums.Vouchers.VoucherType.PaymentVoucher);
+                var ex = await UnitOfWork.Vouchers.GetMaxNumberAsync(Core.Models.Enums.Vouchers.VoucherType.Exchange);
                 Voucher voucher = new
-                    (ex, Core.Models.Enums.Vouchers.VoucherType.PaymentVoucher,
+                    (ex, Core.Models.Enums.Vouchers.VoucherType.Exchange,
                     DateTime.Now, newPurchaseExpense.Value, newPurchaseExpense.Value, 0,
                     null, expenseNewBalance, null, null, expensesAccount,
-                    paymentAccount, user, null, OperationType.Expense, "" + invoiceNumber, (Guid)CurrentUser.CurrentBranchId!, false);
+                    paymentAccount, user, null, OperationType.ExchangeVoucher, "" + invoiceNumber, (Guid)CurrentUser.CurrentBranchId!, false);
                 vouchers.Add(voucher);
 
                 // insert into the account details 
                 var max = await UnitOfWork.AccountDetails.GetMaxNumber(expensesAccount.Id);
                 AccountDetail detail = new(max, newPurchaseExpense.Value, 0,
                     "" + Messages.PurchaseExpenseNote + invoiceNumber,
-                    OperationType.Expense, ex, expenseNewBalance, expensesAccount, user, (Guid)CurrentUser.CurrentBranchId!, model.Date);
+                    OperationType.ExchangeVoucher, ex, expenseNewBalance, expensesAccount, user, (Guid)CurrentUser.CurrentBranchId!, model.Date);
 
                 // wallet stamp the expense-creation leg
                 await AddWalletStampedDetailAsync(detail);
@@ -211,9 +211,9 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
 
                 purchaseInvoicedetails.Add(newInvoicedetail);
 
-                if (model.Classification == InvoiceClassification.Inward)
+                if (model.Classification == InvoiceClassification.Actual)
                 {
-                    invoiceStatus = InvoiceStatus.Saved_In_Inventory;
+                    invoiceStatus = InvoiceStatus.Received;
 
                     decimal quantity = (decimal)(newItemMeasureUnit.Quantity)
                         * newInvoicedetail.Quantity;
@@ -235,7 +235,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                             purchasePrice * currencePrice + newInvoicedetail.TotalExpenses / quantity,
                             newInvoicedetail.TotalExpenses / quantity,
                             newInvoicedetail.ExpiryDate,
-                            ItemState.New,
+                            ItemState.Available,
                             price);
 
                         inventoryDetails.Add(inventoryDetail);
@@ -246,7 +246,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                         newItemMeasureUnit,
                         newInvoicedetail.Quantity,
                         targetAccount.Name.ToString(),
-                        ItemMovementType.Purchase,
+                        ItemMovementType.PurchaseBill,
                         invoiceNumber,
                         (purchasePrice * currencePrice + newInvoicedetail.TotalExpenses / quantity) * newInvoicedetail.Quantity * -1,
                         (Guid)CurrentUser.CurrentBranchId!
@@ -258,7 +258,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                 }
                 else
                 {
-                    invoiceStatus = InvoiceStatus.Saved;
+                    invoiceStatus = InvoiceStatus.Received;
                 }
             }
 
@@ -267,19 +267,19 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
             decimal reminder = model.TotalPurchaseLiby - model.PaidValue;
 
             // if purchase invoice transation , add supplier as a credit 
-            if (model.Classification == InvoiceClassification.Inward)
+            if (model.Classification == InvoiceClassification.Actual)
             {
                 // if the remaining value is bigger than 0 , add supplier as a credit 
                 if (reminder > 0)
                 {
-                    CalculateBalanceModel supplierBalanceModel = new() { AccountId = targetAccount.Id, ProcessType = AccountNature.Credit, Value = reminder };
+                    CalculateBalanceModel supplierBalanceModel = new() { AccountId = targetAccount.Id, ProcessType = AccountNature.Creditor, Value = reminder };
                     decimal supplierNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(supplierBalanceModel);
 
                     int maxN = await UnitOfWork.AccountDetails.GetMaxNumber(targetAccount.Id);
 
                     AccountDetail supplierDetail = new(maxN, 0, reminder,
                         "" + Messages.SupplierPurchaseNote,
-                        OperationType.Purchase, invoiceNumber, supplierNewBalance, targetAccount, user, (Guid)CurrentUser.CurrentBranchId!, model.Date);
+                        OperationType.PurchaseBill, invoiceNumber, supplierNewBalance, targetAccount, user, (Guid)CurrentUser.CurrentBranchId!, model.Date);
 
                     await AddWalletStampedDetailAsync(supplierDetail);
                 }
@@ -289,14 +289,14 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                 {
                     Account? earnedDiscountAccount = await UnitOfWork.Accounts.GetByNumberAsync("30100001");
 
-                    CalculateBalanceModel discountBalanceModel = new() { AccountId = earnedDiscountAccount!.Id, ProcessType = AccountNature.Credit, Value = model.TotelReduction * currencies.ExchangeRate };
+                    CalculateBalanceModel discountBalanceModel = new() { AccountId = earnedDiscountAccount!.Id, ProcessType = AccountNature.Creditor, Value = model.TotelReduction * currencies.ExchangeRate };
                     decimal supplierNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(discountBalanceModel);
 
                     int maxN = await UnitOfWork.AccountDetails.GetMaxNumber(earnedDiscountAccount.Id);
 
                     AccountDetail supplierDetail = new(maxN, 0, model.TotelReduction * currencies.ExchangeRate,
                         "" + Messages.EarnedDiscountPurchase,
-                        OperationType.Purchase, invoiceNumber, supplierNewBalance, earnedDiscountAccount, user, (Guid)CurrentUser.CurrentBranchId!, model.Date);
+                        OperationType.PurchaseBill, invoiceNumber, supplierNewBalance, earnedDiscountAccount, user, (Guid)CurrentUser.CurrentBranchId!, model.Date);
 
                     await AddWalletStampedDetailAsync(supplierDetail);
                 }
@@ -304,14 +304,14 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                 Account? expensesAccount = await UnitOfWork.Accounts.GetByNumberAsync("40400001");
 
                 // apply new value
-                CalculateBalanceModel expenseBalanceModel = new() { AccountId = expensesAccount!.Id, ProcessType = AccountNature.Debit, Value = (model.TotelNet + model.TotelReduction) * currencePrice };
+                CalculateBalanceModel expenseBalanceModel = new() { AccountId = expensesAccount!.Id, ProcessType = AccountNature.Debtor, Value = (model.TotelNet + model.TotelReduction) * currencePrice };
                 decimal expenseNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(expenseBalanceModel);
 
                 // insert into the account details 
                 var max = await UnitOfWork.AccountDetails.GetMaxNumber(expensesAccount.Id);
                 AccountDetail detail = new(max, (model.TotelNet + model.TotelReduction) * currencePrice, 0,
                     "" + Messages.PurchaseInvoiceValue,
-                    OperationType.Purchase, invoiceNumber, expenseNewBalance, expensesAccount, user, (Guid)CurrentUser.CurrentBranchId!, model.Date);
+                    OperationType.PurchaseBill, invoiceNumber, expenseNewBalance, expensesAccount, user, (Guid)CurrentUser.CurrentBranchId!, model.Date);
 
                 // wallet stamp the invoice-value purchase leg
                 await AddWalletStampedDetailAsync(detail);
@@ -320,14 +320,14 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                 // than add the payment as credit from payment account method
                 if (totalExpenses > 0)
                 {
-                    CalculateBalanceModel paymentMethodBalanceModel = new() { AccountId = paymentAccount.Id, ProcessType = AccountNature.Credit, Value = totalExpenses + model.PaidValue };
+                    CalculateBalanceModel paymentMethodBalanceModel = new() { AccountId = paymentAccount.Id, ProcessType = AccountNature.Creditor, Value = totalExpenses + model.PaidValue };
                     decimal paymentMethodNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(paymentMethodBalanceModel);
 
                     int maxPaymentAccount = await UnitOfWork.AccountDetails.GetMaxNumber(paymentAccount.Id);
 
                     AccountDetail paymentMethodDetail = new(maxPaymentAccount, 0, totalExpenses + model.PaidValue,
                       "" + Messages.PaymentPurchaseAndExpensesNote,
-                      OperationType.Purchase, invoiceNumber, paymentMethodNewBalance, paymentAccount, user, (Guid)CurrentUser.CurrentBranchId!, model.Date);
+                      OperationType.PurchaseBill, invoiceNumber, paymentMethodNewBalance, paymentAccount, user, (Guid)CurrentUser.CurrentBranchId!, model.Date);
 
                     await AddWalletStampedDetailAsync(paymentMethodDetail);
                 }
@@ -335,18 +335,18 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                 {
                     if (model.PaidValue > 0)
                     {
-                        CalculateBalanceModel paymentMethodBalanceModel = new() { AccountId = paymentAccount.Id, ProcessType = AccountNature.Credit, Value = model.PaidValue };
+                        CalculateBalanceModel paymentMethodBalanceModel = new() { AccountId = paymentAccount.Id, ProcessType = AccountNature.Creditor, Value = model.PaidValue };
                         decimal paymentMethodNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(paymentMethodBalanceModel);
 
                         int maxPaymentAccount = await UnitOfWork.AccountDetails.GetMaxNumber(paymentAccount.Id);
 
                         AccountDetail paymentMethodDetail = new(maxPaymentAccount, 0, model.PaidValue,
                           "" + Messages.PaymentPurchaseNote,
-                          OperationType.Purchase, invoiceNumber, paymentMethodNewBalance, paymentAccount, user, (Guid)CurrentUser.CurrentBranchId!, model.Date);
+                          OperationType.PurchaseBill, invoiceNumber, paymentMethodNewBalance, paymentAccount, user, (Guid)CurrentUser.CurrentBranchId!, model.Date);
 
                         await AddWalletStampedDetailAsync(paymentMethodDetail);
 
-                        SessionDetail sessionDetail = new(model.SessionId, paymentAccount.Id, OperationType.Purchase
+                        SessionDetail sessionDetail = new(model.SessionId, paymentAccount.Id, OperationType.PurchaseBill
                             , model.PaidValue, invoiceNumber);
 
                         await UnitOfWork.SessionDetails.AddAsync(sessionDetail);
@@ -390,7 +390,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
             await ItemMovementBalanceStamper.StampAsync(itemMovements, UnitOfWork.InventoryDetails, default);
             await UnitOfWork.ItemMovements.AddRangeAsync(itemMovements);
 
-            decimal totalInventoryPrice = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(Core.Models.Enums.InventoryDetails.CalculationType.SalePrice);
+            decimal totalInventoryPrice = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(Core.Models.Enums.InventoryDetails.CalculationType.RealPrice);
             decimal totalNewInventoryDetails = inventoryDetails.Sum(c => c.AvailableQuantity * c.PurchasePrice);
 
             purchaseInvoice.SetDepartmentId((Guid)CurrentUser.CurrentBranchId!);
@@ -401,7 +401,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
             InventoryDetailAccountingHistory inventoryDetailAccountingHistory
                 = new
                 (
-                    OperationType.Purchase,
+                    OperationType.PurchaseBill,
                     invoiceNumber,
                     totalNewInventoryDetails + totalInventoryPrice
                 );

@@ -28,7 +28,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
     {
         public async Task<Response> SetCertifiedAsync(InputModel model, Guid id)
         {
-            if (!await _validation.IsCorrectAsync(model, Core.EnumPermission.CertifyPurchaseInvoice))
+            if (!await _validation.IsCorrectAsync(model, Core.EnumPermission.EditPurchaseInvoice))
                 return _validation.Response;
             if (!WriteGuard.CanPerformFinancialOperation(out var guardResponse))
                 return guardResponse;
@@ -83,18 +83,18 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                 var expenseNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(calculateExpenseBalance);
                 // The voucher number is read once per expense, before that expense's voucher is
                 // created.
-                var maxNumber = await UnitOfWork.Vouchers.GetMaxNumberAsync(VoucherType.Payment);
+                var maxNumber = await UnitOfWork.Vouchers.GetMaxNumberAsync(VoucherType.Exchange);
 
                 int VoucherNumber = maxNumber;
                 var voucher = new Voucher(VoucherNumber,
-                 VoucherType.Payment, DateTime.Now, newPurchaseExpense.Value,
-                 newPurchaseExpense.Value, 0, null, expenseNewBalance, null, null, expensesAccount, paymentAccount, user, null, OperationType.PurchaseExpense, model.Number.ToString(), CurrentUser.CurrentBranchId!.Value, false);
+                 VoucherType.Exchange, DateTime.Now, newPurchaseExpense.Value,
+                 newPurchaseExpense.Value, 0, null, expenseNewBalance, null, null, expensesAccount, paymentAccount, user, null, OperationType.ExchangeVoucher, model.Number.ToString(), CurrentUser.CurrentBranchId!.Value, false);
 
                 vouchers!.Add(voucher);
                 var expenseAccountRecordNumber = await UnitOfWork.AccountDetails.GetMaxNumber(expensesAccount.Id);
                 //Debtor
                 var expenseAccountDetail = new AccountDetail(expenseAccountRecordNumber, newPurchaseExpense.Value, 0,
-                    $"{Messages.PurchaseExpenseNote}{model.Number}", OperationType.PurchaseExpense, VoucherNumber,
+                    $"{Messages.PurchaseExpenseNote}{model.Number}", OperationType.ExchangeVoucher, VoucherNumber,
                     expenseNewBalance, expensesAccount, user, CurrentUser.CurrentBranchId!.Value, model.Date);
 
                 // Each expense is debited at its own value, without an exchange-rate conversion.
@@ -140,9 +140,9 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                     model.TotelExpenses * (purchaseInvoiceDetail.Price * purchaseInvoiceDetail.Quantity / purchaseInvoice.Totel),
                     purchaseInvoiceDetail.Price, purchaseInvoiceDetail.ExpiryDate,purchaseInvoiceDetail.Reduction,purchaseInvoiceDetail.LibyPrice);
 
-                if (model.Classification == InvoiceClassification.WithInventoryUpdate)
+                if (model.Classification == InvoiceClassification.Actual)
                 {
-                    invoiceStatus = InvoiceStatus.Certified;
+                    invoiceStatus = InvoiceStatus.Received;
                     // Converts the purchased quantity into smallest units, for example 5 boxes × 6
                     // = 30 pieces. Stock is tracked in these units.
                     var smallItemMeasureUnitQuantity = itemMeasureUnit.Quantity * newDetail.Quantity;
@@ -163,14 +163,14 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                         // share is not converted.
                         inventoryDetails.Add(new InventoryDetail(inventory, itemMeasureUnit.ItemId,
                                 newDetail, smallItemMeasureUnitQuantity,
-                                (purchasePrice * currencePrice) + (newDetail.TotalExpenses / smallItemMeasureUnitQuantity), newDetail.TotalExpenses / smallItemMeasureUnitQuantity, newDetail.ExpiryDate, ItemState.New,lastpurchasePrice));
+                                (purchasePrice * currencePrice) + (newDetail.TotalExpenses / smallItemMeasureUnitQuantity), newDetail.TotalExpenses / smallItemMeasureUnitQuantity, newDetail.ExpiryDate, ItemState.Available,lastpurchasePrice));
                     }
 
                     // The movement value is negated, so a purchase is recorded as a negative
                     // amount. It is the per-unit cost, including expenses, times the purchased
                     // quantity.
                     var purchaseItemMovement = new ItemMovement(itemMeasureUnit, newDetail.Quantity,
-                        targetAccount.Name.ToString(), ItemMovementType.Purchase, model.Number,
+                        targetAccount.Name.ToString(), ItemMovementType.PurchaseBill, model.Number,
                         ((purchasePrice * currencePrice) + (newDetail.TotalExpenses / smallItemMeasureUnitQuantity)) * newDetail.Quantity * decimal.MinusOne,
                         CurrentUser.CurrentBranchId!.Value);
                     await StampPurchaseMovementAsync(purchaseItemMovement, newDetail);
@@ -178,13 +178,13 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
 
                 }
                 else
-                    invoiceStatus = InvoiceStatus.Registered;
+                    invoiceStatus = InvoiceStatus.Received;
             }
             var totalExpenses = model.PurchaseExpenses.Sum(c => c.Value);
             // This is the part of the purchase not paid now. Only a positive remainder is credited
             // to the supplier, so an overpayment posts nothing here.
             var reminder = model.TotalPurchaseLiby - model.PaidValue;
-            if (model.Classification == InvoiceClassification.WithInventoryUpdate)
+            if (model.Classification == InvoiceClassification.Actual)
             {
                 if (reminder > decimal.Zero)
                 {
@@ -199,7 +199,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                     //Creditor
                     var supplierAccountDetail = new AccountDetail(supplierAccountRecordNumber, 0, reminder,
                         $"{Messages.SupplierPurchaseNote}",
-                        OperationType.Purchase, model.Number, supplierNewBalance, targetAccount, user, CurrentUser.CurrentBranchId!.Value, model.Date);
+                        OperationType.PurchaseBill, model.Number, supplierNewBalance, targetAccount, user, CurrentUser.CurrentBranchId!.Value, model.Date);
                     await AddWalletStampedDetailAsync(supplierAccountDetail);
                 }
                 // The earned discount is credited in local currency, as the reduction times the
@@ -220,7 +220,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                     //Creditor
                     var supplierAccountDetail = new AccountDetail(supplierAccountRecordNumber, 0, model.TotelReduction * currencies.ExchangeRate,
                         $"{Messages.EarnedDiscountPurchase}",
-                        OperationType.Purchase, model.Number, supplierNewBalance, earnedDiscountAccount, user, CurrentUser.CurrentBranchId!.Value, model.Date);
+                        OperationType.PurchaseBill, model.Number, supplierNewBalance, earnedDiscountAccount, user, CurrentUser.CurrentBranchId!.Value, model.Date);
                     await AddWalletStampedDetailAsync(supplierAccountDetail);
                 }
                 // The purchases account is debited with the net plus the reduction. This gross
@@ -238,7 +238,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                 //Debtor
                 var expenseAccountDetail = new AccountDetail(expenseAccountRecordNumber, (model.TotelNet + model.TotelReduction) * currencePrice, 0,
                     $"{Messages.PurchaseInvoiceValue}",
-                    OperationType.Purchase, model.Number, expenseNewBalance, expensesAccount, user, CurrentUser.CurrentBranchId!.Value, model.Date);
+                    OperationType.PurchaseBill, model.Number, expenseNewBalance, expensesAccount, user, CurrentUser.CurrentBranchId!.Value, model.Date);
                 await AddWalletStampedDetailAsync(expenseAccountDetail);
 
                 // When there are expenses, one credit covers both the expenses and the amount paid
@@ -256,7 +256,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                     //Creditor
                     var paymentAccountDetail = new AccountDetail(paymentAccountRecordNumber, 0, totalExpenses + model.PaidValue,
                         $"{Messages.PaymentPurchaseAndExpensesNote}",
-                        OperationType.Purchase, model.Number, supplierNewBalance, paymentAccount, user, CurrentUser.CurrentBranchId!.Value, model.Date);
+                        OperationType.PurchaseBill, model.Number, supplierNewBalance, paymentAccount, user, CurrentUser.CurrentBranchId!.Value, model.Date);
                     await AddWalletStampedDetailAsync(paymentAccountDetail);
                 }
                 else
@@ -276,13 +276,13 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                         //Creditor
                         var paymentAccountDetail = new AccountDetail(paymentAccountRecordNumber, 0, model.PaidValue,
                             $"{Messages.PaymentPurchaseNote}",
-                            OperationType.Purchase, model.Number, supplierNewBalance, paymentAccount, user, CurrentUser.CurrentBranchId!.Value, model.Date);
+                            OperationType.PurchaseBill, model.Number, supplierNewBalance, paymentAccount, user, CurrentUser.CurrentBranchId!.Value, model.Date);
                         await AddWalletStampedDetailAsync(paymentAccountDetail);
                         //Session Details
                         var sessionDetail = new SessionDetail(
                         model.SessionId,
                         paymentAccount.Id,
-                        OperationType.Purchase,
+                        OperationType.PurchaseBill,
                         model.PaidValue,
                         model.Number
                     );
@@ -304,9 +304,9 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
             await UnitOfWork.ItemMovements.AddRangeAsync(itemMovements);
             // The history stores the running stock value: the stored purchase valuation plus the
             // value of the stock added by this invoice.
-            var previousPrice = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.Purchase);
+            var previousPrice = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.LastPrice);
             var currentPrice = inventoryDetails.Sum(c => c.AvailableQuantity * c.PurchasePrice);
-            var inventoryDetailAccountingHistory = new InventoryDetailAccountingHistory(OperationType.Purchase, model.Number, previousPrice + currentPrice);
+            var inventoryDetailAccountingHistory = new InventoryDetailAccountingHistory(OperationType.PurchaseBill, model.Number, previousPrice + currentPrice);
             await UnitOfWork.InventoryDetailAccountingHistories.AddAsync(inventoryDetailAccountingHistory);
             // The update event uses the number read before Modify, together with the next sequence
             // of the aggregate.

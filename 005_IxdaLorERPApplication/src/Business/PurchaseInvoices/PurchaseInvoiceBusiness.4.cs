@@ -62,10 +62,10 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
             }
             else
             {
-                var guard = await EnsurePreconditionsAsync(EnumPermission.Uncertified_Invoice_Create, model.Date);
+                var guard = await EnsurePreconditionsAsync(EnumPermission.AddPurchaseInvoice, model.Date);
                 if (guard is not null) return (Response<(Guid, List<CustemExtendOutputModel>)>)guard;
 
-                if (!await _validation.IsCorrectAsync(model, EnumPermission.Uncertified_Invoice_Create))
+                if (!await _validation.IsCorrectAsync(model, EnumPermission.AddPurchaseInvoice))
                     return (Response<(Guid, List<CustemExtendOutputModel>)>)_validation.Response;
             }
 
@@ -142,14 +142,14 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                 if (itemMeasureUnit is null) return (Response<(Guid, List<CustemExtendOutputModel>)>)Response.Fail(ResponseState.NotFound, Messages.ItemMeasureunitnotfound);
                 var purchaseInvoicedetail = new PurchaseInvoicedetail(itemMeasureUnit, purchaseInvoiceDetail.Quantity, purchaseInvoiceDetail.TotelReduction, purchaseInvoiceDetail.Expenses, purchaseInvoiceDetail.Price, purchaseInvoiceDetail.ExpiryDate, purchaseInvoiceDetail.Reduction, purchaseInvoiceDetail.LibyPrice);
                 purchaseInvoicedetails.Add(purchaseInvoicedetail);
-                if (model.Classification == InvoiceClassification.SellthroughPurchase)
+                if (model.Classification == InvoiceClassification.Actual)
                 {
-                     invoiceStatus = InvoiceStatus.UnderSaleApproval;
+                     invoiceStatus = InvoiceStatus.Initial;
 
                 }
                 else
                 {
-                    invoiceStatus = InvoiceStatus.Uncertified;
+                    invoiceStatus = InvoiceStatus.Initial;
 
                 }
             }

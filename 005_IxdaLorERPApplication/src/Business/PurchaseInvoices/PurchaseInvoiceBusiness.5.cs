@@ -27,10 +27,10 @@ public partial class PurchaseInvoiceBusiness : Business
         // Permission and date checks run before anything is loaded, so a refused request touches
         // no data.
         var check = await EnsurePreconditionsAsync(
-            IxdaLor.ERP.Core.EnumPermission.PurchaseInvoiceUpdate, model.Date);
+            IxdaLor.ERP.Core.EnumPermission.EditPurchaseInvoice, model.Date);
         if (check.HasValue) return check.Value;
 
-        if (!await _validation.IsCorrectAsync(id, model, EnumPermission.PurchaseInvoiceUpdate))
+        if (!await _validation.IsCorrectAsync(id, model, EnumPermission.EditPurchaseInvoice))
             return _validation.Response;
 
         var purchaseInvoice = await UnitOfWork.PurchaseInvoice.FindAsync(id, true);

@@ -24,32 +24,32 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
     {
         public async Task<Response> CreatePortProcedureInvoiceUncertifiedAsync(InputModel model)
         {
-            var preconditionResponse = await EnsurePreconditionsAsync(Core.EnumPermission.AddPortProcedureInvoiceUncertified, model.Date);
+            var preconditionResponse = await EnsurePreconditionsAsync(Core.EnumPermission.AddPurchaseInvoice, model.Date);
             if (preconditionResponse.HasValue)
                 return preconditionResponse.Value;
 
-            if (!await _validation.IsCorrectAsync(model, Core.EnumPermission.AddPortProcedureInvoiceUncertified))
+            if (!await _validation.IsCorrectAsync(model, Core.EnumPermission.AddPurchaseInvoice))
                 return _validation.Response;
 
             var inventory = await UnitOfWork.Inventory.FindAsync(model.InventoryId);
-            if (inventory is null) return Response.Fail(ResponseState.ValidationError, Messages.InventoryNotFound);
+            if (inventory is null) return Response.Fail(ResponseState.BadRequest, Messages.InventoryNotFound);
 
             Response ownershipResponse;
             if (!WriteGuard.CheckOwnership(inventory.DepartmentId, out ownershipResponse)) return ownershipResponse;
 
             var paymentAccount = await UnitOfWork.Accounts.FindAsync(model.PaymentMethodId);
-            if (paymentAccount is null) return Response.Fail(ResponseState.ValidationError, Messages.PaymentMethodNotFound);
+            if (paymentAccount is null) return Response.Fail(ResponseState.BadRequest, Messages.PaymentMethodNotFound);
             if (!WriteGuard.CheckOwnership(paymentAccount.DepartmentId, out ownershipResponse)) return ownershipResponse;
 
             var targetAccount = await UnitOfWork.Accounts.FindAsync(model.AccountId);
-            if (targetAccount is null) return Response.Fail(ResponseState.ValidationError, Messages.AccountsNotFound);
+            if (targetAccount is null) return Response.Fail(ResponseState.BadRequest, Messages.AccountsNotFound);
             if (!WriteGuard.CheckOwnership(targetAccount.DepartmentId, out ownershipResponse)) return ownershipResponse;
 
             var currencies = await UnitOfWork.Currencies.FindAsync(model.CurrencyId);
-            if (currencies is null) return Response.Fail(ResponseState.ValidationError, Messages.CurrencyNotFound);
+            if (currencies is null) return Response.Fail(ResponseState.BadRequest, Messages.CurrencyNotFound);
 
             var user = await UnitOfWork.Users.FindAsync(model.UserId);
-            if (user is null) return Response.Fail(ResponseState.ValidationError, Messages.CurrentUserNotFound);
+            if (user is null) return Response.Fail(ResponseState.BadRequest, Messages.CurrentUserNotFound);
 
             var invoiceNumber = await UnitOfWork.PurchaseInvoice.GetNextInvoiceNumberAsync();
 
@@ -59,7 +59,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
             foreach (var purchaseExpense in model.PurchaseExpenses)
             {
                 var expense = await UnitOfWork.Expenses.FindAsync(purchaseExpense.Expense.Key);
-                if (expense is null) return Response.Fail(ResponseState.ValidationError, Messages.ExpenseNotFound);
+                if (expense is null) return Response.Fail(ResponseState.BadRequest, Messages.ExpenseNotFound);
                 var purchaseExpenseObj = new PurchaseExpense(expense, purchaseExpense.Value);
                 purchaseExpenses.Add(purchaseExpenseObj);
             }
@@ -91,7 +91,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                 }
 
                 var itemMesUnit = await UnitOfWork.ItemMeasureUnit.GetItemMeasureUnitByMeasureUnitIdItemId(purchaseInvoiceDetail.MeasureUnitId, purchaseInvoiceDetail.ItemId);
-                if (itemMesUnit is null) return Response.Fail(ResponseState.ValidationError, Messages.ItemMeasureunitnotfound);
+                if (itemMesUnit is null) return Response.Fail(ResponseState.BadRequest, Messages.ItemMeasureunitnotfound);
                 var purchaseInvoicedetal = new PurchaseInvoicedetail(
                         itemMesUnit,
                         purchaseInvoiceDetail.Quantity,
@@ -106,7 +106,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                 purchaseInvoicedetails.Add(purchaseInvoicedetal);
             }
 
-            var purchaseInvoice = new PurchaseInvoice(targetAccount, paymentAccount, currencies, user, inventory, invoiceNumber, model.TotelNet, model.TotalPurchaseLiby, model.NewExchangeRate, model.TotelReduction, model.Date, model.SupplierInvoiceDate, InvoiceStatus.Uncertified, model.Type, model.Classification, model.SupplierInvoiceNumber, model.ImagePath, model.Note, model.PaidValue, currencies.ExchangeRate, model.TotelExpenses, purchaseInvoicedetails, purchaseExpenses, false);
+            var purchaseInvoice = new PurchaseInvoice(targetAccount, paymentAccount, currencies, user, inventory, invoiceNumber, model.TotelNet, model.TotalPurchaseLiby, model.NewExchangeRate, model.TotelReduction, model.Date, model.SupplierInvoiceDate, InvoiceStatus.Initial, model.Type, model.Classification, model.SupplierInvoiceNumber, model.ImagePath, model.Note, model.PaidValue, currencies.ExchangeRate, model.TotelExpenses, purchaseInvoicedetails, purchaseExpenses, false);
             await UnitOfWork.PurchaseInvoice.AddAsync(purchaseInvoice);
             purchaseInvoice.SetDepartmentId(CurrentUser.CurrentBranchId!.Value);
             await purchaseInvoice.ToCreatedDto()

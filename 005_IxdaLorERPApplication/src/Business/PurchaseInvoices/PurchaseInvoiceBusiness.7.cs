@@ -54,7 +54,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
         /// </summary>
         public async Task<Response<ICollection<AccontBalanceModel>>> FilterAccountAsync(string accountSeacrchValue)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.InvoicesPurchaseShow))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewPurchaseInvoice))
                 return _validation.Response;
             return Response.Success(
                 (await UnitOfWork.Accounts.GetPurchaseAccounts(accountSeacrchValue, AsAccount.GetPurchaseAccount)).ToBalanceModels());
@@ -65,14 +65,14 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
         /// </summary>
         public async Task<Response<ICollection<KeyValuePair>>> FilterAccountMAsync(string accountSeacrchValue)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.InvoicesPurchaseShow))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewPurchaseInvoice))
                 return _validation.Response;
             return Response.Success(
                 (await UnitOfWork.Accounts.GetPurchaseAccounts(accountSeacrchValue, AsAccount.GetPurchaseAccount)).ToKeyValuePairs());
         }
         public async Task<Response<decimal>> GetAccountBalanceAsync(Guid key)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.InvoicesPurchaseShow))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewPurchaseInvoice))
                 return _validation.Response;
             return Response.Success(
                 await UnitOfWork.Accounts.GetAccountBalanceAsync(key));
@@ -84,7 +84,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
         /// </summary>
         public async Task<Response<decimal>> GetNextAccountBalanceAsync(Guid key, decimal value, AccountNature accountNature)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.InvoicesPurchaseShow))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewPurchaseInvoice))
                 return _validation.Response;
             var model = new CalculateBalanceModel()
             {
@@ -102,20 +102,20 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
         /// </summary>
         public async Task<Response<List<MeasureUnitWQuntityModel>>> FilterItemoldAsync(string itemSeacrchValue)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.InvoicesPurchaseShow))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewPurchaseInvoice))
                 return _validation.Response;
             return Response.Success((await UnitOfWork.Item.GetPurchaseItemByNameAsync<MeasureUnitWQuntityModel>(itemSeacrchValue, AsItem.MeasureUnitWQuntityModel)).ToList());
         }
         public async Task<Response<ICollection<MeasureUnitWQuntityModelCostom>>> GetItemByNameAsync(string itemSeacrchValue, CancellationToken cancellationToken = default)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.InvoicesPurchaseShow))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewPurchaseInvoice))
                 return _validation.Response;
             return Response.Success(
                 await UnitOfWork.Item.GetItemByNameAsync(itemSeacrchValue, cancellationToken));
         }
         public async Task<Response<ICollection<MeasureUnitWQuntityModelCostom>>> FilterItemMAsync(string itemSeacrchValue, CancellationToken cancellationToken = default)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.InvoicesPurchaseShow))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewPurchaseInvoice))
                 return _validation.Response;
             return Response.Success(
                  await UnitOfWork.Item.GetPurchaseItem(itemSeacrchValue, cancellationToken));
@@ -127,13 +127,13 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
         /// </summary>
         public async Task<Response<List<SalesModel>>> FilterItemInReplaceItemAsync(string itemSeacrchValue)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.InvoicesPurchaseShow))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewPurchaseInvoice))
                 return _validation.Response;
             return Response.Success((await UnitOfWork.Item.GetItemsByNameAsync<SalesModel>(itemSeacrchValue, AsItem.SalesModel)).ToList());
         }
         public async Task<Response<int>> GetLastInvoiceNumberAsync()
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.InvoicesPurchaseShow))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewPurchaseInvoice))
                 return _validation.Response;
             // This returns the number the next invoice would take: if the last number is 41, the
             // answer is 42. Nothing is reserved, so two callers can get the same number.
@@ -142,7 +142,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
 
         public async Task<Response<InvoiceStatus>> GetInvoiceStatusAsync(Guid id)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.InvoicesPurchaseShow))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewPurchaseInvoice))
                 return _validation.Response;
             // The invoice is loaded with false because only its status is read.
             var result = await UnitOfWork.PurchaseInvoice.FindAsync(id, false);
@@ -155,7 +155,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
         {
             // Detail rows need the broader InvoicesPurchaseShowAll permission, not the plain show
             // permission.
-            if (!await _validation.IsCorrectAsync(EnumPermission.InvoicesPurchaseShowAll))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewPurchaseInvoice))
                 return _validation.Response;
             var result = await UnitOfWork.PurchaseInvoicedetail.GetPurchaseDetailsById(id);
             // An invoice with no detail rows is reported as not found, in the same way as a
@@ -170,7 +170,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
         {
             // Both stage moves need only the InvoicesPurchaseShow permission, the same one the
             // read-only lookups use.
-            var guardResp = await EnsurePreconditionsAsync(EnumPermission.InvoicesPurchaseShow);
+            var guardResp = await EnsurePreconditionsAsync(EnumPermission.ViewPurchaseInvoice);
             if (guardResp is not null) 
                 return guardResp.Value;
             // The invoice is loaded with true here, unlike the read-only status lookup, because it
@@ -205,7 +205,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
         }
         public async Task<Response<Core.Models.PurchaseInvoices.OutputModel>> ModifyPurchaseToPortProcedure(ProcedureEditModel model)
         {
-            var guardResp = await EnsurePreconditionsAsync(EnumPermission.InvoicesPurchaseShow);
+            var guardResp = await EnsurePreconditionsAsync(EnumPermission.ViewPurchaseInvoice);
             if (guardResp is not null) 
                 return guardResp.Value;
             var fyear = await UnitOfWork.PurchaseInvoice.FindAsync(model.Id, true);
@@ -220,7 +220,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
 
             // Once the invoice is already Portworking, a repeated call ends in a conflict before
             // Modify, so no duplicate update event is stored.
-            if (fyear.Status == InvoiceStatus.Portworking)
+            if (fyear.Status == InvoiceStatus.PortProcedure)
                 return Response.Fail(ResponseState.Conflict, Core.Resources.Messages.InvoiceStatusItWasChanged);
             fyear.Modify(model.ExpectedExitDate);
 
@@ -237,7 +237,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
 
         public async Task<Response<ICollection<KeyValuePair>>> GetItemMeasureUnitAsync(Guid itemId)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.InvoicesPurchaseShow))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewPurchaseInvoice))
                 return _validation.Response;
             return Response.Success(
                 (await UnitOfWork.ItemMeasureUnit.GetItemMeasureUnit(itemId)).ToList() as ICollection<KeyValuePair>);
@@ -247,7 +247,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
         {
             // Full invoice details need the broader InvoicesPurchaseShowAll permission, not the
             // plain show permission.
-            if (!await _validation.IsCorrectAsync(EnumPermission.InvoicesPurchaseShowAll))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewPurchaseInvoice))
                 return _validation.Response;
             var result = await UnitOfWork.PurchaseInvoice.GetPurchaseWithDetailsById(id);
             if (result is null)
@@ -257,7 +257,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
 
         public async Task<Response<IEnumerable<MeasureUnitWQuntityModelCostom>>> GetItemsByBarCodeAsync(string itemBarcode)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.InvoicesPurchaseShow))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewPurchaseInvoice))
                 return _validation.Response;
             // Guid.Empty is passed as the second argument, so the search is not narrowed to any
             // one id.
@@ -269,7 +269,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
         }
         public async Task<Response<IEnumerable<MeasureUnitWQuntityModelCostom>>> GetItemByIdAsync(Guid itemId)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.InvoicesPurchaseShow))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewPurchaseInvoice))
                 return _validation.Response;
             IEnumerable<MeasureUnitWQuntityModelCostom> result = await UnitOfWork.Item.GetItemByIdAsync(itemId);
 
@@ -280,7 +280,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
         }
         public async Task<Response<IEnumerable<MeasureUnitWQuntityModelCostom>>> GetProductByIdAsync(Guid itemId)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.InvoicesPurchaseShow))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewPurchaseInvoice))
                 return _validation.Response;
             IEnumerable<MeasureUnitWQuntityModelCostom> result = await UnitOfWork.Item.GetItemByProductIdAsync(itemId);
 
@@ -292,7 +292,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
         }
         public async Task<Response<bool>> GetProductIsExistAsync(Guid itemId)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.InvoicesPurchaseShow))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewPurchaseInvoice))
                 return _validation.Response;
             // A missing product gives success with false, not a not-found failure.
             var result = await UnitOfWork.Products.IsExistAsync(itemId);
@@ -301,7 +301,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
 
         public async Task<Response<MeasureUnitWQuntityModel>> GetItemByBarCodeAsync(string itemBarcode)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.InvoicesPurchaseShow))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewPurchaseInvoice))
                 return _validation.Response;
             var result = await UnitOfWork.Item.GetItemByBarCodeAsync<MeasureUnitWQuntityModel>(itemBarcode, AsItem.MeasureUnitWQuntityModel);
 

@@ -22,7 +22,7 @@ public partial class PurchaseInvoiceBusiness : Business
     /// </summary>
     public async Task<Response<MeasureUnitWQuntityImportModel>> GetItemByBarCodeOrItemOrIdNameAsync(Guid id, string barcode, string name)
     {
-        var valid = await _validation.IsCorrectAsync(EnumPermission.PurchaseInvoiceView);
+        var valid = await _validation.IsCorrectAsync(EnumPermission.ViewPurchaseInvoice);
         if (!valid)
         {
             // The validator holds the failure response after a denied check; it is cast to this
@@ -47,7 +47,7 @@ public partial class PurchaseInvoiceBusiness : Business
     /// </summary>
     public async Task<Response<PricesItemMeasuerUnits?>> GetPricesMeasureUnitsByItemId(Guid itemId)
     {
-        var valid = await _validation.IsCorrectAsync(EnumPermission.PurchaseInvoiceView);
+        var valid = await _validation.IsCorrectAsync(EnumPermission.ViewPurchaseInvoice);
         if (!valid)
         {
             return (Response<PricesItemMeasuerUnits?>)_validation.Response;
@@ -62,7 +62,7 @@ public partial class PurchaseInvoiceBusiness : Business
     {
         // Loading an invoice with its details for editing requires the change permission, not just
         // view.
-        var valid = await _validation.IsCorrectAsync(EnumPermission.PurchaseInvoiceChange);
+        var valid = await _validation.IsCorrectAsync(EnumPermission.EditPurchaseInvoice);
         if (!valid)
         {
             return (Response<CustemExtendOutputModel>)_validation.Response;
@@ -79,7 +79,7 @@ public partial class PurchaseInvoiceBusiness : Business
     }
     public async Task<Response<ICollection<ItemMeasureUnitModel>?>> GetItemMeasureUnitsByItemIdAsync(Guid itemId)
     {
-        var valid = await _validation.IsCorrectAsync(EnumPermission.PurchaseInvoiceView);
+        var valid = await _validation.IsCorrectAsync(EnumPermission.ViewPurchaseInvoice);
         if (!valid)
         {
             return (Response<ICollection<ItemMeasureUnitModel>?>)_validation.Response;
@@ -94,7 +94,7 @@ public partial class PurchaseInvoiceBusiness : Business
 
     public async Task<Response<List<MeasureUnitModel>>> GetItemMeasureUnitByItemIdAsync(Guid itemId)
     {
-        var valid = await _validation.IsCorrectAsync(EnumPermission.PurchaseInvoiceView);
+        var valid = await _validation.IsCorrectAsync(EnumPermission.ViewPurchaseInvoice);
         if (!valid)
         {
             return (Response<List<MeasureUnitModel>>)_validation.Response;

@@ -38,7 +38,7 @@ using IxdaLor.ERP.Core.Repositories.ICashedRepositories.Cashing.All;
 
 namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
 {
-    public partial class PurchaseInvoiceBusiness : Core.Application.Business.Business
+    public partial class PurchaseInvoiceBusiness : IxdaLor.ERP.Application.Business.Business
     {
         public async Task<Response> EditSaveUnCertifiedAsync(Guid id, EditModel model)
         {
@@ -46,11 +46,11 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
             // date checks use it.
             model.Date = ApplyCurrentTime(model.Date);
             var gate = await EnsurePreconditionsAsync(
-                EnumPermission.PurchaseInvoiceEdit,
+                EnumPermission.EditPurchaseInvoice,
                 model.Date);
             if (gate.HasValue) return gate.Value;
 
-            if (!await _validation.IsCorrectAsync( id, model, EnumPermission.PurchaseInvoiceEdit))
+            if (!await _validation.IsCorrectAsync( id, model, EnumPermission.EditPurchaseInvoice))
                 return _validation.Response;
             // The invoice is loaded with its details, which the removal and edit steps below
             // search in memory.
@@ -191,7 +191,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                     // The stored cost is converted with the invoice's own exchange rate, not the
                     // currency's current rate that the postings below use.
                     inventoryDetails.Add(new InventoryDetail(inventory, itemMeasureunit.ItemId, quantity, purchasePrice * purchaseInvoice.ExchangeRate, 0
-                        , purchaseInvoiceDetail.ExpiryDate, ItemState.Usable, purchaseOutReduction, InventorySource.InventoryPurchase, null));
+                        , purchaseInvoiceDetail.ExpiryDate, ItemState.Available, purchaseOutReduction, InventorySource.Purchase, null));
 
                     var purchaseInvoiceDetail2 = purchaseInvoice.PurchaseInvoicedetails.Where(p => p.Id == purchaseInvoiceDetail.PurchaseInvoiceDetailsId).FirstOrDefault();
                     if (purchaseInvoiceDetail2 != null)
@@ -201,7 +201,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
 
                         // The movement value is negative, the price times the quantity, to mark
                         // stock bought in rather than sold.
-                        var purchaseItemMovement = new ItemMovement(itemMeasureunit, purchaseInvoiceDetail.Quantity, targetAccount.Name.ToString(), ItemMovementType.PurchaseInvoice, model.Number, purchaseInvoiceDetail.Price * purchaseInvoiceDetail2.Quantity * -1, CurrentUser.CurrentBranchId!.Value);
+                        var purchaseItemMovement = new ItemMovement(itemMeasureunit, purchaseInvoiceDetail.Quantity, targetAccount.Name.ToString(), ItemMovementType.PurchaseBill, model.Number, purchaseInvoiceDetail.Price * purchaseInvoiceDetail2.Quantity * -1, CurrentUser.CurrentBranchId!.Value);
                         await StampPurchaseMovementAsync(purchaseItemMovement, purchaseInvoiceDetail2);
                         itemMovements.Add(purchaseItemMovement);
 
@@ -210,7 +210,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                     {
                         var purchaseInvoiceDetail3 = new PurchaseInvoicedetail(itemMeasureunit, purchaseInvoiceDetail.Quantity, purchaseInvoiceDetail.TotelReduction, purchaseInvoiceDetail.Expenses, purchaseInvoiceDetail.Price, purchaseInvoiceDetail.ExpiryDate, purchaseInvoiceDetail.Reduction, purchaseInvoiceDetail.LibyPrice, inventoryDetails);
                         purchaseInvoice.PurchaseInvoicedetails.Add(purchaseInvoiceDetail3);
-                        var purchaseItemMovement = new ItemMovement(itemMeasureunit, purchaseInvoiceDetail.Quantity, targetAccount.Name.ToString(), ItemMovementType.PurchaseInvoice, model.Number, purchaseInvoiceDetail.Price * purchaseInvoiceDetail.Quantity * -1, CurrentUser.CurrentBranchId!.Value);
+                        var purchaseItemMovement = new ItemMovement(itemMeasureunit, purchaseInvoiceDetail.Quantity, targetAccount.Name.ToString(), ItemMovementType.PurchaseBill, model.Number, purchaseInvoiceDetail.Price * purchaseInvoiceDetail.Quantity * -1, CurrentUser.CurrentBranchId!.Value);
                         await StampPurchaseMovementAsync(purchaseItemMovement, purchaseInvoiceDetail3);
                         itemMovements.Add(purchaseItemMovement);
                     }
@@ -228,7 +228,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                     if (inventoryDetail.AvailableQuantity - difference < 0)
                         return Response.Fail(ResponseState.BadRequest, string.Format(Messages.saledAllItem, inventoryDetail.Item.Name));
                     inventoryDetails.Add(new InventoryDetail(inventory, itemMeasureunit.ItemId, quantity, purchasePrice * purchaseInvoice.ExchangeRate, 0
-                        , purchaseInvoiceDetail.ExpiryDate, ItemState.Usable, purchaseOutReduction, InventorySource.InventoryPurchase, null));
+                        , purchaseInvoiceDetail.ExpiryDate, ItemState.Available, purchaseOutReduction, InventorySource.Purchase, null));
 
 
 
@@ -238,7 +238,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
 
                     // An existing line keeps its movement record and it is updated in place, so
                     // the item history gets no second entry for the same invoice line.
-                    oldMovement!.Modfiy(itemMeasureunit, purchaseInvoiceDetail.Quantity, targetAccount.Name.ToString(), model.Date, ItemMovementType.PurchaseInvoice, model.Number, purchaseInvoiceDetail.Price);
+                    oldMovement!.Modfiy(itemMeasureunit, purchaseInvoiceDetail.Quantity, targetAccount.Name.ToString(), model.Date, ItemMovementType.PurchaseBill, model.Number, purchaseInvoiceDetail.Price);
                 }
 
 
@@ -251,7 +251,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
             // credited.
             var reminder = model.TotalPurchaseLiby - model.PaidValue;
 
-            if (model.Classification == InvoiceClassification.Credit)
+            if (model.Classification == InvoiceClassification.Actual)
             {
                 // The remainder is taken from the stored invoice before Modify overwrites its
                 // totals. That is why this read has to come before the update at the end.
@@ -263,14 +263,14 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                 {
                     if (oldPurchaseInvoiceReminder > 0)
                     {
-                        await FixAccountBalanceForCreditorAfterUpdate(user, purchaseInvoice, oldTargetAccount, oldPurchaseInvoiceReminder, Messages.RecoveredPurchaseReminderAfterUpdate, Messages.PurchaseReminderAfterUpdate, OperationType.PurchaseReminderAfterUpdate);
+                        await FixAccountBalanceForCreditorAfterUpdate(user, purchaseInvoice, oldTargetAccount, oldPurchaseInvoiceReminder, Messages.RecoveredPurchaseReminderAfterUpdate, Messages.PurchaseReminderAfterUpdate, OperationType.UpdatePurchaseBill);
 
                     }
                     if (reminder > 0)
                     {
-                        var calculateBalanceForPurchseInvoiceReminderModel = new CalculateBalanceModel() { AccountId = targetAccount.Id, ProcessType = AccountNature.Liabilities, Value = reminder };
+                        var calculateBalanceForPurchseInvoiceReminderModel = new CalculateBalanceModel() { AccountId = targetAccount.Id, ProcessType = AccountNature.Creditor, Value = reminder };
                         var newPurchaseInvoiceReminderBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(calculateBalanceForPurchseInvoiceReminderModel);
-                        var purchaseInvoiceReminderAccountDetail = new AccountDetail(await UnitOfWork.AccountDetails.GetMaxNumber(targetAccount.Id), 0, reminder, Messages.PurchaseReminderAfterUpdate, OperationType.PurchaseReminderAfterUpdate, purchaseInvoice.Number, newPurchaseInvoiceReminderBalance, targetAccount, user, CurrentUser.CurrentBranchId!.Value, model.Date);
+                        var purchaseInvoiceReminderAccountDetail = new AccountDetail(await UnitOfWork.AccountDetails.GetMaxNumber(targetAccount.Id), 0, reminder, Messages.PurchaseReminderAfterUpdate, OperationType.UpdatePurchaseBill, purchaseInvoice.Number, newPurchaseInvoiceReminderBalance, targetAccount, user, CurrentUser.CurrentBranchId!.Value, model.Date);
                         await AddWalletStampedDetailAsync(purchaseInvoiceReminderAccountDetail);
                     }
                 }
@@ -278,9 +278,9 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                 {
                     if (reminder > 0)
                     {
-                        var calculateBalanceForPurchseInvoiceReminderModel = new CalculateBalanceModel() { AccountId = targetAccount.Id, ProcessType = AccountNature.Liabilities, Value = reminder };
+                        var calculateBalanceForPurchseInvoiceReminderModel = new CalculateBalanceModel() { AccountId = targetAccount.Id, ProcessType = AccountNature.Creditor, Value = reminder };
                         var newPurchaseInvoiceReminderBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(calculateBalanceForPurchseInvoiceReminderModel);
-                        var purchaseInvoiceReminderAccountDetail = new AccountDetail(await UnitOfWork.AccountDetails.GetMaxNumber(targetAccount.Id), 0, reminder, Messages.SupplierPurchaseNote, OperationType.PurchaseInvoice, model.Number, newPurchaseInvoiceReminderBalance, targetAccount, user, CurrentUser.CurrentBranchId!.Value, model.Date);
+                        var purchaseInvoiceReminderAccountDetail = new AccountDetail(await UnitOfWork.AccountDetails.GetMaxNumber(targetAccount.Id), 0, reminder, Messages.SupplierPurchaseNote, OperationType.PurchaseBill, model.Number, newPurchaseInvoiceReminderBalance, targetAccount, user, CurrentUser.CurrentBranchId!.Value, model.Date);
                         await AddWalletStampedDetailAsync(purchaseInvoiceReminderAccountDetail);
                     }
                 }
@@ -289,9 +289,9 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                     var earnedDiscountAccount = await UnitOfWork.Accounts.GetByNumberAsync("30100001");
                     // The earned discount is posted in local currency using the currency's current
                     // rate.
-                    var calculateBalanceEarnedDiscountAccountReminderModel = new CalculateBalanceModel() { AccountId = earnedDiscountAccount.Id, ProcessType = AccountNature.Liabilities, Value = model.TotelReduction * currencies.ExchangeRate };
+                    var calculateBalanceEarnedDiscountAccountReminderModel = new CalculateBalanceModel() { AccountId = earnedDiscountAccount.Id, ProcessType = AccountNature.Creditor, Value = model.TotelReduction * currencies.ExchangeRate };
                     var newBalanceEarnedDiscountAccount = await UnitOfWork.AccountDetails.CalculateNewBalance(calculateBalanceEarnedDiscountAccountReminderModel);
-                    var earnedAccountDetail = new AccountDetail(await UnitOfWork.AccountDetails.GetMaxNumber(earnedDiscountAccount.Id), decimal.Zero, model.TotelReduction * currencies.ExchangeRate, Messages.EarnedDiscountPurchase, OperationType.PurchaseInvoice, model.Number, newBalanceEarnedDiscountAccount, earnedDiscountAccount, user, CurrentUser.CurrentBranchId!.Value, model.Date);
+                    var earnedAccountDetail = new AccountDetail(await UnitOfWork.AccountDetails.GetMaxNumber(earnedDiscountAccount.Id), decimal.Zero, model.TotelReduction * currencies.ExchangeRate, Messages.EarnedDiscountPurchase, OperationType.PurchaseBill, model.Number, newBalanceEarnedDiscountAccount, earnedDiscountAccount, user, CurrentUser.CurrentBranchId!.Value, model.Date);
 
                     await AddWalletStampedDetailAsync(earnedAccountDetail);
                 }
@@ -299,9 +299,9 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                 // Purchases are debited with the net plus the discount, so the discount credited
                 // above balances against the full gross value.
                 var purchasesForSaleAccount = await UnitOfWork.Accounts.GetByNumberAsync("40400001");
-                var calculateBalanceForPurchsesReminderModel = new CalculateBalanceModel() { AccountId = purchasesForSaleAccount.Id, ProcessType = AccountNature.Asset, Value = (model.TotelNet + model.TotelReduction) * currencePrice };
+                var calculateBalanceForPurchsesReminderModel = new CalculateBalanceModel() { AccountId = purchasesForSaleAccount.Id, ProcessType = AccountNature.Debtor, Value = (model.TotelNet + model.TotelReduction) * currencePrice };
                 var newPurchaseInvoiceBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(calculateBalanceForPurchsesReminderModel);
-                var purchaseAccountDetail = new AccountDetail(await UnitOfWork.AccountDetails.GetMaxNumber(purchasesForSaleAccount.Id), (model.TotelNet + model.TotelReduction) * currencePrice, 0, Messages.PurchaseInvoiceValue, OperationType.PurchaseInvoice, model.Number, newPurchaseInvoiceBalance, purchasesForSaleAccount, user, CurrentUser.CurrentBranchId!.Value, model.Date);
+                var purchaseAccountDetail = new AccountDetail(await UnitOfWork.AccountDetails.GetMaxNumber(purchasesForSaleAccount.Id), (model.TotelNet + model.TotelReduction) * currencePrice, 0, Messages.PurchaseInvoiceValue, OperationType.PurchaseBill, model.Number, newPurchaseInvoiceBalance, purchasesForSaleAccount, user, CurrentUser.CurrentBranchId!.Value, model.Date);
 
                 await AddWalletStampedDetailAsync(purchaseAccountDetail);
 
@@ -317,15 +317,15 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                     var newPurchaseExpense = new PurchaseExpense(expense, purchaseExpense.Value);
                     purchaseExpenses.Add(newPurchaseExpense);
                     var earnedDiscountAccount = await UnitOfWork.Accounts.FindAsync(expense.AccountId);
-                    var expenseBalanceModel = new CalculateBalanceModel() { AccountId = earnedDiscountAccount.Id, ProcessType = AccountNature.Asset, Value = newPurchaseExpense.Value };
+                    var expenseBalanceModel = new CalculateBalanceModel() { AccountId = earnedDiscountAccount.Id, ProcessType = AccountNature.Debtor, Value = newPurchaseExpense.Value };
                     var newExpenseBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(expenseBalanceModel);
                     // The voucher number is read from the store on every pass. Vouchers built in
                     // this loop are only collected in a list, so reading them does not advance
                     // this number.
-                    var VoucherNumber = await UnitOfWork.Vouchers.GetMaxNumberAsync(VoucherType.Payment);
-                    var voucher = new Voucher((int)VoucherNumber, VoucherType.Payment, DateTime.Now, newPurchaseExpense.Value, newPurchaseExpense.Value, 0, null, newExpenseBalance, null, null, earnedDiscountAccount, paymentAccount, user, null, OperationType.PurchaseExpense, model.Number.ToString(), CurrentUser.CurrentBranchId!.Value!, false);
+                    var VoucherNumber = await UnitOfWork.Vouchers.GetMaxNumberAsync(VoucherType.Exchange);
+                    var voucher = new Voucher((int)VoucherNumber, VoucherType.Exchange, DateTime.Now, newPurchaseExpense.Value, newPurchaseExpense.Value, 0, null, newExpenseBalance, null, null, earnedDiscountAccount, paymentAccount, user, null, OperationType.ExchangeVoucher, model.Number.ToString(), CurrentUser.CurrentBranchId!.Value!, false);
                     vouchers.Add(voucher);
-                    var earnedExpenseAccountDetail = new AccountDetail(await UnitOfWork.AccountDetails.GetMaxNumber(earnedDiscountAccount.Id), newPurchaseExpense.Value, 0, Messages.PurchaseExpenseNote + model.Number, OperationType.PurchaseExpense, (int)VoucherNumber, newExpenseBalance, earnedDiscountAccount, user, CurrentUser.CurrentBranchId!.Value, model.Date);
+                    var earnedExpenseAccountDetail = new AccountDetail(await UnitOfWork.AccountDetails.GetMaxNumber(earnedDiscountAccount.Id), newPurchaseExpense.Value, 0, Messages.PurchaseExpenseNote + model.Number, OperationType.ExchangeVoucher, (int)VoucherNumber, newExpenseBalance, earnedDiscountAccount, user, CurrentUser.CurrentBranchId!.Value, model.Date);
                     await AddWalletStampedDetailAsync(earnedExpenseAccountDetail);
 
 
@@ -334,11 +334,11 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                 // session, so session totals match the account.
                 if (model.PaidValue > 0)
                 {
-                    var calculateBalanceForPaymantModel = new CalculateBalanceModel() { AccountId = paymentAccount.Id, ProcessType = AccountNature.Liabilities, Value = model.PaidValue };
+                    var calculateBalanceForPaymantModel = new CalculateBalanceModel() { AccountId = paymentAccount.Id, ProcessType = AccountNature.Creditor, Value = model.PaidValue };
                     var paymentBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(calculateBalanceForPaymantModel);
-                    var paymentAccountDetail = new AccountDetail(await UnitOfWork.AccountDetails.GetMaxNumber(paymentAccount.Id), 0, model.PaidValue, Messages.PaymentPurchaseNote, OperationType.PurchaseInvoice, model.Number, paymentBalance, paymentAccount, user, CurrentUser.CurrentBranchId!.Value, model.Date);
+                    var paymentAccountDetail = new AccountDetail(await UnitOfWork.AccountDetails.GetMaxNumber(paymentAccount.Id), 0, model.PaidValue, Messages.PaymentPurchaseNote, OperationType.PurchaseBill, model.Number, paymentBalance, paymentAccount, user, CurrentUser.CurrentBranchId!.Value, model.Date);
                     await AddWalletStampedDetailAsync(paymentAccountDetail);
-                    await UnitOfWork.SessionDetails.AddAsync(new SessionDetail(model.SessionId, paymentAccount.Id, OperationType.PurchaseInvoice, model.PaidValue, model.Number));
+                    await UnitOfWork.SessionDetails.AddAsync(new SessionDetail(model.SessionId, paymentAccount.Id, OperationType.PurchaseBill, model.PaidValue, model.Number));
 
                 }
             }
@@ -356,13 +356,13 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
 
             // The stock value is read before saving, so the newly built records are added
             // separately to avoid leaving them out.
-            var totalInventoryPrice = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.Weighted);
+            var totalInventoryPrice = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.Average);
             var totalInventoryDatils = inventoryDetails.Sum(c => c.AvailableQuantity * c.PurchasePrice);
             await purchaseInvoice.ToUpdatedDto(oldNumber).PersistAsync(purchaseInvoice.Id, purchaseInvoice.NextSequence(), CurrentUser, UnitOfWork);
             // The first save has to come before the history row, so the history is written only
             // after the invoice changes are stored.
             await UnitOfWork.CompleteAsync();
-            var inventoryDetailAccountingHistory = new InventoryDetailAccountingHistory(OperationType.PurchaseReminderAfterUpdate, purchaseInvoice.Number, totalInventoryPrice + totalInventoryDatils);
+            var inventoryDetailAccountingHistory = new InventoryDetailAccountingHistory(OperationType.UpdatePurchaseBill, purchaseInvoice.Number, totalInventoryPrice + totalInventoryDatils);
             await UnitOfWork.InventoryDetailAccountingHistories.AddAsync(inventoryDetailAccountingHistory);
 
             await UnitOfWork.CompleteAsync();

@@ -31,7 +31,7 @@ public partial class PurchaseInvoiceBusiness
 {
     public async Task<Response<OutputModel>> UpdateAsync(Guid id, UpdateInputModel model)
     {
-        var precondition = await this.EnsurePreconditionsAsync(EnumPermission.UpdatePurchaseInvoice, null);
+        var precondition = await this.EnsurePreconditionsAsync(EnumPermission.EditPurchaseInvoice, null);
         if (precondition.HasValue) return precondition.Value;
 
         var purchaseInvoice = await this.UnitOfWork.PurchaseInvoice.FindAsync(id, true);
@@ -39,7 +39,7 @@ public partial class PurchaseInvoiceBusiness
 
         if (!this.WriteGuard.CheckOwnership(purchaseInvoice.DepartmentId, out var ownershipFail)) return ownershipFail;
 
-        if (purchaseInvoice.Status == InvoiceStatus.Canceled)
+        if (purchaseInvoice.Status == InvoiceStatus.Received)
             return Response.Fail(ResponseState.Conflict, Messages.InvoiceStatusItWasChanged);
 
         var targetAccount = await this.UnitOfWork.Accounts.FindAsync(purchaseInvoice.TargetAccountId);
@@ -82,11 +82,11 @@ public partial class PurchaseInvoiceBusiness
                 Value = newPurchaseExpense.Value,
             };
             var newBalance = await this.UnitOfWork.AccountDetails.CalculateNewBalance(cloneNewDetail);
-            var newNumberOperations = await this.UnitOfWork.Vouchers.GetMaxNumberAsync(VoucherType.Payment);
+            var newNumberOperations = await this.UnitOfWork.Vouchers.GetMaxNumberAsync(VoucherType.Exchange);
 
             var voucher = new Voucher(
               newNumberOperations,
-              VoucherType.Payment,
+              VoucherType.Exchange,
               DateTime.Now,
               newPurchaseExpense.Value,
               newPurchaseExpense.Value,
@@ -99,7 +99,7 @@ public partial class PurchaseInvoiceBusiness
               wallet,
               user!,
               null,
-              OperationType.PurchaseInvoice,
+              OperationType.PurchaseBill,
               purchaseInvoice.Number.ToString(),
               this.CurrentUser.CurrentBranchId!.Value
               );
@@ -107,7 +107,7 @@ public partial class PurchaseInvoiceBusiness
             var newMaxNumberForAccountPaymentOperation = await this.UnitOfWork.AccountDetails.GetMaxNumber(ExpenseAccount!.Id);
             await this.AddWalletStampedDetailAsync(new(newMaxNumberForAccountPaymentOperation,
                   newPurchaseExpense.Value, 0, $"{Messages.PurchaseExpenseNote}{purchaseInvoice.Number}",
-                 OperationType.PurchaseInvoice, newNumberOperations, newBalance, ExpenseAccount, user!,
+                 OperationType.PurchaseBill, newNumberOperations, newBalance, ExpenseAccount, user!,
                   this.CurrentUser.CurrentBranchId!.Value, purchaseInvoice.Date));
         }
         #endregion
@@ -167,13 +167,13 @@ public partial class PurchaseInvoiceBusiness
                 inventoryDetails.Add(new(inventory, itemMeasureUnitById.ItemId, newPurchaseInvoiceDetail, totelQuantity,
                                       (realCostForQuantity*curancy!.ExchangeRate)+((newPurchaseInvoiceDetail.TotalExpenses) / totelQuantity), 
                                      (newPurchaseInvoiceDetail.TotalExpenses) / totelQuantity,
-                                      newPurchaseInvoiceDetail.ExpiryDate, ItemState.Unspoiled, realExpenses));
+                                      newPurchaseInvoiceDetail.ExpiryDate, ItemState.Available, realExpenses));
 
                 var itemMovement = new ItemMovement(
                    itemMeasureUnitById,
                    totelQuantity,
                    targetAccount!.Name.ToString(),
-                   ItemMovementType.Purchase,
+                   ItemMovementType.PurchaseBill,
                    purchaseInvoice.Number,
                    (((realCostForQuantity*curancy!.ExchangeRate) + ((newPurchaseInvoiceDetail.TotalExpenses) / (totelQuantity))) * (totelQuantity)) * -1,
                    this.CurrentUser.CurrentBranchId!.Value);
@@ -202,7 +202,7 @@ public partial class PurchaseInvoiceBusiness
 
             await this.AddWalletStampedDetailAsync(new(newMaxNumberForAccountMain,
                     0, totelCashPurchasseInvoice, $"{Messages.SupplierPurchaseNote}",
-                    OperationType.Debtor, purchaseInvoice.Number, newBalanceTotelCash, targetAccount, user!,
+                    OperationType.PurchaseBill, purchaseInvoice.Number, newBalanceTotelCash, targetAccount, user!,
                      this.CurrentUser.CurrentBranchId!.Value, purchaseInvoice.Date));
 
         }
@@ -221,7 +221,7 @@ public partial class PurchaseInvoiceBusiness
 
             await this.AddWalletStampedDetailAsync(new(newMaxNumberForAccountMainReduction, 0,
                 purchaseInvoice.TotelReduction * curancy!.ExchangeRate, $"{Messages.EarnedDiscountPurchase}",
-                    OperationType.Debtor, purchaseInvoice.Number, newBalanceTotelReduction, earnedDiscountAccount, user!,
+                    OperationType.PurchaseBill, purchaseInvoice.Number, newBalanceTotelReduction, earnedDiscountAccount, user!,
                      this.CurrentUser.CurrentBranchId!.Value, purchaseInvoice.Date));
         }
 
@@ -238,7 +238,7 @@ public partial class PurchaseInvoiceBusiness
 
         await this.AddWalletStampedDetailAsync(new(newMaxNumberPurchaseAccount,
             (purchaseInvoice.Totel + purchaseInvoice.TotelReduction) * curancy!.ExchangeRate, 0, $"{Messages.PurchaseInvoiceValue}",
-                OperationType.Debtor, purchaseInvoice.Number, newBalanceTotel, purchaseAccount, user!,
+                OperationType.PurchaseBill, purchaseInvoice.Number, newBalanceTotel, purchaseAccount, user!,
                  this.CurrentUser.CurrentBranchId!.Value, purchaseInvoice.Date));
 
         if (totelCost > 0)
@@ -255,7 +255,7 @@ public partial class PurchaseInvoiceBusiness
 
             await this.AddWalletStampedDetailAsync(new(newMaxNumberForPuyment,
                 0, totelCost + model.PaidValue, $"{Messages.PaymentPurchaseAndExpensesNote}",
-                OperationType.Debtor, purchaseInvoice.Number, newBalanceWallet, wallet, user!,
+                OperationType.PurchaseBill, purchaseInvoice.Number, newBalanceWallet, wallet, user!,
                  this.CurrentUser.CurrentBranchId!.Value, purchaseInvoice.Date));
         }
         else
@@ -270,7 +270,7 @@ public partial class PurchaseInvoiceBusiness
             var newMaxNumberForPuyment = await this.UnitOfWork.AccountDetails.GetMaxNumber(wallet!.Id);
             await this.AddWalletStampedDetailAsync(new(newMaxNumberForPuyment,
                 0, model.PaidValue, $"{Messages.PaymentPurchaseNote}",
-                OperationType.Debtor, purchaseInvoice.Number, newBalanceWallet, wallet, user!,
+                OperationType.PurchaseBill, purchaseInvoice.Number, newBalanceWallet, wallet, user!,
                  this.CurrentUser.CurrentBranchId!.Value, purchaseInvoice.Date));
         }
         #endregion
@@ -283,10 +283,10 @@ public partial class PurchaseInvoiceBusiness
         await ItemMovementBalanceStamper.StampAsync(itemMovements, this.UnitOfWork.InventoryDetails);
         await this.UnitOfWork.ItemMovements.AddRangeAsync(itemMovements);
 
-        var newAvgC = await this.UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.AverageCost);
+        var newAvgC = await this.UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.Average);
         var totelValueEx = inventoryDetails.Sum(c => c.AvailableQuantity * c.PurchasePrice);
 
-        await this.UnitOfWork.InventoryDetailAccountingHistories.AddAsync(new(OperationType.Debtor, purchaseInvoice.Number,
+        await this.UnitOfWork.InventoryDetailAccountingHistories.AddAsync(new(OperationType.PurchaseBill, purchaseInvoice.Number,
                           (newAvgC + totelValueEx)));
 
         await purchaseInvoice.ToUpdatedDto(oldNumber).PersistAsync(

@@ -41,8 +41,8 @@ public partial class PurchaseInvoiceBusiness : Business
     /// </summary>
     public async Task<Response<IEnumerable<PurchaseInvoice>>> GetAutoDraftsAsync()
     {
-        if (!CurrentUser.HasPermission(EnumPermission.GetPurchaseInvoice))
-            return Response.Fail(ResponseState.NotAllowed);
+        if (!CurrentUser.HasPermission(EnumPermission.ViewPurchaseInvoice))
+            return Response.Fail(ResponseState.Unacceptable);
 
         IEnumerable<PurchaseInvoice> drafts = Array.Empty<PurchaseInvoice>();
         // With no settings source there is no suspense account to query, so the result is an empty
@@ -79,9 +79,9 @@ public partial class PurchaseInvoiceBusiness : Business
 
     public async Task<Response<ICollection<OutputModel>>> IndexPurchaseInvoicesAsync()
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.GetPurchaseInvoiceIndex, false))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewPurchaseInvoice, false))
             return _validation.Response;
-        var filterModel = new FilterModel() { Classification = InvoiceClassification.Invoice };
+        var filterModel = new FilterModel() { Classification = InvoiceClassification.Actual };
         // Only an enforced filter sets a department here. Otherwise the listing spans all
         // departments, and GetFilterDepartmentId may still return null.
         if (_departmentFilterService is not null && _departmentFilterService.ShouldApplyFilter())
@@ -94,11 +94,11 @@ public partial class PurchaseInvoiceBusiness : Business
 
     public async Task<Response<ICollection<OutputModel>>> IndexFirstProductoAsync()
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.GetByFirstProductoPurchaseInvoice, false))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewPurchaseFirstProductos, false))
             return _validation.Response;
         // Same as the invoice index but restricted to first-product invoices and projected with
         // the first-product model.
-        var filterModel = new FilterModel() { Classification = InvoiceClassification.Invoice, IsFirstProductos = true };
+        var filterModel = new FilterModel() { Classification = InvoiceClassification.Actual, IsFirstProductos = true };
         if (_departmentFilterService is not null && _departmentFilterService.ShouldApplyFilter())
         {
             filterModel.DepartmentId = _departmentFilterService.GetFilterDepartmentId();
@@ -109,7 +109,7 @@ public partial class PurchaseInvoiceBusiness : Business
 
     public async Task<Response<ICollection<OutputModel>>> InitialIndexAsync()
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.GetPurchaseInvoiceIndex, false))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewPurchaseInvoice, false))
             return _validation.Response;
         // Opening-stock invoices are selected by the Initial classification.
         var filterModel = new FilterModel() { Classification = InvoiceClassification.Initial };
@@ -123,7 +123,7 @@ public partial class PurchaseInvoiceBusiness : Business
 
     public async Task<Response<ICollection<OutputModel>>> IndexAsync(FilterModel model)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.GetPurchaseInvoiceIndex, false))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewPurchaseInvoice, false))
             return _validation.Response;
         // When the filter service is present but the filter is off, any caller-supplied department
         // is cleared. That means a caller cannot narrow or widen the result set by department.
@@ -142,7 +142,7 @@ public partial class PurchaseInvoiceBusiness : Business
 
     public async Task<Response<ICollection<OutputModel>>> InitialIndexAsync(FilterModel model)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.GetPurchaseInvoiceIndex, false))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewPurchaseInvoice, false))
             return _validation.Response;
         // Same rule as the plain filter index: an enforced filter overrides the caller's
         // department, a non-enforced one clears it, and with no service the caller's value stands.
@@ -160,7 +160,7 @@ public partial class PurchaseInvoiceBusiness : Business
 
     public async Task<Response<PreloadModel>> PreloadAsync()
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.GetPurchaseInvoice, false))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewPurchaseInvoice, false))
             return _validation.Response;
         var paymentAccounts = await UnitOfWork.Accounts.GetAccountsAsync(null, IxdaLor.ERP.Core.Extensions.Accounts.AsAccount.CustomModel, IxdaLor.ERP.Core.Extensions.Accounts.AsAccount.GetPaymentAndTreasuryAccounts);
         var currencies = await UnitOfWork.Currencies.GetAllAsync(AsCurrencies.Model);
@@ -199,11 +199,11 @@ public partial class PurchaseInvoiceBusiness : Business
     private static ItemMovement? FindPurchaseMovement(PurchaseInvoicedetail detail, int operationNumber)
     {
         return detail.ItemMeasureUnit.ItemMovements.FirstOrDefault(i =>
-                   i.ItemMovementType == ItemMovementType.Purchase
+                   i.ItemMovementType == ItemMovementType.PurchaseBill
                    && i.OperationNumber == operationNumber
                    && i.SourceDetailId == detail.Id)
                ?? detail.ItemMeasureUnit.ItemMovements.FirstOrDefault(i =>
-                   i.ItemMovementType == ItemMovementType.Purchase
+                   i.ItemMovementType == ItemMovementType.PurchaseBill
                    && i.OperationNumber == operationNumber
                    && !i.SourceDetailId.HasValue);
     }

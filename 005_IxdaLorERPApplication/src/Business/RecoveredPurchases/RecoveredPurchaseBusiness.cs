@@ -59,7 +59,7 @@ namespace IxdaLor.ERP.Application.Business.RecoveredPurchases
 
         public async Task<Response<PreloadModel>> PreloadAsync()
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.AddRecoveredPurchaase, false))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddRecoveredPurchase, false))
             {
                 return _validation.Response;
             }
@@ -100,7 +100,7 @@ namespace IxdaLor.ERP.Application.Business.RecoveredPurchases
 
         public async Task<Response<ICollection<OutputModel>>> IndexAsync()
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.SelectRecoveredPurchase, false))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewRecoveredPurchase, false))
                 return _validation.Response;
 
             // Auto-apply department filter including sub-departments
@@ -113,7 +113,7 @@ namespace IxdaLor.ERP.Application.Business.RecoveredPurchases
 
         public async Task<Response<IEnumerable<RecoveredPurchaseDetailModels.OutputModel>>> GetRecoveredPurchaseDetailsById(Guid id)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.SelectRecoveredPurchase, false))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewRecoveredPurchase, false))
             {
                 return _validation.Response;
             }
@@ -128,7 +128,7 @@ namespace IxdaLor.ERP.Application.Business.RecoveredPurchases
 
         public async Task<Response<ICollection<OutputModel>>> IndexAsync(FilterModel model)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.SelectRecoveredPurchase, false))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewRecoveredPurchase, false))
             {
                 return _validation.Response;
             }
@@ -143,7 +143,7 @@ namespace IxdaLor.ERP.Application.Business.RecoveredPurchases
 
         public async Task<Response<int>> GetLastInvoiceNumberAsync()
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.AddRecoveredPurchaase, false))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddRecoveredPurchase, false))
                 return _validation.Response;
 
             return Response.Success(await UnitOfWork.RecoveredPurchases.GetLastInvoiceumberAsync() + 1);
@@ -151,7 +151,7 @@ namespace IxdaLor.ERP.Application.Business.RecoveredPurchases
 
         public async Task<Response<IEnumerable<CustomOutputModel>>> GetPurchaseDetailsByNumber(int number)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.SelectRecoveredPurchase, false))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewRecoveredPurchase, false))
             {
                 return _validation.Response;
             }
@@ -166,16 +166,16 @@ namespace IxdaLor.ERP.Application.Business.RecoveredPurchases
 
         public async Task<Response> CreateAsync(InputModel model)
         {
-            var precondition = await EnsurePreconditionsAsync(EnumPermission.AddRecoveredPurchaase, model.Date);
+            var precondition = await EnsurePreconditionsAsync(EnumPermission.AddRecoveredPurchase, model.Date);
             if (precondition.HasValue)
                 return precondition.Value;
 
             if (_settings?.Get<bool>("ManualRecoveredPurchase.Enabled") == true)
             {
-                return Response.Fail(ResponseState.ValidationError, Messages.ReferencedRecoveredPurchaseModeDisabled);
+                return Response.Fail(ResponseState.BadRequest, Messages.ReferencedRecoveredPurchaseModeDisabled);
             }
 
-            var validationResult = await _validation.IsCorrectAsync(model, EnumPermission.AddRecoveredPurchaase);
+            var validationResult = await _validation.IsCorrectAsync(model, EnumPermission.AddRecoveredPurchase);
             if (!validationResult)
                 return _validation.Response;
 
@@ -245,7 +245,7 @@ namespace IxdaLor.ERP.Application.Business.RecoveredPurchases
                         if (recoveredbaseQuantity >= recoveredBaseQuantityItem.AvailableQuantity)
                         {
                             itemMovements.Add(new ItemMovement
-                                (itemMeasureUnit, recoveredbaseQuantity / itemMeasureUnit.Quantity,targetAccount.Name.ToString(), ItemMovementType.CachInvoice, number,recoveredBaseQuantityItem.PurchasePrice *(recoveredbaseQuantity/ itemMeasureUnit.Quantity),
+                                (itemMeasureUnit, recoveredbaseQuantity / itemMeasureUnit.Quantity,targetAccount.Name.ToString(), ItemMovementType.RecoveredPurchase, number,recoveredBaseQuantityItem.PurchasePrice *(recoveredbaseQuantity/ itemMeasureUnit.Quantity),
                                 (Guid)CurrentUser.CurrentBranchId));
                             recoveredbaseQuantity -= recoveredBaseQuantityItem.AvailableQuantity;
                             availableQuantity += recoveredBaseQuantityItem.AvailableQuantity;
@@ -260,7 +260,7 @@ namespace IxdaLor.ERP.Application.Business.RecoveredPurchases
                             updatedInventoryDetail.Add(recoveredBaseQuantityItem);
 
                             itemMovements.Add(new ItemMovement
-                                                (itemMeasureUnit, recoveredbaseQuantity / itemMeasureUnit.Quantity,targetAccount.Name.ToString(), ItemMovementType.CachInvoice, number,recoveredBaseQuantityItem.PurchasePrice *(recoveredbaseQuantity/ itemMeasureUnit.Quantity),
+                                                (itemMeasureUnit, recoveredbaseQuantity / itemMeasureUnit.Quantity,targetAccount.Name.ToString(), ItemMovementType.RecoveredPurchase, number,recoveredBaseQuantityItem.PurchasePrice *(recoveredbaseQuantity/ itemMeasureUnit.Quantity),
                                                 (Guid)CurrentUser.CurrentBranchId));
                             recoveredbaseQuantity -= recoveredbaseQuantity;
                         }
@@ -268,7 +268,7 @@ namespace IxdaLor.ERP.Application.Business.RecoveredPurchases
                 }
 
                 if (availableQuantity < recoveredPurchaseDetail.Quantity * itemMeasureUnit.Quantity)
-                    return Response.Fail(ResponseState.ValidationError, Messages.AvailableQuantityLessThanRecoverQuantity + recoveredPurchaseDetail.ItemName);
+                    return Response.Fail(ResponseState.BadRequest, Messages.AvailableQuantityLessThanRecoverQuantity + recoveredPurchaseDetail.ItemName);
 
 
                 var recoveredPurchaseDetailEntity = new RecoveredPurchaseDetail
@@ -309,7 +309,7 @@ namespace IxdaLor.ERP.Application.Business.RecoveredPurchases
                         model.PaidValue,                    // DEBIT paymentAccount
                         decimal.Zero,
                         Messages.PaidRecoveredPurchaseValue,
-                        OperationType.PurchaseInvoice,
+                        OperationType.PurchaseBill,
                         number,
                         paymentNewBalance,
                         paymentAccount,
@@ -335,7 +335,7 @@ namespace IxdaLor.ERP.Application.Business.RecoveredPurchases
                     decimal.Zero,                       // DEBIT recoveredPurchasAccount
                     model.TotelPrice,
                     Messages.RequiredRecoveredPurchaseValue,
-                    OperationType.PurchaseInvoice,
+                    OperationType.PurchaseBill,
                     number,
                     recoveredPurchasNewBalance,
                     recoveredPurchasAccount,
@@ -362,7 +362,7 @@ namespace IxdaLor.ERP.Application.Business.RecoveredPurchases
                         reminder,                        // DEBIT supplier account
                         decimal.Zero,
                         Messages.ReminderRequiredRecoveredPurchaseValue,
-                        OperationType.PurchaseInvoice,
+                        OperationType.PurchaseBill,
                         number,
                         supplierNewBalance,
                         targetAccount,
@@ -384,9 +384,9 @@ namespace IxdaLor.ERP.Application.Business.RecoveredPurchases
             await UnitOfWork.CompleteAsync();
 
             var averagePrice = await UnitOfWork.InventoryDetails
-                                    .GetInventoriesPriceAsync(CalculationType.AverageSell);
+                                    .GetInventoriesPriceAsync(CalculationType.Average);
 
-            var history = new InventoryDetailAccountingHistory(OperationType.PurchaseInvoice, number, averagePrice);
+            var history = new InventoryDetailAccountingHistory(OperationType.PurchaseBill, number, averagePrice);
             await UnitOfWork.InventoryDetailAccountingHistories.AddAsync(history);
             await UnitOfWork.CompleteAsync();
 
@@ -395,7 +395,7 @@ namespace IxdaLor.ERP.Application.Business.RecoveredPurchases
 
         public async Task<Response<OutputEditModel>> LoadEditAsync(Guid id)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.UpdateReccoveredPurchase, false))
+            if (!await _validation.IsCorrectAsync(EnumPermission.EditRecoveredPurchase, false))
             {
                 return _validation.Response;
             }
@@ -414,15 +414,15 @@ namespace IxdaLor.ERP.Application.Business.RecoveredPurchases
 
         public async Task<Response<string>> EditAsync(EditModel model)
         {
-            var precondition = await EnsurePreconditionsAsync(EnumPermission.UpdateReccoveredPurchase, model.Date);
+            var precondition = await EnsurePreconditionsAsync(EnumPermission.EditRecoveredPurchase, model.Date);
             if (precondition.HasValue)
                 return precondition.Value;
 
             if (model.PaidValue < decimal.Zero)
-                return Response.Fail(ResponseState.ValidationError, Messages.PaidValueShouldBeZeroOrMore);
+                return Response.Fail(ResponseState.BadRequest, Messages.PaidValueShouldBeZeroOrMore);
 
             if (model.PaidValue > model.TotelPrice)
-                return Response.Fail(ResponseState.ValidationError, Messages.TotelPaidValueMustBelessThanItemTotel);
+                return Response.Fail(ResponseState.BadRequest, Messages.TotelPaidValueMustBelessThanItemTotel);
 
             var invoice = await UnitOfWork.RecoveredPurchases.GetCompleteRecoveredPurchaseAsync(model.Id);
             if (invoice is null)
@@ -483,7 +483,7 @@ namespace IxdaLor.ERP.Application.Business.RecoveredPurchases
 
                 invoice.RemoveDetails(model.RemovedDetails.Select(r => r.Id).ToList());
 
-                var movementsToRemove = await UnitOfWork.ItemMovements.FindAllAsync(ItemMovementType.CachInvoice, number, removedItemMeasureUnitIds);
+                var movementsToRemove = await UnitOfWork.ItemMovements.FindAllAsync(ItemMovementType.RecoveredPurchase, number, removedItemMeasureUnitIds);
                 await UnitOfWork.ItemMovements.RemoveRangeAsync(movementsToRemove);
             }
 
@@ -529,9 +529,9 @@ namespace IxdaLor.ERP.Application.Business.RecoveredPurchases
 
                 detail.Modify(newMeasureUnit.Id, editedRow.Quantity, editedRow.Price, purchaseDetailId);
 
-                var oldMovements = await UnitOfWork.ItemMovements.FindAllAsync(ItemMovementType.CachInvoice, number, new List<Guid> { oldMeasureUnit.Id });
+                var oldMovements = await UnitOfWork.ItemMovements.FindAllAsync(ItemMovementType.RecoveredPurchase, number, new List<Guid> { oldMeasureUnit.Id });
                 await UnitOfWork.ItemMovements.RemoveRangeAsync(oldMovements);
-                itemMovements.Add(new ItemMovement(newMeasureUnit, editedRow.Quantity, targetAccount.Name, ItemMovementType.CachInvoice, number, editedRow.Price * editedRow.Quantity, CurrentUser.CurrentBranchId!.Value));
+                itemMovements.Add(new ItemMovement(newMeasureUnit, editedRow.Quantity, targetAccount.Name, ItemMovementType.RecoveredPurchase, number, editedRow.Price * editedRow.Quantity, CurrentUser.CurrentBranchId!.Value));
             }
 
             var newRows = model.RecoveredPurchaseDetails.Where(r => r.Id == Guid.Empty).ToList();
@@ -554,7 +554,7 @@ namespace IxdaLor.ERP.Application.Business.RecoveredPurchases
                     return removeFailure.Value;
 
                 invoice.RecoveredPurchaseDetails.Add(new RecoveredPurchaseDetail(newMeasureUnit, newRow.Quantity, newRow.Price, newRow.PurchaseInvoiceDetailId));
-                itemMovements.Add(new ItemMovement(newMeasureUnit, newRow.Quantity, targetAccount.Name, ItemMovementType.CachInvoice, number, newRow.Price * newRow.Quantity, CurrentUser.CurrentBranchId!.Value));
+                itemMovements.Add(new ItemMovement(newMeasureUnit, newRow.Quantity, targetAccount.Name, ItemMovementType.RecoveredPurchase, number, newRow.Price * newRow.Quantity, CurrentUser.CurrentBranchId!.Value));
             }
 
             var runningBalance = new Dictionary<Guid, decimal>();
@@ -616,13 +616,13 @@ namespace IxdaLor.ERP.Application.Business.RecoveredPurchases
             await UnitOfWork.CompleteAsync();
 
             var averagePrice = await UnitOfWork.InventoryDetails
-                                    .GetInventoriesPriceAsync(CalculationType.AverageSell);
+                                    .GetInventoriesPriceAsync(CalculationType.Average);
 
-            var history = new InventoryDetailAccountingHistory(OperationType.PurchaseInvoice, number, averagePrice);
+            var history = new InventoryDetailAccountingHistory(OperationType.PurchaseBill, number, averagePrice);
             await UnitOfWork.InventoryDetailAccountingHistories.AddAsync(history);
             await UnitOfWork.CompleteAsync();
 
-            return Response.SuccessEdit(newPaymentAccount.Type == AccountType.TreasuryAccount ? Titles.Cash : newPaymentAccount.Name);
+            return Response.SuccessEdit(newPaymentAccount.Type == AccountType.Treasury ? Titles.Cash : newPaymentAccount.Name);
 
             async Task<decimal> NextBalanceAsync(Account account, AccountNature nature, decimal value)
             {
@@ -660,7 +660,7 @@ namespace IxdaLor.ERP.Application.Business.RecoveredPurchases
                     debit,
                     credit,
                     note,
-                    OperationType.PurchaseInvoice,
+                    OperationType.PurchaseBill,
                     number,
                     newBalance,
                     account,
@@ -701,7 +701,7 @@ namespace IxdaLor.ERP.Application.Business.RecoveredPurchases
             }
 
             return remaining > decimal.Zero
-                ? Response.Fail(ResponseState.ValidationError, Messages.AvailableQuantityLessThanRecoverQuantity + itemName)
+                ? Response.Fail(ResponseState.BadRequest, Messages.AvailableQuantityLessThanRecoverQuantity + itemName)
                 : null;
         }
 

@@ -42,7 +42,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
 
     public async Task<Response<PreloadModel>> LoadAsync()
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.RecoveredSalesAdd))
+        if (!await _validation.IsCorrectAsync(EnumPermission.AddRecoveredSales))
             return _validation.Response;
 
         var maxNumber = await UnitOfWork.RecoveredSales.GetMaxNumber();
@@ -61,7 +61,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
 
     public async Task<Response<OutputEditModel>> LoadEditAsync(Guid id)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.RecoveredSalesEdit))
+        if (!await _validation.IsCorrectAsync(EnumPermission.EditRecoveredSales))
             return _validation.Response;
 
         return Response.Success(await UnitOfWork.RecoveredSales.GetRecoveredSalesWithDetailsAsync(id));
@@ -84,7 +84,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
 
     public async Task<Response<IEnumerable<OutputModel>>> IndexAsync()
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.RecoveredSalesView))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewRecoveredSales))
             return _validation.Response;
 
         var filterModel = new FilterModel { IncludeSubDepartments = true };
@@ -95,7 +95,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
 
     public async Task<Response<IEnumerable<OutputModel>>> IndexAsync(FilterModel model)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.RecoveredSalesView))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewRecoveredSales))
             return _validation.Response;
 
         // Apply department filtering
@@ -105,16 +105,16 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
     }
     public async Task<Response<int>> CreateAsync(InputModel model)
     {
-        var guardResult1 = await EnsurePreconditionsAsync(EnumPermission.RecoveredSalesAdd, model.Date);
+        var guardResult1 = await EnsurePreconditionsAsync(EnumPermission.AddRecoveredSales, model.Date);
         if (guardResult1.HasValue) return guardResult1.Value;
 
         // Reject when the manual recovered-sale mode is enabled.
         if (_settings?.Get<bool>("ManualRecoveredSale.Enabled") == true)
         {
-            return Response.Fail(ResponseState.BusinessLogicError, Messages.ReferencedRecoveredSaleModeDisabled);
+            return Response.Fail(ResponseState.Unacceptable, Messages.ReferencedRecoveredSaleModeDisabled);
         }
 
-        if (!await _validation.IsCorrectAsync(model, EnumPermission.RecoveredSalesAdd))
+        if (!await _validation.IsCorrectAsync(model, EnumPermission.AddRecoveredSales))
             return _validation.Response;
 
         var salesInvoice = await UnitOfWork.SalesInvoices.FindAsync(model.SalesInvoiceId);
@@ -124,7 +124,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
         if (!WriteGuard.CheckOwnership(salesInvoice.DepartmentId, out var guardResult2)) return guardResult2;
 
         if (salesInvoice.IsInternalBranchInvoice)
-            return Response.Fail(ResponseState.BusinessLogicError, Messages.CannotModifyInternalBranchInvoice);
+            return Response.Fail(ResponseState.Unacceptable, Messages.CannotModifyInternalBranchInvoice);
 
         var paymentAccount = await UnitOfWork.Accounts.FindAsync(model.PaymentAccountId, asNoTracking: false);
         if (paymentAccount == null)
@@ -188,7 +188,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
             }
 
             if (quantityToIncrease > 0)
-                return Response.Fail(ResponseState.InsufficientFunds, string.Format(Messages.QuantityForRecoveredNotAvailable, recoverdDetail.Item.Value));
+                return Response.Fail(ResponseState.Unacceptable, string.Format(Messages.QuantityForRecoveredNotAvailable, recoverdDetail.Item.Value));
 
             recoveredDetails.Add(new RecoveredSaleDetail(
                    itemMeasureUnitId: itemMeasureUnit.Id,
@@ -202,7 +202,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
                     measureUnit: itemMeasureUnit,
                     quantity: recoverdDetail.Quantity,
                     customerName: targetAccount.Name.ToString(),
-                    processType: ItemMovementType.RecoveredSales,
+                    processType: ItemMovementType.RecoveredSale,
                     number: model.Number,
                     price: recoverdDetail.Price * recoverdDetail.Quantity * -1,
                     branchId: CurrentUser.CurrentBranchId!.Value
@@ -233,7 +233,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
                    debitValue: 0,
                    creditValue: refundValue,
                    notes: Messages.PaidValueFromRecoveredSalesInvoice,
-                   operationType: OperationType.RecoveredSales,
+                   operationType: OperationType.RecoveredSale,
                    operationNumber: model.Number,
                    currentBalance: paymentNewBalance,
                    account: refundAccount,
@@ -254,7 +254,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
             await UnitOfWork.SessionDetails.AddAsync(new SessionDetail(
                     sessionId: model.SessionId,
                     accountId: refundAccount.Id,
-                    operationType: OperationType.RecoveredSales,
+                    operationType: OperationType.RecoveredSale,
                     value: refundValue * -1,
                     operationNumber: model.Number
               ));
@@ -278,7 +278,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
            debitValue: model.Total,
            creditValue: 0,
           notes: Messages.PaidValueFromRecoveredSalesInvoice,
-           operationType: OperationType.RecoveredSales,
+           operationType: OperationType.RecoveredSale,
            operationNumber: model.Number,
            currentBalance: recoveredSalesNewBalance,
            account: recoveredSales,
@@ -315,7 +315,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
                        debitValue: 0,
                        creditValue: reminder,
                        notes: Messages.RequiredValueFromRecoveredSalesInvoice,
-                       operationType: OperationType.RecoveredSales,
+                       operationType: OperationType.RecoveredSale,
                        operationNumber: model.Number,
                        currentBalance: refundValue,
                        account: targetAccount,
@@ -361,9 +361,9 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
         await UnitOfWork.CompleteAsync();
 
         // جاري معدل سعر الوحدة
-         var averagePrice = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.WeightedAverageFIFO);
+         var averagePrice = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.Average);
         var history = new InventoryDetailAccountingHistory(
-                         operationType: OperationType.RecoveredSales,
+                         operationType: OperationType.RecoveredSale,
                          invoiceNumber: model.Number,
                          price: averagePrice);
         await UnitOfWork.InventoryDetailAccountingHistories.AddAsync(history);
@@ -375,7 +375,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
 
     public async Task<Response<IEnumerable<Core.Models.SalesInvoice.OutputModel>>> GetSalesAsync(SalesInvoiceFilterModel model)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.RecoveredSalesAdd))
+        if (!await _validation.IsCorrectAsync(EnumPermission.AddRecoveredSales))
             return _validation.Response;
 
         return Response.Success(await UnitOfWork.SalesInvoices.GetSalesInvoiceAsync(model, AsSalesInvoice.Model));
@@ -383,7 +383,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
 
     public async Task<Response<IEnumerable<RecoveredModel>>> GetSalesDetailAsync(Guid salesInvoiceId)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.RecoveredSalesAdd))
+        if (!await _validation.IsCorrectAsync(EnumPermission.AddRecoveredSales))
             return _validation.Response;
 
         return Response.Success(await UnitOfWork.SalesDetails.GetByInvoiceIdAsync(salesInvoiceId, AsSalesInvoiceDetail.RecoveredModel));
@@ -391,7 +391,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
 
     public async Task<Response<IEnumerable<IxdaLor.ERP.Core.Models.RecoveredSalesDetails.OutputModel>>> GetRecoveredSaleDetailAsync(Guid rerecoveredSaleId)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.RecoveredSalesView))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewRecoveredSales))
             return _validation.Response;
 
         return Response.Success(await UnitOfWork.RecoveredDetails.GetByRecoveredSaleIdAsync(rerecoveredSaleId, AsRecoveredSaleDetail.Model));
@@ -399,7 +399,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
 
     public async Task<Response<Guid>> CancelSalesInvoiceAsync(Guid salesInvoiceId, Guid sessionId)
     {
-        if (!await _validation.IsCorrectAsync(salesInvoiceId, EnumPermission.SalesInvoicesCancel))
+        if (!await _validation.IsCorrectAsync(salesInvoiceId, EnumPermission.CancelSalesInvoice))
             return _validation.Response;
 
         if (!WriteGuard.CanPerformFinancialOperation(out var writeGuardResult)) return writeGuardResult;
@@ -413,9 +413,9 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
         if (!WriteGuard.CheckOwnership(salesInvoice.DepartmentId, out var guardResult1)) return guardResult1;
 
         if (salesInvoice.IsInternalBranchInvoice)
-            return Response.Fail(ResponseState.BusinessLogicError, Messages.CannotModifyInternalBranchInvoice);
+            return Response.Fail(ResponseState.Unacceptable, Messages.CannotModifyInternalBranchInvoice);
 
-        if (salesInvoice.Type == PaymentType.Credit) // Deferred
+        if (salesInvoice.Type == PaymentType.Delayed) // Deferred
             return Response.Fail(ResponseState.NotFound, Messages.CannotCancelSalesInvoice);
 
         var paymentAccount = await UnitOfWork.Accounts.FindAsync(salesInvoice.PaymentAccountId, asNoTracking: false);
@@ -479,7 +479,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
                     measureUnit: itemMeasureUnit,
                     quantity: newItemMeasureUnitQuantity,
                     customerName: targetAccount.Name,
-                    processType: ItemMovementType.RecoveredSales,
+                    processType: ItemMovementType.RecoveredSale,
                     number: invoiceNumber,
                     price: (decimal.Round(itemDetail.NetValue / itemDetail. Quantity, 3) * 
                         newItemMeasureUnitQuantity) * -1,
@@ -513,7 +513,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
            debitValue: totalValue,
            creditValue: 0,
            notes: Messages.PaidValueFromRecoveredSalesInvoice,
-           operationType: OperationType.RecoveredSales,
+           operationType: OperationType.RecoveredSale,
            operationNumber: invoiceNumber,
            currentBalance: recoveredSalesNewBalance,
            account: recoveredSales,
@@ -555,7 +555,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
                        debitValue: 0,
                        creditValue: refundValue,
                        notes: Messages.PaidValueFromRecoveredSalesInvoice,
-                       operationType: OperationType.RecoveredSales,
+                       operationType: OperationType.RecoveredSale,
                        operationNumber: invoiceNumber,
                        currentBalance: paymentNewBalance,
                        account: refundAccount,
@@ -592,7 +592,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
             var sessionDetail = new SessionDetail(
                     sessionId: currentSessionId,
                     accountId: refundAccount.Id,
-                    operationType: OperationType.RecoveredSales,
+                    operationType: OperationType.RecoveredSale,
                     value: refundValue,
                     operationNumber: invoiceNumber
               );
@@ -621,16 +621,16 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
         await UnitOfWork.ItemMovements.AddRangeAsync(itemMovements);
         await UnitOfWork.UserLogs.AddAsync(new UserLog(
                  user: CurrentUser.Id,
-                 userLogProcessType: LogProcessType.Insert,
+                 userLogProcessType: LogProcessType.Add,
                  note: string.Format(Messages.InsertMessageNumber, "فاتورة مسترد مبيعات", recoveredSalesInvoice.Number),
                  idForeign: salesInvoice.Id
                  ));
         await UnitOfWork.CompleteAsync();
 
         // جاري معدل سعر الوحدة
-        var averagePrice = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.WeightedAverageFIFO);
+        var averagePrice = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.Average);
         var history = new InventoryDetailAccountingHistory(
-                         operationType: OperationType.RecoveredSales,
+                         operationType: OperationType.RecoveredSale,
                          invoiceNumber: invoiceNumber,
                          price: averagePrice);
         await UnitOfWork.InventoryDetailAccountingHistories.AddAsync(history);
@@ -673,7 +673,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
 
     public async Task<Response<string>> EditAsync(EditModel model)
     {
-        var guardResult = await EnsurePreconditionsAsync(EnumPermission.RecoveredSalesEdit, model.Date);
+        var guardResult = await EnsurePreconditionsAsync(EnumPermission.EditRecoveredSales, model.Date);
         if (guardResult.HasValue) return guardResult.Value;
 
         // التحقق من وجود الجلسة
@@ -681,10 +681,10 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
             return Response.Fail(ResponseState.NotFound, Messages.SessionNotFound);
 
         if (model.PaidValue < 0)
-            return Response.Fail(ResponseState.BusinessLogicError, Messages.PaidValueShouldBeZeroOrMore);
+            return Response.Fail(ResponseState.Unacceptable, Messages.PaidValueShouldBeZeroOrMore);
 
         if (model.PaidValue > model.Total)
-            return Response.Fail(ResponseState.BusinessLogicError, Messages.TotelPaidValueMustBelessThanItemTotel);
+            return Response.Fail(ResponseState.Unacceptable, Messages.TotelPaidValueMustBelessThanItemTotel);
 
         // Load composite aggregate root (invoice + details)
         var invoice = await UnitOfWork.RecoveredSales.GetCompleteRecoveredSalesInvoiceAsync(model.Id);
@@ -694,7 +694,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
         if (!WriteGuard.CheckOwnership(invoice.DepartmentId, out var guardResult1)) return guardResult1;
 
         if (invoice.SalesInvoice.IsInternalBranchInvoice)
-            return Response.Fail(ResponseState.BusinessLogicError, Messages.CannotModifyInternalBranchInvoice);
+            return Response.Fail(ResponseState.Unacceptable, Messages.CannotModifyInternalBranchInvoice);
 
         // Load sales invoice for target account (customer account) — needed for customer account movement
         var salesInvoice = await UnitOfWork.SalesInvoices.FindAsync(invoice.SalesInvoiceId);
@@ -758,7 +758,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
                 debitValue: nature == AccountNature.Debtor ? value : 0,
                 creditValue: nature == AccountNature.Creditor ? value : 0,
                 notes: note,
-                operationType: OperationType.RecoveredSales,
+                operationType: OperationType.RecoveredSale,
                 operationNumber: invoiceNumber,
                 currentBalance: balance,
                 account: account,
@@ -798,7 +798,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
                 }
             }
             invoice.RemoveSalesInvoiceDetails(model.RemovedDetails.Select(rd => rd.Id).ToList());
-            var itemMovementsTobeDeleted = await UnitOfWork.ItemMovements.FindAllAsync(ItemMovementType.RecoveredSales, invoiceNumber, removedItemMeasureUnitIds);
+            var itemMovementsTobeDeleted = await UnitOfWork.ItemMovements.FindAllAsync(ItemMovementType.RecoveredSale, invoiceNumber, removedItemMeasureUnitIds);
             await UnitOfWork.ItemMovements.RemoveRangeAsync(itemMovementsTobeDeleted);
         }
 
@@ -848,7 +848,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
                 }
 
                 if (additional > 0)
-                    return Response.Fail(ResponseState.InsufficientFunds,
+                    return Response.Fail(ResponseState.Unacceptable,
                         string.Format(Messages.QuantityForRecoveredNotAvailable, editedRow.Item.Value));
             }
             else if (newBaseQty < oldBaseQty)
@@ -862,8 +862,8 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
 
             // Modify the recovered detail
             recoveredDetail.Modify(newMeasureUnit.Id, editedRow.Quantity, editedRow.Price, editedRow.TotalPrice);
-            var movement = await UnitOfWork.ItemMovements.FindAsync(ItemMovementType.RecoveredSales, invoiceNumber, oldMeasureUnit.Id);
-            movement?.Modfiy(newMeasureUnit, editedRow.Quantity, targetAccount.Name, model.Date, ItemMovementType.RecoveredSales, invoiceNumber, editedRow.Price);
+            var movement = await UnitOfWork.ItemMovements.FindAsync(ItemMovementType.RecoveredSale, invoiceNumber, oldMeasureUnit.Id);
+            movement?.Modfiy(newMeasureUnit, editedRow.Quantity, targetAccount.Name, model.Date, ItemMovementType.RecoveredSale, invoiceNumber, editedRow.Price);
         }
 
         // Add new detail rows
@@ -926,7 +926,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
             await UnitOfWork.SessionDetails.AddAsync(new SessionDetail(
                 sessionId: model.SessionId,
                 accountId: refundAccount.Id,
-                operationType: OperationType.RecoveredSales,
+                operationType: OperationType.RecoveredSale,
                 value: -refundDelta,
                 operationNumber: invoiceNumber
             ));
@@ -957,16 +957,16 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
         await UnitOfWork.CompleteAsync();
 
         // جاري معدل سعر الوحدة
-        var averagePrice = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.WeightedAverageFIFO);
+        var averagePrice = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.Average);
         var history = new InventoryDetailAccountingHistory(
-                         operationType: OperationType.RecoveredSales,
+                         operationType: OperationType.RecoveredSale,
                          invoiceNumber: invoiceNumber,
                          price: averagePrice);
         await UnitOfWork.InventoryDetailAccountingHistories.AddAsync(history);
         await UnitOfWork.CompleteAsync();
 
         return Response.SuccessEdit<string>(
-            primaryRefundAccount.Type == AccountType.Cash ? Titles.Cash : primaryRefundAccount.Name
+            primaryRefundAccount.Type == AccountType.Treasury ? Titles.Cash : primaryRefundAccount.Name
         );
     }
 
@@ -1010,7 +1010,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
             }
 
             if (quantityToIncrease > 0)
-                return Response.Fail(ResponseState.InsufficientFunds,
+                return Response.Fail(ResponseState.Unacceptable,
                     string.Format(Messages.QuantityForRecoveredNotAvailable, newRow.Item.Value));
 
             invoice.RecoveredSaleDetails.Add(new RecoveredSaleDetail(
@@ -1023,7 +1023,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
                 measureUnit: itemMeasureUnit,
                 quantity: newRow.Quantity,
                 customerName: targetAccountName,
-                processType: ItemMovementType.RecoveredSales,
+                processType: ItemMovementType.RecoveredSale,
                 number: invoice.Number,
                 price: newRow.Price * newRow.Quantity * -1,
                 branchId: CurrentUser.CurrentBranchId!.Value));
@@ -1045,7 +1045,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
             remaining -= toUnrecover;
         }
         if (remaining > 0)
-            return Response.Fail(ResponseState.InsufficientFunds,
+            return Response.Fail(ResponseState.Unacceptable,
                 string.Format(Messages.ItemQuantityNotAvailable, itemName));
         return null;
     }

@@ -16,9 +16,9 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
 {
     public async Task<Response<KeyValuePair<int, Guid>>> CreateUncertifiedAsync(InputModel model)
     {
-        var draftPermission = CurrentUser.HasPermission(EnumPermission.CreateSalesInvoiceDraft)
-            ? EnumPermission.CreateSalesInvoiceDraft
-            : EnumPermission.CreateSalesInvoice;
+        var draftPermission = CurrentUser.HasPermission(EnumPermission.AddSalesDraft)
+            ? EnumPermission.AddSalesDraft
+            : EnumPermission.AddSalesInvoice;
         var pre = await EnsurePreconditionsAsync(draftPermission, model.Date);
         if (pre is not null) return pre.Value.To<KeyValuePair<int, Guid>>();
         if (!await _validation.IsCorrectAsync(model, draftPermission))
@@ -31,9 +31,9 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
         if (model.Payments?.Count > 0)
         {
             if (model.Payments.Any(p => p.Value <= 0))
-                return Response.Fail(ResponseState.Validation, "قيمة كل طريقة دفع يجب أن تكون أكبر من صفر");
+                return Response.Fail(ResponseState.BadRequest, "قيمة كل طريقة دفع يجب أن تكون أكبر من صفر");
             if (model.Payments.GroupBy(p => p.PaymentAccountId).Any(g => g.Count() > 1))
-                return Response.Fail(ResponseState.Validation, "تكرار نفس طريقة الدفع غير مسموح");
+                return Response.Fail(ResponseState.BadRequest, "تكرار نفس طريقة الدفع غير مسموح");
 
             foreach (var p in model.Payments)
             {

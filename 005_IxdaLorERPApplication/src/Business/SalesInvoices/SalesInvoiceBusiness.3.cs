@@ -70,13 +70,13 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
         if (model.Payments is { Count: > 0 })
         {
             if (Math.Abs(model.Payments.Sum(p => p.Value) - model.PaidValue) > 0.001m)
-                return Response.Fail(ResponseState.Unprocessable, "مجموع طرق الدفع لا يطابق المدفوع");
+                return Response.Fail(ResponseState.Unacceptable, "مجموع طرق الدفع لا يطابق المدفوع");
 
             if (model.Payments.Any(p => p.Value <= 0))
-                return Response.Fail(ResponseState.Unprocessable, "قيمة كل طريقة دفع يجب أن تكون أكبر من صفر");
+                return Response.Fail(ResponseState.Unacceptable, "قيمة كل طريقة دفع يجب أن تكون أكبر من صفر");
 
             if (model.Payments.GroupBy(p => p.PaymentAccountId).Any(g => g.Count() > 1))
-                return Response.Fail(ResponseState.Unprocessable, "تكرار نفس طريقة الدفع غير مسموح");
+                return Response.Fail(ResponseState.Unacceptable, "تكرار نفس طريقة الدفع غير مسموح");
 
             foreach (var payment in model.Payments)
             {
@@ -116,11 +116,11 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
                 return Response.Fail(ResponseState.NotFound, Messages.MarketerNotFound);
             switch (await UnitOfWork.Marketers.GetClassificationById(model.MarketerAccount.AccountId))
             {
-                case MarketerClassification.Agent:
+                case MarketerClassification.Orders:
                     customerCommissions.Add(new CustomerCommission
                         (marketerAccount, model.OrdersCommission / 100 * model.NetValue));
                     break;
-                case MarketerClassification.Customer:
+                case MarketerClassification.DirectSale:
                     customerCommissions.Add(new CustomerCommission
                         (marketerAccount, model.DirectSellingCommission / 100 * model.NetValue));
                     break;
@@ -192,7 +192,7 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
 
             if (requiredQuantity > 0)
             {
-                return Response.Fail(ResponseState.StockNotAvailable, string.Format(
+                return Response.Fail(ResponseState.Unacceptable, string.Format(
                 Messages.ItemQuantityNotAvailable, invoiceDetail.ItemName));
             }
 
@@ -206,7 +206,7 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
 
 
             var itemMovement = new ItemMovement(itemMeasureUnit, invoiceDetail.Quantity, targetAccount.Name.ToString(),
-                ItemMovementType.SalesInvoice, invoiceNumber,
+                ItemMovementType.SaleBill, invoiceNumber,
                 invoiceDetail.Price * invoiceDetail.Quantity, CurrentUser.CurrentBranchId!.Value);
             itemMovement.SetSourceDetailId(addedSaleDetail.Id);
             itemMovements.Add(itemMovement);
@@ -222,27 +222,27 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
             {
                 case AccountType.Customer:
                 case AccountType.Marketer:
-                case AccountType.Company:
+                case AccountType.SupplierCompany:
                 {
                     var customer =
                         await UnitOfWork.Customers.GetByAccountIdAsync<AccountModel>(targetAccount.Id,
                             AsCustomer.AccountModel);
 
                     if (!customer.IsVIP && (customer.AllowedValue - targetBalance) < remainder)
-                        return Response.Fail(ResponseState.Unprocessable, Messages.AllowedValueNotEnough);
+                        return Response.Fail(ResponseState.Unacceptable, Messages.AllowedValueNotEnough);
                 }
                     break;
             }
             var inputClientCalculateBalance = new CalculateBalanceModel
             {
                 AccountId = targetAccount.Id,
-                ProcessType = AccountNature.Debit,
+                ProcessType = AccountNature.Debtor,
                 Value = remainder
             };
             var targetNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(inputClientCalculateBalance);
             await AddWalletStampedDetailAsync(new AccountDetail(await UnitOfWork.AccountDetails.GetMaxNumber(targetAccount.Id),
                 remainder, 0, Messages.RemainderFromSalesInvoice,
-                OperationType.SaleInvoice, invoiceNumber, targetNewBalance,
+                OperationType.SaleBill, invoiceNumber, targetNewBalance,
                 targetAccount, user, CurrentUser.CurrentBranchId!.Value, model.Date));
         }
 
@@ -251,16 +251,16 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
             var updatedDebit = new CalculateBalanceModel
             {
                 AccountId = payAccount.Id,
-                ProcessType = AccountNature.Debit,
+                ProcessType = AccountNature.Debtor,
                 Value = payValue
             };
             var paidBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(updatedDebit);
             await AddWalletStampedDetailAsync(new AccountDetail(await UnitOfWork.AccountDetails.GetMaxNumber(payAccount.Id),
                 payValue, 0, Messages.PaidValueFromSalesInvoice,
-                OperationType.SaleInvoice, invoiceNumber, paidBalance,
+                OperationType.SaleBill, invoiceNumber, paidBalance,
                 payAccount, user, CurrentUser.CurrentBranchId!.Value, model.Date));
             await UnitOfWork.SessionDetails.AddAsync(new SessionDetail(model.SessionId, payAccount.Id,
-                OperationType.SaleInvoice, payValue, invoiceNumber));
+                OperationType.SaleBill, payValue, invoiceNumber));
         }
 
         if (totalReduction > 0)
@@ -269,14 +269,14 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
             var updatedTotalDebit = new CalculateBalanceModel
             {
                 AccountId = reductionGiftAccount.Id,
-                ProcessType = AccountNature.Debit,
+                ProcessType = AccountNature.Debtor,
                 Value = totalReduction
             };
             var reductionBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(updatedTotalDebit);
             await AddWalletStampedDetailAsync(new AccountDetail(
                 await UnitOfWork.AccountDetails.GetMaxNumber(reductionGiftAccount.Id),
                 totalReduction, 0,
-                Messages.SalesInvoiceReduction, OperationType.SaleInvoice, invoiceNumber, reductionBalance,
+                Messages.SalesInvoiceReduction, OperationType.SaleBill, invoiceNumber, reductionBalance,
                 reductionGiftAccount, user, CurrentUser.CurrentBranchId!.Value, model.Date));
         }
 
@@ -284,13 +284,13 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
         var updatedCredit = new CalculateBalanceModel
         {
             AccountId = salesAccount.Id,
-            ProcessType = AccountNature.Credit,
+            ProcessType = AccountNature.Creditor,
             Value = model.TotalValue
         };
         var salesNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(updatedCredit);
         await AddWalletStampedDetailAsync(new AccountDetail(await UnitOfWork.AccountDetails.GetMaxNumber(salesAccount.Id),
             0, model.TotalValue,
-            Messages.TotalSalesInvoice, OperationType.SaleInvoice, invoiceNumber, salesNewBalance,
+            Messages.TotalSalesInvoice, OperationType.SaleBill, invoiceNumber, salesNewBalance,
             salesAccount, user, CurrentUser.CurrentBranchId!.Value, model.Date));
 
         await ItemMovementBalanceStamper.StampAsync(itemMovements, UnitOfWork.InventoryDetails);
@@ -304,8 +304,8 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
         foreach (var (account, value) in resolvedPayments)
             invoice.Payments.Add(new SalesInvoicePayment(account, value));
 
-        var totalPrice = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.CostForForeign);
-        var inventoryDetailAccountingHistory = new InventoryDetailAccountingHistory(OperationType.SaleInvoice,
+        var totalPrice = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.Average);
+        var inventoryDetailAccountingHistory = new InventoryDetailAccountingHistory(OperationType.SaleBill,
             invoiceNumber, totalPrice / 1.0000000000m);
 
         await UnitOfWork.InventoryDetailAccountingHistories.AddAsync(inventoryDetailAccountingHistory);
@@ -316,8 +316,8 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
         await UnitOfWork.CompleteAsync();
 
         var paidAccountsLabel = resolvedPayments.Count <= 1
-            ? (paymentAccount.Type == AccountType.Cash ? Titles.Cash : paymentAccount.Name)
-            : string.Join(" + ", resolvedPayments.Select(p => p.Account.Type == AccountType.Cash ? Titles.Cash : p.Account.Name));
+            ? (paymentAccount.Type == AccountType.Treasury ? Titles.Cash : paymentAccount.Name)
+            : string.Join(" + ", resolvedPayments.Select(p => p.Account.Type == AccountType.Treasury ? Titles.Cash : p.Account.Name));
 
         return Response.SuccessEdit(new KeyValuePair<int, string>(invoiceNumber, paidAccountsLabel!));
     }

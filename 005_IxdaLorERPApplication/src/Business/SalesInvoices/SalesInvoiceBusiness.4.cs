@@ -33,11 +33,11 @@ using IxdaLor.ERP.Core.Shared;
 
 namespace IxdaLor.ERP.Application.Business.SalesInvoices
 {
-    public partial class SalesInvoiceBusiness : Core.Shared.Business, ISalesInvoiceBusiness
+    public partial class SalesInvoiceBusiness : IxdaLor.ERP.Application.Business.Business, ISalesInvoiceBusiness
     {
         public async Task<Response> DeleteDraftAsync(Guid id)
         {
-            var pre = await EnsurePreconditionsAsync(EnumPermission.SalesInvoiceDelete);
+            var pre = await EnsurePreconditionsAsync(EnumPermission.CancelSalesInvoice);
             if (pre is not null) return pre.Value;
 
             var invoice = await UnitOfWork.SalesInvoices.GetCompleteSaleInvoiceAsync(id);
@@ -53,7 +53,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
             // posted ledger entries, so it must go through ReverseAsync, which undoes those
             // effects.
             if (invoice.IsCertified)
-                return Response.Fail(ResponseState.BusinessError,
+                return Response.Fail(ResponseState.Unacceptable,
                     "حذف المسودات فقط — للفواتير المعتمدة استخدم الإلغاء (Reverse).");
 
             await UnitOfWork.SalesInvoices.RemoveAsync(invoice);
@@ -67,7 +67,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
 
         public async Task<Response> ReverseAsync(int invoiceNumber)
         {
-            var pre = await EnsurePreconditionsAsync(EnumPermission.SalesInvoiceDelete);
+            var pre = await EnsurePreconditionsAsync(EnumPermission.CancelSalesInvoice);
             if (pre is not null)
                 return pre.Value;
 
@@ -105,8 +105,8 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
 
             // Reverse() below sets this status, so this check stops a second reversal from
             // returning stock and posting offsetting entries twice.
-            if (salesInvoice.Status == SalesInvoiceStatus.Reversal)
-                return Response.Fail(ResponseState.BusinessError,
+            if (salesInvoice.Status == SalesInvoiceStatus.Reversed)
+                return Response.Fail(ResponseState.Unacceptable,
                                 $"فاتورة المبيعات رقم {invoiceNumber} تم إلغاؤها مسبقاً");
 
             // An invoice that has recovery operations cannot be reversed until those recoveries
@@ -116,7 +116,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                 && salesInvoice.RecoveredSales.Any()
             )
                 return Response.Fail(
-                    ResponseState.BusinessError,
+                    ResponseState.Unacceptable,
                     $"لا يمكن إلغاء فاتورة المبيعات رقم {invoiceNumber} لأنها تحتوي على عمليات استرداد. يجب إلغاء عمليات الاسترداد أولاً."
                 );
 
@@ -174,7 +174,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                     var targetAccountDetail = allAccountDetails
                         .FirstOrDefault(ad =>
                             ad.AccountId == targetAccount.Id &&
-                            ad.OperationType == OperationType.SalesInvoice &&
+                            ad.OperationType == OperationType.SaleBill &&
                             ad.OperationNumber == invoiceNumber);
 
                     if (targetAccountDetail != null)
@@ -185,7 +185,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                         var balanceModel = new CalculateBalanceModel
                         {
                             AccountId = targetAccount.Id,
-                            ProcessType = AccountNature.debit,
+                            ProcessType = AccountNature.Debtor,
                             Value = targetAccountDetail.Debtor,
                         };
                         var newBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(balanceModel);
@@ -200,7 +200,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                             0m,
                             targetAccountDetail.Debtor,
                             $"إلغاء فاتورة مبيعات رقم {invoiceNumber}",
-                            OperationType.SalesInvoiceReversal,
+                            OperationType.CancelSaleBill,
                             invoiceNumber,
                             newBalance,
                             targetAccount,
@@ -241,7 +241,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                     var paymentAccountDetail = allAccountDetails
                         .FirstOrDefault(ad =>
                             ad.AccountId == payAccount.Id &&
-                            ad.OperationType == OperationType.SalesInvoice &&
+                            ad.OperationType == OperationType.SaleBill &&
                             ad.OperationNumber == invoiceNumber);
 
                     // A payment account with no matching original entry is skipped, so a missing
@@ -252,7 +252,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                     var creditBalanceModel = new CalculateBalanceModel
                     {
                         AccountId = payAccount.Id,
-                        ProcessType = AccountNature.debit,
+                        ProcessType = AccountNature.Debtor,
                         Value = paymentAccountDetail.Debtor,
                     };
                     var newBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(creditBalanceModel);
@@ -263,7 +263,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                         0m,
                         paymentAccountDetail.Debtor,
                         $"إلغاء فاتورة مبيعات رقم {invoiceNumber}",
-                        OperationType.SalesInvoiceReversal,
+                        OperationType.CancelSaleBill,
                         invoiceNumber,
                         newBalance,
                         payAccount,
@@ -286,7 +286,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                     var targetAccountDetail = allAccountDetails
                         .FirstOrDefault(ad =>
                             ad.AccountId == allowableDiscountAccount.Id &&
-                            ad.OperationType == OperationType.SalesInvoice &&
+                            ad.OperationType == OperationType.SaleBill &&
                             ad.OperationNumber == invoiceNumber);
 
                     if (targetAccountDetail != null)
@@ -294,7 +294,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                         var balanceModelForDiscount = new CalculateBalanceModel
                         {
                             AccountId = allowableDiscountAccount.Id,
-                            ProcessType = AccountNature.debit,
+                            ProcessType = AccountNature.Debtor,
                             Value = targetAccountDetail.Debtor,
                         };
                         var newBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(balanceModelForDiscount);
@@ -305,7 +305,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                             0m,
                             targetAccountDetail.Debtor,
                             $"إلغاء فاتورة مبيعات رقم {invoiceNumber}",
-                            OperationType.SalesInvoiceReversal,
+                            OperationType.CancelSaleBill,
                             invoiceNumber,
                             newBalance,
                             allowableDiscountAccount,
@@ -326,7 +326,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                 var salesAccountDetail = allAccountDetails
                     .FirstOrDefault(ad =>
                         ad.AccountId == salesAccount.Id &&
-                        ad.OperationType == OperationType.SalesInvoice &&
+                        ad.OperationType == OperationType.SaleBill &&
                         ad.OperationNumber == invoiceNumber);
 
                 if (salesAccountDetail != null)
@@ -337,7 +337,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                     var balanceModelForSales = new CalculateBalanceModel
                     {
                         AccountId = salesAccount.Id,
-                        ProcessType = AccountNature.credit,
+                        ProcessType = AccountNature.Creditor,
                         Value = salesAccountDetail.Creditor,
                     };
                     var newBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(balanceModelForSales);
@@ -348,7 +348,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                         salesAccountDetail.Creditor,
                         0m,
                         $"إلغاء فاتورة مبيعات رقم {invoiceNumber}",
-                        OperationType.SalesInvoiceReversal,
+                        OperationType.CancelSaleBill,
                         invoiceNumber,
                         newBalance,
                         salesAccount,
@@ -371,7 +371,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                 await UnitOfWork.UserLogs.AddAsync(
                     new Core.Entities.UserLogs.UserLog(
                         CurrentUser.Id,
-                        LogProcessType.Reverse,
+                        LogProcessType.Cancel,
                         $"تم إلغاء فاتورة مبيعات رقم {invoiceNumber}",
                         salesInvoice.Id
                     )
@@ -387,7 +387,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                 // Any exception becomes a BusinessError response carrying the exception message,
                 // instead of propagating to the caller.
                 return Response.Fail(
-                    ResponseState.BusinessError,
+                    ResponseState.Unacceptable,
                     "حدث خطأ أثناء إلغاء الفاتورة: " + ex.Message
                 );
             }
@@ -400,7 +400,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
             // Every lookup below requires the SalesInvoice permission. On failure, the
             // validation's own response is returned and no query runs.
             var checkAccess = await _validation.IsCorrectAsync(
-                EnumPermission.SalesInvoice
+                EnumPermission.AddSalesInvoice
             );
             // Customer accounts are matched on the optional name and shaped as CustomerModel,
             // using the GetPurchaseAccount filter.
@@ -420,7 +420,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
         )
         {
             var checkAccess = await _validation.IsCorrectAsync(
-                EnumPermission.SalesInvoice
+                EnumPermission.AddSalesInvoice
             );
             // Same as the customer search, but restricted by the marketer account filter.
             return !checkAccess
@@ -437,7 +437,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
         public async Task<Response<IEnumerable<KeyValuePair>>> GetPaymentMethodAsync()
         {
             var checkAccess = await _validation.IsCorrectAsync(
-                EnumPermission.SalesInvoice
+                EnumPermission.AddSalesInvoice
             );
             // Passing a null name returns every payment and treasury account as key/value pairs.
             return !checkAccess
@@ -454,7 +454,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
         public async Task<Response<IEnumerable<KeyValuePair>>> GetPaymentMethodsOnlyAsync()
         {
             var checkAccess = await _validation.IsCorrectAsync(
-                EnumPermission.SalesInvoice
+                EnumPermission.AddSalesInvoice
             );
             // Unlike GetPaymentMethodAsync, this returns payment accounts only, without treasury
             // accounts.
@@ -474,7 +474,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
         )
         {
             var checkAccess = await _validation.IsCorrectAsync(
-                EnumPermission.SalesInvoice
+                EnumPermission.AddSalesInvoice
             );
             if (!checkAccess)
                 return _validation.Response;
@@ -497,7 +497,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
         )
         {
             var checkAccess = await _validation.IsCorrectAsync(
-                EnumPermission.SalesInvoice
+                EnumPermission.AddSalesInvoice
             );
             if (!checkAccess)
                 return _validation.Response;
@@ -523,7 +523,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
         {
 
             var checkAccess = await _validation.IsCorrectAsync(
-                EnumPermission.SalesInvoice
+                EnumPermission.AddSalesInvoice
             );
             if (!checkAccess)
                 return _validation.Response;

@@ -43,7 +43,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
         {
             // Each lookup here requires the invoice create permission, and a failed check returns
             // the validation response as it is.
-            if (!await _validation.IsCorrectAsync(EnumPermission.SalesInvoice_Create))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddSalesInvoice))
             {
                 return _validation.Response;
             }
@@ -58,7 +58,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
             (string name, Guid inventoryId, bool includeZeroQuantities, bool IncludeSpace, bool AnyWord,
                CancellationToken cancellationToken = default)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.SalesInvoice_Create))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddSalesInvoice))
             {
                 return _validation.Response;
             }
@@ -71,7 +71,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
 
         public async Task<Response<IEnumerable<SalesModel>>> AdvancedSearchOrigenNumberAsync(string name, Guid inventoryId)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.SalesInvoice_Create))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddSalesInvoice))
             {
                 return _validation.Response;
             }
@@ -82,7 +82,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
 
         public async Task<Response<IEnumerable<SalesModel>>> GetItemByBarCodeAsync(string itemBarcode, Guid inventoryId)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.SalesInvoice_Create))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddSalesInvoice))
             {
                 return _validation.Response;
             }
@@ -96,7 +96,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
 
         public async Task<Response<ItemQuantityModel>> GetItemAvailableQuantityAsync(Guid inventoryId, Guid itemId)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.SalesInvoice_Create))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddSalesInvoice))
             {
                 return _validation.Response;
             }
@@ -123,7 +123,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
         public async Task<Response<List<GroupItemSalesModel>>> GetOtherItemsInGroupAsync(Guid inventoryId,
             KeyValuePair item)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.SalesInvoice_Create))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddSalesInvoice))
             {
                 return _validation.Response;
             }
@@ -133,7 +133,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
             // is shown in the message.
             if (groupId == Guid.Empty)
             {
-                return Fail(state: ResponseState.ModelError,
+                return Fail(state: ResponseState.BadRequest,
                     message: string.Format(Messages.ProductNotHaveGroup, item.Value));
             }
 
@@ -141,7 +141,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
             // An empty list of other items is returned as a failure, not as an empty success.
             if (othersInGroup.Count == 0)
             {
-                return Fail(state: ResponseState.ModelError,
+                return Fail(state: ResponseState.BadRequest,
                     message: string.Format(Messages.ItemGroupItemsNotAvailable, item.Value));
             }
 
@@ -166,7 +166,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
         public async Task<Response<List<GroupItemSalesModel>>> GetAllItemsInGroupAsync(Guid inventoryId,
             KeyValuePair item)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.SalesInvoice_Create))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddSalesInvoice))
             {
                 return _validation.Response;
             }
@@ -175,7 +175,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
 
             if (groupId == Guid.Empty)
             {
-                return Fail(state: ResponseState.ModelError,
+                return Fail(state: ResponseState.BadRequest,
                     message: string.Format(Messages.ProductNotHaveGroup, item.Value));
             }
 
@@ -183,7 +183,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
 
             if (othersInGroup.Count == 0)
             {
-                return Fail(state: ResponseState.ModelError,
+                return Fail(state: ResponseState.BadRequest,
                     message: string.Format(Messages.ItemGroupItemsNotAvailable, item.Value));
             }
 
@@ -204,7 +204,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
 
         public async Task<Response<ExtendOutputModel>> GetSalesInvoiceAsync(Guid salesInvoiceId)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.SalesInvoice_Create))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddSalesInvoice))
             {
                 return _validation.Response;
             }
@@ -215,7 +215,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
             // A missing invoice is reported as a model error, not as an empty success.
             if (res is null)
             {
-                return Fail(state: ResponseState.ModelError,
+                return Fail(state: ResponseState.BadRequest,
                     message: Messages.SaleInvoiceNotFound);
             }
 
@@ -224,7 +224,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
 
         public async Task<Response<List<SalesModel>>> GetItemsByFastMenuIdAsync(Guid id)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.SalesInvoice_Create))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddSalesInvoice))
             {
                 return _validation.Response;
             }
@@ -237,7 +237,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
         public async Task<Response<IEnumerable<SaleDetailExportModel>>> GetSalesDetailsAsync(Guid invoiceId)
         {
             // Reading invoice lines requires the edit permission, unlike the other lookups here.
-            if (!await _validation.IsCorrectAsync(EnumPermission.SalesInvoice_Edit))
+            if (!await _validation.IsCorrectAsync(EnumPermission.EditSalesInvoice))
             {
                 return _validation.Response;
             }

@@ -44,7 +44,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                 if (currency == null || currency.IsDeleted)
                     return Response.Fail(ResponseState.NotFound, Messages.CurrencyNotFound);
                 if (model.ExchangeRate == null || model.ExchangeRate <= 0)
-                    return Response.Fail(ResponseState.ValidationError, Messages.ExchangeRateRequired);
+                    return Response.Fail(ResponseState.BadRequest, Messages.ExchangeRateRequired);
                 salesInvoice.SetCurrency(currency, model.ExchangeRate);
             }
 
@@ -82,7 +82,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
         /// </summary>
         public async Task<Response<IEnumerable<KeyValuePair>>> FilterAccountMAsync(string? accountSeacrchValue)
         {
-            if (!await _validation.IsCorrectAsync(Core.EnumPermission.ManageSalesInvoices))
+            if (!await _validation.IsCorrectAsync(Core.EnumPermission.CancelSalesInvoice))
                 return _validation.Response;
 
             var accountsList = await UnitOfWork.Accounts.GetAccountsAsync<KeyValuePair>(accountSeacrchValue,
@@ -95,7 +95,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
         /// </summary>
         public async Task<Response<decimal>> GetAccountBalanceAsync(Guid key)
         {
-            if (!await _validation.IsCorrectAsync(Core.EnumPermission.ManageSalesInvoices))
+            if (!await _validation.IsCorrectAsync(Core.EnumPermission.CancelSalesInvoice))
                 return _validation.Response;
 
             return Response.Success(await UnitOfWork.Accounts.GetAccountBalanceAsync(key));

@@ -35,13 +35,13 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
             return (Response<string>)writeGuardResponse;
 
         var invoice = await UnitOfWork.SalesInvoices.GetCompleteSaleInvoiceAsync(model.Id);
-        if (invoice == null) return (Response<string>)Response.Fail(ResponseState.ObjectNotFound, Messages.SaleInvoiceNotFound);
+        if (invoice == null) return (Response<string>)Response.Fail(ResponseState.NotFound, Messages.SaleInvoiceNotFound);
 
         if (!WriteGuard.CheckOwnership(invoice.DepartmentId, out writeGuardResponse))
             return (Response<string>)writeGuardResponse;
 
         if (invoice.IsInternalBranchInvoice)
-            return (Response<string>)Response.Fail(ResponseState.BusinessLogicError, Messages.CannotModifyInternalBranchInvoice);
+            return (Response<string>)Response.Fail(ResponseState.Unacceptable, Messages.CannotModifyInternalBranchInvoice);
 
         // Drafts are editable only via EditUncertifiedAsync.
         if (!invoice.IsCertified)
@@ -53,10 +53,10 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
             return (Response<string>)foreignAndShip.Value;
 
         if (invoice.Inventory == null)
-            return (Response<string>)Response.Fail(ResponseState.ObjectNotFound, Messages.CantEditeSaleInvoiceBecauseIsCreatedInOldVersion);
+            return (Response<string>)Response.Fail(ResponseState.NotFound, Messages.CantEditeSaleInvoiceBecauseIsCreatedInOldVersion);
 
         if (model.SessionId == Guid.Empty)
-            return (Response<string>)Response.Fail(ResponseState.ObjectNotFound, "Messages.SessionNotFound");
+            return (Response<string>)Response.Fail(ResponseState.NotFound, "Messages.SessionNotFound");
 
         var roundedDiscount = decimal.Round(model.TotalReduction, 3);
         Account? newTargetAccount = invoice.TargetAccount;
@@ -71,7 +71,7 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
         }
 
         if (masterPay == null)
-            return (Response<string>)Response.Fail(ResponseState.ObjectNotFound, Messages.PaymentMethodNotFound);
+            return (Response<string>)Response.Fail(ResponseState.NotFound, Messages.PaymentMethodNotFound);
 
         if (!WriteGuard.CheckOwnership(masterPay.DepartmentId, out writeGuardResponse))
             return (Response<string>)writeGuardResponse;
@@ -80,19 +80,19 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
         if (model.Payments?.Count > 0)
         {
             if (Math.Abs(model.Payments.Sum(p => p.Value) - model.PaidValue) > 0.001m)
-                return (Response<string>)Response.Fail(ResponseState.BusinessLogicError, "مجموع طرق الدفع لا يطابق المدفوع");
+                return (Response<string>)Response.Fail(ResponseState.Unacceptable, "مجموع طرق الدفع لا يطابق المدفوع");
 
             if (model.Payments.Any(p => p.Value <= 0))
-                return (Response<string>)Response.Fail(ResponseState.BusinessLogicError, "قيمة كل طريقة دفع يجب أن تكون أكبر من صفر");
+                return (Response<string>)Response.Fail(ResponseState.Unacceptable, "قيمة كل طريقة دفع يجب أن تكون أكبر من صفر");
 
             if (model.Payments.GroupBy(p => p.PaymentAccountId).Any(g => g.Count() > 1))
-                return (Response<string>)Response.Fail(ResponseState.BusinessLogicError, "تكرار نفس طريقة الدفع غير مسموح");
+                return (Response<string>)Response.Fail(ResponseState.Unacceptable, "تكرار نفس طريقة الدفع غير مسموح");
 
             foreach (var pm in model.Payments)
             {
                 var acc = await UnitOfWork.Accounts.FindAsync(pm.PaymentAccountId);
                 if (acc == null)
-                    return (Response<string>)Response.Fail(ResponseState.ObjectNotFound, Messages.PaymentMethodNotFound);
+                    return (Response<string>)Response.Fail(ResponseState.NotFound, Messages.PaymentMethodNotFound);
                 if (!WriteGuard.CheckOwnership(acc.DepartmentId, out writeGuardResponse))
                     return (Response<string>)writeGuardResponse;
 
@@ -116,7 +116,7 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
 
         var targetAccount = await UnitOfWork.Accounts.FindAsync(model.TargetAccount.AccountId);
         if (targetAccount == null)
-            return (Response<string>)Response.Fail(ResponseState.ObjectNotFound, Messages.AccountsNotFound);
+            return (Response<string>)Response.Fail(ResponseState.NotFound, Messages.AccountsNotFound);
 
         if (!WriteGuard.CheckOwnership(targetAccount.DepartmentId, out writeGuardResponse))
             return (Response<string>)writeGuardResponse;
@@ -133,14 +133,14 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
             switch (marketerClassification)
             {
                 //while updating
-                case MarketerClassification.HQEmployee:
+                case MarketerClassification.Orders:
                     var orderCommissionValue =
                         (model.OrdersCommission / 100) * model.NetValue;
 
                     marketerCommission?.Modify(orderCommissionValue);
                     break;
 
-                case MarketerClassification.DirectSalesRepresentative:
+                case MarketerClassification.DirectSale:
                     var directSellingComissionValue =
                         (model.DirectSellingCommission / 100) * model.NetValue;
 
@@ -154,7 +154,7 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
 
         var currentUser = await UnitOfWork.Users.FindAsync(model.UserId);
         if (currentUser == null)
-            return (Response<string>)Response.Fail(ResponseState.ObjectNotFound, Messages.CurrentUserNotFound);
+            return (Response<string>)Response.Fail(ResponseState.NotFound, Messages.CurrentUserNotFound);
 
         int invoiceNumber = invoice.Number;
 
@@ -180,7 +180,7 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
         var vanishedUnitIds = removedUnitIds.Where(id => !survivingUnitIds.Contains(id)).ToList();
 
         var removedItemMovements = await UnitOfWork.ItemMovements.FindAllBySourceDetailsAsync(
-            ItemMovementType.Sale,
+            ItemMovementType.SaleBill,
             invoiceNumber,
             removedDetails.Select(sd => sd.Id).ToList(),
             vanishedUnitIds);
@@ -199,7 +199,7 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
             {
                 if (invoice.RecoveredSales != null && invoice.RecoveredSales.Any())
                 {
-                    return (Response<string>)Response.Fail(ResponseState.BusinessLogicError, Messages.CannotReduceQuantityWithRecoveredSales);
+                    return (Response<string>)Response.Fail(ResponseState.Unacceptable, Messages.CannotReduceQuantityWithRecoveredSales);
                 }
 
                 var quantityLeftToReturn = theOldSalesDetailValue - theEditedSalesDetailValue;
@@ -225,7 +225,7 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
                 }
 
                 if (quantityLeftToReturn > 0)
-                    return (Response<string>)Response.Fail(ResponseState.InventoryConflict, string.Format(Messages.QuantityForRecoveredNotAvailable, model.InvoiceDetails.Where(sd => sd.Id.Equals(salesDetail.Id)).SingleOrDefault()!.ItemName));
+                    return (Response<string>)Response.Fail(ResponseState.Conflict, string.Format(Messages.QuantityForRecoveredNotAvailable, model.InvoiceDetails.Where(sd => sd.Id.Equals(salesDetail.Id)).SingleOrDefault()!.ItemName));
             }
 
             else if (theEditedSalesDetailValue > theOldSalesDetailValue)//when edited quantaty is more than old quantity
@@ -242,13 +242,13 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
                     salesDetail.SalesDetailLocations.Add(loc);
 
                 if (result.UnallocatedQuantity > 0)
-                    return (Response<string>)Response.Fail(ResponseState.InventoryConflict, string.Format(Messages.ItemQuantityNotAvailable, model.InvoiceDetails.Where(sd => sd.Id.Equals(salesDetail.Id)).SingleOrDefault()!.ItemName));
+                    return (Response<string>)Response.Fail(ResponseState.Conflict, string.Format(Messages.ItemQuantityNotAvailable, model.InvoiceDetails.Where(sd => sd.Id.Equals(salesDetail.Id)).SingleOrDefault()!.ItemName));
             }
 
             salesDetail.Modify(model.InvoiceDetails.Where(sd => sd.Id.Equals(salesDetail.Id)).SingleOrDefault()!, newItemMeasureUnit.Id);
 
             var oldItemMovementToChange = await UnitOfWork.ItemMovements
-                .FindBySourceDetailAsync(ItemMovementType.Sale, invoiceNumber, salesDetail.Id, oldItemMeasureUnit.Id);
+                .FindBySourceDetailAsync(ItemMovementType.SaleBill, invoiceNumber, salesDetail.Id, oldItemMeasureUnit.Id);
 
             var itemMovement = oldItemMovementToChange!;
             itemMovement.Modfiy(salesDetail.ItemMeasureUnitId, salesDetail.Quantity, salesDetail.Price, targetAccount!.Name);
@@ -261,8 +261,8 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
             var itemMeasureUnits = await UnitOfWork.ItemMeasureUnit.GetItemMeasureUnitsByItemId(newSalesDetail.ItemId);
 
             var newItemMeasureUnit = itemMeasureUnits.Where(s => s.Id == newSalesDetail.ItemMeasureUnitId).FirstOrDefault();
-            if (itemMeasureUnits.Count() < 1) return (Response<string>)Response.Fail(ResponseState.ObjectNotFound, Messages.ItemMeasureunitnotfound + newSalesDetail.ItemName);
-            if (newItemMeasureUnit == null) return (Response<string>)Response.Fail(ResponseState.ObjectNotFound, Messages.ItemMeasureunitnotfound + newSalesDetail.ItemName);
+            if (itemMeasureUnits.Count() < 1) return (Response<string>)Response.Fail(ResponseState.NotFound, Messages.ItemMeasureunitnotfound + newSalesDetail.ItemName);
+            if (newItemMeasureUnit == null) return (Response<string>)Response.Fail(ResponseState.NotFound, Messages.ItemMeasureunitnotfound + newSalesDetail.ItemName);
 
             var quantityLeftToConsume = newSalesDetail.Quantity * (decimal)newItemMeasureUnit.Quantity;
             var availableInventoryDetail = await UnitOfWork.InventoryDetails.GetByItemIdForConsumption(
@@ -294,7 +294,7 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
                 var result = editLineStrategy.Allocate(consumptionPool, quantityLeftToConsume, salesDetailLocations.Count);
                 salesDetailLocations.AddRange(result.Locations);
                 if (result.UnallocatedQuantity > 0)
-                    return (Response<string>)Response.Fail(ResponseState.InventoryConflict, string.Format(Messages.ItemQuantityNotAvailable, newSalesDetail.ItemName));
+                    return (Response<string>)Response.Fail(ResponseState.Conflict, string.Format(Messages.ItemQuantityNotAvailable, newSalesDetail.ItemName));
             }
 
             var editedSalesDetail = new SalesInvoiceDetail(newItemMeasureUnit.Id,
@@ -313,7 +313,7 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
                 newItemMeasureUnit,
                 newSalesDetail.Quantity,
                 targetAccount.Name.ToString(),
-                ItemMovementType.Sale,
+                ItemMovementType.SaleBill,
                 invoiceNumber,
                 newSalesDetail.Price * newSalesDetail.Quantity, CurrentUser.CurrentBranchId.Value);
             itemMovement.SetSourceDetailId(editedSalesDetail.Id);
@@ -337,7 +337,7 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
                     case AccountType.Marketer:
                         var customer = await UnitOfWork.Customers.GetByAccountIdAsync<AccountModel>(origninalTargetAccount.Id, AsCustomer.AccountModel);
                         if (!customer!.IsVIP && (customer.AllowedValue - oldBalanceForCredit < balanceDifference))
-                            return (Response<string>)Response.Fail(ResponseState.BusinessLogicError, Messages.AllowedValueNotEnough);
+                            return (Response<string>)Response.Fail(ResponseState.Unacceptable, Messages.AllowedValueNotEnough);
                         break;
                 }
 
@@ -345,7 +345,7 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
                     new CalculateBalanceModel()
                     {
                         AccountId = origninalTargetAccount.Id,
-                        ProcessType = AccountNature.Credit,
+                        ProcessType = AccountNature.Creditor,
                         Value = balanceDifference
                     };
 
@@ -354,7 +354,7 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
                 var numberForCredit = await UnitOfWork.AccountDetails.GetMaxNumber(origninalTargetAccount.Id);
 
                 var accountDetailForCredit =
-                    new AccountDetail(numberForCredit, 0, balanceDifference, Messages.RecoverPaidValueFromUpdateSalesInvoice, OperationType.INVOICE, invoiceNumber, newBalanceForCredit, origninalTargetAccount, currentUser, CurrentUser.CurrentBranchId.Value, model.Date);
+                    new AccountDetail(numberForCredit, 0, balanceDifference, Messages.RecoverPaidValueFromUpdateSalesInvoice, OperationType.UpdateSaleBill, invoiceNumber, newBalanceForCredit, origninalTargetAccount, currentUser, CurrentUser.CurrentBranchId.Value, model.Date);
                 await AddWalletStampedDetailAsync(accountDetailForCredit);
             }
 
@@ -371,7 +371,7 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
                     case AccountType.Marketer:
                         var customer = await UnitOfWork.Customers.GetByAccountIdAsync<AccountModel>(targetAccount.Id, AsCustomer.AccountModel);
                         if (!customer!.IsVIP && (customer.AllowedValue - targetBalance < newRemainder))
-                            return (Response<string>)Response.Fail(ResponseState.BusinessLogicError, Messages.AllowedValueNotEnough);
+                            return (Response<string>)Response.Fail(ResponseState.Unacceptable, Messages.AllowedValueNotEnough);
                         break;
                 }
 
@@ -379,7 +379,7 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
                     new CalculateBalanceModel()
                     {
                         AccountId = targetAccount.Id,
-                        ProcessType = AccountNature.Debit,
+                        ProcessType = AccountNature.Debtor,
                         Value = newRemainder
                     };
 
@@ -388,7 +388,7 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
                 var numberForDebit = await UnitOfWork.AccountDetails.GetMaxNumber(targetAccount.Id);
 
                 var accountDetailForDebit =
-                    new AccountDetail(numberForDebit, newRemainder, 0, Messages.RemainderFromSalesInvoice, OperationType.INVOICE, invoiceNumber, newBalanceForDebit, targetAccount, currentUser, CurrentUser.CurrentBranchId.Value, model.Date);
+                    new AccountDetail(numberForDebit, newRemainder, 0, Messages.RemainderFromSalesInvoice, OperationType.UpdateSaleBill, invoiceNumber, newBalanceForDebit, targetAccount, currentUser, CurrentUser.CurrentBranchId.Value, model.Date);
                 await AddWalletStampedDetailAsync(accountDetailForDebit);
             }
 
@@ -400,7 +400,7 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
             decimal newTargetBalance = model.NetValue - model.PaidValue;
             decimal targetBalanceDiff = oldTargetBalance - newTargetBalance;
 
-            await FixAccountBalanceForDebtorAfterUpdate(invoiceNumber, origninalTargetAccount, targetBalanceDiff, Messages.ReminderValueAfterUpdateSaleInvoice, Messages.RecoveredSaleReminderAfterUpdate, OperationType.INVOICE, currentUser, model.Date);
+            await FixAccountBalanceForDebtorAfterUpdate(invoiceNumber, origninalTargetAccount, targetBalanceDiff, Messages.ReminderValueAfterUpdateSaleInvoice, Messages.RecoveredSaleReminderAfterUpdate, OperationType.UpdateSaleBill, currentUser, model.Date);
             newTargetAccount = origninalTargetAccount;
         }
 
@@ -444,28 +444,28 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
             {
                 if (oldValue <= 0) continue;
 
-                var oldPaymentBalance = await NextBalanceAsync(oldAccount, AccountNature.Credit, oldValue);
+                var oldPaymentBalance = await NextBalanceAsync(oldAccount, AccountNature.Creditor, oldValue);
                 var oldPaymentNumber = await NextNumberAsync(oldAccount);
 
                 var oldPaymentDetail =
-                    new AccountDetail(oldPaymentNumber, 0, oldValue, Messages.RecoverPaidValueFromUpdateSalesInvoice, OperationType.INVOICE, invoiceNumber, oldPaymentBalance, oldAccount, currentUser, CurrentUser.CurrentBranchId.Value, model.Date);
+                    new AccountDetail(oldPaymentNumber, 0, oldValue, Messages.RecoverPaidValueFromUpdateSalesInvoice, OperationType.UpdateSaleBill, invoiceNumber, oldPaymentBalance, oldAccount, currentUser, CurrentUser.CurrentBranchId.Value, model.Date);
                 await AddWalletStampedDetailAsync(oldPaymentDetail);
 
-                await UnitOfWork.SessionDetails.AddAsync(new SessionDetail(model.SessionId, oldAccount.Id, OperationType.INVOICE, oldValue * -1, invoiceNumber));
+                await UnitOfWork.SessionDetails.AddAsync(new SessionDetail(model.SessionId, oldAccount.Id, OperationType.UpdateSaleBill, oldValue * -1, invoiceNumber));
             }
 
             foreach (var (newAccount, newValue) in paymentBreakdown)
             {
                 if (newValue <= 0) continue;
 
-                var newPaymentBalance = await NextBalanceAsync(newAccount, AccountNature.Debit, newValue);
+                var newPaymentBalance = await NextBalanceAsync(newAccount, AccountNature.Debtor, newValue);
                 var newPaymentNumber = await NextNumberAsync(newAccount);
 
                 var newPaymentDetail =
-                    new AccountDetail(newPaymentNumber, newValue, 0, Messages.SaleInvoiceValueAfterUpdate, OperationType.INVOICE, invoiceNumber, newPaymentBalance, newAccount, currentUser, CurrentUser.CurrentBranchId.Value, model.Date);
+                    new AccountDetail(newPaymentNumber, newValue, 0, Messages.SaleInvoiceValueAfterUpdate, OperationType.UpdateSaleBill, invoiceNumber, newPaymentBalance, newAccount, currentUser, CurrentUser.CurrentBranchId.Value, model.Date);
                 await AddWalletStampedDetailAsync(newPaymentDetail);
 
-                await UnitOfWork.SessionDetails.AddAsync(new SessionDetail(model.SessionId, newAccount.Id, OperationType.INVOICE, newValue, invoiceNumber));
+                await UnitOfWork.SessionDetails.AddAsync(new SessionDetail(model.SessionId, newAccount.Id, OperationType.UpdateSaleBill, newValue, invoiceNumber));
             }
 
             newPaymentAccount = masterPay;
@@ -477,17 +477,17 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
                 var oldPaymentBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(new CalculateBalanceModel()
                 {
                     AccountId = originalPaymentAccount.Id,
-                    ProcessType = AccountNature.Credit,
+                    ProcessType = AccountNature.Creditor,
                     Value = invoice.PaidValue
                 });
 
                 var oldPaymentNumber = await UnitOfWork.AccountDetails.GetMaxNumber(originalPaymentAccount.Id);
 
                 var oldPaymentDetail =
-                    new AccountDetail(oldPaymentNumber, 0, invoice.PaidValue, Messages.RecoverPaidValueFromUpdateSalesInvoice, OperationType.INVOICE, invoiceNumber, oldPaymentBalance, originalPaymentAccount, currentUser, CurrentUser.CurrentBranchId.Value, model.Date);
+                    new AccountDetail(oldPaymentNumber, 0, invoice.PaidValue, Messages.RecoverPaidValueFromUpdateSalesInvoice, OperationType.UpdateSaleBill, invoiceNumber, oldPaymentBalance, originalPaymentAccount, currentUser, CurrentUser.CurrentBranchId.Value, model.Date);
                 await AddWalletStampedDetailAsync(oldPaymentDetail);
 
-                await UnitOfWork.SessionDetails.AddAsync(new SessionDetail(model.SessionId, originalPaymentAccount.Id, OperationType.INVOICE, invoice.PaidValue * -1, invoiceNumber));
+                await UnitOfWork.SessionDetails.AddAsync(new SessionDetail(model.SessionId, originalPaymentAccount.Id, OperationType.UpdateSaleBill, invoice.PaidValue * -1, invoiceNumber));
             }
 
             if (model.PaidValue > 0)
@@ -495,17 +495,17 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
                 var newPaymentBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(new CalculateBalanceModel()
                 {
                     AccountId = masterPay.Id,
-                    ProcessType = AccountNature.Debit,
+                    ProcessType = AccountNature.Debtor,
                     Value = model.PaidValue
                 });
 
                 var newPaymentNumber = await UnitOfWork.AccountDetails.GetMaxNumber(masterPay.Id);
 
                 var newPaymentDetail =
-                    new AccountDetail(newPaymentNumber, model.PaidValue, 0, Messages.SaleInvoiceValueAfterUpdate, OperationType.INVOICE, invoiceNumber, newPaymentBalance, masterPay, currentUser, CurrentUser.CurrentBranchId.Value, model.Date);
+                    new AccountDetail(newPaymentNumber, model.PaidValue, 0, Messages.SaleInvoiceValueAfterUpdate, OperationType.UpdateSaleBill, invoiceNumber, newPaymentBalance, masterPay, currentUser, CurrentUser.CurrentBranchId.Value, model.Date);
                 await AddWalletStampedDetailAsync(newPaymentDetail);
 
-                await UnitOfWork.SessionDetails.AddAsync(new SessionDetail(model.SessionId, masterPay.Id, OperationType.INVOICE, model.PaidValue, invoiceNumber));
+                await UnitOfWork.SessionDetails.AddAsync(new SessionDetail(model.SessionId, masterPay.Id, OperationType.UpdateSaleBill, model.PaidValue, invoiceNumber));
             }
 
             newPaymentAccount = masterPay;
@@ -514,19 +514,19 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
         {
             var paidDifference = invoice.PaidValue - model.PaidValue;
 
-            await FixAccountBalanceForDebtorAfterUpdate(invoiceNumber, originalPaymentAccount, paidDifference, Messages.PaymentSalesNoteAfterUpdate, Messages.RecoveredPaymentSaleNoteAfterUpdate, OperationType.INVOICE, currentUser, model.Date);
+            await FixAccountBalanceForDebtorAfterUpdate(invoiceNumber, originalPaymentAccount, paidDifference, Messages.PaymentSalesNoteAfterUpdate, Messages.RecoveredPaymentSaleNoteAfterUpdate, OperationType.UpdateSaleBill, currentUser, model.Date);
 
             if (paidDifference != 0)
-                await UnitOfWork.SessionDetails.AddAsync(new SessionDetail(model.SessionId, originalPaymentAccount.Id, OperationType.INVOICE, paidDifference * -1, invoice.Number));
+                await UnitOfWork.SessionDetails.AddAsync(new SessionDetail(model.SessionId, originalPaymentAccount.Id, OperationType.UpdateSaleBill, paidDifference * -1, invoice.Number));
 
             newPaymentAccount = originalPaymentAccount;
         }
 
         var discountDifference = invoice.TotalReduction - roundedDiscount;
         var allowedDiscountAccount = await UnitOfWork.Accounts.GetByNumberAsync("40300001");
-        await FixAccountBalanceForDebtorAfterUpdate(invoiceNumber, allowedDiscountAccount, discountDifference, Messages.AllowedDiscountAfterUpdate, Messages.RecoveredAllowedDiscountAfterUpdate, OperationType.INVOICE, currentUser, model.Date);
+        await FixAccountBalanceForDebtorAfterUpdate(invoiceNumber, allowedDiscountAccount, discountDifference, Messages.AllowedDiscountAfterUpdate, Messages.RecoveredAllowedDiscountAfterUpdate, OperationType.UpdateSaleBill, currentUser, model.Date);
 
-        if (invoice.NetValue > 0 && model.CommissionCalculationType == CommissionCalculationType.Automatic && !model.IsCommissionCalculater)
+        if (invoice.NetValue > 0 && model.CommissionCalculationType == CommissionCalculationType.UnDirect && !model.IsCommissionCalculater)
         {
             if (invoice.TargetAccount.Type == AccountType.Marketer)
             {
@@ -535,12 +535,12 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
 
                 switch (targetMarketerClassification)
                 {
-                    case MarketerClassification.HQEmployee:
+                    case MarketerClassification.Orders:
                         if (model.OrdersCommission != 0)
                             targetCommission?.Modify((model.OrdersCommission / 100) * model.NetValue);
                         break;
 
-                    case MarketerClassification.DirectSalesRepresentative:
+                    case MarketerClassification.DirectSale:
                         if (model.DirectSellingCommission != 0)
                             targetCommission?.Modify((model.DirectSellingCommission / 100) * model.NetValue);
                         break;
@@ -579,7 +579,7 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
 
         var salesAccount = await UnitOfWork.Accounts.GetByNumberAsync("30200001");
         var totalValueDifference = invoice.TotalValue - model.TotalValue;
-        await FixAccountBalanceForCreditorAfterUpdate(invoiceNumber, salesAccount, totalValueDifference, Messages.SaleInvoiceValueAfterUpdate, Messages.SaleInvoiceValueAfterUpdate, OperationType.INVOICE, currentUser, model.Date);
+        await FixAccountBalanceForCreditorAfterUpdate(invoiceNumber, salesAccount, totalValueDifference, Messages.SaleInvoiceValueAfterUpdate, Messages.SaleInvoiceValueAfterUpdate, OperationType.UpdateSaleBill, currentUser, model.Date);
 
         invoice.Modify(
             model.TotalValue,
@@ -601,16 +601,16 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
         await invoice.ToUpdatedDto(invoiceNumber).PersistAsync(invoice.Id, invoice.NextSequence(), CurrentUser, UnitOfWork);
         await UnitOfWork.CompleteAsync();
 
-        var invoiceStatus = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.ExactCost);
+        var invoiceStatus = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.RealPrice);
 
-        var vmg = new Core.Entities.InventoryDetailAccountingHistories.InventoryDetailAccountingHistory(OperationType.INVOICE, invoice.Number, invoiceStatus);
+        var vmg = new Core.Entities.InventoryDetailAccountingHistories.InventoryDetailAccountingHistory(OperationType.UpdateSaleBill, invoice.Number, invoiceStatus);
         await UnitOfWork.InventoryDetailAccountingHistories.AddAsync(vmg);
 
         await UnitOfWork.CompleteAsync();
 
         return (Response<string>)Response.SuccessEdit(
             paymentBreakdown.Count > 1
-                ? string.Join(" + ", paymentBreakdown.Select(p => p.Account.Type == AccountType.Wallet ? Titles.Cash : p.Account.Name))
-                : (masterPay.Type == AccountType.Wallet ? Titles.Cash : masterPay.Name));
+                ? string.Join(" + ", paymentBreakdown.Select(p => p.Account.Type == AccountType.Treasury ? Titles.Cash : p.Account.Name))
+                : (masterPay.Type == AccountType.Treasury ? Titles.Cash : masterPay.Name));
     }
 }

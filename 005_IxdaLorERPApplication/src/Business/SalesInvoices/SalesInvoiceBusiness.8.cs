@@ -26,10 +26,10 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
         public async Task<Response<Guid>> EditAsync(EditModel model)
         {
             // ════════ [SECURITY P2] preconditions كذلك في Edit لمنع تعديل فاتورة لفترة مغلقة ════════
-            var editPreCheck = await EnsurePreconditionsAsync(EnumPermission.EditSaleInvoiceCreate, model.Date);
+            var editPreCheck = await EnsurePreconditionsAsync(EnumPermission.EditSalesInvoice, model.Date);
             if (editPreCheck != null) return editPreCheck.Value;
 
-            if (!await _validation.IsCorrectAsync(model, EnumPermission.EditSaleInvoiceCreate))
+            if (!await _validation.IsCorrectAsync(model, EnumPermission.EditSalesInvoice))
                 return _validation.Response;
 
             var sale = await UnitOfWork.SalesInvoices.GetCompleteSaleInvoiceAsync(model.Id);
@@ -41,7 +41,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
             // Only invoices that are not yet certified reach the edits below; a certified invoice
             // is rejected here before any line, payment or total is touched.
             if (sale.IsCertified)
-                return Response.Fail(ResponseState.Invalid,
+                return Response.Fail(ResponseState.BadRequest,
                     "لا يمكن استخدام EditUncertified على فاتورة معتمدة — استخدم EditAsync.");
 
             // ════════ [SECURITY P3] resolve accounts with ownership على دفعات جديدة ════════
@@ -51,14 +51,14 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                 // Zero or negative payment values are rejected before any account lookup, so no
                 // partial payment list is ever built from a bad request.
                 if (model.Payments.Any(p => p.Value <= 0))
-                    return Response.Fail(ResponseState.Unprocessable,
+                    return Response.Fail(ResponseState.Unacceptable,
                         "قيمة كل طريقة دفع يجب أن تكون أكبر من صفر");
 
                 // Payments are grouped by account, so two entries for the same account are
                 // rejected instead of merged; e.g. two 50.000 payments to one account fail rather
                 // than becoming 100.000.
                 if (model.Payments.GroupBy(p => p.PaymentAccountId).Any(g => g.Count() > 1))
-                    return Response.Fail(ResponseState.Unprocessable,
+                    return Response.Fail(ResponseState.Unacceptable,
                         "تكرار نفس طريقة الدفع غير مسموح");
 
                 // Every payment account must exist and belong to a department the current user may

@@ -38,12 +38,12 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
         {
             // ── Pre-checks ──
             var pre = await EnsurePreconditionsAsync(
-                EnumPermission.SalesInvoiceEntry, model.Date);
+                EnumPermission.AddSalesInvoice, model.Date);
             if (pre.HasValue)
                 return pre.Value;
 
             // ── Field-level validation ──
-            if (!await _validation.IsCorrectAsync(model, EnumPermission.SalesInvoiceEntry))
+            if (!await _validation.IsCorrectAsync(model, EnumPermission.AddSalesInvoice))
                 return _validation.Response;
             var targetAccount = await UnitOfWork.Accounts.FindAsync(model.TargetAccount.AccountId);
             if (targetAccount is null)
@@ -125,12 +125,12 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
 
                 switch (marketeerClassification)
                 {
-                    case MarketerClassification.OrderCollector:
+                    case MarketerClassification.Orders:
                         var marketeerCommission = (model.OrdersCommission / 100) * model.NetValue;
                         customerCommissions.Add(new CustomerCommission(marketerAccount, marketeerCommission));
                         break;
 
-                    case MarketerClassification.DirectSelling:
+                    case MarketerClassification.DirectSale:
                         var marketeerDirectCommission = (model.DirectSellingCommission / 100) * model.NetValue;
                         customerCommissions.Add(new CustomerCommission(marketerAccount, marketeerDirectCommission));
                         break;
@@ -180,7 +180,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
 
                 if (allocation.UnallocatedQuantity > 0)
                     return Response.Fail<KeyValuePair<int, string>>(
-                        ResponseState.QuantityNotAvailable,
+                        ResponseState.Unacceptable,
                         String.Format(Messages.ItemQuantityNotAvailable, invoiceDetail.ItemName));
 
                 // 5. create SalesInvoiceDetail
@@ -206,7 +206,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                     itemMeasureUnit,
                     invoiceDetail.Quantity,
                     targetAccount.Name.ToString()!,
-                    ItemMovementType.SalesInvoice,
+                    ItemMovementType.SaleBill,
                     invoiceNumber,
                     invoiceDetail.Price * invoiceDetail.Quantity,
                     (Guid)CurrentUser.CurrentBranchId!);
@@ -224,7 +224,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                 var balance = await UnitOfWork.AccountDetails.GetBalanceByAccountIdAsync(targetAccount.Id);
 
                 // Validate customer allowed value if account is customer type
-                if (targetAccount.Type is AccountType.Customer or AccountType.Marketer or AccountType.Joctor)
+                if (targetAccount.Type is AccountType.Customer or AccountType.Marketer or AccountType.Customer)
                 {
                     var customer = await UnitOfWork.Customers.GetByAccountIdAsync<AccountModel>(targetAccount.Id, AsCustomer.AccountModel);
 
@@ -238,7 +238,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                 CalculateBalanceModel calculateRequiredAccountBalance = new()
                 {
                     AccountId = targetAccount.Id,
-                    ProcessType = AccountNature.Debit,
+                    ProcessType = AccountNature.Debtor,
                     Value = remainder
                 };
 
@@ -250,7 +250,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                     remainder,
                     0,
                     Messages.RemainderFromSalesInvoice,
-                    OperationType.SalesInvoice,
+                    OperationType.SaleBill,
                     invoiceNumber,
                     targetNewBalance,
                     targetAccount,
@@ -270,7 +270,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                 CalculateBalanceModel calculatePayAccountBalance = new()
                 {
                     AccountId = payAccount.Id,
-                    ProcessType = AccountNature.Debit,
+                    ProcessType = AccountNature.Debtor,
                     Value = payValue
                 };
                 var newBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(calculatePayAccountBalance);
@@ -280,7 +280,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                     payValue,
                     0,
                     Messages.PaidValueFromSalesInvoice,
-                    OperationType.SalesInvoice,
+                    OperationType.SaleBill,
                     invoiceNumber,
                     newBalance,
                     payAccount,
@@ -293,7 +293,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                 SessionDetail sessionDetail = new(
                     model.SessionId,
                     payAccount.Id,
-                    OperationType.SalesInvoice,
+                    OperationType.SaleBill,
                     payValue,
                     invoiceNumber
                 );
@@ -307,7 +307,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                 CalculateBalanceModel calculateSalesPriceReductionAccountBalance = new()
                 {
                     AccountId = priceReductionAccount!.Id,
-                    ProcessType = AccountNature.Debit,
+                    ProcessType = AccountNature.Debtor,
                     Value = totalReduction
                 };
                 var salesInvoicePriceReductionNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(calculateSalesPriceReductionAccountBalance);
@@ -317,7 +317,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                     totalReduction,
                     0,
                     Messages.SalesInvoiceReduction,
-                    OperationType.SalesInvoice,
+                    OperationType.SaleBill,
                     invoiceNumber,
                     salesInvoicePriceReductionNewBalance,
                     priceReductionAccount,
@@ -331,7 +331,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
             // ==========================
             if (model.NetValue > 0)
             {
-                if (model.CommissionCalculationType is CommissionCalculationType.ManualInput
+                if (model.CommissionCalculationType is CommissionCalculationType.Direct
                                                     && !model.IsCommissionCalculater)
                 {
                     if (model.TargetAccount.Type == AccountType.Marketer)
@@ -339,7 +339,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                         var marketeerClassification = await UnitOfWork.Marketers.GetClassificationById(model.TargetAccount.AccountId);
                         switch (marketeerClassification)
                         {
-                            case MarketerClassification.OrderCollector:
+                            case MarketerClassification.Orders:
                                 if (model.OrdersCommission != 0)
                                 {
                                     var marketeerCommission = (model.OrdersCommission / 100) * model.NetValue;
@@ -347,7 +347,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                                 }
                                 break;
 
-                            case MarketerClassification.DirectSelling:
+                            case MarketerClassification.DirectSale:
                                 if (model.DirectSellingCommission != 0)
                                 {
                                     var marketeerDirectCommission = (model.DirectSellingCommission / 100) * model.NetValue;
@@ -364,7 +364,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                         var marketClassification = await UnitOfWork.Markets.GetClassificationById(model.TargetAccount.MarketId);
                         switch (marketClassification)
                         {
-                            case MarketClassification.Jumlet_Aljumla:
+                            case MarketClassification.JumletAljumla:
                                 if (model.JumletAljumlaCommission != 0)
                                 {
                                     var jumletAljumlaCommission = (model.JumletAljumlaCommission / 100) * model.NetValue;
@@ -380,7 +380,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                                 }
                                 break;
 
-                            case MarketClassification.Qitai:
+                            case MarketClassification.Sectoral:
                                 if (model.SectoralCommission != 0)
                                 {
                                     var qitaiCommission = (model.SectoralCommission / 100) * model.NetValue;
@@ -401,7 +401,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
             CalculateBalanceModel calculateSalesAccountBalance = new()
             {
                 AccountId = salesAccount.Id,
-                ProcessType = AccountNature.Credit,
+                ProcessType = AccountNature.Creditor,
                 Value = model.TotalValue
             };
 
@@ -413,7 +413,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                 0,
                 model.TotalValue,
                 Messages.TotalSalesInvoice,
-                OperationType.SalesInvoice,
+                OperationType.SaleBill,
                 invoiceNumber,
                 salesNewBalance,
                 salesAccount,
@@ -471,8 +471,8 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
             await UnitOfWork.CompleteAsync();
 
             // Record the inventory value after the sale
-            var inventoryInventoryDetailsValue = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.AverageTradePrice);
-            InventoryDetailAccountingHistory newHistory = new(OperationType.SalesInvoice, invoiceNumber, inventoryInventoryDetailsValue / 1.0000000000m);
+            var inventoryInventoryDetailsValue = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.Average);
+            InventoryDetailAccountingHistory newHistory = new(OperationType.SaleBill, invoiceNumber, inventoryInventoryDetailsValue / 1.0000000000m);
             await UnitOfWork.InventoryDetailAccountingHistories.AddAsync(newHistory);
 
             await UnitOfWork.CompleteAsync();
@@ -488,7 +488,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
             if (resolvedPayments.Count <= 1)
             {
                 // Single or no payment — cash accounts show the localized title.
-                paymentDisplayName = paymentAccount.Type == AccountType.Cash
+                paymentDisplayName = paymentAccount.Type == AccountType.Treasury
                     ? Titles.Cash
                     : paymentAccount.Name;
             }
@@ -498,7 +498,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                 // the same way as the single-account path above.
                 paymentDisplayName = string.Join(
                     " + ",
-                    resolvedPayments.Select(p => p.Account.Type == AccountType.Cash
+                    resolvedPayments.Select(p => p.Account.Type == AccountType.Treasury
                         ? Titles.Cash
                         : p.Account.Name));
             }

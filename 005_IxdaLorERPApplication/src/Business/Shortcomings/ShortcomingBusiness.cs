@@ -17,7 +17,7 @@ namespace IxdaLor.ERP.Application.Business.Shortcomings;
 /// Every public method checks the caller's permission first and returns the validation response
 /// unchanged when it fails.
 /// </summary>
-public class ShortcomingBusiness : Core.Business.Business
+public class ShortcomingBusiness : IxdaLor.ERP.Application.Business.Business
 {
     private readonly ShortcomingValidation _validation;
     private readonly Guid _userId;
@@ -31,7 +31,7 @@ public class ShortcomingBusiness : Core.Business.Business
     public async Task<Response<PaginationModel<OutputModel>>> IndexAsync(FilterModel model)
     {
 
-        if (!await _validation.IsCorrectAsync(Core.EnumPermission.LoockUpShortcoming))
+        if (!await _validation.IsCorrectAsync(Core.EnumPermission.ViewShortcoming))
         {
             return _validation.Response;
         }
@@ -43,7 +43,7 @@ public class ShortcomingBusiness : Core.Business.Business
     public async Task<Response<PaginationModel<OutputModel>>> IndexAsync()
     {
 
-        if (!await _validation.IsCorrectAsync(Core.EnumPermission.LoockUpShortcoming))
+        if (!await _validation.IsCorrectAsync(Core.EnumPermission.ViewShortcoming))
         {
             return _validation.Response;
         }
@@ -55,7 +55,7 @@ public class ShortcomingBusiness : Core.Business.Business
     public async Task<Response<List<string>>> FilterItemAsync(string itemSeacrchValue)
     {
 
-        if (!await _validation.IsCorrectAsync(Core.EnumPermission.AddNewShortcoming))
+        if (!await _validation.IsCorrectAsync(Core.EnumPermission.AddShortcoming))
         {
             return _validation.Response;
         }
@@ -67,7 +67,7 @@ public class ShortcomingBusiness : Core.Business.Business
     public async Task<Response<OutputModel>> CreateAsync(InputModel model)
     {
 
-        if (!await _validation.IsCorrectAsync(Core.EnumPermission.AddNewShortcoming))
+        if (!await _validation.IsCorrectAsync(Core.EnumPermission.AddShortcoming))
         {
             return _validation.Response;
         }
@@ -95,7 +95,7 @@ public class ShortcomingBusiness : Core.Business.Business
 
             // The log entry and the list changes are saved together by the single CompleteAsync
             // call that follows, so either both are stored or neither.
-            await UnitOfWork.UserLogs.AddAsync(new UserLog(_userId, Core.Models.Enums.UserLogs.LogProcessType.Insert, string.Format(Messages.InsertMessageName, "النواقص اليومية", _shortcoming.Date.ToString())));
+            await UnitOfWork.UserLogs.AddAsync(new UserLog(_userId, Core.Models.Enums.UserLogs.LogProcessType.Add, string.Format(Messages.InsertMessageName, "النواقص اليومية", _shortcoming.Date.ToString())));
             await UnitOfWork.CompleteAsync();
 
             return Response.SuccessCreate(_shortcoming.ToModel());
@@ -114,7 +114,7 @@ public class ShortcomingBusiness : Core.Business.Business
         await UnitOfWork.Shortcomings.AddAsync(Shortcoming);
 
 
-        await UnitOfWork.UserLogs.AddAsync(new UserLog(_userId, Core.Models.Enums.UserLogs.LogProcessType.Insert, string.Format(Messages.InsertMessageName, "النواقص اليومية", Shortcoming.Date.ToString())));
+        await UnitOfWork.UserLogs.AddAsync(new UserLog(_userId, Core.Models.Enums.UserLogs.LogProcessType.Add, string.Format(Messages.InsertMessageName, "النواقص اليومية", Shortcoming.Date.ToString())));
         await UnitOfWork.CompleteAsync();
 
         return Response.SuccessCreate(Shortcoming.ToModel());
@@ -123,7 +123,7 @@ public class ShortcomingBusiness : Core.Business.Business
 
     public async Task<Response<OutputModel>> FindAsync(Guid id)
     {
-        if (!await _validation.IsCorrectAsync(Core.EnumPermission.LoockUpShortcoming))
+        if (!await _validation.IsCorrectAsync(Core.EnumPermission.ViewShortcoming))
         {
             return _validation.Response;
         }
@@ -139,7 +139,7 @@ public class ShortcomingBusiness : Core.Business.Business
     }
   public async Task<Response<List<ItemWithSupplierModel>>> GetItemsShortcomingId(Guid id)
   {
-    if (!await _validation.IsCorrectAsync(Core.EnumPermission.ViewWorkItemAdditions))
+    if (!await _validation.IsCorrectAsync(Core.EnumPermission.ViewItemCostColumns))
     {
       return _validation.Response;
     }

@@ -23,13 +23,13 @@ public class StartedBalanceBusiness : Business
 
     public async Task<Response<IEnumerable<KeyValuePair>>> SearchAccountAsync(string accountName)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.AccountsUpdate)) return (Response<IEnumerable<KeyValuePair>>)_validation.Response;
+        if (!await _validation.IsCorrectAsync(EnumPermission.EditAccount)) return (Response<IEnumerable<KeyValuePair>>)_validation.Response;
         return Response.Success(await UnitOfWork.Accounts.GetAccountsAsync(accountName, AsAccount.KeyVal, AsAccount.GetActiveAccounts));
     }
 
     public async Task<Response> CreateAsync(ICollection<InputModel> models, Guid userId)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.AccountsUpdate))
+        if (!await _validation.IsCorrectAsync(EnumPermission.EditAccount))
         {
             return _validation.Response;
         }
@@ -115,7 +115,7 @@ public class StartedBalanceBusiness : Business
 
     public async Task<Response> AddShareCapitalCounterpartAsync(decimal totalDebtor, decimal totalCreditor, Guid userId, string? description = null)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.AccountsUpdate))
+        if (!await _validation.IsCorrectAsync(EnumPermission.EditAccount))
         {
             return _validation.Response;
         }
@@ -197,7 +197,7 @@ public class StartedBalanceBusiness : Business
         string? description = null,
         bool addShareCapitalCounterpart = true)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.AccountsUpdate))
+        if (!await _validation.IsCorrectAsync(EnumPermission.EditAccount))
             return new Response<int>(_validation.Response);
 
         if (!WriteGuard.CanPerformFinancialOperation(out var guardResult))
@@ -339,7 +339,7 @@ public class StartedBalanceBusiness : Business
         string? description = null,
         bool addShareCapitalCounterpart = true)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.AccountsUpdate))
+        if (!await _validation.IsCorrectAsync(EnumPermission.EditAccount))
             return new Response<int>(_validation.Response);
 
         if (!WriteGuard.CanPerformFinancialOperation(out var guardResult))

@@ -42,7 +42,7 @@ namespace IxdaLor.ERP.Application.Business.Suppliers
 
         public async Task<Response<PreloadModel>> IndexAsync()
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.SelectSupplier))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewSupplier))
                 return _validation.Response;
 
             // An empty filter gives the default first page and the total count of non-deleted
@@ -69,7 +69,7 @@ namespace IxdaLor.ERP.Application.Business.Suppliers
 
         public virtual async Task<Response<IndexModel>> IndexAsync(FilterModel model)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.SelectSupplier))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewSupplier))
                 return _validation.Response;
 
             var suppliers = await UnitOfWork.Suppliers.SearchAsync(model, AsSupplier.IgnoreDeleted);
@@ -88,7 +88,7 @@ namespace IxdaLor.ERP.Application.Business.Suppliers
 
         public async Task<Response<int>> GetMaxNumberAsync()
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.SelectSupplier))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewSupplier))
                 return _validation.Response;
 
             var maxNumber = await UnitOfWork.Suppliers.GetMaxNumberAsync();
@@ -101,7 +101,7 @@ namespace IxdaLor.ERP.Application.Business.Suppliers
 
         public virtual async Task<Response<OutputModel>> CreateAsync(InputModel model)
         {
-            if (!await _validation.IsCorrectAsync(model, EnumPermission.CreateSupplier))
+            if (!await _validation.IsCorrectAsync(model, EnumPermission.AddSupplier))
                 return _validation.Response;
 
             var place = await UnitOfWork.Places.FindByTypeAsync(model.StreetId, PlaceType.Street);
@@ -113,7 +113,7 @@ namespace IxdaLor.ERP.Application.Business.Suppliers
             {
                 AccountsTreeNumber = "20101",
                 Name = model.Name,
-                AccountType = AccountType.IsDetailed,
+                AccountType = AccountType.SupplierCompany,
                 IsActive = model.IsActive
             };
 
@@ -122,7 +122,7 @@ namespace IxdaLor.ERP.Application.Business.Suppliers
             // child index; an empty tree starts at 1.
             var childNumbers = await UnitOfWork.AccountsTrees.GetChildAccountNumbersAsync(tree.Id) + 1;
             if (childNumbers > 99999)
-                return Response.Fail(ResponseState.MethodNotAllowed, Messages.AccountsTreeIsFull);
+                return Response.Fail(ResponseState.Unacceptable, Messages.AccountsTreeIsFull);
 
             // The account number is the parent tree number followed by a five-digit child index,
             // e.g. tree "20101" with 41 existing children gives "2010100042". The 99999 cap above
@@ -137,7 +137,7 @@ namespace IxdaLor.ERP.Application.Business.Suppliers
                 await UnitOfWork.Currencies.GetBaseCurrencyAsync());
 
             if (account is null)
-                return Response.Fail(ResponseState.MethodNotAllowed, Messages.AccountsTreeIsFull);
+                return Response.Fail(ResponseState.Unacceptable, Messages.AccountsTreeIsFull);
 
             var supplier = new Core.Entities.Supplier(
                 account,
@@ -180,7 +180,7 @@ namespace IxdaLor.ERP.Application.Business.Suppliers
 
         public async Task<Response<int>> CreateListAsync(List<ImportExcelModel> models)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.CreateSupplier))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddSupplier))
                 return _validation.Response;
 
             // Imported and quick-created suppliers carry no street of their own, so they are all
@@ -197,7 +197,7 @@ namespace IxdaLor.ERP.Application.Business.Suppliers
             var accountData = new AccountData
             {
                 AccountsTreeNumber = "20101",
-                AccountType = AccountType.IsDetailed,
+                AccountType = AccountType.SupplierCompany,
                 IsActive = true
             };
 
@@ -221,7 +221,7 @@ namespace IxdaLor.ERP.Application.Business.Suppliers
                     // Reaching the cap mid-import returns before CompleteAsync, so none of the
                     // rows prepared earlier in this call are saved.
                     if (currentAccountCount > 99999)
-                        return Response.Fail(ResponseState.MethodNotAllowed, Messages.AccountsTreeIsFull);
+                        return Response.Fail(ResponseState.Unacceptable, Messages.AccountsTreeIsFull);
 
                     var number = tree.Number + currentAccountCount.ToString().PadLeft(5, '0');
 
@@ -233,7 +233,7 @@ namespace IxdaLor.ERP.Application.Business.Suppliers
                          await UnitOfWork.Currencies.GetBaseCurrencyAsync());
 
                     if (account is null)
-                        return Response.Fail(ResponseState.MethodNotAllowed, Messages.AccountsTreeIsFull);
+                        return Response.Fail(ResponseState.Unacceptable, Messages.AccountsTreeIsFull);
 
                     var supplier = new Core.Entities.Supplier(
                         account,
@@ -243,7 +243,7 @@ namespace IxdaLor.ERP.Application.Business.Suppliers
                         ++currentSupplierNumber,
                         model.PhoneNumber,
                         model.SecondPhoneNumber,
-                        Core.Models.Enums.Supplier.Classification.Supplier,
+                        Core.Models.Enums.Supplier.Classification.Sweetened,
                         string.Empty,
                         date,
                         string.Empty,
@@ -253,7 +253,7 @@ namespace IxdaLor.ERP.Application.Business.Suppliers
                     await account.ToCreatedDto().PersistAsync(account.Id, 1, CurrentUser, UnitOfWork);
                     account.SetSequence(1);
 
-                    await UnitOfWork.UserLogs.AddAsync(new(CurrentUser.Id, Core.Models.Enums.UserLogs.LogProcessType.Created, string.Format(Messages.InsertMessageName, "مورد", supplier.Account.Name)));
+                    await UnitOfWork.UserLogs.AddAsync(new(CurrentUser.Id, Core.Models.Enums.UserLogs.LogProcessType.Add, string.Format(Messages.InsertMessageName, "مورد", supplier.Account.Name)));
 
                 }
             }
@@ -268,7 +268,7 @@ namespace IxdaLor.ERP.Application.Business.Suppliers
 
         public async Task<Response<Core.Shared.KeyValuePair>> ShortCreateAsync(string name, string? phoneNumber = null)
         {
-            if (!await _validation.IsCorrectAsync(name, EnumPermission.CreateSupplier))
+            if (!await _validation.IsCorrectAsync(name, EnumPermission.AddSupplier))
                 return _validation.Response;
 
             var place = await UnitOfWork.Places.FindByTypeAsync(Guid.Parse("0dc3651c-82f4-488e-692c-08d89ef28989"), PlaceType.Street);
@@ -280,14 +280,14 @@ namespace IxdaLor.ERP.Application.Business.Suppliers
             {
                 AccountsTreeNumber = "20101",
                 Name = name,
-                AccountType = AccountType.IsDetailed,
+                AccountType = AccountType.SupplierCompany,
                 IsActive = true
             };
 
             var tree = await UnitOfWork.AccountsTrees.GetByNumberAsync(accountData.AccountsTreeNumber);
             var childNumbers = await UnitOfWork.AccountsTrees.GetChildAccountNumbersAsync(tree.Id) + 1;
             if (childNumbers > 99999)
-                return Response.Fail(ResponseState.MethodNotAllowed, Messages.AccountsTreeIsFull);
+                return Response.Fail(ResponseState.Unacceptable, Messages.AccountsTreeIsFull);
 
             var number = tree.Number + childNumbers.ToString().PadLeft(5, '0');
 
@@ -299,7 +299,7 @@ namespace IxdaLor.ERP.Application.Business.Suppliers
                 await UnitOfWork.Currencies.GetBaseCurrencyAsync());
 
             if (account is null)
-                return Response.Fail(ResponseState.MethodNotAllowed, Messages.AccountsTreeIsFull);
+                return Response.Fail(ResponseState.Unacceptable, Messages.AccountsTreeIsFull);
 
             // Read immediately before creation, so a concurrent create may pick the same number.
             int currentSupplierNumber = await UnitOfWork.Suppliers.GetMaxNumberAsync() + 1;
@@ -311,7 +311,7 @@ namespace IxdaLor.ERP.Application.Business.Suppliers
                 currentSupplierNumber,
                 phoneNumber ?? string.Empty,
                 string.Empty,
-                Core.Models.Enums.Supplier.Classification.Supplier,
+                Core.Models.Enums.Supplier.Classification.Sweetened,
                 string.Empty,
                 DateTime.Now,
                 string.Empty,
@@ -323,7 +323,7 @@ namespace IxdaLor.ERP.Application.Business.Suppliers
             await account.ToCreatedDto().PersistAsync(account.Id, 1, CurrentUser, UnitOfWork);
             account.SetSequence(1);
 
-            await UnitOfWork.UserLogs.AddAsync(new(CurrentUser.Id, Core.Models.Enums.UserLogs.LogProcessType.Created, string.Format(Messages.InsertMessageName, "مورد", supplier.Account.Name)));
+            await UnitOfWork.UserLogs.AddAsync(new(CurrentUser.Id, Core.Models.Enums.UserLogs.LogProcessType.Add, string.Format(Messages.InsertMessageName, "مورد", supplier.Account.Name)));
             await UnitOfWork.CompleteAsync();
 
             // Returns the new account as a key/value pair so the caller can select the supplier
@@ -406,7 +406,7 @@ namespace IxdaLor.ERP.Application.Business.Suppliers
 
         public virtual async Task<Response<OutputModel>> FindAsync(Guid id)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.SelectSupplier))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewSupplier))
                 return _validation.Response;
 
             var supplier = await UnitOfWork.Suppliers.FindAsync(id);
@@ -422,7 +422,7 @@ namespace IxdaLor.ERP.Application.Business.Suppliers
             // Transaction reports are guarded by the supplier statement permission through account
             // validation instead of supplier validation.
             AccountValidation accountValidation = new AccountValidation(_parameters);
-            if (!await accountValidation.IsCorrectAsync(EnumPermission.SupplierStatement))
+            if (!await accountValidation.IsCorrectAsync(EnumPermission.ViewSupplier))
                 return accountValidation.Response;
             return Response.Success((await UnitOfWork.Suppliers.GetAllSupplierTransactionReportAsync(model)).ToList());
         }
@@ -432,7 +432,7 @@ namespace IxdaLor.ERP.Application.Business.Suppliers
             var accountValidation = new AccountValidation(_parameters);
             // The ledger only requires the supplier select permission, not the statement
             // permission used by the transaction report.
-            if (!await accountValidation.IsCorrectAsync(EnumPermission.SelectSupplier))
+            if (!await accountValidation.IsCorrectAsync(EnumPermission.ViewSupplier))
                 return accountValidation.Response;
 
             return Response.Success(await UnitOfWork.Suppliers.GetSupplierLedgerAsync(model));

@@ -39,7 +39,7 @@ public class TransferVoucherBusiness : Business
 
     public async Task<Response<PreLoadModel>> PreloadAsync(VoucherType type)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.SetTransferVouncher))
+        if (!await _validation.IsCorrectAsync(EnumPermission.AddVoucher))
             return _validation.Response!;
 
         var paymentAccounts = await UnitOfWork.Accounts.GetAccountsAsync(null, x => x.CustomModel(), x => x.GetPaymentAndTreasuryAccounts());
@@ -49,7 +49,7 @@ public class TransferVoucherBusiness : Business
 
     public async Task<Response<PreLoadSessionModel>> PreLoadSessionAsync(VoucherType type, Guid sessionId)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.SetTransferVouncher))
+        if (!await _validation.IsCorrectAsync(EnumPermission.AddVoucher))
             return _validation.Response!;
 
         var paymentAccounts = await UnitOfWork.Accounts.GetAccountsAsync(null, x => x.CustomModel(), x => x.GetPaymentAndTreasuryAccounts());
@@ -69,7 +69,7 @@ public class TransferVoucherBusiness : Business
 
     public async Task<Response<PreLoadSessionModel>> PreLoadClaimAsync(VoucherType type, Guid claimId)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.SetTransferVouncher))
+        if (!await _validation.IsCorrectAsync(EnumPermission.AddVoucher))
             return _validation.Response!;
 
         var paymentAccounts = await UnitOfWork.Accounts.GetAccountsAsync(null, x => x.CustomModel(), x => x.GetActiveAccounts());
@@ -101,7 +101,7 @@ public class TransferVoucherBusiness : Business
 
     public async Task<Response<IEnumerable<OutputModel>>> IndexAsync(VoucherType type, FilterModel model)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.SearchTransferVouncher))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewVoucher))
             return _validation.Response!;
 
         // Apply department filter if service is available and should apply
@@ -116,10 +116,10 @@ public class TransferVoucherBusiness : Business
     public async Task<Response<(decimal TargetBalance, Guid SessionId)>> CreateExchangeAsync(InputModel model)
     {
         // ── Write-guards ──
-        var guard = await EnsurePreconditionsAsync(EnumPermission.SetTransferVouncher, model.Date);
+        var guard = await EnsurePreconditionsAsync(EnumPermission.AddVoucher, model.Date);
         if (guard is not null) return guard.Value;
 
-        if (!await _validation.IsCorrectAsync(model, EnumPermission.SetTransferVouncher))
+        if (!await _validation.IsCorrectAsync(model, EnumPermission.AddVoucher))
             return _validation.Response!;
 
         var targetAccount = await UnitOfWork.Accounts.FindAsync(model.TargetAccountId);
@@ -142,7 +142,7 @@ public class TransferVoucherBusiness : Business
         var calculateBalanceModel = new CalculateBalanceModel
         {
             AccountId = targetAccount.Id,
-            ProcessType = AccountNature.Debited,
+            ProcessType = AccountNature.Debtor,
             Value = model.Value
         };
 
@@ -151,7 +151,7 @@ public class TransferVoucherBusiness : Business
 
         var targetMaxNumber = await UnitOfWork.AccountDetails.GetMaxNumber(targetAccount.Id);
         var targetAccountDetail = new AccountDetail(targetMaxNumber, model.Value, decimal.Zero, Messages.PaidValueInExchangeTransferVoucher,
- OperationType.Exchanges, model.Number, targetNewBalance, targetAccount, user, CurrentUser.CurrentBranchId!.Value, model.Date);
+ OperationType.ExchangeTransferVoucher, model.Number, targetNewBalance, targetAccount, user, CurrentUser.CurrentBranchId!.Value, model.Date);
         await AddWalletStampedDetailAsync(targetAccountDetail, targetAccount);
         Guid sessionId = Guid.Empty;
         if (model.Paid > decimal.Zero)
@@ -159,7 +159,7 @@ public class TransferVoucherBusiness : Business
             var calculatePaymentModel = new CalculateBalanceModel
             {
                 AccountId = paymentAccount.Id,
-                ProcessType = AccountNature.Credited,
+                ProcessType = AccountNature.Creditor,
                 Value = model.Paid
             };
 
@@ -167,7 +167,7 @@ public class TransferVoucherBusiness : Business
 
             var paymentMaxNumber = await UnitOfWork.AccountDetails.GetMaxNumber(paymentAccount.Id);
             var paymentAccountDetail = new AccountDetail(paymentMaxNumber, decimal.Zero, model.Paid, Messages.PaidValueInExchangeTransferVoucher,
-                OperationType.Exchanges, model.Number, paymentNewBalance, paymentAccount, user, CurrentUser.CurrentBranchId!.Value, model.Date);
+                OperationType.ExchangeTransferVoucher, model.Number, paymentNewBalance, paymentAccount, user, CurrentUser.CurrentBranchId!.Value, model.Date);
             await AddWalletStampedDetailAsync(paymentAccountDetail, paymentAccount);
 
             sessionId = await AddTransferVoucherToSessionAsync(model, paymentAccount);
@@ -186,10 +186,10 @@ public class TransferVoucherBusiness : Business
     public async Task<Response<(decimal TargetBalance, Guid SessionId)>> CreateReceiveAsync(InputModel model)
     {
         // ── Write-guards ──
-        var guard = await EnsurePreconditionsAsync(EnumPermission.SetTransferVouncher, model.Date);
+        var guard = await EnsurePreconditionsAsync(EnumPermission.AddVoucher, model.Date);
         if (guard is not null) return guard.Value;
 
-        if (!await _validation.IsCorrectAsync(model, EnumPermission.SetTransferVouncher))
+        if (!await _validation.IsCorrectAsync(model, EnumPermission.AddVoucher))
             return _validation.Response!;
 
         var targetAccount = await UnitOfWork.Accounts.FindAsync(model.TargetAccountId);
@@ -211,7 +211,7 @@ public class TransferVoucherBusiness : Business
         var calculateBalanceModel = new CalculateBalanceModel
         {
             AccountId = targetAccount.Id,
-            ProcessType = AccountNature.Credited,
+            ProcessType = AccountNature.Creditor,
             Value = model.Value
         };
 
@@ -220,7 +220,7 @@ public class TransferVoucherBusiness : Business
 
         var targetMaxNumber = await UnitOfWork.AccountDetails.GetMaxNumber(targetAccount.Id);
         var targetAccountDetail = new AccountDetail(targetMaxNumber, decimal.Zero, model.Value, Messages.PaidValueInReciveTransferVoucher,
- OperationType.Receipt, model.Number, targetNewBalance, targetAccount, user, CurrentUser.CurrentBranchId!.Value, model.Date);
+ OperationType.ReceiptTransferVoucher, model.Number, targetNewBalance, targetAccount, user, CurrentUser.CurrentBranchId!.Value, model.Date);
         await AddWalletStampedDetailAsync(targetAccountDetail, targetAccount);
         var sessionId = Guid.Empty;
         if (model.Paid > decimal.Zero)
@@ -228,7 +228,7 @@ public class TransferVoucherBusiness : Business
             var calculatePaymentModel = new CalculateBalanceModel
             {
                 AccountId = paymentAccount.Id,
-                ProcessType = AccountNature.Debited,
+                ProcessType = AccountNature.Debtor,
                 Value = model.Paid
             };
 
@@ -236,7 +236,7 @@ public class TransferVoucherBusiness : Business
 
             var paymentMaxNumber = await UnitOfWork.AccountDetails.GetMaxNumber(paymentAccount.Id);
             var paymentAccountDetail = new AccountDetail(paymentMaxNumber, model.Paid, decimal.Zero, Messages.PaidValueInReciveTransferVoucher,
-                OperationType.Receipt, model.Number, paymentNewBalance, paymentAccount, user, CurrentUser.CurrentBranchId!.Value, model.Date);
+                OperationType.ReceiptTransferVoucher, model.Number, paymentNewBalance, paymentAccount, user, CurrentUser.CurrentBranchId!.Value, model.Date);
             await AddWalletStampedDetailAsync(paymentAccountDetail, paymentAccount);
 
             sessionId = await AddTransferVoucherToSessionAsync(model, paymentAccount);
@@ -273,14 +273,14 @@ public class TransferVoucherBusiness : Business
         {
             await UnitOfWork.SessionDetails.AddAsync(new Core.Entities.Sessions.SessionDetail(
                 model.SessionId !, paymentAccount.Id,
-                model.Type == VoucherType.Exchange ? OperationType.Exchanges : OperationType.Receipts, model.Paid, model.Number
+                model.Type == VoucherType.Exchange ? OperationType.ExchangeTransferVoucher : OperationType.ReceiptTransferVoucher, model.Paid, model.Number
                 ));
 
             return model.SessionId;
         }
         var session = new Core.Entities.Sessions.Session(CurrentUser.Id, decimal.Zero, CurrentUser.CurrentBranchId!.Value);
         session.SessionDetails.Add(new Core.Entities.Sessions.SessionDetail( session.Id,paymentAccount.Id,
-            model.Type == VoucherType.Exchange ? OperationType.Exchanges : OperationType.Receipts, model.Paid, model.Number
+            model.Type == VoucherType.Exchange ? OperationType.ExchangeTransferVoucher : OperationType.ReceiptTransferVoucher, model.Paid, model.Number
             ));
 
         await UnitOfWork.Sessions.AddAsync(session);
@@ -291,7 +291,7 @@ public class TransferVoucherBusiness : Business
 
     public async Task<Response<IEnumerable<KeyValuePair>>> SearchAccountsAsync(string accountName)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.SetTransferVouncher))
+        if (!await _validation.IsCorrectAsync(EnumPermission.AddVoucher))
             return _validation.Response!;
 
         return Success(await UnitOfWork.Accounts.GetAccountsAsync(accountName, x => x.KeyVal(), x => x.GetActiveAccounts()));
@@ -299,7 +299,7 @@ public class TransferVoucherBusiness : Business
 
     public async Task<Response<int>> GetTransferVoucherNumberAsync(VoucherType type)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.SetTransferVouncher))
+        if (!await _validation.IsCorrectAsync(EnumPermission.AddVoucher))
             return _validation.Response!;
 
         return Success(await UnitOfWork.TransferVouchers.GetMaxNumberAsync(type));
@@ -307,7 +307,7 @@ public class TransferVoucherBusiness : Business
 
     public async Task<Response<Guid>> FindAsync(Guid id)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.SearchTransferVouncher))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewVoucher))
             return _validation.Response!;
 
         var t = await UnitOfWork.TransferVouchers.FindAsync(id, true);
@@ -319,7 +319,7 @@ public class TransferVoucherBusiness : Business
 
     public async Task<Response<Guid>> CancelTransferVoucherAsync(Guid id, Guid sessionId, Guid userId)
     {
-        var guard = await EnsurePreconditionsAsync(EnumPermission.CancelTransferVouncher, null);
+        var guard = await EnsurePreconditionsAsync(EnumPermission.DeleteVoucher, null);
         if (guard is not null) return guard.Value;
 
         var transferVoucher = await UnitOfWork.TransferVouchers.GetAccountByVoutcherIdAsync(id);
@@ -329,7 +329,7 @@ public class TransferVoucherBusiness : Business
         if (!WriteGuard.CheckOwnership(transferVoucher.DepartmentId, out var recvTargetDeptErr)) return recvTargetDeptErr;
 
         if (transferVoucher.IsCancel)
-            return Fail<Guid>(ResponseState.ValidationError, Messages.CannotCancelTransferVoucher);
+            return Fail<Guid>(ResponseState.BadRequest, Messages.CannotCancelTransferVoucher);
 
         var user = await UnitOfWork.Users.FindAsync(CurrentUser.Id);
         if (user is null)
@@ -339,7 +339,7 @@ public class TransferVoucherBusiness : Business
         var targetCancelBalanceModel = new CalculateBalanceModel
         {
             AccountId = transferVoucher.TargetAccountId,
-            ProcessType = transferVoucher.Type == VoucherType.Exchange ? AccountNature.Credited : AccountNature.Debited,
+            ProcessType = transferVoucher.Type == VoucherType.Exchange ? AccountNature.Creditor : AccountNature.Debtor,
             Value = transferVoucher.Value
         };
 
@@ -350,14 +350,14 @@ public class TransferVoucherBusiness : Business
         var targetAccountDetail = new AccountDetail(targetMaxNumber, transferVoucher.Type == VoucherType.Exchange ? decimal.Zero : transferVoucher.Value
   , transferVoucher.Type == VoucherType.Exchange ? transferVoucher.Value : decimal.Zero
   , Messages.CancelVocher,
- transferVoucher.Type == VoucherType.Exchange ? OperationType.Exchanges : OperationType.Receipts, transferVoucher.Number, targetNewBalance, transferVoucher.TargetAccount, user, CurrentUser.CurrentBranchId!.Value, transferVoucher.Date);
+ transferVoucher.Type == VoucherType.Exchange ? OperationType.ExchangeTransferVoucher : OperationType.ReceiptTransferVoucher, transferVoucher.Number, targetNewBalance, transferVoucher.TargetAccount, user, CurrentUser.CurrentBranchId!.Value, transferVoucher.Date);
         await AddWalletStampedDetailAsync(targetAccountDetail, transferVoucher.TargetAccount);
 
 
         var paymentCancelBalanceModel = new CalculateBalanceModel
         {
             AccountId = transferVoucher.PaymentAccountId,
-            ProcessType = transferVoucher.Type == VoucherType.Exchange ? AccountNature.Debited : AccountNature.Credited,
+            ProcessType = transferVoucher.Type == VoucherType.Exchange ? AccountNature.Debtor : AccountNature.Creditor,
             Value = transferVoucher.Paid
         };
 
@@ -368,7 +368,7 @@ public class TransferVoucherBusiness : Business
         var paymentAccountDetail = new AccountDetail(paymentMaxNumber, transferVoucher.Type == VoucherType.Exchange ? transferVoucher.Paid : decimal.Zero
 , transferVoucher.Type == VoucherType.Exchange ? decimal.Zero : transferVoucher.Paid
 , Messages.CancelVocher,
- transferVoucher.Type == VoucherType.Exchange ? OperationType.Exchanges : OperationType.Receipts, transferVoucher.Number, paymentNewBalance, transferVoucher.PaymentAccount, user, CurrentUser.CurrentBranchId!.Value, transferVoucher.Date);
+ transferVoucher.Type == VoucherType.Exchange ? OperationType.ExchangeTransferVoucher : OperationType.ReceiptTransferVoucher, transferVoucher.Number, paymentNewBalance, transferVoucher.PaymentAccount, user, CurrentUser.CurrentBranchId!.Value, transferVoucher.Date);
         await AddWalletStampedDetailAsync(paymentAccountDetail, transferVoucher.PaymentAccount);
         transferVoucher.Modify(true);
 
@@ -378,7 +378,7 @@ public class TransferVoucherBusiness : Business
         {
             await UnitOfWork.SessionDetails.AddAsync(new Core.Entities.Sessions.SessionDetail(
                 sessionId, transferVoucher.PaymentAccount.Id,
-                transferVoucher.Type == VoucherType.Exchange ? OperationType.CanceledExchange : OperationType.CanceledReceipt, transferVoucher.Paid, transferVoucher.Number
+                transferVoucher.Type == VoucherType.Exchange ? OperationType.CancelExchangeTransferVoucher : OperationType.CancelReceiptTransferVoucher, transferVoucher.Paid, transferVoucher.Number
                 ));
 
             transferedSessionId = sessionId;
@@ -388,7 +388,7 @@ public class TransferVoucherBusiness : Business
             var session = new Core.Entities.Sessions.Session(user.Id, decimal.Zero, CurrentUser.CurrentBranchId!.Value);
             session.SessionDetails.Add(new Core.Entities.Sessions.SessionDetail(
                 session.Id, transferVoucher.PaymentAccount.Id,
-                transferVoucher.Type == VoucherType.Exchange ? OperationType.CanceledExchange : OperationType.CanceledReceipt, transferVoucher.Paid, transferVoucher.Number
+                transferVoucher.Type == VoucherType.Exchange ? OperationType.CancelExchangeTransferVoucher : OperationType.CancelReceiptTransferVoucher, transferVoucher.Paid, transferVoucher.Number
                 ));
 
             await UnitOfWork.Sessions.AddAsync(session);
@@ -408,7 +408,7 @@ public class TransferVoucherBusiness : Business
     /// </summary>
     public async Task<Response<InterBranchPreLoadModel>> PreloadInterBranchTransferAsync()
     {
-        if (!CurrentUser.HasPermission(EnumPermission.CreateInterBranchTransfer))
+        if (!CurrentUser.HasPermission(EnumPermission.InterBranchTransfer))
             return Fail<InterBranchPreLoadModel>(ResponseState.Forbidden, Messages.DontHavePermission);
 
         var sourceAccounts = await UnitOfWork.Accounts.GetAccountsAsync(
@@ -439,7 +439,7 @@ public class TransferVoucherBusiness : Business
     /// </summary>
     public async Task<Response<List<KeyValuePair>>> GetTargetDepartmentAccountsAsync(Guid targetDepartmentId)
     {
-        if (!CurrentUser.HasPermission(EnumPermission.CreateInterBranchTransfer))
+        if (!CurrentUser.HasPermission(EnumPermission.InterBranchTransfer))
             return Fail<List<KeyValuePair>>(ResponseState.Forbidden, Messages.DontHavePermission);
 
         var accounts = await UnitOfWork.Accounts
@@ -456,17 +456,17 @@ public class TransferVoucherBusiness : Business
     public async Task<Response<Guid>> CreateInterBranchTransferAsync(InterBranchTransferInputModel model)
     {
         // 1) Permission
-        var guard = await EnsurePreconditionsAsync(EnumPermission.CreateInterBranchTransfer, model.Date);
+        var guard = await EnsurePreconditionsAsync(EnumPermission.InterBranchTransfer, model.Date);
         if (guard is not null) return guard.Value;
 
         if (_interBranchAccountResolver is null)
-            return Fail<Guid>(ResponseState.ValidationError, "InterBranchAccountResolver service غير مُسجَّل في DI.");
+            return Fail<Guid>(ResponseState.BadRequest, "InterBranchAccountResolver service غير مُسجَّل في DI.");
 
         // 2) Validation métier
         if (model.Value <= 0m)
-            return Fail<Guid>(ResponseState.ValidationError, Messages.ValueMustBeGreatherThanZero);
+            return Fail<Guid>(ResponseState.BadRequest, Messages.ValueMustBeGreatherThanZero);
         if (model.SourceDepartmentId == model.TargetDepartmentId)
-            return Fail<Guid>(ResponseState.ValidationError, Messages.InterBranchSameDepartmentNotAllowed);
+            return Fail<Guid>(ResponseState.BadRequest, Messages.InterBranchSameDepartmentNotAllowed);
         if (model.SourceDepartmentId != WriteGuard.OperationDepartmentId)
             return Fail<Guid>(ResponseState.Forbidden, Messages.CrossDepartmentOperationNotAllowed);
 
@@ -516,13 +516,13 @@ public class TransferVoucherBusiness : Business
         var row1CalcModel = new CalculateBalanceModel
         {
             AccountId = sourceAccount.Id,
-            ProcessType = AccountNature.Credited,
+            ProcessType = AccountNature.Creditor,
             Value = model.Value
         };
         var sourceCrBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(row1CalcModel);
         var sourceRow1MaxNumber = await UnitOfWork.AccountDetails.GetMaxNumber(sourceAccount.Id);
         var sourceRow1 = new AccountDetail(sourceRow1MaxNumber, decimal.Zero, model.Value, note,
-            OperationType.TransferNumbers, model.Number, sourceCrBalance, sourceAccount, user,
+            OperationType.InterBranchTransfer, model.Number, sourceCrBalance, sourceAccount, user,
             model.SourceDepartmentId, model.Date);
         await AddWalletStampedDetailAsync(sourceRow1, sourceAccount);
 
@@ -531,7 +531,7 @@ public class TransferVoucherBusiness : Business
             new CalculateBalanceModel
             {
                 AccountId = sourceInterAccount.Id,
-                ProcessType = AccountNature.Debited,
+                ProcessType = AccountNature.Debtor,
                 Value = model.Value
             },
             causerDepartmentId: model.SourceDepartmentId);
@@ -539,7 +539,7 @@ public class TransferVoucherBusiness : Business
         var sourceRow2MaxNumber = await UnitOfWork.AccountDetails.GetMaxNumberAcrossBranchesAsync(
             sourceInterAccount.Id, model.SourceDepartmentId);
         var sourceRow2 = new AccountDetail(sourceRow2MaxNumber, model.Value, decimal.Zero, note,
-            OperationType.TransferNumbers, model.Number, sourceInterDrBalance, sourceInterAccount, user,
+            OperationType.InterBranchTransfer, model.Number, sourceInterDrBalance, sourceInterAccount, user,
             causerDepartmentId: model.SourceDepartmentId,
             model.Date);
         await AddWalletStampedDetailAsync(sourceRow2, sourceInterAccount);
@@ -549,7 +549,7 @@ public class TransferVoucherBusiness : Business
             new CalculateBalanceModel
             {
                 AccountId = targetAccount.Id,
-                ProcessType = AccountNature.Debited,
+                ProcessType = AccountNature.Debtor,
                 Value = model.Value
             },
             causerDepartmentId: model.TargetDepartmentId);
@@ -557,7 +557,7 @@ public class TransferVoucherBusiness : Business
         var targetDrMaxNumber = await UnitOfWork.AccountDetails.GetMaxNumberAcrossBranchesAsync(
             targetAccount.Id, model.TargetDepartmentId);
         var targetRow3 = new AccountDetail(targetDrMaxNumber, model.Value, decimal.Zero, note,
-            OperationType.TransferNumbers, model.Number, targetDrBalance, targetAccount, user,
+            OperationType.InterBranchTransfer, model.Number, targetDrBalance, targetAccount, user,
             causerDepartmentId: model.TargetDepartmentId,
             model.Date);
         await AddWalletStampedDetailAsync(targetRow3, targetAccount);
@@ -567,7 +567,7 @@ public class TransferVoucherBusiness : Business
             new CalculateBalanceModel
             {
                 AccountId = targetInterAccount.Id,
-                ProcessType = AccountNature.Credited,
+                ProcessType = AccountNature.Creditor,
                 Value = model.Value
             },
             causerDepartmentId: model.TargetDepartmentId);
@@ -575,7 +575,7 @@ public class TransferVoucherBusiness : Business
         var targetInterCrMaxNumber = await UnitOfWork.AccountDetails.GetMaxNumberAcrossBranchesAsync(
             targetInterAccount.Id, model.TargetDepartmentId);
         var targetRow4 = new AccountDetail(targetInterCrMaxNumber, decimal.Zero, model.Value, note,
-            OperationType.TransferNumbers, model.Number, targetInterCrBalance, targetInterAccount, user,
+            OperationType.InterBranchTransfer, model.Number, targetInterCrBalance, targetInterAccount, user,
             causerDepartmentId: model.TargetDepartmentId,
             model.Date);
         await AddWalletStampedDetailAsync(targetRow4, targetInterAccount);
@@ -607,17 +607,17 @@ public class TransferVoucherBusiness : Business
     public async Task<Response<Guid>> CreateInterBranchInventoryTransferAsync(InterBranchInventoryTransferInputModel model)
     {
         // ── 1) Permissions & basic validation ──
-        var guard = await EnsurePreconditionsAsync(EnumPermission.CreateInterBranchTransfer, model.Date);
+        var guard = await EnsurePreconditionsAsync(EnumPermission.InterBranchTransfer, model.Date);
         if (guard is not null) return guard.Value;
 
         if (_interBranchAccountResolver is null)
-            return Fail<Guid>(ResponseState.ValidationError, "InterBranchAccountResolver service غير مُسجَّل في DI.");
+            return Fail<Guid>(ResponseState.BadRequest, "InterBranchAccountResolver service غير مُسجَّل في DI.");
 
         if (model.Items is null || model.Items.Count == 0)
-            return Fail<Guid>(ResponseState.ValidationError, Messages.ValueMustBeGreatherThanZero);
+            return Fail<Guid>(ResponseState.BadRequest, Messages.ValueMustBeGreatherThanZero);
 
         if (model.SourceDepartmentId == model.TargetDepartmentId)
-            return Fail<Guid>(ResponseState.ValidationError, Messages.InterBranchSameDepartmentNotAllowed);
+            return Fail<Guid>(ResponseState.BadRequest, Messages.InterBranchSameDepartmentNotAllowed);
 
         if (model.SourceDepartmentId != WriteGuard.OperationDepartmentId)
             return Fail<Guid>(ResponseState.Forbidden, Messages.CrossDepartmentOperationNotAllowed);
@@ -668,7 +668,7 @@ public class TransferVoucherBusiness : Business
                 .GetByItemId(model.SourceInventoryId, imu.ItemId);
 
             if (sourceDetails is null || !sourceDetails.Any())
-                return Fail<Guid>(ResponseState.ITEM_QUANTITY_NOT_AVAILABLE, string.Format(Messages.ItemQuantityNotAvailable, imu.Item?.Name));
+                return Fail<Guid>(ResponseState.Unacceptable, string.Format(Messages.ItemQuantityNotAvailable, imu.Item?.Name));
 
             decimal weightedCostSum = 0;
             decimal totalQtyMoved = 0;
@@ -697,7 +697,7 @@ public class TransferVoucherBusiness : Business
                     detail.ItemExpiryDate,
                     detail.State,
                     detail.PurchaseOutReduction,
-                    Core.Models.Enums.InventoryDetails.InventorySource.Transferring,
+                    Core.Models.Enums.InventoryDetails.InventorySource.Transfer,
                     PurchaseInvoiceId: null);
 
                 await UnitOfWork.InventoryDetails.AddAsync(mirrorDetail);
@@ -706,7 +706,7 @@ public class TransferVoucherBusiness : Business
             // Validate: ensure we moved the full required quantity
             if (requiredQuantity > 0)
             {
-                return Fail<Guid>(ResponseState.ITEM_QUANTITY_NOT_AVAILABLE,
+                return Fail<Guid>(ResponseState.Unacceptable,
                     string.Format(Messages.ItemQuantityNotAvailable, imu.Item?.Name));
             }
 
@@ -749,7 +749,7 @@ public class TransferVoucherBusiness : Business
 
         // ── 3) Balance rows at total cost ──
         if (totalCost <= 0)
-            return Fail<Guid>(ResponseState.ValidationError, Messages.ValueMustBeGreatherThanZero);
+            return Fail<Guid>(ResponseState.BadRequest, Messages.ValueMustBeGreatherThanZero);
 
         var purchasesAccount = await UnitOfWork.Accounts.GetByNumberAsync("40400001");
         if (purchasesAccount is null)
@@ -793,7 +793,7 @@ public class TransferVoucherBusiness : Business
             model.Number, VoucherType.Exchange, model.Date, totalCost, totalCost,
             note, decimal.Zero, targetInterAccount, sourceInterAccount, user);
         voucher.SetDepartmentId(model.SourceDepartmentId);
-        voucher.SetInterBranchMetadata(Core.Models.Enums.Vouchers.TransferKind.InterBranchOutgoing, model.TargetDepartmentId);
+        voucher.SetInterBranchMetadata(Core.Models.Enums.Vouchers.TransferKind.Cash, model.TargetDepartmentId);
 
         foreach (var item in voucherItems)
             voucher.Items.Add(item);
@@ -826,7 +826,7 @@ public class TransferVoucherBusiness : Business
         var calcModel = new CalculateBalanceModel
         {
             AccountId = account.Id,
-            ProcessType = isDebtor ? AccountNature.Debited : AccountNature.Credited,
+            ProcessType = isDebtor ? AccountNature.Debtor : AccountNature.Creditor,
             Value = value
         };
 
@@ -857,7 +857,7 @@ public class TransferVoucherBusiness : Business
             debtor: isDebtor ? value : decimal.Zero,
             creditor: isDebtor ? decimal.Zero : value,
             note,
-            OperationType.TransferNumbers,
+            OperationType.InterBranchTransfer,
             operationNumber,
             newBalance,
             account,

@@ -30,7 +30,7 @@ public class TreasuryBusiness : Business
 
     public async Task<Response<IEnumerable<OutputModel>>> IndexAsync()
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.ViewTreasuriesList))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewTreasury))
             return _validation.Response!;
 
         return Response.Success(
@@ -42,14 +42,14 @@ public class TreasuryBusiness : Business
     
     public async Task<Response<OutputModel>> CreateAsync(InputModel model)
     {
-        if (!await _validation.IsCorrectAsync(model, EnumPermission.CreateTreasury))
+        if (!await _validation.IsCorrectAsync(model, EnumPermission.AddTreasury))
             return _validation.Response!;
         
         AccountData accountData = new()
         {
             AccountsTreeNumber = "10201",
             Name = model.Name,
-            AccountType = AccountType.SubAccount,
+            AccountType = AccountType.Treasury,
             IsActive = true
         };
 
@@ -137,7 +137,7 @@ public class TreasuryBusiness : Business
 
     public async Task<Response<OutputModel>> FindAsync(Guid id)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.ViewTreasuriesList))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewTreasury))
             return _validation.Response!;
 
         Core.Entities.Treasuries.Treasury? treasury = await UnitOfWork.Treasuries.FindAsync(id, track: true);

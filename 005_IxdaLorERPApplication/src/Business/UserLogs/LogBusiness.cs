@@ -23,7 +23,7 @@ public class LogBusiness : Business
 
     public async Task<Response<PaginationModel<OutputModel>>> IndexAsync()
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.ViewAuditTrail))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewUserLog))
             return _validation.Response!;
 
         // An empty filter searches with whatever defaults the filter model carries, so the index
@@ -33,7 +33,7 @@ public class LogBusiness : Business
     
     public async Task<Response<PaginationModel<OutputModel>>> SearchAsync(FilterModel model)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.ViewAuditTrail))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewUserLog))
             return _validation.Response!;
 
         return Response.Success(await UnitOfWork.UserLogs.SearchAsync(model));
@@ -41,7 +41,7 @@ public class LogBusiness : Business
     
     public async Task<Response<List<OutputModel>>> GetInvoiceLogAsync(Guid invoiceId, int invoiceNumber)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.ViewAuditTrail))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewUserLog))
             return _validation.Response!;
 
         return Response.Success(await UnitOfWork.UserLogs.GetInvoiceLogAsync(invoiceId, invoiceNumber));
@@ -49,7 +49,7 @@ public class LogBusiness : Business
     
     public async Task<Response<OutputModel>> GetLastEntityLogAsync(Guid entityId)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.ViewAuditTrail))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewUserLog))
             return _validation.Response!;
 
         OutputModel? log = await UnitOfWork.UserLogs.GetLastEntityLogAsync(entityId);

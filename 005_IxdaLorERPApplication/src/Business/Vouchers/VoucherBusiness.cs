@@ -52,7 +52,7 @@ public class VoucherBusiness : Business
     public async Task<Response<PreLoadModel>> PreloadAsync(VoucherType type)
     {
 
-        if (!await _validation.IsCorrectAsync(EnumPermission.CanManageAccounting))
+        if (!await _validation.IsCorrectAsync(EnumPermission.AddVoucher))
         {
             return _validation.Response;
         }
@@ -70,7 +70,7 @@ public class VoucherBusiness : Business
 
     public async Task<Response<OutputModel>> LoadEditAsync(Guid id)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.CanManageAccounting))
+        if (!await _validation.IsCorrectAsync(EnumPermission.AddVoucher))
         {
             return _validation.Response;
         }
@@ -117,7 +117,7 @@ public class VoucherBusiness : Business
     public async Task<Response<PreLoadSessionModel>> PreLoadSessionAsync(VoucherType type, Guid sessionId)
     {
 
-        if (!await _validation.IsCorrectAsync(EnumPermission.CanManageAccounting))
+        if (!await _validation.IsCorrectAsync(EnumPermission.AddVoucher))
         {
             return _validation.Response;
         }
@@ -136,7 +136,7 @@ public class VoucherBusiness : Business
 
     public async Task<Response<PreLoadSessionModel>> PreLoadClaimAsync(VoucherType type, Guid claimId)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.CanManageAccounting))
+        if (!await _validation.IsCorrectAsync(EnumPermission.AddVoucher))
             return _validation.Response;
 
         var paymentAccounts = await UnitOfWork.Accounts.GetAccountsAsync<CustomModel>(null, AsAccount.CustomModel, AsAccount.GetActiveAccounts);
@@ -185,7 +185,7 @@ public class VoucherBusiness : Business
 
     public async Task<Response<IEnumerable<OutputModel>>> IndexAsync(VoucherType type, FilterModel model)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.CanReadAccounting))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewVoucher))
         {
             return _validation.Response;
         }
@@ -203,10 +203,10 @@ public class VoucherBusiness : Business
     public async Task<Response<(decimal balance, Guid sessionId)>> CreateExchangeAsync(InputModel model)
     {
 
-        var preflight = await EnsurePreconditionsAsync(EnumPermission.CanManageAccounting, model.Date);
+        var preflight = await EnsurePreconditionsAsync(EnumPermission.AddVoucher, model.Date);
         if (preflight is not null) return preflight.Value;
 
-        if (!await _validation.IsCorrectAsync(model, EnumPermission.CanManageAccounting))
+        if (!await _validation.IsCorrectAsync(model, EnumPermission.AddVoucher))
             return  _validation.Response;
 
         var targetAccount = await UnitOfWork.Accounts.FindAsync(model.TargetAccountId);
@@ -229,7 +229,7 @@ public class VoucherBusiness : Business
 
 
         IxdaLor.ERP.Core.Entities.Bank? bank = null;
-        if (paymentAccount.Type == AccountType.Bank && model.BankId != null)
+        if (paymentAccount.Type == AccountType.PaymentMethod && model.BankId != null)
         {
             bank = await UnitOfWork.Banks.FindAsync(model.BankId.Value);
 
@@ -241,7 +241,7 @@ public class VoucherBusiness : Business
         var targetBalanceModel = new CalculateBalanceModel
         {
             AccountId = targetAccount.Id,
-            ProcessType = AccountNature.Debit,
+            ProcessType = AccountNature.Debtor,
             Value = model.Value
         };
 
@@ -255,7 +255,7 @@ public class VoucherBusiness : Business
             model.Value,
             decimal.Zero,
             Messages.PaidValueInExchangeVoucher,
-            OperationType.ReceivingPayment,
+            OperationType.ReceiptVoucher,
             model.Number,
             targetNewBalance,
             targetAccount,
@@ -269,7 +269,7 @@ public class VoucherBusiness : Business
             var paymentBalanceModel = new CalculateBalanceModel
             {
                 AccountId = paymentAccount.Id,
-                ProcessType = AccountNature.Credit,
+                ProcessType = AccountNature.Creditor,
                 Value = model.Paid
             };
 
@@ -284,7 +284,7 @@ public class VoucherBusiness : Business
                 decimal.Zero,
                 model.Paid,
                 Messages.PaidValueInExchangeVoucher,
-                OperationType.ReceivingPayment,
+                OperationType.ReceiptVoucher,
                 model.Number,
                 paymentNewBalance,
                 paymentAccount,
@@ -304,7 +304,7 @@ public class VoucherBusiness : Business
             var discountBalanceModel = new CalculateBalanceModel
             {
                 AccountId = earnedDiscountAccount.Id,
-                ProcessType = AccountNature.Credit,
+                ProcessType = AccountNature.Creditor,
                 Value = model.Discount
             };
 
@@ -319,7 +319,7 @@ public class VoucherBusiness : Business
                 decimal.Zero,
                 model.Discount,
                 Messages.DiscountValueInExchangeVoucher,
-                OperationType.ReceivingPayment,
+                OperationType.ReceiptVoucher,
                 model.Number,
                 paymentNewBalance,
                 earnedDiscountAccount,
@@ -351,7 +351,7 @@ public class VoucherBusiness : Business
             paymentAccount: paymentAccount,
             user: user,
             bank: bank,
-            operationType: model.Type == VoucherType.Pay ? OperationType.ReceivingPayment : OperationType.Exchange,
+            operationType: model.Type == VoucherType.Exchange ? OperationType.ReceiptVoucher : OperationType.ExchangeVoucher,
             operationNumber: model.Number.ToString(),
             departmentId: CurrentUser.CurrentBranchId!.Value,
             isReserved: false
@@ -373,10 +373,10 @@ public class VoucherBusiness : Business
     public async Task<Response<(decimal balance, Guid sessionId)>> CreateReceiveAsync(InputModel model)
     {
 
-        var preflight = await EnsurePreconditionsAsync(EnumPermission.CanManageAccounting, model.Date);
+        var preflight = await EnsurePreconditionsAsync(EnumPermission.AddVoucher, model.Date);
         if (preflight is not null) return preflight.Value;
 
-        if (!await _validation.IsCorrectAsync(model, EnumPermission.CanManageAccounting))
+        if (!await _validation.IsCorrectAsync(model, EnumPermission.AddVoucher))
             return _validation.Response;
 
         var targetAccount = await UnitOfWork.Accounts.FindAsync(model.TargetAccountId);
@@ -399,7 +399,7 @@ public class VoucherBusiness : Business
 
 
         IxdaLor.ERP.Core.Entities.Bank? bank = null;
-        if (paymentAccount.Type == AccountType.Bank && model.BankId != null)
+        if (paymentAccount.Type == AccountType.PaymentMethod && model.BankId != null)
         {
             bank = await UnitOfWork.Banks.FindAsync(model.BankId.Value);
 
@@ -412,7 +412,7 @@ public class VoucherBusiness : Business
         var targetBalanceModel = new CalculateBalanceModel
         {
             AccountId = targetAccount.Id,
-            ProcessType = AccountNature.Credit,
+            ProcessType = AccountNature.Creditor,
             Value = model.Value
         };
 
@@ -426,7 +426,7 @@ public class VoucherBusiness : Business
             decimal.Zero,
             model.Value,
             Messages.PaidValueInReciveVoucher,
-            OperationType.Exchange,
+            OperationType.ExchangeVoucher,
             model.Number,
             targetNewBalance,
             targetAccount,
@@ -451,7 +451,7 @@ public class VoucherBusiness : Business
             var paymentBalanceModel = new CalculateBalanceModel
             {
                 AccountId = receivingAccount.Id,
-                ProcessType = AccountNature.Debit,
+                ProcessType = AccountNature.Debtor,
                 Value = model.Paid
             };
             var paymentNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(paymentBalanceModel);
@@ -461,7 +461,7 @@ public class VoucherBusiness : Business
                 model.Paid,
                 decimal.Zero,
                 model.IsReserved ? Messages.ReservedReceiptHold : Messages.PaidValueInReciveVoucher,
-                OperationType.Exchange,
+                OperationType.ExchangeVoucher,
                 model.Number,
                 paymentNewBalance,
                 receivingAccount,
@@ -485,7 +485,7 @@ public class VoucherBusiness : Business
             var discountBalanceModel = new CalculateBalanceModel
             {
                 AccountId = allowableDiscountAccount.Id,
-                ProcessType = AccountNature.Debit,
+                ProcessType = AccountNature.Debtor,
                 Value = model.Discount
             };
 
@@ -499,7 +499,7 @@ public class VoucherBusiness : Business
                 model.Discount,
                 decimal.Zero,
                 Messages.DiscountValueInReciveVoucher,
-                OperationType.Exchange,
+                OperationType.ExchangeVoucher,
                 model.Number,
                 discountNewBalance,
                 allowableDiscountAccount,
@@ -538,7 +538,7 @@ public class VoucherBusiness : Business
             paymentAccount: paymentAccount,
             user: user,
             bank: bank,
-            operationType: model.Type == VoucherType.Receive ? OperationType.Exchange : OperationType.ReceivingPayment,
+            operationType: model.Type == VoucherType.Receive ? OperationType.ExchangeVoucher : OperationType.ReceiptVoucher,
             operationNumber: model.Number.ToString(),
             departmentId: CurrentUser.CurrentBranchId!.Value,
             isReserved: model.IsReserved
@@ -568,7 +568,7 @@ public class VoucherBusiness : Business
         Guid userId,
         DateTime releasedDate)
     {
-        var preflight = await EnsurePreconditionsAsync(EnumPermission.CanUpdateAccounting, releasedDate);
+        var preflight = await EnsurePreconditionsAsync(EnumPermission.AddVoucher, releasedDate);
         if (preflight is not null) return preflight.Value;
 
         var voucher = await UnitOfWork.Vouchers.GetAccountByVoutcherIdAsync(id);
@@ -609,7 +609,7 @@ public class VoucherBusiness : Business
         var treasuryBalanceModel = new CalculateBalanceModel
         {
             AccountId = treasuryAccount.Id,
-            ProcessType = AccountNature.Debit,
+            ProcessType = AccountNature.Debtor,
             Value = voucher.Paid
         };
         var treasuryNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(treasuryBalanceModel);
@@ -620,7 +620,7 @@ public class VoucherBusiness : Business
             voucher.Paid,
             decimal.Zero,
             Messages.ReleaseReservedReceiptNote,
-            OperationType.DirectoPayment,
+            OperationType.ExchangeVoucher,
             voucher.Number,
             treasuryNewBalance,
             treasuryAccount,
@@ -632,7 +632,7 @@ public class VoucherBusiness : Business
         var holdingBalanceModel = new CalculateBalanceModel
         {
             AccountId = holdingAccount.Id,
-            ProcessType = AccountNature.Credit,
+            ProcessType = AccountNature.Creditor,
             Value = voucher.Paid
         };
         var holdingNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(holdingBalanceModel);
@@ -643,7 +643,7 @@ public class VoucherBusiness : Business
             decimal.Zero,
             voucher.Paid,
             Messages.ReleaseReservedReceiptNote,
-            OperationType.DirectoPayment,
+            OperationType.ExchangeVoucher,
             voucher.Number,
             holdingNewBalance,
             holdingAccount,
@@ -666,7 +666,7 @@ public class VoucherBusiness : Business
         Guid userId,
         DateTime date)
     {
-        var preflight = await EnsurePreconditionsAsync(EnumPermission.CanChangeReservation, date);
+        var preflight = await EnsurePreconditionsAsync(EnumPermission.ChangeVoucherReservation, date);
         if (preflight is not null) return preflight.Value;
 
         var voucher = await UnitOfWork.Vouchers.GetAccountByVoutcherIdAsync(id);
@@ -705,7 +705,7 @@ public class VoucherBusiness : Business
             var holdingBalanceModel = new CalculateBalanceModel
             {
                 AccountId = holdingAccount.Id,
-                ProcessType = newReserved ? AccountNature.Debit : AccountNature.Credit,
+                ProcessType = newReserved ? AccountNature.Debtor : AccountNature.Creditor,
                 Value = voucher.Paid
             };
             var holdingNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(holdingBalanceModel);
@@ -716,7 +716,7 @@ public class VoucherBusiness : Business
                 newReserved ? voucher.Paid : decimal.Zero,
                 newReserved ? decimal.Zero : voucher.Paid,
                 Messages.ChangeReservationNote,
-                OperationType.Exchange,
+                OperationType.ExchangeVoucher,
                 voucher.Number,
                 holdingNewBalance,
                 holdingAccount,
@@ -727,7 +727,7 @@ public class VoucherBusiness : Business
             var treasuryBalanceModel = new CalculateBalanceModel
             {
                 AccountId = treasuryAccount.Id,
-                ProcessType = newReserved ? AccountNature.Credit : AccountNature.Debit,
+                ProcessType = newReserved ? AccountNature.Creditor : AccountNature.Debtor,
                 Value = voucher.Paid
             };
             var treasuryNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(treasuryBalanceModel);
@@ -738,7 +738,7 @@ public class VoucherBusiness : Business
                 newReserved ? decimal.Zero : voucher.Paid,
                 newReserved ? voucher.Paid : decimal.Zero,
                 Messages.ChangeReservationNote,
-                OperationType.Exchange,
+                OperationType.ExchangeVoucher,
                 voucher.Number,
                 treasuryNewBalance,
                 treasuryAccount,
@@ -746,7 +746,7 @@ public class VoucherBusiness : Business
                 CurrentUser.CurrentBranchId!.Value,
                 date));
 
-            var sessionOperationType = newReserved ? OperationType.ReceiptVoucherRefund : OperationType.Exchange;
+            var sessionOperationType = newReserved ? OperationType.CancelReceiptVoucher : OperationType.ExchangeVoucher;
             if (sessionId != Guid.Empty)
             {
                 await UnitOfWork.SessionDetails.AddAsync(new SessionDetail(
@@ -783,7 +783,7 @@ public class VoucherBusiness : Business
     }
     public async Task<Response<IEnumerable<IxdaLor.ERP.Core.Shared.KeyValuePair>>> SearchAccountsAsync(string accountName)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.CanManageAccounting))
+        if (!await _validation.IsCorrectAsync(EnumPermission.AddVoucher))
         {
             return _validation.Response;
         }
@@ -795,7 +795,7 @@ public class VoucherBusiness : Business
 
     public async Task<Response<IEnumerable<CustomModel>>> SearchAccountsMAsync(string accountName)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.CanManageAccounting))
+        if (!await _validation.IsCorrectAsync(EnumPermission.AddVoucher))
         {
             return _validation.Response;
         }
@@ -807,7 +807,7 @@ public class VoucherBusiness : Business
 
     public async Task<Response<int>> GetVoucherNumberAsync(VoucherType type)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.CanManageAccounting))
+        if (!await _validation.IsCorrectAsync(EnumPermission.AddVoucher))
         {
             return _validation.Response;
         }
@@ -820,7 +820,7 @@ public class VoucherBusiness : Business
 
     public async Task<Response<Guid>> FindAsync(Guid id)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.CanReadAccounting))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewVoucher))
         {
             return _validation.Response;
         }
@@ -837,7 +837,7 @@ public class VoucherBusiness : Business
 
     public async Task<Response<Guid>> CancelVoucherAsync(Guid id, Guid sessionId, Guid userId)
     {
-        var preflight = await EnsurePreconditionsAsync(EnumPermission.CanDeleteAccounting);
+        var preflight = await EnsurePreconditionsAsync(EnumPermission.DeleteVoucher);
         if (preflight is not null) return preflight.Value;
 
         var voucher = await UnitOfWork.Vouchers.GetAccountByVoutcherIdAsync(id);
@@ -872,7 +872,7 @@ public class VoucherBusiness : Business
                 return Response.Fail(ResponseState.NotFound, Messages.AccountNotFound);
         }
 
-        if (voucher.PaymentAccount.Type == AccountType.Bank && voucher.BankId != null)
+        if (voucher.PaymentAccount.Type == AccountType.PaymentMethod && voucher.BankId != null)
         {
             var bank = await UnitOfWork.Banks.FindAsync(voucher.BankId.Value);
 
@@ -883,17 +883,17 @@ public class VoucherBusiness : Business
         var targetBalanceModel = new CalculateBalanceModel
         {
             AccountId = voucher.TargetAccountId,
-            ProcessType = voucher.Type == VoucherType.Pay ? AccountNature.Credit : AccountNature.Debit,
+            ProcessType = voucher.Type == VoucherType.Exchange ? AccountNature.Creditor : AccountNature.Debtor,
             Value = voucher.Value
         };
         var targetNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(targetBalanceModel);
         var maxNumberT = await UnitOfWork.AccountDetails.GetMaxNumber(voucher.TargetAccount.Id);
         await AddWalletStampedDetailAsync(new AccountDetail(
             maxNumberT,
-            voucher.Type == VoucherType.Pay ? decimal.Zero : voucher.Value,
-            voucher.Type == VoucherType.Pay ? voucher.Value : decimal.Zero,
+            voucher.Type == VoucherType.Exchange ? decimal.Zero : voucher.Value,
+            voucher.Type == VoucherType.Exchange ? voucher.Value : decimal.Zero,
             Messages.CancelVocher,
-            voucher.Type == VoucherType.Pay ? OperationType.ReceivingPayment : OperationType.Exchange,
+            voucher.Type == VoucherType.Exchange ? OperationType.ReceiptVoucher : OperationType.ExchangeVoucher,
             voucher.Number,
             targetNewBalance,
             voucher.TargetAccount,
@@ -904,17 +904,17 @@ public class VoucherBusiness : Business
         var paymentBalanceModel = new CalculateBalanceModel
         {
             AccountId = paymentAccount.Id,
-            ProcessType = voucher.Type == VoucherType.Pay ? AccountNature.Debit : AccountNature.Credit,
+            ProcessType = voucher.Type == VoucherType.Exchange ? AccountNature.Debtor : AccountNature.Creditor,
             Value = voucher.Paid
         };
         var paymentNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(paymentBalanceModel);
         var maxNumberY = await UnitOfWork.AccountDetails.GetMaxNumber(paymentAccount.Id);
         await AddWalletStampedDetailAsync(new AccountDetail(
             maxNumberY,
-            voucher.Type == VoucherType.Pay ? voucher.Paid : decimal.Zero,
-            voucher.Type == VoucherType.Pay ? decimal.Zero : voucher.Paid,
+            voucher.Type == VoucherType.Exchange ? voucher.Paid : decimal.Zero,
+            voucher.Type == VoucherType.Exchange ? decimal.Zero : voucher.Paid,
             Messages.CancelVocher,
-            voucher.Type == VoucherType.Pay ? OperationType.ReceivingPayment : OperationType.Exchange,
+            voucher.Type == VoucherType.Exchange ? OperationType.ReceiptVoucher : OperationType.ExchangeVoucher,
             voucher.Number,
             paymentNewBalance,
             paymentAccount,
@@ -929,21 +929,21 @@ public class VoucherBusiness : Business
             var earnedDiscountAccount = await UnitOfWork.Accounts.GetByNumberAsync(EarnedDiscountAccountNumber);
             var allowableDiscountAccount = await UnitOfWork.Accounts.GetByNumberAsync(AllowableDiscountAccountNumber);
 
-            var discountAccount = voucher.Type == VoucherType.Pay ? earnedDiscountAccount : allowableDiscountAccount;
+            var discountAccount = voucher.Type == VoucherType.Exchange ? earnedDiscountAccount : allowableDiscountAccount;
             var discountBalanceModel = new CalculateBalanceModel
             {
                 AccountId = discountAccount.Id,
-                ProcessType = voucher.Type == VoucherType.Pay ? AccountNature.Debit : AccountNature.Credit,
+                ProcessType = voucher.Type == VoucherType.Exchange ? AccountNature.Debtor : AccountNature.Creditor,
                 Value = voucher.Discount
             };
             var discountNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(discountBalanceModel);
             var maxNumberD = await UnitOfWork.AccountDetails.GetMaxNumber(discountAccount.Id);
             await AddWalletStampedDetailAsync(new AccountDetail(
                 maxNumberD,
-                voucher.Type == VoucherType.Pay ? voucher.Discount : decimal.Zero,
-                voucher.Type == VoucherType.Pay ? decimal.Zero : voucher.Discount,
+                voucher.Type == VoucherType.Exchange ? voucher.Discount : decimal.Zero,
+                voucher.Type == VoucherType.Exchange ? decimal.Zero : voucher.Discount,
                 Messages.CancelVocher,
-                voucher.Type == VoucherType.Pay ? OperationType.ReceivingPayment : OperationType.Exchange,
+                voucher.Type == VoucherType.Exchange ? OperationType.ReceiptVoucher : OperationType.ExchangeVoucher,
                 voucher.Number,
                 discountNewBalance,
                 discountAccount,
@@ -961,7 +961,7 @@ public class VoucherBusiness : Business
                 await UnitOfWork.SessionDetails.AddAsync(new SessionDetail(
                     sessionId,
                     voucher.PaymentAccount.Id,
-                    voucher.Type == VoucherType.Pay ? OperationType.PayVoucherRefund : OperationType.ReceiptVoucherRefund,
+                    voucher.Type == VoucherType.Exchange ? OperationType.CancelExchangeVoucher : OperationType.CancelReceiptVoucher,
                     voucher.Paid,
                     voucher.Number));
                 transferredSessionId = sessionId;
@@ -973,7 +973,7 @@ public class VoucherBusiness : Business
                 residualSession.SessionDetails.Add(new SessionDetail(
                     residualSession.Id,
                     voucher.PaymentAccount.Id,
-                    voucher.Type == VoucherType.Pay ? OperationType.PayVoucherRefund : OperationType.ReceiptVoucherRefund,
+                    voucher.Type == VoucherType.Exchange ? OperationType.CancelExchangeVoucher : OperationType.CancelReceiptVoucher,
                     voucher.Paid,
                     voucher.Number));
 
@@ -994,10 +994,10 @@ public class VoucherBusiness : Business
 
     public async Task<Response<(decimal balance, Guid sessionId)>> EditExchangeAsync(Guid id, InputModel model)
     {
-        var preflight = await EnsurePreconditionsAsync(EnumPermission.CanManageAccounting, model.Date);
+        var preflight = await EnsurePreconditionsAsync(EnumPermission.AddVoucher, model.Date);
         if (preflight is not null) return preflight.Value;
 
-        if (!await _validation.IsCorrectAsync(id, model, EnumPermission.CanManageAccounting))
+        if (!await _validation.IsCorrectAsync(id, model, EnumPermission.AddVoucher))
             return _validation.Response;
 
         var voucher = await UnitOfWork.Vouchers.GetAccountByVoutcherIdAsync(id);
@@ -1035,7 +1035,7 @@ public class VoucherBusiness : Business
             return Response.Fail(ResponseState.NotFound, Messages.CurrentUserNotFound);
 
         IxdaLor.ERP.Core.Entities.Bank? bank = null;
-        if (newPaymentAccount.Type == AccountType.Bank && model.BankId != null)
+        if (newPaymentAccount.Type == AccountType.PaymentMethod && model.BankId != null)
         {
             bank = await UnitOfWork.Banks.FindAsync(model.BankId.Value);
 
@@ -1049,7 +1049,7 @@ public class VoucherBusiness : Business
             var oldPaymentBalanceModel = new CalculateBalanceModel
             {
                 AccountId = oldPaymentAccount.Id,
-                ProcessType = AccountNature.Debit,
+                ProcessType = AccountNature.Debtor,
                 Value = voucher.Paid
             };
 
@@ -1062,7 +1062,7 @@ public class VoucherBusiness : Business
                 voucher.Paid,
                 decimal.Zero,
                 Messages.RecoveredPaidValueInExchangeVoucher,
-                OperationType.DeleteReceive,
+                OperationType.CancelReceiptVoucher,
                 model.Number,
                 oldPaymentNewBalance,
                 oldPaymentAccount,
@@ -1075,7 +1075,7 @@ public class VoucherBusiness : Business
             var newPaymentBalanceModel = new CalculateBalanceModel
             {
                 AccountId = newPaymentAccount.Id,
-                ProcessType = AccountNature.Credit,
+                ProcessType = AccountNature.Creditor,
                 Value = model.Paid
             };
 
@@ -1088,7 +1088,7 @@ public class VoucherBusiness : Business
                 decimal.Zero,
                 model.Paid,
                 Messages.PaidValueInExchangeVoucher,
-                OperationType.ReceivingPayment,
+                OperationType.ReceiptVoucher,
                 model.Number,
                 newPaymentNewBalance,
                 newPaymentAccount,
@@ -1110,7 +1110,7 @@ public class VoucherBusiness : Business
                 var newPaymentBalanceModel = new CalculateBalanceModel
                 {
                     AccountId = newPaymentAccount.Id,
-                    ProcessType = difference > decimal.Zero ? AccountNature.Credit : AccountNature.Debit,
+                    ProcessType = difference > decimal.Zero ? AccountNature.Creditor : AccountNature.Debtor,
                     Value = Math.Abs(difference)
                 };
 
@@ -1123,7 +1123,7 @@ public class VoucherBusiness : Business
                     difference > decimal.Zero ? decimal.Zero : Math.Abs(difference),
                     difference > decimal.Zero ? Math.Abs(difference) : decimal.Zero,
                     Messages.PaidValueInExchangeVoucher,
-                    OperationType.ReceivingPayment,
+                    OperationType.ReceiptVoucher,
                     model.Number,
                     oldPaymentNewBalance,
                     newPaymentAccount,
@@ -1147,7 +1147,7 @@ public class VoucherBusiness : Business
             var oldPaymentBalanceModel = new CalculateBalanceModel
             {
                 AccountId = oldTargetAccount.Id,
-                ProcessType = AccountNature.Credit,
+                ProcessType = AccountNature.Creditor,
                 Value = voucher.Value
             };
 
@@ -1160,7 +1160,7 @@ public class VoucherBusiness : Business
                 decimal.Zero,
                 voucher.Value,
                 Messages.PaidValueInExchangeVoucher,
-                OperationType.ReceivingPayment,
+                OperationType.ReceiptVoucher,
                 model.Number,
                 oldPaymentNewBalance,
                 oldTargetAccount,
@@ -1171,7 +1171,7 @@ public class VoucherBusiness : Business
             var newPaymentBalanceModel = new CalculateBalanceModel
             {
                 AccountId = newTargetAccount.Id,
-                ProcessType = AccountNature.Debit,
+                ProcessType = AccountNature.Debtor,
                 Value = model.Value
             };
 
@@ -1184,7 +1184,7 @@ public class VoucherBusiness : Business
                 model.Value,
                 decimal.Zero,
                 Messages.PaidValueInExchangeVoucher,
-                OperationType.ReceivingPayment,
+                OperationType.ReceiptVoucher,
                 model.Number,
                 newTargetNewBalance,
                 newTargetAccount,
@@ -1201,7 +1201,7 @@ public class VoucherBusiness : Business
                 var newPaymentBalanceModel = new CalculateBalanceModel
                 {
                     AccountId = newTargetAccount.Id,
-                    ProcessType = difference > decimal.Zero ? AccountNature.Debit : AccountNature.Credit,
+                    ProcessType = difference > decimal.Zero ? AccountNature.Debtor : AccountNature.Creditor,
                     Value = Math.Abs(difference)
                 };
 
@@ -1214,7 +1214,7 @@ public class VoucherBusiness : Business
                     difference > decimal.Zero ? Math.Abs(difference) : decimal.Zero,
                     difference > decimal.Zero ? decimal.Zero : Math.Abs(difference),
                     Messages.PaidValueInExchangeVoucher,
-                    OperationType.ReceivingPayment,
+                    OperationType.ReceiptVoucher,
                     model.Number,
                     newTargetNewBalance,
                     newTargetAccount,
@@ -1232,7 +1232,7 @@ public class VoucherBusiness : Business
             var oldPaymentBalanceModel = new CalculateBalanceModel
             {
                 AccountId = earnedDiscountAccount.Id,
-                ProcessType = difference > decimal.Zero ? AccountNature.Credit : AccountNature.Debit,
+                ProcessType = difference > decimal.Zero ? AccountNature.Creditor : AccountNature.Debtor,
                 Value = Math.Abs(difference)
             };
 
@@ -1245,7 +1245,7 @@ public class VoucherBusiness : Business
                 difference > decimal.Zero ? decimal.Zero : Math.Abs(difference),
                 difference > decimal.Zero ? Math.Abs(difference) : decimal.Zero,
                 Messages.DiscountValueInExchangeVoucher,
-                OperationType.ReceivingPayment,
+                OperationType.ReceiptVoucher,
                 model.Number,
                 oldPaymentNewBalance,
                 earnedDiscountAccount,
@@ -1257,7 +1257,7 @@ public class VoucherBusiness : Business
         // تحديث بيانات الواصل
         voucher.Modify(model.Value, model.Paid, model.Discount, newTargetNewBalance, newTargetAccount,
                       newPaymentAccount, user, model.Type, model.Date, model.Note, model.CheckNumber, bank,
-                      voucher.Type == VoucherType.Pay ? OperationType.ReceivingPayment : OperationType.Exchange, model.Number.ToString());
+                      voucher.Type == VoucherType.Exchange ? OperationType.ReceiptVoucher : OperationType.ExchangeVoucher, model.Number.ToString());
 
         await voucher.ToUpdatedDto().PersistAsync<VoucherUpdatedDto>(voucher.Id, voucher.NextSequence(), CurrentUser, UnitOfWork);
         await UnitOfWork.CompleteAsync();
@@ -1268,10 +1268,10 @@ public class VoucherBusiness : Business
 
     public async Task<Response<(decimal balance, Guid sessionId)>> EditReceiveAsync(Guid id, InputModel model)
     {
-        var preflight = await EnsurePreconditionsAsync(EnumPermission.CanManageAccounting, model.Date);
+        var preflight = await EnsurePreconditionsAsync(EnumPermission.AddVoucher, model.Date);
         if (preflight is not null) return preflight.Value;
 
-        if (!await _validation.IsCorrectAsync(id, model, EnumPermission.CanManageAccounting))
+        if (!await _validation.IsCorrectAsync(id, model, EnumPermission.AddVoucher))
             return _validation.Response;
 
         var voucher = await UnitOfWork.Vouchers.GetAccountByVoutcherIdAsync(id);
@@ -1313,7 +1313,7 @@ public class VoucherBusiness : Business
             return Response.Fail(ResponseState.NotFound, Messages.CurrentUserNotFound);
 
         IxdaLor.ERP.Core.Entities.Bank? bank = null;
-        if (newPaymentAccount.Type == AccountType.Bank && model.BankId != null)
+        if (newPaymentAccount.Type == AccountType.PaymentMethod && model.BankId != null)
         {
             bank = await UnitOfWork.Banks.FindAsync(model.BankId.Value);
 
@@ -1329,7 +1329,7 @@ public class VoucherBusiness : Business
             var oldPaymentBalanceModel = new CalculateBalanceModel
             {
                 AccountId = oldPaymentAccount.Id,
-                ProcessType = AccountNature.Credit,
+                ProcessType = AccountNature.Creditor,
                 Value = voucher.Paid
             };
 
@@ -1342,7 +1342,7 @@ public class VoucherBusiness : Business
                 decimal.Zero,
                 voucher.Paid,
                 Messages.RecoveredPaidValueInReceiptVoucher,
-                OperationType.DeleteExchange,
+                OperationType.CancelExchangeVoucher,
                 model.Number,
                 oldPaymentNewBalance,
                 oldPaymentAccount,
@@ -1355,7 +1355,7 @@ public class VoucherBusiness : Business
             var newPaymentBalanceModel = new CalculateBalanceModel
             {
                 AccountId = newPaymentAccount.Id,
-                ProcessType = AccountNature.Debit,
+                ProcessType = AccountNature.Debtor,
                 Value = model.Paid
             };
 
@@ -1368,7 +1368,7 @@ public class VoucherBusiness : Business
                 model.Paid,
                 decimal.Zero,
                 Messages.RecoveredPaidValueInReceiptVoucher,
-                OperationType.DeleteExchange,
+                OperationType.CancelExchangeVoucher,
                 model.Number,
                 newPaymentNewBalance,
                 newPaymentAccount,
@@ -1390,7 +1390,7 @@ public class VoucherBusiness : Business
                 var newPaymentBalanceModel = new CalculateBalanceModel
                 {
                     AccountId = newPaymentAccount.Id,
-                    ProcessType = difference > decimal.Zero ? AccountNature.Debit : AccountNature.Credit,
+                    ProcessType = difference > decimal.Zero ? AccountNature.Debtor : AccountNature.Creditor,
                     Value = Math.Abs(difference)
                 };
 
@@ -1403,7 +1403,7 @@ public class VoucherBusiness : Business
                     difference > decimal.Zero ? Math.Abs(difference) : decimal.Zero,
                     difference > decimal.Zero ? decimal.Zero : Math.Abs(difference),
                     Messages.PaidValueInReciveVoucher,
-                    OperationType.Exchange,
+                    OperationType.ExchangeVoucher,
                     model.Number,
                     oldPaymentNewBalance,
                     newPaymentAccount,
@@ -1427,7 +1427,7 @@ public class VoucherBusiness : Business
             var oldPaymentBalanceModel = new CalculateBalanceModel
             {
                 AccountId = oldTargetAccount.Id,
-                ProcessType = AccountNature.Debit,
+                ProcessType = AccountNature.Debtor,
                 Value = voucher.Value
             };
 
@@ -1440,7 +1440,7 @@ public class VoucherBusiness : Business
                 voucher.Value,
                 decimal.Zero,
                 Messages.PaidValueInReciveVoucher,
-                OperationType.Exchange,
+                OperationType.ExchangeVoucher,
                 model.Number,
                 oldPaymentNewBalance,
                 oldTargetAccount,
@@ -1451,7 +1451,7 @@ public class VoucherBusiness : Business
             var newPaymentBalanceModel = new CalculateBalanceModel
             {
                 AccountId = newTargetAccount.Id,
-                ProcessType = AccountNature.Credit,
+                ProcessType = AccountNature.Creditor,
                 Value = model.Value
             };
 
@@ -1464,7 +1464,7 @@ public class VoucherBusiness : Business
                 decimal.Zero,
                 model.Value,
                 Messages.PaidValueInReciveVoucher,
-                OperationType.Exchange,
+                OperationType.ExchangeVoucher,
                 model.Number,
                 newTargetNewBalance,
                 newTargetAccount,
@@ -1481,7 +1481,7 @@ public class VoucherBusiness : Business
                 var newPaymentBalanceModel = new CalculateBalanceModel
                 {
                     AccountId = newTargetAccount.Id,
-                    ProcessType = difference > decimal.Zero ? AccountNature.Credit : AccountNature.Debit,
+                    ProcessType = difference > decimal.Zero ? AccountNature.Creditor : AccountNature.Debtor,
                     Value = Math.Abs(difference)
                 };
 
@@ -1494,7 +1494,7 @@ public class VoucherBusiness : Business
                     difference > decimal.Zero ? decimal.Zero : Math.Abs(difference),
                     difference > decimal.Zero ? Math.Abs(difference) : decimal.Zero,
                     Messages.PaidValueInReciveVoucher,
-                    OperationType.Exchange,
+                    OperationType.ExchangeVoucher,
                     model.Number,
                     newTargetNewBalance,
                     newTargetAccount,
@@ -1514,7 +1514,7 @@ public class VoucherBusiness : Business
             var oldPaymentBalanceModel = new CalculateBalanceModel
             {
                 AccountId = allowableDiscountAccount.Id,
-                ProcessType = difference > decimal.Zero ? AccountNature.Debit : AccountNature.Credit,
+                ProcessType = difference > decimal.Zero ? AccountNature.Debtor : AccountNature.Creditor,
                 Value = Math.Abs(difference)
             };
 
@@ -1527,7 +1527,7 @@ public class VoucherBusiness : Business
                 difference > decimal.Zero ? Math.Abs(difference) : decimal.Zero,
                 difference > decimal.Zero ? decimal.Zero : Math.Abs(difference),
                 Messages.PaidValueInReciveVoucher,
-                OperationType.Exchange,
+                OperationType.ExchangeVoucher,
                 model.Number,
                 oldPaymentNewBalance,
                 allowableDiscountAccount,
@@ -1539,7 +1539,7 @@ public class VoucherBusiness : Business
         // تحديث بيانات الواصل
         voucher.Modify(model.Value, model.Paid, model.Discount, newTargetNewBalance, newTargetAccount,
                       newPaymentAccount, user, model.Type, model.Date, model.Note, model.CheckNumber, bank,
-                      voucher.Type == VoucherType.Receive ? OperationType.Exchange : OperationType.ReceivingPayment, model.Number.ToString());
+                      voucher.Type == VoucherType.Receive ? OperationType.ExchangeVoucher : OperationType.ReceiptVoucher, model.Number.ToString());
 
         await voucher.ToUpdatedDto().PersistAsync<VoucherUpdatedDto>(voucher.Id, voucher.NextSequence(), CurrentUser, UnitOfWork);
         await UnitOfWork.CompleteAsync();
@@ -1563,7 +1563,7 @@ public class VoucherBusiness : Business
                 return Response.Fail(ResponseState.NotFound, Messages.CurrencyNotFound);
 
             if (!model.ExchangeRate.HasValue || model.ExchangeRate.Value <= 0)
-                return Response.Fail(ResponseState.Validation, Messages.ExchangeRateRequired);
+                return Response.Fail(ResponseState.BadRequest, Messages.ExchangeRateRequired);
 
             voucher.SetCurrency(currency, model.ExchangeRate, model.ForeignValue);
         }
@@ -1599,7 +1599,7 @@ public class VoucherBusiness : Business
             await UnitOfWork.SessionDetails.AddAsync(new SessionDetail(
                 model.SessionId,
                 paymentAccount.Id,
-                model.Type == VoucherType.Pay ? OperationType.ReceivingPayment : OperationType.Exchange,
+                model.Type == VoucherType.Exchange ? OperationType.ReceiptVoucher : OperationType.ExchangeVoucher,
                 model.Paid,
                 model.Number));
             return model.SessionId;
@@ -1610,7 +1610,7 @@ public class VoucherBusiness : Business
         session.SessionDetails.Add(new SessionDetail(
             session.Id,
             paymentAccount.Id,
-            model.Type == VoucherType.Pay ? OperationType.ReceivingPayment : OperationType.Exchange,
+            model.Type == VoucherType.Exchange ? OperationType.ReceiptVoucher : OperationType.ExchangeVoucher,
             model.Paid,
             model.Number));
 

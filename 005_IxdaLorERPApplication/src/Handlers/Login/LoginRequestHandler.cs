@@ -52,7 +52,7 @@ namespace IxdaLor.ERP.Application.Handlers.Login
             {
                 // Any other exception becomes UnhandledError instead of propagating, so callers
                 // always receive a Response.
-                return Response.Fail<LoginResponse>(ResponseState.UnhandledError, ex.Message);
+                return Response.Fail<LoginResponse>(ResponseState.Unavailable, ex.Message);
             }
 
         }

@@ -11,8 +11,8 @@ public class GetItemAvailableQuantityBeforeAddHandler(IUnitOfWork _unitOfWork
 {
     public async Task<Response<ItemQuantityModel>> Handle(GetItemAvailableQuantityBeforeAddRequest request, CancellationToken cancellationToken)
     {
-        if(_currentUser.HasPermission(EnumPermission.SalesInvoice_View) is false)
-            return Response.Fail(ResponseState.NotAuthentication);
+        if(_currentUser.HasPermission(EnumPermission.ViewSalesInvoice) is false)
+            return Response.Fail(ResponseState.Unauthorized);
         var result = await _unitOfWork.InventoryDetails
             .GetItemAvailableQuantityAsync(request.InventoryId , request.ItemId);
 

@@ -26,7 +26,7 @@ namespace IxdaLor.ERP.Application.Validations.AccountTransfers
             // allowed if their numbers differ.
             if (await _unitOfWork.AccountTransfers.IsExistAsync(model.Number))
             {
-                this.Response = Response.Fail(Core.Shared.ResponseState.ExceptionInformation, Core.Resources.Messages.ReciptNumberExist);
+                this.Response = Response.Fail(Core.Shared.ResponseState.Unavailable, Core.Resources.Messages.ReciptNumberExist);
                 return false;
             }
             return true;
@@ -40,7 +40,7 @@ namespace IxdaLor.ERP.Application.Validations.AccountTransfers
             // with itself.
             if (await _unitOfWork.AccountTransfers.IsExistAsync(id, model.Number))
             {
-                this.Response = Response.Fail(Core.Shared.ResponseState.ExceptionInformation, Core.Resources.Messages.ReciptNumberExist);
+                this.Response = Response.Fail(Core.Shared.ResponseState.Unavailable, Core.Resources.Messages.ReciptNumberExist);
                 return false;
             }
             return true;
@@ -59,14 +59,14 @@ namespace IxdaLor.ERP.Application.Validations.AccountTransfers
 
             if (Validator.Errors.Keys.Count > 0)
             {
-                this.Response = Response.Fail(Validator, Core.Shared.ResponseState.ValidationFailed);
+                this.Response = Response.Fail(Validator, Core.Shared.ResponseState.BadRequest);
                 return false;
             }
 
             // منع التحويل من حساب لنفسه
             if (model.DebitAccountId == model.CreditAccountId)
             {
-                this.Response = Response.Fail(Core.Shared.ResponseState.ExceptionInformation, "لا يمكن التحويل من حساب إلى نفسه — اختر حسابين مختلفين.");
+                this.Response = Response.Fail(Core.Shared.ResponseState.Unavailable, "لا يمكن التحويل من حساب إلى نفسه — اختر حسابين مختلفين.");
                 return false;
             }
 

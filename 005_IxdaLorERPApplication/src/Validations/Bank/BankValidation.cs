@@ -26,7 +26,7 @@ namespace IxdaLor.ERP.Application.Validations.Bank
             if (!await ValidatePropertyAsync(model)) return await Task.FromResult(false);
             if (await _unitOfWork.Banks.IsExistAsync(model.Name))
             {
-                this.Response = Response.Fail(Core.Shared.ResponseState.ExceptionInformation, Core.Resources.Messages.BankExists);
+                this.Response = Response.Fail(Core.Shared.ResponseState.Unavailable, Core.Resources.Messages.BankExists);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -41,7 +41,7 @@ namespace IxdaLor.ERP.Application.Validations.Bank
             if (!await ValidatePropertyAsync(model)) return await Task.FromResult(false);
             if (await _unitOfWork.Banks.IsExistAsync(id, model.Name))
             {
-                this.Response = Response.Fail(Core.Shared.ResponseState.ExceptionInformation, Core.Resources.Messages.BankExists);
+                this.Response = Response.Fail(Core.Shared.ResponseState.Unavailable, Core.Resources.Messages.BankExists);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -52,7 +52,7 @@ namespace IxdaLor.ERP.Application.Validations.Bank
             await Validator.IsRequired(model.Name, nameof(model.Name), Core.Resources.Titles.BankName);
             if (Validator.Errors.Keys.Count > 0)
             {
-                this.Response = Response.Fail(Validator, Core.Shared.ResponseState.ValidationFailed);
+                this.Response = Response.Fail(Validator, Core.Shared.ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);

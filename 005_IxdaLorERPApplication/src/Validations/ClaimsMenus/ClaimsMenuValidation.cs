@@ -41,7 +41,7 @@ namespace IxdaLor.ERP.Application.Validations.ClaimsMenus
             await Validator.MoreThanZero(model.Value, nameof(model.Value), Core.Resources.Titles.ClaimsMenuValue);
             if (Validator.Errors.Keys.Count > 0)
             {
-                this.Response = Response.Fail(Validator, Core.Shared.ResponseState.ValidationFailed);
+                this.Response = Response.Fail(Validator, Core.Shared.ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);

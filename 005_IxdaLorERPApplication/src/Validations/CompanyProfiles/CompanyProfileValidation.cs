@@ -27,7 +27,7 @@ namespace IxdaLor.ERP.Application.Validations.CompanyProfiles
             if (!await ValidatePropertyAsync(model)) return await Task.FromResult(false);
             if (await _unitOfWork.CompanyProfiles.IsExistAsync(model.Name))
             {
-                this.Response = Response.Fail(Core.Shared.ResponseState.ExceptionInformation, Core.Resources.Messages.CompanyProfileExists);
+                this.Response = Response.Fail(Core.Shared.ResponseState.Unavailable, Core.Resources.Messages.CompanyProfileExists);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -42,7 +42,7 @@ namespace IxdaLor.ERP.Application.Validations.CompanyProfiles
             if (!await ValidatePropertyAsync(model)) return await Task.FromResult(false);
             if (await _unitOfWork.CompanyProfiles.IsExistAsync(id, model.Name))
             {
-                this.Response = Response.Fail(Core.Shared.ResponseState.ExceptionInformation, Core.Resources.Messages.CompanyProfileExists);
+                this.Response = Response.Fail(Core.Shared.ResponseState.Unavailable, Core.Resources.Messages.CompanyProfileExists);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -53,7 +53,7 @@ namespace IxdaLor.ERP.Application.Validations.CompanyProfiles
             await Validator.IsRequired(model.Name, nameof(model.Name), Core.Resources.Titles.CompanyProfileName);
             if (Validator.Errors.Keys.Count > 0)
             {
-                this.Response = Response.Fail(Validator, Core.Shared.ResponseState.ValidationFailed);
+                this.Response = Response.Fail(Validator, Core.Shared.ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);

@@ -28,7 +28,7 @@ namespace IxdaLor.ERP.Application.Validations.Currencies
             if (!await ValidatePropertyAsync(model)) return await Task.FromResult(false);
             if (await _unitOfWork.Currencies.IsExistAsync(model.Name))
             {
-                this.Response = Response.Fail(Core.Shared.ResponseState.ExceptionInformation, Core.Resources.Messages.CurrenciesExists);
+                this.Response = Response.Fail(Core.Shared.ResponseState.Unavailable, Core.Resources.Messages.CurrenciesExists);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -43,7 +43,7 @@ namespace IxdaLor.ERP.Application.Validations.Currencies
             if (!await ValidatePropertyAsync(model)) return await Task.FromResult(false);
             if (await _unitOfWork.Currencies.IsExistAsync(id, model.Name))
             {
-                this.Response = Response.Fail(Core.Shared.ResponseState.ExceptionInformation, Core.Resources.Messages.CurrenciesExists);
+                this.Response = Response.Fail(Core.Shared.ResponseState.Unavailable, Core.Resources.Messages.CurrenciesExists);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -60,7 +60,7 @@ namespace IxdaLor.ERP.Application.Validations.Currencies
             await Validator.MoreThanZero(model.ExchangeRate, nameof(model.ExchangeRate), Core.Resources.Titles.CurrenciesExchangeRate);
             if (Validator.Errors.Keys.Count > 0)
             {
-                this.Response = Response.Fail(Validator, Core.Shared.ResponseState.ValidationFailed);
+                this.Response = Response.Fail(Validator, Core.Shared.ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -75,7 +75,7 @@ namespace IxdaLor.ERP.Application.Validations.Currencies
             if (!await base.IsCorrectAsync(permission, transactionAdmin: true)) return await Task.FromResult(false);
             if (await _unitOfWork.Currencies.HasItemAsync(id)) 
             {
-                this.Response = Response.Fail(Core.Shared.ResponseState.ExceptionInformation, Core.Resources.Messages.CurrenciesHasItem);
+                this.Response = Response.Fail(Core.Shared.ResponseState.Unavailable, Core.Resources.Messages.CurrenciesHasItem);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);

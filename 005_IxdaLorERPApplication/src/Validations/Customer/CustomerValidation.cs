@@ -26,12 +26,12 @@ namespace IxdaLor.ERP.Application.Validations.Customer
             // limited to Client.
             if (await _unitOfWork.Customers.IsExist(model.Name))
             {
-                this.Response =Response.Fail(Core.Shared.ResponseState.ExceptionInformation, Core.Resources.Messages.CustomerNameExist);
+                this.Response =Response.Fail(Core.Shared.ResponseState.Unavailable, Core.Resources.Messages.CustomerNameExist);
                 return await Task.FromResult(false);
             }
-            if (await _unitOfWork.Customers.IsExist(model.Number, Core.Models.Enums.Customers.CustomerType.Client))
+            if (await _unitOfWork.Customers.IsExist(model.Number, Core.Models.Enums.Customers.CustomerType.Customer))
             {
-                this.Response = Response.Fail(Core.Shared.ResponseState.ExceptionInformation, Core.Resources.Messages.CustomerNumberExist);
+                this.Response = Response.Fail(Core.Shared.ResponseState.Unavailable, Core.Resources.Messages.CustomerNumberExist);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -44,14 +44,14 @@ namespace IxdaLor.ERP.Application.Validations.Customer
         {
             if (!await base.IsCorrectAsync(permission, transactionAdmin: false)) return await Task.FromResult(false);
             if (!await ValidatePropertyAsync(model)) return await Task.FromResult(false);
-            if (await _unitOfWork.Customers.IsExist(id, model.Name, Core.Models.Enums.Customers.CustomerType.Client))
+            if (await _unitOfWork.Customers.IsExist(id, model.Name, Core.Models.Enums.Customers.CustomerType.Customer))
             {
-                this.Response = Response.Fail(Core.Shared.ResponseState.ExceptionInformation, Core.Resources.Messages.CustomerNameExist);
+                this.Response = Response.Fail(Core.Shared.ResponseState.Unavailable, Core.Resources.Messages.CustomerNameExist);
                 return await Task.FromResult(false);
             }
-            if (await _unitOfWork.Customers.IsExist(id, model.Number, Core.Models.Enums.Customers.CustomerType.Client))
+            if (await _unitOfWork.Customers.IsExist(id, model.Number, Core.Models.Enums.Customers.CustomerType.Customer))
             {
-                this.Response = Response.Fail(Core.Shared.ResponseState.ExceptionInformation, Core.Resources.Messages.CustomerNumberExist);
+                this.Response = Response.Fail(Core.Shared.ResponseState.Unavailable, Core.Resources.Messages.CustomerNumberExist);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -67,7 +67,7 @@ namespace IxdaLor.ERP.Application.Validations.Customer
             if (!await ValidatePropertyAsync(name)) return false;
             if (await _unitOfWork.Customers.IsExist(name))
             {
-                this.Response = Response.Fail(Core.Shared.ResponseState.ExceptionInformation, Core.Resources.Messages.CustomerNameExist);
+                this.Response = Response.Fail(Core.Shared.ResponseState.Unavailable, Core.Resources.Messages.CustomerNameExist);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -82,7 +82,7 @@ namespace IxdaLor.ERP.Application.Validations.Customer
             await Validator.IsRequired(name, "Name", Core.Resources.Titles.CustomerName);
             if (Validator.Errors.Keys.Count > 0)
             {
-                this.Response = Response.Fail(Validator, Core.Shared.ResponseState.ValidationFailed);
+                this.Response = Response.Fail(Validator, Core.Shared.ResponseState.BadRequest);
                 return false;
             }
             return true;
@@ -101,7 +101,7 @@ namespace IxdaLor.ERP.Application.Validations.Customer
             await Validator.ZeroOrMore(model.MaximumPaymentPeriod, nameof(model.MaximumPaymentPeriod), Core.Resources.Titles.MaximumPaymentPeriod);
             if (Validator.Errors.Keys.Count > 0)
             {
-                this.Response = Response.Fail(Validator, Core.Shared.ResponseState.ValidationFailed);
+                this.Response = Response.Fail(Validator, Core.Shared.ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);

@@ -36,7 +36,7 @@ namespace IxdaLor.ERP.Application.Validations.Departments
             // locker message.
             if (await _unitOfWork.Lockers.IsExistAsync(model.Name))
             {
-                this.Response = Response.Fail(Core.Shared.ResponseState.ExceptionInformation, Core.Resources.Messages.LockerExist);
+                this.Response = Response.Fail(Core.Shared.ResponseState.Unavailable, Core.Resources.Messages.LockerExist);
                 return false;
             }
             
@@ -44,7 +44,7 @@ namespace IxdaLor.ERP.Application.Validations.Departments
             // flag must be cleared first.
             if (model.IsMain && await HasExistingMainDepartmentAsync())
             {
-                this.Response = Response.Fail(Core.Shared.ResponseState.ExceptionInformation, "يوجد فرع رئيسي بالفعل. يجب إزالة IsMain من الفرع الحالي أولاً");
+                this.Response = Response.Fail(Core.Shared.ResponseState.Unavailable, "يوجد فرع رئيسي بالفعل. يجب إزالة IsMain من الفرع الحالي أولاً");
                 return false;
             }
             
@@ -59,7 +59,7 @@ namespace IxdaLor.ERP.Application.Validations.Departments
             // التحقق من أن الاسم غير مستخدم بواسطة قسم آخر
             if (await _unitOfWork.Lockers.IsExistAsync(id, model.Name))
             {
-                this.Response = Response.Fail(Core.Shared.ResponseState.ExceptionInformation, Core.Resources.Messages.LockerExist);
+                this.Response = Response.Fail(Core.Shared.ResponseState.Unavailable, Core.Resources.Messages.LockerExist);
                 return false;
             }
             
@@ -67,7 +67,7 @@ namespace IxdaLor.ERP.Application.Validations.Departments
             // with IsMain set still passes.
             if (model.IsMain && await HasExistingMainDepartmentAsync(id))
             {
-                this.Response = Response.Fail(Core.Shared.ResponseState.ExceptionInformation, "يوجد فرع رئيسي بالفعل. يجب إزالة IsMain من الفرع الحالي أولاً");
+                this.Response = Response.Fail(Core.Shared.ResponseState.Unavailable, "يوجد فرع رئيسي بالفعل. يجب إزالة IsMain من الفرع الحالي أولاً");
                 return false;
             }
             
@@ -86,14 +86,14 @@ namespace IxdaLor.ERP.Application.Validations.Departments
             var department = await _unitOfWork.Departments.FindAsync(id, trackChanges: true);
             if (department == null)
             {
-                this.Response = Response.Fail(Core.Shared.ResponseState.NullEntity, "القسم المحدد غير موجود");
+                this.Response = Response.Fail(Core.Shared.ResponseState.BadRequest, "القسم المحدد غير موجود");
                 return false;
             }
             
             // التحقق من وجود أقسام فرعية
             if (await _unitOfWork.Departments.HasChildrenAsync(department.Number))
             {
-                this.Response = Response.Fail(Core.Shared.ResponseState.ExceptionInformation, "لا يمكن حذف قسم لديه أقسام فرعية");
+                this.Response = Response.Fail(Core.Shared.ResponseState.Unavailable, "لا يمكن حذف قسم لديه أقسام فرعية");
                 return false;
             }
             
@@ -105,7 +105,7 @@ namespace IxdaLor.ERP.Application.Validations.Departments
             await Validator.IsRequired(model.Name, nameof(model.Name), Core.Resources.Titles.LockerName);
             if (Validator.Errors.Keys.Count > 0)
             {
-                this.Response = Response.Fail(Validator, Core.Shared.ResponseState.ValidationFailed);
+                this.Response = Response.Fail(Validator, Core.Shared.ResponseState.BadRequest);
                 return false;
             }
             return true;

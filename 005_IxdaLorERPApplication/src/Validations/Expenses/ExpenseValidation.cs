@@ -27,7 +27,7 @@ namespace IxdaLor.ERP.Application.Validations.Expenses
             if (!await ValidatePropertyAsync(model)) return await Task.FromResult(false);
             if (await _unitOfWork.Expenses.IsExistAsync(model.Name))
             {
-                this.Response = Response.Fail(Core.Shared.ResponseState.ExceptionInformation, Core.Resources.Messages.ExpenseNameExist);
+                this.Response = Response.Fail(Core.Shared.ResponseState.Unavailable, Core.Resources.Messages.ExpenseNameExist);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -43,7 +43,7 @@ namespace IxdaLor.ERP.Application.Validations.Expenses
             if (!await ValidatePropertyAsync(model)) return await Task.FromResult(false);
             if (await _unitOfWork.Expenses.IsExistAsync(id, model.Name))
             {
-                this.Response = Response.Fail(Core.Shared.ResponseState.ExceptionInformation, Core.Resources.Messages.ExpenseNameExist);
+                this.Response = Response.Fail(Core.Shared.ResponseState.Unavailable, Core.Resources.Messages.ExpenseNameExist);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -58,7 +58,7 @@ namespace IxdaLor.ERP.Application.Validations.Expenses
             await Validator.IsRequired(model.Name, nameof(model.Name), Core.Resources.Titles.ExpenseName);
             if (Validator.Errors.Keys.Count > 0)
             {
-                this.Response = Response.Fail(Validator, Core.Shared.ResponseState.ValidationFailed);
+                this.Response = Response.Fail(Validator, Core.Shared.ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);

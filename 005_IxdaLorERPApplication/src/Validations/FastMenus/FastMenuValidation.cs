@@ -28,7 +28,7 @@ namespace IxdaLor.ERP.Application.Validations.FastMenus
             // Create path. Any menu that already has this name blocks the save.
             if (await _unitOfWork.FastMenu.IsExistAsync(model.Name))
             {
-                Response = Core.Shared.Response.Fail(ResponseState.ValidationsPropertiesFail, Messages.FastMenuExist);
+                Response = Core.Shared.Response.Fail(ResponseState.BadRequest, Messages.FastMenuExist);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -41,7 +41,7 @@ namespace IxdaLor.ERP.Application.Validations.FastMenus
 
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Core.Shared.Response.Fail(Validator, ResponseState.ValidationData);
+                Response = Core.Shared.Response.Fail(Validator, ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -60,7 +60,7 @@ namespace IxdaLor.ERP.Application.Validations.FastMenus
             // Update path. The menu's own id is excluded from the duplicate search.
             if (await _unitOfWork.FastMenu.IsExistAsync(id, model.Name))
             {
-                Response = Core.Shared.Response.Fail(ResponseState.ValidationsPropertiesFail, Messages.FastMenuExist);
+                Response = Core.Shared.Response.Fail(ResponseState.BadRequest, Messages.FastMenuExist);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);

@@ -28,7 +28,7 @@ namespace IxdaLor.ERP.Application.Validations.Group
             // Group names must be unique across all groups.
             if (await _unitOfWork.Groups.IsExistAsync(model.Name))
             {
-                Response = Core.Shared.Response.Fail(ResponseState.ValidationsPropertiesFail, Messages.GroupExist);
+                Response = Core.Shared.Response.Fail(ResponseState.BadRequest, Messages.GroupExist);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -47,7 +47,7 @@ namespace IxdaLor.ERP.Application.Validations.Group
             // The group being renamed is excluded by its id, so keeping the same name passes.
             if (await _unitOfWork.Groups.IsExistAsync(id, model.Name))
             {
-                Response = Core.Shared.Response.Fail(ResponseState.ValidationsPropertiesFail, Messages.GroupExist);
+                Response = Core.Shared.Response.Fail(ResponseState.BadRequest, Messages.GroupExist);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -60,7 +60,7 @@ namespace IxdaLor.ERP.Application.Validations.Group
 
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Core.Shared.Response.Fail(Validator, ResponseState.ValidationData);
+                Response = Core.Shared.Response.Fail(Validator, ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -78,7 +78,7 @@ namespace IxdaLor.ERP.Application.Validations.Group
             }
             if (await _unitOfWork.Groups.HasUsresAsync(id))
             {
-                Response = Core.Shared.Response.Fail(ResponseState.ValidationsPropertiesFail, Messages.GroupHasUsers);
+                Response = Core.Shared.Response.Fail(ResponseState.BadRequest, Messages.GroupHasUsers);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);

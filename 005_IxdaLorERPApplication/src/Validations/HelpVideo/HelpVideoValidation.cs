@@ -29,7 +29,7 @@ namespace IxdaLor.ERP.Application.Validations.HelpVideo
             // Two videos can share a file name as long as their domain or screen differs.
             if (await _unitOfWork.HelpVideos.IsExistAsync(model.Domain, model.ScreenKey, model.FileName))
             {
-                Response = Core.Shared.Response.Fail(ResponseState.ValidationsPropertiesFail, Messages.HelpVideoExists);
+                Response = Core.Shared.Response.Fail(ResponseState.BadRequest, Messages.HelpVideoExists);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -49,7 +49,7 @@ namespace IxdaLor.ERP.Application.Validations.HelpVideo
             // count as a duplicate.
             if (await _unitOfWork.HelpVideos.IsExistAsync(id, model.Domain, model.ScreenKey, model.FileName))
             {
-                Response = Core.Shared.Response.Fail(ResponseState.ValidationsPropertiesFail, Messages.HelpVideoExists);
+                Response = Core.Shared.Response.Fail(ResponseState.BadRequest, Messages.HelpVideoExists);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -65,7 +65,7 @@ namespace IxdaLor.ERP.Application.Validations.HelpVideo
 
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Core.Shared.Response.Fail(Validator, ResponseState.ValidationData);
+                Response = Core.Shared.Response.Fail(Validator, ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);

@@ -27,7 +27,7 @@ namespace IxdaLor.ERP.Application.Validations.Inventory
             }
             if (await _unitOfWork.Inventory.IsExistAsync(model.Name))
             {
-                Response = Core.Shared.Response.Fail(ResponseState.ValidationsPropertiesFail, Messages.InventoryExists);
+                Response = Core.Shared.Response.Fail(ResponseState.BadRequest, Messages.InventoryExists);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -40,7 +40,7 @@ namespace IxdaLor.ERP.Application.Validations.Inventory
 
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Core.Shared.Response.Fail(Validator, ResponseState.ValidationData);
+                Response = Core.Shared.Response.Fail(Validator, ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -60,7 +60,7 @@ namespace IxdaLor.ERP.Application.Validations.Inventory
             // duplicate.
             if (await _unitOfWork.Inventory.IsExistAsync(id, model.Name))
             {
-                Response = Core.Shared.Response.Fail(ResponseState.ValidationsPropertiesFail, Messages.InventoryExists);
+                Response = Core.Shared.Response.Fail(ResponseState.BadRequest, Messages.InventoryExists);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -80,14 +80,14 @@ namespace IxdaLor.ERP.Application.Validations.Inventory
             // purchase-reference check, so a store that fails both reports only the items message.
             if (await _unitOfWork.Inventory.HasItemAsync(id))
             {
-                Response = Core.Shared.Response.Fail(ResponseState.ValidationsPropertiesFail, Messages.InventoryHasItem);
+                Response = Core.Shared.Response.Fail(ResponseState.BadRequest, Messages.InventoryHasItem);
                 return await Task.FromResult(false);
             }
 
             // A store that is referenced by purchases cannot be deleted either.
             if (await _unitOfWork.Inventory.IsInvokInPurchaseAsync(id))
             {
-                Response = Core.Shared.Response.Fail(ResponseState.ValidationsPropertiesFail, Messages.InventoryInvokInPurchase);
+                Response = Core.Shared.Response.Fail(ResponseState.BadRequest, Messages.InventoryInvokInPurchase);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);

@@ -44,7 +44,7 @@ namespace IxdaLor.ERP.Application.Validations.InventoryAdjustments
             // An adjustment number that is already in use is rejected.
             if (await _unitOfWork.ItemDamages.IsAdjustmentExistAsync(model.Number))
             {
-                Response = Core.Shared.Response.Fail(ResponseState.ValidationsPropertiesFail, Messages.InventoryAdjustmentsDateNumberExists);
+                Response = Core.Shared.Response.Fail(ResponseState.BadRequest, Messages.InventoryAdjustmentsDateNumberExists);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -57,7 +57,7 @@ namespace IxdaLor.ERP.Application.Validations.InventoryAdjustments
 
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Core.Shared.Response.Fail(Validator, ResponseState.ValidationData);
+                Response = Core.Shared.Response.Fail(Validator, ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -90,7 +90,7 @@ namespace IxdaLor.ERP.Application.Validations.InventoryAdjustments
         {
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Core.Shared.Response.Fail(Validator, ResponseState.ValidationData);
+                Response = Core.Shared.Response.Fail(Validator, ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);

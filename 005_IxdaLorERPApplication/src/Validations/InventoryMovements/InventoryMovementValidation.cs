@@ -27,7 +27,7 @@ namespace IxdaLor.ERP.Application.Validations.InventoryMovements
             }
             if (await _unitOfWork.InventoryMovements.IsExistAsync(model.Number))
             {
-                Response = Core.Shared.Response.Fail(ResponseState.ValidationsPropertiesFail, Messages.InventoryMovementNumberExists);
+                Response = Core.Shared.Response.Fail(ResponseState.BadRequest, Messages.InventoryMovementNumberExists);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -46,7 +46,7 @@ namespace IxdaLor.ERP.Application.Validations.InventoryMovements
 
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Core.Shared.Response.Fail(Validator, ResponseState.ValidationData);
+                Response = Core.Shared.Response.Fail(Validator, ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);

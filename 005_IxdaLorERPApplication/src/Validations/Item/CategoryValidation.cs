@@ -41,7 +41,7 @@ namespace IxdaLor.ERP.Application.Validations.Item
             // clash.
             if (await _unitOfWork.Category.IsExistAsync(model.Name))
             {
-                Response = Response.Fail(ResponseState.CheckValidation, Messages.CategoryNameExist);
+                Response = Response.Fail(ResponseState.BadRequest, Messages.CategoryNameExist);
                 return await Task.FromResult(false);
             }
 
@@ -54,11 +54,11 @@ namespace IxdaLor.ERP.Application.Validations.Item
         /// </summary>
         private async Task<bool> ValidatePropertyAsync(InputModel model)
         {
-            if (model.CategoryLevel == CategoryLevel.Main)
+            if (model.CategoryLevel == CategoryLevel.levelOne)
             {
                 await Validator.IsRequired(model.Name, nameof(model.Name), Titles.CategoryName);
             }
-            else if (model.CategoryLevel == CategoryLevel.Domestic)
+            else if (model.CategoryLevel == CategoryLevel.SecondLevel)
             {
                 await Validator.IsRequired(model.Name, nameof(model.Name), Titles.CategoryName);
                 // ParentId is nullable and read with .Value, so a Domestic or Secondery model
@@ -66,7 +66,7 @@ namespace IxdaLor.ERP.Application.Validations.Item
                 // the Name key.
                 await Validator.IsSelected(model.ParentId.Value, nameof(model.Name), Titles.CategoryName);
             }
-            else if (model.CategoryLevel == CategoryLevel.Secondery)
+            else if (model.CategoryLevel == CategoryLevel.SecondLevel)
             {
                 await Validator.IsRequired(model.Name, nameof(model.Name), Titles.CategoryName);
                 await Validator.IsSelected(model.ParentId.Value, nameof(model.Name), Titles.CategoryName);
@@ -76,7 +76,7 @@ namespace IxdaLor.ERP.Application.Validations.Item
             // already present also fails this check.
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Response.Fail(Validator, ResponseState.CheckValidation);
+                Response = Response.Fail(Validator, ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
 
@@ -98,7 +98,7 @@ namespace IxdaLor.ERP.Application.Validations.Item
             // Uniqueness is checked against the edited id, unlike the create path.
             if (await _unitOfWork.Category.IsExistAsync(id, model.Name))
             {
-                Response = Response.Fail(ResponseState.CheckValidation, Messages.CategoryNameExist);
+                Response = Response.Fail(ResponseState.BadRequest, Messages.CategoryNameExist);
                 return await Task.FromResult(false);
             }
 
@@ -111,16 +111,16 @@ namespace IxdaLor.ERP.Application.Validations.Item
         /// </summary>
         private async Task<bool> ValidateEditPropertyAsync(EditModel model)
         {
-            if (model.CategoryLevel == CategoryLevel.Main)
+            if (model.CategoryLevel == CategoryLevel.levelOne)
             {
                 await Validator.IsRequired(model.Name, nameof(model.Name), Titles.CategoryName);
             }
-            else if (model.CategoryLevel == CategoryLevel.Domestic)
+            else if (model.CategoryLevel == CategoryLevel.SecondLevel)
             {
                 await Validator.IsRequired(model.Name, nameof(model.Name), Titles.CategoryName);
                 await Validator.IsSelected(model.ParentId.Value, nameof(model.Name), Titles.CategoryName);
             }
-            else if (model.CategoryLevel == CategoryLevel.Secondery)
+            else if (model.CategoryLevel == CategoryLevel.SecondLevel)
             {
                 await Validator.IsRequired(model.Name, nameof(model.Name), Titles.CategoryName);
                 await Validator.IsSelected(model.ParentId.Value, nameof(model.Name), Titles.CategoryName);
@@ -128,7 +128,7 @@ namespace IxdaLor.ERP.Application.Validations.Item
 
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Response.Fail(Validator, ResponseState.CheckValidation);
+                Response = Response.Fail(Validator, ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);

@@ -36,7 +36,7 @@ namespace IxdaLor.ERP.Application.Validations.Item
 
             if (await _unitOfWork.Item.IsExistAsync(model.Name))
             {
-                Response = Response.Fail(ResponseState.CheckValidation, Messages.ItemNameExist);
+                Response = Response.Fail(ResponseState.BadRequest, Messages.ItemNameExist);
                 return await Task.FromResult(false);
             }
 
@@ -53,7 +53,7 @@ namespace IxdaLor.ERP.Application.Validations.Item
 
             if (await _unitOfWork.Item.IsExistAsync(model.Name))
             {
-                Response = Response.Fail(ResponseState.CheckValidation, Messages.ItemNameExist);
+                Response = Response.Fail(ResponseState.BadRequest, Messages.ItemNameExist);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -69,13 +69,13 @@ namespace IxdaLor.ERP.Application.Validations.Item
 
             if (await _unitOfWork.Item.IsExistAsync(id, model.Name))
             {
-                Response = Response.Fail(ResponseState.CheckValidation, Messages.ItemNameExist);
+                Response = Response.Fail(ResponseState.BadRequest, Messages.ItemNameExist);
                 return await Task.FromResult(false);
             }
             // On edit the item number must also be unique among the other items.
             if (await _unitOfWork.Item.IsExistAsync(id, model.ItemNumber))
             {
-                Response = Response.Fail(ResponseState.CheckValidation, Messages.ItemNumberExist);
+                Response = Response.Fail(ResponseState.BadRequest, Messages.ItemNumberExist);
                 return await Task.FromResult(false);
             }
 
@@ -91,14 +91,14 @@ namespace IxdaLor.ERP.Application.Validations.Item
 
             if (await _unitOfWork.Item.IsExistAsync(model.Name))
             {
-                Response = Response.Fail(ResponseState.CheckValidation, Messages.ItemNameExist);
+                Response = Response.Fail(ResponseState.BadRequest, Messages.ItemNameExist);
                 return await Task.FromResult(false);
             }
             // Import checks the item number for duplicates without an id, so any existing item
             // with that number rejects the row.
             if (await _unitOfWork.Item.IsExistAsync(model.ItemNumber))
             {
-                Response = Response.Fail(ResponseState.CheckValidation, Messages.ItemNumberExist);
+                Response = Response.Fail(ResponseState.BadRequest, Messages.ItemNumberExist);
                 return await Task.FromResult(false);
             }
 
@@ -135,7 +135,7 @@ namespace IxdaLor.ERP.Application.Validations.Item
                 // Nested sizing needs a second unit. Its quantity must exceed one, e.g. a box of
                 // 12 against a base of 1. If the list holds no other entry, secondMeasureUnit is
                 // null and reading it throws.
-                if (model.Sizelevel == SizeLevel.Nested)
+                if (model.Sizelevel == SizeLevel.Towlevel)
             {
                 // When there is no base unit, firstMeasureUnit is null, so this picks the first
                 // entry whatever its quantity.
@@ -150,7 +150,7 @@ namespace IxdaLor.ERP.Application.Validations.Item
             // from Response.
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Response.Fail(Validator, ResponseState.CheckValidation);
+                Response = Response.Fail(Validator, ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
 
@@ -181,7 +181,7 @@ namespace IxdaLor.ERP.Application.Validations.Item
                     Titles.FirstMeasureUnitName);
             }
 
-            if (model.Sizelevel == SizeLevel.Nested)
+            if (model.Sizelevel == SizeLevel.Towlevel)
             {
                 var secondMeasureUnit = model.ItemMeasureUnits.Where(i => i != firstMeasureUnit).FirstOrDefault();
                 await Validator.MoreThanOne(secondMeasureUnit.Quantity, "SecondQuntity", Titles.SecondQuntity);
@@ -191,7 +191,7 @@ namespace IxdaLor.ERP.Application.Validations.Item
 
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Response.Fail(Validator, ResponseState.CheckValidation);
+                Response = Response.Fail(Validator, ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
 
@@ -230,7 +230,7 @@ namespace IxdaLor.ERP.Application.Validations.Item
 
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Response.Fail(Validator, ResponseState.CheckValidation);
+                Response = Response.Fail(Validator, ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
 
@@ -260,7 +260,7 @@ namespace IxdaLor.ERP.Application.Validations.Item
                     Titles.FirstMeasureUnitName);
             }
 
-            if (model.Sizelevel == SizeLevel.Nested)
+            if (model.Sizelevel == SizeLevel.Towlevel)
             {
                 var secondMeasureUnit = model.ItemMeasureUnits.Where(i => i != firstMeasureUnit).FirstOrDefault();
                 await Validator.MoreThanOne(secondMeasureUnit.Quantity, "SecondQuntity", Titles.SecondQuntity);
@@ -271,7 +271,7 @@ namespace IxdaLor.ERP.Application.Validations.Item
             }
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Response.Fail(Validator, ResponseState.CheckValidation);
+                Response = Response.Fail(Validator, ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
 

@@ -31,7 +31,7 @@ namespace IxdaLor.ERP.Application.Validations.Item
             // field checks have passed.
             if (await _unitOfWork.MeasureUnit.IsExistAsync(model.Name))
             {
-                Response = Core.Shared.Response.Fail(ResponseState.ValidationsPropertiesFail, Messages.MeasureUnitExist);
+                Response = Core.Shared.Response.Fail(ResponseState.BadRequest, Messages.MeasureUnitExist);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -48,7 +48,7 @@ namespace IxdaLor.ERP.Application.Validations.Item
 
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Core.Shared.Response.Fail(Validator, ResponseState.ValidationData);
+                Response = Core.Shared.Response.Fail(Validator, ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -70,7 +70,7 @@ namespace IxdaLor.ERP.Application.Validations.Item
             }
             if (await _unitOfWork.MeasureUnit.IsExistAsync(id, model.Name))
             {
-                Response = Core.Shared.Response.Fail(ResponseState.ValidationsPropertiesFail, Messages.MeasureUnitExist);
+                Response = Core.Shared.Response.Fail(ResponseState.BadRequest, Messages.MeasureUnitExist);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);

@@ -29,7 +29,7 @@ namespace IxdaLor.ERP.Application.Validations.ItemDamages
             // Uniqueness here is by Number, not by name.
             if (await _unitOfWork.ItemDamages.IsDamageExistAsync(model.Number))
             {
-                Response = Core.Shared.Response.Fail(ResponseState.ValidationsPropertiesFail, Messages.ItemDamageNumberExists);
+                Response = Core.Shared.Response.Fail(ResponseState.BadRequest, Messages.ItemDamageNumberExists);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -44,7 +44,7 @@ namespace IxdaLor.ERP.Application.Validations.ItemDamages
 
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Core.Shared.Response.Fail(Validator, ResponseState.ValidationData);
+                Response = Core.Shared.Response.Fail(Validator, ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);

@@ -28,7 +28,7 @@ namespace IxdaLor.ERP.Application.Validations.ItemGroups
             }
             if (await _unitOfWork.ItemGroups.IsExistAsync(model.Name))
             {
-                Response = Core.Shared.Response.Fail(ResponseState.ValidationsPropertiesFail, Messages.ItemGroupExist);
+                Response = Core.Shared.Response.Fail(ResponseState.BadRequest, Messages.ItemGroupExist);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -43,7 +43,7 @@ namespace IxdaLor.ERP.Application.Validations.ItemGroups
 
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Core.Shared.Response.Fail(Validator, ResponseState.ValidationData);
+                Response = Core.Shared.Response.Fail(Validator, ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -64,7 +64,7 @@ namespace IxdaLor.ERP.Application.Validations.ItemGroups
             }
             if (await _unitOfWork.ItemGroups.IsExistAsync(id, model.Name))
             {
-                Response = Core.Shared.Response.Fail(ResponseState.ValidationsPropertiesFail, Messages.ItemGroupExist);
+                Response = Core.Shared.Response.Fail(ResponseState.BadRequest, Messages.ItemGroupExist);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);

@@ -31,7 +31,7 @@ namespace IxdaLor.ERP.Application.Validations.Lockers
                 return await Task.FromResult(false);
             if (await _unitOfWork.Lockers.IsExistAsync(model.Name))
             {
-                Response = Response.Fail(ResponseState.Warning, Messages.LockerExist);
+                Response = Response.Fail(ResponseState.BadRequest, Messages.LockerExist);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -45,7 +45,7 @@ namespace IxdaLor.ERP.Application.Validations.Lockers
             await Validator.IsRequired(model.Name, nameof(model.Name), Titles.LockerName);
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Response.Fail(Validator, ResponseState.Error);
+                Response = Response.Fail(Validator, ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -62,7 +62,7 @@ namespace IxdaLor.ERP.Application.Validations.Lockers
                 return await Task.FromResult(false);
             if (await _unitOfWork.Lockers.IsExistAsync(id, model.Name))
             {
-                Response = Response.Fail(ResponseState.Warning, Messages.LockerExist);
+                Response = Response.Fail(ResponseState.BadRequest, Messages.LockerExist);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);

@@ -28,7 +28,7 @@ namespace IxdaLor.ERP.Application.Validations.Login
             await Validator.IsRequired(model.Password, nameof(model.Password), SharedProperty.UserPassword);
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Response.Fail(Validator, ResponseState.Error);
+                Response = Response.Fail(Validator, ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);

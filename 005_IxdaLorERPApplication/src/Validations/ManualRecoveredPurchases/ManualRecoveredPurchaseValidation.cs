@@ -31,7 +31,7 @@ namespace IxdaLor.ERP.Application.Validations.ManualRecoveredPurchases
             // passed to exclude a record.
             if (await _unitOfWork.ManualRecoveredPurchases.IsNumberExistAsync(model.Number))
             {
-                Response = Response.Fail(ResponseState.Warning, Messages.RecoveredPurchaseInvoiceNumberExist);
+                Response = Response.Fail(ResponseState.BadRequest, Messages.RecoveredPurchaseInvoiceNumberExist);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -42,7 +42,7 @@ namespace IxdaLor.ERP.Application.Validations.ManualRecoveredPurchases
             await Validator.MoreThanZero(model.Number, nameof(model.Number), Titles.RecoveredPurchase);
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Response.Fail(Validator, ResponseState.Error);
+                Response = Response.Fail(Validator, ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);

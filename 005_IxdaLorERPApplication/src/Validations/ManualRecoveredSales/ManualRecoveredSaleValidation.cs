@@ -31,7 +31,7 @@ namespace IxdaLor.ERP.Application.Validations.ManualRecoveredSales
             // to exclude a record.
             if (await _unitOfWork.ManualRecoveredSales.IsNumberExistAsync(model.Number))
             {
-                Response = Response.Fail(ResponseState.Warning, Messages.RecoveredSalesInvoiceNumberExist);
+                Response = Response.Fail(ResponseState.BadRequest, Messages.RecoveredSalesInvoiceNumberExist);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -42,7 +42,7 @@ namespace IxdaLor.ERP.Application.Validations.ManualRecoveredSales
             await Validator.MoreThanZero(model.Number, nameof(model.Number), Titles.RecoveredSalesInvoiceNumber);
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Response.Fail(Validator, ResponseState.Error);
+                Response = Response.Fail(Validator, ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);

@@ -33,7 +33,7 @@ namespace IxdaLor.ERP.Application.Validations.ManufacturingProcesses
             {
                 if (await _unitOfWork.Manufacturings.IsExistAsync(model.Id.Value, model.Number))
                 {
-                    Response = Response.Fail(ResponseState.Error, "رقم العملية موجود مسبقاً");
+                    Response = Response.Fail(ResponseState.BadRequest, "رقم العملية موجود مسبقاً");
                     return false;
                 }
             }
@@ -41,7 +41,7 @@ namespace IxdaLor.ERP.Application.Validations.ManufacturingProcesses
             {
                 if (await _unitOfWork.Manufacturings.IsExistAsync(model.Number))
                 {
-                    Response = Response.Fail(ResponseState.Error, "رقم العملية موجود مسبقاً");
+                    Response = Response.Fail(ResponseState.BadRequest, "رقم العملية موجود مسبقاً");
                     return false;
                 }
             }
@@ -61,13 +61,13 @@ namespace IxdaLor.ERP.Application.Validations.ManufacturingProcesses
             // Both a null list and an empty list are rejected.
             if (model.ProcessDetails == null || model.ProcessDetails.Count == 0)
             {
-                Response = Response.Fail(ResponseState.Error, "يجب إضافة تفاصيل العملية");
+                Response = Response.Fail(ResponseState.BadRequest, "يجب إضافة تفاصيل العملية");
                 return false;
             }
 
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Response.Fail(Validator, ResponseState.Error);
+                Response = Response.Fail(Validator, ResponseState.BadRequest);
                 return false;
             }
 

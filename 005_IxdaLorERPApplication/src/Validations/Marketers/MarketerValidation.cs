@@ -35,12 +35,12 @@ namespace IxdaLor.ERP.Application.Validations.Marketers
             // the name.
             if (await _unitOfWork.Accounts.IsExist(model.Name, AccountType.Marketer))
             {
-                Response = Response.Fail(ResponseState.Warning, Messages.MarketerNameExist);
+                Response = Response.Fail(ResponseState.BadRequest, Messages.MarketerNameExist);
                 return await Task.FromResult(false);
             }
             else if (await _unitOfWork.Customers.IsExist(model.Number, CustomerType.Marketer))
             {
-                Response = Response.Fail(ResponseState.Warning, Messages.MarketerNumberExist);
+                Response = Response.Fail(ResponseState.BadRequest, Messages.MarketerNumberExist);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -57,12 +57,12 @@ namespace IxdaLor.ERP.Application.Validations.Marketers
                 return await Task.FromResult(false);
             if (await _unitOfWork.Marketers.IsExist(id, model.Name))
             {
-                Response = Response.Fail(ResponseState.Warning, Messages.MarketerNameExist);
+                Response = Response.Fail(ResponseState.BadRequest, Messages.MarketerNameExist);
                 return await Task.FromResult(false);
             }
             else if (await _unitOfWork.Marketers.IsExist(id, model.Number))
             {
-                Response = Response.Fail(ResponseState.Warning, Messages.MarketerNumberExist);
+                Response = Response.Fail(ResponseState.BadRequest, Messages.MarketerNumberExist);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -83,7 +83,7 @@ namespace IxdaLor.ERP.Application.Validations.Marketers
             await Validator.IsSelected(model.MarketingAreaId, nameof(model.MarketingAreaId), Titles.MarketingArea);
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Response.Fail(Validator, ResponseState.Error);
+                Response = Response.Fail(Validator, ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);

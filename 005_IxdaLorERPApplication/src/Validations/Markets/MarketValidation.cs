@@ -35,12 +35,12 @@ namespace IxdaLor.ERP.Application.Validations.Markets
             // the name.
             if (await _unitOfWork.Accounts.IsExist(model.Name, AccountType.Market))
             {
-                Response = Response.Fail(ResponseState.Warning, Messages.MarketNameExist);
+                Response = Response.Fail(ResponseState.BadRequest, Messages.MarketNameExist);
                 return await Task.FromResult(false);
             }
             else if (await _unitOfWork.Customers.IsExist(model.Number, CustomerType.Market))
             {
-                Response = Response.Fail(ResponseState.Warning, Messages.MarketNumberExist);
+                Response = Response.Fail(ResponseState.BadRequest, Messages.MarketNumberExist);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -57,12 +57,12 @@ namespace IxdaLor.ERP.Application.Validations.Markets
                 return await Task.FromResult(false);
             if (await _unitOfWork.Markets.IsExist(id, model.Name))
             {
-                Response = Response.Fail(ResponseState.Warning, Messages.MarketNameExist);
+                Response = Response.Fail(ResponseState.BadRequest, Messages.MarketNameExist);
                 return await Task.FromResult(false);
             }
             else if (await _unitOfWork.Markets.IsExist(id, model.Number))
             {
-                Response = Response.Fail(ResponseState.Warning, Messages.MarketNumberExist);
+                Response = Response.Fail(ResponseState.BadRequest, Messages.MarketNumberExist);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -82,7 +82,7 @@ namespace IxdaLor.ERP.Application.Validations.Markets
             await Validator.IsSelected(model.StreetId, nameof(model.StreetId), Titles.Street);
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Response.Fail(Validator, ResponseState.Error);
+                Response = Response.Fail(Validator, ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);

@@ -31,7 +31,7 @@ namespace IxdaLor.ERP.Application.Validations.OrigenNumbers
                 return await Task.FromResult(false);
             if (await _unitOfWork.OrigenNumbers.IsExistAsync(model.Name))
             {
-                Response = Response.Fail(ResponseState.Warning, Messages.OrigenNumberExist);
+                Response = Response.Fail(ResponseState.BadRequest, Messages.OrigenNumberExist);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -45,7 +45,7 @@ namespace IxdaLor.ERP.Application.Validations.OrigenNumbers
             await Validator.IsRequired(model.Name, nameof(model.Name), Titles.OrigenNumberName);
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Response.Fail(Validator, ResponseState.Error);
+                Response = Response.Fail(Validator, ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -62,7 +62,7 @@ namespace IxdaLor.ERP.Application.Validations.OrigenNumbers
                 return await Task.FromResult(false);
             if (await _unitOfWork.OrigenNumbers.IsExistAsync(id, model.Name))
             {
-                Response = Response.Fail(ResponseState.Warning, Messages.OrigenNumberExist);
+                Response = Response.Fail(ResponseState.BadRequest, Messages.OrigenNumberExist);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);

@@ -36,12 +36,12 @@ namespace IxdaLor.ERP.Application.Validations.PaymentMethod
             // only the name.
             if (await _unitOfWork.PaymentMethods.IsExistAsync(model.Name))
             {
-                Response = Response.Fail(ResponseState.Warning, Messages.PaymentNameExists);
+                Response = Response.Fail(ResponseState.BadRequest, Messages.PaymentNameExists);
                 return await Task.FromResult(false);
             }
             else if (await _unitOfWork.PaymentMethods.IsNumberExist(model.BankAccountNumber))
             {
-                Response = Response.Fail(ResponseState.Warning, Messages.BankAccountNumberExist);
+                Response = Response.Fail(ResponseState.BadRequest, Messages.BankAccountNumberExist);
                 return await Task.FromResult(false);
             }
 
@@ -59,12 +59,12 @@ namespace IxdaLor.ERP.Application.Validations.PaymentMethod
                 return await Task.FromResult(false);
             if (await _unitOfWork.PaymentMethods.IsExistAsync(id, model.Name))
             {
-                Response = Response.Fail(ResponseState.Warning, Messages.PaymentNameExists);
+                Response = Response.Fail(ResponseState.BadRequest, Messages.PaymentNameExists);
                 return await Task.FromResult(false);
             }
             else if (await _unitOfWork.PaymentMethods.IsNumberExist(id, model.BankAccountNumber))
             {
-                Response = Response.Fail(ResponseState.Warning, Messages.BankAccountNumberExist);
+                Response = Response.Fail(ResponseState.BadRequest, Messages.BankAccountNumberExist);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -82,7 +82,7 @@ namespace IxdaLor.ERP.Application.Validations.PaymentMethod
             await Validator.IsSelected(bankId, nameof(bankId), Titles.Bank);
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Response.Fail(Validator, ResponseState.Error);
+                Response = Response.Fail(Validator, ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);

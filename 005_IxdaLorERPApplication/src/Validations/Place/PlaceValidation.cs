@@ -58,7 +58,7 @@ namespace IxdaLor.ERP.Application.Validations.Place
                 await Validator.IsSelected((object)model.CountryId, nameof(model.CountryName), Titles.Contry);
                 await Validator.IsRequired(model.CityName, nameof(model.CityName), Titles.City);
             }
-            else if (model.PlaceType == PlaceType.District)
+            else if (model.PlaceType == PlaceType.Location)
             {
                 await Validator.IsSelected(model.CityId, nameof(model.CityName), Titles.City);
                 await Validator.IsRequired(model.LocationyName, nameof(model.LocationyName), Titles.Location);
@@ -76,7 +76,7 @@ namespace IxdaLor.ERP.Application.Validations.Place
 
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Core.Shared.Response.Fail(Validator, ResponseState.UnprocessableEntity);
+                Response = Core.Shared.Response.Fail(Validator, ResponseState.Unacceptable);
                 return await Task.FromResult(false);
             }
 
@@ -103,7 +103,7 @@ namespace IxdaLor.ERP.Application.Validations.Place
                 {
                     PlaceType.Country => Messages.CannotRemoveCountry,
                     PlaceType.City => Messages.CannotRemoveCity,
-                    PlaceType.District => Messages.CannotRemoveLocation,
+                    PlaceType.Location => Messages.CannotRemoveLocation,
                     PlaceType.Street => Messages.CannotRemoveStreet,
                     _ => throw new InvalidOperationException()
                 };

@@ -70,7 +70,7 @@ namespace IxdaLor.ERP.Application.Validations.Ports
 
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Core.Shared.Response.Fail(Validator, ResponseState.UnprocessableEntity);
+                Response = Core.Shared.Response.Fail(Validator, ResponseState.Unacceptable);
                 return await Task.FromResult(false);
             }
 

@@ -85,7 +85,7 @@ namespace IxdaLor.ERP.Application.Validations.PurchaseFirstProductos
 
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Core.Shared.Response.Fail(Validator, ResponseState.UnprocessableEntity);
+                Response = Core.Shared.Response.Fail(Validator, ResponseState.Unacceptable);
                 return await Task.FromResult(false);
             }
 
@@ -109,7 +109,7 @@ namespace IxdaLor.ERP.Application.Validations.PurchaseFirstProductos
 
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Core.Shared.Response.Fail(Validator, ResponseState.UnprocessableEntity);
+                Response = Core.Shared.Response.Fail(Validator, ResponseState.Unacceptable);
                 return await Task.FromResult(false);
             }
 

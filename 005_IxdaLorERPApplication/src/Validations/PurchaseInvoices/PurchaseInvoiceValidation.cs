@@ -80,7 +80,7 @@ namespace IxdaLor.ERP.Application.Validations.PurchaseInvoices
 
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Core.Shared.Response.Fail(Validator, ResponseState.UnprocessableEntity);
+                Response = Core.Shared.Response.Fail(Validator, ResponseState.Unacceptable);
                 return await Task.FromResult(false);
             }
 
@@ -107,7 +107,7 @@ namespace IxdaLor.ERP.Application.Validations.PurchaseInvoices
             }
             // A fully paid invoice cannot carry the Deleaed payment type. A paid value of zero is
             // excluded, so a zero total with zero paid is still accepted.
-            if (paidValue > 0 &&paidValue == totalPurchaseLiby &&type==PaymentType.Deleaed)
+            if (paidValue > 0 &&paidValue == totalPurchaseLiby &&type==PaymentType.Delayed)
             {
                 Response = Core.Shared.Response.Fail(ResponseState.BadRequest, Messages.PaidvalueEqualTotelPriceAndClassificationDeleaed);
                 return false;
@@ -207,7 +207,7 @@ namespace IxdaLor.ERP.Application.Validations.PurchaseInvoices
 
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = IxdaLor.ERP.Core.Shared.Response.Fail(Validator, IxdaLor.ERP.Core.Shared.ResponseState.UnprocessableEntity);
+                Response = IxdaLor.ERP.Core.Shared.Response.Fail(Validator, IxdaLor.ERP.Core.Shared.ResponseState.Unacceptable);
                 return await Task.FromResult(false);
             }
 

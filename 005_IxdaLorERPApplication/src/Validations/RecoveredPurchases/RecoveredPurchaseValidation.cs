@@ -32,7 +32,7 @@ namespace IxdaLor.ERP.Application.Validations.RecoveredPurchases
             // A return number already used by another purchase return is rejected.
             if (await _unitOfWork.RecoveredPurchases.IsExistAsync(model.Number))
             {
-                Response = Response.Fail(ResponseState.InvalidInput, Messages.PurchaseInvoiceExists);
+                Response = Response.Fail(ResponseState.BadRequest, Messages.PurchaseInvoiceExists);
                 return await Task.FromResult(false);
             }
 
@@ -50,7 +50,7 @@ namespace IxdaLor.ERP.Application.Validations.RecoveredPurchases
 
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Response.Fail(Validator, ResponseState.ValidationError);
+                Response = Response.Fail(Validator, ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
 

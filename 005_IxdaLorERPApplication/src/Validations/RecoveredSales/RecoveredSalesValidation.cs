@@ -34,7 +34,7 @@ namespace IxdaLor.ERP.Application.Validations.RecoveredSales
             // this applies to create only.
             if (await _unitOfWork.RecoveredSales.IsExistAsync(model.Number))
             {
-                Response = Response.Fail(ResponseState.InvalidInput, Messages.RecoveredSalesInvoiceNumberExist);
+                Response = Response.Fail(ResponseState.BadRequest, Messages.RecoveredSalesInvoiceNumberExist);
                 return await Task.FromResult(false);
             }
 
@@ -52,7 +52,7 @@ namespace IxdaLor.ERP.Application.Validations.RecoveredSales
             // Rejects a return against an invoice whose items have all been returned already.
             if (!await _unitOfWork.SalesInvoices.HasQuantityToRecoverAsync(salesInvoiceId))
             {
-                Response = Response.Fail(ResponseState.InvalidInput, Messages.SalesInvoiceCompleteRecovered);
+                Response = Response.Fail(ResponseState.BadRequest, Messages.SalesInvoiceCompleteRecovered);
                 return await Task.FromResult(false);
             }
 
@@ -66,7 +66,7 @@ namespace IxdaLor.ERP.Application.Validations.RecoveredSales
 
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Response.Fail(Validator, ResponseState.ValidationError);
+                Response = Response.Fail(Validator, ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
 

@@ -46,7 +46,7 @@ namespace IxdaLor.ERP.Application.Validations.SalesInvoices
 
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Response.Fail(Validator, ResponseState.ValidationError);
+                Response = Response.Fail(Validator, ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
 
@@ -77,7 +77,7 @@ namespace IxdaLor.ERP.Application.Validations.SalesInvoices
 
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Response.Fail(Validator, ResponseState.ValidationError);
+                Response = Response.Fail(Validator, ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
 

@@ -31,7 +31,7 @@ namespace IxdaLor.ERP.Application.Validations.Ships
             // Create overload: any existing ship with this name is a clash.
             if (await _unitOfWork.Ships.IsExistAsync(model.Name))
             {
-                Response = Response.Fail(ResponseState.InvalidInput, Messages.ShipExists);
+                Response = Response.Fail(ResponseState.BadRequest, Messages.ShipExists);
                 return await Task.FromResult(false);
             }
 
@@ -50,7 +50,7 @@ namespace IxdaLor.ERP.Application.Validations.Ships
             // name passes.
             if (await _unitOfWork.Ships.IsExistAsync(id, model.Name))
             {
-                Response = Response.Fail(ResponseState.InvalidInput, Messages.ShipExists);
+                Response = Response.Fail(ResponseState.BadRequest, Messages.ShipExists);
                 return await Task.FromResult(false);
             }
 
@@ -68,7 +68,7 @@ namespace IxdaLor.ERP.Application.Validations.Ships
 
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Response.Fail(Validator, ResponseState.ValidationError);
+                Response = Response.Fail(Validator, ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
 

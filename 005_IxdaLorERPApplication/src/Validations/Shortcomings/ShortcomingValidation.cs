@@ -41,7 +41,7 @@ namespace IxdaLor.ERP.Application.Validations.Shortcomings
 
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Response.Fail(Validator, ResponseState.ValidationError);
+                Response = Response.Fail(Validator, ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
 

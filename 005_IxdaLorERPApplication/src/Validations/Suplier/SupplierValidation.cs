@@ -33,13 +33,13 @@ namespace IxdaLor.ERP.Application.Validations.Suplier
             // Name is checked before number, so when both clash only the name message is returned.
             if (await _unitOfWork.Suppliers.IsExistAsync(model.Name))
             {
-                Response = Response.Fail(ResponseState.InvalidInput, Messages.SupplierExist);
+                Response = Response.Fail(ResponseState.BadRequest, Messages.SupplierExist);
                 return await Task.FromResult(false);
             }
 
             if (await _unitOfWork.Suppliers.IsExistAsync(model.Number))
             {
-                Response = Response.Fail(ResponseState.InvalidInput, Messages.SupplierNumberExist);
+                Response = Response.Fail(ResponseState.BadRequest, Messages.SupplierNumberExist);
                 return await Task.FromResult(false);
             }
 
@@ -61,7 +61,7 @@ namespace IxdaLor.ERP.Application.Validations.Suplier
 
             if (await _unitOfWork.Suppliers.IsExistAsync(name))
             {
-                Response = Response.Fail(ResponseState.InvalidInput, Messages.SupplierExist);
+                Response = Response.Fail(ResponseState.BadRequest, Messages.SupplierExist);
                 return false;
             }
 
@@ -83,13 +83,13 @@ namespace IxdaLor.ERP.Application.Validations.Suplier
 
             if (await _unitOfWork.Suppliers.IsExistAsync(id, model.Name))
             {
-                Response = Response.Fail(ResponseState.InvalidInput, Messages.SupplierExist);
+                Response = Response.Fail(ResponseState.BadRequest, Messages.SupplierExist);
                 return await Task.FromResult(false);
             }
 
             if (await _unitOfWork.Suppliers.IsExistAsync(id, model.Number))
             {
-                Response = Response.Fail(ResponseState.InvalidInput, Messages.SupplierNumberExist);
+                Response = Response.Fail(ResponseState.BadRequest, Messages.SupplierNumberExist);
                 return await Task.FromResult(false);
             }
 
@@ -106,7 +106,7 @@ namespace IxdaLor.ERP.Application.Validations.Suplier
 
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Response.Fail(Validator, ResponseState.ValidationError);
+                Response = Response.Fail(Validator, ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
 
@@ -123,7 +123,7 @@ namespace IxdaLor.ERP.Application.Validations.Suplier
 
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Response.Fail(Validator, ResponseState.ValidationError);
+                Response = Response.Fail(Validator, ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
 

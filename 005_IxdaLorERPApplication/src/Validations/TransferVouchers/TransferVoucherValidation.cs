@@ -35,7 +35,7 @@ namespace IxdaLor.ERP.Application.Validations.TransferVouchers
             // another voucher type.
             if (await _unitOfWork.TransferVouchers.IsExistAsync(model.Number, model.Type))
             {
-                Response = Response.Fail(ResponseState.InvalidInput, Messages.ReciptNumberExist);
+                Response = Response.Fail(ResponseState.BadRequest, Messages.ReciptNumberExist);
                 return await Task.FromResult(false);
             }
 
@@ -57,7 +57,7 @@ namespace IxdaLor.ERP.Application.Validations.TransferVouchers
             // once, not just the first.
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Response.Fail(Validator, ResponseState.ValidationError);
+                Response = Response.Fail(Validator, ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
 

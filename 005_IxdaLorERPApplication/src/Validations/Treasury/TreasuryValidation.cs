@@ -34,7 +34,7 @@ namespace IxdaLor.ERP.Application.Validations.Treasury
             // Treasury names must be unique among all treasuries.
             if (await _unitOfWork.Treasuries.IsExistAsync(model.Name))
             {
-                Response = Response.Fail(ResponseState.IsExisted, Messages.TreasuryExist);
+                Response = Response.Fail(ResponseState.Conflict, Messages.TreasuryExist);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -55,7 +55,7 @@ namespace IxdaLor.ERP.Application.Validations.Treasury
             // Excludes this treasury by id, so renaming it to its current name passes.
             if (await _unitOfWork.Treasuries.IsExistAsync(id, model.Name))
             {
-                Response = Response.Fail(ResponseState.IsExisted, Messages.TreasuryExist);
+                Response = Response.Fail(ResponseState.Conflict, Messages.TreasuryExist);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -71,7 +71,7 @@ namespace IxdaLor.ERP.Application.Validations.Treasury
 
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Response.Fail(Validator, ResponseState.Validation);
+                Response = Response.Fail(Validator, ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);

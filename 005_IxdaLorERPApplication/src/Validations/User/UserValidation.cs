@@ -33,7 +33,7 @@ namespace IxdaLor.ERP.Application.Validations.User
 
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Response.Fail(Validator, ResponseState.Validation);
+                Response = Response.Fail(Validator, ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -48,7 +48,7 @@ namespace IxdaLor.ERP.Application.Validations.User
 
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Response.Fail(Validator, ResponseState.Validation);
+                Response = Response.Fail(Validator, ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -80,12 +80,12 @@ namespace IxdaLor.ERP.Application.Validations.User
             // reported before a number clash.
             if (await _unitOfWork.Users.IsExistAsync(model.Name))
             {
-                Response = Response.Fail(ResponseState.IsExisted, Messages.UserExist);
+                Response = Response.Fail(ResponseState.Conflict, Messages.UserExist);
                 return await Task.FromResult(false);
             }
             if (await _unitOfWork.Users.IsExistAsync(model.Number))
             {
-                Response = Response.Fail(ResponseState.IsExisted, Messages.UserNumberExist);
+                Response = Response.Fail(ResponseState.Conflict, Messages.UserNumberExist);
                 return await Task.FromResult(false);
             }
 
@@ -105,12 +105,12 @@ namespace IxdaLor.ERP.Application.Validations.User
             // The id leaves this user out, so keeping the same name or number passes.
             if (await _unitOfWork.Users.IsExistAsync(id, model.Name))
             {
-                Response = Response.Fail(ResponseState.IsExisted, Messages.UserExist);
+                Response = Response.Fail(ResponseState.Conflict, Messages.UserExist);
                 return await Task.FromResult(false);
             }
             if (await _unitOfWork.Users.IsExistAsync(id, model.Number))
             {
-                Response = Response.Fail(ResponseState.IsExisted, Messages.UserNumberExist);
+                Response = Response.Fail(ResponseState.Conflict, Messages.UserNumberExist);
                 return await Task.FromResult(false);
             }
 
@@ -134,7 +134,7 @@ namespace IxdaLor.ERP.Application.Validations.User
 
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Response.Fail(Validator, ResponseState.Validation);
+                Response = Response.Fail(Validator, ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);

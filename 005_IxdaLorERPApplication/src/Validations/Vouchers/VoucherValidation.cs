@@ -38,7 +38,7 @@ namespace IxdaLor.ERP.Application.Validations.Vouchers
             // different types are allowed.
             if (await _unitOfWork.Vouchers.IsExistAsync(model.Number, model.Type ))
             {
-                Response = Response.Fail(ResponseState.IsExisted, Messages.ReciptNumberExist);
+                Response = Response.Fail(ResponseState.Conflict, Messages.ReciptNumberExist);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -60,7 +60,7 @@ namespace IxdaLor.ERP.Application.Validations.Vouchers
             // saving it with its own number passes.
             if (await _unitOfWork.Vouchers.IsExistAsync(id, model.Number, model.Type))
             {
-                Response = Response.Fail(ResponseState.IsExisted, Messages.ReciptNumberExist);
+                Response = Response.Fail(ResponseState.Conflict, Messages.ReciptNumberExist);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);
@@ -91,7 +91,7 @@ namespace IxdaLor.ERP.Application.Validations.Vouchers
 
             if (Validator.Errors.Keys.Count > 0)
             {
-                Response = Response.Fail(Validator, ResponseState.Validation);
+                Response = Response.Fail(Validator, ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);

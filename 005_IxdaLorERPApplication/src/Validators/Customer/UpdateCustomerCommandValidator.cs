@@ -35,7 +35,7 @@ namespace IxdaLor.ERP.Application.Validators.Customer
                 .MustAsync(async (cmd, ct) =>
                 {
                     return !await _unitOfWork.Customers
-                        .IsExist(cmd.Id,cmd.Input.Name,CustomerType.Sale);
+                        .IsExist(cmd.Id,cmd.Input.Name,CustomerType.Customer);
                 })
                     .When(x => !string.IsNullOrWhiteSpace(x.Input.Name))
                     .WithMessage("اسم الزبون موجود مسبقاً");
@@ -44,7 +44,7 @@ namespace IxdaLor.ERP.Application.Validators.Customer
                 .MustAsync(async (cmd, ct) =>
                 {
                     return !await _unitOfWork.Customers
-                        .IsExist(cmd.Id,cmd.Input.Number, CustomerType.Sale);
+                        .IsExist(cmd.Id,cmd.Input.Number, CustomerType.Customer);
                 })
                     .When(x => x.Input.Number > 0)
                     .WithMessage("رقم الزبون موجود مسبقاً");

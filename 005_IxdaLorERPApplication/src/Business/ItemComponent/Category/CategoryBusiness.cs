@@ -26,15 +26,15 @@ public class CategoryBusiness : Business
 
     public async Task<Response<PreloadModel>> IndexAsync()
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.Item_View, false))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewItem, false))
         {
             return _validation.Response;
         }
         // All three levels are loaded in full on every call; first and second levels also feed the
         // key-value lists used for choosing a parent.
-        var Firstcategory = await UnitOfWork.Category.GetAllAsync(Core.Models.Enum.CategoryLevel.Primary, AsCategory.Model);
-        var Secondcategory = await UnitOfWork.Category.GetAllAsync(Core.Models.Enum.CategoryLevel.Secondary, AsCategory.Model);
-        var Thirdcategory = await UnitOfWork.Category.GetAllAsync(Core.Models.Enum.CategoryLevel.Tertiary, AsCategory.Model);
+        var Firstcategory = await UnitOfWork.Category.GetAllAsync(Core.Models.Enum.CategoryLevel.levelOne, AsCategory.Model);
+        var Secondcategory = await UnitOfWork.Category.GetAllAsync(Core.Models.Enum.CategoryLevel.SecondLevel, AsCategory.Model);
+        var Thirdcategory = await UnitOfWork.Category.GetAllAsync(Core.Models.Enum.CategoryLevel.Thirdlevel, AsCategory.Model);
         return Response.Success
         (
             new PreloadModel
@@ -51,7 +51,7 @@ public class CategoryBusiness : Business
 
     public async Task<Response<OutputModel>> CreateAsync(InputModel model)
     {
-        if (!await _validation.IsCorrectAsync(model, EnumPermission.Item_Create))
+        if (!await _validation.IsCorrectAsync(model, EnumPermission.AddItem))
         {
             return _validation.Response;
         }
@@ -60,7 +60,7 @@ public class CategoryBusiness : Business
         Core.Entities.ItemComponent.Category categore;
 
 
-        if (model.CategoryLevel == Core.Models.Enum.CategoryLevel.Primary)
+        if (model.CategoryLevel == Core.Models.Enum.CategoryLevel.levelOne)
         {
             categore = new Core.Entities.ItemComponent.Category(model.Name, null, _userId);
             await UnitOfWork.Category.AddAsync(categore);
@@ -103,7 +103,7 @@ public class CategoryBusiness : Business
 
     public async Task<Response<OutputModel>> EditAsync(Guid id, EditModel model)
     {
-        if (!await _validation.IsCorrectAsync(id, model, EnumPermission.Item_Edit))
+        if (!await _validation.IsCorrectAsync(id, model, EnumPermission.EditItem))
         {
             return _validation.Response;
         }
@@ -111,7 +111,7 @@ public class CategoryBusiness : Business
         var oldName = "";
         // If CategoryLevel matches none of the three branches, category stays null and the audit
         // step below dereferences it, so validation must restrict the level to these values.
-        if (model.CategoryLevel == Core.Models.Enum.CategoryLevel.Primary)
+        if (model.CategoryLevel == Core.Models.Enum.CategoryLevel.levelOne)
         {
             category = await UnitOfWork.Category.FindAsync(id, tracking: true);
             if (category is null)
@@ -127,7 +127,7 @@ public class CategoryBusiness : Business
             category.Modify(model.Name, null, _userId);
         }
         else
-        if (model.CategoryLevel == Core.Models.Enum.CategoryLevel.Secondary)
+        if (model.CategoryLevel == Core.Models.Enum.CategoryLevel.SecondLevel)
         {
             category = await UnitOfWork.Category.FindAsync(id, tracking: true);
             if (category is null)
@@ -147,7 +147,7 @@ public class CategoryBusiness : Business
 
         }
         else
-       if (model.CategoryLevel == Core.Models.Enum.CategoryLevel.Tertiary)
+       if (model.CategoryLevel == Core.Models.Enum.CategoryLevel.Thirdlevel)
         {
             category = await UnitOfWork.Category.FindAsync(id, tracking: true);
             if (category is null)
@@ -190,7 +190,7 @@ public class CategoryBusiness : Business
 
     public async Task<Response<OutputModel>> DeleteAsync(Guid id)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.Item_Delete, false))
+        if (!await _validation.IsCorrectAsync(EnumPermission.DeleteItem, false))
         {
             return _validation.Response;
         }
@@ -200,7 +200,7 @@ public class CategoryBusiness : Business
             id == new Guid("0dc0841c-66f4-488e-956c-08d86ef29855") ||
             id == new Guid("0dc0841c-21f4-488e-956c-08d86ef29889"))
         {
-            return Response.Fail(ResponseState.DatabaseConflict, Messages.CannotRemoveBaseCategory);
+            return Response.Fail(ResponseState.Conflict, Messages.CannotRemoveBaseCategory);
         }
         var category = await UnitOfWork.Category.FindAsync(id, tracking: true);
         if (category is null)
@@ -228,7 +228,7 @@ public class CategoryBusiness : Business
     /// </summary>
     public async Task<Response<List<KeyValuePair>>> GetChildCategoryAsync(Guid? id)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.Item_View, false))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewItem, false))
         {
             return _validation.Response;
         }
@@ -239,7 +239,7 @@ public class CategoryBusiness : Business
     }
     public async Task<Response<PreloadModel>> FindAsync(Guid id)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.Item_View, false))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewItem, false))
         {
             return _validation.Response;
         }
@@ -251,9 +251,9 @@ public class CategoryBusiness : Business
             return Response.Fail(ResponseState.NotFound, Messages.CategoryNotFound);
 
         }
-        var Firstcategory = await UnitOfWork.Category.GetAllAsync(Core.Models.Enum.CategoryLevel.Primary, AsCategory.Model);
-        var Secondcategory = await UnitOfWork.Category.GetAllAsync(Core.Models.Enum.CategoryLevel.Secondary, AsCategory.Model);
-        var Thirdcategory = await UnitOfWork.Category.GetAllAsync(Core.Models.Enum.CategoryLevel.Tertiary, AsCategory.Model);
+        var Firstcategory = await UnitOfWork.Category.GetAllAsync(Core.Models.Enum.CategoryLevel.levelOne, AsCategory.Model);
+        var Secondcategory = await UnitOfWork.Category.GetAllAsync(Core.Models.Enum.CategoryLevel.SecondLevel, AsCategory.Model);
+        var Thirdcategory = await UnitOfWork.Category.GetAllAsync(Core.Models.Enum.CategoryLevel.Thirdlevel, AsCategory.Model);
         var categoryy = new PreloadModel
         {
             FirstCategores = AsCategory.ToOutputModel(Firstcategory),

@@ -39,7 +39,7 @@ namespace IxdaLor.ERP.Application.Business.ItemComponent.ItemMovements
 
         public async Task<Response<PaginationModel<OutputModel>>> SearchAsync(FilterModel model)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ListItemMovement))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewItemMovement))
                 return _validation.Response;
 
             // Apply department filter if user has department assignments
@@ -72,7 +72,7 @@ namespace IxdaLor.ERP.Application.Business.ItemComponent.ItemMovements
 
         public async Task<Response<List<KeyValuePair>>> GetInventoriesAsync()
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ListItemMovement))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewItemMovement))
                 return _validation.Response;
 
             // A null filter is passed, so every inventory is returned as a key/value pair.
@@ -82,7 +82,7 @@ namespace IxdaLor.ERP.Application.Business.ItemComponent.ItemMovements
 
         public async Task<Response<List<PurchaseItemModel>>> FilterItemAsync(string itemSeacrchValue)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ListItemMovement))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewItemMovement))
                 return _validation.Response;
 
             var result = await UnitOfWork.Item.GetPurchaseItemByNameAsync(itemSeacrchValue, AsItem.PurchaseBarcodeModel);
@@ -94,7 +94,7 @@ namespace IxdaLor.ERP.Application.Business.ItemComponent.ItemMovements
         /// </summary>
         public async Task<Response<ICollection<MovementOutputModel>>> SearchPrepareOrderAsync(MovementFilterModel model)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ListItemMovementPrepareOrder))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewPrepareOrder))
                 return _validation.Response;
 
             var result = await UnitOfWork.Item.SearchPrepareOrderAsync(model);
@@ -104,12 +104,12 @@ namespace IxdaLor.ERP.Application.Business.ItemComponent.ItemMovements
 
         public async Task<Response<PurchaseItemModel>> GetItemByBarCodeAsync(string itemBarcode)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ListItemMovement))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewItemMovement))
                 return _validation.Response;
 
             var result = await UnitOfWork.Item.GetItemByBarCodeAsync(itemBarcode, AsItem.PurchaseItemModel);
             if (result is null)
-                return Response.Fail<PurchaseItemModel>(ResponseState.Fail, Core.Resources.Messages.ItemNotFound);
+                return Response.Fail<PurchaseItemModel>(ResponseState.BadRequest, Core.Resources.Messages.ItemNotFound);
 
             return Response.Success(result);
         }
@@ -119,36 +119,36 @@ namespace IxdaLor.ERP.Application.Business.ItemComponent.ItemMovements
         /// </summary>
         public async Task<Response<Core.Models.PurchaseInvoices.ExtendOutputModel>> GetPurchaseWithDetailsByNumber(int number)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ListItemMovement))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewItemMovement))
                 return _validation.Response;
 
             var result = await UnitOfWork.PurchaseInvoice.GetPurchaseWithDetailsByNumber(number);
             if (result is null)
-                return Response.Fail<Core.Models.PurchaseInvoices.ExtendOutputModel>(ResponseState.Fail, Core.Resources.Messages.PurchaseInvoiceNotFound);
+                return Response.Fail<Core.Models.PurchaseInvoices.ExtendOutputModel>(ResponseState.BadRequest, Core.Resources.Messages.PurchaseInvoiceNotFound);
 
             return Response.Success(result.ToExtendModel());
         }
 
         public async Task<Response<Core.Models.RecoveredPurchases.ExtendOutputModel>> GetRecoveredPurchaseWithDetailsByNumber(int number)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ListItemMovement))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewItemMovement))
                 return _validation.Response;
 
             var result = await UnitOfWork.RecoveredPurchases.GetRecoveredPurchaseWithDetailsByNumber(number);
             if (result is null)
-                return Response.Fail<Core.Models.RecoveredPurchases.ExtendOutputModel>(ResponseState.Fail, Core.Resources.Messages.RecoveredPurchaseNote);
+                return Response.Fail<Core.Models.RecoveredPurchases.ExtendOutputModel>(ResponseState.BadRequest, Core.Resources.Messages.RecoveredPurchaseNote);
 
             return Response.Success(result);
         }
 
         public async Task<Response<Core.Models.SalesInvoice.ExtendOutputModel>> GetSalesInvoiceAsync(int number)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ListItemMovement))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewItemMovement))
                 return _validation.Response;
 
             var result = await UnitOfWork.SalesInvoices.GetSalesInvoiceByNumberAsync(number);
             if (result is null)
-                return Response.Fail<Core.Models.SalesInvoice.ExtendOutputModel>(ResponseState.Fail, Core.Resources.Messages.SalesInvoiceNotFound);
+                return Response.Fail<Core.Models.SalesInvoice.ExtendOutputModel>(ResponseState.BadRequest, Core.Resources.Messages.SalesInvoiceNotFound);
 
             return Response.Success(result);
         }
@@ -158,24 +158,24 @@ namespace IxdaLor.ERP.Application.Business.ItemComponent.ItemMovements
         /// </summary>
         public async Task<Response<Core.Models.RecoveredSales.ExtendOutputModel>> GetRecoveredSalesInvoiceAsync(int number)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ListItemMovement))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewItemMovement))
                 return _validation.Response;
 
             var result = await UnitOfWork.RecoveredSales.GetRecoveredSalesWithDetailsByNumber(number);
             if (result is null)
-                return Response.Fail<Core.Models.RecoveredSales.ExtendOutputModel>(ResponseState.Fail, Core.Resources.Messages.SalesInvoiceNotFound);
+                return Response.Fail<Core.Models.RecoveredSales.ExtendOutputModel>(ResponseState.BadRequest, Core.Resources.Messages.SalesInvoiceNotFound);
 
             return Response.Success(result);
         }
 
         public async Task<Response<Core.Models.ItemDamages.ExtendOutputModel>> GetDamageAsync(int number)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ListItemMovement))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewItemMovement))
                 return _validation.Response;
 
             var result = await UnitOfWork.ItemDamages.GetItemDamageWithDetailsByNumber(number);
             if (result is null)
-                return Response.Fail<Core.Models.ItemDamages.ExtendOutputModel>(ResponseState.Fail, Core.Resources.Messages.ItemDamagedNotFound);
+                return Response.Fail<Core.Models.ItemDamages.ExtendOutputModel>(ResponseState.BadRequest, Core.Resources.Messages.ItemDamagedNotFound);
 
             return Response.Success(result);
         }

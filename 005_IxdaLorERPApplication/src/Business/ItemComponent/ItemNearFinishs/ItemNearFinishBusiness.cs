@@ -19,7 +19,7 @@ namespace IxdaLor.ERP.Application.Business.ItemComponent.ItemNearFinishs
 
         public async Task<Response<ICollection<ItemNearFinishModel>>> GetItemNearFinishAsync()
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.ConsultItemsInStock))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewItem))
                 return _validation.Response;
             // Only the user's current branch is queried; other branches' stock is never returned.
             var inventory = await UnitOfWork.InventoryDetails.GetItemNearFinishAsync(CurrentUser.CurrentBranchId);

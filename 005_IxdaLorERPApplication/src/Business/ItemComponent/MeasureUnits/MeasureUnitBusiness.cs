@@ -26,7 +26,7 @@ namespace IxdaLor.ERP.Application.Business.ItemComponent.MeasureUnits
 
         public async Task<Response<List<KeyValuePair>>> IndexAsync()
         {
-            if (! await _validation.IsCorrectAsync(EnumPermission.MeasureUnitSearch))
+            if (! await _validation.IsCorrectAsync(EnumPermission.ViewMeasureUnit))
                 return _validation.Response;
 
             var result = await UnitOfWork.MeasureUnit.GetAllAsync(AsMeasureUnit.KeyValuePair);
@@ -35,7 +35,7 @@ namespace IxdaLor.ERP.Application.Business.ItemComponent.MeasureUnits
 
         public async Task<Response<OutputModel>> CreateAsync(InputModel model)
         {
-            if (! await _validation.IsCorrectAsync(model, EnumPermission.MeasureUnitCreate))
+            if (! await _validation.IsCorrectAsync(model, EnumPermission.AddMeasureUnit))
                 return _validation.Response;
 
             var measureUnit = new MeasureUnit(model.Name);
@@ -57,12 +57,12 @@ namespace IxdaLor.ERP.Application.Business.ItemComponent.MeasureUnits
 
         public async Task<Response<KeyValuePair>> EditAsync(Guid id, InputModel model)
         {
-            if (! await _validation.IsCorrectAsync(id, model, EnumPermission.MeasureUnitEdit))
+            if (! await _validation.IsCorrectAsync(id, model, EnumPermission.EditMeasureUnit))
                 return _validation.Response;
 
             var measureUnit = await UnitOfWork.MeasureUnit.FindAsync(id, isTracking: true);
             if (measureUnit is null)
-                return Response.Fail<KeyValuePair>(ResponseState.Fail, Messages.Measureunitnotfound);
+                return Response.Fail<KeyValuePair>(ResponseState.BadRequest, Messages.Measureunitnotfound);
 
             // An ordinal match means case-only changes still count as an edit; an identical name
             // returns success without writing an event or bumping the sequence.
@@ -85,19 +85,19 @@ namespace IxdaLor.ERP.Application.Business.ItemComponent.MeasureUnits
 
         public async Task<Response<OutputModel>> FindAsync(Guid id)
         {
-            if (! await _validation.IsCorrectAsync(EnumPermission.MeasureUnitSearch))
+            if (! await _validation.IsCorrectAsync(EnumPermission.ViewMeasureUnit))
                 return _validation.Response;
 
             var entity = await UnitOfWork.MeasureUnit.FindAsync(id, isTracking: true);
             if (entity is null)
-                return Response.Fail<OutputModel>(ResponseState.Fail, Messages.Measureunitnotfound);
+                return Response.Fail<OutputModel>(ResponseState.BadRequest, Messages.Measureunitnotfound);
 
             return Response.Success(entity.ToModel());
         }
 
         public async Task<Response> DeleteAsync(Guid id)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.MeasureUnitRemove))
+            if (!await _validation.IsCorrectAsync(EnumPermission.DeleteMeasureUnit))
                 return _validation.Response;
 
             // These three ids are base units that can never be removed, even when no item
@@ -105,16 +105,16 @@ namespace IxdaLor.ERP.Application.Business.ItemComponent.MeasureUnits
             if (id == Guid.Parse("0dc5541c-96f4-488e-996c-08d89ef29810") ||
                 id == Guid.Parse("0dc0841c-66f4-218e-956c-08d14ef29855") ||
                 id == Guid.Parse("0dc3641c-22f4-488e-922c-08d89ef29889"))
-                return Response.Fail(ResponseState.RelationshipError, Messages.CannotRemoveBaseMeasureUnit);
+                return Response.Fail(ResponseState.Conflict, Messages.CannotRemoveBaseMeasureUnit);
 
             var measureUnit = await UnitOfWork.MeasureUnit.FindAsync(id, isTracking: true);
             if (measureUnit is null)
-                return Response.Fail(ResponseState.Fail, Messages.Measureunitnotfound);
+                return Response.Fail(ResponseState.BadRequest, Messages.Measureunitnotfound);
 
             // A unit still referenced by an item is rejected as a relationship error rather than
             // removed.
             if (await UnitOfWork.MeasureUnit.HasItemAsync(id))
-                return Response.Fail(ResponseState.RelationshipError, Messages.MeasureUnitHasItem);
+                return Response.Fail(ResponseState.Conflict, Messages.MeasureUnitHasItem);
 
             // Removal is only staged here; the deleted event and the removal are committed
             // together by CompleteAsync below.

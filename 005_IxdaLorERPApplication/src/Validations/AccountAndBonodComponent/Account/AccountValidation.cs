@@ -43,7 +43,7 @@ namespace IxdaLor.ERP.Application.Validations.AccountAndBonodComponent.Account
             // repository lookup.
             if (await _unitOfWork.Accounts.IsExist(model.Name))
             {
-                Response = Response.Fail(ResponseState.AlreadyExist, Messages.AccountNameExist);
+                Response = Response.Fail(ResponseState.Conflict, Messages.AccountNameExist);
                 return await Task.FromResult(false);
             }
 
@@ -68,7 +68,7 @@ namespace IxdaLor.ERP.Application.Validations.AccountAndBonodComponent.Account
 
             if (await _unitOfWork.Accounts.IsExist(model.AccountId, model.Name))
             {
-                Response = Response.Fail(ResponseState.AlreadyExist, Messages.AccountNameExist);
+                Response = Response.Fail(ResponseState.Conflict, Messages.AccountNameExist);
                 return await Task.FromResult(false);
             }
 

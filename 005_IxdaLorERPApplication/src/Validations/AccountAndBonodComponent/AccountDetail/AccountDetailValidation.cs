@@ -14,7 +14,7 @@ namespace IxdaLor.ERP.Application.Validations.AccountAndBonodComponent.AccountDe
             decimal debit = default, credit = default;
             foreach (var item in models)
             {
-                if (item.Nature == AccountNature.Debit)
+                if (item.Nature == AccountNature.Debtor)
                 {
                     debit += item.Value;
                 }

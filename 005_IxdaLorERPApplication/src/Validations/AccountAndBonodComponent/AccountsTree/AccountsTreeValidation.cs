@@ -43,7 +43,7 @@ namespace IxdaLor.ERP.Application.Validations.AccountAndBonodComponent.AccountsT
             }
             if (await _unitOfWork.AccountsTrees.IsExist(model.Name))
             {
-                Response = Response.Fail(ResponseState.AlreadyExist, Messages.AccountsTreeExist);
+                Response = Response.Fail(ResponseState.Conflict, Messages.AccountsTreeExist);
                 return await Task.FromResult(false);
             }
 
@@ -92,7 +92,7 @@ namespace IxdaLor.ERP.Application.Validations.AccountAndBonodComponent.AccountsT
             // uniqueness lookup.
             if (await _unitOfWork.AccountsTrees.IsExist(id,model.Name))
             {
-                Response = Response.Fail(ResponseState.AlreadyExist, Messages.AccountsTreeExist);
+                Response = Response.Fail(ResponseState.Conflict, Messages.AccountsTreeExist);
                 return await Task.FromResult(false);
             }
 

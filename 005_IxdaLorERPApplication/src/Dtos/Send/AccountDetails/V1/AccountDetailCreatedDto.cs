@@ -42,7 +42,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.AccountDetails.V1
         public decimal? ExchangeRate { get; set; }
         public decimal? ForeignBalance { get; set; }
 
-        public LogProcessType AuditProcessType => LogProcessType.Insert;
+        public LogProcessType AuditProcessType => LogProcessType.Add;
 
         /// <summary>
         /// The entry is named by its Number, using the number template rather than the name

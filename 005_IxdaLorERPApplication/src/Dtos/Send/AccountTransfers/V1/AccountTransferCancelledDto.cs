@@ -18,7 +18,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.AccountTransfers.V1
         public bool IsCancel { get; set; }
         public Guid? DepartmentId { get; set; }
 
-        public LogProcessType AuditProcessType => LogProcessType.CANCEL;
+        public LogProcessType AuditProcessType => LogProcessType.Cancel;
 
         /// <summary>
         /// The sentence names the transfer by its Number, not its Id. For example, Number 42 yields

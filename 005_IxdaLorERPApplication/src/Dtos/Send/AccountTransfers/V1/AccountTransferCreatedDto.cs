@@ -24,7 +24,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.AccountTransfers.V1
         public bool IsCancel { get; set; }
         public Guid? DepartmentId { get; set; }
 
-        public LogProcessType AuditProcessType => LogProcessType.Insert;
+        public LogProcessType AuditProcessType => LogProcessType.Add;
 
         /// <summary>
         /// The sentence is built with plain interpolation, not a Messages template, so it does not

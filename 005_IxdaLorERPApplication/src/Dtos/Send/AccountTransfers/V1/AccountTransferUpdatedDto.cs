@@ -24,7 +24,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.AccountTransfers.V1
         public bool IsCancel { get; set; }
         public Guid? DepartmentId { get; set; }
 
-        public LogProcessType AuditProcessType => LogProcessType.Update;
+        public LogProcessType AuditProcessType => LogProcessType.Edit;
 
         public string BuildAuditDescription() =>
             $"تم تعديل سند تحويل رقم {Number}";

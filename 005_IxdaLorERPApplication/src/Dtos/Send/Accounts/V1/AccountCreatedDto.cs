@@ -34,7 +34,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Accounts.V1
         /// IsShared is derived from DepartmentId and must stay consistent with it. ToCreatedDto
         /// sets it as DepartmentId is null.
         /// </summary>
-        public LogProcessType AuditProcessType => LogProcessType.Insert;
+        public LogProcessType AuditProcessType => LogProcessType.Add;
 
         public Guid CreatedBy { get; set; }
         public DateTime CreatedAt { get; set; }

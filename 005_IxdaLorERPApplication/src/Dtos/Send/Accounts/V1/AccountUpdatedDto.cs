@@ -34,7 +34,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Accounts.V1
         public Guid? UpdatedBy { get; set; }
         public DateTime? UpdatedAt { get; set; }
 
-        public LogProcessType AuditProcessType => LogProcessType.Update;
+        public LogProcessType AuditProcessType => LogProcessType.Edit;
 
         /// <summary>
         /// The arguments are the old name first, then the new one. An empty OldName gives an empty

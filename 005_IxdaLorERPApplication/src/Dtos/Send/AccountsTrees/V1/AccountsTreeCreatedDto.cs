@@ -23,7 +23,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.AccountsTrees.V1
         public bool CanUserAddAccount { get; set; }
         public Guid? ParentId { get; set; }
 
-        public LogProcessType AuditProcessType => LogProcessType.Insert;
+        public LogProcessType AuditProcessType => LogProcessType.Add;
 
         /// <summary>
         /// The log sentence uses the item's Name. Number is carried in the event but is not shown

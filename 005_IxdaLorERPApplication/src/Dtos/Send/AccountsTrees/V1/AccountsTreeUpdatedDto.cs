@@ -24,7 +24,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.AccountsTrees.V1
         public Guid? ParentId { get; set; }
         public string OldName { get; set; } = string.Empty;
 
-        public LogProcessType AuditProcessType => LogProcessType.Update;
+        public LogProcessType AuditProcessType => LogProcessType.Edit;
 
         public string BuildAuditDescription() =>
             string.Format(Messages.UpdateMessage, "بند محاسبي", OldName, Name);

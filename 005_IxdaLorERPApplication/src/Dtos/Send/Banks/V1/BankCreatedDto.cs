@@ -20,7 +20,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Banks.V1
         public Guid CreatedBy { get; set; }
         public DateTime CreatedAt { get; set; }
 
-        public LogProcessType AuditProcessType => LogProcessType.Insert;
+        public LogProcessType AuditProcessType => LogProcessType.Add;
 
         /// <summary>
         /// Name defaults to an empty string, so an unset name still formats without throwing.

@@ -28,7 +28,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Banks.V1
         [JsonIgnore]
         public string? OriginalName { get; set; }
 
-        public LogProcessType AuditProcessType => LogProcessType.Update;
+        public LogProcessType AuditProcessType => LogProcessType.Edit;
 
         /// <summary>
         /// The null-forgiving operator does not guard anything. If OriginalName is null,

@@ -27,7 +27,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Categories.V1
         public string? AuditLabel { get; set; }
 
 
-        public LogProcessType AuditProcessType => LogProcessType.Insert;
+        public LogProcessType AuditProcessType => LogProcessType.Add;
         /// <summary>
         /// Name is used as the fallback only when AuditLabel is null, so an empty AuditLabel still
         /// takes precedence.

@@ -30,7 +30,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Categories.V1
         // Preferred 'before' label; falls back to OldName when not set.
         public string? AuditOldLabel { get; set; }
 
-        public LogProcessType AuditProcessType => LogProcessType.Update;
+        public LogProcessType AuditProcessType => LogProcessType.Edit;
 
         /// <summary>
         /// The order of arguments matters. The old label comes before the new one, matching the

@@ -22,7 +22,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Categories.V1
         public Guid? UpdatedBy { get; set; }
         public DateTime? UpdatedAt { get; set; }
 
-        public LogProcessType AuditProcessType => LogProcessType.Update;
+        public LogProcessType AuditProcessType => LogProcessType.Edit;
 
         /// <summary>
         /// A null OldName leaves the old-name slot empty in the sentence.

@@ -27,7 +27,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.CompanyProfiles.V1
         public Guid CreatedBy { get; set; }
         public DateTime CreatedAt { get; set; }
 
-        public LogProcessType AuditProcessType => LogProcessType.Insert;
+        public LogProcessType AuditProcessType => LogProcessType.Add;
 
         public string BuildAuditDescription() => string.Format(Messages.InsertMessageName, "هوية تجارية", Name);
     }

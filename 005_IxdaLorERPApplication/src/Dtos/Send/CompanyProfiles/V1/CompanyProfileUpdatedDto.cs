@@ -29,7 +29,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.CompanyProfiles.V1
         [JsonIgnore]
         public string? OriginalName { get; set; }
 
-        public LogProcessType AuditProcessType => LogProcessType.Update;
+        public LogProcessType AuditProcessType => LogProcessType.Edit;
 
         /// <summary>
         /// A null OriginalName formats as empty text in the old-name slot.

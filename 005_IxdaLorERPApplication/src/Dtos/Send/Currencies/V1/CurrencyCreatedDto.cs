@@ -21,7 +21,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Currencies.V1
         public Guid CreatedBy { get; set; }
         public DateTime CreatedAt { get; set; }
 
-        public LogProcessType AuditProcessType => LogProcessType.Insert;
+        public LogProcessType AuditProcessType => LogProcessType.Add;
 
         /// <summary>
         /// The Arabic label names the currency in the insert sentence.

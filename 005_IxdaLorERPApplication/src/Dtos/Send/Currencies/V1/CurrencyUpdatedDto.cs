@@ -30,7 +30,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Currencies.V1
         [JsonIgnore]
         public string OldName { get; set; }
 
-        public LogProcessType AuditProcessType => LogProcessType.Update;
+        public LogProcessType AuditProcessType => LogProcessType.Edit;
 
         public string BuildAuditDescription() => string.Format(Messages.UpdateMessage, "عُملة", OldName, Name);
     }

@@ -46,7 +46,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Customers.V1
         public DateTime CreatedAt { get; set; }
         public Guid? DepartmentId { get; set; }
 
-        public LogProcessType AuditProcessType => LogProcessType.Insert;
+        public LogProcessType AuditProcessType => LogProcessType.Add;
 
         public string BuildAuditDescription() => string.Format(Messages.InsertMessageName, "زبون", Name);
     }

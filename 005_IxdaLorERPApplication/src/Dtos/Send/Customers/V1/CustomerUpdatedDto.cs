@@ -45,7 +45,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Customers.V1
         /// </summary>
         [JsonIgnore]
         public string OldName { get; set; }
-        public LogProcessType AuditProcessType => LogProcessType.Update;
+        public LogProcessType AuditProcessType => LogProcessType.Edit;
 
         public string BuildAuditDescription() => string.Format(Messages.UpdateMessage, "زبون", OldName, Name);
     }

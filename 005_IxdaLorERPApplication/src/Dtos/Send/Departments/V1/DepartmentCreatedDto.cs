@@ -23,7 +23,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Departments.V1
         public int Level { get; set; }
         public bool IsMain { get; set; }
 
-        public LogProcessType AuditProcessType => LogProcessType.Insert;
+        public LogProcessType AuditProcessType => LogProcessType.Add;
 
         public string BuildAuditDescription() => string.Format(Messages.InsertMessageName, "فرع", Name);
     }

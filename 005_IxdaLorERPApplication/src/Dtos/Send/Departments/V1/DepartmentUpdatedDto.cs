@@ -21,7 +21,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Departments.V1
         public bool IsMain { get; set; }
 
 
-        public LogProcessType AuditProcessType => LogProcessType.Update;
+        public LogProcessType AuditProcessType => LogProcessType.Edit;
 
         /// <summary>
         /// The placeholders run in the order label, old name, new name.

@@ -18,7 +18,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.FastMenus.V1
 
         public Guid FastMenuId { get; set; }
 
-        public LogProcessType AuditProcessType => LogProcessType.Insert;
+        public LogProcessType AuditProcessType => LogProcessType.Add;
         /// <summary>
         /// The insert message takes the record kind and its name, and both come from this payload.
         /// </summary>

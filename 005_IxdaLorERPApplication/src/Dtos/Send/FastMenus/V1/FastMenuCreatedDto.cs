@@ -15,7 +15,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.FastMenus.V1
         public int Version => 1;
         public Guid FastMenuId { get; set; }
 
-        public LogProcessType AuditProcessType => LogProcessType.Create;
+        public LogProcessType AuditProcessType => LogProcessType.Add;
         /// <summary>
         /// An unset Name formats as an empty string because it defaults to string.Empty.
         /// </summary>

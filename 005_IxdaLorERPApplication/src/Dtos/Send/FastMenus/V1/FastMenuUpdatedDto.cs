@@ -20,7 +20,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.FastMenus.V1
 
         public Guid FastMenuId { get; set; }
 
-        public LogProcessType AuditProcessType => LogProcessType.Update;
+        public LogProcessType AuditProcessType => LogProcessType.Edit;
         /// <summary>
         /// The placeholders run in the order label, old name, new name, so swapping OldName and
         /// Name would reverse the logged change.

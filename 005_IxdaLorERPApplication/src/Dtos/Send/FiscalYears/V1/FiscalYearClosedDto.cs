@@ -18,7 +18,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.FiscalYears.V1
         public DateTime ClosedAt { get; set; }
         public Guid ClosedBy { get; set; }
 
-        public LogProcessType AuditProcessType => LogProcessType.Update;
+        public LogProcessType AuditProcessType => LogProcessType.Edit;
         /// <summary>
         /// Code fills the old-value placeholder and the fixed word Closed the new-value one.
         /// </summary>

@@ -20,7 +20,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.FiscalYears.V1
         public Guid CreatedBy { get; set; }
         public DateTime CreatedAt { get; set; }
 
-        public LogProcessType AuditProcessType => LogProcessType.Create;
+        public LogProcessType AuditProcessType => LogProcessType.Add;
         /// <summary>
         /// Only Code is passed to the insert message, together with the label.
         /// </summary>

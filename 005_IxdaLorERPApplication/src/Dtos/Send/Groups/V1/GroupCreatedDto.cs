@@ -19,7 +19,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Groups.V1
         // صلاحيات باسمها
         public List<string> PermissionNames { get; set; } = new();
 
-        public LogProcessType AuditProcessType => LogProcessType.Create;
+        public LogProcessType AuditProcessType => LogProcessType.Add;
         /// <summary>
         /// Only the group name appears in the description; permissions are not listed.
         /// </summary>

@@ -19,7 +19,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Groups.V1
 
         public List<string> PermissionNames { get; set; } = new();
 
-        public LogProcessType AuditProcessType => LogProcessType.Update;
+        public LogProcessType AuditProcessType => LogProcessType.Edit;
         /// <summary>
         /// Placeholders in order: label, old name, new name.
         /// </summary>

@@ -30,7 +30,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.HelpVideos.V1
         public Guid CreatedBy { get; set; }
         public DateTime CreatedAt { get; set; }
 
-        public LogProcessType AuditProcessType => LogProcessType.Create;
+        public LogProcessType AuditProcessType => LogProcessType.Add;
 
         /// <summary>
         /// Title fills the name placeholder of the insert message.

@@ -34,7 +34,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.HelpVideos.V1
         [JsonIgnore]
         public string? OriginalTitle { get; set; }
 
-        public LogProcessType AuditProcessType => LogProcessType.Update;
+        public LogProcessType AuditProcessType => LogProcessType.Edit;
 
         /// <summary>
         /// Placeholders in order: label, previous title, current title.

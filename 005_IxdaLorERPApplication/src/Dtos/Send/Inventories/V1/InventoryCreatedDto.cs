@@ -26,7 +26,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Inventories.V1
         public DateTime CreatedAt { get; set; }
         public Guid? DepartmentId { get; set; }
 
-        public LogProcessType AuditProcessType => LogProcessType.Create;
+        public LogProcessType AuditProcessType => LogProcessType.Add;
         /// <summary>
         /// Name fills the name placeholder; Area is a float while RentValue stays decimal, matching
         /// the entity.

@@ -35,7 +35,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Inventories.V1
         public DateTime? UpdatedAt { get; set; }
         public Guid? DepartmentId { get; set; }
 
-        public LogProcessType AuditProcessType => LogProcessType.Update;
+        public LogProcessType AuditProcessType => LogProcessType.Edit;
         /// <summary>
         /// Placeholders in order: label, old name, new name.
         /// </summary>

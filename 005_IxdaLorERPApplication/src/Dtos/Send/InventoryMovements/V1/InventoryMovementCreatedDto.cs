@@ -23,7 +23,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.InventoryMovements.V1
         public Guid CreatedBy { get; set; }
         public DateTime CreatedAt { get; set; }
 
-        public LogProcessType AuditProcessType => LogProcessType.Create;
+        public LogProcessType AuditProcessType => LogProcessType.Add;
 
         /// <summary>
         /// The text is built inline rather than from a Messages resource, so it stays Arabic

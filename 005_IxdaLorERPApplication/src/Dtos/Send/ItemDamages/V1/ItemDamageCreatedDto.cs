@@ -42,12 +42,12 @@ namespace IxdaLor.ERP.Application.Dtos.Send.ItemDamages.V1
         /// </summary>
         public List<ItemDamageDetailDto> Details { get; set; } = new();
 
-        public LogProcessType AuditProcessType => LogProcessType.Insert;
+        public LogProcessType AuditProcessType => LogProcessType.Add;
 
         /// <summary>
         /// StoreSettlement gets the settlement label. Every other state is logged as damaged items.
         /// </summary>
         public string BuildAuditDescription()
-            => string.Format(Messages.InsertMessageNumber, DamageState == DamageState.StoreSettlement ? "عملية تسوية المخزن" : "عملية تلف اصناف", Number);
+            => string.Format(Messages.InsertMessageNumber, DamageState == DamageState.Adjustment ? "عملية تسوية المخزن" : "عملية تلف اصناف", Number);
     }
 }

@@ -35,8 +35,8 @@ namespace IxdaLor.ERP.Application.Dtos.Send.ItemDamages.V1
         public decimal SizingBoxQuantity { get; set; }
         public decimal OldQuantity { get; set; }
         public Guid? DepartmentId { get; set; }
-        public LogProcessType AuditProcessType => LogProcessType.Insert;
+        public LogProcessType AuditProcessType => LogProcessType.Add;
         public string BuildAuditDescription()
-            => string.Format(Messages.InsertMessageNumber, DamageState == DamageState.StoreSettlement ? "عملية تسوية المخزن" : "عملية تلف اصناف", Number);
+            => string.Format(Messages.InsertMessageNumber, DamageState == DamageState.Adjustment ? "عملية تسوية المخزن" : "عملية تلف اصناف", Number);
     }
 }

@@ -29,12 +29,12 @@ namespace IxdaLor.ERP.Application.Dtos.Send.ItemDamages.V1
         public decimal OldQuantity { get; set; }
         public Guid? DepartmentId { get; set; }
 
-        public LogProcessType AuditProcessType => LogProcessType.Update;
+        public LogProcessType AuditProcessType => LogProcessType.Edit;
 
         /// <summary>
         /// The label depends on DamageState, so a reconciliation reads as a stock settlement and
         /// everything else as item damage; Number fills the second placeholder.
         /// </summary>
-        public string BuildAuditDescription() => string.Format(Messages.UpdateMessageNumber, DamageState == DamageState.Reconciliation ? "عملية تسوية المخزن" : "عملية تلف اصناف", Number);
+        public string BuildAuditDescription() => string.Format(Messages.UpdateMessageNumber, DamageState == DamageState.Adjustment ? "عملية تسوية المخزن" : "عملية تلف اصناف", Number);
     }
 }

@@ -25,7 +25,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.ItemDamages.V1
         public Guid? DepartmentId { get; set; }
         public List<ItemDamageDetailDto> Details { get; set; } = new();
 
-        public LogProcessType AuditProcessType => LogProcessType.Update;
+        public LogProcessType AuditProcessType => LogProcessType.Edit;
 
         /// <summary>
         /// DamageState is ignored here, so reconciliation updates are described as item damage too.

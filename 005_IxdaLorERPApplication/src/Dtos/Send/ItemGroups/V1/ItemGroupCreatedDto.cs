@@ -32,7 +32,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.ItemGroups.V1
 
         public decimal Quantity { get; set; }
 
-        public LogProcessType AuditProcessType => LogProcessType.Insert;
+        public LogProcessType AuditProcessType => LogProcessType.Add;
 
         public string BuildAuditDescription()
             => string.Format(Messages.InsertMessageName, "مجموعة أصناف", Name);

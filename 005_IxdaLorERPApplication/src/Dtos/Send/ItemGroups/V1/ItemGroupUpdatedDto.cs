@@ -29,7 +29,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.ItemGroups.V1
 
         public decimal Quantity { get; set; }
 
-        public LogProcessType AuditProcessType => LogProcessType.Update;
+        public LogProcessType AuditProcessType => LogProcessType.Edit;
 
         public string BuildAuditDescription()
             => string.Format(Messages.UpdateMessage, "مجموعة أصناف", OldName, Name);

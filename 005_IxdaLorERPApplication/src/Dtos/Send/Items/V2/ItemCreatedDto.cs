@@ -67,7 +67,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Items.V2
 
         public List<ItemMeasureUnitDto> ItemMeasureUnits { get; set; } = new();
 
-        public LogProcessType AuditProcessType => LogProcessType.Insert;
+        public LogProcessType AuditProcessType => LogProcessType.Add;
 
         public string BuildAuditDescription()
             => string.Format(Messages.InsertMessageName, "صنف", Name);

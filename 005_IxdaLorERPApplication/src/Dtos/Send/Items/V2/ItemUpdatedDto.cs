@@ -63,7 +63,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Items.V2
 
         public List<ItemMeasureUnitDto> ItemMeasureUnits { get; set; } = new();
 
-        public LogProcessType AuditProcessType => LogProcessType.Update;
+        public LogProcessType AuditProcessType => LogProcessType.Edit;
 
         /// <summary>
         /// Placeholders are label, old name, then new name.

@@ -28,7 +28,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Lockers.V1
 
         public DateTime CreatedAt { get; set; }
 
-        public LogProcessType AuditProcessType => LogProcessType.Insert;
+        public LogProcessType AuditProcessType => LogProcessType.Add;
 
         /// <summary>
         /// The same literal label is used by all three locker messages, so every audit line for

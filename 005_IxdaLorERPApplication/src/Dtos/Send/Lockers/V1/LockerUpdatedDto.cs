@@ -34,7 +34,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Lockers.V1
 
         public DateTime? UpdatedAt { get; set; }
 
-        public LogProcessType AuditProcessType => LogProcessType.Update;
+        public LogProcessType AuditProcessType => LogProcessType.Edit;
 
         /// <summary>
         /// Placeholders are label, old name, then new name, in that order.

@@ -25,7 +25,7 @@ public class ManualRecoveredPurchaseCreatedDto : IAuditableEvent
     public Guid? PaymentAccountId { get; set; }
     public Guid TargetAccountId { get; set; }
     public Guid InventoryId { get; set; }
-    public LogProcessType AuditProcessType => LogProcessType.Insert;
+    public LogProcessType AuditProcessType => LogProcessType.Add;
     public string BuildAuditDescription() => string.Format(Messages.InsertMessageNumber, "مسترد مشتريات يدوي", Number);
     public List<ManualRecoveredPurchaseDetailDto> Details { get; set; } = [];
 }

@@ -44,7 +44,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.ManualRecoveredPurchases.V1
         /// </summary>
         public List<ManualRecoveredPurchaseDetailDto> Details { get; set; } = new();
 
-        public LogProcessType AuditProcessType => LogProcessType.Update;
+        public LogProcessType AuditProcessType => LogProcessType.Edit;
 
         public string BuildAuditDescription()
             => string.Format(Messages.UpdateMessageNumber, "مسترد مشتريات يدوي", Number);

@@ -25,7 +25,7 @@ public class ManualRecoveredSaleCreatedDto : IAuditableEvent
     public Guid? PaymentAccountId { get; set; }
     public Guid TargetAccountId { get; set; }
     public Guid InventoryId { get; set; }
-    public LogProcessType AuditProcessType => LogProcessType.Insert;
+    public LogProcessType AuditProcessType => LogProcessType.Add;
     public string BuildAuditDescription() => string.Format(Messages.InsertMessageNumber, "مسترد مبيعات يدوي", Number);
     /// <summary>
     /// Defaults to an empty list, so a return with no lines serializes as [] and not null.
@@ -49,7 +49,7 @@ public class ManualRecoveredSaleUpdatedDto : IAuditableEvent
     public DateTime Date { get; set; }
     public decimal PaidValue { get; set; }
     public Guid? PaymentAccountId { get; set; }
-    public LogProcessType AuditProcessType => LogProcessType.Update;
+    public LogProcessType AuditProcessType => LogProcessType.Edit;
     public string BuildAuditDescription() => string.Format(Messages.UpdateMessageNumber, "مسترد مبيعات يدوي", Number);
     public List<ManualRecoveredSaleDetailDto> Details { get; set; } = [];
 }

@@ -28,7 +28,7 @@ public class ManufacturingCreatedDto : IAuditableEvent
     /// </summary>
     public int Status { get; set; }
     public bool IsDeleted { get; set; }
-    public LogProcessType AuditProcessType => LogProcessType.Insert;
+    public LogProcessType AuditProcessType => LogProcessType.Add;
     public string BuildAuditDescription() => $"تم إنشاء عملية تصنيع رقم {Number}";
 }
 
@@ -47,7 +47,7 @@ public class ManufacturingUpdatedDto : IAuditableEvent
     public string? Note { get; set; }
     public int Status { get; set; }
     public bool IsDeleted { get; set; }
-    public LogProcessType AuditProcessType => LogProcessType.Update;
+    public LogProcessType AuditProcessType => LogProcessType.Edit;
     public string BuildAuditDescription() => $"تم تعديل عملية تصنيع رقم {Number}";
 }
 

@@ -34,7 +34,7 @@ public class MarketerCreatedDto : IAuditableEvent
     public DateTime CreatedAt { get; set; }
     public Guid? DepartmentId { get; set; }
     [JsonIgnore] public string? Name { get; set; }
-    public LogProcessType AuditProcessType => LogProcessType.Insert;
+    public LogProcessType AuditProcessType => LogProcessType.Add;
     public string BuildAuditDescription() => string.Format(Messages.InsertMessageName, "مسوق", Name);
 }
 
@@ -62,7 +62,7 @@ public class MarketerUpdatedDto : IAuditableEvent
     public Guid? DepartmentId { get; set; }
     [JsonIgnore] public string? OldName { get; set; }
     [JsonIgnore] public string? Name { get; set; }
-    public LogProcessType AuditProcessType => LogProcessType.Update;
+    public LogProcessType AuditProcessType => LogProcessType.Edit;
     public string BuildAuditDescription() => string.Format(Messages.UpdateMessage, "مسوق", OldName, Name);
 }
 

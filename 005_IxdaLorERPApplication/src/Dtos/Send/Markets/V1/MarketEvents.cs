@@ -31,7 +31,7 @@ public class MarketCreatedDto : IAuditableEvent
     /// only feeds BuildAuditDescription.
     /// </summary>
     [JsonIgnore] public string? Name { get; set; }
-    public LogProcessType AuditProcessType => LogProcessType.Insert;
+    public LogProcessType AuditProcessType => LogProcessType.Add;
     public string BuildAuditDescription() => string.Format(Messages.InsertMessageName, "سوق", Name);
 }
 
@@ -61,7 +61,7 @@ public class MarketUpdatedDto : IAuditableEvent
     /// </summary>
     [JsonIgnore] public string? OldName { get; set; }
     [JsonIgnore] public string? Name { get; set; }
-    public LogProcessType AuditProcessType => LogProcessType.Update;
+    public LogProcessType AuditProcessType => LogProcessType.Edit;
     public string BuildAuditDescription() => string.Format(Messages.UpdateMessage, "سوق", OldName, Name);
 }
 

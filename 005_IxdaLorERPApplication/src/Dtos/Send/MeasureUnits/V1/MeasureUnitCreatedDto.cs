@@ -18,7 +18,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.MeasureUnits.V1
         public Guid CreatedBy { get; set; }
         public DateTime CreatedAt { get; set; }
 
-        public LogProcessType AuditProcessType => LogProcessType.Creation;
+        public LogProcessType AuditProcessType => LogProcessType.Add;
         /// <summary>
         /// Only the Arabic Name appears in the log, so a change to EnglishName alone is not visible
         /// here.

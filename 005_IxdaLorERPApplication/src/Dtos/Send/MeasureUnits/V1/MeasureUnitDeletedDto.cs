@@ -16,7 +16,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.MeasureUnits.V1
         public Guid MeasureUnitId { get; set; }
         public string Name { get; set; } = default!;  //  الاسم فقط - لا يُعاد
 
-        public LogProcessType AuditProcessType => LogProcessType.Deletion;
+        public LogProcessType AuditProcessType => LogProcessType.Delete;
         public string BuildAuditDescription()
             => string.Format(Messages.DeleteMessageName, "وحدة قياس صنف", Name);   //  "تم حذف وحدة قياس صنف: <Name>"
     }

@@ -22,7 +22,7 @@ public class MeasureUnitUpdatedDto : IAuditableEvent
     public DateTime CreatedAt { get; set; }
     public Guid? UpdatedBy { get; set; }
     public DateTime? UpdatedAt { get; set; }
-    public LogProcessType AuditProcessType => LogProcessType.Update;
+    public LogProcessType AuditProcessType => LogProcessType.Edit;
     /// <summary>
     /// A null OldName or Name formats as an empty string in string.Format, so the audit line loses
     /// the name but still gets written.

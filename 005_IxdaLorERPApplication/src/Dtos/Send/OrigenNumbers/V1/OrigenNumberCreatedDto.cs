@@ -19,7 +19,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.OrigenNumbers.V1
         public Guid CreatedBy { get; set; }
         public DateTime CreatedAt { get; set; }
 
-        public LogProcessType AuditProcessType => LogProcessType.Creation;
+        public LogProcessType AuditProcessType => LogProcessType.Add;
         /// <summary>
         /// The mapper turns a null entity name into an empty string, so this never passes null, but
         /// it can pass an empty value.

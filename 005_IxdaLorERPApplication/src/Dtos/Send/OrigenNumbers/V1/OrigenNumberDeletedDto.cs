@@ -16,7 +16,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.OrigenNumbers.V1
         public Guid OrigenNumberId { get; set; }
         public string Name { get; set; } = string.Empty;
 
-        public LogProcessType AuditProcessType => LogProcessType.Deletion;
+        public LogProcessType AuditProcessType => LogProcessType.Delete;
         /// <summary>
         /// The label is a fixed Arabic literal, not a resource, so its wording is set here.
         /// </summary>

@@ -23,7 +23,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.OrigenNumbers.V1
         public Guid? UpdatedBy { get; set; }
         public DateTime? UpdatedAt { get; set; }
 
-        public LogProcessType AuditProcessType => LogProcessType.Modification;
+        public LogProcessType AuditProcessType => LogProcessType.Edit;
         /// <summary>
         /// OldName is given as-is by the caller; if it equals Name the log still records a change
         /// line with both identical.

@@ -19,7 +19,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Places.V1
         public string PlaceType { get; set; } = default!;
         public Guid? ParentId { get; set; }
 
-        public LogProcessType AuditProcessType => LogProcessType.Creation;
+        public LogProcessType AuditProcessType => LogProcessType.Add;
         /// <summary>
         /// The label comes from the PlaceType string, so the same format names a country, city,
         /// region or street.

@@ -13,7 +13,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Places.V1
         public string Name { get; set; } = default!;
         public string PlaceType { get; set; } = default!;
 
-        public LogProcessType AuditProcessType => LogProcessType.Deletion;
+        public LogProcessType AuditProcessType => LogProcessType.Delete;
         /// <summary>
         /// Uses Name as held on the deleted entity, so the caller must read it before the record is
         /// gone.

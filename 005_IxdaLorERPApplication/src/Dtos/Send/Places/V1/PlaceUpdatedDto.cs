@@ -21,7 +21,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Places.V1
         // string بدل Place 
         public string OldName { get; set; } = default!;
 
-        public LogProcessType AuditProcessType => LogProcessType.Modification;
+        public LogProcessType AuditProcessType => LogProcessType.Edit;
         /// <summary>
         /// Placeholder order is type label, old name, new name. Example: "Cairo" to "Giza" with
         /// PlaceType "City" gives the city label, then Cairo, then Giza.

@@ -19,7 +19,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Ports.V1
         public bool IsDeleted { get; set; }
         public Guid CreatedBy { get; set; }
         public DateTime CreatedAt { get; set; }
-        public LogProcessType AuditProcessType => LogProcessType.Creation;
+        public LogProcessType AuditProcessType => LogProcessType.Add;
         /// <summary>
         /// Name is inserted as given; an empty name gives an audit line with nothing after the
         /// label.

@@ -22,7 +22,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Ports.V1
         /// DeletedName feeds the audit text alone and must be set before this runs, or the line
         /// ends with no name.
         /// </summary>
-        public LogProcessType AuditProcessType => LogProcessType.Deletion;
+        public LogProcessType AuditProcessType => LogProcessType.Delete;
         public string BuildAuditDescription()
             => string.Format(Messages.DeleteMessageName, "ميناء", DeletedName); // "تم حذف ميناء: <Name>"
     }

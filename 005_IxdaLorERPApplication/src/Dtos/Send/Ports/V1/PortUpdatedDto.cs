@@ -33,7 +33,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Ports.V1
         /// OriginalName is optional in ToUpdatedDto, with a default of null. When it is omitted,
         /// string.Format writes an empty string for the old-name slot.
         /// </summary>
-        public LogProcessType AuditProcessType => LogProcessType.Modification;
+        public LogProcessType AuditProcessType => LogProcessType.Edit;
         /// <summary>
         /// OriginalName is JsonIgnore, so the consumer never receives it; it serves only this local
         /// audit text.

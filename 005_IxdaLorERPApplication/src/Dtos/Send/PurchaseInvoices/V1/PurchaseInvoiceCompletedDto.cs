@@ -21,7 +21,7 @@ public class PurchaseInvoiceCompletedDto : IAuditableEvent, IEventPayload
 
     #region IAuditableEvent
 
-    public LogProcessType AuditProcessType => LogProcessType.Update;
+    public LogProcessType AuditProcessType => LogProcessType.Edit;
     /// <summary>
     /// InvoiceId fills both format arguments, because this payload has no invoice number to show.
     /// </summary>

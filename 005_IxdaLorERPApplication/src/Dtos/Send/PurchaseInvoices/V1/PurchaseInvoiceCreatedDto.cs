@@ -62,7 +62,7 @@ public class PurchaseInvoiceCreatedDto : IAuditableEvent, IEventPayload
 
     #region IAuditableEvent
 
-    public LogProcessType AuditProcessType => LogProcessType.Insert;
+    public LogProcessType AuditProcessType => LogProcessType.Add;
     /// <summary>
     /// The invoice Number, not its Id, appears in the audit text.
     /// </summary>

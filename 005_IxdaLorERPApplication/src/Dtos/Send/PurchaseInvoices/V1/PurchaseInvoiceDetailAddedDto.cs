@@ -31,7 +31,7 @@ public class PurchaseInvoiceDetailAddedDto : IAuditableEvent, IEventPayload
 
     #region IAuditableEvent
 
-    public LogProcessType AuditProcessType => LogProcessType.Update;
+    public LogProcessType AuditProcessType => LogProcessType.Edit;
     public string BuildAuditDescription() =>
         string.Format(Messages.InsertMessageName, "فاتورة شراء", DetailId.ToString());
 

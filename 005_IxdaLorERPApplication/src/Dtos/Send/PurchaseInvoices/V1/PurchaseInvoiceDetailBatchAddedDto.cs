@@ -23,7 +23,7 @@ public class PurchaseInvoiceDetailBatchAddedDto : IAuditableEvent, IEventPayload
 
     #region IAuditableEvent
 
-    public LogProcessType AuditProcessType => LogProcessType.Update;
+    public LogProcessType AuditProcessType => LogProcessType.Edit;
     public string BuildAuditDescription() =>
         string.Format(Messages.UpdateMessage, "فاتورة شراء", InvoiceId, Details.Count);
 

@@ -27,7 +27,7 @@ public class PurchaseInvoiceDetailUpdatedDto : IAuditableEvent, IEventPayload
 
     #region IAuditableEvent
 
-    public LogProcessType AuditProcessType => LogProcessType.Update;
+    public LogProcessType AuditProcessType => LogProcessType.Edit;
     public string BuildAuditDescription() =>
         string.Format(Messages.UpdateMessage, "فاتورة شراء", DetailId.ToString(), DetailId.ToString());
 

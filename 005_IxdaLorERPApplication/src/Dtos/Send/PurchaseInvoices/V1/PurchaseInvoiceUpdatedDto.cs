@@ -65,7 +65,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.PurchaseInvoices.V1
         public List<PurchaseInvoiceExpenseDto> Expenses { get; set; } = new();
 
         //  تسجيل اللوقات
-        public LogProcessType AuditProcessType => LogProcessType.Modification;
+        public LogProcessType AuditProcessType => LogProcessType.Edit;
         /// <summary>
         /// Fills Messages.UpdateMessage with {0} the document name, {1} the old number and {2} the
         /// new one; the resource format must keep that placeholder order. Example: OldNumber 15,

@@ -33,7 +33,7 @@ public class RecoveredPurchaseCreatedDto : IAuditableEvent, IEventPayload
 
     #region IAuditableEvent
 
-    public LogProcessType AuditProcessType => LogProcessType.Insert;
+    public LogProcessType AuditProcessType => LogProcessType.Add;
     /// <summary>
     /// The Arabic purchase-return label is formatted into the insert message together with Number.
     /// </summary>

@@ -31,7 +31,7 @@ public class RecoveredPurchaseUpdatedDto : IAuditableEvent, IEventPayload
 
     #region IAuditableEvent
 
-    public LogProcessType AuditProcessType => LogProcessType.Update;
+    public LogProcessType AuditProcessType => LogProcessType.Edit;
     public string BuildAuditDescription() =>
         string.Format(Messages.UpdateMessageNumber, "فاتورة مسترد شراء", Number);
 

@@ -33,7 +33,7 @@ public class RecoveredSaleCreatedDto : IAuditableEvent, IEventPayload
 
     #region IAuditableEvent
 
-    public LogProcessType AuditProcessType => LogProcessType.Insert;
+    public LogProcessType AuditProcessType => LogProcessType.Add;
     /// <summary>
     /// The Arabic label is the document name placed into the localized insert message, alongside
     /// Number.

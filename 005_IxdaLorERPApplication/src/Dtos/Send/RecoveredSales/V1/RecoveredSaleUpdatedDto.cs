@@ -30,7 +30,7 @@ public class RecoveredSaleUpdatedDto : IAuditableEvent, IEventPayload
 
     #region IAuditableEvent
 
-    public LogProcessType AuditProcessType => LogProcessType.Update;
+    public LogProcessType AuditProcessType => LogProcessType.Edit;
     /// <summary>
     /// Uses the update message with the same label as the create event, so both audit entries for a
     /// return refer to the same document name.

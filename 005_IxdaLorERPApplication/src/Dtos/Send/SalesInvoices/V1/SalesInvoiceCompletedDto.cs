@@ -22,7 +22,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.SalesInvoices.V1
         /// consumers.
         /// </summary>
         public int Status { get; set; }
-        public LogProcessType AuditProcessType => LogProcessType.Modify;
+        public LogProcessType AuditProcessType => LogProcessType.Edit;
         /// <summary>
         /// Identifies the invoice by its Guid, not its business Number, which this payload does not
         /// carry.

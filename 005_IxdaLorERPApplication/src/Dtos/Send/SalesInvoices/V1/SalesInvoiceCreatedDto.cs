@@ -55,7 +55,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.SalesInvoices.V1
         /// </summary>
         public List<SalesInvoiceDetailDto> Details { get; set; } = new();
         public List<SalesInvoicePaymentDto> Payments { get; set; } = new();
-        public LogProcessType AuditProcessType => LogProcessType.Insert;
+        public LogProcessType AuditProcessType => LogProcessType.Add;
         /// <summary>
         /// Uses the business Number for the log line, unlike the detail events, which use the Guid.
         /// </summary>

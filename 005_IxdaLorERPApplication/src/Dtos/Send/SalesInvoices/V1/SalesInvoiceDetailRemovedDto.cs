@@ -19,7 +19,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.SalesInvoices.V1
         public Guid InvoiceId { get; set; }
         public Guid? DepartmentId { get; set; }
         public Guid DetailId { get; set; }
-        public LogProcessType AuditProcessType => LogProcessType.Modify;
+        public LogProcessType AuditProcessType => LogProcessType.Edit;
         public string BuildAuditDescription() => $"حذف صنف من فاتورة مبيعات برقم {InvoiceId}";
     }
 }

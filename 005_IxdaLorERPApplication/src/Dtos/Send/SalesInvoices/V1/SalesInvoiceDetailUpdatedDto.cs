@@ -23,7 +23,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.SalesInvoices.V1
         public decimal Reduction { get; set; }
         public decimal InvoicePercentageReduction { get; set; }
         public decimal NetValue { get; set; }
-        public LogProcessType AuditProcessType => LogProcessType.Modify;
+        public LogProcessType AuditProcessType => LogProcessType.Edit;
         /// <summary>
         /// Shows the invoice Guid, not its business number.
         /// </summary>

@@ -48,7 +48,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.SalesInvoices.V1
         public Guid? LinkedInvoiceId { get; set; }
         public List<SalesInvoiceDetailDto> Details { get; set; } = new();
         public List<SalesInvoicePaymentDto> Payments { get; set; } = new();
-        public LogProcessType AuditProcessType => LogProcessType.Modify;
+        public LogProcessType AuditProcessType => LogProcessType.Edit;
         /// <summary>
         /// Only the new number appears in the audit line; OldNumber is not included.
         /// </summary>

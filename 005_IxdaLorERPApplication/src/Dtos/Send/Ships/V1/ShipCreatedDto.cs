@@ -25,7 +25,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Ships.V1
         public bool IsDeleted { get; set; }
         public Guid CreatedBy { get; set; }
         public DateTime CreatedAt { get; set; }
-        public LogProcessType AuditProcessType => LogProcessType.Insert;
+        public LogProcessType AuditProcessType => LogProcessType.Add;
 
         /// <summary>
         /// The audit line shows only the ship name, so an empty name yields a line with nothing to

@@ -31,7 +31,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Ships.V1
         /// </summary>
         [JsonIgnore]
         public string OriginalName { get; set; }
-        public LogProcessType AuditProcessType => LogProcessType.Modify;
+        public LogProcessType AuditProcessType => LogProcessType.Edit;
 
         public string BuildAuditDescription() =>
             string.Format(Messages.UpdateMessage, "سفينة", OriginalName, Name);

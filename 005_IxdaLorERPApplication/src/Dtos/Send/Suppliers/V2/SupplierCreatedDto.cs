@@ -47,7 +47,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Suppliers.V2
         /// <summary>
         /// Fixed per payload type, so a created event is always logged as an insert.
         /// </summary>
-        public LogProcessType AuditProcessType => LogProcessType.Insert;
+        public LogProcessType AuditProcessType => LogProcessType.Add;
 
         /// <summary>
         /// The name is filled into the resource format string, so the log line follows whatever

@@ -43,7 +43,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Suppliers.V2
         /// </summary>
         [JsonIgnore]
         public string OldName { get; set; }
-        public LogProcessType AuditProcessType => LogProcessType.Modify;
+        public LogProcessType AuditProcessType => LogProcessType.Edit;
         /// <summary>
         /// Arguments go in the order entity label, old name, new name, so the resource placeholders
         /// must follow that order.

@@ -27,7 +27,7 @@ public class TransferVoucherCreatedDto : IAuditableEvent
     public bool IsCancel { get; set; }
     public Guid? DepartmentId { get; set; }
 
-    public LogProcessType AuditProcessType => LogProcessType.Insert;
+    public LogProcessType AuditProcessType => LogProcessType.Add;
 
     /// <summary>
     /// Any type other than 1 is described as a transfer receipt voucher.

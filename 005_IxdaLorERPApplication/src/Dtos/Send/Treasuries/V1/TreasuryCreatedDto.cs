@@ -24,7 +24,7 @@ public class TreasuryCreatedDto : IAuditableEvent
     public DateTime CreatedAt { get; set; }
     public Guid? DepartmentId { get; set; }
 
-    public LogProcessType AuditProcessType => LogProcessType.Insert;
+    public LogProcessType AuditProcessType => LogProcessType.Add;
 
     /// <summary>
     /// The description uses the account name copied in by the mapper.

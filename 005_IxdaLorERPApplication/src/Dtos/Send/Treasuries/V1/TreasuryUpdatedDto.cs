@@ -31,7 +31,7 @@ public class TreasuryUpdatedDto : IAuditableEvent
     [JsonIgnore]
     public string? OldName { get; set; }
 
-    public LogProcessType AuditProcessType => LogProcessType.Update;
+    public LogProcessType AuditProcessType => LogProcessType.Edit;
 
     public string BuildAuditDescription() => string.Format(Messages.UpdateMessage, "خزينة", OldName, Name);
 }

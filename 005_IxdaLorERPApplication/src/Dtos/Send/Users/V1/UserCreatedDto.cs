@@ -20,7 +20,7 @@ public class UserCreatedDto : IAuditableEvent
     public Guid GroupId { get; set; }
     public Guid? DepartmentId { get; set; }
 
-    public LogProcessType AuditProcessType => LogProcessType.Insert;
+    public LogProcessType AuditProcessType => LogProcessType.Add;
     /// <summary>
     /// Name is declared non-null, so the description assumes the mapper set it.
     /// </summary>

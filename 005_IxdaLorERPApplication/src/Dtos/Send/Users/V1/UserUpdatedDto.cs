@@ -21,7 +21,7 @@ public class UserUpdatedDto : IAuditableEvent
     public Guid? DepartmentId { get; set; }
     public string? OldName { get; set; }
 
-    public LogProcessType AuditProcessType => LogProcessType.Update;
+    public LogProcessType AuditProcessType => LogProcessType.Edit;
     /// <summary>
     /// The format takes the old name first and then the new name.
     /// </summary>

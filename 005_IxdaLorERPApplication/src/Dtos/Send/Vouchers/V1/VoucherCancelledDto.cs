@@ -27,6 +27,6 @@ public class VoucherCancelledDto : IAuditableEvent
     /// </summary>
     public string BuildAuditDescription()
         => string.Format(Messages.CancelMessageNumber,
-            Type == Core.Models.Enums.Vouchers.VoucherType.LinkExchange ? "واصل صرف" : "واصل قبض",
+            Type == Core.Models.Enums.Vouchers.VoucherType.Exchange ? "واصل صرف" : "واصل قبض",
             Number);
 }

@@ -46,7 +46,7 @@ public class VoucherCreatedDto : IAuditableEvent
     public DateTime? ReleasedDate { get; set; }
     public Guid? DepartmentId { get; set; }
 
-    public LogProcessType AuditProcessType => LogProcessType.Insert;
+    public LogProcessType AuditProcessType => LogProcessType.Add;
 
     /// <summary>
     /// Every type other than LinkExchange is described as a receipt voucher, so a new type gets the
@@ -54,6 +54,6 @@ public class VoucherCreatedDto : IAuditableEvent
     /// </summary>
     public string BuildAuditDescription()
         => string.Format(Messages.InsertMessageNumber,
-            Type == VoucherType.LinkExchange ? "واصل صرف" : "واصل قبض",
+            Type == VoucherType.Exchange ? "واصل صرف" : "واصل قبض",
             Number);
 }

@@ -21,7 +21,7 @@ public class VoucherReleasedDto : IAuditableEvent
     public DateTime? ReleasedDate { get; set; }
     public Guid? DepartmentId { get; set; }
 
-    public LogProcessType AuditProcessType => LogProcessType.Update;
+    public LogProcessType AuditProcessType => LogProcessType.Edit;
 
     /// <summary>
     /// The label is fixed to a receipt voucher, whatever type the voucher has.

@@ -42,13 +42,13 @@ public class VoucherUpdatedDto : IAuditableEvent
     public DateTime? ReleasedDate { get; set; }
     public Guid? DepartmentId { get; set; }
 
-    public LogProcessType AuditProcessType => LogProcessType.Update;
+    public LogProcessType AuditProcessType => LogProcessType.Edit;
 
     /// <summary>
     /// Uses the same type test as creation, so both describe a voucher with the same label.
     /// </summary>
     public string BuildAuditDescription()
         => string.Format(Messages.UpdateMessageNumber,
-            Type == VoucherType.LinkExchange ? "واصل صرف" : "واصل قبض",
+            Type == VoucherType.Exchange ? "واصل صرف" : "واصل قبض",
             Number);
 }

@@ -26,7 +26,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Wallets.V1
         public Guid CreatedBy { get; set; }
         public DateTime CreatedAt { get; set; }
 
-        public LogProcessType AuditProcessType => LogProcessType.Insert;
+        public LogProcessType AuditProcessType => LogProcessType.Add;
 
         /// <summary>
         /// The second placeholder gets the currency code, which is null when the currency was not

@@ -43,7 +43,7 @@ public class WalletTransactionCreatedDto : IAuditableEvent
     public Guid? UserId { get; set; }
     public Guid? DepartmentId { get; set; }
 
-    public LogProcessType AuditProcessType => LogProcessType.Insert;
+    public LogProcessType AuditProcessType => LogProcessType.Add;
 
     /// <summary>
     /// Identifies the movement by its number only, not by its year.

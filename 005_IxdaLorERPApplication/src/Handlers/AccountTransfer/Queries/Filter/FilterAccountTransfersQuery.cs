@@ -20,8 +20,8 @@ namespace IxdaLor.ERP.Application.Handlers.AccountTransfer.Queries.Filter
 
         public async Task<Response<IEnumerable<OutputModel>>> Handle(FilterAccountTransfersQuery request, CancellationToken cancellationToken)
         {
-            if (!_parameters.CurrentUser.HasPermission(EnumPermission.AccountTransferGetAccountTransfers))
-                return (Response<IEnumerable<OutputModel>>)Response.Fail(ResponseState.NotAuthorize);
+            if (!_parameters.CurrentUser.HasPermission(EnumPermission.ViewAccountTransfer))
+                return (Response<IEnumerable<OutputModel>>)Response.Fail(ResponseState.Unauthorized);
 
             return await new AccountTransferBusiness(_parameters).IndexAsync(request.Filter);
         }

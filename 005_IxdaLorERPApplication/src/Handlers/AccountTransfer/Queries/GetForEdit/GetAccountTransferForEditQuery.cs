@@ -19,8 +19,8 @@ namespace IxdaLor.ERP.Application.Handlers.AccountTransfer.Queries.GetForEdit
 
         public async Task<Response<OutputModel>> Handle(GetAccountTransferForEditQuery request, CancellationToken cancellationToken)
         {
-            if (!_parameters.CurrentUser.HasPermission(EnumPermission.AccountTransferGetForEdit))
-                return (Response<OutputModel>)Response.Fail(ResponseState.NotAuthorize);
+            if (!_parameters.CurrentUser.HasPermission(EnumPermission.ViewAccountTransfer))
+                return (Response<OutputModel>)Response.Fail(ResponseState.Unauthorized);
 
             return await new AccountTransferBusiness(_parameters).LoadEditAsync(request.Id);
         }

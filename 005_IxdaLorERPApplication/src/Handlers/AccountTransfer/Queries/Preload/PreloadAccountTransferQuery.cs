@@ -19,8 +19,8 @@ namespace IxdaLor.ERP.Application.Handlers.AccountTransfer.Queries.Preload
 
         public async Task<Response<PreLoadModel>> Handle(PreloadAccountTransferQuery request, CancellationToken cancellationToken)
         {
-            if (!_parameters.CurrentUser.HasPermission(EnumPermission.AccountTransferPreload))
-                return (Response<PreLoadModel>)Response.Fail(ResponseState.NotAuthorize);
+            if (!_parameters.CurrentUser.HasPermission(EnumPermission.ViewAccountTransfer))
+                return (Response<PreLoadModel>)Response.Fail(ResponseState.Unauthorized);
 
             return await new AccountTransferBusiness(_parameters).PreloadAsync();
         }

@@ -35,23 +35,23 @@ public class CreateAccountCommandHandler(
     {
         if (!_currentUser.HasPermission(EnumPermission.AddAccount))
         {
-            return Response.Fail(ResponseState.DontHavePermission, Messages.DontHavePermission);
+            return Response.Fail(ResponseState.Forbidden, Messages.DontHavePermission);
         }
 
-        if (await _unitOfWork.Accounts.IsExist(request.Input.Name, AccountType.Private))
+        if (await _unitOfWork.Accounts.IsExist(request.Input.Name, AccountType.Accounting))
         {
-            return Response.Fail(ResponseState.DataExist, Messages.AccountNameExist);
+            return Response.Fail(ResponseState.Conflict, Messages.AccountNameExist);
         }
 
         var accountsTree = await _unitOfWork.AccountsTrees.FindAsync(request.Input.AccountTreeId);
         if (accountsTree is null)
         {
-            return Response.Fail(ResponseState.NoData, Messages.AccountsTreeNotFound);
+            return Response.Fail(ResponseState.NotFound, Messages.AccountsTreeNotFound);
         }
 
         if (!accountsTree.CanUserAddAccount)
         {
-            return Response.Fail(ResponseState.InvalidDate, string.Format(Messages.CannotAddAccountUnderAccountTree, accountsTree.Name));
+            return Response.Fail(ResponseState.BadRequest, string.Format(Messages.CannotAddAccountUnderAccountTree, accountsTree.Name));
         }
 
         // The next number is the count of existing child accounts plus one, so it assumes children
@@ -62,13 +62,13 @@ public class CreateAccountCommandHandler(
         // Only five digits are available per node, so 99999 children is the ceiling.
         if (number > 99999)
         {
-            return Response.Fail(ResponseState.InvalidDate, Messages.AccountsTreeIsFull);
+            return Response.Fail(ResponseState.BadRequest, Messages.AccountsTreeIsFull);
         }
 
         // Example: tree number "12" with 7 existing children gives "12" + "00008" = "1200008".
         var accountNumber = accountsTree.Number + number.ToString().PadLeft(5, '0');
         var currency = await _unitOfWork.Currencies.GetBaseCurrencyAsync();
-        var account = new Account(request.Input.Name, accountNumber, AccountType.Private, true, accountsTree, _currentUser.Id, currency);
+        var account = new Account(request.Input.Name, accountNumber, AccountType.Accounting, true, accountsTree, _currentUser.Id, currency);
 
         // The account is added before publishing so account.Id is available for the event's
         // aggregate id.

@@ -29,27 +29,27 @@ public class DisableAccountCommandHandler(
     /// </summary>
     public async Task<Response> Handle(DisableAccountCommand request, CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.DeleteAccount))
+        if (!_currentUser.HasPermission(EnumPermission.EditAccount))
         {
-            return Response.Fail(ResponseState.DontHavePermission, Messages.DontHavePermission);
+            return Response.Fail(ResponseState.Forbidden, Messages.DontHavePermission);
         }
 
         var account = await _unitOfWork.Accounts.FindAsync(request.Id);
         if (account is null)
         {
-            return Response.Fail(ResponseState.NoData, Messages.AccountNotFound);
+            return Response.Fail(ResponseState.NotFound, Messages.AccountNotFound);
         }
 
         // An account with no department is treated as shared, and shared accounts cannot be
         // disabled here.
         if (account.DepartmentId == null)
         {
-            return Response.Fail(ResponseState.DontHavePermission, Messages.CannotEditSharedAccount);
+            return Response.Fail(ResponseState.Forbidden, Messages.CannotEditSharedAccount);
         }
 
         if (await _unitOfWork.AccountDetails.HasAccountDetails(request.Id))
         {
-            return Response.Fail(ResponseState.DataExist, Messages.HasAccountDetails);
+            return Response.Fail(ResponseState.Conflict, Messages.HasAccountDetails);
         }
 
         // The entity is changed before the event is published so the disabled DTO carries the new
@@ -71,11 +71,11 @@ public class DisableAccountCommandHandler(
         }
         catch (DbUpdateConcurrencyException)
         {
-            return Response.Fail(ResponseState.ConcurrencyError, Messages.AccountNotFound);
+            return Response.Fail(ResponseState.Conflict, Messages.AccountNotFound);
         }
         catch (DbUpdateException)
         {
-            return Response.Fail(ResponseState.ConcurrencyError, Messages.AccountNotFound);
+            return Response.Fail(ResponseState.Conflict, Messages.AccountNotFound);
         }
 
         return Response.SuccessDelete();

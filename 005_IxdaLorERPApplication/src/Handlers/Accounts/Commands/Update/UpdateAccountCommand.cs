@@ -40,9 +40,9 @@ public class UpdateAccountCommandHandler : ICommandHandler<UpdateAccountCommand,
     public async Task<Response<OutputModel>> Handle(UpdateAccountCommand request, CancellationToken cancellationToken)
     {
         // التحقق من الصلاحيات
-        if (!_currentUser.HasPermission(EnumPermission.UpdateAccount))
+        if (!_currentUser.HasPermission(EnumPermission.EditAccount))
         {
-            return Response.Fail(ResponseState.UnAuthorized, Messages.DontHavePermission);
+            return Response.Fail(ResponseState.Unauthorized, Messages.DontHavePermission);
         }
 
         // تحميل الكيان
@@ -55,7 +55,7 @@ public class UpdateAccountCommandHandler : ICommandHandler<UpdateAccountCommand,
         // التحقق من أن الحساب خاص بقسم
         if (account.DepartmentId == null)
         {
-            return Response.Fail(ResponseState.UnAuthorized, Messages.CannotEditSharedAccount);
+            return Response.Fail(ResponseState.Unauthorized, Messages.CannotEditSharedAccount);
         }
 
         // التحقق من الاسم المكرر
@@ -84,11 +84,11 @@ public class UpdateAccountCommandHandler : ICommandHandler<UpdateAccountCommand,
         }
         catch (DbUpdateConcurrencyException)
         {
-            return Response.Fail(ResponseState.ConflictWhenSaveToDB, Messages.AccountNotFound);
+            return Response.Fail(ResponseState.Conflict, Messages.AccountNotFound);
         }
         catch (DbUpdateException)
         {
-            return Response.Fail(ResponseState.ConflictWhenSaveToDB, Messages.AccountNotFound);
+            return Response.Fail(ResponseState.Conflict, Messages.AccountNotFound);
         }
 
         return Response.SuccessEdit(new OutputModel

@@ -22,7 +22,7 @@ namespace IxdaLor.ERP.Application.Handlers.Accounts.Queries.GetAccountLedger
         {
             // The permission check runs first, so a caller without ViewReport gets Unauthorized
             // even for an unknown account.
-            if (!_currentUser.HasPermission(Core.EnumPermission.ViewReport))
+            if (!_currentUser.HasPermission(Core.EnumPermission.ViewAccountingReport))
                 return Response.Fail(Core.Shared.ResponseState.Unauthorized, Core.Resources.Messages.DontHavePermission);
 
             var account = await _unitOfWork.Accounts.FindAsync(request.AccountId);

@@ -43,22 +43,22 @@ public class CreateAccountsTreeCommandHandler : ICommandHandler<CreateAccountsTr
     {
         //************** Start Authorization ***********************
         if (!_currentUser.HasPermission(EnumPermission.AddAccountTree))
-            return Response.Fail(ResponseState.AuthenticationFaild, Messages.DontHavePermission);
+            return Response.Fail(ResponseState.Unauthorized, Messages.DontHavePermission);
         //************** End Authorization ***********************
 
         var parentAccount = await _unitOfWork.AccountsTrees.FindAsync(request.ParentId, true);
         if (parentAccount is null)
             return Response.Fail(ResponseState.NotFound, Messages.AccountsTreeNotFound);
         // Seventh-level accounts are leaves and cannot take children.
-        if (parentAccount.Level == AccountsTreeLevel.Seventh)
-            return Response.Fail(ResponseState.BadData, Messages.UnacceptableAccountsSeventhLevel);
+        if (parentAccount.Level == AccountsTreeLevel.SixthLevel)
+            return Response.Fail(ResponseState.BadRequest, Messages.UnacceptableAccountsSeventhLevel);
 
 
         var parentchilderensNumbers = await _unitOfWork.AccountsTrees.GetParentChilderensNumbers(request.ParentId);
         // Two-digit suffixes allow at most 99 children (01 to 99), so a full parent is rejected
         // before searching.
         if (parentchilderensNumbers.Count >= 99)
-            return Response.Fail(ResponseState.BadData,
+            return Response.Fail(ResponseState.BadRequest,
                     string.Format(Messages.AccountsTreeFull, parentAccount.Name));
 
         var newAccountTreeNumber = string.Empty;

@@ -43,7 +43,7 @@ public class UpdateAccountsTreeCommandHandler : ICommandHandler<UpdateAccountsTr
     {
         //************** Start Authorization ***********************
         if (!_currentUser.HasPermission(EnumPermission.EditAccountTree))
-            return Response.Fail(ResponseState.AuthenticationFaild, Messages.DontHavePermission);
+            return Response.Fail(ResponseState.Unauthorized, Messages.DontHavePermission);
         //************** End Authorization ***********************
 
         var accountTree = await _unitOfWork.AccountsTrees.FindAsync(request.Id);
@@ -70,12 +70,12 @@ public class UpdateAccountsTreeCommandHandler : ICommandHandler<UpdateAccountsTr
         }
         catch (DbUpdateConcurrencyException)
         {
-            return Response.Fail(ResponseState.EditFaild, Messages.AccountsTreeNotFound);
+            return Response.Fail(ResponseState.BadRequest, Messages.AccountsTreeNotFound);
         }
         catch (DbUpdateException)
         {
 
-            return Response.Fail(ResponseState.EditFaild, Messages.AccountsTreeNotFound);
+            return Response.Fail(ResponseState.BadRequest, Messages.AccountsTreeNotFound);
         }
 
 

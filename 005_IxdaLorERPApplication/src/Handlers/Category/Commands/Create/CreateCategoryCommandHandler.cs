@@ -32,19 +32,19 @@ public class CreateCategoryCommandHandler : ICommandHandler<CreateCategoryComman
 
     public async Task<Response<OutputModel>> Handle(CreateCategoryCommand request, CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.CreateCategory))
+        if (!_currentUser.HasPermission(EnumPermission.AddCategory))
         {
-            return Response.Fail<OutputModel>(ResponseState.AccessDeny, Messages.DontHavePermission);
+            return Response.Fail<OutputModel>(ResponseState.Forbidden, Messages.DontHavePermission);
         }
 
         var input = request.Input;
 
         // A first-level category never looks up a parent; any other level requires ParentId, and a
         // missing value throws on unwrap instead of failing.
-        var parent = input.CategoryLevel == Core.Models.Enum.CategoryLevel.First ? null : await _unitOfWork.Category.FindAsync(input.ParentId!.Value);
+        var parent = input.CategoryLevel == Core.Models.Enum.CategoryLevel.levelOne ? null : await _unitOfWork.Category.FindAsync(input.ParentId!.Value);
         // The level check keeps a first-level category's null parent from being reported as
         // NotFound.
-        if (parent == null && input.CategoryLevel != Core.Models.Enum.CategoryLevel.First)
+        if (parent == null && input.CategoryLevel != Core.Models.Enum.CategoryLevel.levelOne)
         {
             return Response.Fail<OutputModel>(ResponseState.NotFound, Messages.CategoryNotFound);
         }
@@ -53,9 +53,9 @@ public class CreateCategoryCommandHandler : ICommandHandler<CreateCategoryComman
         await _unitOfWork.Category.AddAsync(category);
 
         // Set AuditLabel based on CategoryLevel
-        string levelLabel = input.CategoryLevel == Core.Models.Enum.CategoryLevel.First 
+        string levelLabel = input.CategoryLevel == Core.Models.Enum.CategoryLevel.levelOne 
             ? " ( الفئة الاولى ) " 
-            : (input.CategoryLevel == Core.Models.Enum.CategoryLevel.Second 
+            : (input.CategoryLevel == Core.Models.Enum.CategoryLevel.SecondLevel 
                 ? " ( الفئة الثانية ) " 
                 : " ( الفئة الثالثة ) ");
 
@@ -72,7 +72,7 @@ public class CreateCategoryCommandHandler : ICommandHandler<CreateCategoryComman
 
         // The two levels return different output shapes: ToModel for first-level and OutputModel
         // otherwise.
-        return input.CategoryLevel == Core.Models.Enum.CategoryLevel.First
+        return input.CategoryLevel == Core.Models.Enum.CategoryLevel.levelOne
             ? Response.SuccessCreate(category.ToModel())
             : Response.SuccessCreate(category.OutputModel());
     }

@@ -33,13 +33,13 @@ public class DeleteCategoryCommandHandler : ICommandHandler<DeleteCategoryComman
     {
         if (!_currentUser.HasPermission(EnumPermission.DeleteCategory))
         {
-            return Response.Fail<OutputModel>(ResponseState.AccessDeny, Messages.DontHavePermission);
+            return Response.Fail<OutputModel>(ResponseState.Forbidden, Messages.DontHavePermission);
         }
         // These three fixed ids are the built-in base categories and can never be removed,
         // whatever permission the user has.
         if (request.Id == Guid.Parse("0dc0841c-96f4-488e-956c-08d86ef29810") || request.Id == Guid.Parse("0dc0841c-66f4-488e-956c-08d86ef29855") || request.Id == Guid.Parse("0dc0841c-21f4-488e-956c-08d86ef29889"))
         {
-            return Response.Fail<OutputModel>(ResponseState.ValidationError, Messages.CannotRemoveBaseCategory);
+            return Response.Fail<OutputModel>(ResponseState.BadRequest, Messages.CannotRemoveBaseCategory);
         }
 
         var category = await _unitOfWork.Category.FindAsync(request.Id);

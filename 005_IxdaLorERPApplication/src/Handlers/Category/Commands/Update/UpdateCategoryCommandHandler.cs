@@ -33,7 +33,7 @@ public class UpdateCategoryCommandHandler : ICommandHandler<UpdateCategoryComman
     {
         if (!_currentUser.HasPermission(EnumPermission.EditCategory))
         {
-            return Response.Fail<OutputModel>(ResponseState.AccessDeny, Messages.DontHavePermission);
+            return Response.Fail<OutputModel>(ResponseState.Forbidden, Messages.DontHavePermission);
         }
 
         EditModel model = request.Input;
@@ -54,13 +54,13 @@ public class UpdateCategoryCommandHandler : ICommandHandler<UpdateCategoryComman
         string AuditOldName = category.Name;
 
         // The branch follows the level sent in the request, not the level the stored category had.
-        if (model.CategoryLevel == Core.Models.Enum.CategoryLevel.First)
+        if (model.CategoryLevel == Core.Models.Enum.CategoryLevel.levelOne)
         {
             AuditOldName = AuditOldName + " ( الفئة الاولي ) ";
             // A first-level category is given a null parent.
             category.Modify(model.Name, null, _currentUser.Id);
         }
-        else if (model.CategoryLevel == Core.Models.Enum.CategoryLevel.Second)
+        else if (model.CategoryLevel == Core.Models.Enum.CategoryLevel.SecondLevel)
         {
             // ParentId is unwrapped with no null check, so a second- or third-level request
             // without it throws rather than returning a failure.
@@ -106,12 +106,12 @@ public class UpdateCategoryCommandHandler : ICommandHandler<UpdateCategoryComman
         catch (Microsoft.EntityFrameworkCore.DbUpdateConcurrencyException)
         {
             // Both concurrency and other database errors are reported as a concurrency conflict.
-            return Response.Fail<OutputModel>(ResponseState.ConcurrencyConflict, Messages.CategoryNotFound);
+            return Response.Fail<OutputModel>(ResponseState.Conflict, Messages.CategoryNotFound);
         }
         catch (Microsoft.EntityFrameworkCore.DbUpdateException)
         {
             // Handle other database update errors
-            return Response.Fail<OutputModel>(ResponseState.ConcurrencyConflict, Messages.CategoryNotFound);
+            return Response.Fail<OutputModel>(ResponseState.Conflict, Messages.CategoryNotFound);
         }
 
         return Response.SuccessEdit(category.ToModel());

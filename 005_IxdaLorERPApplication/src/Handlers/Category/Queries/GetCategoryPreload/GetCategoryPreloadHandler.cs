@@ -37,7 +37,7 @@ namespace IxdaLor.ERP.Application.Handlers.Category.Queries.GetCategoryPreload
         /// </summary>
         public async Task<Response<PreloadModel>> Handle(GetCategoryPreloadQuery request, CancellationToken cancellationToken)
         {
-            if (!_currentUser.HasPermission(EnumPermission.ReadCategory))
+            if (!_currentUser.HasPermission(EnumPermission.ViewCategory))
                 return Response.Fail(ResponseState.Forbidden);
 
             var params1 = new ApplicationParameters(_unitOfWork, _currentUser, _mediator);

@@ -37,7 +37,7 @@ namespace IxdaLor.ERP.Application.Handlers.Category.Queries.GetChildCategories
         /// </summary>
         public async Task<Response<List<KeyValuePair>>> Handle(GetChildCategoriesQuery request, CancellationToken cancellationToken)
         {
-            if (!_currentUser.HasPermission(EnumPermission.ReadCategory))
+            if (!_currentUser.HasPermission(EnumPermission.ViewCategory))
                 return Response.Fail(ResponseState.Forbidden);
 
             // The business object gets the same unit of work, user and mediator as this handler,

@@ -44,7 +44,7 @@ namespace IxdaLor.ERP.Application.Handlers.Currency.Commands.Create
         {
             // The permission check comes before anything is built or stored, so a forbidden caller
             // leaves no entity, no event and no saved change.
-            if (!_currentUser.HasPermission(EnumPermission.CreateCurrency))
+            if (!_currentUser.HasPermission(EnumPermission.AddCurrecy))
                 return Response.Fail(ResponseState.Forbidden);
 
             var currency = new Core.Entities.Currency(

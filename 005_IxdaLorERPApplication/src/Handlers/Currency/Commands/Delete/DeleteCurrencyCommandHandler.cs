@@ -25,9 +25,9 @@ public class DeleteCurrencyCommandHandler : ICommandHandler<DeleteCurrencyComman
 
     public async Task<Response> Handle(DeleteCurrencyCommand request, CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.CurrencyDelete))
+        if (!_currentUser.HasPermission(EnumPermission.DeleteCurrecy))
         {
-            return Response.Fail(ResponseState.AccessDenied);
+            return Response.Fail(ResponseState.Forbidden);
         }
         var currency = await _unitOfWork.Currencies.FindAsync(request.Id, false);
         if (currency is null || currency.IsDeleted)
@@ -37,7 +37,7 @@ public class DeleteCurrencyCommandHandler : ICommandHandler<DeleteCurrencyComman
 
         if (await _unitOfWork.Currencies.HasItemAsync(request.Id))
         {
-            return Response.Fail(ResponseState.InvalidData,Messages.CurrenciesHasItem);
+            return Response.Fail(ResponseState.BadRequest,Messages.CurrenciesHasItem);
         }
        
 

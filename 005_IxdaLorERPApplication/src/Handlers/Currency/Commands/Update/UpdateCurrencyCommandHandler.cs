@@ -25,9 +25,9 @@ public class UpdateCurrencyCommandHandler : ICommandHandler<UpdateCurrencyComman
 
     public async Task<Response<OutputModel>> Handle(UpdateCurrencyCommand request, CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.CurrencyEdit))
+        if (!_currentUser.HasPermission(EnumPermission.EditCurrecy))
         {
-            return (Response<OutputModel>)Response.Fail(ResponseState.AccessDenied);
+            return (Response<OutputModel>)Response.Fail(ResponseState.Forbidden);
         }
 
         #region _Section: Find Currency

@@ -20,9 +20,9 @@ public class GetCurrencyQueryHandler : IQueryHandler<GetCurrencyQuery, OutputMod
 
     public async Task<Response<OutputModel>> Handle(GetCurrencyQuery request, CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.CurrencyIndex))
+        if (!_currentUser.HasPermission(EnumPermission.ViewCurrecy))
         {
-            return (Response<OutputModel>)Response.Fail(ResponseState.AccessDenied);
+            return (Response<OutputModel>)Response.Fail(ResponseState.Forbidden);
 
         }
 

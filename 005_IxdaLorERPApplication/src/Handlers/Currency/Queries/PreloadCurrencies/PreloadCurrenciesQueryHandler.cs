@@ -24,9 +24,9 @@ public class PreloadCurrenciesQueryHandler : IQueryHandler<PreloadCurrenciesQuer
 
     public async Task<Response<PreloadModel>> Handle(PreloadCurrenciesQuery request, CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.CurrencyIndex))
+        if (!_currentUser.HasPermission(EnumPermission.ViewCurrecy))
         {
-            return (Response<PreloadModel>)Response.Fail(ResponseState.AccessDenied);
+            return (Response<PreloadModel>)Response.Fail(ResponseState.Forbidden);
         }
 
        

@@ -35,13 +35,13 @@ namespace IxdaLor.ERP.Application.Handlers.Customer.Commands.Create
         /// </summary>
         public async Task<Response<OutputModel>> Handle(CreateCustomerCommand request, CancellationToken cancellationToken)
         {
-            if (!_currentUser.HasPermission(EnumPermission.CREATE_ACCOUNT_CUSTOMER))
-                return Response.Fail<OutputModel>(ResponseState.NotAccess, Messages.DontHavePermission);
+            if (!_currentUser.HasPermission(EnumPermission.AddCustomer))
+                return Response.Fail<OutputModel>(ResponseState.Forbidden, Messages.DontHavePermission);
 
             // The branch is checked up front because SetDepartmentId later reads
             // CurrentBranchId.Value.
             if (!_currentUser.CurrentBranchId.HasValue)
-                return Response.Fail<OutputModel>(ResponseState.ValidationError, "لا فرع تشغيل محدَّد لإنشاء الزبون");
+                return Response.Fail<OutputModel>(ResponseState.BadRequest, "لا فرع تشغيل محدَّد لإنشاء الزبون");
 
             var accountTree = await _unitOfWork.AccountsTrees.GetByNumberAsync("10301");
 
@@ -55,7 +55,7 @@ namespace IxdaLor.ERP.Application.Handlers.Customer.Commands.Create
             // The suffix is five digits, so index 100000 would not fit. 99999 is the last number
             // that can be allocated.
             if (numberAccountTree > 99999)
-                return Response.Fail<OutputModel>(ResponseState.ValidationError, Messages.AccountsTreeIsFull);
+                return Response.Fail<OutputModel>(ResponseState.BadRequest, Messages.AccountsTreeIsFull);
 
             // إنشاء رقم الحساب الجديد
             string accountNumber = accountTree.Number + numberAccountTree.ToString().PadLeft(5, '0');
@@ -63,11 +63,11 @@ namespace IxdaLor.ERP.Application.Handlers.Customer.Commands.Create
             var baseCurrency = await _unitOfWork.Currencies.GetBaseCurrencyAsync();
             // The account is created in the base currency with the CUSTOMER type and is attached
             // to the parent tree node.
-            var account = new Account(request.Input.Name, accountNumber, AccountType.CUSTOMER,
+            var account = new Account(request.Input.Name, accountNumber, AccountType.Customer,
                 request.Input.IsActive, accountTree, currency: baseCurrency);
 
             // Customers created here are always of type BUYER.
-            var customerResult = new Core.Entities.Customers.Customer(account, CustomerType.BUYER, request.Input.AllowedValue,
+            var customerResult = new Core.Entities.Customers.Customer(account, CustomerType.Customer, request.Input.AllowedValue,
                 request.Input.MaximumPaymentPeriod, request.Input.Number, request.Input.PhoneNumber,
                 request.Input.IsVIP, request.Input.IsCompletedData, request.Input.Email, request.Input.Note,
                 request.Input.StartDate, _currentUser.Id, request.Input.SecondPhoneNumber, priceLevel: request.Input.PriceLevel);

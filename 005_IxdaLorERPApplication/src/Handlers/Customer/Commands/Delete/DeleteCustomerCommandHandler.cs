@@ -30,8 +30,8 @@ namespace IxdaLor.ERP.Application.Handlers.Customer.Commands.Delete
         /// </summary>
         public async Task<Response> Handle(DeleteCustomerCommand request, CancellationToken cancellationToken)
         {
-            if (!_currentUser.HasPermission(EnumPermission.DELETE_ACCOUNT_CUSTOMER))
-                return Response.Fail(ResponseState.NotAccess, Messages.DontHavePermission);
+            if (!_currentUser.HasPermission(EnumPermission.DeleteCustomer))
+                return Response.Fail(ResponseState.Forbidden, Messages.DontHavePermission);
 
             var customerResult = await _unitOfWork.Customers.FindAsync(request.Id, true);
 

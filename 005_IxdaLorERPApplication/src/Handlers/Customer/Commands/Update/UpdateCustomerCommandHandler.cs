@@ -31,8 +31,8 @@ namespace IxdaLor.ERP.Application.Handlers.Customer.Commands.Update
         /// </summary>
         public async Task<Response<OutputModel>> Handle(UpdateCustomerCommand request, CancellationToken cancellationToken)
         {
-            if (!_currentUser.HasPermission(EnumPermission.UPDATE_ACCOUNT_CUSTOMER))
-                return Response.Fail<OutputModel>(ResponseState.NotAccess, Messages.DontHavePermission);
+            if (!_currentUser.HasPermission(EnumPermission.EditCustomer))
+                return Response.Fail<OutputModel>(ResponseState.Forbidden, Messages.DontHavePermission);
 
             var customerResult = await _unitOfWork.Customers.FindAsync(request.Id, true);
 
@@ -42,7 +42,7 @@ namespace IxdaLor.ERP.Application.Handlers.Customer.Commands.Update
             // The account numbered 1030100001 is rejected with a validation error, so that record
             // cannot be edited through this handler.
             if (customerResult.Account.Number == "1030100001")
-                return Response.Fail<OutputModel>(ResponseState.ValidationError, Messages.CanotEditCashCustomer);
+                return Response.Fail<OutputModel>(ResponseState.BadRequest, Messages.CanotEditCashCustomer);
 
             // The name is captured before Modify so both published payloads can carry the previous
             // account name.

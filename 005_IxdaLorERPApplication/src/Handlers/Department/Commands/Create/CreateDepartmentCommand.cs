@@ -43,7 +43,7 @@ public class CreateDepartmentCommandHandler
 
     public async Task<Response<OutputModel>> Handle(CreateDepartmentCommand request, CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(Core.EnumPermission.Departments_Create))
+        if (!_currentUser.HasPermission(Core.EnumPermission.AddDepartment))
             return Response<OutputModel>.Fail(ResponseState.Forbidden, Messages.DontHavePermission);
 
         if (request.Input.IsMain && await _unitOfWork.Departments.AnyMainExistsAsync())

@@ -33,7 +33,7 @@ public class DeleteDepartmentCommandHandler
 
     public async Task<Response> Handle(DeleteDepartmentCommand request, CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(Core.EnumPermission.Departments_Delete))
+        if (!_currentUser.HasPermission(Core.EnumPermission.DeleteDepartment))
             return Response.Fail(ResponseState.Forbidden, Messages.DontHavePermission);
 
         var department = await _unitOfWork.Departments.FindAsync(request.Id, track: true);
@@ -44,13 +44,13 @@ public class DeleteDepartmentCommandHandler
         // Deletion is refused while items, accounts or child departments still point at this
         // department; each check returns before anything is removed.
         if (await _unitOfWork.Departments.HasItemAsync(request.Id))
-            return Response.Fail(ResponseState.HasItems, Messages.DepartmentHasItem);
+            return Response.Fail(ResponseState.Unacceptable, Messages.DepartmentHasItem);
         if (await _unitOfWork.Departments.HasAccountsAsync(request.Id))
-            return Response.Fail(ResponseState.HasItems, Messages.DepartmentHasItem);
+            return Response.Fail(ResponseState.Unacceptable, Messages.DepartmentHasItem);
         // Children are found by number prefix, not by id, because hierarchy lives in the two-digit
         // numbering.
         if (await _unitOfWork.Departments.HasChildrenAsync(department.Number))
-            return Response.Fail(ResponseState.HasItems, "لا يمكن حذف قسم لديه أقسام فرعية");
+            return Response.Fail(ResponseState.Unacceptable, "لا يمكن حذف قسم لديه أقسام فرعية");
 
         // Removal and the deleted event are staged together and only take effect on CompleteAsync.
         await _unitOfWork.Departments.RemoveAsync(department);
@@ -67,7 +67,7 @@ public class DeleteDepartmentCommandHandler
         }
         catch (DbUpdateException ex) when (IsForeignKeyViolation(ex))
         {
-            return Response.Fail(ResponseState.HasItems, Messages.DepartmentHasItem);
+            return Response.Fail(ResponseState.Unacceptable, Messages.DepartmentHasItem);
         }
 
         return Response.SuccessDelete();

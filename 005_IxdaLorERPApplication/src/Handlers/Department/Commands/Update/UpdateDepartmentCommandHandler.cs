@@ -37,7 +37,7 @@ public class UpdateDepartmentCommandHandler
 
     public async Task<Response<KeyValuePair>> Handle(UpdateDepartmentCommand request, CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(Core.EnumPermission.Departments_Edit))
+        if (!_currentUser.HasPermission(Core.EnumPermission.EditDepartment))
             return Response<KeyValuePair>.Fail(ResponseState.Forbidden, Messages.DontHavePermission);
 
         var department = await _unitOfWork.Departments.FindAsync(request.Id, track: true);

@@ -19,7 +19,7 @@ public class GetDepartmentQueryHandler(IUnitOfWork unitOfWork, ICurrentUser curr
 
     public async Task<Response<OutputModel>> Handle(GetDepartmentQuery request, CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.Department_View))
+        if (!_currentUser.HasPermission(EnumPermission.ViewDepartment))
             return Response.Fail(ResponseState.Forbidden, Messages.DontHavePermission);
 
         // The second argument to FindAsync is passed as true here and is read by the repository.

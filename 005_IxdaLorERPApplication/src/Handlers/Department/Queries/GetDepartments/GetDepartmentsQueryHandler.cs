@@ -18,7 +18,7 @@ public class GetDepartmentsQueryHandler(IUnitOfWork unitOfWork, ICurrentUser cur
 
     public async Task<Response<List<KeyValuePair>>> Handle(GetDepartmentsQuery request, CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.Department_View))
+        if (!_currentUser.HasPermission(EnumPermission.ViewDepartment))
             return Response.Fail(ResponseState.Forbidden, Messages.DontHavePermission);
 
         List<KeyValuePair> keyValuePairs = await _unitOfWork.Departments.GetAllAsync(AsDepartment.NumberedKeyValuePair);

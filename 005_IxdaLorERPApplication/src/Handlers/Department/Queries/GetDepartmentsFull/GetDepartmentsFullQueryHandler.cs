@@ -19,7 +19,7 @@ public class GetDepartmentsFullQueryHandler(IUnitOfWork unitOfWork, ICurrentUser
 
     public async Task<Response<List<OutputModel>>> Handle(GetDepartmentsFullQuery request, CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.Department_View))
+        if (!_currentUser.HasPermission(EnumPermission.ViewDepartment))
             return Response.Fail(ResponseState.Forbidden, Messages.DontHavePermission);
 
         List<OutputModel> outputModels = await _unitOfWork.Departments.GetAllAsync(AsDepartment.Model);

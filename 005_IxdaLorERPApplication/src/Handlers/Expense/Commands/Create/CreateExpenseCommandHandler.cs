@@ -25,13 +25,13 @@ public class CreateExpenseCommandHandler(IUnitOfWork unitOfWork, ICurrentUser cu
 
     public async Task<Response<Core.Models.Expenses.OutputModel>> Handle(CreateExpenseCommand request, CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.Expense_Create))
+        if (!_currentUser.HasPermission(EnumPermission.AddExpense))
             return Response.Fail(ResponseState.Forbidden, Messages.DontHavePermission);
 
         Core.Models.Expenses.InputModel model = request.Input;
 
         // Direct expenses go under the 401 branch, every other classification under 402.
-        string parentNumber = model.Classification == ExpenseClassifications.Classification.Direct ? "401" : "402";
+        string parentNumber = model.Classification == ExpenseClassifications.Classification.GeneralExpenses ? "401" : "402";
         AccountsTree? accountTree = await _unitOfWork.AccountsTrees.GetByNumberAsync(parentNumber);
         if (accountTree is null)
             return Response.Fail(ResponseState.NotFound, Messages.AccountsTreeNotFound);
@@ -42,7 +42,7 @@ public class CreateExpenseCommandHandler(IUnitOfWork unitOfWork, ICurrentUser cu
         // The child part is five digits wide, so a parent holds at most 99999 children before
         // further expenses are refused.
         if (childAccountNumber > 99999)
-            return Response.Fail(ResponseState.UnprocessableEntity, Messages.AccountsTreeIsFull);
+            return Response.Fail(ResponseState.Unacceptable, Messages.AccountsTreeIsFull);
 
         // The parent number is followed by the child number padded to five digits, so 401 with
         // child 13 becomes 40100013.
@@ -52,7 +52,7 @@ public class CreateExpenseCommandHandler(IUnitOfWork unitOfWork, ICurrentUser cu
         (
             model.Name,
             accountNumber,
-            AccountType.Expense,
+            AccountType.Expenses,
             true,
             accountTree,
             default,

@@ -29,11 +29,11 @@ public class DeleteExpenseCommandHandler : ICommandHandler<DeleteExpenseCommand>
 
     public async Task<Response> Handle(DeleteExpenseCommand request, CancellationToken cancellationToken)
     {
-        var AllowQuery = _currentUser.HasPermission(EnumPermission.Expenses_Delete);
+        var AllowQuery = _currentUser.HasPermission(EnumPermission.DeleteExpense);
 
         if (!AllowQuery)
         {
-            return Response.Fail(state: ResponseState.AccessDenied, message: Messages.DontHavePermission);
+            return Response.Fail(state: ResponseState.Forbidden, message: Messages.DontHavePermission);
         }
 
         Core.Entities.Expenses.Expense? record = await _unitOfWork.Expenses.FindAsync(request.Id);

@@ -31,10 +31,10 @@ public class UpdateExpenseCommandHandler : ICommandHandler<UpdateExpenseCommand,
 
     public async Task<Response<OutputModel>> Handle(UpdateExpenseCommand request, CancellationToken cancellationToken)
     {
-        var AllowQuery = _currentUser.HasPermission(EnumPermission.Expenses_Update);
+        var AllowQuery = _currentUser.HasPermission(EnumPermission.EditExpense);
         if (!AllowQuery)
         {
-            return Response.Fail(state: ResponseState.AccessDenied, message: Messages.DontHavePermission);
+            return Response.Fail(state: ResponseState.Forbidden, message: Messages.DontHavePermission);
         }
 
         var record = await _unitOfWork.Expenses.FindAsync(request.Id);
@@ -67,11 +67,11 @@ public class UpdateExpenseCommandHandler : ICommandHandler<UpdateExpenseCommand,
         }
         catch (DbUpdateConcurrencyException)
         {
-            return Response.Fail(ResponseState.CurrentlyInUse, Messages.ExpenseNotFound);
+            return Response.Fail(ResponseState.Unacceptable, Messages.ExpenseNotFound);
         }
         catch (DbUpdateException)
         {
-            return Response.Fail(ResponseState.CurrentlyInUse, Messages.ExpenseNotFound);
+            return Response.Fail(ResponseState.Unacceptable, Messages.ExpenseNotFound);
         }
         return Response.SuccessEdit(record.ToModel());
     }

@@ -36,11 +36,11 @@ public class CreateFastMenuCommandHandler : ICommandHandler<CreateFastMenuComman
     {
         // The permission check runs before anything is added, so a denied caller leaves nothing
         // tracked for the unit of work to save.
-        var AllowQuery = _currentUser.HasPermission(EnumPermission.FastMenu_Create);
+        var AllowQuery = _currentUser.HasPermission(EnumPermission.AddFastMenu);
 
         if (!AllowQuery)
         {
-            return Response.Fail(state: ResponseState.AccessDenied, message: Messages.DontHavePermission);
+            return Response.Fail(state: ResponseState.Forbidden, message: Messages.DontHavePermission);
         }
 
         Core.Entities.FastMenus.FastMenu fastMenu = new(request.Input.Name);

@@ -26,9 +26,9 @@ public class DeleteFastMenuCommandHandler(
 
     public async Task<Response> Handle(DeleteFastMenuCommand request, CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.FastMenuDelete))
+        if (!_currentUser.HasPermission(EnumPermission.DeleteFastMenu))
         {
-            return Response.Fail(ResponseState.Forbid, Messages.DontHavePermission);
+            return Response.Fail(ResponseState.Forbidden, Messages.DontHavePermission);
         }
 
         // A missing menu returns NotFound before anything is removed or published.

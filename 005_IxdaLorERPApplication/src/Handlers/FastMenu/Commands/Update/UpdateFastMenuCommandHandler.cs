@@ -28,9 +28,9 @@ public class UpdateFastMenuCommandHandler(
 
     public async Task<Response<OutputModel>> Handle(UpdateFastMenuCommand request, CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.FastMenuEdit))
+        if (!_currentUser.HasPermission(EnumPermission.EditFastMenu))
         {
-            return Response.Fail(ResponseState.Forbid, Messages.DontHavePermission);
+            return Response.Fail(ResponseState.Forbidden, Messages.DontHavePermission);
         }
 
         // Loaded without tracking, so the later save depends on how the repository persists
@@ -63,11 +63,11 @@ public class UpdateFastMenuCommandHandler(
         }
         catch (DbUpdateConcurrencyException)
         {
-            return Response.Fail(ResponseState.Error, Messages.FastMenunotfound);
+            return Response.Fail(ResponseState.BadRequest, Messages.FastMenunotfound);
         }
         catch (DbUpdateException)
         {
-            return Response.Fail(ResponseState.Error, Messages.FastMenunotfound);
+            return Response.Fail(ResponseState.BadRequest, Messages.FastMenunotfound);
         }
 
         return Response.SuccessEdit(fastMenu.ToModel());

@@ -24,9 +24,9 @@ public class GetFastMenuQueryHandler(
 
     public async Task<Response<OutputModel>> Handle(GetFastMenuQuery request, CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.FastMenuView))
+        if (!_currentUser.HasPermission(EnumPermission.ViewFastMenu))
         {
-            return Response.Fail(ResponseState.Forbid, Messages.DontHavePermission);
+            return Response.Fail(ResponseState.Forbidden, Messages.DontHavePermission);
         }
 
         // A new business object is built per request from this handler's own unit of work, user

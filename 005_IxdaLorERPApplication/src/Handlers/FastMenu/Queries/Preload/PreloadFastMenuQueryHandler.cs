@@ -24,9 +24,9 @@ public class PreloadFastMenuQueryHandler(
 
     public async Task<Response<PreloadModel>> Handle(PreloadFastMenuQuery request, CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.FastMenuView))
+        if (!_currentUser.HasPermission(EnumPermission.ViewFastMenu))
         {
-            return Response.Fail(ResponseState.Forbid, Messages.DontHavePermission);
+            return Response.Fail(ResponseState.Forbidden, Messages.DontHavePermission);
         }
 
         var fastMenuBusiness = new Business.FastMenus.FastMenuBusiness(new(_unitOfWork, _currentUser, _mediator));

@@ -39,7 +39,7 @@ public class CloseFiscalYearCommandHandler : ICommandHandler<CloseFiscalYearComm
 
     public async System.Threading.Tasks.Task<Response> Handle(CloseFiscalYearCommand request, System.Threading.CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.ManageFiscalYears))
+        if (!_currentUser.HasPermission(EnumPermission.AddClosethefincialyear))
             return Response.Fail(ResponseState.Unauthorized, Messages.DontHavePermission);
 
         var fy = await _unitOfWork.FiscalYears.FindAsync(request.FiscalYearId);
@@ -136,7 +136,7 @@ public class CloseFiscalYearCommandHandler : ICommandHandler<CloseFiscalYearComm
                 debit: debit,
                 credit: credit,
                 description: $"إقفال {fy.Code}",
-                operationType: OperationType.FiscalYearClose,
+                operationType: OperationType.CloseYear,
                 operationId: -1,
                 price: 0m,
                 account: account,
@@ -164,7 +164,7 @@ public class CloseFiscalYearCommandHandler : ICommandHandler<CloseFiscalYearComm
                 debit: debit,
                 credit: credit,
                 description: $"صافي ربح/خسارة {fy.Code}",
-                operationType: OperationType.FiscalYearClose,
+                operationType: OperationType.CloseYear,
                 operationId: -1,
                 price: netProfit,
                 account: profitAccount,
@@ -196,7 +196,7 @@ public class CloseFiscalYearCommandHandler : ICommandHandler<CloseFiscalYearComm
             debit: debit,
             credit: credit,
             description: $"تحويل ربح {fy.Code} إلى رأس المال",
-            operationType: OperationType.FiscalYearClose,
+            operationType: OperationType.CloseYear,
             operationId: -1,
             price: 0m,
             account: profitAccount,
@@ -217,7 +217,7 @@ public class CloseFiscalYearCommandHandler : ICommandHandler<CloseFiscalYearComm
             debit: capitalDebit,
             credit: capitalCredit,
             description: $"رصيد {fy.Code} المُحوَّل من الأرباح",
-            operationType: OperationType.FiscalYearClose,
+            operationType: OperationType.CloseYear,
             operationId: -1,
             price: 0m,
             account: shareCapital,

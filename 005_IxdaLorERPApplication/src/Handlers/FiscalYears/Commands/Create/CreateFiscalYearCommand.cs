@@ -29,7 +29,7 @@ public class CreateFiscalYearCommandHandler : ICommandHandler<CreateFiscalYearCo
 
     public async System.Threading.Tasks.Task<Response<KeyValuePair>> Handle(CreateFiscalYearCommand request, System.Threading.CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.ManageFiscalYears))
+        if (!_currentUser.HasPermission(EnumPermission.AddClosethefincialyear))
             return (Response<KeyValuePair>)Response.Fail(ResponseState.Unauthorized, Messages.DontHavePermission);
 
         // Codes must be unique; a duplicate is reported as Conflict before any entity is built or

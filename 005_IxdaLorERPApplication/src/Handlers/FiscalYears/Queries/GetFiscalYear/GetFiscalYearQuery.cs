@@ -34,7 +34,7 @@ public class GetFiscalYearQueryHandler : IQueryHandler<GetFiscalYearQuery, Outpu
     {
         // The permission check runs before the lookup, so callers without it cannot learn whether
         // an id exists.
-        if (!_currentUser.HasPermission(EnumPermission.ViewFiscalYear))
+        if (!_currentUser.HasPermission(EnumPermission.ViewClosethefincialyear))
             return Response.Fail<OutputModel>(ResponseState.Forbidden, Core.Resources.Messages.DontHavePermission);
 
         var data = await _unitOfWork.FiscalYears.FindAsync(request.Id);

@@ -29,7 +29,7 @@ public class GetFiscalYearsQueryHandler : IQueryHandler<GetFiscalYearsQuery, IEn
     {
         // The permission check runs before any repository call, so an unauthorized caller causes
         // no database read.
-        if (!_currentUser.HasPermission(EnumPermission.ViewFiscalYears))
+        if (!_currentUser.HasPermission(EnumPermission.ViewClosethefincialyear))
             return (Response<IEnumerable<OutputModel>>)Response.Fail(ResponseState.Unauthorized, Messages.DontHavePermission);
 
         var fiscalYears = await _unitOfWork.FiscalYears.GetAllAsync();

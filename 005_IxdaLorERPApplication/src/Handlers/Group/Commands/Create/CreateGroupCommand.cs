@@ -34,7 +34,7 @@ public class CreateGroupCommandHandler : ICommandHandler<CreateGroupCommand, Out
 
     public async Task<Response<OutputModel>> Handle(CreateGroupCommand request, CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.CreateGroup))
+        if (!_currentUser.HasPermission(EnumPermission.AddGroup))
             return Response.Fail<OutputModel>(ResponseState.Forbidden, Messages.DontHavePermission);
 
         // Name uniqueness is checked against all groups, unlike update, which excludes the group

@@ -34,7 +34,7 @@ public class UpdateGroupCommandHandler : ICommandHandler<UpdateGroupCommand, Cor
 
     public async Task<Response<Core.Shared.KeyValuePair>> Handle(UpdateGroupCommand request, CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.UpdateGroup))
+        if (!_currentUser.HasPermission(EnumPermission.EditGroup))
             return Response.Fail<Core.Shared.KeyValuePair>(ResponseState.Forbidden, Messages.DontHavePermission);
 
         var data = await _unitOfWork.Groups.FindAsync(request.Id, true);

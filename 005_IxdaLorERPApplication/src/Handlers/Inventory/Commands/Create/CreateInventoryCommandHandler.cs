@@ -34,7 +34,7 @@ public class CreateInventoryCommandHandler : ICommandHandler<CreateInventoryComm
     {
         if (!_currentUser.HasPermission(EnumPermission.AddInventory))
         {
-            return Response.Fail<OutputModel>(ResponseState.Error, Messages.DontHavePermission);
+            return Response.Fail<OutputModel>(ResponseState.BadRequest, Messages.DontHavePermission);
         }
 
         var input = request.Input;

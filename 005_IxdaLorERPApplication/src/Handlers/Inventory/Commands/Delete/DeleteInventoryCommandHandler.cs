@@ -32,7 +32,7 @@ public class DeleteInventoryCommandHandler : ICommandHandler<DeleteInventoryComm
     {
         if (!_currentUser.HasPermission(EnumPermission.DeleteInventory))
         {
-            return Response.Fail(ResponseState.Error, Messages.DontHavePermission);
+            return Response.Fail(ResponseState.BadRequest, Messages.DontHavePermission);
         }
 
         var inventory = await _unitOfWork.Inventory.FindAsync(request.Id, true);

@@ -37,7 +37,7 @@ public class UpdateInventoryCommandHandler : ICommandHandler<UpdateInventoryComm
         // Permission is checked before any database read.
         if (!_currentUser.HasPermission(EnumPermission.EditInventory))
         {
-            return Response.Fail<OutputModel>(ResponseState.Error, Messages.DontHavePermission);
+            return Response.Fail<OutputModel>(ResponseState.BadRequest, Messages.DontHavePermission);
         }
 
         // Loaded with tracking enabled, so Modify's changes are written by CompleteAsync.
@@ -87,11 +87,11 @@ public class UpdateInventoryCommandHandler : ICommandHandler<UpdateInventoryComm
         }
         catch (DbUpdateConcurrencyException)
         {
-            return Response.Fail<OutputModel>(ResponseState.InternalServerError, Messages.InventoryNotFound);
+            return Response.Fail<OutputModel>(ResponseState.Unavailable, Messages.InventoryNotFound);
         }
         catch (DbUpdateException)
         {
-            return Response.Fail<OutputModel>(ResponseState.InternalServerError, Messages.InventoryNotFound);
+            return Response.Fail<OutputModel>(ResponseState.Unavailable, Messages.InventoryNotFound);
         }
 
         return Response.SuccessEdit(inventory.ToModel());

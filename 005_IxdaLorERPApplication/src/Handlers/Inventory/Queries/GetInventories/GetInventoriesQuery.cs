@@ -37,7 +37,7 @@ namespace IxdaLor.ERP.Application.Handlers.Inventory.Queries.GetInventories
         {
             if (!_currentUser.HasPermission(EnumPermission.ViewInventory))
             {
-                return Response.Fail(ResponseState.NotAuthorized, Messages.DontHavePermission);
+                return Response.Fail(ResponseState.Unauthorized, Messages.DontHavePermission);
             }
             // Uses the same projection and deleted-row rule as the preload, so both paths return
             // inventories in the same shape.

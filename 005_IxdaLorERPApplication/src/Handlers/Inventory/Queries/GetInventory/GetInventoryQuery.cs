@@ -37,7 +37,7 @@ namespace IxdaLor.ERP.Application.Handlers.Inventory.Queries.GetInventory
         {
             if (!_currentUser.HasPermission(EnumPermission.ViewInventory))
             {
-                return Response.Fail(ResponseState.NotAuthorized, Messages.DontHavePermission);
+                return Response.Fail(ResponseState.Unauthorized, Messages.DontHavePermission);
             }
             // The true argument is passed through to FindAsync unchanged; its meaning is set by
             // the repository.

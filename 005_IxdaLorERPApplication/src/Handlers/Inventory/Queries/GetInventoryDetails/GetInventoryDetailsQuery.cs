@@ -34,7 +34,7 @@ namespace IxdaLor.ERP.Application.Handlers.Inventory.Queries.GetInventoryDetails
         {
             if (!_currentUser.HasPermission(EnumPermission.ViewInventory))
             {
-                return Response.Fail(ResponseState.NotAuthorized, Core.Resources.Messages.DontHavePermission);
+                return Response.Fail(ResponseState.Unauthorized, Core.Resources.Messages.DontHavePermission);
             }
             // The filter goes straight to the repository; no deleted-row predicate is added here,
             // unlike the inventory list.

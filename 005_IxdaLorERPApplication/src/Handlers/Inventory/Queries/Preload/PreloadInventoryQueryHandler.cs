@@ -42,7 +42,7 @@ namespace IxdaLor.ERP.Application.Handlers.Inventory.Queries.Preload
             // inventory or a list.
             if (!_currentUser.HasPermission(EnumPermission.ViewInventory))
             {
-                return Response.Fail(ResponseState.NotAuthorized, Messages.DontHavePermission);
+                return Response.Fail(ResponseState.Unauthorized, Messages.DontHavePermission);
             }
 
             // An empty FilterModel is passed, so every inventory not excluded by IgnoreDeleted is

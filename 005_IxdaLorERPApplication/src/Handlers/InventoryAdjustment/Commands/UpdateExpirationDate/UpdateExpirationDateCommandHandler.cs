@@ -23,7 +23,7 @@ namespace IxdaLor.ERP.Application.Handlers.InventoryAdjustment.Commands.UpdateEx
 
         public async Task<Response> Handle(UpdateExpirationDateCommand request, CancellationToken cancellationToken)
         {
-            if (!_currentUser.HasPermission(EnumPermission.InventoryDamageAdjustments))
+            if (!_currentUser.HasPermission(EnumPermission.AddItemDamage))
                 return Response.Fail(ResponseState.Unauthorized, Messages.DontHavePermission);
 
             // The row is loaded and modified directly; no not-found check happens before Modify is

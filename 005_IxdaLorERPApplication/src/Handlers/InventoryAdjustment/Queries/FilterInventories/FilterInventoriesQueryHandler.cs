@@ -25,7 +25,7 @@ namespace IxdaLor.ERP.Application.Handlers.InventoryAdjustment.Queries.FilterInv
         public async Task<Response<List<KeyValuePair>>> Handle(FilterInventoriesQuery request, CancellationToken cancellationToken)
         {
             // Same adjustments permission as the locker lookup and the commands.
-            if (!_currentUser.HasPermission(EnumPermission.InventoryDamageAdjustments))
+            if (!_currentUser.HasPermission(EnumPermission.AddItemDamage))
                 return Response.Fail<List<KeyValuePair>>(ResponseState.Unauthorized, text: Messages.DontHavePermission);
 
             return Response.Success(await _unitOfWork.Inventory.GetAsync(request.Name));

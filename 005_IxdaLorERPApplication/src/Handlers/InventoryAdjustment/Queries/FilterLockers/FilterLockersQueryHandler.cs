@@ -25,7 +25,7 @@ namespace IxdaLor.ERP.Application.Handlers.InventoryAdjustment.Queries.FilterLoc
         public async Task<Response<List<KeyValuePair>>> Handle(FilterLockersQuery request, CancellationToken cancellationToken)
         {
             // Uses the adjustments permission, the same one that guards recording an adjustment.
-            if (!_currentUser.HasPermission(EnumPermission.InventoryDamageAdjustments))
+            if (!_currentUser.HasPermission(EnumPermission.AddItemDamage))
                 return Response.Fail<List<KeyValuePair>>(ResponseState.Unauthorized, text: Messages.DontHavePermission);
 
             // The repository result is converted to key/value pairs here, unlike the inventory

@@ -25,7 +25,7 @@ namespace IxdaLor.ERP.Application.Handlers.InventoryAdjustment.Queries.GetInvent
 
         public async Task<Response<IEnumerable<CustomDamageModelV3>>> Handle(GetInventoryDetailsByInventoryQuery request, CancellationToken cancellationToken)
         {
-            if (!_currentUser.HasPermission(EnumPermission.InventoryDamageAdjustments))
+            if (!_currentUser.HasPermission(EnumPermission.AddItemDamage))
                 return Response.Fail<IEnumerable<CustomDamageModelV3>>(ResponseState.Unauthorized, text: Messages.DontHavePermission);
 
             // The GetWithZeroQuantity option keeps rows whose quantity is zero, so items already
@@ -35,7 +35,7 @@ namespace IxdaLor.ERP.Application.Handlers.InventoryAdjustment.Queries.GetInvent
             // No rows at all is a failure with the inventory-empty message; callers get no empty
             // success list.
             if (inventoryDetails.Count() == 0)
-                return Response.Fail<IEnumerable<CustomDamageModelV3>>(ResponseState.WrongData, Messages.inventoryIsEmpty);
+                return Response.Fail<IEnumerable<CustomDamageModelV3>>(ResponseState.BadRequest, Messages.inventoryIsEmpty);
 
             return Response.Success(inventoryDetails);
         }

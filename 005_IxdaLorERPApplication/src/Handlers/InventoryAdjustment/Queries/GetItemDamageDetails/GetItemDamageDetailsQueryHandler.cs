@@ -28,7 +28,7 @@ namespace IxdaLor.ERP.Application.Handlers.InventoryAdjustment.Queries.GetItemDa
         {
             // The permission check runs before any repository call, so an unauthorized caller
             // never triggers a query.
-            if (!_currentUser.HasPermission(EnumPermission.InventoryDamageDetails))
+            if (!_currentUser.HasPermission(EnumPermission.ViewItemDamage))
                 return Response.Fail<IEnumerable<OutputModel>>(ResponseState.Unauthorized, text: Messages.DontHavePermission);
 
             IEnumerable<Core.Entities.ItemDamageDetails.ItemDamageDetail> damageDetail = await _unitOfWork.ItemDamages.GetItemDamageDetailsById(request.Id);
@@ -36,7 +36,7 @@ namespace IxdaLor.ERP.Application.Handlers.InventoryAdjustment.Queries.GetItemDa
             // An empty result is reported as wrong data with the movement-not-found message, not
             // as an empty success list.
             if (damageDetail.Count() < 1)
-                return Response.Fail<IEnumerable<OutputModel>>(ResponseState.WrongData, Messages.InventoryMovementNotFound);
+                return Response.Fail<IEnumerable<OutputModel>>(ResponseState.BadRequest, Messages.InventoryMovementNotFound);
 
             return Response.Success<IEnumerable<OutputModel>>(damageDetail.ToOutputModel());
         }

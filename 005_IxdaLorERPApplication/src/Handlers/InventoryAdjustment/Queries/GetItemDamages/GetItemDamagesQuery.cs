@@ -31,7 +31,7 @@ namespace IxdaLor.ERP.Application.Handlers.InventoryAdjustment.Queries.GetItemDa
         /// </summary>
         public async Task<Response<ICollection<OutputModel>>> Handle(GetItemDamagesQuery request, CancellationToken cancellationToken)
         {
-            if (!_currentUser.HasPermission(EnumPermission.InventoryAdjustmentsDetails_Search ))
+            if (!_currentUser.HasPermission(EnumPermission.ViewInventoryAdjustment ))
                 return Response.Fail(ResponseState.Unauthorized, Messages.DontHavePermission);
             // SearchAsync projects each row through AsItemDamage.Model. The results are then
             // copied into a new List, so the caller gets a concrete collection, and an empty

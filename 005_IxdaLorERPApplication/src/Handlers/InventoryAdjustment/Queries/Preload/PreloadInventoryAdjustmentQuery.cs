@@ -30,7 +30,7 @@ namespace IxdaLor.ERP.Application.Handlers.InventoryAdjustment.Queries.Preload
         }
         public async Task<Response<PreloadModel>> Handle(PreloadInventoryAdjustmentQuery request, CancellationToken cancellationToken)
         {
-            if (!_currentUser.HasPermission(EnumPermission.InventoryAdjustmentsDetails_Search))
+            if (!_currentUser.HasPermission(EnumPermission.ViewInventoryAdjustment))
                 return Response.Fail(ResponseState.Unauthorized, Messages.DontHavePermission);
             // Only stores in the current user's department are loaded.
             var inventorys = await _unitOfWork.Inventory.GetAllAsync<KeyValuePair>(_currentUser.DepartmentId, GeneralExtentions.AsInventory.KeyValuePair);

@@ -32,7 +32,7 @@ namespace IxdaLor.ERP.Application.Handlers.InventoryAdjustment.Queries.SearchV3
         {
             // Without InventoryAdjustmentsDetails_Search the handler fails before any repository
             // call.
-            if (!_currentUser.HasPermission(EnumPermission.InventoryAdjustmentsDetails_Search))
+            if (!_currentUser.HasPermission(EnumPermission.ViewInventoryAdjustment))
                 return Response.Fail(ResponseState.Unauthorized, Messages.DontHavePermission);
             // The repository result is always wrapped as Success, so an empty page is still a
             // success.

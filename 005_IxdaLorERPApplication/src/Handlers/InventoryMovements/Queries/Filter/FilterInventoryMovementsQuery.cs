@@ -28,7 +28,7 @@ namespace IxdaLor.ERP.Application.Handlers.InventoryMovements.Queries.Filter
         {
             // Returns Unauthorized with no message text. The adjustment handlers, by contrast,
             // include Messages.DontHavePermission.
-            if (!_paramters.CurrentUser.HasPermission(EnumPermission.InventoryMovement_Search))
+            if (!_paramters.CurrentUser.HasPermission(EnumPermission.ViewInventoryMovement))
                 return Response.Fail(state: ResponseState.Unauthorized);
             var business = new InventoryMovementBusiness(_paramters, null);
             return await business.IndexAsync(request.Filter);

@@ -24,7 +24,7 @@ namespace IxdaLor.ERP.Application.Handlers.InventoryMovements.Queries.Preload
         {
             // The permission is checked before any business object is built, so an unauthorized
             // call does no data work.
-            if (!_paramters.CurrentUser.HasPermission(EnumPermission.InventoryMovement_View))
+            if (!_paramters.CurrentUser.HasPermission(EnumPermission.ViewInventoryMovement))
                 return Response.Fail(state: ResponseState.Unauthorized);
             // The second argument is passed as null here. This handler only uses PreloadAsync.
             var business = new InventoryMovementBusiness(_paramters, null);

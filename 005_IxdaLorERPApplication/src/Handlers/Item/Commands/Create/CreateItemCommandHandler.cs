@@ -44,13 +44,13 @@ public class CreateItemCommandHandler : ICommandHandler<CreateItemCommand, Outpu
     /// </summary>
     public async Task<Response<OutputModel>> Handle(CreateItemCommand request,CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.ItemCreate))
+        if (!_currentUser.HasPermission(EnumPermission.AddItem))
             return Response.Fail<OutputModel>(ResponseState.NotFound, Messages.DontHavePermission);
 
         var input= request.Input;
         var category = await _unitOfWork.Category.FindAsync(input.CategoryId);
         if (category == null)
-            return Response.Fail<OutputModel>(ResponseState.BusinessRuleViolation, Messages.CategoryNotFound);
+            return Response.Fail<OutputModel>(ResponseState.Unacceptable, Messages.CategoryNotFound);
 
         // Locker and origin number are optional: a missing one is passed on as null instead of
         // failing the request.
@@ -64,7 +64,7 @@ public class CreateItemCommandHandler : ICommandHandler<CreateItemCommand, Outpu
         {
             var measureUnit = await _unitOfWork.MeasureUnit.FindAsync(itemMeasureUnit.MeasureUnitId);
             if (measureUnit == null)
-                return Response.Fail<OutputModel>(ResponseState.BusinessRuleViolation, Messages.Measureunitnotfound);
+                return Response.Fail<OutputModel>(ResponseState.Unacceptable, Messages.Measureunitnotfound);
 
             // Every unit is created with the flag true and a zero decimal, whatever the input
             // holds.
@@ -81,7 +81,7 @@ public class CreateItemCommandHandler : ICommandHandler<CreateItemCommand, Outpu
         // Only the first two units are compared, so a repeat in a third or later unit is not
         // caught here.
         if (itemMeasureUnits.Count > 1 && itemMeasureUnits[0].MeasureUnit == itemMeasureUnits[1].MeasureUnit)                
-            return Response.Fail<OutputModel>(ResponseState.NotCanceled, Messages.ChengeMeasureunit);
+            return Response.Fail<OutputModel>(ResponseState.Unacceptable, Messages.ChengeMeasureunit);
 
         // Compares the two barcode collections by reference. When they match, the request fails
         // only if either one has a non-blank default barcode.
@@ -90,7 +90,7 @@ public class CreateItemCommandHandler : ICommandHandler<CreateItemCommand, Outpu
             if (!string.IsNullOrWhiteSpace(itemMeasureUnits[0].BarcodesV2.Where(c => c.IsDefault).Select(c => c.Value).FirstOrDefault())
                 || !string.IsNullOrWhiteSpace(itemMeasureUnits[1].BarcodesV2.Where(c => c.IsDefault).Select(c => c.Value).FirstOrDefault()))
             {
-                return Response.Fail<OutputModel>(ResponseState.BusinessRuleViolation, Messages.ChengeBarcode);
+                return Response.Fail<OutputModel>(ResponseState.Unacceptable, Messages.ChengeBarcode);
             }
         }
 

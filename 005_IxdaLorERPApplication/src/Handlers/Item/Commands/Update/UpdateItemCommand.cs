@@ -62,7 +62,7 @@ public class UpdateItemCommandHandler : ICommandHandler<UpdateItemCommand, Exten
             {
                 if (!string.IsNullOrWhiteSpace(input.ItemMeasureUnits[0].Barcode) || !string.IsNullOrWhiteSpace(input.ItemMeasureUnits[1].Barcode))
                 {
-                    return Response.Fail(ResponseState.UnprocessableEntity, Resources.Messages.ChengeBarcode);
+                    return Response.Fail(ResponseState.Unacceptable, Resources.Messages.ChengeBarcode);
                 }
             }
         }
@@ -96,7 +96,7 @@ public class UpdateItemCommandHandler : ICommandHandler<UpdateItemCommand, Exten
         {
             if (itemMeasureUnits[0].MeasureUnit == itemMeasureUnits[1].MeasureUnit)
             {
-                return Response.Fail(ResponseState.UnprocessableEntity, Resources.Messages.ChengeMeasureunit);
+                return Response.Fail(ResponseState.Unacceptable, Resources.Messages.ChengeMeasureunit);
             }
         }
         var category = await _unitOfWork.Category.FindAsync(input.CategoryId, false);

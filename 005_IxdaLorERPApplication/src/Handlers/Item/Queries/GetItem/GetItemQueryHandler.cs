@@ -13,8 +13,8 @@ public class GetItemQueryHandler : IQueryHandler<GetItemQuery, ExtendOutputModel
 
     public async Task<Response<ExtendOutputModel>> Handle(GetItemQuery request, CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.ItemView))
-            return Response.Fail(ResponseState.Un_Authorized, Messages.DontHavePermission);
+        if (!_currentUser.HasPermission(EnumPermission.ViewItem))
+            return Response.Fail(ResponseState.Unauthorized, Messages.DontHavePermission);
 
         // The item is loaded with the same flag the locker lookup uses; a null result returns
         // NotFound.

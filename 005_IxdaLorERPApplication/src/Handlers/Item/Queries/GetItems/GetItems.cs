@@ -30,7 +30,7 @@ public class GetItemsQueryHandler : IQueryHandler<GetItemsQuery, PreloadModel>
     {
         // Permission is checked before any database read, so an unauthorised caller triggers no
         // query.
-        if (!_currentUser.HasPermission(Core.EnumPermission.GetItems))
+        if (!_currentUser.HasPermission(Core.EnumPermission.ViewItem))
         {
             return Response.Fail(ResponseState.Unauthorized, Resources.Messages.DontHavePermission);
         }

@@ -14,8 +14,8 @@ public class IndexItemQueryHandler : IQueryHandler<IndexItemQuery, PreloadModel>
     public async Task<Response<PreloadModel>> Handle(IndexItemQuery request, CancellationToken cancellationToken)
     {
 
-        if (!_currentUser.HasPermission(EnumPermission.ItemView))
-            return Response.Fail(ResponseState.Un_Authorized, Messages.DontHavePermission);
+        if (!_currentUser.HasPermission(EnumPermission.ViewItem))
+            return Response.Fail(ResponseState.Unauthorized, Messages.DontHavePermission);
 
         // A default FilterModel gives the first page with default settings; deleted items are
         // excluded by AsItem.IgnoreDeleted.

@@ -18,8 +18,8 @@ public class PreloadItemQueryHandler : IQueryHandler<PreloadItemQuery, Preload>
 
         // The form data is gated on ItemCreate, not ItemView, because it only serves item
         // creation.
-        if (!_currentUser.HasPermission(EnumPermission.ItemCreate))
-            return Response.Fail(ResponseState.Un_Authorized, Messages.DontHavePermission);
+        if (!_currentUser.HasPermission(EnumPermission.AddItem))
+            return Response.Fail(ResponseState.Unauthorized, Messages.DontHavePermission);
 
         // The parent categories are looked up from this fixed category id.
         var categoryIn = await _unitOfWork.Category.GetParntCategoryAsync("0dc0841c-21f4-488e-956c-08d86ef29889");

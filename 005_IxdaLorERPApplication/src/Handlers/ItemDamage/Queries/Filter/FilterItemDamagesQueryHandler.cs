@@ -37,9 +37,9 @@ namespace IxdaLor.ERP.Application.Handlers.ItemDamage.Queries.Filter
         {
             // Unauthorized callers get a NotAuthorized failure with no message, unlike the
             // inventory handlers, which attach one.
-            if (!_parameters.CurrentUser.HasPermission(EnumPermission.ViewItemDamages))
+            if (!_parameters.CurrentUser.HasPermission(EnumPermission.ViewItemDamage))
             {
-                return Response.Fail(ResponseState.NotAuthorized);
+                return Response.Fail(ResponseState.Unauthorized);
             }
             // The filter is passed through unchanged; any filtering rules and empty results are
             // decided inside IndexAsync.

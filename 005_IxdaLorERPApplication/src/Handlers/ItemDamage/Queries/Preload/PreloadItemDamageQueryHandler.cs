@@ -28,9 +28,9 @@ namespace IxdaLor.ERP.Application.Handlers.ItemDamage.Queries.Preload
         {
             // The permission check runs before any business object is created, so an unauthorized
             // caller never reaches the data access.
-            if (!_parameters.CurrentUser.HasPermission(EnumPermission.PreloadItemDamage))
+            if (!_parameters.CurrentUser.HasPermission(EnumPermission.ViewItemDamage))
             {
-                return Response.Fail(ResponseState.NotAuthorized);
+                return Response.Fail(ResponseState.Unauthorized);
             }
             // A fresh ItemDamageBusiness is built per request from the shared parameters; its
             // result is returned as is, failures included.

@@ -38,8 +38,8 @@ namespace IxdaLor.ERP.Application.Handlers.ItemGroup.Commands.Create
 
         public async Task<Response<OutputModel>> Handle(CreateItemGroupCommand request, CancellationToken cancellationToken)
         {
-            if (!_currentUser.HasPermission(EnumPermission.ItemGroupAdd))
-                return Core.Shared.Response.Fail<OutputModel>(Messages.DontHavePermission, state: ResponseState.UnAuthorization);
+            if (!_currentUser.HasPermission(EnumPermission.AddItemGroup))
+                return Core.Shared.Response.Fail<OutputModel>(Messages.DontHavePermission, state: ResponseState.Unauthorized);
 
             var input = request.Input;
             var itemGroup = new Core.Entities.ItemGroups.ItemGroup(

@@ -37,8 +37,8 @@ namespace IxdaLor.ERP.Application.Handlers.ItemGroup.Commands.Delete
 
         public async Task<Response> Handle(DeleteItemGroupCommand request, CancellationToken cancellationToken)
         {
-            if (!_currentUser.HasPermission(EnumPermission.ItemGroupDelete))
-                return Core.Shared.Response.Fail(Messages.DontHavePermission, state: ResponseState.UnAuthorization);
+            if (!_currentUser.HasPermission(EnumPermission.DeleteItemGroup))
+                return Core.Shared.Response.Fail(Messages.DontHavePermission, state: ResponseState.Unauthorized);
 
             var itemGroup = await _unitOfWork.ItemGroups.FindAsync(request.Id);
             if (itemGroup == null)

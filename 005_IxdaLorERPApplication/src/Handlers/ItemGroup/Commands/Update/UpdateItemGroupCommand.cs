@@ -40,8 +40,8 @@ namespace IxdaLor.ERP.Application.Handlers.ItemGroup.Commands.Update
 
         public async Task<Response<OutputModel>> Handle(UpdateItemGroupCommand request, CancellationToken cancellationToken)
         {
-            if (!_currentUser.HasPermission(EnumPermission.ItemGroupEdit))
-                return Core.Shared.Response.Fail<OutputModel>(Messages.DontHavePermission, state: ResponseState.UnAuthorization);
+            if (!_currentUser.HasPermission(EnumPermission.EditItemGroup))
+                return Core.Shared.Response.Fail<OutputModel>(Messages.DontHavePermission, state: ResponseState.Unauthorized);
 
             var itemGroup = await _unitOfWork.ItemGroups.FindAsync(request.Id);
             if (itemGroup == null)

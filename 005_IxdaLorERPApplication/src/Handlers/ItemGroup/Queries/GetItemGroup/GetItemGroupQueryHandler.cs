@@ -31,7 +31,7 @@ public class GetItemGroupQueryHandler : IQueryHandler<GetItemGroupQuery, OutputM
     /// </summary>
     public async Task<Response<OutputModel>> Handle(GetItemGroupQuery request,CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.ItemGroupSection))
+        if (!_currentUser.HasPermission(EnumPermission.ViewItemGroup))
             return Response.Fail<OutputModel>(ResponseState.NotFound, Messages.DontHavePermission);
         
         return await new ItemGroupBusiness(new ApplicationParameters(_unitOfWork, _currentUser, _mediator)).FindAsync(request.Id);

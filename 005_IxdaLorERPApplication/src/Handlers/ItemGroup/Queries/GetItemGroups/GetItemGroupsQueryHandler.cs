@@ -42,9 +42,9 @@ namespace IxdaLor.ERP.Application.Handlers.ItemGroup.Queries.GetItemGroups
         {
             // The permission check runs first, so an unauthorised caller gets an UnAuthorization
             // failure before any data is read.
-            var permission = _currentUser.HasPermission(EnumPermission.ItemGroupIndex);
+            var permission = _currentUser.HasPermission(EnumPermission.ViewItemGroup);
             if (!permission)
-                return Core.Shared.Response.Fail<List<OutputModel>>(Messages.DontHavePermission, state: ResponseState.UnAuthorization);
+                return Core.Shared.Response.Fail<List<OutputModel>>(Messages.DontHavePermission, state: ResponseState.Unauthorized);
 
             // The mediator may be null here and is passed on to the business layer as it is.
             var parameters = new ApplicationParameters(_unitOfWork, _currentUser, _mediator);

@@ -35,7 +35,7 @@ public class PreloadItemGroupQueryHandler : IQueryHandler<PreloadItemGroupQuery,
     /// </summary>
     public async Task<Response<PreloadModel>> Handle(PreloadItemGroupQuery request,CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.ItemGroupSection))
+        if (!_currentUser.HasPermission(EnumPermission.ViewItemGroup))
             return Response.Fail<PreloadModel>(ResponseState.NotFound, Messages.DontHavePermission);
 
         var itemGroup = await new ItemGroupBusiness(new ApplicationParameters(_unitOfWork, _currentUser, _mediator)).IndexAsync();

@@ -20,8 +20,8 @@ public class CreateLockerCommandHandler : ICommandHandler<CreateLockerCommand, L
 
     public async Task<Response<LockerOutputModel>> Handle(CreateLockerCommand request, CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.LockerCreate))
-            return Response.Fail(ResponseState.Un_Authorized, Messages.DontHavePermission);
+        if (!_currentUser.HasPermission(EnumPermission.AddLocker))
+            return Response.Fail(ResponseState.Unauthorized, Messages.DontHavePermission);
 
         // Names must be unique; a duplicate returns Conflict and nothing is added or published.
         if (await _unitOfWork.Lockers.IsExistAsync(request.Input.Name))

@@ -19,8 +19,8 @@ public class DeleteLockerCommandHandler : ICommandHandler<DeleteLockerCommand>
     {
         // Permission is checked before any lookup, so a caller without LockerDelete gets
         // Un_Authorized even for an unknown Id.
-        if (!_currentUser.HasPermission(EnumPermission.LockerDelete))
-            return Response.Fail(ResponseState.Un_Authorized, Messages.DontHavePermission);
+        if (!_currentUser.HasPermission(EnumPermission.DeleteLocker))
+            return Response.Fail(ResponseState.Unauthorized, Messages.DontHavePermission);
 
         // The locker is loaded before the content check so a missing Id returns NotFound rather
         // than Conflict.

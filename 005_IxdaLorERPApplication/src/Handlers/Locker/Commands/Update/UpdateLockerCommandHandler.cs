@@ -32,7 +32,7 @@ public class UpdateLockerCommandHandler : ICommandHandler<UpdateLockerCommand, K
     public async Task<Response<KeyValuePair>> Handle(UpdateLockerCommand request, CancellationToken cancellationToken)
     {
         // Writing requires LockerWrite; a missing permission returns BadRequest.
-        if (!_currentUser.HasPermission(EnumPermission.LockerWrite))
+        if (!_currentUser.HasPermission(EnumPermission.AddLocker))
             return Response.Fail<KeyValuePair>(ResponseState.BadRequest, Messages.DontHavePermission);
 
         // The second argument to FindAsync is true here, unlike a plain lookup, since this entity
@@ -49,7 +49,7 @@ public class UpdateLockerCommandHandler : ICommandHandler<UpdateLockerCommand, K
 
         // The locker's own id is passed so that only other lockers count as a name clash.
         if (await _unitOfWork.Lockers.IsExistAsync(request.Id, request.Input.Name))
-            return Response.Fail<KeyValuePair>(ResponseState.AlreadyExist, Messages.LockerExist);
+            return Response.Fail<KeyValuePair>(ResponseState.Conflict, Messages.LockerExist);
 
         // The old name is captured before Modify overwrites it, because the update event reports
         // both values.

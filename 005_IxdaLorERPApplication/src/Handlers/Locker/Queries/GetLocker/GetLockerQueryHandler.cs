@@ -27,7 +27,7 @@ public class GetLockerQueryHandler : IQueryHandler<GetLockerQuery, OutputModel>
     public async Task<Response<OutputModel>> Handle(GetLockerQuery request, CancellationToken cancellationToken)
     {
         // Requires LockerRead; a missing permission returns BadRequest with DontHavePermission.
-        if (!_currentUser.HasPermission(EnumPermission.LockerRead))
+        if (!_currentUser.HasPermission(EnumPermission.ViewLocker))
             return Response.Fail<OutputModel>(ResponseState.BadRequest, Messages.DontHavePermission);
 
         var business = new LockerBusiness(new ApplicationParameters(_unitOfWork, _currentUser, _mediator));

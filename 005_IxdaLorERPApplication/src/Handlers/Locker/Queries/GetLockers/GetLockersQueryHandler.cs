@@ -25,7 +25,7 @@ public class GetLockersQueryHandler : IQueryHandler<GetLockersQuery, List<KeyVal
 
     public async Task<Response<List<KeyValuePair>>> Handle(GetLockersQuery request, CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.LockerRead))
+        if (!_currentUser.HasPermission(EnumPermission.ViewLocker))
             return Response.Fail<List<KeyValuePair>>(ResponseState.BadRequest, Messages.DontHavePermission);
 
         var business = new LockerBusiness(new ApplicationParameters(_unitOfWork, _currentUser, _mediator));

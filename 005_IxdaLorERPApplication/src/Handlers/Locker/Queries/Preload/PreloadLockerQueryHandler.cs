@@ -28,7 +28,7 @@ public class PreloadLockerQueryHandler : IQueryHandler<PreloadLockerQuery, Prelo
     {
         // Without LockerRead the query fails as BadRequest, not Unauthorized, before any data is
         // read.
-        if (!_currentUser.HasPermission(EnumPermission.LockerRead))
+        if (!_currentUser.HasPermission(EnumPermission.ViewLocker))
             return Response.Fail<PreloadModel>(ResponseState.BadRequest, Messages.DontHavePermission);
 
         var business = new LockerBusiness(new ApplicationParameters(_unitOfWork, _currentUser, _mediator));

@@ -15,8 +15,8 @@ namespace IxdaLor.ERP.Application.Handlers.ManualRecoveredPurchase.Queries.Filte
         {
             // This is the same permission the details query uses, so the list and its detail lines
             // are granted together.
-            if (!_parameters.CurrentUser.HasPermission(EnumPermission.CanSearchMedicineRecoveredPurchase))
-                return Response.Fail(ResponseState.AccessDenided);
+            if (!_parameters.CurrentUser.HasPermission(EnumPermission.ViewRecoveredPurchase))
+                return Response.Fail(ResponseState.Forbidden);
 
             return await new ManualRecoveredPurchaseBusiness(_parameters)
                 .IndexAsync(request.Filter);

@@ -18,8 +18,8 @@ namespace IxdaLor.ERP.Application.Handlers.ManualRecoveredPurchase.Queries.GetDe
         {
             // A user without this permission gets AccessDenided before the business layer is
             // created.
-            if (!_parameters.CurrentUser.HasPermission(EnumPermission.CanSearchMedicineRecoveredPurchase))
-                return Response.Fail(ResponseState.AccessDenided);
+            if (!_parameters.CurrentUser.HasPermission(EnumPermission.ViewRecoveredPurchase))
+                return Response.Fail(ResponseState.Forbidden);
 
             return await new ManualRecoveredPurchaseBusiness(_parameters)
                 .GetDetailsAsync(request.Id);

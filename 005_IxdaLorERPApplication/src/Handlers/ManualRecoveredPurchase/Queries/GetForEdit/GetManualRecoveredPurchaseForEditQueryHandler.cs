@@ -19,8 +19,8 @@ namespace IxdaLor.ERP.Application.Handlers.ManualRecoveredPurchase.Queries.GetFo
         {
             // This check uses CanSearchMedicine, while the details and filter queries check
             // CanSearchMedicineRecoveredPurchase.
-            if (!_parameters.CurrentUser.HasPermission(EnumPermission.CanSearchMedicine))
-                return Response.Fail(ResponseState.AccessDenided);
+            if (!_parameters.CurrentUser.HasPermission(EnumPermission.ViewItem))
+                return Response.Fail(ResponseState.Forbidden);
 
             return await new ManualRecoveredPurchaseBusiness(_parameters)
                 .GetForEditAsync(request.Id);

@@ -23,7 +23,7 @@ public class FilterManualRecoveredSalesQueryHandler(ApplicationParameters parame
     {
         // An unauthorised caller gets a failed response cast to the list response type instead of
         // an empty list.
-        if (!parameters.CurrentUser.HasPermission(Core.EnumPermission.SaleDelete))
+        if (!parameters.CurrentUser.HasPermission(Core.EnumPermission.CancelSalesInvoice))
             return (Response<IEnumerable<OutputModel>>)Response.Fail(ResponseState.Unauthorized);
         return await new ManualRecoveredSaleBusiness(parameters, null).IndexAsync(request.Filter);
     }

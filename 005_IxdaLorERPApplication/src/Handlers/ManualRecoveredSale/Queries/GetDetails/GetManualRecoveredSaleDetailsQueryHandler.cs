@@ -22,7 +22,7 @@ public class GetManualRecoveredSaleDetailsQueryHandler(ApplicationParameters par
         CancellationToken cancellationToken)
     {
         // Without SaleDelete the caller gets an Unauthorized response and no data is read.
-        if (!parameters.CurrentUser.HasPermission(Core.EnumPermission.SaleDelete))
+        if (!parameters.CurrentUser.HasPermission(Core.EnumPermission.CancelSalesInvoice))
             return (Response<IEnumerable<DetailOutputModel>>)Response.Fail(ResponseState.Unauthorized);
         // A fresh business object is built on each call, with null as its second argument.
         return await new ManualRecoveredSaleBusiness(parameters, null).GetDetailsAsync(request.Id);

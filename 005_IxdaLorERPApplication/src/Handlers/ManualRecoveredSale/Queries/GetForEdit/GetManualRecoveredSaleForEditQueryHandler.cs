@@ -22,7 +22,7 @@ public class GetManualRecoveredSaleForEditQueryHandler(ApplicationParameters par
     {
         // The check runs before the business object is built, so an unauthorised caller never
         // reaches it.
-        if (!parameters.CurrentUser.HasPermission(Core.EnumPermission.RecoveredSaleEdit))
+        if (!parameters.CurrentUser.HasPermission(Core.EnumPermission.EditRecoveredSales))
             return (Response<OutputEditModel>)Response.Fail(ResponseState.Unauthorized);
         // The business object is built with null as its second argument for this read.
         return await new ManualRecoveredSaleBusiness(parameters, null).GetForEditAsync(request.Id);

@@ -26,10 +26,10 @@ public  class CreateMarketCommandHandler(IUnitOfWork _unitOfWork,ICurrentUser _c
     public async Task<Response<ExtendOutputModel>> Handle(CreateMarketCommand request, CancellationToken cancellationToken)
     {
 
-        if(!_currentUser.HasPermission(EnumPermission.TradeVanCreate))return Response.Fail<ExtendOutputModel>(ResponseState.NotAllowed);
+        if(!_currentUser.HasPermission(EnumPermission.AddShip))return Response.Fail<ExtendOutputModel>(ResponseState.Unacceptable);
         
         // The branch is required because customer and shop are given it below.
-        if (_currentUser.CurrentBranchId is null) return Response.Fail<ExtendOutputModel>(ResponseState.Invalid, "لا فرع تشغيل محدَّد");
+        if (_currentUser.CurrentBranchId is null) return Response.Fail<ExtendOutputModel>(ResponseState.BadRequest, "لا فرع تشغيل محدَّد");
 
         var street= await _unitOfWork.Places.FindAsync(request.Input.StreetId,false);
         if(street is null)return Response.Fail<ExtendOutputModel>(ResponseState.NotFound,Messages.StreetNotFound);
@@ -39,11 +39,11 @@ public  class CreateMarketCommandHandler(IUnitOfWork _unitOfWork,ICurrentUser _c
         // The next child number is the count of existing children plus one.
         int maxMarket = await _unitOfWork.AccountsTrees.GetChildAccountNumbersAsync(accountTreeMarket.Id) + 1;
         // Child numbers have five digits, so a group is full after 99999 accounts.
-        if (maxMarket > 99999) return Response.Fail<ExtendOutputModel>(ResponseState.Invalid, Messages.AccountsTreeIsFull);
+        if (maxMarket > 99999) return Response.Fail<ExtendOutputModel>(ResponseState.BadRequest, Messages.AccountsTreeIsFull);
         // Example: with 41 children the new number is "10301" + "00042" = "1030100042".
         string accountNumberMarket = accountTreeMarket.Number + maxMarket.ToString().PadLeft(5, '0');
         var currency = await _unitOfWork.Currencies.GetBaseCurrencyAsync();
-        var account = new Account(request.Input.Name, accountNumberMarket, AccountType.File, request.Input.IsActive, accountTreeMarket,currentUserId:default,currency);
+        var account = new Account(request.Input.Name, accountNumberMarket, AccountType.Market, request.Input.IsActive, accountTreeMarket,currentUserId:default,currency);
         var customer = new Customer(account, CustomerType.Market,  request.Input.AllowedValue, request.Input.MaximumPaymentPeriod, request.Input.Number, request.Input.PhoneNumber, request.Input.IsVIP, request.Input.IsCompletedData, request.Input.Email, request.Input.Note, request.Input.StartDate, _currentUser.Id,request.Input.SecondPhoneNumber);
         var market = new Core.Entities.Markets.Market(customer,street, request.Input.OwnerName, request.Input.Classification, _currentUser.Id);
         // Added before the branch is set; the values are assigned on the tracked entities and

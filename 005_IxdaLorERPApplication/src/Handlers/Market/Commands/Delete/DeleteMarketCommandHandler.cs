@@ -18,7 +18,7 @@ public  class DeleteMarketCommandHandler(IUnitOfWork _unitOfWork,ICurrentUser _c
 {
     public async Task<Response> Handle(DeleteMarketCommand request, CancellationToken cancellationToken)
     {
-        if(!_currentUser.HasPermission(EnumPermission.TradeVanDelete))return Response.Fail(ResponseState.NotAllowed);
+        if(!_currentUser.HasPermission(EnumPermission.DeleteShip))return Response.Fail(ResponseState.Unacceptable);
         var market=await _unitOfWork.Markets.FindAsync(request.Id,true);
         // A shop already flagged as deleted is reported as not found, so a second delete fails
         // instead of publishing again.

@@ -19,7 +19,7 @@ public  class UpdateMarketCommandHandler(IUnitOfWork _unitOfWork,ICurrentUser _c
 {
     public async Task<Response<ExtendOutputModel>> Handle(UpdateMarketCommand request, CancellationToken cancellationToken)
     {
-        if(!_currentUser.HasPermission(EnumPermission.TradeVanUpdate))return Response.Fail<ExtendOutputModel>(ResponseState.NotAllowed);
+        if(!_currentUser.HasPermission(EnumPermission.EditShip))return Response.Fail<ExtendOutputModel>(ResponseState.Unacceptable);
         var market=await _unitOfWork.Markets.FindAsync(request.Id,true);
         if(market is null||market.IsDeleted)return Response.Fail<ExtendOutputModel>(ResponseState.NotFound, Messages.MarketNotFound);
         var street=await _unitOfWork.Places.FindAsync(request.Input.StreetId,false);

@@ -38,17 +38,17 @@ namespace IxdaLor.ERP.Application.Handlers.Marketer.Commands.Create
 
         public async Task<Response<ExtendOutputModel>> Handle(CreateMarketerCommand request, CancellationToken cancellationToken)
         {
-            if(!_currentUser.HasPermission(EnumPermission.MarketersCreate))
-                 return Response.Fail<ExtendOutputModel>(ResponseState.UnAuthorizedUser);
+            if(!_currentUser.HasPermission(EnumPermission.AddMarketer))
+                 return Response.Fail<ExtendOutputModel>(ResponseState.Unauthorized);
 
             // A current branch is required up front because the new customer and marketer take its
             // id as their department after construction.
             if (!_currentUser.CurrentBranchId.HasValue)
-                return Response.Fail<ExtendOutputModel>(ResponseState.InvalidRequest, "لا فرع تشغيل محدَّد لإنشاء المسوّق");
+                return Response.Fail<ExtendOutputModel>(ResponseState.BadRequest, "لا فرع تشغيل محدَّد لإنشاء المسوّق");
 
             // The street must be a place of the street type; the marketing area below is only
             // checked for existence.
-            var street = await _unitOfWork.Places.FindByTypeAsync(request.Input.StreetId, Core.Models.Enums.Place.PlaceType.StreetObject);
+            var street = await _unitOfWork.Places.FindByTypeAsync(request.Input.StreetId, Core.Models.Enums.Place.PlaceType.Street);
             if (street is null)
                 return Response.Fail<ExtendOutputModel>(ResponseState.NotFound, Messages.StreetNotFound);
 
@@ -70,7 +70,7 @@ namespace IxdaLor.ERP.Application.Handlers.Marketer.Commands.Create
             // Five padded digits hold at most 99999 children, so the group counts as full beyond
             // that.
             if (newAccountCount > 99999)
-                return Response.Fail<ExtendOutputModel>(ResponseState.InvalidRequest, Messages.AccountsTreeIsFull);
+                return Response.Fail<ExtendOutputModel>(ResponseState.BadRequest, Messages.AccountsTreeIsFull);
 
             var accountNumber = accountTree.Number+newAccountCount.ToString().PadLeft(5,'0');
 
@@ -89,7 +89,7 @@ namespace IxdaLor.ERP.Application.Handlers.Marketer.Commands.Create
 
             var customer = new Core.Entities.Customers.Customer(
                 account: account,
-                type: CustomerType.Marketers,
+                type: CustomerType.Marketer,
                 allowedValue: request.Input.AllowedValue,
                 maximumPaymentPeriod: request.Input.MaximumPaymentPeriod,
                 number: request.Input.Number,

@@ -36,8 +36,8 @@ namespace IxdaLor.ERP.Application.Handlers.Marketer.Commands.Delete
 
         public async Task<Response> Handle(DeleteMarketerCommand request, CancellationToken cancellationToken)
         {
-            if(!_currentUser.HasPermission(EnumPermission.MarketersDelete))
-                 return Response.Fail(ResponseState.UnAuthorizedUser);
+            if(!_currentUser.HasPermission(EnumPermission.DeleteMarketer))
+                 return Response.Fail(ResponseState.Unauthorized);
 
             var marketer = await _unitOfWork.Marketers.FindAsync(request.Id, true);
 

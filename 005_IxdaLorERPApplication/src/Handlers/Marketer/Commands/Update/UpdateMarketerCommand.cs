@@ -34,8 +34,8 @@ namespace IxdaLor.ERP.Application.Handlers.Marketer.Commands.Update
 
         public async Task<Response<ExtendOutputModel>> Handle(UpdateMarketerCommand request, CancellationToken cancellationToken)
         {
-            if(!_currentUser.HasPermission(EnumPermission.MarketersUpdate))
-                 return Response.Fail<ExtendOutputModel>(ResponseState.UnAuthorizedUser);
+            if(!_currentUser.HasPermission(EnumPermission.EditMarketer))
+                 return Response.Fail<ExtendOutputModel>(ResponseState.Unauthorized);
 
             // Soft-deleted marketers are reported as not found, the same as missing ones.
             var supplier = await _unitOfWork.Marketers.FindAsync(request.Id, true);

@@ -44,8 +44,8 @@ namespace IxdaLor.ERP.Application.Handlers.Marketer.Queries.Filter
         {
             // Listing is gated by the CreateDefaultCustomer permission, the same one the preload
             // and single-marketer queries check.
-            if (!_currentUser.HasPermission(EnumPermission.CreateDefaultCustomer))
-                return Response.Fail(ResponseState.ValidationErrors);
+            if (!_currentUser.HasPermission(EnumPermission.AddCustomer))
+                return Response.Fail(ResponseState.BadRequest);
 
             // The second lambda maps each result to its output model; the third adds the condition
             // that drops soft-deleted rows.

@@ -40,8 +40,8 @@ namespace IxdaLor.ERP.Application.Handlers.Marketer.Queries.GetMarketer
         public async Task<Response<ExtendOutputModel>> Handle(GetMarketerQuery request,
             CancellationToken cancellationToken)
         {
-            if (!_currentUser.HasPermission(EnumPermission.CreateDefaultCustomer))
-                return Response.Fail(ResponseState.ValidationErrors);
+            if (!_currentUser.HasPermission(EnumPermission.AddCustomer))
+                return Response.Fail(ResponseState.BadRequest);
 
             var marketer = await _unitOfWork.Marketers.FindAsync(request.Id, true);
 

@@ -45,8 +45,8 @@ namespace IxdaLor.ERP.Application.Handlers.Marketer.Queries.Preload
             CancellationToken cancellationToken)
         {
             // التحقق من الصلاحيات
-            if (!_currentUser.HasPermission(EnumPermission.CreateDefaultCustomer))
-                return Response.Fail(ResponseState.ValidationErrors);
+            if (!_currentUser.HasPermission(EnumPermission.AddCustomer))
+                return Response.Fail(ResponseState.BadRequest);
 
             // الحصول على البيانات
             var maxNumber = await _unitOfWork.Customers.GetMaxNumberAsync(CustomerType.Marketer);

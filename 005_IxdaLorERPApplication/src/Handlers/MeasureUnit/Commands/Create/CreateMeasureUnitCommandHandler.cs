@@ -53,7 +53,7 @@ public class CreateMeasureUnitCommandHandler : ICommandHandler<CreateMeasureUnit
         {
             // The duplicate check and the later insert are separate steps, so two concurrent
             // requests with the same name can both pass this check.
-            return Response.Fail(ResponseState.Exists, Core.Resources.Messages.MeasureUnitExist);
+            return Response.Fail(ResponseState.Conflict, Core.Resources.Messages.MeasureUnitExist);
         }
 
         // Create new measure unit entity

@@ -52,7 +52,7 @@ public class DeleteMeasureUnitCommandHandler : ICommandHandler<DeleteMeasureUnit
     public async Task<Response> Handle(DeleteMeasureUnitCommand request, CancellationToken cancellationToken)
     {
         // Проверка прав доступа
-        if (!_currentUser.HasPermission(EnumPermission.DeleteUnitOfMeasure))
+        if (!_currentUser.HasPermission(EnumPermission.DeleteMeasureUnit))
             return Response.Fail(ResponseState.Forbidden, Messages.DontHavePermission);
         
         // Нельзя удалить основные единицы измерения

@@ -51,7 +51,7 @@ public class UpdateMeasureUnitCommandHandler : ICommandHandler<UpdateMeasureUnit
     public async Task<Response<OutputModel>> Handle(UpdateMeasureUnitCommand request, CancellationToken cancellationToken)
     {
         // Проверка прав доступа
-        if (!_currentUser.HasPermission(EnumPermission.EditUnitOfMeasure))
+        if (!_currentUser.HasPermission(EnumPermission.EditMeasureUnit))
             return Response.Fail<OutputModel>(ResponseState.Forbidden, Messages.DontHavePermission);
         
         // Поиск изменяемой единицы измерения
@@ -93,13 +93,13 @@ public class UpdateMeasureUnitCommandHandler : ICommandHandler<UpdateMeasureUnit
         {
             // A concurrency conflict means the row changed or vanished since it was loaded; it is
             // reported as an error with the not-found message.
-            return Response.Fail<OutputModel>(ResponseState.Error, Messages.Measureunitnotfound);
+            return Response.Fail<OutputModel>(ResponseState.BadRequest, Messages.Measureunitnotfound);
         }
         catch (DbUpdateException)
         {
             // Any other save failure, such as a constraint violation, also ends as an error with
             // the same message rather than propagating.
-            return Response.Fail<OutputModel>(ResponseState.Error, Messages.Measureunitnotfound);
+            return Response.Fail<OutputModel>(ResponseState.BadRequest, Messages.Measureunitnotfound);
         }
 
         // Возврат изменённого значения

@@ -37,7 +37,7 @@ public class GetMeasureUnitQueryHandler : IQueryHandler<GetMeasureUnitQuery, Out
     public async Task<Response<OutputModel>> Handle(GetMeasureUnitQuery request, CancellationToken cancellationToken)
     {
         // Проверка прав доступа
-        if (!_currentUser.HasPermission(EnumPermission.ViewUnitOfMeasure))
+        if (!_currentUser.HasPermission(EnumPermission.ViewMeasureUnit))
             return Response.Fail<OutputModel>(ResponseState.Forbidden, Core.Resources.Messages.DontHavePermission);
         
         // Поиск единицы измерения

@@ -38,7 +38,7 @@ public class GetMeasureUnitsQueryHandler : IQueryHandler<GetMeasureUnitsQuery, L
     public async Task<Response<List<KeyValuePair>>> Handle(GetMeasureUnitsQuery request, CancellationToken cancellationToken)
     {
         // Проверка прав доступа
-        if (!_currentUser.HasPermission(EnumPermission.ViewUnitOfMeasure))
+        if (!_currentUser.HasPermission(EnumPermission.ViewMeasureUnit))
             return Response.Fail<List<KeyValuePair>>(ResponseState.Forbidden, Core.Resources.Messages.DontHavePermission);
         
         // Возврат найденных единиц измерения

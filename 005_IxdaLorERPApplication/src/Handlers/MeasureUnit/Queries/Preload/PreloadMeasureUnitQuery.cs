@@ -35,9 +35,9 @@ public class PreloadMeasureUnitQueryHandler : IQueryHandler<PreloadMeasureUnitQu
     public async Task<Response<PreloadModel>> Handle(PreloadMeasureUnitQuery request, CancellationToken cancellationToken)
     {
         // فحص الصلاحية
-        if (!_currentUser.HasPermission(EnumPermission.MeasureUnit_ReadAll))
+        if (!_currentUser.HasPermission(EnumPermission.ViewMeasureUnit))
         {
-            return Response.Fail<PreloadModel>(state: ResponseState.InvalidPermission, message: Messages.DontHavePermission);
+            return Response.Fail<PreloadModel>(state: ResponseState.Forbidden, message: Messages.DontHavePermission);
         }
 
         // Only the key/value projection is loaded, which is the shape a preload list needs. If

@@ -41,9 +41,9 @@ public class CreateOrigenNumberCommandHandler : ICommandHandler<CreateOrigenNumb
     {
         // The permission check is the only gate here; the name is passed on unchecked to the
         // entity constructor.
-        if (!_currentUser.HasPermission(EnumPermission.OrigenNumber_Create))
+        if (!_currentUser.HasPermission(EnumPermission.AddOrigenNumber))
         {
-            return Response.Fail<OutputModel>(ResponseState.InvalidPermission, Messages.DontHavePermission);
+            return Response.Fail<OutputModel>(ResponseState.Forbidden, Messages.DontHavePermission);
         }
 
         OrigenNumber origenNumber = new(request.Input.Name, _currentUser.Id);

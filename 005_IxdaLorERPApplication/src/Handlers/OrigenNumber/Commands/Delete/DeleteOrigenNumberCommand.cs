@@ -40,9 +40,9 @@ public class DeleteOrigenNumberCommandHandler : ICommandHandler<DeleteOrigenNumb
     public async Task<Response> Handle(DeleteOrigenNumberCommand request, CancellationToken cancellationToken)
     {
         // Rights are checked first, so an unauthorised caller cannot tell whether the id exists.
-        if (!_currentUser.HasPermission(EnumPermission.OrigenNumber_Delete))
+        if (!_currentUser.HasPermission(EnumPermission.DeleteOrigenNumber))
         {
-            return Response.Fail(ResponseState.InvalidPermission, Messages.DontHavePermission);
+            return Response.Fail(ResponseState.Forbidden, Messages.DontHavePermission);
         }
 
         OrigenNumber? origenNumber = await _unitOfWork.OrigenNumbers.FindAsync(request.Id, false);
@@ -55,7 +55,7 @@ public class DeleteOrigenNumberCommandHandler : ICommandHandler<DeleteOrigenNumb
         bool hasItem = await _unitOfWork.OrigenNumbers.HasItemAsync(request.Id);
         if (hasItem)
         {
-            return Response.Fail(ResponseState.InUse, Messages.OrigenNumberHasItem);
+            return Response.Fail(ResponseState.Unacceptable, Messages.OrigenNumberHasItem);
         }
 
         await _unitOfWork.OrigenNumbers.RemoveAsync(origenNumber);

@@ -41,9 +41,9 @@ public class UpdateOrigenNumberCommandHandler : ICommandHandler<UpdateOrigenNumb
     {
         // The permission check comes before any lookup, so a caller without rights learns nothing
         // about whether the id exists.
-        if (!_currentUser.HasPermission(EnumPermission.OrigenNumber_Update))
+        if (!_currentUser.HasPermission(EnumPermission.EditOrigenNumber))
         {
-            return Response.Fail<KeyValuePair>(ResponseState.InvalidPermission, Messages.DontHavePermission);
+            return Response.Fail<KeyValuePair>(ResponseState.Forbidden, Messages.DontHavePermission);
         }
 
         OrigenNumber? origenNumber = await _unitOfWork.OrigenNumbers.FindAsync(request.Id, true);
@@ -69,7 +69,7 @@ public class UpdateOrigenNumberCommandHandler : ICommandHandler<UpdateOrigenNumb
 
         // Both a concurrency conflict and any other update failure return ChangedBeforeSave with
         // the not-found message instead of throwing.
-        try { await _unitOfWork.CompleteAsync(); } catch (DbUpdateConcurrencyException) { return Response.Fail<KeyValuePair>(ResponseState.ChangedBeforeSave, Messages.OrigenNumbernotfound); } catch (DbUpdateException) { return Response.Fail<KeyValuePair>(ResponseState.ChangedBeforeSave, Messages.OrigenNumbernotfound); }
+        try { await _unitOfWork.CompleteAsync(); } catch (DbUpdateConcurrencyException) { return Response.Fail<KeyValuePair>(ResponseState.Conflict, Messages.OrigenNumbernotfound); } catch (DbUpdateException) { return Response.Fail<KeyValuePair>(ResponseState.Conflict, Messages.OrigenNumbernotfound); }
 
         return Response.SuccessEdit(origenNumber.ToKeyValuePair());
     }

@@ -38,9 +38,9 @@ public class GetOrigenNumberQueryHandler : IQueryHandler<GetOrigenNumberQuery, O
     {
         // Uses the same permission as the list and preload handlers, so any user who can list
         // origins can also fetch one.
-        if (!_currentUser.HasPermission(EnumPermission.G))
+        if (!_currentUser.HasPermission(EnumPermission.ViewOrigenNumber))
         {
-            return Response.Fail(ResponseState.forbiden);
+            return Response.Fail(ResponseState.Forbidden);
         }
 
         // The second argument is passed as true to the repository lookup.
@@ -48,7 +48,7 @@ public class GetOrigenNumberQueryHandler : IQueryHandler<GetOrigenNumberQuery, O
         // A missing id gives a notFound response with a message instead of a null model.
         if (origennumber is null)
         {
-            return Response.Fail(ResponseState.notFound, Messages.OrigenNumbernotfound);
+            return Response.Fail(ResponseState.NotFound, Messages.OrigenNumbernotfound);
         }
 
         var model = origennumber.ToModel();

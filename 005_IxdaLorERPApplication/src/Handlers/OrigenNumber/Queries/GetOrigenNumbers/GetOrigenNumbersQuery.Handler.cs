@@ -35,9 +35,9 @@ public class GetOrigenNumbersQueryHandler : IQueryHandler<GetOrigenNumbersQuery,
     public async Task<Response<List<KeyValuePair>>> Handle(GetOrigenNumbersQuery request, CancellationToken cancellationToken)
     {
         // Shares its permission with the preload and single-item handlers.
-        if (!_currentUser.HasPermission(EnumPermission.G))
+        if (!_currentUser.HasPermission(EnumPermission.ViewOrigenNumber))
         {
-            return Response.Fail(ResponseState.forbiden);
+            return Response.Fail(ResponseState.Forbidden);
         }
 
         // Uses the same projection as the preload handler, so both return the same pairs; an empty

@@ -36,9 +36,9 @@ public class PreloadOrigenNumberQueryHandler : IQueryHandler<PreloadOrigenNumber
     {
         // Unlike the other origin handlers, this forbidden response also carries the no-permission
         // message text.
-        if (!_currentUser.HasPermission(EnumPermission.G))
+        if (!_currentUser.HasPermission(EnumPermission.ViewOrigenNumber))
         {
-            return Response.Fail(ResponseState.forbiden, Messages.DontHavePermission);
+            return Response.Fail(ResponseState.Forbidden, Messages.DontHavePermission);
         }
 
         // Loads every origin as a key/value pair with no filter, so the preload list holds all

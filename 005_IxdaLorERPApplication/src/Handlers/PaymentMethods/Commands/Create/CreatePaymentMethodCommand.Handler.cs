@@ -30,9 +30,9 @@ public class CreatePaymentMethodCommandHandler : ICommandHandler<CreatePaymentMe
 		CancellationToken cancellationToken)
 	{
 		// Checked first so nothing is written for a user without create rights.
-		if (!_parameters.CurrentUser.HasPermission(EnumPermission.PaymentMethodCreate))
+		if (!_parameters.CurrentUser.HasPermission(EnumPermission.AddPaymentMethod))
 		{
-			return Response.Fail(ResponseState.forbiden);
+			return Response.Fail(ResponseState.Forbidden);
 		}
 
 		var business = new PaymentMethodBusiness(_parameters);

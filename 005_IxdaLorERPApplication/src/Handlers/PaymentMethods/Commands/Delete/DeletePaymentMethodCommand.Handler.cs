@@ -26,9 +26,9 @@ public class DeletePaymentMethodCommandHandler : ICommandHandler<DeletePaymentMe
 	{
 		// Runs before the business layer is built, so a forbidden user triggers no data access at
 		// all.
-		if (!_parameters.CurrentUser.HasPermission(EnumPermission.PaymentMethodDelete))
+		if (!_parameters.CurrentUser.HasPermission(EnumPermission.DeletePaymentMethod))
 		{
-			return Response.Fail(ResponseState.forbiden);
+			return Response.Fail(ResponseState.Forbidden);
 		}
 
 		var business = new PaymentMethodBusiness(_parameters);

@@ -30,9 +30,9 @@ public class UpdatePaymentMethodCommandHandler : ICommandHandler<UpdatePaymentMe
 		CancellationToken cancellationToken)
 	{
 		// Checked first so no lookup or write happens for a user without modify rights.
-		if (!_parameters.CurrentUser.HasPermission(EnumPermission.PaymentMethodModify))
+		if (!_parameters.CurrentUser.HasPermission(EnumPermission.EditPaymentMethod))
 		{
-			return Response.Fail(ResponseState.forbiden);
+			return Response.Fail(ResponseState.Forbidden);
 		}
 
 		var business = new PaymentMethodBusiness(_parameters);

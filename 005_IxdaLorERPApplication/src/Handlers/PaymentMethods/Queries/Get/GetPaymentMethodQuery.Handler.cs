@@ -24,9 +24,9 @@ public class GetPaymentMethodQueryHandler : IQueryHandler<GetPaymentMethodQuery,
     {
         // The permission check runs before any data access, so a user without view rights gets
         // forbidden even for an id that does not exist.
-        if (!_parameters.CurrentUser.HasPermission(EnumPermission.PaymentMethodView))
+        if (!_parameters.CurrentUser.HasPermission(EnumPermission.ViewPaymentMethod))
         {
-            return Response.Fail(ResponseState.forbiden);
+            return Response.Fail(ResponseState.Forbidden);
         }
 
         var business = new PaymentMethodBusiness(_parameters);

@@ -24,8 +24,8 @@ namespace IxdaLor.ERP.Application.Handlers.PaymentMethods.Queries.Index
         public async Task<Response<PreloadModel>> Handle(IndexPaymentMethodsQuery request, CancellationToken cancellationToken)
         {
             // Fails with no message text, unlike the place handler, which passes one.
-            if (!_parameters.CurrentUser.HasPermission(EnumPermission.PaymentMethodView))
-                return Response.Fail<PreloadModel>(ResponseState.DontHavePermission);
+            if (!_parameters.CurrentUser.HasPermission(EnumPermission.ViewPaymentMethod))
+                return Response.Fail<PreloadModel>(ResponseState.Forbidden);
 
             // The business object gets the same parameters, including the current user already
             // checked here.

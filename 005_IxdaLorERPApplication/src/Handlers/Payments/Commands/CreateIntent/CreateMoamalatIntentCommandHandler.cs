@@ -25,7 +25,7 @@ namespace IxdaLor.ERP.Application.Handlers.Payments.Commands.CreateIntent
         public Task<Response<MoamalatIntentModel>> Handle(CreateMoamalatIntentCommand request, CancellationToken cancellationToken)
         {
             if (!_gateway.IsConfigured)
-                return Task.FromResult(Response.Fail<MoamalatIntentModel>(ResponseState.ServerError, "إعدادات بوابة الدفع غير مكتملة"));
+                return Task.FromResult(Response.Fail<MoamalatIntentModel>(ResponseState.Unavailable, "إعدادات بوابة الدفع غير مكتملة"));
 
             // Zero and negative amounts are rejected before a reference is made.
             if (request.Input.Amount <= 0)

@@ -19,7 +19,7 @@ namespace IxdaLor.ERP.Application.Handlers.Payments.Queries.GetStatus
             // A missing gateway setup is a server fault, not a caller fault, so it is checked
             // before the input.
             if (!_gateway.IsConfigured)
-                return Response.Fail<MoamalatStatusModel>(ResponseState.ServerError, "إعدادات بوابة الدفع غير مكتملة");
+                return Response.Fail<MoamalatStatusModel>(ResponseState.Unavailable, "إعدادات بوابة الدفع غير مكتملة");
 
             if (string.IsNullOrWhiteSpace(request.MerchantReference))
                 return Response.Fail<MoamalatStatusModel>(ResponseState.BadRequest, "مرجع العملية مطلوب");

@@ -36,8 +36,8 @@ namespace IxdaLor.ERP.Application.Handlers.Place.Commands.Create
         {
             // Permission is checked before any database read, so users without the right learn
             // nothing about existing places.
-            if (!_currentUser.HasPermission(EnumPermission.PlaceAdd))
-                return Response.Fail<OutputModel>(ResponseState.DontHavePermission, Messages.DontHavePermission);
+            if (!_currentUser.HasPermission(EnumPermission.AddPlace))
+                return Response.Fail<OutputModel>(ResponseState.Forbidden, Messages.DontHavePermission);
 
             if (await _unitOfWork.Places.IsExistAsync(request.Input))
                 return Response.Fail<OutputModel>(ResponseState.BadRequest, Messages.PlaceExist);
@@ -68,7 +68,7 @@ namespace IxdaLor.ERP.Application.Handlers.Place.Commands.Create
 
                 // An unknown type also falls through here and reports a missing country.
                 if (parent == null)
-                    return Response.Fail<OutputModel>(ResponseState.NotFoundData, placeType switch
+                    return Response.Fail<OutputModel>(ResponseState.NotFound, placeType switch
                     {
                         Core.Models.Enums.Place.PlaceType.City => Messages.CountryNotFound,
                         Core.Models.Enums.Place.PlaceType.Location => Messages.CityNotFound,

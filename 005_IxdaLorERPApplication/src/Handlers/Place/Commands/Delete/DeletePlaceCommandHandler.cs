@@ -25,7 +25,7 @@ public class DeletePlaceCommandHandler(IUnitOfWork unitOfWork,
     {
         if (!_currentUser.HasPermission(PlacePermission.Delete))
         {
-            return Response.Fail(ResponseState.DontHavePermission, Messages.DontHavePermission);
+            return Response.Fail(ResponseState.Forbidden, Messages.DontHavePermission);
         }
 
         // Loaded with tracking so RemoveAsync and CompleteAsync act on this instance.
@@ -41,7 +41,7 @@ public class DeletePlaceCommandHandler(IUnitOfWork unitOfWork,
         // any type other than the first three gets the street message.
         if (place.Childrens.Any())
         {
-            return Response.Fail(ResponseState.HasItem, place.PlaceType switch
+            return Response.Fail(ResponseState.Unacceptable, place.PlaceType switch
             {
                 Core.Models.Enums.Place.PlaceType.Country => Messages.CannotRemoveCountry,
                 Core.Models.Enums.Place.PlaceType.City => Messages.CannotRemoveCity,
@@ -53,7 +53,7 @@ public class DeletePlaceCommandHandler(IUnitOfWork unitOfWork,
         // Dependent records are checked through the repository separately from child places.
         if (await _unitOfWork.Places.HasItemAsync(request.Id))
         {
-            return Response.Fail(ResponseState.HasItem, Messages.PlaceHasItem);
+            return Response.Fail(ResponseState.Unacceptable, Messages.PlaceHasItem);
         }
 
         // The removal is only staged here; nothing is written until CompleteAsync.

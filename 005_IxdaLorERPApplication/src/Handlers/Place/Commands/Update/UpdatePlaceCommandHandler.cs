@@ -29,7 +29,7 @@ public class UpdatePlaceCommandHandler(IUnitOfWork unitOfWork,
     {
         if (!_currentUser.HasPermission(PlacePermission.Update))
         {
-            return Response.Fail<OutputModel>(ResponseState.DontHavePermission, Messages.DontHavePermission);
+            return Response.Fail<OutputModel>(ResponseState.Forbidden, Messages.DontHavePermission);
         }
 
         var place = await _unitOfWork.Places
@@ -94,11 +94,11 @@ public class UpdatePlaceCommandHandler(IUnitOfWork unitOfWork,
         }
         catch (DbUpdateConcurrencyException)
         {
-            return Response.Fail<OutputModel>(ResponseState.AlreadyExist, Messages.CountryNotFound);
+            return Response.Fail<OutputModel>(ResponseState.Conflict, Messages.CountryNotFound);
         }
         catch (DbUpdateException)
         {
-            return Response.Fail<OutputModel>(ResponseState.AlreadyExist, Messages.CountryNotFound);
+            return Response.Fail<OutputModel>(ResponseState.Conflict, Messages.CountryNotFound);
         }
 
         return Response.SuccessEdit(place.ToModel());

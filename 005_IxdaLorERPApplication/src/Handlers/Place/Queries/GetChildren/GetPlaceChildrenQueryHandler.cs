@@ -22,9 +22,9 @@ public class GetPlaceChildrenQueryHandler(IUnitOfWork unitOfWork,
     {
         // Permission is checked before any repository access, so a user without it never triggers
         // a query.
-        if (!_currentUser.HasPermission(Core.EnumPermission.PlacePermission.Query))
+        if (!_currentUser.HasPermission(Core.EnumPermission.ViewPlace.Query))
         {
-            return Response.Fail<List<KeyValuePair>>(ResponseState.DontHavePermission, Messages.DontHavePermission);
+            return Response.Fail<List<KeyValuePair>>(ResponseState.Forbidden, Messages.DontHavePermission);
         }
 
         // An unknown parent or a place with no children both yield an empty list, not a failure.

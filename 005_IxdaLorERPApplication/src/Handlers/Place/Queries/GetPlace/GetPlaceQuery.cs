@@ -28,7 +28,7 @@ namespace IxdaLor.ERP.Application.Handlers.Place.Queries.GetPlace
         public async Task<Response<OutputModel>> Handle(GetPlaceQuery request, CancellationToken cancellationToken)
         {
 
-            if (!_currentUser.HasPermission(EnumPermission.ViewPlaces))
+            if (!_currentUser.HasPermission(EnumPermission.ViewPlace))
             {
                 return Response<OutputModel>.Fail(ResponseState.Forbidden, Messages.DontHavePermission);
             }

@@ -30,7 +30,7 @@ namespace IxdaLor.ERP.Application.Handlers.Place.Queries.GetPlaces
         public async Task<Response<IEnumerable<OutputModel>>> Handle(GetPlacesQuery request, CancellationToken cancellationToken)
         {
             // The same ViewPlaces permission check guards every place query.
-            if (!_currentUser.HasPermission(EnumPermission.ViewPlaces))
+            if (!_currentUser.HasPermission(EnumPermission.ViewPlace))
             {
                 return Response<IEnumerable<OutputModel>>.Fail(ResponseState.Forbidden, Messages.DontHavePermission);
             }

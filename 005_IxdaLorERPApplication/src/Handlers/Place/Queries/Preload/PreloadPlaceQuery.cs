@@ -32,7 +32,7 @@ namespace IxdaLor.ERP.Application.Handlers.Place.Queries.Preload
         {
             // Without the ViewPlaces permission the handler returns Forbidden before reading any
             // data.
-            if (!_currentUser.HasPermission(EnumPermission.ViewPlaces))
+            if (!_currentUser.HasPermission(EnumPermission.ViewPlace))
             {
                 return Response<PreloadModel>.Fail(ResponseState.Forbidden, Messages.DontHavePermission);
             }

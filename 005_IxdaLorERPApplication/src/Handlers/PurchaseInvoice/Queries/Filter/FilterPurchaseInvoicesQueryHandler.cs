@@ -14,7 +14,7 @@ public class FilterPurchaseInvoicesQueryHandler : IQueryHandler<FilterPurchaseIn
 
     public async Task<Response<ICollection<OutputModel>>> Handle(FilterPurchaseInvoicesQuery request, CancellationToken cancellationToken)
     {
-        if (!_parameters.CurrentUser.HasPermission(EnumPermission.ReadAndOpen))
+        if (!_parameters.CurrentUser.HasPermission(EnumPermission.ViewPurchaseInvoice))
             return Response.Fail(ResponseState.Forbidden); 
 
         var business = new PurchaseInvoiceBusiness(_parameters);

@@ -14,7 +14,7 @@ public class GetPurchaseInvoiceQueryHandler : IQueryHandler<GetPurchaseInvoiceQu
 
     public async Task<Response<ExtendOutputModel>> Handle(GetPurchaseInvoiceQuery request, CancellationToken cancellationToken)
     {
-        if (!_parameters.CurrentUser.HasPermission(EnumPermission.ReadAndOpen))
+        if (!_parameters.CurrentUser.HasPermission(EnumPermission.ViewPurchaseInvoice))
             return Response.Fail(ResponseState.Forbidden);
 
         var business = new PurchaseInvoiceBusiness(_parameters);

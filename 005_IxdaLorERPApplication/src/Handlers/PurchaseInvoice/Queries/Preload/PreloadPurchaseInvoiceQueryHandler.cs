@@ -11,7 +11,7 @@ public class PreloadPurchaseInvoiceQueryHandler(ApplicationParameters _parameter
 {
     public async Task<Response<PreloadModel>> Handle(PreloadPurchaseInvoiceQuery request, CancellationToken cancellationToken)
     {
-        if (!_parameters.CurrentUser.HasPermission(EnumPermission.PURCHASE_INVOICE_CREATE)) return Response.Fail(ResponseState.Forbidden);
+        if (!_parameters.CurrentUser.HasPermission(EnumPermission.AddPurchaseInvoice)) return Response.Fail(ResponseState.Forbidden);
         
         var business = new PurchaseInvoiceBusiness(_parameters);
         return await business.PreloadAsync();

@@ -14,7 +14,7 @@ public class FilterRecoveredPurchasesQueryHandler(ApplicationParameters _paramet
 {
     public async Task<Response<ICollection<OutputModel>>> Handle(FilterRecoveredPurchasesQuery request, CancellationToken cancellationToken)
     {
-        if (!_parameters.CurrentUser.HasPermission(EnumPermission.RECOVERED_PURCHASE_LIST)) return Response.Fail(ResponseState.Forbidden);
+        if (!_parameters.CurrentUser.HasPermission(EnumPermission.ViewRecoveredPurchase)) return Response.Fail(ResponseState.Forbidden);
         var business = new RecoveredPurchaseBusiness(_parameters);
     
         return  await business.IndexAsync(request.Filter);

@@ -15,7 +15,7 @@ public class GetRecoveredPurchaseForEditQueryHandler(ApplicationParameters _para
    
     public async Task<Response<OutputEditModel>> Handle(GetRecoveredPurchaseForEditQuery request, CancellationToken cancellationToken)
     {
-        if (!_parameters.CurrentUser.HasPermission(EnumPermission.RECOVERED_PURCHASE_SHOW)) return Response.Fail(ResponseState.Forbidden);
+        if (!_parameters.CurrentUser.HasPermission(EnumPermission.ViewRecoveredPurchase)) return Response.Fail(ResponseState.Forbidden);
         var business = new RecoveredPurchaseBusiness(_parameters);
 
         return  await business.LoadEditAsync(request.Id);

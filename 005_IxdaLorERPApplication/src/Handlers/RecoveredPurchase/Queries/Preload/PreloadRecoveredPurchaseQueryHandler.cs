@@ -12,7 +12,7 @@ public class PreloadRecoveredPurchaseQueryHandler(ApplicationParameters paramete
     private readonly ApplicationParameters _parameters = parameters;
     public async Task<Response<PreloadModel>> Handle(PreloadRecoveredPurchaseQuery request, CancellationToken cancellationToken)
     {
-        if (!_parameters.CurrentUser.HasPermission(EnumPermission.VIEWRECOVEREDPURCHASECONTROL)) { return Response.Fail(ResponseState.Unauthorized); }
+        if (!_parameters.CurrentUser.HasPermission(EnumPermission.ViewRecoveredPurchase)) { return Response.Fail(ResponseState.Unauthorized); }
         return await new RecoveredPurchaseBusiness(_parameters, null).PreloadAsync();
     }
 }

@@ -13,7 +13,7 @@ public class FilterRecoveredSalesQueryHandler(ApplicationParameters parameters) 
 
     public async Task<Response<IEnumerable<OutputModel>>> Handle(FilterRecoveredSalesQuery request, CancellationToken cancellationToken)
     {
-        if (!_parameters.CurrentUser.HasPermission(EnumPermission.SEARCHRECOVEREDSALE)) { return Response.Fail(ResponseState.Unauthorized); }
+        if (!_parameters.CurrentUser.HasPermission(EnumPermission.ViewRecoveredSales)) { return Response.Fail(ResponseState.Unauthorized); }
         return await new RecoveredSaleBusiness(_parameters, null).IndexAsync(request.Filter);
     }
 }

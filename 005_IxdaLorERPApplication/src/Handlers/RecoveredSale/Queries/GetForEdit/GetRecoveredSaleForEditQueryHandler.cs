@@ -13,7 +13,7 @@ public class GetRecoveredSaleForEditQueryHandler(ApplicationParameters parameter
 
     public async Task<Response<OutputEditModel>> Handle(GetRecoveredSaleForEditQuery request, CancellationToken cancellationToken)
     {
-        if (!_parameters.CurrentUser.HasPermission(EnumPermission.EDITRECOVEREDSALE)) { return Response.Fail(ResponseState.Unauthorized); }
+        if (!_parameters.CurrentUser.HasPermission(EnumPermission.EditRecoveredSales)) { return Response.Fail(ResponseState.Unauthorized); }
         return await new RecoveredSaleBusiness(_parameters, null).LoadEditAsync(request.Id);
     }
 }

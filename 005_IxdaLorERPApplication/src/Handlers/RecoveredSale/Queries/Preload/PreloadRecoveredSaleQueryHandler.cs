@@ -13,7 +13,7 @@ public class PreloadRecoveredSaleQueryHandler(ApplicationParameters parameters) 
 
     public async Task<Response<PreloadModel>> Handle(PreloadRecoveredSaleQuery request, CancellationToken cancellationToken)
     {
-        if (!_parameters.CurrentUser.HasPermission(EnumPermission.VIEWRECOVEREDSALECONTROL)) { return Response.Fail(ResponseState.Unauthorized); }
+        if (!_parameters.CurrentUser.HasPermission(EnumPermission.ViewRecoveredSales)) { return Response.Fail(ResponseState.Unauthorized); }
         return await new RecoveredSaleBusiness(_parameters, null).LoadAsync();
     }
 }

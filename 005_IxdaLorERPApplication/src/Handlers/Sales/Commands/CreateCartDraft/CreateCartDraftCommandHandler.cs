@@ -44,23 +44,23 @@ public class CreateCartDraftCommandHandler(
         CancellationToken cancellationToken)
     {
         // Draft path: either sales permission is enough.
-        if (!currentUser.HasPermission(EnumPermission.InsertSaleInvoicePermission) &&
-            !currentUser.HasPermission(EnumPermission.InsertSaleInvoiceFromPOSPermission))
+        if (!currentUser.HasPermission(EnumPermission.AddSalesInvoice) &&
+            !currentUser.HasPermission(EnumPermission.AddSalesInvoice))
             return Response.Fail(ResponseState.Unauthorized);
 
         // Every line is validated before any database read, so a bad cart fails without touching
         // storage.
         var lines = request.Input.Lines;
         if (lines is null || lines.Count == 0)
-            return Response.Fail(ResponseState.ValidationError, "السلة فارغة");
+            return Response.Fail(ResponseState.BadRequest, "السلة فارغة");
         if (lines.Count > MaxCartLines)
-            return Response.Fail(ResponseState.ValidationError, $"السلة تتجاوز {MaxCartLines} سطراً");
+            return Response.Fail(ResponseState.BadRequest, $"السلة تتجاوز {MaxCartLines} سطراً");
         // Zero or negative quantities are rejected outright rather than being dropped from the
         // cart.
         if (lines.Any(l => l.Quantity <= 0))
-            return Response.Fail(ResponseState.ValidationError, "كمية كل سطر يجب أن تكون أكبر من صفر");
+            return Response.Fail(ResponseState.BadRequest, "كمية كل سطر يجب أن تكون أكبر من صفر");
         if (lines.Any(l => l.Quantity > MaxLineQuantity))
-            return Response.Fail(ResponseState.ValidationError, $"كمية السطر تتجاوز الحدّ {MaxLineQuantity:N0}");
+            return Response.Fail(ResponseState.BadRequest, $"كمية السطر تتجاوز الحدّ {MaxLineQuantity:N0}");
 
         // Idempotency: a repeated clientRequestId returns the earlier draft instead of
         // writing another.
@@ -85,7 +85,7 @@ public class CreateCartDraftCommandHandler(
         if (inventory is null && currentUser.CurrentBranchId is { } branchId)
             inventory = await unitOfWork.Inventory.FindFirstByDepartmentAsync(branchId);
         if (inventory is null)
-            return Response.Fail(ResponseState.ValidationError, Messages.InventoryNotFound);
+            return Response.Fail(ResponseState.BadRequest, Messages.InventoryNotFound);
 
         // Cash account, used as the payment-account reference of the draft.
         var cashAccount = await unitOfWork.Accounts.GetByNumberAsync("1030100001");
@@ -143,7 +143,7 @@ public class CreateCartDraftCommandHandler(
         // carried as a stub keyed to the same account.
         var input = new InputModel
         {
-            Type = PaymentType.Other,
+            Type = PaymentType.Delayed,
             Date = DateTime.Now,
             Note = request.Input.Note,
             ClientRequestId = clientRequestId,

@@ -47,7 +47,7 @@ public class FilterSalesInvoicesQueryHandler : IQueryHandler<FilterSalesInvoices
     {
         // Filtering uses the same ShowSalesInvoice permission as reading a single invoice, so list
         // and detail access stay consistent.
-        if (!_currentUser.HasPermission(EnumPermission.ShowSalesInvoice))
+        if (!_currentUser.HasPermission(EnumPermission.ViewSalesInvoice))
             return Response.Fail(ResponseState.Forbidden);
 
         // The filter is passed through unchanged. Its validation and the handling of an empty

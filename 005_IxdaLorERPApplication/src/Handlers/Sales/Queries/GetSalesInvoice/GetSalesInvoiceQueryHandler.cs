@@ -47,7 +47,7 @@ public class GetSalesInvoiceQueryHandler : IQueryHandler<GetSalesInvoiceQuery, E
     {
         // The permission check runs first, so a caller without ShowSalesInvoice gets Forbidden
         // even for an id that does not exist.
-        if (!_currentUser.HasPermission(EnumPermission.ShowSalesInvoice))
+        if (!_currentUser.HasPermission(EnumPermission.ViewSalesInvoice))
             return Response.Fail(ResponseState.Forbidden);
 
         // A missing invoice or any other failure comes back as the response from

@@ -47,7 +47,7 @@ public class PreloadSalesInvoiceQueryHandler : IQueryHandler<PreloadSalesInvoice
     {
         // Checked before any data is loaded, so a user without ShowSalesInvoice gets Forbidden and
         // LoadAsync is never called.
-        if (!_currentUser.HasPermission(EnumPermission.ShowSalesInvoice))
+        if (!_currentUser.HasPermission(EnumPermission.ViewSalesInvoice))
             return Response.Fail(ResponseState.Forbidden);
 
         // The business layer's response, success or failure, is returned unchanged. The request

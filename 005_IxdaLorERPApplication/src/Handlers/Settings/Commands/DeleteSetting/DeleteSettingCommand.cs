@@ -20,11 +20,11 @@ public class DeleteSettingCommandHandler(ISettingsService _settings, ICurrentUse
     /// </summary>
     public async Task<Response> Handle(DeleteSettingCommand request, CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.Setting))
-            return Response.Fail(ResponseState.NotAuthentication, Messages.DontHavePermission);
+        if (!_currentUser.HasPermission(EnumPermission.EditSetting))
+            return Response.Fail(ResponseState.Unauthorized, Messages.DontHavePermission);
 
         if (string.IsNullOrWhiteSpace(request.Key))
-            return Response.Fail(ResponseState.ValidationError, "مفتاح الإعداد مطلوب");
+            return Response.Fail(ResponseState.BadRequest, "مفتاح الإعداد مطلوب");
 
         // The key is trimmed to match how SetSettingCommand stores it; success is returned whether
         // or not the key existed.

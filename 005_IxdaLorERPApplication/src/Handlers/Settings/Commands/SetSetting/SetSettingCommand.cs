@@ -28,11 +28,11 @@ public class SetSettingCommandHandler(
 {
     public async Task<Response> Handle(SetSettingCommand request, CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.Setting))
-            return Response.Fail(ResponseState.NotAuthentication, Messages.DontHavePermission);
+        if (!_currentUser.HasPermission(EnumPermission.EditSetting))
+            return Response.Fail(ResponseState.Unauthorized, Messages.DontHavePermission);
 
         if (string.IsNullOrWhiteSpace(request.Key))
-            return Response.Fail(ResponseState.ValidationError, "مفتاح الإعداد مطلوب");
+            return Response.Fail(ResponseState.BadRequest, "مفتاح الإعداد مطلوب");
 
         // The key is trimmed before the protected check and storage, so " ActivityDomain " is
         // treated as ActivityDomain; the value is trimmed only when protected.
@@ -51,7 +51,7 @@ public class SetSettingCommandHandler(
             // Fails rather than storing a protected value unencrypted when no encryption key is
             // configured.
             if (!_protector.IsConfigured)
-                return Response.Fail(ResponseState.ValidationError,
+                return Response.Fail(ResponseState.BadRequest,
                     "تعذّر حفظ القيمة السرّية: مفتاح التشفير غير مضبوط على الخادم (Secrets__EncryptionKey).");
 
             value = _protector.Protect(value.Trim());

@@ -23,8 +23,8 @@ public class GetSettingsQueryHandler(ISettingsService _settings, ICurrentUser _c
     {
         // Viewing needs Setting_View_All_Info, a different permission from the one that changes or
         // deletes settings.
-        if (!_currentUser.HasPermission(EnumPermission.Setting_View_All_Info))
-            return Response.Fail(ResponseState.NotAuthentication, Messages.DontHavePermission);
+        if (!_currentUser.HasPermission(EnumPermission.ViewSetting))
+            return Response.Fail(ResponseState.Unauthorized, Messages.DontHavePermission);
 
         // Protected keys come back masked: an empty stored value maps to null, anything else to
         // the same marker, so the client can tell set from unset but never see the value.

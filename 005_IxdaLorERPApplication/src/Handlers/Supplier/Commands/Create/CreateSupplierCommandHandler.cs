@@ -34,23 +34,23 @@ public class CreateSupplierCommandHandler : ICommandHandler<CreateSupplierComman
     public async Task<Response<OutputModel>> Handle
         (CreateSupplierCommand request, CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.CREATE_SUPPLIER))
+        if (!_currentUser.HasPermission(EnumPermission.AddSupplier))
         {
-            return (Response<OutputModel>)Response.Fail(ResponseState.NoPermission, Messages.DontHavePermission);
+            return (Response<OutputModel>)Response.Fail(ResponseState.Forbidden, Messages.DontHavePermission);
         }
 
-        var place = await _unitOfWork.Places.FindByTypeAsync(request.Input.StreetId, PlaceType.street);
+        var place = await _unitOfWork.Places.FindByTypeAsync(request.Input.StreetId, PlaceType.Street);
 
         if (place == null)
         {
-            return (Response<OutputModel>)Response.Fail(ResponseState.NotFoundOrEmpty, Messages.StreetNotFound);
+            return (Response<OutputModel>)Response.Fail(ResponseState.NotFound, Messages.StreetNotFound);
         }
 
         var accountTree = await _unitOfWork.AccountsTrees.GetByNumberAsync("20101");
 
         if (accountTree == null)
         {
-            return (Response<OutputModel>)Response.Fail(ResponseState.NotFoundOrEmpty, Messages.AccountsTreeNotFound);
+            return (Response<OutputModel>)Response.Fail(ResponseState.NotFound, Messages.AccountsTreeNotFound);
         }
 
 
@@ -62,7 +62,7 @@ public class CreateSupplierCommandHandler : ICommandHandler<CreateSupplierComman
         // The suffix is five digits, so the group holds at most 99999 accounts.
         if (count > 99999)
         {
-            return (Response<OutputModel>)Response.Fail(ResponseState.BusinessError, Messages.AccountsTreeIsFull);
+            return (Response<OutputModel>)Response.Fail(ResponseState.Unacceptable, Messages.AccountsTreeIsFull);
         }
 
         // Example: with 41 existing children, count becomes 42 and the number is "20101" + "00042"
@@ -74,7 +74,7 @@ public class CreateSupplierCommandHandler : ICommandHandler<CreateSupplierComman
         var account = new Account(
             request.Input.Name,
             accountNumber,
-            AccountType.Leaf,
+            AccountType.SupplierCompany,
             request.Input.IsActive,
             accountTree,
             default(Guid),
@@ -110,7 +110,7 @@ public class CreateSupplierCommandHandler : ICommandHandler<CreateSupplierComman
         // publisher.
         if (!_currentUser.CurrentBranchId.HasValue)
         {
-            return (Response<OutputModel>)Response.Fail(ResponseState.BusinessError, "لا فرع تشغيل محدَّد لإنشاء المورّد");
+            return (Response<OutputModel>)Response.Fail(ResponseState.Unacceptable, "لا فرع تشغيل محدَّد لإنشاء المورّد");
         }
 
         supplier.SetDepartmentId(_currentUser.CurrentBranchId.Value);

@@ -28,16 +28,16 @@ public class DeleteSupplierCommandHandler : ICommandHandler<DeleteSupplierComman
     }
     public async Task<Response> Handle(DeleteSupplierCommand request, CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.DELETE_SUPPLIER))
+        if (!_currentUser.HasPermission(EnumPermission.DeleteSupplier))
         {
-            return Response.Fail(ResponseState.NoPermission, Messages.DontHavePermission);
+            return Response.Fail(ResponseState.Forbidden, Messages.DontHavePermission);
         }
 
         var supplier = await _unitOfWork.Suppliers.FindAsync(request.Id, true);
 
         if (supplier == null)
         {
-            return Response.Fail(ResponseState.NotFoundOrEmpty,
+            return Response.Fail(ResponseState.NotFound,
                 Messages.SupplierNotFound);
         }
 

@@ -34,23 +34,23 @@ public class UpdateSupplierCommandHandler : ICommandHandler<UpdateSupplierComman
     public async Task<Response<OutputModel>> Handle
         (UpdateSupplierCommand request, CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.UPDATE_SUPPLIER))
+        if (!_currentUser.HasPermission(EnumPermission.EditSupplier))
         {
-            return (Response<OutputModel>)Response.Fail(ResponseState.NoPermission, Messages.DontHavePermission);
+            return (Response<OutputModel>)Response.Fail(ResponseState.Forbidden, Messages.DontHavePermission);
         }
 
         var supplier = await _unitOfWork.Suppliers.FindAsync(request.Id, true);
 
         if (supplier == null)
         {
-            return (Response<OutputModel>)Response.Fail(ResponseState.NotFoundOrEmpty, Messages.SupplierNotFound);
+            return (Response<OutputModel>)Response.Fail(ResponseState.NotFound, Messages.SupplierNotFound);
         }
 
-        var place = await _unitOfWork.Places.FindByTypeAsync(request.Input.StreetId, PlaceType.street);
+        var place = await _unitOfWork.Places.FindByTypeAsync(request.Input.StreetId, PlaceType.Street);
 
         if (place == null)
         {
-            return (Response<OutputModel>)Response.Fail(ResponseState.NotFoundOrEmpty, Messages.StreetNotFound);
+            return (Response<OutputModel>)Response.Fail(ResponseState.NotFound, Messages.StreetNotFound);
         }
 
         // Captured before the account is modified, so the published event can carry both the old
@@ -88,11 +88,11 @@ public class UpdateSupplierCommandHandler : ICommandHandler<UpdateSupplierComman
         }
         catch (DbUpdateConcurrencyException)
         {
-            return (Response<OutputModel>)Response.Fail(ResponseState.ConcurrencyOrDuplicate, Messages.SupplierNotFound);
+            return (Response<OutputModel>)Response.Fail(ResponseState.Conflict, Messages.SupplierNotFound);
         }
         catch (DbUpdateException)
         {
-            return (Response<OutputModel>)Response.Fail(ResponseState.ConcurrencyOrDuplicate, Messages.SupplierNotFound);
+            return (Response<OutputModel>)Response.Fail(ResponseState.Conflict, Messages.SupplierNotFound);
         }
 
         return Response.SuccessEdit(supplier.ToModel());

@@ -36,8 +36,8 @@ namespace IxdaLor.ERP.Application.Handlers.Supplier.Queries.GetSupplier
         public async Task<Response<OutputModel>> Handle(GetSupplierQuery request, CancellationToken cancellationToken)
         {
 
-            if (!_currentUser.HasPermission(EnumPermission.GetSupplier))
-                return Response.Fail<OutputModel>(ResponseState.UnAuthorized, Messages.DontHavePermission);
+            if (!_currentUser.HasPermission(EnumPermission.ViewSupplier))
+                return Response.Fail<OutputModel>(ResponseState.Unauthorized, Messages.DontHavePermission);
 
             // No ignoreDeleted argument is passed here, so deleted suppliers are treated by the
             // repository's default.

@@ -25,8 +25,8 @@ namespace IxdaLor.ERP.Application.Handlers.Supplier.Queries.GetSupplierLedger
 
         public async Task<Response<SupplierLedgerResult>> Handle(GetSupplierLedgerQuery request, CancellationToken cancellationToken)
         {
-            if (!_currentUser.HasPermission(EnumPermission.GetSupplier))
-                return Response.Fail<SupplierLedgerResult>(ResponseState.UnAuthorized, Messages.DontHavePermission);
+            if (!_currentUser.HasPermission(EnumPermission.ViewSupplier))
+                return Response.Fail<SupplierLedgerResult>(ResponseState.Unauthorized, Messages.DontHavePermission);
 
             // Deleted suppliers are included, so a statement can still be produced for history
             // after a supplier is removed.

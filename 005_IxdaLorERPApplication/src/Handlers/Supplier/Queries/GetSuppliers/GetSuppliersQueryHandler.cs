@@ -29,8 +29,8 @@ namespace IxdaLor.ERP.Application.Handlers.Supplier.Queries.GetSuppliers
 
         public async Task<Response<IndexModel>> Handle(GetSuppliersQuery request, CancellationToken cancellationToken)
         {
-            if (!_currentUser.HasPermission(EnumPermission.GetSupplier))
-                return Response.Fail<IndexModel>(ResponseState.UnAuthorized, Messages.DontHavePermission);
+            if (!_currentUser.HasPermission(EnumPermission.ViewSupplier))
+                return Response.Fail<IndexModel>(ResponseState.Unauthorized, Messages.DontHavePermission);
 
             var suppliers = await _unitOfWork.Suppliers.SearchAsync(request.Filter, AsSupplier.IgnoreDeleted);
             // The count runs with the same filter and the same deleted-rows option as the search,

@@ -32,8 +32,8 @@ namespace IxdaLor.ERP.Application.Handlers.Supplier.Queries.Preload
         {
             // This uses the same permission as reading a single supplier, so anyone who can view
             // suppliers can also preload.
-            if (!_currentUser.HasPermission(EnumPermission.GetSupplier))
-                return Response.Fail<PreloadModel>(ResponseState.UnAuthorized, Messages.DontHavePermission);
+            if (!_currentUser.HasPermission(EnumPermission.ViewSupplier))
+                return Response.Fail<PreloadModel>(ResponseState.Unauthorized, Messages.DontHavePermission);
 
 
             // A default filter is used for both the search and the count, so the count describes

@@ -27,12 +27,12 @@ namespace IxdaLor.ERP.Application.Handlers.Sync.Queries.GetCatalogItemsByIds
             // Permission is checked before anything else, so an unauthorised caller learns
             // nothing, not even whether the batch is too large.
             if (!_currentUser.HasPermission(EnumPermission.SyncCatalog))
-                return Response.Fail<List<CatalogSyncItemModel>>(ResponseState.UnAuthorized);
+                return Response.Fail<List<CatalogSyncItemModel>>(ResponseState.Unauthorized);
 
             // The limit is tested on the raw list, before duplicates and empty ids are removed.
             // Two hundred copies of one id pass, while 201 ids fail even if many of them repeat.
             if (request.Ids.Count > 200)
-                return Response.Fail<List<CatalogSyncItemModel>>(ResponseState.DataisIncorrect, $"الحدّ {200} معرّفاً في الدفعة");
+                return Response.Fail<List<CatalogSyncItemModel>>(ResponseState.BadRequest, $"الحدّ {200} معرّفاً في الدفعة");
 
             // إزالة التكرار والمعرّفات الفارغة
             var ids = request.Ids.Where(id => id != Guid.Empty).Distinct().ToList();

@@ -24,7 +24,7 @@ public class GetCatalogSyncQueryHandler : IQueryHandler<GetCatalogSyncQuery, Pag
 
     public async Task<Response<PaginationModel<CatalogSyncItemModel>>> Handle(GetCatalogSyncQuery request, CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.ApiAccess))
+        if (!_currentUser.HasPermission(EnumPermission.SyncCatalog))
         {
             return Response.Fail(ResponseState.Unauthorized);
         }

@@ -23,7 +23,7 @@ public class GetStockDeltaQueryHandler : IQueryHandler<GetStockDeltaQuery, Stock
 
     public async Task<Response<StockDeltaResultModel>> Handle(GetStockDeltaQuery request, CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.ApiAccess))
+        if (!_currentUser.HasPermission(EnumPermission.SyncCatalog))
         {
             return Response.Fail(ResponseState.Unauthorized);
         }

@@ -23,7 +23,7 @@ public class FilterTransferVouchersQueryHandler : IQueryHandler<FilterTransferVo
 
     public async Task<Response<IEnumerable<OutputModel>>> Handle(FilterTransferVouchersQuery request, CancellationToken cancellationToken)
     {
-        if (!_parameters.CurrentUser.HasPermission(EnumPermission.TransferVoucherShow))
+        if (!_parameters.CurrentUser.HasPermission(EnumPermission.ViewVoucher))
         {
             return Response.Fail(ResponseState.Unauthorized);
         }

@@ -23,7 +23,7 @@ public class PreloadTransferVoucherQueryHandler : IQueryHandler<PreloadTransferV
     public async Task<Response<PreLoadModel>> Handle(PreloadTransferVoucherQuery request, CancellationToken cancellationToken)
     {
         // Requires ManageTransfers. Unlike the treasury handlers, this failure carries no message.
-        if (!_parameters.CurrentUser.HasPermission(EnumPermission.ManageTransfers)) return Response.Fail(ResponseState.DoNotHavePermission);
+        if (!_parameters.CurrentUser.HasPermission(EnumPermission.AddVoucher)) return Response.Fail(ResponseState.Forbidden);
         // Business construction gets the shared parameters; its two other arguments are null.
         return await new TransferVoucherBusiness(_parameters, null, null).PreloadAsync(request.Type);
     }

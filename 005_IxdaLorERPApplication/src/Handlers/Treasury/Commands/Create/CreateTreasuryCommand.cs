@@ -36,19 +36,19 @@ public class CreateTreasuryCommandHandler : ICommandHandler<CreateTreasuryComman
 
     public async Task<Response<OutputModel>> Handle(CreateTreasuryCommand request, CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.AddTreasury)) return Response.Fail(ResponseState.DoNotHavePermission, Messages.DontHavePermission);
+        if (!_currentUser.HasPermission(EnumPermission.AddTreasury)) return Response.Fail(ResponseState.Forbidden, Messages.DontHavePermission);
         // A branch is required because the new treasury is tied to CurrentBranchId further down.
         // This check is what makes the later `!` safe.
-        if (!_currentUser.CurrentBranchId.HasValue) return Response.Fail(ResponseState.CurrentlyUsing, "لا فرع تشغيل محدَّد لإنشاء الخزينة");
+        if (!_currentUser.CurrentBranchId.HasValue) return Response.Fail(ResponseState.Unacceptable, "لا فرع تشغيل محدَّد لإنشاء الخزينة");
 
         var accountTree = await _unitOfWork.AccountsTrees.GetByNumberAsync("10201");
-        if (accountTree == null) return Response.Fail(ResponseState.DataNotFound, Messages.AccountsTreeNotFound);
+        if (accountTree == null) return Response.Fail(ResponseState.NotFound, Messages.AccountsTreeNotFound);
 
         // The next child index is one above the value the repository returns for the parent.
         var lastChild = await _unitOfWork.AccountsTrees.GetChildAccountNumbersAsync(accountTree.Id) + 1;
         // The index gets five digits, so 99999 is the last slot. For example, index 7 under
         // "10201" gives "1020100007".
-        if (lastChild > 99999) return Response.Fail(ResponseState.CurrentlyUsing, Messages.AccountsTreeIsFull);
+        if (lastChild > 99999) return Response.Fail(ResponseState.Unacceptable, Messages.AccountsTreeIsFull);
         var accountNumber = accountTree.Number + lastChild.ToString().PadLeft(5, '0');
 
         var baseCurrency = await _unitOfWork.Currencies.GetBaseCurrencyAsync();

@@ -32,12 +32,12 @@ public class DeleteTreasuryCommandHandler : ICommandHandler<DeleteTreasuryComman
 
     public async Task<Response> Handle(DeleteTreasuryCommand request, CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.DeleteTreasury)) return Response.Fail(ResponseState.DoNotHavePermission, Messages.DontHavePermission);
+        if (!_currentUser.HasPermission(EnumPermission.DeleteTreasury)) return Response.Fail(ResponseState.Forbidden, Messages.DontHavePermission);
         var treasury = await _unitOfWork.Treasuries.FindAsync(request.Id, true);
-        if (treasury == null) return Response.Fail(ResponseState.DataNotFound, Messages.TreasuryNotFound);
+        if (treasury == null) return Response.Fail(ResponseState.NotFound, Messages.TreasuryNotFound);
         // A treasury that is not available is refused with CurrentlyUsing, and nothing is changed
         // or published.
-        if (!treasury.IsAvailable) return Response.Fail(ResponseState.CurrentlyUsing, Messages.TreasuryInUse);
+        if (!treasury.IsAvailable) return Response.Fail(ResponseState.Unacceptable, Messages.TreasuryInUse);
 
         // Disable the account first so the ledger account and the treasury leave service together
         // in one save.

@@ -34,9 +34,9 @@ public class UpdateTreasuryCommandHandler : ICommandHandler<UpdateTreasuryComman
 
     public async Task<Response<OutputModel>> Handle(UpdateTreasuryCommand request, CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.EditTreasury)) return Response.Fail(ResponseState.DoNotHavePermission, Messages.DontHavePermission);
+        if (!_currentUser.HasPermission(EnumPermission.EditTreasury)) return Response.Fail(ResponseState.Forbidden, Messages.DontHavePermission);
         var treasury = await _unitOfWork.Treasuries.FindAsync(request.Id, true);
-        if (treasury == null) return Response.Fail(ResponseState.DataNotFound, Messages.TreasuryNotFound);
+        if (treasury == null) return Response.Fail(ResponseState.NotFound, Messages.TreasuryNotFound);
 
         // Capture the name before Modify overwrites it, so both update events can carry the old
         // and the new name.

@@ -25,8 +25,8 @@ public class CreateUserCommandHandler(
         CreateUserCommand request,
         CancellationToken cancellationToken)
     {
-        if (!currentUser.HasPermission(EnumPermission.Create))
-            return Response.Fail(ResponseState.ForbiddenForUser, Messages.DontHavePermission);
+        if (!currentUser.HasPermission(EnumPermission.AddUser))
+            return Response.Fail(ResponseState.Forbidden, Messages.DontHavePermission);
 
         var input = request.Input;
 
@@ -34,11 +34,11 @@ public class CreateUserCommandHandler(
         // returns a validation error.
         var foundGroup = await unitOfWork.Groups.FindAsync(input.GroupId, true);
         if (foundGroup is null)
-            return Response.Fail(ResponseState.ValidationError, Messages.GroupNotFound);
+            return Response.Fail(ResponseState.BadRequest, Messages.GroupNotFound);
 
         var foundDepartment = await unitOfWork.Departments.FindAsync(input.DepartmentId, false);
         if (foundDepartment is null)
-            return Response.Fail(ResponseState.ValidationError, Messages.DepartmentNotFound);
+            return Response.Fail(ResponseState.BadRequest, Messages.DepartmentNotFound);
 
         // The password is trimmed before hashing, matching how Update treats a new password.
         var password = passwordHasher.Hash(input.Password.Trim());

@@ -23,20 +23,20 @@ public class DeleteUserCommandHandler(
     {
         // Permission is checked before any lookup, so a caller without Delete rights learns
         // nothing about whether the id exists.
-        if (!currentUser.HasPermission(EnumPermission.Delete))
-            return Response.Fail(ResponseState.ForbiddenForUser, Messages.DontHavePermission);
+        if (!currentUser.HasPermission(EnumPermission.DeleteUser))
+            return Response.Fail(ResponseState.Forbidden, Messages.DontHavePermission);
 
         var foundUser = await unitOfWork.Users.FindAsync(request.Id, true);
         if (foundUser is null)
-            return Response.Fail(ResponseState.ValidationError, Messages.UserNotFound);
+            return Response.Fail(ResponseState.BadRequest, Messages.UserNotFound);
 
         // The built-in system account, matched by name, can never be deleted.
         if (foundUser.Name == "مستخدم النظام")
-            return Response.Fail(ResponseState.InvariantViolation, Messages.CannotRemoveSystemUser);
+            return Response.Fail(ResponseState.Unacceptable, Messages.CannotRemoveSystemUser);
 
         // The logged-in user cannot delete their own account.
         if (foundUser.Id == currentUser.Id)
-            return Response.Fail(ResponseState.InvariantViolation, Messages.CannotRemoveLoginUser);
+            return Response.Fail(ResponseState.Unacceptable, Messages.CannotRemoveLoginUser);
 
         // The deleted event is published after Delete, using the next sequence number for this
         // user.

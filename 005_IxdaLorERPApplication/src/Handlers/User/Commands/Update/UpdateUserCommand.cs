@@ -26,12 +26,12 @@ public class UpdateUserCommandHandler(
         UpdateUserCommand request,
         CancellationToken cancellationToken)
     {
-        if (!currentUser.HasPermission(EnumPermission.Edit))
-            return Response.Fail(ResponseState.ForbiddenForUser, Messages.DontHavePermission);
+        if (!currentUser.HasPermission(EnumPermission.EditUser))
+            return Response.Fail(ResponseState.Forbidden, Messages.DontHavePermission);
 
         var foundUser = await unitOfWork.Users.FindAsync(request.Id, true);
         if (foundUser is null)
-            return Response.Fail(ResponseState.ValidationError, Messages.UserNotFound);
+            return Response.Fail(ResponseState.BadRequest, Messages.UserNotFound);
 
         var input    = request.Input;
         // A blank or whitespace-only password keeps the stored hash. Any other value is trimmed
@@ -52,11 +52,11 @@ public class UpdateUserCommandHandler(
 
         var foundGroup = await unitOfWork.Groups.FindAsync(input.GroupId, true);
         if (foundGroup is null)
-            return Response.Fail(ResponseState.ValidationError, Messages.GroupNotFound);
+            return Response.Fail(ResponseState.BadRequest, Messages.GroupNotFound);
 
         var foundDepartment = await unitOfWork.Departments.FindAsync(input.DepartmentId, false);
         if (foundDepartment is null)
-            return Response.Fail(ResponseState.ValidationError, Messages.DepartmentNotFound);
+            return Response.Fail(ResponseState.BadRequest, Messages.DepartmentNotFound);
 
         // Captured before Modify overwrites it, so the updated event can carry both the previous
         // and the new name.

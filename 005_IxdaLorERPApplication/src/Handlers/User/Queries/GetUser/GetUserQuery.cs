@@ -26,8 +26,8 @@ public class GetUserQueryHandler : IQueryHandler<GetUserQuery, OutputModel>
 
     public async Task<Response<OutputModel>> Handle(GetUserQuery request, CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.SYSTEM))
-            return Response.Fail(ResponseState.PermissionRequired, Messages.DontHavePermission);
+        if (!_currentUser.HasPermission(EnumPermission.ViewUser))
+            return Response.Fail(ResponseState.Forbidden, Messages.DontHavePermission);
 
         var user = await _unitOfWork.Users.FindAsync(request.Id, true);
 

@@ -26,8 +26,8 @@ public class GetUsersQueryHandler : IQueryHandler<GetUsersQuery, List<KeyValuePa
 
     public async Task<Response<List<KeyValuePair>>> Handle(GetUsersQuery request, CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.SYSTEM))
-            return Response.Fail(ResponseState.PermissionRequired, Messages.DontHavePermission);
+        if (!_currentUser.HasPermission(EnumPermission.ViewUser))
+            return Response.Fail(ResponseState.Forbidden, Messages.DontHavePermission);
 
         var result = (await _unitOfWork.Users.SearchAsync(AsUser.KeyValuePairModel, AsUser.IgnoreDeleted)).ToList();
 

@@ -27,8 +27,8 @@ public class PreloadUserQueryHandler : IQueryHandler<PreloadUserQuery, PreloadMo
 
     public async Task<Response<PreloadModel>> Handle(PreloadUserQuery request, CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.SYSTEM))
-            return Response.Fail(ResponseState.PermissionRequired, Messages.DontHavePermission);
+        if (!_currentUser.HasPermission(EnumPermission.ViewUser))
+            return Response.Fail(ResponseState.Forbidden, Messages.DontHavePermission);
 
         var groups = await _unitOfWork.Groups.GetAllAsync(AsGroup.KeyValuePair);
         var departments = await _unitOfWork.Departments.GetAllAsync(AsDepartment.KeyValuePair);

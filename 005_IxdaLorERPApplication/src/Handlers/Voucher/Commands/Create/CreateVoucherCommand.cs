@@ -29,7 +29,7 @@ public class CreateVoucherCommandHandler : ICommandHandler<CreateVoucherCommand,
 
         var businessLogic = new VoucherBusiness(_parameters, null);
         
-        if (request.Input.Type != Core.Models.Enums.Vouchers.VoucherType.EXCHANGE)
+        if (request.Input.Type != Core.Models.Enums.Vouchers.VoucherType.Exchange)
         {
             // Create Receive Voucher
             return businessLogic.CreateReceiveAsync(request.Input);

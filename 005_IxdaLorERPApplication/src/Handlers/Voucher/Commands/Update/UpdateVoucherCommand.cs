@@ -24,7 +24,7 @@ public class UpdateVoucherCommandHandler : ICommandHandler<UpdateVoucherCommand,
     {
         var businessLogic = new VoucherBusiness(_parameters, null);
 
-        if (request.Input.Type != VoucherType.EXCHANGE)
+        if (request.Input.Type != VoucherType.Exchange)
         {
             return businessLogic.EditReceiveAsync(request.Id, request.Input);
         }

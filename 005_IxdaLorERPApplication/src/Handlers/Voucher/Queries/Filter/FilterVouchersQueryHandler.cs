@@ -19,9 +19,9 @@ public class FilterVouchersQueryHandler : IQueryHandler<FilterVouchersQuery, IEn
 
     public async Task<Response<IEnumerable<OutputModel>>> Handle(FilterVouchersQuery request, CancellationToken cancellationToken)
     {
-        if (!_parameters.CurrentUser.HasPermission(EnumPermission.DOCUMENTS))
+        if (!_parameters.CurrentUser.HasPermission(EnumPermission.ViewVoucher))
         {
-            return Response.Fail(ResponseState.PermissionRequired);
+            return Response.Fail(ResponseState.Forbidden);
         }
 
         var voucherBusiness = new VoucherBusiness(_parameters, null);

@@ -14,8 +14,8 @@ public class GetVoucherForEditQueryHandler(ApplicationParameters parameters) :
 
     public async Task<Response<OutputModel>> Handle(GetVoucherForEditQuery request, CancellationToken cancellationToken)
     {
-        if (!_parameters.CurrentUser.HasPermission(EnumPermission.ManageVouchers))
-            return (Response<OutputModel>)Response.Fail(ResponseState.AccessDenied);
+        if (!_parameters.CurrentUser.HasPermission(EnumPermission.AddVoucher))
+            return (Response<OutputModel>)Response.Fail(ResponseState.Forbidden);
 
         VoucherBusiness business = new(_parameters);
 

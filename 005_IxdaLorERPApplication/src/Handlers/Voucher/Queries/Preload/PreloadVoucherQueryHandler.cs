@@ -14,8 +14,8 @@ public class PreloadVoucherQueryHandler(ApplicationParameters parameters) :
 
     public async Task<Response<PreLoadModel>> Handle(PreloadVoucherQuery request, CancellationToken cancellationToken)
     {
-        if (!_parameters.CurrentUser.HasPermission(EnumPermission.ManageVouchers))
-            return (Response<PreLoadModel>)Response.Fail(ResponseState.AccessDenied);
+        if (!_parameters.CurrentUser.HasPermission(EnumPermission.AddVoucher))
+            return (Response<PreLoadModel>)Response.Fail(ResponseState.Forbidden);
 
         VoucherBusiness business = new(_parameters);
 

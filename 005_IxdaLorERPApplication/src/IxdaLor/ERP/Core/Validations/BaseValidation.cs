@@ -38,10 +38,10 @@ public abstract class BaseValidation
         // A user who is not signed in gets UnAuthorized even without the permission; a signed-in
         // user lacking it gets Forbidden.
         var state = !_user.IsAuthenticated || !_user.HasPermission(permission)
-            ? (!_user.IsAuthenticated ? ResponseState.UnAuthorized : ResponseState.Forbidden)
-            : ResponseState.Success;
+            ? (!_user.IsAuthenticated ? ResponseState.Unauthorized : ResponseState.Forbidden)
+            : ResponseState.Valid;
 
-        if (state != ResponseState.Success)
+        if (state != ResponseState.Valid)
         {
             // Response is set only on failure; after a pass it keeps whatever value it had before.
             Response = Response.Fail(state);
