@@ -1,12 +1,9 @@
 using FluentValidation;
 using IxdaLor.ERP.Application.Application;
 using IxdaLor.ERP.Application.Contracts;
-using IxdaLor.ERP.Application.Contracts.Departments.V1;
 using IxdaLor.ERP.Application.Contracts.Services;
 using IxdaLor.ERP.Application.Dtos.Send.Inventories.V1;
 using IxdaLor.ERP.Application.Events;
-using IxdaLor.ERP.Application.Events.DTOs.Inventorys;
-using IxdaLor.ERP.Application.Mapper;
 using IxdaLor.ERP.Application.Validations.Inventory;
 using IxdaLor.ERP.Application.Validations.RecoveredPurchases;
 using IxdaLor.ERP.Core;
@@ -18,7 +15,6 @@ using IxdaLor.ERP.Core.Entities.ItemComponent.ItemMovements;
 using IxdaLor.ERP.Core.Entities.RecoveredPurchaseDetails;
 using IxdaLor.ERP.Core.Entities.RecoveredPurchases;
 using IxdaLor.ERP.Core.Entities.UserLogs;
-using IxdaLor.ERP.Core.Enums;
 using IxdaLor.ERP.Core.Extensions;
 using IxdaLor.ERP.Core.Extensions.Accounts;
 using IxdaLor.ERP.Core.Extensions.GeneralExtentions;
@@ -36,7 +32,6 @@ using IxdaLor.ERP.Core.Models.ItemComponent.Item;
 using IxdaLor.ERP.Core.Models.RecoveredPurchases;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
-using IxdaLor.ERP.Core.UserLogs.V1.Args;
 using IxdaLor.ERP.Core.Validations;
 namespace IxdaLor.ERP.Application.Business
 {

@@ -1,5 +1,3 @@
-using IxdaLor.ERP.Core.Domains.Email;
-using IxdaLor.ERP.Core.Domains.Email.BaseModel;
 
 namespace IxdaLor.ERP.Application.Contracts
 {

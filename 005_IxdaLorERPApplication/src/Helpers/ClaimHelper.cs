@@ -1,5 +1,5 @@
 using System.Security.Claims;
-using IxdaLor.ERP.Application.Extensions;
+using IxdaLor.ERP.Core.Extensions;
 
 namespace IxdaLor.ERP.Application.Helpers;
 

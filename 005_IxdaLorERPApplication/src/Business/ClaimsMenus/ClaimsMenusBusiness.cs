@@ -8,7 +8,7 @@ using IxdaLor.ERP.Core.Entities.AccountingComponent.BonodAccount;
 using IxdaLor.ERP.Core.Entities.ClaimsMenuDetails;
 using IxdaLor.ERP.Core.Entities.ClaimsMenus;
 using IxdaLor.ERP.Core.Entities.UserLogs;
-using IxdaLor.ERP.Core.EnumPermission;
+using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Extensions.ClaimsMenus;
 using IxdaLor.ERP.Core.Models.ClaimsMenus;
 using IxdaLor.ERP.Core.Models.Enums;

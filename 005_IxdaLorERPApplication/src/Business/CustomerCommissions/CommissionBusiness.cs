@@ -1,5 +1,4 @@
 using IxdaLor.ERP.Application.Application;
-using IxdaLor.ERP.Application.Interfaces;
 using IxdaLor.ERP.Application.IRepositories.CustomerCommissions;
 using IxdaLor.ERP.Application.Validations.CustomerCommissions;
 using IxdaLor.ERP.Core;
@@ -20,7 +19,6 @@ using IxdaLor.ERP.Core.Entities;
 using IxdaLor.ERP.Core.Entities.Vouchers;
 using Microsoft.Extensions.Logging;
 using Microsoft.EntityFrameworkCore;
-using IxdaLor.ERP.Application.Write;
 using IxdaLor.ERP.Application.Dtos.Send.Wallets.V1;
 using VoucherOutputModel = IxdaLor.ERP.Core.Models.Voucher.OutputModel;
 

@@ -6,8 +6,6 @@ using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Entities.ItemGroupItems;
 using IxdaLor.ERP.Core.Entities.ItemGroups;
 using IxdaLor.ERP.Core.Entities.UserLogs;
-using IxdaLor.ERP.Core.EntityDto;
-using IxdaLor.ERP.Core.EntityDto.Dtos;
 using IxdaLor.ERP.Core.Extensions;
 using IxdaLor.ERP.Core.Extensions.ItemGroups;
 using IxdaLor.ERP.Core.Models.Enums.UserLogs;

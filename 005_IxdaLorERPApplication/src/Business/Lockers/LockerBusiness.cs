@@ -4,8 +4,6 @@ using IxdaLor.ERP.Application.Events;
 using IxdaLor.ERP.Application.Validations.Lockers;
 using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Entities.Lockers;
-using IxdaLor.ERP.Core.EntityDto;
-using IxdaLor.ERP.Core.EntityDto.Dtos;
 using IxdaLor.ERP.Core.Extensions.Lockers;
 using IxdaLor.ERP.Core.Models.Lockers;
 using IxdaLor.ERP.Core.Resources;

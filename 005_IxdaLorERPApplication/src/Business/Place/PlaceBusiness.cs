@@ -3,7 +3,6 @@ using IxdaLor.ERP.Application.Dtos.Send.Places.V1;
 using IxdaLor.ERP.Application.Events;
 using IxdaLor.ERP.Application.Validations.Place;
 using IxdaLor.ERP.Core;
-using IxdaLor.ERP.Core.Entities.AggregateDomain.Places;
 using IxdaLor.ERP.Core.Extensions.Place;
 using IxdaLor.ERP.Core.Models.Screen;
 using IxdaLor.ERP.Core.Resources;

@@ -1,10 +1,7 @@
 using IxdaLor.ERP.Application.Application;
 using IxdaLor.ERP.Application.Contracts;
-using IxdaLor.ERP.Application.Dtos.Send.Expenses.V1;
-using IxdaLor.ERP.Application.Queries.Expenses;
 using IxdaLor.ERP.Application.Validations.PurchaseInvoices;
 using IxdaLor.ERP.Core;
-using IxdaLor.ERP.Core.Entities.Accounting;
 using IxdaLor.ERP.Core.Extensions.Accounts;
 using IxdaLor.ERP.Core.Extensions.Expenses;
 using IxdaLor.ERP.Core.Extensions.GeneralExtentions;

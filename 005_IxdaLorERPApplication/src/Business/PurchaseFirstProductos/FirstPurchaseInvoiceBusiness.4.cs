@@ -1,7 +1,4 @@
 using Microsoft.EntityFrameworkCore;
-using IxdaLor.ERP.Application.Models;
-using IxdaLor.ERP.Application.Models.Purchases.Invoices;
-using IxdaLor.ERP.Application.Models.StoreInventory;
 using IxdaLor.ERP.Application.Validations.PurchaseInvoices;
 using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Entities.AccountingComponent.BonodAccount;
@@ -11,7 +8,6 @@ using IxdaLor.ERP.Core.Models.PurchaseInvoices;
 using IxdaLor.ERP.Core.Models.PurchaseRejectioninvoiceDetails;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
-using IxdaLor.ERP.Core.ViewModels;
 
 namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos;
 

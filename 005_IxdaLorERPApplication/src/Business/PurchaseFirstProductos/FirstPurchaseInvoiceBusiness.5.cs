@@ -1,4 +1,3 @@
-using IxdaLor.ERP.Application.Definition;
 using IxdaLor.ERP.Application.Validations.PurchaseInvoices;
 using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Entities;

@@ -1,12 +1,7 @@
 #nullable disable
-using IxdaLor.ERP.Application.Helper;
 using IxdaLor.ERP.Application.IRepositories.InventoryDetails;
-using IxdaLor.ERP.Application.Utilities;
-using IxdaLor.ERP.Application.Validations.Extensions;
 using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Entities.AccountingComponent.BonodAccount;
-using IxdaLor.ERP.Core.Entities.Admins;
-using IxdaLor.ERP.Core.Entities.Departments;
 using IxdaLor.ERP.Core.Entities.InventoryDetailAccountingHistories;
 using IxdaLor.ERP.Core.Entities.InventoryDetails;
 using IxdaLor.ERP.Core.Entities.ItemComponent.ItemMovements;
@@ -16,7 +11,6 @@ using IxdaLor.ERP.Core.Entities.PurchaseInvoices;
 using IxdaLor.ERP.Core.Entities.Sessions;
 using IxdaLor.ERP.Core.Entities.UserLogs;
 using IxdaLor.ERP.Core.Entities;
-using IxdaLor.ERP.Core.Files;
 using IxdaLor.ERP.Core.Models.AccountingModels.AccountDetailModels;
 using IxdaLor.ERP.Core.Models.Enum.ItemMovements;
 using IxdaLor.ERP.Core.Models.Enums;

@@ -1,8 +1,6 @@
 using IxdaLor.ERP.Application.Application;
 using IxdaLor.ERP.Application.Business;
 using IxdaLor.ERP.Application.Contracts;
-using IxdaLor.ERP.Application.Operations;
-using IxdaLor.ERP.Application.Repositories.PurchaseFirstProductos.Request;
 using IxdaLor.ERP.Application.Services;
 using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Entities;
@@ -15,8 +13,6 @@ using IxdaLor.ERP.Core.Entities.PurchaseInvoices;
 using IxdaLor.ERP.Core.Extensions.Accounts;
 using IxdaLor.ERP.Core.Extensions.AccountAndBonod.Accounts;
 using IxdaLor.ERP.Core.Extensions.GeneralExtentions;
-using IxdaLor.ERP.Core.Messages.PurchaseFirstProductos.FirstPurchaseInvoiceMessages;
-using IxdaLor.ERP.Core.Messages.PurchaseInvoices.CreateInvoiceMessages;
 using IxdaLor.ERP.Core.Models.AccountingModels.AccountDetailModels;
 using IxdaLor.ERP.Core.Models.AccountingModels.AccountModels;
 using IxdaLor.ERP.Core.Models.BonodAccount;

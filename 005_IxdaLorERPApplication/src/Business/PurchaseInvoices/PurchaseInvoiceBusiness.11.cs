@@ -1,14 +1,9 @@
 using Microsoft.EntityFrameworkCore;
-using IxdaLor.ERP.Application.Dtos.Send.AccountingComponent.BonodAccount.V1;
 using IxdaLor.ERP.Application.Dtos.Send.PurchaseInvoices.V1;
 using IxdaLor.ERP.Application.Dtos.Send.Wallets.V1;
 using IxdaLor.ERP.Application.Events;
-using IxdaLor.ERP.Application.Extensions.Mapper;
 using IxdaLor.ERP.Core.Entities.AccountingComponent.BonodAccount;
-using IxdaLor.ERP.Core.Entities.Currencies;
-using IxdaLor.ERP.Core.Entities.Inventories;
 using IxdaLor.ERP.Core.Entities.PurchaseInvoices;
-using IxdaLor.ERP.Core.Entities.Users;
 using IxdaLor.ERP.Core.Models.Base;
 using IxdaLor.ERP.Core.Models.InventoryDetails;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
@@ -19,12 +14,8 @@ using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Application.Dtos.Send.Inventories.V1;
 using IxdaLor.ERP.Core.Entities.InventoryDetails;
-using IxdaLor.ERP.Core.Entities.StockTaking;
-using IxdaLor.ERP.Application.Dtos.Send.StockTaking.V2;
 using IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice;
-using IxdaLor.ERP.Core.Entities.AccountingComponent.ModelAccount;
 using IxdaLor.ERP.Core.Models.Enums.AccountingComponent.AccountDevision;
-using IxdaLor.ERP.Application.Extensions.Extentions;
 using IxdaLor.ERP.Core.Models.PurchaseExpenses;
 using ItemMeasureUnitInputModel = IxdaLor.ERP.Core.Models.Invoices.ItemMeasureUnit.InputModel;
 
@@ -35,7 +26,6 @@ using AccountsJournalRoundingResult = IxdaLor.ERP.Core.Models.AccountingComponen
 using TransactionType = IxdaLor.ERP.Core.Entities.AccountingComponent.BonodAccount.TransactionType;
 using IxdaLor.ERP.Core.Entities.ItemComponent.ItemMovements;
 using IxdaLor.ERP.Core.Entities.ItemComponent;
-using IxdaLor.ERP.Core.Entities.DepartmentComponent;
 using IxdaLor.ERP.Core.Models.DepartmentComponent.Department;
 
 namespace IxdaLor.ERP.Application.Business.PurchaseInvoices

@@ -1,4 +1,3 @@
-using IxdaLor.ERP.Application.Helper;
 using IxdaLor.ERP.Application.Services;
 using IxdaLor.ERP.Application.Validations.PurchaseInvoices;
 using IxdaLor.ERP.Core.Entities;
@@ -9,7 +8,6 @@ using IxdaLor.ERP.Core.Entities.InventoryDetails;
 using IxdaLor.ERP.Core.Entities.ItemComponent.ItemMovements;
 using IxdaLor.ERP.Core.Entities.Sessions;
 using IxdaLor.ERP.Core.Entities.Vouchers;
-using IxdaLor.ERP.Core.Events.PurchasInvoiceEvents;
 using IxdaLor.ERP.Core.Models.AccountingModels.AccountDetailModels;
 using IxdaLor.ERP.Core.Models.Enum.ItemMovements;
 using IxdaLor.ERP.Core.Models.Enums;

@@ -313,8 +313,8 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
             await purchaseInvoice.ToUpdatedDto(oldNumber).PersistAsync(
                 aggregateId: purchaseInvoice.Id,
                 sequence: purchaseInvoice.NextSequence(),
-                user: CurrentUser,
-                uow: UnitOfWork);
+                currentUser: CurrentUser,
+                unitOfWork: UnitOfWork);
             // All vouchers, entries, stock changes and the invoice update are saved together in
             // this single call. An early return above therefore saves none of them.
             await UnitOfWork.CompleteAsync();

@@ -13,9 +13,7 @@ using IxdaLor.ERP.Core.Entities.PurchaseInvoices;
 using IxdaLor.ERP.Core.Models.Enums;
 using IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice;
 using IxdaLor.ERP.Core.Models.PurchaseInvoices;
-using IxdaLor.ERP.Core.Requests.PurchaseInvoices;
 using IxdaLor.ERP.Core.Resources;
-using IxdaLor.ERP.Core.Responses.PurchaseInvoices;
 using IxdaLor.ERP.Core.Shared;
 
 namespace IxdaLor.ERP.Application.Business.PurchaseInvoices

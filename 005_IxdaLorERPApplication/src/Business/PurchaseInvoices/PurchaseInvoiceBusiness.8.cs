@@ -10,7 +10,6 @@ using IxdaLor.ERP.Core.Models.Shipping;
 using IxdaLor.ERP.Core.Models.Stores;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
-using IxdaLor.ERP.Core.ViewModel;
 
 namespace IxdaLor.ERP.Application.Business.PurchaseInvoices;
 

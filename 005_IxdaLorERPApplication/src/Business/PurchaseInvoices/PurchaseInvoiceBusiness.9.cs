@@ -1,22 +1,16 @@
 using MediatR;
-using IxdaLor.ERP.Application.Authorization;
-using IxdaLor.ERP.Application.Common.Services;
 using IxdaLor.ERP.Application.Dtos.Send.PurchaseInvoices.V1;
 using IxdaLor.ERP.Application.Events;
-using IxdaLor.ERP.Application.Acceptance;
 using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Entities;
 using IxdaLor.ERP.Core.Entities.AccountingComponent.BonodAccount;
-using IxdaLor.ERP.Core.Entities.AccountingComponent.BonodEntry;
 using IxdaLor.ERP.Core.Entities.InventoryDetails;
 using IxdaLor.ERP.Core.Entities.ItemComponent.ItemMovements;
 using IxdaLor.ERP.Core.Entities.PurchaseInvoices;
 using IxdaLor.ERP.Core.Entities.PurchaseExpenses;
-using IxdaLor.ERP.Core.Entities.Installments;
 using IxdaLor.ERP.Core.Entities.InventoryDetailAccountingHistories;
 using IxdaLor.ERP.Core.Entities.Sessions;
 using IxdaLor.ERP.Core.Entities.Vouchers;
-using IxdaLor.ERP.Core.Interfaces;
 using IxdaLor.ERP.Core.Models.AccountingModels.AccountDetailModels;
 using IxdaLor.ERP.Core.Models.Enum.ItemMovements;
 using IxdaLor.ERP.Core.Models.Enums;
@@ -33,8 +27,6 @@ using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Application.Business;
 using System.Linq;
-using IxdaLor.ERP.Application.Models.Dtos.Information.Common.Cache;
-using IxdaLor.ERP.Core.Repositories.ICashedRepositories.Cashing.All;
 
 namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
 {

@@ -1,10 +1,7 @@
-using IxdaLor.ERP.Application.Dtos.Outgoing.PurchaseInvoices.V1;
 using IxdaLor.ERP.Application.Dtos.Send.PurchaseInvoices.V1;
 using IxdaLor.ERP.Application.Events;
-using IxdaLor.ERP.Application.Notification;
 using IxdaLor.ERP.Application.Services;
 using IxdaLor.ERP.Core;
-using IxdaLor.ERP.Core.Entities.Errors;
 using IxdaLor.ERP.Core.Entities.Expenses;
 using IxdaLor.ERP.Core.Entities.InventoryDetailAccountingHistories;
 using IxdaLor.ERP.Core.Entities.InventoryDetails;
@@ -12,7 +9,6 @@ using IxdaLor.ERP.Core.Entities.ItemComponent.ItemMovements;
 using IxdaLor.ERP.Core.Entities.PurchaseExpenses;
 using IxdaLor.ERP.Core.Entities.PurchaseInvoices;
 using IxdaLor.ERP.Core.Entities.Vouchers;
-using IxdaLor.ERP.Core.Events.PurchaseInvoiceEvents;
 using IxdaLor.ERP.Core.Models;
 using IxdaLor.ERP.Core.Models.AccountingModels.AccountDetailModels;
 using IxdaLor.ERP.Core.Models.Enum.ItemMovements;

@@ -1,7 +1,6 @@
 using IxdaLor.ERP.Application.Dtos.Send.SalesInvoices.V1;
 using IxdaLor.ERP.Application.Events;
 using IxdaLor.ERP.Application.IBusiness.SalesInvoices;
-using IxdaLor.ERP.Application.Utilities;
 using IxdaLor.ERP.Application.Validations.SalesInvoices;
 using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Entities;
@@ -112,7 +111,7 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
         foreach (var (acc, amt) in resolvedPayments)
             salesInvoice.Payments.Add(new SalesInvoicePayment(acc, amt));
         await salesInvoice.ToCreatedDto().PersistAsync(
-            aggregateId: salesInvoice.Id, version: 1, user: CurrentUser, unitOfWork: UnitOfWork);
+            aggregateId: salesInvoice.Id, sequence: 1, currentUser: CurrentUser, unitOfWork: UnitOfWork);
         salesInvoice.SetSequence(1);
         await UnitOfWork.CompleteAsync();
 

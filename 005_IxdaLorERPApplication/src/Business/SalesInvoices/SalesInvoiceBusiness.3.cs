@@ -1,11 +1,7 @@
 using IxdaLor.ERP.Application.Dtos.Send.SalesInvoices.V1;
 using IxdaLor.ERP.Application.Events;
-using IxdaLor.ERP.Application.Events.Snapshots;
-using IxdaLor.ERP.Application.Filters;
 using IxdaLor.ERP.Application.IBusiness.SalesInvoices;
-using IxdaLor.ERP.Application.IRepositories.Saves;
 using IxdaLor.ERP.Application.IRepositories.SalesInvoices;
-using IxdaLor.ERP.Application.IServices;
 using IxdaLor.ERP.Application.Services;
 using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Entities;

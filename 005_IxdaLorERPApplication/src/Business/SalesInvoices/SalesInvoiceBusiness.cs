@@ -1,10 +1,8 @@
 using IxdaLor.ERP.Application.Contracts.Services;
 using IxdaLor.ERP.Application.Dtos.Send.SalesInvoices.V1;
 using IxdaLor.ERP.Application.Events;
-using IxdaLor.ERP.Application.Extensions;
+using IxdaLor.ERP.Core.Extensions;
 using IxdaLor.ERP.Application.IBusiness.SalesInvoices;
-using IxdaLor.ERP.Application.Requests.SalesInvoices;
-using IxdaLor.ERP.Application.Shared;
 using IxdaLor.ERP.Application.Services;
 using IxdaLor.ERP.Core.Entities;
 // Note: Inventory remains in Entities root namespace
@@ -12,7 +10,6 @@ using IxdaLor.ERP.Core.Entities.AccountingComponent.BonodAccount;
 using IxdaLor.ERP.Core.Entities.CustomerCommissions;
 using IxdaLor.ERP.Core.Entities.InventoryDetailAccountingHistories;
 using IxdaLor.ERP.Core.Entities.InventoryDetails;
-using IxdaLor.ERP.Core.Entities.ItemComponent.ItemMeasureUnits;
 using IxdaLor.ERP.Core.Entities.ItemComponent.ItemMovements;
 using IxdaLor.ERP.Core.Entities.SalesInvoices;
 using IxdaLor.ERP.Core.Entities.Sessions;

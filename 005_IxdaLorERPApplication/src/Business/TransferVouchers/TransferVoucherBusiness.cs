@@ -5,7 +5,6 @@ using IxdaLor.ERP.Application.Events;
 using IxdaLor.ERP.Application.Validations.TransferVouchers;
 using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Entities.AccountingComponent.BonodAccount;
-using IxdaLor.ERP.Core.EntitiesHelpers;
 using IxdaLor.ERP.Core.Extensions.Accounts;
 using IxdaLor.ERP.Core.Extensions.TransferVouchers;
 using IxdaLor.ERP.Core.Models.AccountingModels.AccountDetailModels;

@@ -1,7 +1,6 @@
 using IxdaLor.ERP.Application.Application;
 using IxdaLor.ERP.Application.Validations.UserLogs;
 using IxdaLor.ERP.Core;
-using IxdaLor.ERP.Core.Extensions.UserLogs;
 using IxdaLor.ERP.Core.Models.Pagination;
 using IxdaLor.ERP.Core.Models.UserLogs;
 using IxdaLor.ERP.Core.Shared;

@@ -10,7 +10,6 @@ using IxdaLor.ERP.Application.Contracts.Services;
 using IxdaLor.ERP.Application.Dtos.Send.Vouchers.V1;
 using IxdaLor.ERP.Application.Dtos.Send.Wallets.V1;
 using IxdaLor.ERP.Application.Events;
-using IxdaLor.ERP.Application.Events.Attributes;
 using IxdaLor.ERP.Application.Validations.Vouchers;
 using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Models.AccountingModels.AccountDetailModels;

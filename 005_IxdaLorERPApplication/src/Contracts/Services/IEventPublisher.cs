@@ -7,7 +7,7 @@ namespace IxdaLor.ERP.Application.Contracts.Services
         /// <summary>
         /// sequence is the aggregate's event sequence number for this publish.
         /// </summary>
-        Task PublishAsync<TDto>(TDto dto, Guid aggregateId, long sequence, CancellationToken cancellationToken = default)
+        Task PublishAsync<TDto>(TDto payload, Guid aggregateId, long sequence, CancellationToken cancellationToken = default)
             where TDto : class, IAuditableEvent;
     }
 }

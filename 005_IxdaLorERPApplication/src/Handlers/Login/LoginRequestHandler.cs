@@ -1,5 +1,5 @@
 using MediatR;
-using IxdaLor.ERP.Application.Contracts;
+using IxdaLor.ERP.Application.Service;
 using IxdaLor.ERP.Application.Requests.Login;
 using IxdaLor.ERP.Core.Models.Login;
 using IxdaLor.ERP.Core.Shared;
@@ -21,25 +21,15 @@ namespace IxdaLor.ERP.Application.Handlers.Login
         {
             try
             {
-                // The request is rewrapped into the contracts LoginRequest, which shares its name
-                // with the MediatR request type, so the namespace prefix is required.
-                var user = await _authenticator.LoginAsync(new Contracts.LoginRequest(request.Username, request.Password),
-                cancellationToken);
+                var login = await _authenticator.LoginAsync(request.Username, request.Password);
+                if (!login.IsValid)
+                    return Response.Fail<LoginResponse>(login.State, login.Message);
 
-                // Token and RefreshToken are always empty strings here; only the user details and
-                // permission names are filled.
                 return Response.Success(new LoginResponse()
                 {
                     Token = string.Empty,
                     RefreshToken = string.Empty,
-                    User = new OutputModel()
-                    {
-                        Id = user.Id,
-                        Name = user.Name,
-                        DepartmentId = user.DepartmentId,
-                        IsMainDepartment = user.IsMainDepartment,
-                        PermissionsNames = user.Permissions.ToList()
-                    }
+                    User = login.Model
                 });
             }
             catch (UnauthorizedAccessException ex)

@@ -1,6 +1,5 @@
 using IxdaLor.ERP.Core.Entities.ItemComponent.ItemMovements;
 using IxdaLor.ERP.Core.Entities.ItemDamages;
-using IxdaLor.ERP.Core.Entities.ItemMovementReport;
 using IxdaLor.ERP.Core.Models.Enum.ItemMovements;
 using IxdaLor.ERP.Core.Models.Pagination;
 using System.Linq.Expressions;

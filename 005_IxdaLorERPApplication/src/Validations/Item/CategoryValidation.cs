@@ -5,7 +5,6 @@ using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Core.Models.Enum;
 using IxdaLor.ERP.Core.Models.ItemComponent.Categories;
 using IxdaLor.ERP.Application.IRepositories;
-using IxdaLor.ERP.Application.Validations.Stock;
 using IxdaLor.ERP.Application.Application;
 
 namespace IxdaLor.ERP.Application.Validations.Item

@@ -1,6 +1,5 @@
 using IxdaLor.ERP.Application.Application;
 using IxdaLor.ERP.Application.IRepositories;
-using IxdaLor.ERP.Application.Repositories;
 using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Models.Enum;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;

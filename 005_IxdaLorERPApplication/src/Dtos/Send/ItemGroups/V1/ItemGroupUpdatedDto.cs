@@ -1,7 +1,7 @@
 using System;
 using IxdaLor.ERP.Application.Events;
 using IxdaLor.ERP.Core.Entities.ItemGroups;
-using IxdaLor.ERP.Core.Enums;
+using IxdaLor.ERP.Core.Models.Enums;
 using IxdaLor.ERP.Core.Models.Enum;
 using IxdaLor.ERP.Core.Models.Enums.UserLogs;
 using IxdaLor.ERP.Core.Resources;

@@ -2,7 +2,7 @@ using System;
 using IxdaLor.ERP.Application.Dtos.Send.ManualRecoveredPurchases.V1;
 using IxdaLor.ERP.Application.Events;
 using IxdaLor.ERP.Core.Entities.Lockers;
-using IxdaLor.ERP.Core.Enums;
+using IxdaLor.ERP.Core.Models.Enums;
 using IxdaLor.ERP.Core.Models.Enums.UserLogs;
 using IxdaLor.ERP.Core.Resources;
 

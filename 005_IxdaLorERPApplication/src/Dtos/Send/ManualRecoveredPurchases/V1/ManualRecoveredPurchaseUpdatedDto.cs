@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using IxdaLor.ERP.Application.Events;
 using IxdaLor.ERP.Core.Entities.ManualRecoveredPurchases;
-using IxdaLor.ERP.Core.Enums;
+using IxdaLor.ERP.Core.Models.Enums;
 using IxdaLor.ERP.Core.Models.Enums.UserLogs;
 using IxdaLor.ERP.Core.Resources;
 

@@ -1,6 +1,5 @@
 using IxdaLor.ERP.Application.Events;
 using IxdaLor.ERP.Core.Entities;
-using IxdaLor.ERP.Core.Entities.Base;
 using IxdaLor.ERP.Core.Models.Enums.UserLogs;
 using IxdaLor.ERP.Core.Resources;
 using System;

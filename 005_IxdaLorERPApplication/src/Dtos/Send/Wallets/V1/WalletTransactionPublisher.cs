@@ -35,7 +35,7 @@ public static class WalletTransactionPublisher
         if (wallet.Sequence == 0)
         {
             await wallet.ToCreatedDto().PersistAsync(
-                wallet.Id, sequenceNumber: 1, currentUser, unitOfWork);
+                wallet.Id, sequence: 1, currentUser, unitOfWork);
             wallet.SetSequence(1);
         }
 
@@ -46,7 +46,7 @@ public static class WalletTransactionPublisher
             currencyId: wallet.CurrencyId
         ).PersistAsync(
             wallet.Id,
-            sequenceNumber: wallet.NextSequence(),
+            sequence: wallet.NextSequence(),
             currentUser,
             unitOfWork);
     }

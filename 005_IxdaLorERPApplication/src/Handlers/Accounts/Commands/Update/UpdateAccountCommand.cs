@@ -74,8 +74,8 @@ public class UpdateAccountCommandHandler : ICommandHandler<UpdateAccountCommand,
         await _eventPublisher.PublishAsync(
             account.ToUpdatedDto(oldName),
             aggregateId: account.Id,
-            version: account.NextSequence(),
-            cancellation: cancellationToken);
+            sequence: account.NextSequence(),
+            cancellationToken: cancellationToken);
 
         // حفظ التغييرات
         try

@@ -56,7 +56,7 @@ public class BuildBankEventsHandler : IRequestHandler<BuildBankEventsModel, bool
             try
             {
                 // إنشاء حدث Created
-                var createdEvent = bank.ToCreatedDto().ToBackfillStoredEvent(bank.Id, sequenceNumber: 1);
+                var createdEvent = bank.ToCreatedDto().ToBackfillStoredEvent(bank.Id, sequence: 1);
                 // Sets the entity's sequence to match event number 1, so the entity and the stored
                 // event agree when the save runs.
                 bank.SetSequence(1); // تحديث التسلسل في الكيان
@@ -69,7 +69,7 @@ public class BuildBankEventsHandler : IRequestHandler<BuildBankEventsModel, bool
                 {
                     // Must run after SetSequence(1). The deleted event's number comes from the
                     // entity's sequence, so this ordering keeps it after the created event.
-                    var deletedEvent = bank.ToDeletedDto().ToBackfillStoredEvent(bank.Id, sequenceNumber: bank.NextSequence());
+                    var deletedEvent = bank.ToDeletedDto().ToBackfillStoredEvent(bank.Id, sequence: bank.NextSequence());
                     await _unitOfWork.EventStore.AddAsync(deletedEvent);
                 }
 

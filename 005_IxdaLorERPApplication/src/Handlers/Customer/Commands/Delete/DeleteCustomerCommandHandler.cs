@@ -3,7 +3,6 @@ using IxdaLor.ERP.Application.Contracts;
 using IxdaLor.ERP.Application.Contracts.Services;
 using IxdaLor.ERP.Application.Dtos.Send.Accounts.V1;
 using IxdaLor.ERP.Application.Dtos.Send.Customers.V1;
-using IxdaLor.ERP.Application.Functions;
 using IxdaLor.ERP.Application.IRepositories;
 using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Resources;

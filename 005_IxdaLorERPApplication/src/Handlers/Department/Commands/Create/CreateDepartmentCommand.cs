@@ -111,7 +111,7 @@ public class CreateDepartmentCommandHandler
         await _eventPublisher.PublishAsync(
             department.ToCreatedDto(),
             department.Id,
-            sequenceOverride: 1,
+            sequence: 1,
             cancellationToken);
 
         department.SetSequence(1);

@@ -2,9 +2,7 @@ using MediatR;
 
 using IxdaLor.ERP.Application.Abstractions.Messaging;
 using IxdaLor.ERP.Application.Contracts;
-using IxdaLor.ERP.Application.Dtos.Shared;
 using IxdaLor.ERP.Application.IRepositories;
-using IxdaLor.ERP.Application.Mappers;
 using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Models.FiscalYears;
 using IxdaLor.ERP.Core.Shared;

@@ -1,5 +1,5 @@
 using IxdaLor.ERP.Application.Abstractions.Messaging;
-using IxdaLor.ERP.Application.Constants;
+using IxdaLor.ERP.Core.Constants;
 using IxdaLor.ERP.Application.Contracts;
 using IxdaLor.ERP.Application.Contracts.Services;
 using IxdaLor.ERP.Application.Dtos.Send.Items.V2;
@@ -7,13 +7,11 @@ using IxdaLor.ERP.Application.IRepositories;
 using IxdaLor.ERP.Core.Entities;
 using IxdaLor.ERP.Core.Entities.ItemComponent;
 using IxdaLor.ERP.Core.Entities.OrigenNumbers;
-using IxdaLor.ERP.Core.Enumerations;
 using IxdaLor.ERP.Core.Extensions;
 using IxdaLor.ERP.Core.Models.ItemComponent;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
-using IxdaLor.ERP.Core.Specifications;
 
 namespace IxdaLor.ERP.Application.Handlers.Item.Commands.Create;
 

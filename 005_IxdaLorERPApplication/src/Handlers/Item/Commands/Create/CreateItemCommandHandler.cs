@@ -9,7 +9,6 @@ using IxdaLor.ERP.Application.IRepositories;
 using IxdaLor.ERP.Core.Entities.ItemComponent;
 using IxdaLor.ERP.Core.Entities.Lockers;
 using IxdaLor.ERP.Core.Entities.OrigenNumbers;
-using IxdaLor.ERP.Core.EntityExtensions.ItemComponent;
 using IxdaLor.ERP.Core.Extensions;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
 using IxdaLor.ERP.Core.Resources;

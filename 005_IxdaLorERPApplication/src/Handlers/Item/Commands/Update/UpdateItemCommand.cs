@@ -1,5 +1,5 @@
 using IxdaLor.ERP.Application.Abstractions.Messaging;
-using IxdaLor.ERP.Application.Constants;
+using IxdaLor.ERP.Core.Constants;
 using IxdaLor.ERP.Application.Contracts;
 using IxdaLor.ERP.Application.Contracts.Services;
 using IxdaLor.ERP.Application.Dtos.Send.Items.V2;

@@ -1,6 +1,5 @@
 using IxdaLor.ERP.Application.Contracts;
 using IxdaLor.ERP.Application.Contracts.Services;
-using IxdaLor.ERP.Application.Dtos.Send.Items.V1;
 using IxdaLor.ERP.Application.IRepositories;
 using IxdaLor.ERP.Core.Entities.FastMenus;
 using IxdaLor.ERP.Core.Entities.ItemComponent;

@@ -10,7 +10,7 @@ using IxdaLor.ERP.Core.Models.Items;
 using IxdaLor.ERP.Core.Models.ItemGroups;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
-using IxdaLor.ERP.Core.Entities.Settings;
+using IxdaLor.ERP.Core.Domains.Settings;
 using System.Text.Json;
 
 namespace IxdaLor.ERP.Application.Handlers.ItemGroup.Commands.Create

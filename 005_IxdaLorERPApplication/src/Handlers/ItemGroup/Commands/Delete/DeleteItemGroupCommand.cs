@@ -7,7 +7,7 @@ using IxdaLor.ERP.Application.IRepositories;
 using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
-using IxdaLor.ERP.Core.Entities.Settings;
+using IxdaLor.ERP.Core.Domains.Settings;
 using System.Text.Json;
 using IxdaLor.ERP.Core.Entities.Outbox;
 

@@ -11,7 +11,7 @@ using IxdaLor.ERP.Core.Models.ItemGroups;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 using Microsoft.EntityFrameworkCore;
-using IxdaLor.ERP.Core.Entities.Settings;
+using IxdaLor.ERP.Core.Domains.Settings;
 using System.Text.Json;
 
 namespace IxdaLor.ERP.Application.Handlers.ItemGroup.Commands.Update

@@ -9,7 +9,7 @@ using IxdaLor.ERP.Core.Models.Items;
 using IxdaLor.ERP.Core.Models.ItemGroups;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
-using IxdaLor.ERP.Core.Entities.Settings;
+using IxdaLor.ERP.Core.Domains.Settings;
 
 
 namespace IxdaLor.ERP.Application.Handlers.ItemGroup.Queries.GetItemGroups

@@ -1,7 +1,7 @@
 using IxdaLor.ERP.Application.Abstractions.Messaging;
 using IxdaLor.ERP.Application.Contracts;
 using IxdaLor.ERP.Application.IRepositories;
-using IxdaLor.ERP.Core.EnumPermission;
+using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Extensions.Markets;
 using IxdaLor.ERP.Core.Models.Markets;
 using IxdaLor.ERP.Core.Resources;

@@ -124,8 +124,8 @@ namespace IxdaLor.ERP.Application.Handlers.Marketer.Commands.Create
             // Each new record gets its own event stream, so every first event expects position 1.
             await _eventPublisher.PublishAsync(
                 payload: account.ToCreatedDto(),
-                streamId: account.Id,
-                expectedPosition: 1,
+                aggregateId: account.Id,
+                sequence: 1,
                 cancellationToken: cancellationToken);
 
             // Recording sequence 1 after the publish lets later updates compute the next position
@@ -134,16 +134,16 @@ namespace IxdaLor.ERP.Application.Handlers.Marketer.Commands.Create
 
             await _eventPublisher.PublishAsync(
                 payload: customer.ToCreatedDto(),
-                streamId: customer.Id,
-                expectedPosition: 1,
+                aggregateId: customer.Id,
+                sequence: 1,
                 cancellationToken: cancellationToken);
 
             customer.SetSequence(1);
 
             await _eventPublisher.PublishAsync(
                 payload: marketer.ToCreatedDto(),
-                streamId: marketer.Id,
-                expectedPosition: 1,
+                aggregateId: marketer.Id,
+                sequence: 1,
                 cancellationToken: cancellationToken);
 
             marketer.SetSequence(1);

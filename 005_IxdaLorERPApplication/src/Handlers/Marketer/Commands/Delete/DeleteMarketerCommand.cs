@@ -56,20 +56,20 @@ namespace IxdaLor.ERP.Application.Handlers.Marketer.Commands.Delete
             // next sequence as the expected position.
             await _eventPublisher.PublishAsync(
                 payload: marketer.Customer.Account.ToDisabledDto(),
-                streamId: marketer.Customer.Account.Id,
-                expectedPosition: marketer.Customer.Account.NextSequence(),
+                aggregateId: marketer.Customer.Account.Id,
+                sequence: marketer.Customer.Account.NextSequence(),
                 cancellationToken: cancellationToken);
 
             await _eventPublisher.PublishAsync(
                 payload: marketer.Customer.ToDeletedDto(),
-                streamId: marketer.Customer.Id,
-                expectedPosition: marketer.Customer.NextSequence(),
+                aggregateId: marketer.Customer.Id,
+                sequence: marketer.Customer.NextSequence(),
                 cancellationToken: cancellationToken);
 
             await _eventPublisher.PublishAsync(
                 payload: marketer.ToDeletedDto(),
-                streamId: marketer.Id,
-                expectedPosition: marketer.NextSequence(),
+                aggregateId: marketer.Id,
+                sequence: marketer.NextSequence(),
                 cancellationToken: cancellationToken);
 
 

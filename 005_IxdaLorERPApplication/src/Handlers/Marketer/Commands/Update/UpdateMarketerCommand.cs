@@ -66,8 +66,8 @@ namespace IxdaLor.ERP.Application.Handlers.Marketer.Commands.Update
                 // account, customer and marketer streams advance independently.
                 await _eventPublisher.PublishAsync(
                     payload: supplier.Customer.Account.ToUpdatedDto(oldName),
-                    streamId: supplier.Customer.Account.Id,
-                    expectedPosition: supplier.Customer.Account.NextSequence(),
+                    aggregateId: supplier.Customer.Account.Id,
+                    sequence: supplier.Customer.Account.NextSequence(),
                     cancellationToken: cancellationToken);
             }
             // Payment type is always cleared and the discount ratio always set to 1 here, whatever
@@ -100,14 +100,14 @@ namespace IxdaLor.ERP.Application.Handlers.Marketer.Commands.Update
             // differs.
             await _eventPublisher.PublishAsync(
                 payload: supplier.Customer.ToUpdatedDto(oldName),
-                streamId: supplier.Customer.Id,
-                expectedPosition: supplier.Customer.NextSequence(),
+                aggregateId: supplier.Customer.Id,
+                sequence: supplier.Customer.NextSequence(),
                 cancellationToken: cancellationToken);
 
             await _eventPublisher.PublishAsync(
                 payload: supplier.ToUpdatedDto(oldName),
-                streamId: supplier.Id,
-                expectedPosition: supplier.NextSequence(),
+                aggregateId: supplier.Id,
+                sequence: supplier.NextSequence(),
                 cancellationToken: cancellationToken);
 
 

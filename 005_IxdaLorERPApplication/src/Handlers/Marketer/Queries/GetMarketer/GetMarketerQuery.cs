@@ -1,6 +1,5 @@
 using MediatR;
 using IxdaLor.ERP.Application.Abstractions.Messaging;
-using IxdaLor.ERP.Application.Business.Marketers.Validation;
 using IxdaLor.ERP.Application.Contracts;
 using IxdaLor.ERP.Application.IRepositories;
 using IxdaLor.ERP.Core;

@@ -4,7 +4,7 @@ using IxdaLor.ERP.Application.Contracts.Services;
 using IxdaLor.ERP.Application.Contracts;
 using IxdaLor.ERP.Application.Dtos.Send.MeasureUnits.V1;
 using IxdaLor.ERP.Application.IRepositories;
-using IxdaLor.ERP.Core.EnumPermission;
+using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Extensions;
 using IxdaLor.ERP.Core.Models.ItemComponent.MeasureUnit;
 using IxdaLor.ERP.Core.Shared;

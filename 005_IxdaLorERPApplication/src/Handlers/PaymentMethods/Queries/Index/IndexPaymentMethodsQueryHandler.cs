@@ -2,7 +2,6 @@ using IxdaLor.ERP.Application.Abstractions.Messaging;
 using IxdaLor.ERP.Application.Application;
 using IxdaLor.ERP.Application.Business;
 using IxdaLor.ERP.Core;
-using IxdaLor.ERP.Core.Extensions.PaymentMethod;
 using IxdaLor.ERP.Core.Models.PaymentMethods;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;

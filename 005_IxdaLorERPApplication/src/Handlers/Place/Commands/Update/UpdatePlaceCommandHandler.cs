@@ -5,7 +5,7 @@ using IxdaLor.ERP.Application.Contracts.Services;
 using IxdaLor.ERP.Application.Dtos.Send.Places.V1;
 using IxdaLor.ERP.Application.IRepositories;
 using IxdaLor.ERP.Core.Entities.Places;
-using IxdaLor.ERP.Core.EnumPermission;
+using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Extensions.Place;
 using IxdaLor.ERP.Core.Models.Enums.Place;
 using IxdaLor.ERP.Core.Models.Place;

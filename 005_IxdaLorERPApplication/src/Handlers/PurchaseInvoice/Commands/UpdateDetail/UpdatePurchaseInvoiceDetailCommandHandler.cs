@@ -1,4 +1,3 @@
-using IxdaLor.ERP.Application.Abstractions.Contracts;
 using IxdaLor.ERP.Application.Abstractions.Messaging;
 using IxdaLor.ERP.Application.Application;
 using IxdaLor.ERP.Application.Business.PurchaseInvoices;

@@ -2,7 +2,6 @@ using MediatR;
 using IxdaLor.ERP.Application.Abstractions.Messaging;
 using IxdaLor.ERP.Application.Contracts;
 using IxdaLor.ERP.Application.IRepositories;
-using IxdaLor.ERP.Application.Validations.Sync;
 using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Models.Items;
 using IxdaLor.ERP.Core.Models.Sync;
