@@ -33,6 +33,10 @@ using IxdaLor.ERP.Core.Models.RecoveredPurchases;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Core.Validations;
+using InputModel = IxdaLor.ERP.Core.Models.Inventorys.InputModel;
+using PreloadModel = IxdaLor.ERP.Core.Models.Inventorys.PreloadModel;
+using FilterModel = IxdaLor.ERP.Core.Models.Inventorys.FilterModel;
+using OutputModel = IxdaLor.ERP.Core.Models.Inventorys.OutputModel;
 namespace IxdaLor.ERP.Application.Business
 {
     public class InventoryBusiness : Business

@@ -27,6 +27,7 @@ using EditModel = IxdaLor.ERP.Core.Models.ItemComponent.Item.EditModel;
 using ImportInputModel = IxdaLor.ERP.Core.Models.ItemComponent.Item.ImportInputModel;
 using InputModel = IxdaLor.ERP.Core.Models.ItemComponent.Item.InputModel;
 using OutputModel = IxdaLor.ERP.Core.Models.ItemComponent.Item.OutputModel;
+using PreloadModel = IxdaLor.ERP.Core.Models.ItemComponent.Item.PreloadModel;
 
 namespace IxdaLor.ERP.Application.Business
 {

@@ -16,6 +16,10 @@ using IxdaLor.ERP.Core.Models.Enums.Customers;
 using IxdaLor.ERP.Core.Models.Pagination;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
+using InputModel = IxdaLor.ERP.Core.Models.Customer.InputModel;
+using PreloadModel = IxdaLor.ERP.Core.Models.Customer.PreloadModel;
+using FilterModel = IxdaLor.ERP.Core.Models.Customer.FilterModel;
+using OutputModel = IxdaLor.ERP.Core.Models.Customer.OutputModel;
 
 namespace IxdaLor.ERP.Application.Business.Customers;
 

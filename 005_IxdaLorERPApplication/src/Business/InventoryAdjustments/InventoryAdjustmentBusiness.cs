@@ -27,7 +27,9 @@ using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 using FilterModelV3 = IxdaLor.ERP.Core.Models.FilterModelV3;
 using ItemDamageDetailOutputModel = IxdaLor.ERP.Core.Models.ItemDamageDetils.OutputModel;
-using KeyValuePair = IxdaLor.ERP.Core.Shared.KeyValuePair;
+using PreloadModel = IxdaLor.ERP.Core.Models.ItemDamages.PreloadModel;
+using FilterModel = IxdaLor.ERP.Core.Models.ItemDamages.FilterModel;
+using OutputModel = IxdaLor.ERP.Core.Models.ItemDamages.OutputModel;
 
 namespace IxdaLor.ERP.Application.Business.InventoryAdjustments
 {

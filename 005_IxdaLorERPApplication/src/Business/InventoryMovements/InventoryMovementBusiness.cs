@@ -30,6 +30,7 @@ using FilterModel = IxdaLor.ERP.Core.Models.InventoryMovements.FilterModel;
 using InputModel = IxdaLor.ERP.Core.Models.InventoryMovements.InputModel;
 using OutputModel = IxdaLor.ERP.Core.Models.InventoryMovements.OutputModel;
 using DetailOutputModel = IxdaLor.ERP.Core.Models.InventoryMovementDetails.OutputModel;
+using PreloadModel = IxdaLor.ERP.Core.Models.InventoryMovements.PreloadModel;
 
 namespace IxdaLor.ERP.Application.Business.InventoryMovements
 {

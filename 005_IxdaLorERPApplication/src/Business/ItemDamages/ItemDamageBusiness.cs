@@ -28,6 +28,10 @@ using IxdaLor.ERP.Core.Models.ItemDamageDetils;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Core.Validations;
+using PreloadModel = IxdaLor.ERP.Core.Models.ItemDamages.PreloadModel;
+using FilterModel = IxdaLor.ERP.Core.Models.ItemDamages.FilterModel;
+using InputModel = IxdaLor.ERP.Core.Models.ItemDamages.InputModel;
+using OutputModel = IxdaLor.ERP.Core.Models.ItemDamages.OutputModel;
 
 namespace IxdaLor.ERP.Application.Business.ItemDamages
 {

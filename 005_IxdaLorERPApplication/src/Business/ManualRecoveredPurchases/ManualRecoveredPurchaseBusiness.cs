@@ -27,6 +27,10 @@ using IxdaLor.ERP.Core.Models.ManualRecoveredPurchases;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Core.Validations;
+using InputModel = IxdaLor.ERP.Core.Models.ManualRecoveredPurchases.InputModel;
+using PreloadModel = IxdaLor.ERP.Core.Models.ManualRecoveredPurchases.PreloadModel;
+using FilterModel = IxdaLor.ERP.Core.Models.ManualRecoveredPurchases.FilterModel;
+using OutputModel = IxdaLor.ERP.Core.Models.ManualRecoveredPurchases.OutputModel;
 namespace IxdaLor.ERP.Application.Business.ManualRecoveredPurchases;
 
 public class ManualRecoveredPurchaseBusiness : Business

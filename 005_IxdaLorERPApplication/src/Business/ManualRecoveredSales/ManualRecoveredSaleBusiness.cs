@@ -26,6 +26,10 @@ using IxdaLor.ERP.Core.Entities.InventoryDetails;
 using IxdaLor.ERP.Core.Entities.ItemComponent.ItemMovements;
 using IxdaLor.ERP.Core.Entities.ManualRecoveredSales;
 using IxdaLor.ERP.Core.Entities.Sessions;
+using InputModel = IxdaLor.ERP.Core.Models.ManualRecoveredSales.InputModel;
+using PreloadModel = IxdaLor.ERP.Core.Models.ManualRecoveredSales.PreloadModel;
+using FilterModel = IxdaLor.ERP.Core.Models.ManualRecoveredSales.FilterModel;
+using OutputModel = IxdaLor.ERP.Core.Models.ManualRecoveredSales.OutputModel;
 
 namespace IxdaLor.ERP.Application.Business.ManualRecoveredSales
 {

@@ -30,6 +30,9 @@ using IxdaLor.ERP.Core.Models.ManufacturingProcesses;
 using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Core.Resources;
 using CalculateBalanceModel = IxdaLor.ERP.Core.Models.AccountingModels.AccountDetailModels.CalculateBalanceModel;
+using InputModel = IxdaLor.ERP.Core.Models.ManufacturingProcesses.InputModel;
+using PreloadModel = IxdaLor.ERP.Core.Models.ManufacturingProcesses.PreloadModel;
+using OutputModel = IxdaLor.ERP.Core.Models.ManufacturingProcesses.OutputModel;
 
 namespace IxdaLor.ERP.Application.Business.ManufacturingProcesses;
 

@@ -20,6 +20,7 @@ using IxdaLor.ERP.Application.Events;
 using IxdaLor.ERP.Application.Dtos.Send.Accounts.V1;
 using IxdaLor.ERP.Application.Dtos.Send.Customers.V1;
 using IxdaLor.ERP.Application.Dtos.Send.Marketers.V1;
+using InputModel = IxdaLor.ERP.Core.Models.Marketers.InputModel;
 
 namespace IxdaLor.ERP.Application.Business.Marketers
 {

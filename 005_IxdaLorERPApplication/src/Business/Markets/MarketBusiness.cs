@@ -20,6 +20,8 @@ using IxdaLor.ERP.Application.Events;
 using IxdaLor.ERP.Application.Dtos.Send.Markets.V1;
 using IxdaLor.ERP.Application.Dtos.Send.Customers.V1;
 using IxdaLor.ERP.Application.Dtos.Send.Accounts.V1;
+using ExtendOutputModel = IxdaLor.ERP.Core.Models.Markets.ExtendOutputModel;
+using InputModel = IxdaLor.ERP.Core.Models.Markets.InputModel;
 
 namespace IxdaLor.ERP.Application.Business.Markets
 {

@@ -36,6 +36,7 @@ using IxdaLor.ERP.Core.Models.Vouchers.Vouchers;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 using System.Collections.Concurrent;
+using PreloadModel = IxdaLor.ERP.Core.Models.PurchaseFirstProductos.PreloadModel;
 
 namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos;
 

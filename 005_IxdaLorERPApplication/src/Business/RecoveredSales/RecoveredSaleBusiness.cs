@@ -31,6 +31,10 @@ using IxdaLor.ERP.Core.Models.SalesInvoiceDetail;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 using System.Linq;
+using OutputModel = IxdaLor.ERP.Core.Models.RecoveredSales.OutputModel;
+using EditModel = IxdaLor.ERP.Core.Models.RecoveredSales.EditModel;
+using FilterModel = IxdaLor.ERP.Core.Models.RecoveredSales.FilterModel;
+using InputModel = IxdaLor.ERP.Core.Models.RecoveredSales.InputModel;
 
 namespace IxdaLor.ERP.Application.Business.RecoveredSales;
 

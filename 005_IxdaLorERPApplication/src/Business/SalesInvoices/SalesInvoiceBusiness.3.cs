@@ -25,6 +25,7 @@ using IxdaLor.ERP.Core.Models.InventoryDetails;
 using IxdaLor.ERP.Core.Models.SalesInvoice;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
+using InputModel = IxdaLor.ERP.Core.Models.SalesInvoice.InputModel;
 
 namespace IxdaLor.ERP.Application.Business.SalesInvoices;
 

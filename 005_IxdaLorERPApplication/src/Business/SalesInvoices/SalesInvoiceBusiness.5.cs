@@ -24,6 +24,7 @@ using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Core.Validations;
 using static IxdaLor.ERP.Core.Shared.Common.ResponseTools;
+using ExtendOutputModel = IxdaLor.ERP.Core.Models.SalesInvoice.ExtendOutputModel;
 
 namespace IxdaLor.ERP.Application.Business.SalesInvoices
 {

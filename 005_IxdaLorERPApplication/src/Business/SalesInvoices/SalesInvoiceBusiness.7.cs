@@ -25,7 +25,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices;
 
 public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
 {
-    public async Task<Response<string>> UpdateAsync(Core.Models.SalesInvoice.EditModel model)
+    public async Task<Response<string>> EditAsync(Core.Models.SalesInvoice.EditModel model)
     {
         if (!await _validation.IsCorrectAsync(model, EnumPermission.EditSalesInvoice))
             return (Response<string>)_validation.Response;

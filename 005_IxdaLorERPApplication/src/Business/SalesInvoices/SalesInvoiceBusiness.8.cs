@@ -18,12 +18,13 @@ using System.Linq;
 using System.Threading.Tasks;
 using IxdaLor.ERP.Application.Events;
 using IxdaLor.ERP.Application.Dtos.Send.SalesInvoices.V1;
+using EditModel = IxdaLor.ERP.Core.Models.SalesInvoice.EditModel;
 
 namespace IxdaLor.ERP.Application.Business.SalesInvoices
 {
     public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
     {
-        public async Task<Response<Guid>> EditAsync(EditModel model)
+        public async Task<Response<Guid>> EditUncertifiedAsync(EditModel model)
         {
             // ════════ [SECURITY P2] preconditions كذلك في Edit لمنع تعديل فاتورة لفترة مغلقة ════════
             var editPreCheck = await EnsurePreconditionsAsync(EnumPermission.EditSalesInvoice, model.Date);

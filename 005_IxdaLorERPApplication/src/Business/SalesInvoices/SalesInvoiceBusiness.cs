@@ -26,6 +26,7 @@ using IxdaLor.ERP.Core.Models.SalesInvoice;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 using System.Linq;
+using InputModel = IxdaLor.ERP.Core.Models.SalesInvoice.InputModel;
 
 namespace IxdaLor.ERP.Application.Business.SalesInvoices
 {

@@ -15,6 +15,8 @@ using IxdaLor.ERP.Core.Models.Enum.ItemMovements;
 using IxdaLor.ERP.Core.Models.TransferVouchers;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
+using FilterModel = IxdaLor.ERP.Core.Models.TransferVouchers.FilterModel;
+using OutputModel = IxdaLor.ERP.Core.Models.TransferVouchers.OutputModel;
 
 namespace IxdaLor.ERP.Application.Business.TransferVouchers;
 

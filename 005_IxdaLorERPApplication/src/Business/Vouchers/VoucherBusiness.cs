@@ -27,6 +27,9 @@ using IxdaLor.ERP.Core.Models.Enums.Vouchers;
 using IxdaLor.ERP.Core.Models.Voucher;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
+using OutputModel = IxdaLor.ERP.Core.Models.Voucher.OutputModel;
+using FilterModel = IxdaLor.ERP.Core.Models.Voucher.FilterModel;
+using InputModel = IxdaLor.ERP.Core.Models.Voucher.InputModel;
 
 
 public class VoucherBusiness : Business

@@ -3,6 +3,7 @@ using IxdaLor.ERP.Core.Models.InventoryDetails;
 using IxdaLor.ERP.Core.Models.ItemDamages;
 using IxdaLor.ERP.Core.Models.Pagination;
 using IxdaLor.ERP.Core.Shared;
+using PreloadModel = IxdaLor.ERP.Core.Models.ItemDamages.PreloadModel;
 
 namespace IxdaLor.ERP.Application.IBusiness.InventoryAdjustment
 {

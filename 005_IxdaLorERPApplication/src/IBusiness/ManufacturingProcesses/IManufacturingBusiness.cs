@@ -2,6 +2,9 @@ using IxdaLor.ERP.Core.Models.Enums.ManufacturingProcess;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
 using IxdaLor.ERP.Core.Models.ManufacturingProcesses;
 using IxdaLor.ERP.Core.Shared;
+using InputModel = IxdaLor.ERP.Core.Models.ManufacturingProcesses.InputModel;
+using PreloadModel = IxdaLor.ERP.Core.Models.ManufacturingProcesses.PreloadModel;
+using OutputModel = IxdaLor.ERP.Core.Models.ManufacturingProcesses.OutputModel;
 
 namespace IxdaLor.ERP.Application.IBusiness.ManufacturingProcesses
 {

@@ -4,6 +4,10 @@ using IxdaLor.ERP.Core.Models.SalesInvoice;
 using IxdaLor.ERP.Core.Shared;
 using SalesInvoiceDetailOutputModel = IxdaLor.ERP.Core.Models.SalesInvoiceDetail.OutputModel;
 using SaleDetailExportModel = IxdaLor.ERP.Core.Models.SalesInvoiceDetail.SaleDetailExportModel;
+using InputModel = IxdaLor.ERP.Core.Models.SalesInvoice.InputModel;
+using EditModel = IxdaLor.ERP.Core.Models.SalesInvoice.EditModel;
+using FilterModel = IxdaLor.ERP.Core.Models.SalesInvoice.FilterModel;
+using OutputModel = IxdaLor.ERP.Core.Models.SalesInvoice.OutputModel;
 
 namespace IxdaLor.ERP.Application.IBusiness.SalesInvoices;
 

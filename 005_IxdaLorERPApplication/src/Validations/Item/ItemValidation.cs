@@ -7,6 +7,7 @@ using IxdaLor.ERP.Core.Models.ItemComponent.Products;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Core.Validations;
+using InputModel = IxdaLor.ERP.Core.Models.ItemComponent.Item.InputModel;
 
 namespace IxdaLor.ERP.Application.Validations.Item
 {

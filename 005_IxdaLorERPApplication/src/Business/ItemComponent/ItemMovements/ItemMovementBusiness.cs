@@ -14,6 +14,7 @@ using IxdaLor.ERP.Core.Models.ItemComponent.ItemMovement;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
 using System.Collections.Concurrent;
 using IxdaLor.ERP.Application.Contracts.Services;
+using OutputModel = IxdaLor.ERP.Core.Models.ItemComponent.ItemMovement.OutputModel;
 
 
 namespace IxdaLor.ERP.Application.Business.ItemComponent.ItemMovements

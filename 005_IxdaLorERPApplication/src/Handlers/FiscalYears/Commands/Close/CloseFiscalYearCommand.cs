@@ -101,7 +101,7 @@ public class CloseFiscalYearCommandHandler : ICommandHandler<CloseFiscalYearComm
     /// negative = expense surplus).
     /// </summary>
     private async System.Threading.Tasks.Task<decimal> CloseRevenueAndExpensesAsync(
-        Core.Domains.FiscalYears.FiscalYear fy, Guid departmentId, Account profitAccount, User user, System.Threading.CancellationToken ct)
+        Core.Domains.FiscalYears.FiscalYear fy, Guid departmentId, Account profitAccount, Core.Entities.User user, System.Threading.CancellationToken ct)
     {
         // Only accounts whose number starts with 4 or 5 are closed; accounts with a null number
         // are skipped.
@@ -180,7 +180,7 @@ public class CloseFiscalYearCommandHandler : ICommandHandler<CloseFiscalYearComm
 
     private async System.Threading.Tasks.Task TransferToShareCapitalAsync(
         Core.Domains.FiscalYears.FiscalYear fy, Guid departmentId, Account profitAccount, Account shareCapital,
-        decimal netProfit, User user)
+        decimal netProfit, Core.Entities.User user)
     {
         // Reverse the profit-account credit (or debit for net loss) and
         // post the counter-entry on ShareCapital.

@@ -6,7 +6,6 @@ using IxdaLor.ERP.Core.Shared;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using KeyValuePair = IxdaLor.ERP.Core.Shared.KeyValuePair;
 
 namespace IxdaLor.ERP.Application.Handlers.InterBranchTransfer.Queries.TargetAccounts
 {

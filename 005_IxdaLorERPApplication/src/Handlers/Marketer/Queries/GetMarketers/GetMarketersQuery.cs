@@ -39,7 +39,7 @@ namespace IxdaLor.ERP.Application.Handlers.Marketer.Queries.GetMarketers
         /// All work, including any permission check, is delegated to MarketerBusiness.IndexAsync;
         /// this handler adds no checks of its own and passes the mediator on to it.
         /// </summary>
-        public Task<Response<PaginationModel<OutputModel>>?> Handle(GetMarketersQuery request, CancellationToken cancellationToken)
+        public Task<Response<PaginationModel<OutputModel>>> Handle(GetMarketersQuery request, CancellationToken cancellationToken)
         {
             // A new MarketerBusiness is built per request from the handler's own dependencies, so
             // it holds no state between calls.

@@ -3,6 +3,7 @@ using IxdaLor.ERP.Core.Models.PurchaseFirstProductos;
 using IxdaLor.ERP.Core.Shared;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using PreloadModel = IxdaLor.ERP.Core.Models.PurchaseFirstProductos.PreloadModel;
 
 namespace IxdaLor.ERP.Core.PurchaseFirstProductos;
 

@@ -1,0 +1,9 @@
+using IxdaLor.ERP.Application.Abstractions.Messaging;
+using IxdaLor.ERP.Core.Models.AccountingModels.AccountsTreeModels;
+
+namespace IxdaLor.ERP.Application.Handlers.AccountingReports.Queries.TrialBalance;
+
+/// <summary>
+/// Trial balance of one branch, or of all branches with crossBranches (main department only).
+/// </summary>
+public record GetTrialBalanceQuery(Guid? DepartmentId, bool ExcludeInternal, bool CrossBranches) : IQuery<IEnumerable<TrialBalanceModel>>;
