@@ -2,18 +2,14 @@ using IxdaLor.ERP.Application.Business;
 using IxdaLor.ERP.Application.Dtos.Send.PurchaseInvoices.V1;
 using IxdaLor.ERP.Application.Events;
 using IxdaLor.ERP.Application.IRepositories;
-using IxdaLor.ERP.Application.Services.Security;
-using IxdaLor.ERP.Application.UnitOfWorks;
 using IxdaLor.ERP.Application.Validations.PurchaseInvoices;
 using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Entities;
 using IxdaLor.ERP.Core.Entities.AccountingComponent.BonodAccount;
 using IxdaLor.ERP.Core.Entities.PurchaseExpenses;
 using IxdaLor.ERP.Core.Entities.PurchaseInvoices;
-using IxdaLor.ERP.Core.Extensions.Inventories;
 using IxdaLor.ERP.Core.Extensions.PurchaseInvoiceDetails;
 using IxdaLor.ERP.Core.Extensions.PurchaseInvoices;
-using IxdaLor.ERP.Core.Interfaces;
 using IxdaLor.ERP.Core.Models;
 using IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice;
 using IxdaLor.ERP.Core.Models.PurchaseInvoicedetails;
@@ -62,10 +58,10 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
             }
             else
             {
-                var guard = await EnsurePreconditionsAsync(EnumPermission.Uncertified_Invoice_Create, model.Date);
+                var guard = await EnsurePreconditionsAsync(EnumPermission.AddPurchaseInvoice, model.Date);
                 if (guard is not null) return (Response<(Guid, List<CustemExtendOutputModel>)>)guard;
 
-                if (!await _validation.IsCorrectAsync(model, EnumPermission.Uncertified_Invoice_Create))
+                if (!await _validation.IsCorrectAsync(model, EnumPermission.AddPurchaseInvoice))
                     return (Response<(Guid, List<CustemExtendOutputModel>)>)_validation.Response;
             }
 
@@ -142,14 +138,14 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                 if (itemMeasureUnit is null) return (Response<(Guid, List<CustemExtendOutputModel>)>)Response.Fail(ResponseState.NotFound, Messages.ItemMeasureunitnotfound);
                 var purchaseInvoicedetail = new PurchaseInvoicedetail(itemMeasureUnit, purchaseInvoiceDetail.Quantity, purchaseInvoiceDetail.TotelReduction, purchaseInvoiceDetail.Expenses, purchaseInvoiceDetail.Price, purchaseInvoiceDetail.ExpiryDate, purchaseInvoiceDetail.Reduction, purchaseInvoiceDetail.LibyPrice);
                 purchaseInvoicedetails.Add(purchaseInvoicedetail);
-                if (model.Classification == InvoiceClassification.SellthroughPurchase)
+                if (model.Classification == InvoiceClassification.Actual)
                 {
-                     invoiceStatus = InvoiceStatus.UnderSaleApproval;
+                     invoiceStatus = InvoiceStatus.Initial;
 
                 }
                 else
                 {
-                    invoiceStatus = InvoiceStatus.Uncertified;
+                    invoiceStatus = InvoiceStatus.Initial;
 
                 }
             }

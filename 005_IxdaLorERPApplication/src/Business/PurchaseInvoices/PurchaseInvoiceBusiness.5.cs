@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using IxdaLor.ERP.Application.Dtos.Send.Inventories.V1;
-using IxdaLor.ERP.Application.Dtos.Send.JournalEntries.V1;
 using IxdaLor.ERP.Application.Dtos.Send.PurchaseInvoices.V1;
 using IxdaLor.ERP.Application.Events;
 using IxdaLor.ERP.Application.Validations.PurchaseInvoices;
@@ -12,7 +11,6 @@ using IxdaLor.ERP.Core.Entities;
 using IxdaLor.ERP.Core.Entities.AccountingComponent.BonodAccount;
 using IxdaLor.ERP.Core.Entities.ItemComponent;
 using IxdaLor.ERP.Core.Entities.PurchaseInvoices;
-using IxdaLor.ERP.Core.Guards;
 using IxdaLor.ERP.Core.Models.PurchaseInvoicedetails;
 using IxdaLor.ERP.Core.Models.PurchaseInvoices;
 using IxdaLor.ERP.Core.Shared;
@@ -27,10 +25,10 @@ public partial class PurchaseInvoiceBusiness : Business
         // Permission and date checks run before anything is loaded, so a refused request touches
         // no data.
         var check = await EnsurePreconditionsAsync(
-            IxdaLor.ERP.Core.EnumPermission.PurchaseInvoiceUpdate, model.Date);
+            IxdaLor.ERP.Core.EnumPermission.EditPurchaseInvoice, model.Date);
         if (check.HasValue) return check.Value;
 
-        if (!await _validation.IsCorrectAsync(id, model, EnumPermission.PurchaseInvoiceUpdate))
+        if (!await _validation.IsCorrectAsync(id, model, EnumPermission.EditPurchaseInvoice))
             return _validation.Response;
 
         var purchaseInvoice = await UnitOfWork.PurchaseInvoice.FindAsync(id, true);

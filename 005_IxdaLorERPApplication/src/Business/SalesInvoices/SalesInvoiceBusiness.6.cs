@@ -4,7 +4,6 @@ using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Entities.AccountingComponent.BonodAccount;
 using IxdaLor.ERP.Core.Entities.InventoryDetails;
 using IxdaLor.ERP.Core.Entities.SalesInvoices;
-using IxdaLor.ERP.Core.Entities.TraderTrees;
 using IxdaLor.ERP.Core.Extensions.Accounts;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
 using IxdaLor.ERP.Core.Models.Hubs;
@@ -12,7 +11,6 @@ using IxdaLor.ERP.Core.Models.InventoryDetails;
 using IxdaLor.ERP.Core.Models.SalesInvoice;
 using IxdaLor.ERP.Core.Models.SalesInvoiceDetail;
 using IxdaLor.ERP.Core.Resources;
-using IxdaLor.ERP.Core.Services;
 using IxdaLor.ERP.Core.Shared;
 using Microsoft.Extensions.DependencyInjection;
 using System.Linq.Expressions;
@@ -44,7 +42,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                 if (currency == null || currency.IsDeleted)
                     return Response.Fail(ResponseState.NotFound, Messages.CurrencyNotFound);
                 if (model.ExchangeRate == null || model.ExchangeRate <= 0)
-                    return Response.Fail(ResponseState.ValidationError, Messages.ExchangeRateRequired);
+                    return Response.Fail(ResponseState.BadRequest, Messages.ExchangeRateRequired);
                 salesInvoice.SetCurrency(currency, model.ExchangeRate);
             }
 
@@ -82,7 +80,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
         /// </summary>
         public async Task<Response<IEnumerable<KeyValuePair>>> FilterAccountMAsync(string? accountSeacrchValue)
         {
-            if (!await _validation.IsCorrectAsync(Core.EnumPermission.ManageSalesInvoices))
+            if (!await _validation.IsCorrectAsync(Core.EnumPermission.CancelSalesInvoice))
                 return _validation.Response;
 
             var accountsList = await UnitOfWork.Accounts.GetAccountsAsync<KeyValuePair>(accountSeacrchValue,
@@ -95,7 +93,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
         /// </summary>
         public async Task<Response<decimal>> GetAccountBalanceAsync(Guid key)
         {
-            if (!await _validation.IsCorrectAsync(Core.EnumPermission.ManageSalesInvoices))
+            if (!await _validation.IsCorrectAsync(Core.EnumPermission.CancelSalesInvoice))
                 return _validation.Response;
 
             return Response.Success(await UnitOfWork.Accounts.GetAccountBalanceAsync(key));

@@ -1,6 +1,7 @@
 using IxdaLor.ERP.Core.Entities.AccountingComponent.BonodAccount;
 using IxdaLor.ERP.Core.Models.AccountingModels.AccountModels;
 using IxdaLor.ERP.Core.Models.AccountingModels.AccountsTreeModels;
+using OutputModel = IxdaLor.ERP.Core.Models.AccountingModels.AccountsTreeModels.OutputModel;
 using System.Linq.Expressions;
 
 namespace IxdaLor.ERP.Core.Extensions.AccountAndBonod.AccountsTrees;
@@ -26,7 +27,7 @@ public static class AsAccountsTree
                 Level = a.Level,
                 IsEditable = a.CanDelete,
                 ParentAccount = a.Parent == null ? null : ToModel(a.Parent),
-                Childrens = []
+                Childrens = new List<OutputModel>()
             };
         }
     }

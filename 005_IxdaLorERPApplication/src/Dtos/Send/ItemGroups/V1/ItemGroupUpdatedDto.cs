@@ -1,7 +1,7 @@
 using System;
 using IxdaLor.ERP.Application.Events;
 using IxdaLor.ERP.Core.Entities.ItemGroups;
-using IxdaLor.ERP.Core.Enums;
+using IxdaLor.ERP.Core.Models.Enums;
 using IxdaLor.ERP.Core.Models.Enum;
 using IxdaLor.ERP.Core.Models.Enums.UserLogs;
 using IxdaLor.ERP.Core.Resources;
@@ -29,7 +29,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.ItemGroups.V1
 
         public decimal Quantity { get; set; }
 
-        public LogProcessType AuditProcessType => LogProcessType.Update;
+        public LogProcessType AuditProcessType => LogProcessType.Edit;
 
         public string BuildAuditDescription()
             => string.Format(Messages.UpdateMessage, "مجموعة أصناف", OldName, Name);

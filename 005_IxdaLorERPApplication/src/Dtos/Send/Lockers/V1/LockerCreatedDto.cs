@@ -2,7 +2,7 @@ using System;
 using IxdaLor.ERP.Application.Dtos.Send.ManualRecoveredPurchases.V1;
 using IxdaLor.ERP.Application.Events;
 using IxdaLor.ERP.Core.Entities.Lockers;
-using IxdaLor.ERP.Core.Enums;
+using IxdaLor.ERP.Core.Models.Enums;
 using IxdaLor.ERP.Core.Models.Enums.UserLogs;
 using IxdaLor.ERP.Core.Resources;
 
@@ -28,7 +28,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Lockers.V1
 
         public DateTime CreatedAt { get; set; }
 
-        public LogProcessType AuditProcessType => LogProcessType.Insert;
+        public LogProcessType AuditProcessType => LogProcessType.Add;
 
         /// <summary>
         /// The same literal label is used by all three locker messages, so every audit line for

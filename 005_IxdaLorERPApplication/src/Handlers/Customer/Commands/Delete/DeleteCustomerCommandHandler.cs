@@ -3,7 +3,6 @@ using IxdaLor.ERP.Application.Contracts;
 using IxdaLor.ERP.Application.Contracts.Services;
 using IxdaLor.ERP.Application.Dtos.Send.Accounts.V1;
 using IxdaLor.ERP.Application.Dtos.Send.Customers.V1;
-using IxdaLor.ERP.Application.Functions;
 using IxdaLor.ERP.Application.IRepositories;
 using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Resources;
@@ -30,8 +29,8 @@ namespace IxdaLor.ERP.Application.Handlers.Customer.Commands.Delete
         /// </summary>
         public async Task<Response> Handle(DeleteCustomerCommand request, CancellationToken cancellationToken)
         {
-            if (!_currentUser.HasPermission(EnumPermission.DELETE_ACCOUNT_CUSTOMER))
-                return Response.Fail(ResponseState.NotAccess, Messages.DontHavePermission);
+            if (!_currentUser.HasPermission(EnumPermission.DeleteCustomer))
+                return Response.Fail(ResponseState.Forbidden, Messages.DontHavePermission);
 
             var customerResult = await _unitOfWork.Customers.FindAsync(request.Id, true);
 

@@ -39,7 +39,7 @@ public class CloseFiscalYearCommandHandler : ICommandHandler<CloseFiscalYearComm
 
     public async System.Threading.Tasks.Task<Response> Handle(CloseFiscalYearCommand request, System.Threading.CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.ManageFiscalYears))
+        if (!_currentUser.HasPermission(EnumPermission.AddClosethefincialyear))
             return Response.Fail(ResponseState.Unauthorized, Messages.DontHavePermission);
 
         var fy = await _unitOfWork.FiscalYears.FindAsync(request.FiscalYearId);
@@ -101,7 +101,7 @@ public class CloseFiscalYearCommandHandler : ICommandHandler<CloseFiscalYearComm
     /// negative = expense surplus).
     /// </summary>
     private async System.Threading.Tasks.Task<decimal> CloseRevenueAndExpensesAsync(
-        Core.Domains.FiscalYears.FiscalYear fy, Guid departmentId, Account profitAccount, User user, System.Threading.CancellationToken ct)
+        Core.Domains.FiscalYears.FiscalYear fy, Guid departmentId, Account profitAccount, Core.Entities.User user, System.Threading.CancellationToken ct)
     {
         // Only accounts whose number starts with 4 or 5 are closed; accounts with a null number
         // are skipped.
@@ -136,7 +136,7 @@ public class CloseFiscalYearCommandHandler : ICommandHandler<CloseFiscalYearComm
                 debit: debit,
                 credit: credit,
                 description: $"إقفال {fy.Code}",
-                operationType: OperationType.FiscalYearClose,
+                operationType: OperationType.CloseYear,
                 operationId: -1,
                 price: 0m,
                 account: account,
@@ -164,7 +164,7 @@ public class CloseFiscalYearCommandHandler : ICommandHandler<CloseFiscalYearComm
                 debit: debit,
                 credit: credit,
                 description: $"صافي ربح/خسارة {fy.Code}",
-                operationType: OperationType.FiscalYearClose,
+                operationType: OperationType.CloseYear,
                 operationId: -1,
                 price: netProfit,
                 account: profitAccount,
@@ -180,7 +180,7 @@ public class CloseFiscalYearCommandHandler : ICommandHandler<CloseFiscalYearComm
 
     private async System.Threading.Tasks.Task TransferToShareCapitalAsync(
         Core.Domains.FiscalYears.FiscalYear fy, Guid departmentId, Account profitAccount, Account shareCapital,
-        decimal netProfit, User user)
+        decimal netProfit, Core.Entities.User user)
     {
         // Reverse the profit-account credit (or debit for net loss) and
         // post the counter-entry on ShareCapital.
@@ -196,7 +196,7 @@ public class CloseFiscalYearCommandHandler : ICommandHandler<CloseFiscalYearComm
             debit: debit,
             credit: credit,
             description: $"تحويل ربح {fy.Code} إلى رأس المال",
-            operationType: OperationType.FiscalYearClose,
+            operationType: OperationType.CloseYear,
             operationId: -1,
             price: 0m,
             account: profitAccount,
@@ -217,7 +217,7 @@ public class CloseFiscalYearCommandHandler : ICommandHandler<CloseFiscalYearComm
             debit: capitalDebit,
             credit: capitalCredit,
             description: $"رصيد {fy.Code} المُحوَّل من الأرباح",
-            operationType: OperationType.FiscalYearClose,
+            operationType: OperationType.CloseYear,
             operationId: -1,
             price: 0m,
             account: shareCapital,

@@ -2,9 +2,7 @@ using MediatR;
 
 using IxdaLor.ERP.Application.Abstractions.Messaging;
 using IxdaLor.ERP.Application.Contracts;
-using IxdaLor.ERP.Application.Dtos.Shared;
 using IxdaLor.ERP.Application.IRepositories;
-using IxdaLor.ERP.Application.Mappers;
 using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Models.FiscalYears;
 using IxdaLor.ERP.Core.Shared;
@@ -34,7 +32,7 @@ public class GetFiscalYearQueryHandler : IQueryHandler<GetFiscalYearQuery, Outpu
     {
         // The permission check runs before the lookup, so callers without it cannot learn whether
         // an id exists.
-        if (!_currentUser.HasPermission(EnumPermission.ViewFiscalYear))
+        if (!_currentUser.HasPermission(EnumPermission.ViewClosethefincialyear))
             return Response.Fail<OutputModel>(ResponseState.Forbidden, Core.Resources.Messages.DontHavePermission);
 
         var data = await _unitOfWork.FiscalYears.FindAsync(request.Id);

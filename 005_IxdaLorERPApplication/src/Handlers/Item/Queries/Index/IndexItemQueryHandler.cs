@@ -1,3 +1,11 @@
+using IxdaLor.ERP.Core.Entities.FastMenus;
+using IxdaLor.ERP.Core.Entities.ItemComponent;
+using IxdaLor.ERP.Core.Extensions;
+using IxdaLor.ERP.Core.Extensions.FastMenus;
+using IxdaLor.ERP.Core.Models.ItemComponent;
+using IxdaLor.ERP.Core.Models.ItemComponent.Cards;
+using IxdaLor.ERP.Core.Models.ItemComponent.Item;
+
 namespace IxdaLor.ERP.Application.Handlers.Item.Queries.Index;
 
 public class IndexItemQueryHandler : IQueryHandler<IndexItemQuery, PreloadModel>
@@ -14,8 +22,8 @@ public class IndexItemQueryHandler : IQueryHandler<IndexItemQuery, PreloadModel>
     public async Task<Response<PreloadModel>> Handle(IndexItemQuery request, CancellationToken cancellationToken)
     {
 
-        if (!_currentUser.HasPermission(EnumPermission.ItemView))
-            return Response.Fail(ResponseState.Un_Authorized, Messages.DontHavePermission);
+        if (!_currentUser.HasPermission(EnumPermission.ViewItem))
+            return Response.Fail(ResponseState.Unauthorized, Messages.DontHavePermission);
 
         // A default FilterModel gives the first page with default settings; deleted items are
         // excluded by AsItem.IgnoreDeleted.

@@ -11,7 +11,7 @@ using IxdaLor.ERP.Core.Models.ItemGroups;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 using Microsoft.EntityFrameworkCore;
-using IxdaLor.ERP.Core.Entities.Settings;
+using IxdaLor.ERP.Core.Domains.Settings;
 using System.Text.Json;
 
 namespace IxdaLor.ERP.Application.Handlers.ItemGroup.Commands.Update
@@ -40,8 +40,8 @@ namespace IxdaLor.ERP.Application.Handlers.ItemGroup.Commands.Update
 
         public async Task<Response<OutputModel>> Handle(UpdateItemGroupCommand request, CancellationToken cancellationToken)
         {
-            if (!_currentUser.HasPermission(EnumPermission.ItemGroupEdit))
-                return Core.Shared.Response.Fail<OutputModel>(Messages.DontHavePermission, state: ResponseState.UnAuthorization);
+            if (!_currentUser.HasPermission(EnumPermission.EditItemGroup))
+                return Core.Shared.Response.Fail<OutputModel>(Messages.DontHavePermission, state: ResponseState.Unauthorized);
 
             var itemGroup = await _unitOfWork.ItemGroups.FindAsync(request.Id);
             if (itemGroup == null)

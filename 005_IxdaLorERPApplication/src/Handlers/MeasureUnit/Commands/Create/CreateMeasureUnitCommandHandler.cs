@@ -4,7 +4,7 @@ using IxdaLor.ERP.Application.Contracts.Services;
 using IxdaLor.ERP.Application.Contracts;
 using IxdaLor.ERP.Application.Dtos.Send.MeasureUnits.V1;
 using IxdaLor.ERP.Application.IRepositories;
-using IxdaLor.ERP.Core.EnumPermission;
+using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Extensions;
 using IxdaLor.ERP.Core.Models.ItemComponent.MeasureUnit;
 using IxdaLor.ERP.Core.Shared;
@@ -53,7 +53,7 @@ public class CreateMeasureUnitCommandHandler : ICommandHandler<CreateMeasureUnit
         {
             // The duplicate check and the later insert are separate steps, so two concurrent
             // requests with the same name can both pass this check.
-            return Response.Fail(ResponseState.Exists, Core.Resources.Messages.MeasureUnitExist);
+            return Response.Fail(ResponseState.Conflict, Core.Resources.Messages.MeasureUnitExist);
         }
 
         // Create new measure unit entity

@@ -1,7 +1,6 @@
 using IxdaLor.ERP.Application.Abstractions.Messaging;
 using IxdaLor.ERP.Application.Contracts;
 using IxdaLor.ERP.Application.Contracts.Services;
-using IxdaLor.ERP.Application.Domains.Parameters;
 using IxdaLor.ERP.Application.IRepositories;
 using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Extensions;
@@ -26,8 +25,8 @@ public class GetUserQueryHandler : IQueryHandler<GetUserQuery, OutputModel>
 
     public async Task<Response<OutputModel>> Handle(GetUserQuery request, CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.SYSTEM))
-            return Response.Fail(ResponseState.PermissionRequired, Messages.DontHavePermission);
+        if (!_currentUser.HasPermission(EnumPermission.ViewUser))
+            return Response.Fail(ResponseState.Forbidden, Messages.DontHavePermission);
 
         var user = await _unitOfWork.Users.FindAsync(request.Id, true);
 

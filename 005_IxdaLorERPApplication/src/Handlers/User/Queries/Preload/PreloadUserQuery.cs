@@ -1,7 +1,6 @@
 using IxdaLor.ERP.Application.Abstractions.Messaging;
 using IxdaLor.ERP.Application.Contracts;
 using IxdaLor.ERP.Application.Contracts.Services;
-using IxdaLor.ERP.Application.Domains.Parameters;
 using IxdaLor.ERP.Application.IRepositories;
 using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Extensions;
@@ -27,8 +26,8 @@ public class PreloadUserQueryHandler : IQueryHandler<PreloadUserQuery, PreloadMo
 
     public async Task<Response<PreloadModel>> Handle(PreloadUserQuery request, CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.SYSTEM))
-            return Response.Fail(ResponseState.PermissionRequired, Messages.DontHavePermission);
+        if (!_currentUser.HasPermission(EnumPermission.ViewUser))
+            return Response.Fail(ResponseState.Forbidden, Messages.DontHavePermission);
 
         var groups = await _unitOfWork.Groups.GetAllAsync(AsGroup.KeyValuePair);
         var departments = await _unitOfWork.Departments.GetAllAsync(AsDepartment.KeyValuePair);
