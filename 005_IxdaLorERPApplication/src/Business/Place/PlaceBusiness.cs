@@ -4,7 +4,6 @@ using IxdaLor.ERP.Application.Events;
 using IxdaLor.ERP.Application.Validations.Place;
 using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Extensions.Place;
-using IxdaLor.ERP.Core.Models.Screen;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Models.Place;
 using IxdaLor.ERP.Core.Shared;

@@ -6,7 +6,6 @@ using IxdaLor.ERP.Core.Extensions.Accounts;
 using IxdaLor.ERP.Core.Extensions.Expenses;
 using IxdaLor.ERP.Core.Extensions.GeneralExtentions;
 using IxdaLor.ERP.Core.Models.PurchaseExpenses;
-using IxdaLor.ERP.Core.Models.UserProfiles;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 using System;

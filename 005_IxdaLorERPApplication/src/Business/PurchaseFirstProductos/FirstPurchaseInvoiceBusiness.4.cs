@@ -5,7 +5,6 @@ using IxdaLor.ERP.Core.Entities.AccountingComponent.BonodAccount;
 using IxdaLor.ERP.Core.Extensions.PurchaseInvoiceDetails;
 using IxdaLor.ERP.Core.Models.PurchaseInvoicedetails;
 using IxdaLor.ERP.Core.Models.PurchaseInvoices;
-using IxdaLor.ERP.Core.Models.PurchaseRejectioninvoiceDetails;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 

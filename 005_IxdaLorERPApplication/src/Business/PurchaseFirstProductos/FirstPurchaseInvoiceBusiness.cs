@@ -15,7 +15,6 @@ using IxdaLor.ERP.Core.Extensions.AccountAndBonod.Accounts;
 using IxdaLor.ERP.Core.Extensions.GeneralExtentions;
 using IxdaLor.ERP.Core.Models.AccountingModels.AccountDetailModels;
 using IxdaLor.ERP.Core.Models.AccountingModels.AccountModels;
-using IxdaLor.ERP.Core.Models.BonodAccount;
 using IxdaLor.ERP.Core.Models.Currencies;
 using IxdaLor.ERP.Core.Models.Enum.ItemMovements;
 using IxdaLor.ERP.Core.Models.Enums.BonodAccount;

@@ -4,7 +4,6 @@ using IxdaLor.ERP.Application.Dtos.Send.Wallets.V1;
 using IxdaLor.ERP.Application.Events;
 using IxdaLor.ERP.Core.Entities.AccountingComponent.BonodAccount;
 using IxdaLor.ERP.Core.Entities.PurchaseInvoices;
-using IxdaLor.ERP.Core.Models.Base;
 using IxdaLor.ERP.Core.Models.InventoryDetails;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
 using IxdaLor.ERP.Core.Models.ItemComponent.ItemMeasureUnit;
@@ -15,7 +14,6 @@ using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Application.Dtos.Send.Inventories.V1;
 using IxdaLor.ERP.Core.Entities.InventoryDetails;
 using IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice;
-using IxdaLor.ERP.Core.Models.Enums.AccountingComponent.AccountDevision;
 using IxdaLor.ERP.Core.Models.PurchaseExpenses;
 using ItemMeasureUnitInputModel = IxdaLor.ERP.Core.Models.Invoices.ItemMeasureUnit.InputModel;
 
@@ -26,7 +24,6 @@ using AccountsJournalRoundingResult = IxdaLor.ERP.Core.Models.AccountingComponen
 using TransactionType = IxdaLor.ERP.Core.Entities.AccountingComponent.BonodAccount.TransactionType;
 using IxdaLor.ERP.Core.Entities.ItemComponent.ItemMovements;
 using IxdaLor.ERP.Core.Entities.ItemComponent;
-using IxdaLor.ERP.Core.Models.DepartmentComponent.Department;
 
 namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
 {

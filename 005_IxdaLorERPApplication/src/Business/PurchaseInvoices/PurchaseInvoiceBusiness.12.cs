@@ -30,7 +30,6 @@ using System.Linq.Expressions;
 using IxdaLor.ERP.Core.Entities.PurchaseExpenses;
 using IxdaLor.ERP.Core.Entities.PurchaseInvoices;
 using IxdaLor.ERP.Core.Entities.Sessions;
-using IxdaLor.ERP.Core.Models.Enums.Register;
 using ItemState = IxdaLor.ERP.Core.Models.Enums.InventoryDetails.ItemState;
 
 namespace IxdaLor.ERP.Application.Business.PurchaseInvoices

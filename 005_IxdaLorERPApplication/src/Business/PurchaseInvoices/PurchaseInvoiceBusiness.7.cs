@@ -16,16 +16,10 @@ using IxdaLor.ERP.Core.Models.AccountingModels.AccountModels;
 using IxdaLor.ERP.Core.Models.Enums;
 using IxdaLor.ERP.Core.Models.Enums.BonodAccount;
 using IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice;
-using IxdaLor.ERP.Core.Models.FilterModels.PurchaseInvoice;
-using IxdaLor.ERP.Core.Models.FilterModels.PurchaseReportAndDisplay;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
 using IxdaLor.ERP.Core.Models.PurchaseInvoicedetails;
 using IxdaLor.ERP.Core.Models.PurchaseInvoices;
-using IxdaLor.ERP.Core.Models.PurchaseInvoices.Item;
 using IxdaLor.ERP.Core.Models.SalesInvoice;
-using IxdaLor.ERP.Core.Models.SalesInvoice.SaleInvoiceItemDetails;
-using IxdaLor.ERP.Core.Models.SingleNumberModel;
-using IxdaLor.ERP.Core.Models.SingleNumberModel.Sale;
 using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Core.Validations;
 

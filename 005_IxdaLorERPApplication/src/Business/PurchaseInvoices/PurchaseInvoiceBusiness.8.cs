@@ -1,13 +1,10 @@
 using IxdaLor.ERP.Application.Validations.PurchaseInvoices;
 using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Extensions;
-using IxdaLor.ERP.Core.Models.Accounts;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
 using IxdaLor.ERP.Core.Models.ItemComponent.ItemMeasureUnit;
 using IxdaLor.ERP.Core.Models.ItemComponent.MeasureUnit;
 using IxdaLor.ERP.Core.Models.PurchaseInvoices;
-using IxdaLor.ERP.Core.Models.Shipping;
-using IxdaLor.ERP.Core.Models.Stores;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 

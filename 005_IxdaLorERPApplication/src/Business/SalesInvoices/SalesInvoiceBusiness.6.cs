@@ -6,7 +6,6 @@ using IxdaLor.ERP.Core.Entities.InventoryDetails;
 using IxdaLor.ERP.Core.Entities.SalesInvoices;
 using IxdaLor.ERP.Core.Extensions.Accounts;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
-using IxdaLor.ERP.Core.Models.Hubs;
 using IxdaLor.ERP.Core.Models.InventoryDetails;
 using IxdaLor.ERP.Core.Models.SalesInvoice;
 using IxdaLor.ERP.Core.Models.SalesInvoiceDetail;

@@ -10,7 +10,6 @@ using IxdaLor.ERP.Core.Extensions.TransferVouchers;
 using IxdaLor.ERP.Core.Models.AccountingModels.AccountDetailModels;
 using IxdaLor.ERP.Core.Models.Enums.BonodAccount;
 using IxdaLor.ERP.Core.Models.Enums.Vouchers;
-using IxdaLor.ERP.Core.Models.Enums.Wallets;
 using IxdaLor.ERP.Core.Models.Enum.ItemMovements;
 using IxdaLor.ERP.Core.Models.TransferVouchers;
 using IxdaLor.ERP.Core.Resources;

@@ -1,7 +1,6 @@
 using FluentValidation;
 using IxdaLor.ERP.Application.Handlers.Currency.Commands.Update;
 using IxdaLor.ERP.Application.IRepositories;
-using IxdaLor.ERP.Core.Models.Entities;
 
 namespace IxdaLor.ERP.Application.Validators.Currency
 {

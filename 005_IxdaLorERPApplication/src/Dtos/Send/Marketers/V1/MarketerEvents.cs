@@ -1,7 +1,6 @@
 using IxdaLor.ERP.Application.Events;
 using IxdaLor.ERP.Core.Entities.Marketers;
 using IxdaLor.ERP.Core.Entities.Markets;
-using IxdaLor.ERP.Core.Models.Enums.Common;
 using IxdaLor.ERP.Core.Models.Enums.UserLogs;
 using IxdaLor.ERP.Core.Resources;
 using System;

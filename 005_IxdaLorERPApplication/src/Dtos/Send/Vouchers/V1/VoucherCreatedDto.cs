@@ -1,5 +1,4 @@
 using IxdaLor.ERP.Application.Events;
-using IxdaLor.ERP.Core.Models.BonodAccount;
 using IxdaLor.ERP.Core.Models.Enums.Vouchers;
 using IxdaLor.ERP.Core.Models.Enums.BonodAccount;
 using IxdaLor.ERP.Core.Models.Enums.UserLogs;

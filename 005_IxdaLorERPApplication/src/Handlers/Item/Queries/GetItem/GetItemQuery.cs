@@ -1,3 +1,4 @@
+using IxdaLor.ERP.Core.Models.ItemComponent;
 namespace IxdaLor.ERP.Application.Handlers.Item.Queries.GetItem;
 
 /// <summary>

@@ -6,7 +6,6 @@ using IxdaLor.ERP.Core.Entities.ItemComponent;
 using IxdaLor.ERP.Core.Extensions;
 using IxdaLor.ERP.Core.Extensions.FastMenus;
 using IxdaLor.ERP.Core.Models.ItemComponent;
-using IxdaLor.ERP.Core.Models.ItemComponent.Cards;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;

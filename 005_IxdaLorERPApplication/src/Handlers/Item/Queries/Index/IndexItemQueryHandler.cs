@@ -3,7 +3,6 @@ using IxdaLor.ERP.Core.Entities.ItemComponent;
 using IxdaLor.ERP.Core.Extensions;
 using IxdaLor.ERP.Core.Extensions.FastMenus;
 using IxdaLor.ERP.Core.Models.ItemComponent;
-using IxdaLor.ERP.Core.Models.ItemComponent.Cards;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
 
 namespace IxdaLor.ERP.Application.Handlers.Item.Queries.Index;

@@ -6,7 +6,6 @@ using IxdaLor.ERP.Application.Dtos.Send.ItemGroups.V1;
 using IxdaLor.ERP.Application.IRepositories;
 using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Extensions.ItemGroups;
-using IxdaLor.ERP.Core.Models.Items;
 using IxdaLor.ERP.Core.Models.ItemGroups;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;

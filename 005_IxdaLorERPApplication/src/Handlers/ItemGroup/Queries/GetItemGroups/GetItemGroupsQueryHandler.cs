@@ -5,7 +5,6 @@ using IxdaLor.ERP.Application.Business.ItemGroups;
 using IxdaLor.ERP.Application.Contracts;
 using IxdaLor.ERP.Application.IRepositories;
 using IxdaLor.ERP.Core;
-using IxdaLor.ERP.Core.Models.Items;
 using IxdaLor.ERP.Core.Models.ItemGroups;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;

@@ -1,4 +1,5 @@
 using Messages = IxdaLor.ERP.Core.Resources.Messages;
+using IxdaLor.ERP.Core.Models.ItemComponent.MeasureUnit;
 
 namespace IxdaLor.ERP.Application.Handlers.MeasureUnit.Queries.Preload;
 

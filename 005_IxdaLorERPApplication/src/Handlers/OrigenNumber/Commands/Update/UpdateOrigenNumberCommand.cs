@@ -1,4 +1,5 @@
 using Messages = IxdaLor.ERP.Core.Resources.Messages;
+using IxdaLor.ERP.Core.Models.OrigenNumbers;
 
 namespace IxdaLor.ERP.Application.Handlers.OrigenNumber.Commands.Update;
 

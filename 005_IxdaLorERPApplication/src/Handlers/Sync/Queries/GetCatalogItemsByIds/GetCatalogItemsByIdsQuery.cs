@@ -3,9 +3,7 @@ using IxdaLor.ERP.Application.Abstractions.Messaging;
 using IxdaLor.ERP.Application.Contracts;
 using IxdaLor.ERP.Application.IRepositories;
 using IxdaLor.ERP.Core;
-using IxdaLor.ERP.Core.Models.Items;
 using IxdaLor.ERP.Core.Models.Sync;
-using IxdaLor.ERP.Core.Models.Units;
 using IxdaLor.ERP.Core.Shared;
 
 namespace IxdaLor.ERP.Application.Handlers.Sync.Queries.GetCatalogItemsByIds;
