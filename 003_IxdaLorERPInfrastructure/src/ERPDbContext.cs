@@ -16,7 +16,6 @@ using IxdaLor.ERP.Core.Entities.CompanyInfos;
 using IxdaLor.ERP.Core.Entities.Customers;
 using IxdaLor.ERP.Core.Entities.CustomerCommissions;
 using IxdaLor.ERP.Core.Entities.Events;
-using IxdaLor.ERP.Core.Entities.ExchangeRates;
 using IxdaLor.ERP.Core.Entities.Expenses;
 using IxdaLor.ERP.Core.Entities.FastMenus;
 using IxdaLor.ERP.Core.Entities.FastMenusItems;
@@ -39,7 +38,6 @@ using IxdaLor.ERP.Core.Entities.Marketers;
 using IxdaLor.ERP.Core.Entities.Markets;
 using IxdaLor.ERP.Core.Entities.OrigenNumbers;
 using IxdaLor.ERP.Core.Entities.Outbox;
-using IxdaLor.ERP.Core.Entities.PaymentMethods;
 using IxdaLor.ERP.Core.Entities.Places;
 using IxdaLor.ERP.Core.Entities.PurchaseExpenses;
 using IxdaLor.ERP.Core.Entities.PurchaseInvoices;
@@ -110,6 +108,7 @@ using IxdaLor.ERP.Infrastructure.Persistence.Configrations.HelpVideos;
 using IxdaLor.ERP.Infrastructure.Persistence.Configrations.Ships;
 using IxdaLor.ERP.Infrastructure.Persistence.Configrations.Ports;
 using IxdaLor.ERP.Infrastructure.Persistence.Configrations.CompanyProfiles;
+using IxdaLor.ERP.Infrastructure.Persistence.Configrations.FiscalYears;
 
 namespace IxdaLor.ERP.Infrastructure
 {
@@ -347,6 +346,7 @@ namespace IxdaLor.ERP.Infrastructure
             modelBuilder.ApplyConfiguration(new ShipConfiguration());
             modelBuilder.ApplyConfiguration(new PortConfiguration());
             modelBuilder.ApplyConfiguration(new CompanyProfileConfiguration());
+            modelBuilder.ApplyConfiguration(new FiscalYearConfiguration());
 
 
             // Apply strict data isolation filters

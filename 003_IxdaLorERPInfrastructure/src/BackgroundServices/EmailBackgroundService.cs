@@ -4,6 +4,7 @@ using Microsoft.Extensions.Options;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.DependencyInjection;
 using IxdaLor.ERP.Application.Contracts;
+using IxdaLor.ERP.Infrastructure.Services;
 
 namespace IxdaLor.ERP.Infrastructure.BackgroundServices
 {
@@ -49,7 +50,7 @@ namespace IxdaLor.ERP.Infrastructure.BackgroundServices
                 // are assumed non-null, and no check backs that up.
                 return request.Type switch
                 {
-                    EmailType.EmailConfirmation => await emailService.SendEmailConfirmationAsync(request.To, request.Link ?? ""),
+                    EmailType.Confirmation => await emailService.SendEmailConfirmationAsync(request.To, request.Link ?? ""),
                     EmailType.PasswordReset => await emailService.SendPasswordResetAsync(request.To, request.Link ?? ""),
                     _ => await emailService.SendEmailAsync(request.To, request.Subject!, request.Body!)
                 };
@@ -79,7 +80,7 @@ namespace IxdaLor.ERP.Infrastructure.BackgroundServices
 
                                 var success = request.Type switch
                                 {
-                                    EmailType.EmailConfirmation => await emailService.SendEmailConfirmationAsync(request.To, request.Link ?? ""),
+                                    EmailType.Confirmation => await emailService.SendEmailConfirmationAsync(request.To, request.Link ?? ""),
                                     EmailType.PasswordReset => await emailService.SendPasswordResetAsync(request.To, request.Link ?? ""),
                                     _ => await emailService.SendEmailAsync(request.To, request.Subject!, request.Body!)
                                 };

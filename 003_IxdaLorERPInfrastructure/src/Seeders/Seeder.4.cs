@@ -1,13 +1,8 @@
 using Microsoft.EntityFrameworkCore;
 using IxdaLor.ERP.Core.Domains.Departments;
-using IxdaLor.ERP.Core.DomainService;
-using IxdaLor.ERP.Core.DTO.Employees;
-using IxdaLor.ERP.Core.DTO.Helpers;
 using IxdaLor.ERP.Core.Entities;
 using IxdaLor.ERP.Core.Entities.AccountingComponent.BonodAccount;
-using IxdaLor.ERP.Core.Entities.AccountingComponent.journalEntrie;
 using IxdaLor.ERP.Core.Entities.Customers;
-using IxdaLor.ERP.Core.Entities.UserComponent;
 using IxdaLor.ERP.Core.Models.Enums;
 using IxdaLor.ERP.Core.Models.Enums.BonodAccount;
 using IxdaLor.ERP.Core.Models.Enums.Customers;
@@ -15,9 +10,7 @@ using IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Infrastructure.Services;
 using IxdaLor.ERP.Infrastructure;
-using IxdaLor.ERP.Infrastructure.Auth;
-using UserModel = IxdaLor.ERP.Core.Entities.UserComponent.User;
-using IxdaLor.ERP.Core.Entities.AccountingComponent.AccountingClosure;
+using UserModel = IxdaLor.ERP.Core.Entities.User;
 
 namespace IxdaLor.ERP.Infrastructure.Seeders
 {

@@ -2,12 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Microsoft.EntityFrameworkCore;
-using IxdaLor.ERP.Core.Entities.TaskComponent;
-using IxdaLor.ERP.Core.Entities.AccountingComponent.BonodType;
 using IxdaLor.ERP.Core.Entities.AccountingComponent.BonodAccount;
-using IxdaLor.ERP.Core.Models.Enums.BonodType;
-using IxdaLor.ERP.Core.Models.Enums.Shared;
-using IxdaLor.ERP.Core.Entities.AccountingComponent.Settings;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Models.Enums.BonodAccount;
 using System.Linq;
@@ -16,7 +11,6 @@ using IxdaLor.ERP.Core.Domains.Departments;
 using IxdaLor.ERP.Core.Entities.Treasuries;
 using IxdaLor.ERP.Core.Entities;
 using IxdaLor.ERP.Core.Entities.Lockers;
-using IxdaLor.ERP.Core.Entities.Resources;
 
 namespace IxdaLor.ERP.Infrastructure.Seeders
 {

@@ -1,29 +1,20 @@
 using Microsoft.EntityFrameworkCore;
 using IxdaLor.ERP.Application.Contracts.Services;
 using IxdaLor.ERP.Application.Services;
-using IxdaLor.ERP.Core.Common;
-using IxdaLor.ERP.Core.Common.Constants;
 using IxdaLor.ERP.Core.Domains.FiscalYears;
-using IxdaLor.ERP.Core.Domains.ItemDamages;
 using IxdaLor.ERP.Core.Domains.Settings;
 using IxdaLor.ERP.Core.Entities;
 using IxdaLor.ERP.Core.Entities.AccountingComponent.BonodAccount;
 using IxdaLor.ERP.Core.Entities.ItemComponent;
 using IxdaLor.ERP.Core.Entities.ItemComponent.ItemMovements;
-using IxdaLor.ERP.Core.Enums;
 using IxdaLor.ERP.Core.Extensions;
-using IxdaLor.ERP.Core.Models.Enums.AccountsTree;
 using IxdaLor.ERP.Core.Models.Enums.ItemDamages;
-using IxdaLor.ERP.Core.Models.Enums.ItemMovements;
 using IxdaLor.ERP.Core.Resources;
-using IxdaLor.ERP.Infrastructure.Middlewares;
 
 namespace IxdaLor.ERP.Infrastructure.Seeders;
 
 public partial class Seeder
 {
-    private const string SalesInvoicePaymentsBackfillFlag = "SalesInvoicePaymentsBackfillCompleted";
-
     /// <summary>
     /// Table and partition column names are spliced into the SQL text, so they must be literal
     /// identifiers; mainId travels as parameter {0}. With no partition columns the whole table is a

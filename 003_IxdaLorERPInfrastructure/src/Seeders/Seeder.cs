@@ -2,11 +2,6 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using IxdaLor.ERP.Application.Dtos.Send.Groups.V1;
-using IxdaLor.ERP.Application.Dtos.Send.SalesInvoiceWalletTransactions.V1;
-using IxdaLor.ERP.Application.Dtos.Send.Revaluations.V1;
-using IxdaLor.ERP.Application.DtoBuilders;
-using IxdaLor.ERP.Application.DtoBuilders.Revaluations.V1;
-using IxdaLor.ERP.Application.DtoBuilders.WalletTransactions.V1;
 using IxdaLor.ERP.Application.Events;
 using MediatR;
 using IxdaLor.ERP.Core.Domains.Settings;
@@ -14,11 +9,8 @@ using IxdaLor.ERP.Core.Entities;
 using IxdaLor.ERP.Core.Entities.AccountingComponent.BonodAccount;
 using IxdaLor.ERP.Core.Entities.ItemComponent.ItemMovements;
 using IxdaLor.ERP.Core.Entities.Outbox;
-using IxdaLor.ERP.Core.Extensions.Events;
 using IxdaLor.ERP.Core.Extensions.ItemMovements;
-using IxdaLor.ERP.Core.Models.Enums.Accounts;
 using IxdaLor.ERP.Core.Resources;
-using IxdaLor.ERP.Application.Dtos.Send.RecoverySales.V1;
 
 namespace IxdaLor.ERP.Infrastructure.Seeders;
 

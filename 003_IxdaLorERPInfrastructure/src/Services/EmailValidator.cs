@@ -8,7 +8,7 @@ namespace IxdaLor.ERP.Infrastructure.Services
         /// Checks run from cheapest to costliest, and the first failure returns its message.
         /// Success returns a null error.
         /// </summary>
-        public (bool IsValid, string? Error) Validate(string? email)
+        public (bool IsValid, string Message) Validate(string? email)
         {
             if (string.IsNullOrWhiteSpace(email))
                 return (false, "عنوان البريد الإلكتروني فارغ");

@@ -4,9 +4,7 @@ using IxdaLor.ERP.Application.IRepositories;
 using IxdaLor.ERP.Core.Entities.ItemComponent;
 using IxdaLor.ERP.Core.Models.Enum;
 using IxdaLor.ERP.Core.Models.ItemComponent.Categories;
-using IxdaLor.ERP.Infrastructure.Persistence.Context;
 
-using KeyValuePair = IxdaLor.ERP.Core.Shared.KeyValuePair;
 
 namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
 {

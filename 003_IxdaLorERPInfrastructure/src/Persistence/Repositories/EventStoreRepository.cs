@@ -97,7 +97,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
 
         #region CASE-Delta-1.0-REQ-#1947 Event Browser Phase 2
 
-        public async Task<(List<StoredEvent> Items, int TotalCount)> BrowseAsync(
+        public async Task<(List<StoredEvent> Rows, int TotalCount)> BrowseAsync(
             string? search, string? aggregateType, string? eventType,
             DateTime? from, DateTime? to, int page, int pageSize)
         {

@@ -5,30 +5,22 @@ using IxdaLor.ERP.Core.Entities.ItemComponent;
 using IxdaLor.ERP.Core.Models.ItemComponent;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
 using IxdaLor.ERP.Core.Models.ItemComponent.ItemMovement;
-using IxdaLor.ERP.Core.Models.ItemComponent.ItemSpareFilterWork;
 using IxdaLor.ERP.Core.Models.Pagination;
 using System.Linq.Expressions;
 using IxdaLor.ERP.Core.Models.Enum;
 using System.Runtime.CompilerServices;
-using IxdaLor.ERP.Core.Entities.ItemComponent.PrepareOrder;
-using IxdaLor.ERP.Core.Entities.TransferOrder;
-using IxdaLor.ERP.Core.Models.ItemComponent.TransferOrder;
 using IxdaLor.ERP.Core.Entities;
 using Microsoft.Data.SqlClient.DataClassification;
 using Microsoft.EntityFrameworkCore.Internal;
-using IxdaLor.ERP.Core.Entities.Accounting.JournalVoucher;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using IxdaLor.ERP.Core.Models.OriginalNumber;
-using IxdaLor.ERP.Core.Entities.JournalVoucher;
-using IxdaLor.ERP.Application.ServiceContract;
 using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Core.Entities.OrigenNumbers;
-using OperationResult;
 using IxdaLor.ERP.Core.Models.Enums.ItemDamages;
+using FilterModel = IxdaLor.ERP.Core.Models.ItemComponent.FilterModel;
 
 namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
 {
@@ -57,6 +49,33 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
                 IsSizing = i.IsSizing
             }).OrderBy(i => i.Number).Skip(skip).Take(model.PageSize).ToListAsync();
             return new PaginationModel<Core.Models.ItemComponent.Item.IndexModel>() { Data = data, Total = total};
+        }
+
+        /// <summary>
+        /// The item list narrowed by each filter that is set: name and tariff, country and category
+        /// by containment, number and barcode (any unit's barcode) exactly, and items without an
+        /// image; paged as GetPaginateItemAsync pages.
+        /// </summary>
+        public Task<PaginationModel<Core.Models.ItemComponent.Item.IndexModel>> SearchAsync(FilterModel model, Expression<Func<Item, bool>> predicate = null)
+        {
+            var filter = PredicateBuilder.New<Item>(predicate ?? (i => true));
+            if (!string.IsNullOrWhiteSpace(model.Name))
+                filter = filter.And(i => i.NameLower.Contains(model.Name.ToLower()));
+            if (!string.IsNullOrWhiteSpace(model.Search))
+                filter = filter.And(i => i.NameLower.Contains(model.Search.ToLower()));
+            if (model.ItemNumber.HasValue)
+                filter = filter.And(i => i.ItemNumber == model.ItemNumber.Value);
+            if (!string.IsNullOrWhiteSpace(model.Barcode))
+                filter = filter.And(i => i.ItemMeasureUnits.Any(mu => mu.Barcode == model.Barcode || mu.BarcodesV2.Any(b => b.Value == model.Barcode)));
+            if (!string.IsNullOrWhiteSpace(model.Tariff))
+                filter = filter.And(i => i.Tariff.Contains(model.Tariff));
+            if (!string.IsNullOrWhiteSpace(model.Country))
+                filter = filter.And(i => i.Country.Contains(model.Country));
+            if (!string.IsNullOrWhiteSpace(model.CategoryName))
+                filter = filter.And(i => i.Category.Name.Contains(model.CategoryName));
+            if (model.WithoutImage == true)
+                filter = filter.And(i => i.Image == null);
+            return GetPaginateItemAsync(model, filter);
         }
 
         public async Task<IEnumerable<TResult>> GetPurchaseItemByNameAsync<TResult>(string itemName, Expression<Func<Item, TResult>> target)

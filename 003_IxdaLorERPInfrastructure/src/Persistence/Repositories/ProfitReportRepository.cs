@@ -2,16 +2,14 @@ using LinqKit;
 using Microsoft.EntityFrameworkCore;
 using IxdaLor.ERP.Application.IRepositories;
 using IxdaLor.ERP.Core.Entities.AccountingComponent.BonodAccount;
-using IxdaLor.ERP.Core.Entities.Enumerations;
 using IxdaLor.ERP.Core.Entities.ItemDamageDetails;
 using IxdaLor.ERP.Core.Entities.ItemDamages;
 using IxdaLor.ERP.Core.Entities.SalesInvoices;
 using IxdaLor.ERP.Core.Entities.Vouchers;
 using IxdaLor.ERP.Core.Models.Enums.BonodAccount;
 using IxdaLor.ERP.Core.Models.Enums.ItemDamages;
-using IxdaLor.ERP.Core.Models.Enums.SalesInvoices;
+using IxdaLor.ERP.Core.Models.Enums.SalesInvoice;
 using IxdaLor.ERP.Core.Models.Enums.Vouchers;
-using IxdaLor.ERP.Core.Models.ItemDamage;
 using IxdaLor.ERP.Core.Models.ProfitReports;
 using System.Linq.Expressions;
 
@@ -88,7 +86,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
                     _context.SalesInvoiceDetails
                         .Where(s => s.SalesInvoice.Date.Date >= model.StartDate.Date &&
                                     s.SalesInvoice.Date.Date <= model.EndDate.Date &&
-                                    s.SalesInvoice.Status == CheckStatus.Accepted && s.SalesInvoice.IsCertified),
+                                    s.SalesInvoice.Status == SalesInvoiceStatus.Active && s.SalesInvoice.IsCertified),
                     model,
                     s => s.SalesInvoice.DepartmentId
                 )
@@ -155,7 +153,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
                             _context.SalesInvoiceDetails
                                 .Where(s => s.SalesInvoice.Date.Date >= model.StartDate.Date &&
                                             s.SalesInvoice.Date.Date <= model.EndDate.Date &&
-                                            s.SalesInvoice.Status == CheckStatus.Accepted && s.SalesInvoice.IsCertified),
+                                            s.SalesInvoice.Status == SalesInvoiceStatus.Active && s.SalesInvoice.IsCertified),
                             model,
                             s => s.SalesInvoice.DepartmentId
                         )
@@ -183,7 +181,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
                 _context.SalesInvoiceDetails
                     .Where(s => s.SalesInvoice.Date.Date >= model.StartDate.Date &&
                                 s.SalesInvoice.Date.Date <= model.EndDate.Date &&
-                                s.SalesInvoice.Status == CheckStatus.Accepted && s.SalesInvoice.IsCertified
+                                s.SalesInvoice.Status == SalesInvoiceStatus.Active && s.SalesInvoice.IsCertified
                     )
                     .Include(s => s.SalesInvoice).ThenInclude(sl => sl.TargetAccount)
                     .Include(s => s.SalesInvoice).ThenInclude(sl => sl.PaymentAccount)
@@ -230,7 +228,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
             var salesGroupingPayment = await ApplyDepartmentFilter(_context.SalesInvoiceDetails
                                 .Where(s => s.SalesInvoice.Date.Date >= model.StartDate.Date
                                             && s.SalesInvoice.Date.Date <= model.EndDate.Date
-                                            && s.SalesInvoice.Status == CheckStatus.Accepted && s.SalesInvoice.IsCertified
+                                            && s.SalesInvoice.Status == SalesInvoiceStatus.Active && s.SalesInvoice.IsCertified
                                 )
                                 .Include(s => s.ItemMeasureUnit)
                                 .Include(s => s.SalesDetailLocations).ThenInclude(sl => sl.InventoryDetail),

@@ -1,14 +1,13 @@
 using Microsoft.EntityFrameworkCore;
 using IxdaLor.ERP.Application.IRepositories;
 using IxdaLor.ERP.Core.Entities;
-using IxdaLor.ERP.Core.Enum;
 using IxdaLor.ERP.Core.Models.Supplier;
 using IxdaLor.ERP.Core.Models.Supplier.SupplierReport;
 using Account = IxdaLor.ERP.Core.Entities.AccountingComponent.BonodAccount.Account;
 
 namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
 {
-    public class SupplierRepository : Repository<Supplier>, ISupplierRepository
+    public partial class SupplierRepository : Repository<Supplier>, ISupplierRepository
     {
         private readonly ERPDbContext _context;
 
@@ -239,115 +238,6 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
 
             return result;
         }
-        /// <summary>
-        /// Ledger for one supplier: rows within the date range, the balance carried in from before
-        /// FromDate, and debit and credit totals for the range. Dates compare on the day only, so
-        /// ToDate includes that whole day.
-        /// </summary>
-        public async Task<SupplierLedgerResult> GetSupplierLedgerAsync(Core.Models.Supplier.SupplierReport.FilterModel model)
-        {
-            var query = _context.AccountDetails
-                .Where(ad => ad.SupplierId == model.supllierId)
-                .Include(ad => ad.Document)
-                    .ThenInclude(d => d.Program)
-                .Include(ad => ad.Document)
-                    .ThenInclude(d => d.Type)
-                        .ThenInclude(t => t.Series);
-
-            var fromDate = model.FromDate?.Date;
-            var toDate = model.ToDate?.Date;
-
-            // --- Before-From Summary ---
-            decimal beforeFrom = 0;
-            if (fromDate != null)
-            {
-                // The opening balance uses rows where the supplier id is the debit or credit
-                // account, grouped by account pair so the database returns one sum per pair
-                // instead of every row. It runs only when FromDate is set; otherwise the opening
-                // balance stays 0.
-                var before = await _context.AccountDetails
-                    .Where(ad =>
-                        (ad.CreditAccountId == model.supllierId || ad.DebitAccountId == model.supllierId) &&
-                        ad.Document.Date.Date < fromDate)
-                    .GroupBy(ad => new { ad.DebitAccountId, ad.CreditAccountId })
-                    .Select(g => new
-                    {
-                        Debit = g.Key.DebitAccountId,
-                        Credit = g.Key.CreditAccountId,
-                        Total = g.Sum(x => x.Amount)
-                    })
-                    .ToListAsync();
-
-                decimal totalDebit = before
-                    .Where(x => x.Debit == model.supllierId)
-                    .Sum(x => x.Total);
-
-                decimal totalCredit = before
-                    .Where(x => x.Credit == model.supllierId)
-                    .Sum(x => x.Total);
-
-                // The opening balance is debit minus credit. For example, debits of 500 and
-                // credits of 200 before FromDate give 300.
-                beforeFrom = totalDebit - totalCredit;
-            }
-
-            // --- Date Filtering ---
-            if (fromDate != null)
-                query = query.Where(ad => ad.Document.Date.Date >= fromDate);
-
-            if (toDate != null)
-                query = query.Where(ad => ad.Document.Date.Date <= toDate);
-
-            // --- Main Ledger Query ---
-            var ledgerQuery = from ad in query
-                              let isDebit = ad.DebitAccountId == model.supllierId
-                              select new SupplierLedgerView
-                              {
-                                  AccountDetailNumber = ad.Number,
-                                  DocumentDate = ad.Document.Date,
-                                  DocumentNumber = ad.Document.Number,
-                                  ProgramName = ad.Document.Program.Name,
-                                  DocumentTypeName = ad.Document.Type.Name,
-                                  SeriesName = ad.Document.Type.Series.Name,
-                                  SeriesNumber = ad.Document.Type.Series.Number,
-                                  DebitAmount = isDebit ? ad.Amount : 0,
-                                  CreditAmount = isDebit ? 0 : ad.Amount,
-                                  CashierText = ad.Document.CostCenter.Name,
-                                  DocumentDetails = ad.Document.Details
-                              };
-
-            // --- Execute queries one after another on the shared context ---
-            var items = await ledgerQuery
-                .OrderBy(x => x.DocumentDate)
-                .ThenBy(x => x.DocumentNumber)
-                .ThenBy(x => x.AccountDetailNumber)
-                .ToListAsync();
-
-            // Grouping by a constant folds every filtered row into one group, so both sums come
-            // back in one round trip. With no rows there is no group and the list is empty.
-            var totals = await ledgerQuery.GroupBy(e=>1)
-            .Select(e=>new
-            {
-                TotalDebit = e.Sum(x => x.DebitAmount),
-                 TotalCredit = e.Sum(x => x.CreditAmount)
-            })
-            .ToListAsync();
-
-            // An empty range yields no group, so both totals fall back to 0 rather than failing on
-            // a missing result.
-            var total= totals.FirstOrDefault();
-            var totalDebit = total?.TotalDebit??0;
-            var totalCredit = total?.TotalCredit??0;
-
-            return new SupplierLedgerResult
-            {
-                Items = items,
-                BeforeFromBalance = beforeFrom,
-                TotalDebit = totalDebit,
-                TotalCredit = totalCredit
-            };
-        }
-
 
 
 

@@ -1,5 +1,7 @@
 using IxdaLor.ERP.Application.Contracts.Services;
 using IxdaLor.ERP.Application.Services;
+using IxdaLor.ERP.Application.IRepositories;
+using IxdaLor.ERP.Core.Entities;
 using IxdaLor.ERP.Core.Entities.Sessions;
 using IxdaLor.ERP.Core.Models.Login;
 using System.Linq.Expressions;

@@ -2,7 +2,6 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Metadata.Builders;
 using IxdaLor.ERP.Core.Entities.ManufacturingExpenses;
 using IxdaLor.ERP.Infrastructure.Shared;
-using IxdaLor.ERP.Infrastructure.Shared.Globals;
 
 namespace IxdaLor.ERP.Infrastructure.Persistence.Configrations.ManufacturingExpenses
 {

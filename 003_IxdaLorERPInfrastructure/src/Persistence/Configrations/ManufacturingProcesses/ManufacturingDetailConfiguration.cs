@@ -3,7 +3,6 @@ using Microsoft.EntityFrameworkCore.Metadata.Builders;
 using IxdaLor.ERP.Core.Entities.ItemComponent;
 using IxdaLor.ERP.Core.Entities.ManufacturingProcesses;
 using IxdaLor.ERP.Infrastructure.Shared;
-using IxdaLor.ERP.Infrastructure.Shared.Globals;
 
 namespace IxdaLor.ERP.Infrastructure.Persistence.Configrations.ManufacturingProcesses;
 

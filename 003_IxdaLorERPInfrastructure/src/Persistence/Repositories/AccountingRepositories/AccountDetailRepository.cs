@@ -7,6 +7,9 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.AccountingReposito
     using IxdaLor.ERP.Core.Models.AccountingModels.AccountTreeReport;
     using IxdaLor.ERP.Core.Models.Enums.BonodAccount;
     using IxdaLor.ERP.Infrastructure.Persistence.Repositories;
+    using IxdaLor.ERP.Resource;
+    using OutputModel = IxdaLor.ERP.Core.Models.AccountingModels.AccountDetailModels.OutputModel;
+    using FilterModel = IxdaLor.ERP.Core.Models.AccountingModels.AccountDetailModels.FilterModel;
 
     /// <summary>
     /// تطبيق مستودع تفاصيل الحساب
@@ -318,6 +321,39 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.AccountingReposito
             return await _context.AccountDetails
                 .AnyAsync(ad => ad.AccountId == accountId
                              && (int)ad.OperationType == (int)OperationType.StartedBalance);
+        }
+
+        /// <summary>
+        /// Debit and credit of each profit-and-loss group of the chart over the period, the end day
+        /// included; OtherIncome gathers the revenue nodes outside the three named ones.
+        /// </summary>
+        public async Task<IxdaLor.ERP.Core.Models.AccountReports.OutputModel> GetAccountMonthlyReportsAsync(IxdaLor.ERP.Core.Models.AccountReports.FilterModel model)
+        {
+            var totals = await _context.AccountDetails
+                .Where(ad => ad.Date.Date >= model.StartDate.Date && ad.Date.Date <= model.EndDate.Date)
+                .GroupBy(ad => ad.Account.AccountsTree.Number)
+                .Select(g => new { Number = g.Key, Debit = g.Sum(ad => ad.Debtor), Credit = g.Sum(ad => ad.Creditor) })
+                .ToListAsync();
+
+            IxdaLor.ERP.Core.Models.AccountReports.AccountModel Of(Func<string, bool> match) => new()
+            {
+                Debit = totals.Where(t => match(t.Number)).Sum(t => t.Debit),
+                Credit = totals.Where(t => match(t.Number)).Sum(t => t.Credit)
+            };
+
+            string[] namedRevenues = [AccountTreeNumbers.DiscountPayments, AccountTreeNumbers.SalesRevenue, AccountTreeNumbers.RecoveredPurchases];
+            return new IxdaLor.ERP.Core.Models.AccountReports.OutputModel
+            {
+                SalesInvoiceProfit = Of(n => n == AccountTreeNumbers.SalesRevenue),
+                PurchaseExpenses = Of(n => n == AccountTreeNumbers.ShippingExpenses),
+                EarnedDiscount = Of(n => n == AccountTreeNumbers.DiscountPayments),
+                AllowedDiscount = Of(n => n == AccountTreeNumbers.DiscountReceipts),
+                RecoveredPurchase = Of(n => n == AccountTreeNumbers.RecoveredPurchases),
+                RecoveredSales = Of(n => n == AccountTreeNumbers.RecoveredSales),
+                GeneralExpenses = Of(n => n == AccountTreeNumbers.GeneralExpenses),
+                WagesAndSalaries = Of(n => n == AccountTreeNumbers.WagesAndSalaries),
+                OtherIncome = Of(n => n.StartsWith(AccountTreeNumbers.Revenues) && !namedRevenues.Any(r => n.StartsWith(r)))
+            };
         }
     }
 }

@@ -3,7 +3,6 @@ using Microsoft.EntityFrameworkCore;
 using IxdaLor.ERP.Application.IRepositories.AccountingRepositories;
 using IxdaLor.ERP.Core.Entities.AccountingComponent.BonodAccount;
 using IxdaLor.ERP.Core.Models.AccountingModels.AccountModels;
-using IxdaLor.ERP.Core.Models.AccountingModels.AccountTreeModels;
 using IxdaLor.ERP.Core.Models.AccountingModels.AccountTreeReport;
 using IxdaLor.ERP.Core.Models.AccountingModels.WalletModels;
 using IxdaLor.ERP.Core.Models.Enums.BonodAccount;

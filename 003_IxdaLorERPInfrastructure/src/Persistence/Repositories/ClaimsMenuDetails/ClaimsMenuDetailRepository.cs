@@ -5,10 +5,10 @@ using IxdaLor.ERP.Core.Entities.AccountingComponent.BonodAccount;
 using IxdaLor.ERP.Core.Entities.ClaimsMenuDetails;
 using IxdaLor.ERP.Core.Entities.ClaimsMenus;
 using IxdaLor.ERP.Core.Entities.PurchaseInvoices;
-using IxdaLor.ERP.Core.Enums;
 using IxdaLor.ERP.Core.Models.ClaimsMenus;
 using IxdaLor.ERP.Core.Models.ClaimsMenuDetails;
 using IxdaLor.ERP.Core.Shared;
+using OutputModel = IxdaLor.ERP.Core.Models.ClaimsMenuDetails.OutputModel;
 
 namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.ClaimsMenuDetails;
 public class ClaimsMenuDetailRepository : Repository<ClaimsMenuDetail>, IClaimsMenuDetailRepository

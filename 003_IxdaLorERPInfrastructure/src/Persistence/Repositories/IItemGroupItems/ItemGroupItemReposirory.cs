@@ -1,9 +1,7 @@
 using Microsoft.EntityFrameworkCore;
 using IxdaLor.ERP.Application.IRepositories.ItemGroupItems;
-using IxdaLor.ERP.Core.Entities.Inventories;
 using IxdaLor.ERP.Core.Entities.ItemComponent;
 using IxdaLor.ERP.Core.Entities.ItemGroupItems;
-using IxdaLor.ERP.Core.Enums;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
 using IxdaLor.ERP.Core.Shared;
 

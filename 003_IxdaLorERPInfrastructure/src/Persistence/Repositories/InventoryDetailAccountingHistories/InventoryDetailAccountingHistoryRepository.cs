@@ -54,7 +54,7 @@ public class InventoryDetailAccountingHistoryRepository(ERPDbContext context) : 
     /// Rows are sorted newest first, so First() is the newest recorded value and Last() the oldest.
     /// Both tuple values come from FirstPeriodProductionsValue.
     /// </summary>
-    public async Task<(decimal firstPeriodValue, decimal lastPeriodValue)> GetInventoryDetailAccountingHistoryAsync(ProfitReportFilterModel model)
+    public async Task<(decimal TotalCost, decimal TotalExpenses)> GetInventoryDetailAccountingHistoryAsync(ProfitReportFilterModel model)
     {
         var inventoryDetailAccountings = _context.InventoryDetailAccountingHistories.AsNoTracking().OrderByDescending(ul => ul.Date).ThenByDescending(ul => ul.Id);
 

@@ -3,15 +3,10 @@ using System.Collections.Concurrent;
 using System.Linq.Expressions;
 using IxdaLor.ERP.Core.Entities.InventoryDetails;
 using IxdaLor.ERP.Core.Entities.ItemComponent;
-using IxdaLor.ERP.Core.Entities.RefIdUnique;
-using IxdaLor.ERP.Core.Enum;
 using IxdaLor.ERP.Core.Models;
 using IxdaLor.ERP.Core.Models.Pagination;
 using IxdaLor.ERP.Application.IRepositories.InventoryDetails;
 using IxdaLor.ERP.Core.Models.InventoryDetails;
-using IxdaLor.ERP.Core.Entities.ItemStorage;
-using IxdaLor.ERP.Core.ViewModels.InventoryVMs;
-using IxdaLor.ERP.Core.ViewModels.RefRolesVMs;
 
 namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.InventoryDetails
 {

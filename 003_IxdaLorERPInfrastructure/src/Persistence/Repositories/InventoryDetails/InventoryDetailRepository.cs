@@ -2,8 +2,6 @@ using Microsoft.EntityFrameworkCore;
 using IxdaLor.ERP.Application.IRepositories.InventoryDetails;
 using IxdaLor.ERP.Core.Entities.InventoryDetails;
 using IxdaLor.ERP.Core.Entities.ItemComponent;
-using IxdaLor.ERP.Shared.Enums.Item;
-using IxdaLor.ERP.Application.Common.Models;
 using System.Linq.Expressions;
 
 namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.InventoryDetails;

@@ -1,31 +1,18 @@
 using LinqKit;
 using Microsoft.EntityFrameworkCore;
 using IxdaLor.ERP.Application.IRepositories.InventoryDetails;
-using IxdaLor.ERP.Application.IRepositories.Items;
-using IxdaLor.ERP.Application.IRepositories.SalesInvoiceDetail;
 using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Entities.InventoryDetails;
 using IxdaLor.ERP.Core.Entities.ItemComponent;
 using IxdaLor.ERP.Core.Entities.PurchaseInvoices;
-using IxdaLor.ERP.Core.Entities.SalesInvoice;
-using IxdaLor.ERP.Core.Exceptions;
 using IxdaLor.ERP.Core.Extension;
 using IxdaLor.ERP.Core.Models;
 using IxdaLor.ERP.Core.Models.AccountingModels;
-using IxdaLor.ERP.Core.Models.AccountingModels.AccountStatement.Custom;
-using IxdaLor.ERP.Core.Models.AccountingModels.PurchaseInvoice.Custom;
-using IxdaLor.ERP.Core.Models.AccountingModels.Transfers.Custom;
 using IxdaLor.ERP.Core.Models.Enums.InventoryDetails;
-using IxdaLor.ERP.Core.Models.Inventories.Dropdown;
 using IxdaLor.ERP.Core.Models.InventoryDetails;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
-using IxdaLor.ERP.Core.Models.ItemComponent.Item.Dropdown;
-using IxdaLor.ERP.Core.Models.ItemComponent.Item.ExportModels;
 using IxdaLor.ERP.Core.Models.Pagination;
 using IxdaLor.ERP.Core.Models.SalesInvoiceDetail;
-using IxdaLor.ERP.Core.Models.seachModel;
-using IxdaLor.ERP.Core.Models.Shared;
-using IxdaLor.ERP.Infrastructure.Extensions;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -33,6 +20,8 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Threading;
 using System.Threading.Tasks;
+using OutputModel = IxdaLor.ERP.Core.Models.InventoryDetails.OutputModel;
+using FilterModel = IxdaLor.ERP.Core.Models.InventoryDetails.FilterModel;
 
 namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.InventoryDetails
 {
@@ -839,6 +828,35 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.InventoryDetails
                 })
                 ?.Distinct()
                 .Take(900)
+                .ToListAsync();
+        }
+
+        /// <summary>
+        /// Items with stock in another inventory and none in the main one, with the quantity held
+        /// elsewhere; allowedDepartmentIds, when given, limits the other inventories to those
+        /// departments.
+        /// </summary>
+        public async Task<IEnumerable<DailySalesReportModel>> GetItemsThatNotAvailableInMainInventoryAndAvailableInOther(Guid mainInventoryId, IReadOnlyCollection<Guid>? allowedDepartmentIds = null)
+        {
+            var others = _context.InventoryDetails.Where(d => d.InventoryId != mainInventoryId && d.AvailableQuantity > 0);
+            if (allowedDepartmentIds is { Count: > 0 })
+            {
+                var deptIds = allowedDepartmentIds.ToList();
+                others = others.Where(d => d.Inventory.DepartmentId.HasValue && deptIds.Contains(d.Inventory.DepartmentId.Value));
+            }
+
+            return await others
+                .Where(d => !_context.InventoryDetails.Any(m => m.InventoryId == mainInventoryId && m.ItemId == d.ItemId && m.AvailableQuantity > 0))
+                .GroupBy(d => new { d.ItemId, d.Item.ItemNumber, d.Item.Name })
+                .Select(g => new DailySalesReportModel
+                {
+                    ItemNumber = g.Key.ItemNumber,
+                    ItemName = g.Key.Name,
+                    ItemBarcode = string.Empty,
+                    BoxSizeQuantity = _context.ItemMeasureUnits.Where(mu => mu.ItemId == g.Key.ItemId && mu.Quantity > 1).Select(mu => mu.Quantity).FirstOrDefault(),
+                    AvailableQuantity = g.Sum(d => d.AvailableQuantity)
+                })
+                .OrderBy(r => r.ItemName)
                 .ToListAsync();
         }
     }

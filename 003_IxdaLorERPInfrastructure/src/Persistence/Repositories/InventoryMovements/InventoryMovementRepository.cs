@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Microsoft.EntityFrameworkCore;
 using IxdaLor.ERP.Application.IRepositories;
 using IxdaLor.ERP.Application.IRepositories.InventoryMovements;
-using IxdaLor.ERP.Core.Common;
 using IxdaLor.ERP.Core.Entities.InventoryMovements;
 using IxdaLor.ERP.Core.Models.InventoryMovements;
 

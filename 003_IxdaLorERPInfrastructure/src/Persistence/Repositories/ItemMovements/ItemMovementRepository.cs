@@ -6,7 +6,6 @@ using System.Linq.Expressions;
 using System.Threading.Tasks;
 using LinqKit;
 using Microsoft.EntityFrameworkCore;
-using IxdaLor.ERP.Application.Data;
 using IxdaLor.ERP.Application.IRepositories.ItemMovements;
 using IxdaLor.ERP.Core.Entities.ItemComponent.ItemMovements;
 using IxdaLor.ERP.Core.Extensions.ItemMovements;

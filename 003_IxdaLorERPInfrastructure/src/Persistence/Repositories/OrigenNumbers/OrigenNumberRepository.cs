@@ -1,7 +1,6 @@
 using Microsoft.EntityFrameworkCore;
 using IxdaLor.ERP.Application.IRepositories.OrigenNumbers;
 using IxdaLor.ERP.Core.Entities.OrigenNumbers;
-using IxdaLor.ERP.Persistence.Context;
 
 namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.OrigenNumbers
 {

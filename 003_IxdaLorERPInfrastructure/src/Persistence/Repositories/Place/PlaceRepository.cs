@@ -2,7 +2,6 @@ using Microsoft.EntityFrameworkCore;
 using IxdaLor.ERP.Application.IRepositories.Place;
 using IxdaLor.ERP.Core.Entities.Places;
 using IxdaLor.ERP.Core.Models.Enums.Place;
-using IxdaLor.ERP.Persistence.Context;
 using System.Linq.Expressions;
 
 namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.Place

@@ -1,7 +1,6 @@
 using Microsoft.EntityFrameworkCore;
 using IxdaLor.ERP.Core.Domains.ItemComponent;
 using IxdaLor.ERP.Application.Contracts.IRepositories.Products;
-using IxdaLor.ERP.Persistence.Context;
 
 namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.Products;
 

@@ -1,6 +1,5 @@
 using IxdaLor.ERP.Core.Entities.PurchaseExpenses;
 using IxdaLor.ERP.Application.IRepositories.PurchaseExpenses;
-using IxdaLor.ERP.Persistence.Context;
 
 namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.PurchaseExpenses
 {

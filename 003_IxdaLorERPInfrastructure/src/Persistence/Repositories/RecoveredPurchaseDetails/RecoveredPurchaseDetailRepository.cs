@@ -1,7 +1,6 @@
 using Microsoft.EntityFrameworkCore;
 using IxdaLor.ERP.Application.IRepositories.RecoveredPurchaseDetails;
 using IxdaLor.ERP.Core.Entities.RecoveredPurchaseDetails;
-using IxdaLor.ERP.Core.Exceptions;
 using IxdaLor.ERP.Infrastructure.Persistence;
 
 namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.RecoveredPurchaseDetails

@@ -1,6 +1,5 @@
 using System.Linq.Expressions;
 using Microsoft.EntityFrameworkCore;
-using IxdaLor.ERP.Application.ExtensionMethods;
 using IxdaLor.ERP.Application.IRepositories.SalesInvoices;
 using IxdaLor.ERP.Core.Entities.SalesInvoices;
 using IxdaLor.ERP.Core.Models.SalesInvoiceDetail;

@@ -8,6 +8,8 @@ using IxdaLor.ERP.Core.Models.RecoveredSales;
 using IxdaLor.ERP.Core.Models.SalesInvoice;
 
 using System.Linq.Expressions;
+using ExtendOutputModel = IxdaLor.ERP.Core.Models.SalesInvoice.ExtendOutputModel;
+using FilterModel = IxdaLor.ERP.Core.Models.SalesInvoice.FilterModel;
 
 
 namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.SalesInvoices

@@ -98,6 +98,14 @@ namespace IxdaLor.ERP.Application.Service
             return new Claim("Permissions", ClaimHelper.SerializePermissions(permissionsNames));
         }
 
+        /// <summary>
+        /// The users offered on the login screen, as the login request handler lists them.
+        /// </summary>
+        public async Task<Response<IEnumerable<KeyValuePair>>> GetUsersAsync()
+        {
+            return await _mediator.Send(new GetUsersRequest());
+        }
+
         public void Logout()
         {
             CurrentAccount = null;
