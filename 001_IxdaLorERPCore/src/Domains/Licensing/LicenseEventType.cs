@@ -64,4 +64,7 @@ public enum LicenseEventType
 
     /// <summary>The activation binding was reset.</summary>
     ActivationReset,
+
+    /// <summary>License validation failed for a reason not classed above.</summary>
+    LicenseNotSigned,
 }

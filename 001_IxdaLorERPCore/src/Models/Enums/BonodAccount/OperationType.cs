@@ -50,5 +50,9 @@ namespace IxdaLor.ERP.Core.Models.Enums.BonodAccount
         [Title("ReleaseReservedReceipt")] ReleaseReservedReceipt,
         [Title("ManualRecoveredSale")] ManualRecoveredSale,
         [Title("ManualRecoveredPurchase")] ManualRecoveredPurchase,
+        [Title("Adjustment")] Adjustment,
+        [Title("ChangeDrToDr")] ChangeDrToDr,
+        [Title("ChangeDrToCr")] ChangeDrToCr,
+        [Title("ChangeCurrency")] ChangeCurrency,
     }
 }

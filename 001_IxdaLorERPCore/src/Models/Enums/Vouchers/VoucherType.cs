@@ -11,6 +11,9 @@ namespace IxdaLor.ERP.Core.Models.Enums.Vouchers
         Exchange = 1,
 
         [Title("Receive")]
-        Receive = 2
+        Receive = 2,
+
+        [Title("ShipSales")]
+        ShipSales = 3
     }
 }
