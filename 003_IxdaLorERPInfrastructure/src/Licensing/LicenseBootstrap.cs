@@ -94,11 +94,11 @@ public sealed class LicenseBootstrap
             db.SystemActivations.Add(sa);
 
             var appHash = ownBinaryHash;
-            var device = DeviceActivation.Register(sa.Id, currentFingerprintHash);
-            device.RecordBoot(appHash, "");
-            db.DeviceActivations.Add(device);
+            var firstDevice = DeviceActivation.Register(sa.Id, currentFingerprintHash);
+            firstDevice.RecordBoot(appHash, "");
+            db.DeviceActivations.Add(firstDevice);
 
-            TryRecordEvent(db, LicenseEventType.Activation, success: true,
+            TryRecordEvent(db, LicenseEventType.Activated, success: true,
                 licenseId: license.LicenseId, customer: license.Customer,
                 fingerprintHash: currentFingerprintHash,
                 details: $"AttestationCustomerId={attestation.CustomerId}, Serial={attestation.SerialNumber}");
@@ -123,7 +123,7 @@ public sealed class LicenseBootstrap
         // Rollback-threshold, not strict inequality — avoids flagging normal timezone/DST drift.
         if (DateTime.Now < existing.MaxObservedUtc.AddDays(-ClockRollbackToleranceDays))
         {
-            TryRecordEvent(db, LicenseEventType.ClockRollbackDetected, success: false,
+            TryRecordEvent(db, LicenseEventType.ClockRollback, success: false,
                 licenseId: license.LicenseId, customer: license.Customer, fingerprintHash: currentFingerprintHash,
                 details: $"Clock rollback detected: system clock at {DateTime.Now:yyyy-MM-dd HH:mm} " +
                          $"is behind MaxObserved {existing.MaxObservedUtc:yyyy-MM-dd HH:mm} by more than {ClockRollbackToleranceDays} days.");
@@ -138,7 +138,7 @@ public sealed class LicenseBootstrap
         if (existing.AttestationHash.Length == 0)
         {
             existing.PinAttestation(attestationHash, attestation.CustomerId);
-            TryRecordEvent(db, LicenseEventType.Activation, success: true,
+            TryRecordEvent(db, LicenseEventType.Activated, success: true,
                 licenseId: license.LicenseId, customer: license.Customer, fingerprintHash: currentFingerprintHash,
                 details: $"Legacy SystemActivation upgraded — pinned AttestationCustomerId={attestation.CustomerId}, Serial={attestation.SerialNumber}");
             _logger?.LogWarning(
@@ -146,7 +146,7 @@ public sealed class LicenseBootstrap
         }
         else if (!FixedTimeStringEquals(existing.AttestationHash, attestationHash))
         {
-            TryRecordEvent(db, LicenseEventType.LicenseTampered, success: false,
+            TryRecordEvent(db, LicenseEventType.AttestationFileReplaced, success: false,
                 licenseId: license.LicenseId, customer: license.Customer, fingerprintHash: currentFingerprintHash,
                 details: "Pinned attestation hash differs from current file.");
             throw new LicenseValidationException(
@@ -159,7 +159,7 @@ public sealed class LicenseBootstrap
         if (existing.AttestationCustomerId != Guid.Empty &&
             existing.AttestationCustomerId != attestation.CustomerId)
         {
-            TryRecordEvent(db, LicenseEventType.AttestationMismatch, success: false,
+            TryRecordEvent(db, LicenseEventType.AttestationCustomerMismatch, success: false,
                 licenseId: license.LicenseId, customer: license.Customer, fingerprintHash: currentFingerprintHash,
                 details: $"DB pinned to CustomerId={existing.AttestationCustomerId}, attestation carries {attestation.CustomerId}");
             throw new LicenseValidationException(
@@ -170,7 +170,7 @@ public sealed class LicenseBootstrap
         // Unknown license ID → tampering.
         if (existing.LicenseId != license.LicenseId)
         {
-            TryRecordEvent(db, LicenseEventType.FingerprintMismatch, success: false,
+            TryRecordEvent(db, LicenseEventType.LicenseFileReplaced, success: false,
                 licenseId: license.LicenseId, customer: license.Customer, fingerprintHash: currentFingerprintHash,
                 details: $"DB pinned to {existing.LicenseId}, .lic carries {license.LicenseId}");
             throw new LicenseValidationException(
@@ -185,7 +185,7 @@ public sealed class LicenseBootstrap
             FixedTimeStringEquals(HashFingerprint(fp), existing.LicensedFingerprintHash));
         if (!matchesLicense)
         {
-            TryRecordEvent(db, LicenseEventType.HardwareMismatch, success: false,
+            TryRecordEvent(db, LicenseEventType.DeviceRemovedFromLicense, success: false,
                 licenseId: license.LicenseId, customer: license.Customer, fingerprintHash: currentFingerprintHash);
             throw new LicenseValidationException(
                 "The original activation device was removed from the license. Contact the license authority.",
@@ -212,7 +212,7 @@ public sealed class LicenseBootstrap
             if (device.IsUpgradeTo(currentVersion))
             {
                 // Legit version bump. Log + proceed (RecordBoot will pin the new hash).
-                TryRecordEvent(db, LicenseEventType.BinaryUpgrade, success: true,
+                TryRecordEvent(db, LicenseEventType.BinaryUpgraded, success: true,
                     licenseId: license.LicenseId, customer: license.Customer, fingerprintHash: currentFingerprintHash,
                     details: $"Binary upgraded from version {device.LastBootVersion} to {currentVersion}.");
                 _logger?.LogInformation("Binary upgrade accepted: {Old} -> {New}", device.LastBootVersion, currentVersion);
@@ -234,7 +234,7 @@ public sealed class LicenseBootstrap
         // version as the baseline for the next boot.
         device.RecordBoot(ownBinaryHash, currentVersion);
         existing.RecordBoot();
-        TryRecordEvent(db, LicenseEventType.ValidationSucceeded, success: true,
+        TryRecordEvent(db, LicenseEventType.BootSucceeded, success: true,
             licenseId: license.LicenseId, customer: license.Customer, fingerprintHash: currentFingerprintHash);
         db.SaveChanges();
         _logger?.LogInformation("License re-verified at boot. Customer={Customer}", existing.Customer);
@@ -257,13 +257,13 @@ public sealed class LicenseBootstrap
                 return LicenseEventType.AttestationExpired;
             if (message.Contains("CustomerId", StringComparison.OrdinalIgnoreCase)
                 || message.Contains("different customer", StringComparison.OrdinalIgnoreCase))
-                return LicenseEventType.AttestationMismatch;
+                return LicenseEventType.AttestationCustomerMismatch;
             return LicenseEventType.AttestationInvalid;
         }
         if (message.Contains("signature", StringComparison.OrdinalIgnoreCase))
             return LicenseEventType.SignatureInvalid;
         if (message.Contains("expired", StringComparison.OrdinalIgnoreCase))
-            return LicenseEventType.LicenseExpired;
+            return LicenseEventType.Expired;
         return LicenseEventType.LicenseNotSigned;
     }
 
@@ -427,7 +427,7 @@ public sealed class LicenseBootstrap
         newApp.RecordBoot(ownBinaryHash, "");
         db.DeviceActivations.Add(newApp);
 
-        TryRecordEvent(db, LicenseEventType.Rebind, success: true,
+        TryRecordEvent(db, LicenseEventType.Rebound, success: true,
             licenseId: license.LicenseId, customer: license.Customer, fingerprintHash: newFp);
         db.SaveChanges();
         _logger?.LogWarning("System REBOUND to new hardware. LicenseId={LicenseId} Customer={Customer}", license.LicenseId, license.Customer);

@@ -122,36 +122,36 @@ namespace IxdaLor.ERP.Infrastructure.Seeders
         {
             List<Account> accounts = new List<Account>();
 
-            accounts.Add(new Account(Titles.EarnedDiscount, "30100001", AccountType.Ledger, true,
+            accounts.Add(new Account(Titles.EarnedDiscount, "30100001", AccountType.Revenues, true,
                 context.AccountsTrees.FirstOrDefault(at => at.Name == Titles.DiscountPayments), Guid.Empty, null));
-            accounts.Add(new Account(Titles.AllowableDiscount, "40300001", AccountType.Move, true,
+            accounts.Add(new Account(Titles.AllowableDiscount, "40300001", AccountType.Expenses, true,
                 context.AccountsTrees.FirstOrDefault(at => at.Name == Titles.DiscountReceipts), Guid.Empty, null));
-            accounts.Add(new Account(Titles.Sales, "30200001", AccountType.Ledger, true,
+            accounts.Add(new Account(Titles.Sales, "30200001", AccountType.Revenues, true,
                 context.AccountsTrees.FirstOrDefault(at => at.Name == Titles.SalesRevenue), Guid.Empty, null));
-            accounts.Add(new Account(Titles.Commission, "40500001", AccountType.Move, true,
+            accounts.Add(new Account(Titles.Commission, "40500001", AccountType.Expenses, true,
                 context.AccountsTrees.FirstOrDefault(at => at.Name == Titles.WagesAndSalaries), Guid.Empty, null));
-            accounts.Add(new Account(Titles.PurchasesForSale, "40400001", AccountType.Move, true,
+            accounts.Add(new Account(Titles.PurchasesForSale, "40400001", AccountType.Expenses, true,
                 context.AccountsTrees.FirstOrDefault(at => at.Name == Titles.Purchases), Guid.Empty, null));
-            accounts.Add(new Account(Titles.RecoveredPurchase1, "30300001", AccountType.Ledger, true,
+            accounts.Add(new Account(Titles.RecoveredPurchase1, "30300001", AccountType.Revenues, true,
                 context.AccountsTrees.FirstOrDefault(at => at.Name == Titles.RecoveredPurchases), Guid.Empty, null));
-            accounts.Add(new Account(Titles.RecoveredSaleAccount, "40600001", AccountType.Move, true,
+            accounts.Add(new Account(Titles.RecoveredSaleAccount, "40600001", AccountType.Expenses, true,
                 context.AccountsTrees.FirstOrDefault(at => at.Name == Titles.RecoveredSales), Guid.Empty, null));
-            accounts.Add(new Account(Titles.LaborExpenses, "40100001", AccountType.Move, true,
+            accounts.Add(new Account(Titles.LaborExpenses, "40100001", AccountType.Expenses, true,
                 context.AccountsTrees.FirstOrDefault(at => at.Name == Titles.GeneralExpenses1), Guid.Empty, null));
-            accounts.Add(new Account(Titles.TransportationExpenses, "40200001", AccountType.Move, true,
+            accounts.Add(new Account(Titles.TransportationExpenses, "40200001", AccountType.Expenses, true,
                 context.AccountsTrees.FirstOrDefault(at => at.Name == Titles.ShippingExpenses), Guid.Empty, null));
             // Matches either of two stored names for the opening-stock tree.
-            accounts.Add(new Account(Titles.firstPeriodProductos, "50100001", AccountType.Debit, true,
+            accounts.Add(new Account(Titles.firstPeriodProductos, "50100001", AccountType.Productos, true,
                 context.AccountsTrees.FirstOrDefault(at => at.Name == Titles.firstPeriodProductos || at.Name == Titles.firstPeriodProductos1), Guid.Empty, null));
-            accounts.Add(new Account(Titles.lastPeriodProducts, "50200001", AccountType.Debit, true,
+            accounts.Add(new Account(Titles.lastPeriodProducts, "50200001", AccountType.Productos, true,
                 context.AccountsTrees.FirstOrDefault(at => at.Name == Titles.lastPeriodProducts), Guid.Empty, null));
-            accounts.Add(new Account(Titles.ShareCapital, "20200001", AccountType.Credit, true,
+            accounts.Add(new Account(Titles.ShareCapital, "20200001", AccountType.Liabilities, true,
                 context.AccountsTrees.FirstOrDefault(at => at.Name == Titles.ShareCapital), Guid.Empty, null));
-            accounts.Add(new Account(Titles.Profit, "20300001", AccountType.Credit, true,
+            accounts.Add(new Account(Titles.Profit, "20300001", AccountType.Liabilities, true,
                 context.AccountsTrees.FirstOrDefault(at => at.Name == Titles.Profit), Guid.Empty, null));
-            accounts.Add(new Account(Titles.ChequesUnderCollection, "1020300001", AccountType.Bank, true,
+            accounts.Add(new Account(Titles.ChequesUnderCollection, "1020300001", AccountType.PaymentMethod, true,
                 context.AccountsTrees.FirstOrDefault(at => at.Name == Titles.ChequesUnderCollection), Guid.Empty, null));
-            accounts.Add(new Account(Titles.ExchangeRateDifference, "40700001", AccountType.Move, true,
+            accounts.Add(new Account(Titles.ExchangeRateDifference, "40700001", AccountType.Expenses, true,
                 context.AccountsTrees.FirstOrDefault(at => at.Name == Titles.ExchangeRateDifference), Guid.Empty, null));
 
             return accounts;
@@ -211,21 +211,17 @@ namespace IxdaLor.ERP.Infrastructure.Seeders
             // Create the customer linked to the account
             var cashCustomer = new Customer(
                 account: cashCustomerAccount,
-                customerType: CustomerType.Cash,
-                creditLimit: 0,
-                creditDays: 0,
-                customerCurrencyId: 1,
-                docNumber: null,
-                isActive: false,
-                isSystemCustomer: true,
-                name: "CashCustomer",
-                nameAr: "CashCustomer",
-                registrationDate: DateTime.Now,
-                salesManId: Guid.Empty,
-                salesManName: null,
-                preferredPaymentMethod: null,
-                preferedCurrency: 1
-            );
+                type: CustomerType.Customer,
+                allowedValue: 0,
+                maximumPaymentPeriod: 0,
+                number: 1,
+                phoneNumber: null,
+                isVIP: false,
+                isCompletedData: false,
+                email: null,
+                note: null,
+                startDate: DateTime.Now,
+                createdBy: Guid.Empty);
 
             if (department != null)
             {

@@ -22,20 +22,20 @@ namespace IxdaLor.ERP.Infrastructure.Seeders
                 var madraspredefinedState = new Place(
         id: Guid.Parse("0dc3651c-82f4-488e-692c-08d89ef28989"),
         name: "الرئيسي",
-        placeType: PlaceType.Area,
-        parentPlace: new Place(
+        placeType: PlaceType.Street,
+        parent: new Place(
             id: Guid.Parse("0dc3881c-42f4-128e-852c-08d89ef25689"),
             name: "الغربية",
-            placeType: PlaceType.District,
-            parentPlace: new Place(
+            placeType: PlaceType.Location,
+            parent: new Place(
                 id: Guid.Parse("0dc7841c-22f4-778e-922c-08d89ef54889"),
                 name: "طرابلس",
-                placeType: PlaceType.State,
-                parentPlace: new Place(
+                placeType: PlaceType.City,
+                parent: new Place(
                     id: Guid.Parse("0dc3541c-11f4-488e-982c-08d89ef29329"),
                     name: "ليبيا",
                     placeType: PlaceType.Country,
-                    parentPlace: null
+                    parent: null
                 )
             )
         )

@@ -90,20 +90,17 @@ namespace IxdaLor.ERP.Infrastructure.Services
 
             var cashCustomer = new Customer(
                 account: account,
-                customerType: CustomerType.Customer,
-                openingBalance: 0m,
-                branchId: 0,
-                subscriptionType: 1,
-                discount: null,
-                isSubscriber: false,
-                isActive: true,
-                name: "CashCustomer",
-                number: "CashCustomer",
-                date: DateTime.Now,
-                userId: Guid.Empty,
-                notes: null,
-                paymentType: null,
-                accountType: 1);
+                type: CustomerType.Customer,
+                allowedValue: 0,
+                maximumPaymentPeriod: 0,
+                number: 1,
+                phoneNumber: null,
+                isVIP: false,
+                isCompletedData: false,
+                email: null,
+                note: null,
+                startDate: DateTime.Now,
+                createdBy: Guid.Empty);
             cashCustomer.SetDepartmentId(department.Id);
             await _context.Customers.AddAsync(cashCustomer, cancellationToken);
         }
@@ -112,7 +109,7 @@ namespace IxdaLor.ERP.Infrastructure.Services
         {
             var existingAccount = await _context.Accounts
                 .IgnoreQueryFilters()
-                .FirstOrDefaultAsync(a => a.DepartmentId == department.Id && a.Number == "111111" && a.Type == AccountType.Leaf, cancellationToken);
+                .FirstOrDefaultAsync(a => a.DepartmentId == department.Id && a.Number == "111111" && a.Type == AccountType.Treasury, cancellationToken);
 
             if (existingAccount != null)
             {
@@ -137,7 +134,7 @@ namespace IxdaLor.ERP.Infrastructure.Services
                 ?? new Account(
                     Titles.DefaultPaymentMethod,
                     "111111",
-                    AccountType.Leaf,
+                    AccountType.Treasury,
                     true,
                     bankTree!,
                     Guid.Empty,
@@ -183,11 +180,11 @@ namespace IxdaLor.ERP.Infrastructure.Services
         {
             var existingAccount = await _context.Accounts
                 .IgnoreQueryFilters()
-                .FirstOrDefaultAsync(a => a.DepartmentId == department.Id && a.Number == "1020100001" && a.Type == AccountType.Leaf, cancellationToken);
+                .FirstOrDefaultAsync(a => a.DepartmentId == department.Id && a.Number == "1020100001" && a.Type == AccountType.Treasury, cancellationToken);
 
             if (existingAccount != null)
             {
-                // The account is looked up by number and Leaf type, so an account with that number
+                // The account is looked up by number and Treasury type, so an account with that number
                 // but a different type is not matched and a new one is created.
                 var treasuryLinked = await _context.Treasuries
                     .IgnoreQueryFilters()
@@ -204,7 +201,7 @@ namespace IxdaLor.ERP.Infrastructure.Services
                 ?? new Account(
                     Titles.MainTreasury,
                     "1020100001",
-                    AccountType.Leaf,
+                    AccountType.Treasury,
                     true,
                     treasuriesTree!,
                     Guid.Empty,

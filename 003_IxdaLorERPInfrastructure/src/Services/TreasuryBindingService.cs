@@ -40,7 +40,7 @@ public sealed class TreasuryBindingService : ITreasuryBindingService
         if (treasury is null)
         {
             // Unknown treasury id — caller shouldn't be here, but treat as rejected.
-            return new TreasuryBindingResult(BindingStatus.RejectedTreasuryNotFound);
+            return new TreasuryBindingResult(BindingStatus.TreasuryNotFound);
         }
 
         // An empty string counts as unbound, the same as null.
@@ -49,23 +49,23 @@ public sealed class TreasuryBindingService : ITreasuryBindingService
             // Never bound — claim it for this machine.
             treasury.BindToMachine(currentMachineId, _machine.GetMachineName(), userId);
             await ctx.SaveChangesAsync(ct).ConfigureAwait(false);
-            return new TreasuryBindingResult(BindingStatus.BoundNew);
+            return new TreasuryBindingResult(BindingStatus.BoundNow);
         }
 
         // Machine ids compare case-insensitively, so ids differing only in letter case count as
         // the same workstation.
         if (string.Equals(treasury.BoundMachineId, currentMachineId, StringComparison.OrdinalIgnoreCase))
         {
-            return new TreasuryBindingResult(BindingStatus.AlreadyBound);
+            return new TreasuryBindingResult(BindingStatus.Ok);
         }
 
         // The current holder is returned so the caller can show who owns the treasury and since
         // when before offering a rebind.
         return new TreasuryBindingResult(
-            BindingStatus.RejectedAnotherMachine,
-            BoundMachineId: treasury.BoundMachineId,
-            BoundMachineName: treasury.BoundMachineName,
-            BoundAt: treasury.BoundAt);
+            BindingStatus.BoundToOtherMachine,
+            OtherMachineId: treasury.BoundMachineId,
+            OtherMachineName: treasury.BoundMachineName,
+            OtherBoundAt: treasury.BoundAt);
     }
 
     /// <summary>

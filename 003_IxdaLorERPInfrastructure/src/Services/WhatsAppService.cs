@@ -3,6 +3,7 @@ using System.Text.Json;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
 using IxdaLor.ERP.Application.Contracts;
+using IxdaLor.ERP.Infrastructure.Services.Messaging;
 using WhatsAppSettings = IxdaLor.ERP.Application.Contracts.WhatsAppSettings;
 
 namespace IxdaLor.ERP.Infrastructure.Services;

@@ -156,12 +156,12 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
             .OrderBy(p => p.ParentId);
 
 
-            if (categoryLevel == CategoryLevel.First)
+            if (categoryLevel == CategoryLevel.levelOne)
             {
                 result = result.Where(p => p.Parent == null);
                 return await result.ToListAsync();
             }
-            else   if (categoryLevel == CategoryLevel.Second)
+            else   if (categoryLevel == CategoryLevel.SecondLevel)
             {
 
                  // Second level means a parent that is itself a root; the Parent navigation is
@@ -170,7 +170,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
                 .OrderBy(p => p.ParentId);
                 return await result.ToListAsync();
             }
-            else if (categoryLevel == CategoryLevel.Third)
+            else if (categoryLevel == CategoryLevel.Thirdlevel)
             {
                result=result.Where(n => n.Parent != null && n.Parent.Parent != null)
                  .OrderBy(p => p.ParentId);

@@ -33,7 +33,7 @@ public class FiscalYearRepository : IFiscalYearRepository
         // A year counts as active only if its status is Active and today falls within its
         // inclusive start and end dates.
         return _context.FiscalYears.FirstOrDefaultAsync(f =>
-            f.Status == FiscalYearStatus.Active &&
+            f.Status == FiscalYearStatus.Open &&
             f.StartDate <= today &&
             f.EndDate >= today);
     }

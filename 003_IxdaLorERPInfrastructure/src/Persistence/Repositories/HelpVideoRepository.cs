@@ -31,9 +31,9 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
             var qry = _context.HelpVideos
                 .Where(v => !v.IsDeleted && v.ScreenKey == screenKey);
 
-            // With no domain, or None, every video for the screen is returned regardless of
+            // With no domain, or General, every video for the screen is returned regardless of
             // domain.
-            if (activityDomain.HasValue && activityDomain.Value != ActivityDomain.None)
+            if (activityDomain.HasValue && activityDomain.Value != ActivityDomain.General)
             {
                 // Videos whose domain is 0 are shared by all domains and stay in the list
                 // alongside those of the requested domain.

@@ -102,7 +102,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
                     Key = itemUnit.MeasureUnit.Id,
                     Value = itemUnit.MeasureUnit.Name
                 },
-                Barcode = itemUnit.BarcodesV2.Where(c=>c.IsDefault is true).Select(c=>c.Value).FirstOrDefault(),
+                Barcode = itemUnit.BarcodesV2.Where(c=>c.IsDefault == true).Select(c=>c.Value).FirstOrDefault(),
                 Barcodes = itemUnit.BarcodesV2.Select(c => c.Value).ToList(),
                 Id = itemUnit.Id,
                 SalsePrice = itemUnit.Price,

@@ -77,13 +77,13 @@ public class OutboxMessageRepository : Repository<OutboxMessage>, IOutboxMessage
     }
 
     /// <summary>
-    /// Only dead-letter messages are reset; ids that are unknown or in another state are skipped,
+    /// Only failed (dead-letter) messages are reset; ids that are unknown or in another state are skipped,
     /// and the count returned covers only the reset ones.
     /// </summary>
     public async Task<int> ResetForRetryAsync(List<Guid> messageIds)
     {
         var messages = await _context.OutboxMessages
-            .Where(m => messageIds.Contains(m.Id) && m.Status == OutboxStatus.DeadLetter)
+            .Where(m => messageIds.Contains(m.Id) && m.Status == OutboxStatus.Failed)
             .ToListAsync();
 
         foreach (var message in messages)

@@ -118,7 +118,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
         }
 
         /// <summary>
-        /// Sums only decrement damages, which are losses; increments are totalled by
+        /// Sums only damages, which are losses; adjustments are totalled by
         /// GetItemAdjustmentsAsync.
         /// </summary>
         public async Task<decimal> GetItemDamagesAsync(FilterModel model)
@@ -126,7 +126,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
             return await ApplyDepartmentFilter(_context.ItemDamages.AsNoTracking()
                      .Where(s => s.Date >= model.StartDate.Date
                                  && s.Date.Date <= model.EndDate.Date
-                                 && s.DamageState == DamageState.Decrement),
+                                 && s.DamageState == DamageState.Damage),
                     model,
                     s => s.DepartmentId
                 )
@@ -137,7 +137,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
             return await ApplyDepartmentFilter(_context.ItemDamages.AsNoTracking()
                      .Where(s => s.Date >= model.StartDate.Date
                                  && s.Date.Date <= model.EndDate.Date
-                                 && s.DamageState == DamageState.Increment),
+                                 && s.DamageState == DamageState.Adjustment),
                     model,
                     s => s.DepartmentId
                 )
@@ -251,20 +251,20 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
         }
 
         /// <summary>
-        /// Fills in the counterparty for discount entries from the invoice voucher that has the
-        /// same number and department. Entries without a document number keep a null counterparty.
+        /// Fills in the counterparty for discount entries from the invoice that has the same
+        /// number and department. Entries without a document number keep a null counterparty.
         /// </summary>
         public async Task<List<ProfitDrillDetailModel>> GetDiscountDrillDetailsAsync(string accountTreeNumber, FilterModel model)
         {
-            var operations = new[] { OperationType.SalesDiscount, OperationType.PurchaseDiscount };
+            var operations = new[] { OperationType.SaleBill, OperationType.PurchaseBill };
             var entries = await GetTreeEntriesAsync(accountTreeNumber, model);
             var ops      = operations;
             var purchaseNumbers = entries.Where(e => e.OperationType.HasValue && ops.Contains(e.OperationType.Value) && e.DocumentNumber.HasValue)
                                          .Select(e => e.DocumentNumber!.Value).Distinct().ToList();
             var saleNumbers     = entries.Where(e => e.OperationType.HasValue && ops.Contains(e.OperationType.Value) && e.DocumentNumber.HasValue)
                                          .Select(e => e.DocumentNumber!.Value).Distinct().ToList();
-            var purchaseCounterparties = await _context.Vouchers.AsNoTracking()
-                .Where(v => v.Type == VoucherType.PurchaseInvoice && purchaseNumbers.Contains(v.Number))
+            var purchaseCounterparties = await _context.PurchaseInvoices.AsNoTracking()
+                .Where(v => purchaseNumbers.Contains(v.Number))
                 .Select(v => new { v.Number, v.DepartmentId, Name = v.TargetAccount.Name })
                 .ToListAsync();
             // Grouping before ToDictionary avoids duplicate-key exceptions when several vouchers
@@ -272,8 +272,8 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
             var purchaseCpMap = purchaseCounterparties
                 .GroupBy(r => (r.Number, r.DepartmentId))
                 .ToDictionary(g => g.Key, g => g.First().Name);
-            var saleCounterparties = await _context.Vouchers.AsNoTracking()
-                .Where(v => v.Type == VoucherType.SalesInvoice && saleNumbers.Contains(v.Number))
+            var saleCounterparties = await _context.SalesInvoices.AsNoTracking()
+                .Where(v => saleNumbers.Contains(v.Number))
                 .Select(v => new { v.Number, v.DepartmentId, Name = v.TargetAccount.Name })
                 .ToListAsync();
             var saleCpMap = saleCounterparties
@@ -285,8 +285,8 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
                 var number = entry.DocumentNumber;
                 var dept   = entry.DepartmentId;
                 if (!number.HasValue) continue;
-                // Every operation other than PurchaseDiscount is looked up among sales invoices.
-                string? resolvedName = opType == OperationType.PurchaseDiscount
+                // Every operation other than PurchaseBill is looked up among sales invoices.
+                string? resolvedName = opType == OperationType.PurchaseBill
                     ? purchaseCpMap.GetValueOrDefault((number.Value, dept))
                     : saleCpMap.GetValueOrDefault((number.Value, dept));
                 entry.Row.CounterpartyName = resolvedName;
@@ -401,7 +401,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
                     if (boxSize == 0) boxSize = 1;
                     // Example: 3 boxes of 12 plus 5 pieces gives 41 pieces.
                     var qty = d.SizingBoxQuantity * boxSize + d.SizingPieceQuantity;
-                    var net = damageState == DamageState.Decrement ? qty : (d.OldQuantity - qty);
+                    var net = damageState == DamageState.Damage ? qty : (d.OldQuantity - qty);
                     return (d.Item.Name, net);
                 }).ToList();
 

@@ -25,9 +25,9 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
             // example, an end date of 5 March gives 5 March 23:59:59.9999999.
             var end = model.EndDate.Date.AddDays(1).AddTicks(-1);
 
-            // Only accepted invoices are searched; the range covers whole days, inclusive of both
+            // Only active invoices are searched; the range covers whole days, inclusive of both
             // ends.
-            var q = _context.SalesInvoices.Where(i => i.Status == IxdaLor.ERP.Core.Models.Enum.SalesInvoiceStatus.Accepted && i.Date >= start && i.Date <= end);
+            var q = _context.SalesInvoices.Where(i => i.Status == IxdaLor.ERP.Core.Models.Enums.SalesInvoice.SalesInvoiceStatus.Active && i.Date >= start && i.Date <= end);
             if (model.PortId.HasValue)
             {
                 // The value is copied into a local so the query captures a plain value and not the

@@ -2,6 +2,7 @@ using Microsoft.EntityFrameworkCore;
 using IxdaLor.ERP.Application.IRepositories;
 using IxdaLor.ERP.Core.Entities.Vouchers;
 using IxdaLor.ERP.Core.Models.ShipChandling;
+using IxdaLor.ERP.Core.Models.Enums.Vouchers;
 
 namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories;
 

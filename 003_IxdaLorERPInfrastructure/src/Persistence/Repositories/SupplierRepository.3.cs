@@ -75,7 +75,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
                         Note = note
                     };
                 })
-                .Where(e => (e.Creditor - e.Debtor) != 0 || e.Family == OperationFamily.Balance)
+                .Where(e => (e.Creditor - e.Debtor) != 0 || e.Family == OperationFamily.StartedBalance)
                 .OrderBy(e => e.Date).ThenBy(e => e.SortNumber)
                 .ToList();
 

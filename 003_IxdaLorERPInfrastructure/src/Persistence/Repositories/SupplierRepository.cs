@@ -3,6 +3,7 @@ using IxdaLor.ERP.Application.IRepositories;
 using IxdaLor.ERP.Core.Entities;
 using IxdaLor.ERP.Core.Models.Supplier;
 using IxdaLor.ERP.Core.Models.Supplier.SupplierReport;
+using IxdaLor.ERP.Core.Models.Enums.BonodAccount;
 using Account = IxdaLor.ERP.Core.Entities.AccountingComponent.BonodAccount.Account;
 
 namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
@@ -173,66 +174,25 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
 
         public async Task<IEnumerable<Core.Models.Supplier.SupplierReport.OutputModel>> GetAllSupplierTransactionReportAsync(Core.Models.Supplier.SupplierReport.FilterModel model)
         {
-            // The group join collects each supplier's account details together with their
-            // documents, so one output row is produced per supplier.
-            var query = from Account in _context.Accounts
-                        join Supplier in _context.Suppliers
-                        on Account.Id equals Supplier.Id
-                        join AccountDetail in _context.AccountDetails
-                        on Account.Id equals AccountDetail.AccountId
-                        join Document in _context.Documents
-                        .Include(c => c.Program)
-                        .Include(c => c.Type)
-                        on AccountDetail.DocumentId equals Document.Id
-                        into AccountDetailsGroup
-                        select new
-                        {
-                            Supplier,
-                            Account,
-                            AccountDetailsGroup
-                        };
+            // SupplierId carries the supplier's account, as in GetSupplierLedgerAsync. Entries
+            // before StartDate are returned too, so the caller's running balance carries them
+            // forward; the end day is included whole.
+            var endExclusive = model.EndDate.Date.AddDays(1);
 
-            // The date filters keep a supplier when any of its details falls on the date side
-            // given; each bound is checked on its own. The transaction list itself is not trimmed,
-            // so a kept supplier brings all of its transactions.
-            if (model.FromDate is not null)
-            {
-                query = query.Where(c => c.AccountDetailsGroup.Any(d => d.Document.Date.Date >= model.FromDate.Value.Date));
-            }
-            if (model.ToDate is not null)
-            {
-                query = query.Where(i => i.AccountDetailsGroup.Any(d => d.Document.Date.Date <= model.ToDate.Value.Date));
-            }
-
-            var result = await query.Select(
-                i => new Core.Models.Supplier.SupplierReport.OutputModel
+            var result = await _context.AccountDetails.AsNoTracking()
+                .Where(ad => ad.AccountId == model.SupplierId && ad.Date < endExclusive)
+                .Select(ad => new Core.Models.Supplier.SupplierReport.OutputModel
                 {
-                    AccountBalance = 0,
-                    Supplier = new SupplierModel.OutputModel
-                    {
-                        Account = new Core.Models.AccountModel.OutputModel
-                        {
-                            Type = i.Account.Type,
-                            Name = i.Account.Name,
-                            Code = i.Account.Code,
-                        },
-                        Id = i.Supplier.Id,
-                        Number = i.Supplier.Number
-                    },
-                    Transactions = i.AccountDetailsGroup.Select(j => new SupplierModel.OutputModel.TransactionModel
-                    {
-                        Credit = j.AccountId == j.CreditAccountId ? j.Amount : null,
-                        Debit = j.AccountId == j.DebitAccountId ? j.Amount : null,
-                        Document = new Core.Models.DocumentModel.OutputModel
-                        {
-                            Number = j.Document.Number,
-                            Date = j.Document.Date,
-                            DocumentProgram = j.Document.Program.Name,
-                            DocumentType = j.Document.Type.Name,
-                            Details = j.Document.Details
-                        },
-                        Number = j.Number,
-                    }).ToList()
+                    Id = ad.Id,
+                    Note = ad.Note,
+                    Date = ad.OperationDate ?? ad.Date,
+                    EntryDate = ad.Date,
+                    OperationType = ad.OperationType,
+                    OperationNumber = ad.OperationNumber,
+                    Value = ad.Creditor,
+                    Paid = ad.Debtor,
+                    Remain = ad.Creditor - ad.Debtor,
+                    ActualValue = ad.Creditor - ad.Debtor
                 }).ToListAsync();
 
 
@@ -250,7 +210,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
             var query = await _context.Suppliers
                 .Include(s=>s.Account)
                 .AnyAsync(s => !s.IsDeleted
-                && s.Account.Type == AccountType.Supplier
+                && s.Account.Type == AccountType.SupplierCompany
                 && s.Account.Name == name);
 
             return query;
@@ -275,7 +235,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
             var query = await _context.Suppliers
                 .Include(s=>s.Account)
                 .AnyAsync(s => !s.IsDeleted
-                && s.Account.Type == AccountType.Supplier
+                && s.Account.Type == AccountType.SupplierCompany
                 && s.Account.Name == name && s.Id!=id);
 
             return query;

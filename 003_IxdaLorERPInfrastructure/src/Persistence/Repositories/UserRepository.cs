@@ -211,7 +211,7 @@ public class UserRepository : Repository<User>, IUserRepository
     {
         // Returns the next number, not the current max; with no users Max yields null and the
         // result is 1.
-        return (await _context.Users.MaxAsync(u => u.Number) ?? 0) + 1;
+        return (await _context.Users.MaxAsync(u => (int?)u.Number) ?? 0) + 1;
     }
 
     /// <summary>

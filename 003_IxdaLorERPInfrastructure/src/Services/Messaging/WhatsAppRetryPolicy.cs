@@ -89,7 +89,7 @@ public static class WhatsAppRetryPolicy
             catch (HttpRequestException ex)
             {
                 // Network error - always retry
-                lastResult = WhatsAppResult.Failed(ex.Message);
+                lastResult = WhatsAppResult.Failed(ex.Message, lastResult?.MessageType ?? WhatsAppMessageType.Chat);
 
                 // Exceptions other than HttpRequestException are not caught and escape on the
                 // first throw.
@@ -109,8 +109,8 @@ public static class WhatsAppRetryPolicy
 
         // All attempts failed
         var errorMessage = lastResult?.ErrorMessage ?? "Max retry attempts exhausted";
-        // Falls back to Text when the last result carries no message type.
-        var messageType = lastResult?.MessageType ?? WhatsAppMessageType.Text;
+        // Falls back to Chat (text) when the last result carries no message type.
+        var messageType = lastResult?.MessageType ?? WhatsAppMessageType.Chat;
         // The message reports the configured retry count even when the loop stopped earlier.
         return WhatsAppResult.Failed($"Failed after {retryAttempts} retries. Last error: {errorMessage}", messageType);
     }

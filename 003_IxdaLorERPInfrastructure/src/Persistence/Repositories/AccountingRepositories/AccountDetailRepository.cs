@@ -146,7 +146,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.AccountingReposito
 
             // Debit adds and any other nature subtracts, e.g. previous balance 100 with a Debit of
             // 30 gives 130 and a Credit of 30 gives 70.
-            if (model.ProcessType == AccountNature.Debit)
+            if (model.ProcessType == AccountNature.Debtor)
                 balance += model.Value;
             else
                 balance -= model.Value;
@@ -227,7 +227,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.AccountingReposito
                 .Select(a => a.Balance)
                 .FirstOrDefaultAsync();
 
-            if (model.ProcessType == AccountNature.Debit)
+            if (model.ProcessType == AccountNature.Debtor)
                 balance += model.Value;
             else
                 balance -= model.Value;
@@ -273,7 +273,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.AccountingReposito
         {
             decimal foreignBalance = await GetForeignBalanceByWalletIdAsync(walletId);
 
-            if (processType == AccountNature.Debit)
+            if (processType == AccountNature.Debtor)
                 foreignBalance += foreignValue;
             else
                 foreignBalance -= foreignValue;

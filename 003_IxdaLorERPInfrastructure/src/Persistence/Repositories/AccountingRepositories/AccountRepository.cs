@@ -99,15 +99,15 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.AccountingReposito
 
         public async Task<PaginationModel<AccountOutputModel>> SearchAsync(AccountFilterModel model)
         {
-            // These arrays are translated into SQL IN lists. An Operation that is in neither array
-            // still counts toward TotalDebit, TotalCredit and Balance, but not toward Debtor,
-            // Creditor, InvoiceDebtor or InvoiceCreditor.
-            var paymentTypes = new[] { OperationType.Payment, OperationType.Collection, OperationType.SalaryPayment };
-            var invoiceTypes = new[] { OperationType.OpenningInvoice, OperationType.SalesInvoice, OperationType.SalesReturnInvoice, OperationType.PurchaseInvoice, OperationType.PurchaseReturnInvoice, OperationType.ClosingJournalEntry };
+            // These arrays are translated into SQL IN lists. Debtor and Creditor count payment
+            // entries only; Balance counts every entry.
+            var paymentTypes = new[] { OperationType.ReceiptVoucher, OperationType.ExchangeVoucher };
+            var invoiceTypes = new[] { OperationType.StartedPurchaseBill, OperationType.SaleBill, OperationType.RecoveredSale, OperationType.PurchaseBill, OperationType.RecoveredPurchase, OperationType.CloseYear };
             int skip = (model.CurrentPage - 1) * model.PageSize;
 
+            // OtherCreditors carries the number of the tree node whose accounts are listed.
             var accounts = _context.Accounts.AsNoTracking()
-                .Where(a => a.AccountsTreeId == model.AccountTreeId).OrderBy(a => a.Number).ThenBy(a => a.AccountDetails.Sum(ad => ad.Debtor - ad.Creditor)).AsQueryable();
+                .Where(a => a.AccountsTree.Number == model.OtherCreditors).AsQueryable();
             if (!String.IsNullOrWhiteSpace(model.NameOrNumber))
             {
                 accounts = accounts.Where(a => a.Name.ToLower().Contains(model.NameOrNumber.ToLower()) ||
@@ -121,42 +121,37 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.AccountingReposito
 
             int total = await accounts.CountAsync();
 
-            List<AccountOutputModel> data = await accounts
+            var rows = accounts
                 .Select(a => new AccountOutputModel
                 {
                     Id = a.Id,
                     Number = a.Number,
                     Name = a.Name,
                     Type = a.Type,
-                    Nature = a.Nature,
-                    MainDebtor = a.AccountDetails
-                        .Where(ad => ad.Debtor - ad.Creditor > 0)
-                        .Sum(ad => (decimal?)(ad.Debtor - ad.Creditor)) ?? 0,
-                    MainCreditor = a.AccountDetails
-                        .Where(ad => ad.Debtor - ad.Creditor < 0)
-                        .Sum(ad => (decimal?)(ad.Creditor - ad.Debtor)) ?? 0
-                    ,
-                    TotalDebit = a.AccountDetails.Sum(ad => ad.Debtor),
-                    TotalCredit = a.AccountDetails.Sum(ad => ad.Creditor),
                     Balance = a.AccountDetails.Sum(ad => ad.Debtor - ad.Creditor),
                     Debtor = a.AccountDetails
-                                .Where(ad => paymentTypes.Contains(ad.Operation) && ad.Debtor - ad.Creditor > 0)
+                                .Where(ad => paymentTypes.Contains(ad.OperationType) && ad.Debtor - ad.Creditor > 0)
                                 .Sum(ad => (decimal?)ad.Debtor) ?? 0,
                     Creditor = a.AccountDetails
-                                .Where(ad => paymentTypes.Contains(ad.Operation) && ad.Debtor - ad.Creditor < 0)
+                                .Where(ad => paymentTypes.Contains(ad.OperationType) && ad.Debtor - ad.Creditor < 0)
                                 .Sum(ad => (decimal?)ad.Creditor) ?? 0,
-                    InvoiceDebtor = a.AccountDetails
-                                .Where(ad => invoiceTypes.Contains(ad.Operation) && ad.Debtor - ad.Creditor > 0)
-                                .Sum(ad => (decimal?)ad.Debtor) ?? 0,
-                    InvoiceCreditor = a.AccountDetails
-                                .Where(ad => invoiceTypes.Contains(ad.Operation) && ad.Debtor - ad.Creditor < 0)
-                                .Sum(ad => (decimal?)ad.Creditor) ?? 0,
+                    LastPaymentDate = a.AccountDetails
+                                .Where(ad => paymentTypes.Contains(ad.OperationType))
+                                .Max(ad => (DateTime?)ad.Date),
+                    LastInvoiceDate = a.AccountDetails
+                                .Where(ad => invoiceTypes.Contains(ad.OperationType))
+                                .Max(ad => (DateTime?)ad.Date)
+                });
 
-                    IsExpendingAccount = a.IsExpendingAccount,
-                    IsVatAccount = a.IsVatAccount
+            rows = model.OrderBy switch
+            {
+                AccountReportOrderBy.Balance => rows.OrderByDescending(r => r.Balance).ThenBy(r => r.Number),
+                AccountReportOrderBy.LastPayment => rows.OrderByDescending(r => r.LastPaymentDate).ThenBy(r => r.Number),
+                AccountReportOrderBy.LastInvoice => rows.OrderByDescending(r => r.LastInvoiceDate).ThenBy(r => r.Number),
+                _ => rows.OrderBy(r => r.Name).ThenBy(r => r.Number)
+            };
 
-                })
-                .Skip(skip).Take(model.PageSize).ToListAsync();
+            List<AccountOutputModel> data = await rows.Skip(skip).Take(model.PageSize).ToListAsync();
 
             return new PaginationModel<AccountOutputModel>
             {
@@ -307,7 +302,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.AccountingReposito
                 .Where(a =>
                     a.DepartmentId == departmentId &&
                     a.IsActive &&
-                    (a.Type == AccountType.Treasury || a.Type == AccountType.BankChecking))
+                    (a.Type == AccountType.Treasury || a.Type == AccountType.PaymentMethod))
                 .Select(a => new KeyValuePair
                 {
                     Key = a.Id,

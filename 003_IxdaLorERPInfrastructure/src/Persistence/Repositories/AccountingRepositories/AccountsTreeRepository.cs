@@ -387,5 +387,21 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.AccountingReposito
                                  .Where(at => at.Id == id)
                                  .AnyAsync(at => at.Accounts.Any());
         }
+
+        /// <summary>
+        /// With excludeInternal, the virtual children (supplier, customer and inter-branch
+        /// accounts) count only on entries of their own department, so rows inherited from another
+        /// branch drop out; every other account always counts.
+        /// </summary>
+        private static Expression<Func<AccountDetail, bool>> BuildInternalEliminationPredicate(bool excludeInternal)
+        {
+            if (!excludeInternal)
+                return ad => true;
+
+            return ad => (ad.Account.Type != AccountType.SupplierCompany
+                          && ad.Account.Type != AccountType.Customer
+                          && ad.Account.Type != AccountType.InterBranch)
+                         || ad.Account.DepartmentId == ad.DepartmentId;
+        }
     }
 }

@@ -8,6 +8,7 @@ using IxdaLor.ERP.Core.Entities.PurchaseInvoices;
 using IxdaLor.ERP.Core.Models.ClaimsMenus;
 using IxdaLor.ERP.Core.Models.ClaimsMenuDetails;
 using IxdaLor.ERP.Core.Shared;
+using IxdaLor.ERP.Core.Models.Enums.BonodAccount;
 using OutputModel = IxdaLor.ERP.Core.Models.ClaimsMenuDetails.OutputModel;
 
 namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.ClaimsMenuDetails;
@@ -40,7 +41,7 @@ public class ClaimsMenuDetailRepository : Repository<ClaimsMenuDetail>, IClaimsM
                 Value = i.SupplierAccount.Name
             },
             SupplierBalance = i.SupplierAccount.AccountDetails.Sum(ad => ad.Debtor - ad.Creditor),
-            LastExchangeVoucherDate = i.SupplierAccount.AccountDetails.Where(ad => ad.OperationType == eOperationType.ExchangeVoucher).OrderBy(ad => ad.Date).Select(ad => ad.Date.ToShortDateString()).DefaultIfEmpty("لا يوجد").LastOrDefault(),
+            LastExchangeVoucherDate = i.SupplierAccount.AccountDetails.Where(ad => ad.OperationType == OperationType.ExchangeVoucher).OrderBy(ad => ad.Date).Select(ad => ad.Date.ToShortDateString()).DefaultIfEmpty("لا يوجد").LastOrDefault(),
             Value = i.Value,
             Status = i.Status
         }).OrderBy(i => i.Number).ToListAsync();

@@ -28,7 +28,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.ClaimsMenus
         /// </summary>
         public async Task<KeyValuePair> GetSupplierAsync(ClaimsMenuSupplierSearchType searchType, int number)
         {
-            if (searchType == ClaimsMenuSupplierSearchType.ByEntityNumber)
+            if (searchType == ClaimsMenuSupplierSearchType.BySupplierNumber)
             {
                 return await _context.Suppliers.Where(s => s.Number == number && s.Account.IsActive == true).Select(s => new KeyValuePair
                 {

@@ -6,6 +6,7 @@ using IxdaLor.ERP.Core.Models.Customer;
 using IxdaLor.ERP.Core.Models.Enums.Customers;
 using IxdaLor.ERP.Core.Models.Pagination;
 using System.Linq.Expressions;
+using IxdaLor.ERP.Core.Models.Enums.BonodAccount;
 namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.Customers
 {
     /// <summary>
@@ -134,7 +135,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.Customers
         public async Task<bool> IsExist(string name)
         {
             // Name clash check against live customer accounts only, across all customer types.
-            return await _context.Customers.Include(c => c.Account).AnyAsync(c => !c.IsDeleted && c.Account.Type == AccountType.Customers && c.Account.Name == name);
+            return await _context.Customers.Include(c => c.Account).AnyAsync(c => !c.IsDeleted && c.Account.Type == AccountType.Customer && c.Account.Name == name);
         }
         public async Task<bool> IsExist(int number, CustomerType type)
         {

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
+using IxdaLor.ERP.Core.Models.Enums.BonodAccount;
 
 namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.Expenses
 {
@@ -46,7 +47,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.Expenses
         {
             // Only accounts of the expense type are checked, compared case-insensitively, so an
             // expense may share a name with another kind of account.
-            return await _context.Accounts.AnyAsync(a => a.Name.ToLower() == name.ToLower() && (int)a.Type == (int)AccountTypeEnum.Expense);
+            return await _context.Accounts.AnyAsync(a => a.Name.ToLower() == name.ToLower() && (int)a.Type == (int)AccountType.Expenses);
         }
 
         public async Task<bool> IsExistAsync(Guid id, string name)

@@ -2,6 +2,7 @@ using IxdaLor.ERP.Application.IRepositories.InventoryDetailAccountingHistories;
 using IxdaLor.ERP.Core.Entities.InventoryDetailAccountingHistories;
 using IxdaLor.ERP.Core.Models.InventoryDetailAccountingHistories;
 using IxdaLor.ERP.Core.Models.Pagination;
+using Microsoft.EntityFrameworkCore;
 using ProfitReportFilterModel = IxdaLor.ERP.Core.Models.ProfitReports.FilterModel;
 
 namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.InventoryDetailAccountingHistories;

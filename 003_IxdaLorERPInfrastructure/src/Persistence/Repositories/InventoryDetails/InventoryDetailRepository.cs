@@ -3,6 +3,7 @@ using IxdaLor.ERP.Application.IRepositories.InventoryDetails;
 using IxdaLor.ERP.Core.Entities.InventoryDetails;
 using IxdaLor.ERP.Core.Entities.ItemComponent;
 using System.Linq.Expressions;
+using IxdaLor.ERP.Core.Models.Enums.InventoryDetails;
 
 namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.InventoryDetails;
 
@@ -47,7 +48,14 @@ public partial class InventoryDetailRepository : Repository<InventoryDetail>, II
 
     public async Task<decimal> GetUnrealizedIntercompanyProfitAsync(Guid? departmentId = null)
     {
-        return await _repository.GetUnrealizedIntercompanyProfitAsync(departmentId);
+        // Stock bought from another branch keeps the seller's cost in OriginalCostBasis; the
+        // margin still on hand, (PurchasePrice - OriginalCostBasis) * AvailableQuantity, is not
+        // realized yet. Rows of every branch are read, narrowed to one department when given.
+        var query = _context.InventoryDetails.IgnoreQueryFilters()
+            .Where(d => d.AvailableQuantity > 0 && d.OriginalCostBasis != null);
+        if (departmentId.HasValue)
+            query = query.Where(d => d.Inventory.DepartmentId == departmentId.Value);
+        return await query.SumAsync(d => (d.PurchasePrice - d.OriginalCostBasis!.Value) * d.AvailableQuantity);
     }
 
 
@@ -83,7 +91,7 @@ public partial class InventoryDetailRepository : Repository<InventoryDetail>, II
         return await _context.InventoryDetails
             .Where(i => i.InventoryId == inventoryId
                      && i.ItemId == itemId
-                     && i.State == CommonStates.ApprovedFirst
+                     && i.State == ItemState.Available
                      && (includeExpired
                          || i.ItemExpiryDate == null
                          || i.ItemExpiryDate.Value.Date > DateTime.Now.Date))
@@ -103,7 +111,7 @@ public partial class InventoryDetailRepository : Repository<InventoryDetail>, II
     {
         return await _context.InventoryDetails
             .Where(i => i.ItemId == itemId &&
-                        i.State == CommonStates.ApprovedFirst)
+                        i.State == ItemState.Available)
             .Include(i => i.PurchaseInvoicedetail).ThenInclude(p => p.PurchaseInvoice)
             .Include(i => i.ManufacturingDetail).ThenInclude(m => m.Manufacturing)
             .Include(i => i.InventoryMovementDetail).ThenInclude(mv => mv.InventoryMovement)

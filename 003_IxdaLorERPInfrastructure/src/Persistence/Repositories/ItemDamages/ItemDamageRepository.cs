@@ -26,10 +26,10 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.ItemDamages
         {
             var q = _context.ItemDamages.Include(i=>i.User).AsQueryable();
 
-            if (model.DamageState == DamageState.Damaged)
-                q = q.Where(i => i.DamageState == DamageState.Damaged);
+            if (model.DamageState == DamageState.Damage)
+                q = q.Where(i => i.DamageState == DamageState.Damage);
             else
-                q = q.Where(i => i.DamageState == DamageState.InventoryAdjustment);
+                q = q.Where(i => i.DamageState == DamageState.Adjustment);
 
             // A null or empty department list means no department filter; records without a
             // department are dropped once a filter is given.
@@ -48,8 +48,8 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.ItemDamages
         /// </summary>
         public async Task<int> GetLastItemDamageNumberAsync()
         {
-            if (await _context.ItemDamages.Where(i => i.DamageState == DamageState.Damaged).CountAsync() > 0)
-                return await _context.ItemDamages.Where(i => i.DamageState == DamageState.Damaged).MaxAsync(i => i.Number);
+            if (await _context.ItemDamages.Where(i => i.DamageState == DamageState.Damage).CountAsync() > 0)
+                return await _context.ItemDamages.Where(i => i.DamageState == DamageState.Damage).MaxAsync(i => i.Number);
             return await Task.FromResult(0);
         }
 
@@ -63,7 +63,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.ItemDamages
 
         public async Task<ItemDamage> GetInventoryAdjustmentByNumberAsync(int number)
         {
-            return await _context.ItemDamages.Include(d => d.ItemDamageDetails).FirstOrDefaultAsync(i => i.Number == number && i.DamageState == DamageState.InventoryAdjustment);
+            return await _context.ItemDamages.Include(d => d.ItemDamageDetails).FirstOrDefaultAsync(i => i.Number == number && i.DamageState == DamageState.Adjustment);
         }
 
         public async Task<ItemDamage> FindWithDetailsByIdAsync(Guid id) 
@@ -73,8 +73,8 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.ItemDamages
 
         public async Task<int> GetLastInventoryAdjustmentNumberAsync()
         {
-            if (await _context.ItemDamages.Where(i => i.DamageState == DamageState.InventoryAdjustment).CountAsync() > 0)
-                return await _context.ItemDamages.Where(i => i.DamageState == DamageState.InventoryAdjustment).MaxAsync(i => i.Number);
+            if (await _context.ItemDamages.Where(i => i.DamageState == DamageState.Adjustment).CountAsync() > 0)
+                return await _context.ItemDamages.Where(i => i.DamageState == DamageState.Adjustment).MaxAsync(i => i.Number);
             return await Task.FromResult(0);
         }
 
@@ -85,7 +85,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.ItemDamages
         public async Task<int> GetNextInventoryAdjustmentNumberAsync()
         {
             var max = await _context.ItemDamages
-                .Where(i => i.DamageState == DamageState.InventoryAdjustment)
+                .Where(i => i.DamageState == DamageState.Adjustment)
                 .MaxAsync(i => (int?)i.Number);
             return (max ?? 0) + 1;
         }
@@ -93,7 +93,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.ItemDamages
         public async Task<int> GetNextItemDamageNumberAsync()
         {
             var max = await _context.ItemDamages
-            .Where(i => i.DamageState == DamageState.Damaged)
+            .Where(i => i.DamageState == DamageState.Damage)
             .MaxAsync(i => (int?)i.Number);
 
             return (max ?? 0) + 1;
@@ -126,7 +126,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.ItemDamages
                     Date= i.Date,
                     Number=i.Number,
                     Id=i.Id,
-                    ItemDamageDetils= i.ItemDamageDetails.Select(d => new OutputModel 
+                    ItemDamageDetils= i.ItemDamageDetails.Select(d => new Core.Models.ItemDamageDetils.OutputModel 
                     {
                         InventoryName=d.Inventory.Name,
                         ItemName=d.Item.Name,
@@ -145,12 +145,12 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.ItemDamages
         /// </summary>
         public Task<bool> IsDamageExistAsync(int number)
         {
-            return _context.ItemDamages.Where(i => i.DamageState == DamageState.Damaged).AnyAsync(i => i.Number == number);
+            return _context.ItemDamages.Where(i => i.DamageState == DamageState.Damage).AnyAsync(i => i.Number == number);
         }
 
         public Task<bool> IsAdjustmentExistAsync(int number)
         {
-            return _context.ItemDamages.Where(i => i.DamageState == DamageState.InventoryAdjustment).AnyAsync(i => i.Number == number);
+            return _context.ItemDamages.Where(i => i.DamageState == DamageState.Adjustment).AnyAsync(i => i.Number == number);
         }
     }
 }

@@ -30,7 +30,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.ItemMovements
 
             // CurrentPage is 1-based. For example, page 3 with a page size of 20 skips 40 rows.
             var skip = (model.CurrentPage - 1) * model.PageSize;
-            var SearchValue = model.ProductSearch == Core.Models.Enums.ItemDamages.ProductSearch.ItemBarcode ? model.ItemBarcode : model.SearchItem;
+            var SearchValue = model.ProductSearch == Core.Models.Enums.ItemDamages.ProductSearch.ByBarcode ? model.ItemBarcode : model.SearchItem;
 
 
             // A non-numeric search value leaves barcodeInt at 0 for the item-number comparison.
@@ -50,16 +50,16 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.ItemMovements
                 itemMovements = itemMovements.Where(i => i.DepartmentId.HasValue && ids.Contains(i.DepartmentId.Value));
             }
 
-            if (model.ProductSearch == Core.Models.Enums.ItemDamages.ProductSearch.ItemName && !string.IsNullOrEmpty(SearchValue))
+            if (model.ProductSearch == Core.Models.Enums.ItemDamages.ProductSearch.ByName && !string.IsNullOrEmpty(SearchValue))
                 itemMovements = itemMovements.Where(i => i.ItemMeasureUnit.Item.Name.ToLower().StartsWith(SearchValue.ToLower()));
 
-            if (model.ProductSearch == Core.Models.Enums.ItemDamages.ProductSearch.ItemBarcode && !string.IsNullOrEmpty(SearchValue))
+            if (model.ProductSearch == Core.Models.Enums.ItemDamages.ProductSearch.ByBarcode && !string.IsNullOrEmpty(SearchValue))
                 itemMovements = itemMovements.Where(i => i.ItemMeasureUnit.BarcodesV2.Any(b => b.Value.ToLower().Trim().StartsWith(SearchValue.ToLower().Trim())) || i.ItemMeasureUnit.Item.ItemNumber == barcodeInt);
 
             if (model.ItemId.HasValue)
                 itemMovements = itemMovements.Where(i => i.ItemMeasureUnit.ItemId == model.ItemId.Value);
 
-            if (model.ItemMovementType != Core.Models.Enum.ItemMovements.ItemMovementType.None)
+            if (model.ItemMovementType != Core.Models.Enum.ItemMovements.ItemMovementType.All)
                 itemMovements = itemMovements.Where(i => i.ItemMovementType == model.ItemMovementType);
 
             if (model.InventoryId.HasValue)
@@ -69,7 +69,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.ItemMovements
             // page.
             var total = await itemMovements.CountAsync();
             // SumAsync yields null when no rows match, which becomes 0.
-            var totalValue = await itemMovements.SumAsync(i => i.Value) ?? 0;
+            var totalValue = await itemMovements.SumAsync(i => (decimal?)i.Value) ?? 0;
             var t = await itemMovements.Select(target).Skip(skip).Take(model.PageSize).ToListAsync();
             return new PaginationModel<TResult>() { Data = t, Total = total, TotalValue = totalValue, CurrentPage = model.CurrentPage, PageSize = model.PageSize };
         }

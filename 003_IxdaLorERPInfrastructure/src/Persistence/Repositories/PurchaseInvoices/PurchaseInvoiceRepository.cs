@@ -269,12 +269,12 @@ public class PurchaseInvoiceRepository : Repository<PurchaseInvoice>, IPurchaseI
     }
 
     /// <summary>
-    /// Sums the Liby total plus expenses over completed invoices.
+    /// Sums the Liby total plus expenses over invoices still in port procedure.
     /// </summary>
     public async Task<decimal> GetTotalOfPortProcedurePurchaseInvoice()
     {
         return await _context.PurchaseInvoices
-            .Where(i => i.Status == ProductStatus.Completed)
+            .Where(i => i.Status == InvoiceStatus.PortProcedure)
             .SumAsync(i => i.TotelLiby + i.TotelExpenses);
     }
 

@@ -50,7 +50,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.PurchaseInvoices
                .Include(p => p.PurchaseInvoice)
                .ThenInclude(p=>p.TargetAccount)
                 .Where(m => m.PurchaseInvoice.Number == number &&
-                ( m.PurchaseInvoice.Status== Core.Enums.PurchaseInvoiceStatus.Done)
+                ( m.PurchaseInvoice.Status== Core.Models.Enums.PurchaseInvoice.InvoiceStatus.Received)
                 )
                .ToListAsync();
 

@@ -84,8 +84,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.Sessions
                             .Select(gr => new SessionDetailBaseReportModel
                             {
                                 PaymentAccountName = gr.Key.Name,
-                                Value = gr.Key.OperationType == OperationType.WithdrawDrAccount ||
-                                    gr.Key.OperationType == OperationType.WithdrawCrAccount ||
+                                Value = gr.Key.OperationType == OperationType.ExchangeVoucher ||
                                     gr.Key.OperationType == OperationType.ChangeDrToDr ||
                                     gr.Key.OperationType == OperationType.ChangeDrToCr ||
                                     gr.Key.OperationType == OperationType.ChangeCurrency ? gr.Sum(sd => sd.Value) * -1 : gr.Sum(sd => sd.Value),
@@ -107,8 +106,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.Sessions
                             .Select(gr => new SessionDetailBaseReportModel
                             {
                                 PaymentAccountName = gr.PaymentAccount.Name,
-                                Value = (gr.OperationType == OperationType.WithdrawDrAccount ||
-                                    gr.OperationType == OperationType.WithdrawCrAccount ||
+                                Value = (gr.OperationType == OperationType.ExchangeVoucher ||
                                     gr.OperationType == OperationType.ChangeDrToDr ||
                                     gr.OperationType == OperationType.ChangeDrToCr ||
                                     gr.OperationType == OperationType.ChangeCurrency) ?
@@ -140,8 +138,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.Sessions
             var PaymentAccounts = await sessionDetails
                     .Select(gr => new SessionDetailBaseReportModel
                     {
-                        Value = (gr.OperationType == OperationType.WithdrawDrAccount ||
-                            gr.OperationType == OperationType.WithdrawCrAccount ||
+                        Value = (gr.OperationType == OperationType.ExchangeVoucher ||
                             gr.OperationType == OperationType.ChangeDrToDr ||
                             gr.OperationType == OperationType.ChangeDrToCr ||
                             gr.OperationType == OperationType.ChangeCurrency) ?
@@ -163,14 +160,14 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.Sessions
             // nothing matches, so a session without entries is worth 0.
             var saleBillValue = await _context.SessionDetails.AsNoTracking()
                                     .Where(sd => sd.SessionId == sessionId && 
-                                            sd.OperationType == OperationType.Sale &&
-                                            sd.PaymentAccount.Type == AccountType.MainCash)
+                                            sd.OperationType == OperationType.SaleBill &&
+                                            sd.PaymentAccount.Type == AccountType.Treasury)
                                     .SumAsync(sd => sd.Value);
 
             var receiptVoucherValue = await _context.SessionDetails.AsNoTracking()
                                     .Where(sd => sd.SessionId == sessionId &&
                                             sd.OperationType == OperationType.ReceiptVoucher &&
-                                            sd.PaymentAccount.Type== AccountType.MainCash)
+                                            sd.PaymentAccount.Type== AccountType.Treasury)
                                     .SumAsync(sd => sd.Value);
 
             // The two sums come from separate queries and are added here.
@@ -184,8 +181,8 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.Sessions
             var rows = await _context.SessionDetails
                             .AsNoTracking()
                             .Where(sd => sd.SessionId == sessionId &&
-                                        sd.PaymentAccount.Type == AccountType.MainCash &&
-                                        (sd.OperationType == OperationType.Sale || sd.OperationType == OperationType.ReceiptVoucher) &&
+                                        sd.PaymentAccount.Type == AccountType.Treasury &&
+                                        (sd.OperationType == OperationType.SaleBill || sd.OperationType == OperationType.ReceiptVoucher) &&
                                         sd.PaymentWallet != null)
                             .GroupBy(sd => sd.PaymentWallet!.CurrencyId)
                             .Select(g => new

@@ -46,7 +46,7 @@ public class TreasuryRepository : Repository<Treasury>, ITreasuryRepository
     {
         return _context.Treasuries
               .Include(t => t.Account)
-              .AnyAsync(t => !t.IsDelete && t.Account.Type == Core.Models.Enums.Accounts.AccountType.Treasury && t.Account.Name == name);
+              .AnyAsync(t => !t.IsDelete && t.Account.Type == Core.Models.Enums.BonodAccount.AccountType.Treasury && t.Account.Name == name);
     }
 
     /// <summary>
@@ -57,6 +57,6 @@ public class TreasuryRepository : Repository<Treasury>, ITreasuryRepository
     {
         return _context.Treasuries
               .Include(t => t.Account)
-              .AnyAsync(t => !t.IsDelete && t.Account.Type == Core.Models.Enums.Accounts.AccountType.Treasury && t.Account.Name == name && t.Id != id);
+              .AnyAsync(t => !t.IsDelete && t.Account.Type == Core.Models.Enums.BonodAccount.AccountType.Treasury && t.Account.Name == name && t.Id != id);
     }
 }

@@ -73,11 +73,10 @@ public class UserLogRepository : Repository<UserLog>, IUserLogRepository
 
     public async Task<List<OutputModel>> GetInvoiceLogAsync(Guid invoiceId, int invoiceNumber)
     {
-        // A log matches on either the invoice id or the invoice number, so logs that carry only
-        // the number are still found.
+        // A log names its invoice by the entity id it was written for.
         var logs = await _context.UserLogs
             .AsNoTracking()
-            .Where(l => l.InvoiceId == invoiceId || l.InvoiceNumber == invoiceNumber)
+            .Where(l => l.EntityId == invoiceId)
             .OrderBy(ul => ul.Date)
             .Select(ul => new OutputModel
             {
