@@ -7,6 +7,10 @@ namespace IxdaLor.ERP.Core.Shared.Common
     {
         public static Response Fail(ResponseState state, string message) => Response.Fail(state, message);
 
+        public static Response<TModel> Fail<TModel>(ResponseState state, string message) => Response.Fail(state, message);
+
         public static Response<TModel> Success<TModel>(TModel model) => Response.Success(model);
+
+        public static Response<TModel> SuccessCreate<TModel>(TModel model) => Response.SuccessCreate(model);
     }
 }

@@ -106,7 +106,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
             return _validation.Response;
 
         // The entity is loaded with tracking even though this path only reads it.
-        var manufacturing = await UnitOfWork.Manufacturings.FindAsync(id, trackChanges: true);
+        var manufacturing = await UnitOfWork.Manufacturings.FindAsync(id);
         if (manufacturing == null)
             return Response.Fail(ResponseState.NotFound, "عملية التصنيع غير موجودة");
 
@@ -279,7 +279,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
             else if (processDetail.SourceInventoryDetailId.HasValue)
             {
                 // طريقة قديمة (للتوافق مع البيانات القديمة)
-                var inventoryDetail = await UnitOfWork.InventoryDetails.FindAsync(processDetail.SourceInventoryDetailId.Value, trackChanges: true);
+                var inventoryDetail = await UnitOfWork.InventoryDetails.FindAsync(processDetail.SourceInventoryDetailId.Value);
                 if (inventoryDetail != null)
                 {
                     // حساب التكلفة الفعلية للمواد الخام
@@ -636,7 +636,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
         if (!WriteGuard.CanPerformFinancialOperation(out var guardBlocked))
             return guardBlocked;
 
-        var process = await UnitOfWork.Manufacturings.FindAsync(id, trackChanges: true);
+        var process = await UnitOfWork.Manufacturings.FindAsync(id);
         if (process == null)
             return Response.Fail(ResponseState.NotFound, "عملية التصنيع غير موجودة");
         // Ownership is checked on both the stored process's inventory and the new inventory from
@@ -678,7 +678,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
             else if (processDetail.SourceInventoryDetailId.HasValue)
             {
                 // طريقة قديمة (للتوافق مع البيانات القديمة)
-                var inventoryDetail = await UnitOfWork.InventoryDetails.FindAsync(processDetail.SourceInventoryDetailId.Value, trackChanges: true);
+                var inventoryDetail = await UnitOfWork.InventoryDetails.FindAsync(processDetail.SourceInventoryDetailId.Value);
                 if (inventoryDetail != null)
                 {
                     var requiredQuantity = processDetail.Quantity * (decimal)processDetail.ItemMeasureUnit.Quantity;
@@ -697,7 +697,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
                 // التحقق من وجود المنتج في المخزن
                 foreach (var inventoryDetail in processDetail.InventoryDetails)
                 {
-                    var inventoryDetailFromDb = await UnitOfWork.InventoryDetails.FindAsync(inventoryDetail.Id, trackChanges: true);
+                    var inventoryDetailFromDb = await UnitOfWork.InventoryDetails.FindAsync(inventoryDetail.Id);
                     if (inventoryDetailFromDb == null)
                         return Response.Fail(ResponseState.NotFound, $"المنتج النهائي {processDetail.ItemMeasureUnit.Item?.Name} غير موجود في المخزن");
 
@@ -1408,7 +1408,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
         if (!WriteGuard.CanPerformFinancialOperation(out var guardBlocked))
             return guardBlocked;
 
-        var process = await UnitOfWork.Manufacturings.FindAsync(id, trackChanges: true);
+        var process = await UnitOfWork.Manufacturings.FindAsync(id);
         if (process == null)
             return Response.Fail(ResponseState.NotFound, "عملية التصنيع غير موجودة");
         if (!WriteGuard.CheckOwnership(process.Inventory?.DepartmentId, out var processOwnershipBlocked))
@@ -1436,7 +1436,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
             else if (processDetail.SourceInventoryDetailId.HasValue)
             {
                 // طريقة قديمة
-                var inventoryDetail = await UnitOfWork.InventoryDetails.FindAsync(processDetail.SourceInventoryDetailId.Value, trackChanges: true);
+                var inventoryDetail = await UnitOfWork.InventoryDetails.FindAsync(processDetail.SourceInventoryDetailId.Value);
                 if (inventoryDetail != null)
                 {
                     var requiredQuantity = processDetail.Quantity * (decimal)processDetail.ItemMeasureUnit.Quantity;

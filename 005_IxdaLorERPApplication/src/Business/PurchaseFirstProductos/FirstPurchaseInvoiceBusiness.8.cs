@@ -42,7 +42,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
 
             // The invoice is tracked so that the detail, movement and Modify changes below are
             // saved with the commit.
-            var purchaseInvoice = await UnitOfWork.PurchaseInvoice.FindAsync(id, trackChanges: true);
+            var purchaseInvoice = await UnitOfWork.PurchaseInvoice.FindAsync(id);
             if (purchaseInvoice == null)
             {
                 return Response.Fail(ResponseState.BadRequest, Messages.PurchaseInvoiceNotFound);
@@ -56,26 +56,26 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
                 return Response.Fail(ResponseState.BadRequest, Messages.CannotRemoveInvoiceHaveExpenses);
             }
 
-            var inventory = await UnitOfWork.Inventory.FindAsync(purchaseInvoice.InventoryId, trackChanges: false);
+            var inventory = await UnitOfWork.Inventory.FindAsync(purchaseInvoice.InventoryId);
             if (inventory is null)
             {
                 return Response.Fail(ResponseState.BadRequest, Messages.InventoryNotFound);
             }
 
-            var paymentAccount = await UnitOfWork.Accounts.FindAsync(purchaseInvoice.PaymentAccountId, trackChanges: false);
+            var paymentAccount = await UnitOfWork.Accounts.FindAsync(purchaseInvoice.PaymentAccountId);
             if (paymentAccount is null)
             {
                 return Response.Fail(ResponseState.BadRequest, Messages.PaymentMethodNotFound);
             }
 
             var targetAccount = purchaseInvoice.TargetAccount;
-            var currencies = await UnitOfWork.Currencies.FindAsync(purchaseInvoice.CurrencyId, trackChanges: false);
+            var currencies = await UnitOfWork.Currencies.FindAsync(purchaseInvoice.CurrencyId);
             if (currencies is null)
             {
                 return Response.Fail(ResponseState.BadRequest, Messages.CurrencyNotFound);
             }
 
-            var user = await UnitOfWork.Users.FindAsync(purchaseInvoice.UserId, trackChanges: false);
+            var user = await UnitOfWork.Users.FindAsync(purchaseInvoice.UserId);
             if (user is null)
             {
                 return Response.Fail(ResponseState.BadRequest, Messages.CurrentUserNotFound);

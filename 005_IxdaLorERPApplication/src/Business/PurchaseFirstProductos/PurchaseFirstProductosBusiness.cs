@@ -87,7 +87,7 @@ public class PurchaseFirstProductosBusiness(
         if (!WriteGuard.CanPerformFinancialOperation(out var writeError))
             return writeError!;
 
-        var inventory = await UnitOfWork.Inventory.FindAsync(model.InventoryId,asTrucking: false);
+        var inventory = await UnitOfWork.Inventory.FindAsync(model.InventoryId);
         if (inventory is null)
             return Response.Fail(ResponseState.BadRequest, Messages.InventoryNotFound);
 
@@ -95,7 +95,7 @@ public class PurchaseFirstProductosBusiness(
         if (!WriteGuard.CheckOwnership(inventory.DepartmentId, out writeError))
             return writeError!;
 
-        var paymentAccount = await UnitOfWork.Accounts.FindAsync(model.PaymentMethodId,asTrucking: false);
+        var paymentAccount = await UnitOfWork.Accounts.FindAsync(model.PaymentMethodId);
         if (paymentAccount is null)
             return Response.Fail(ResponseState.BadRequest, Messages.PaymentMethodNotFound);
 
@@ -697,9 +697,9 @@ public class PurchaseFirstProductosBusiness(
     
     public async Task<Response<List<ImportNorroTixPurshaseInvoice>>> CreateItemAsync(List<ImportNorroTixPurshaseInvoice> importNorroTixPurshaseInvoices)
     {
-        var measureUnitBox = await UnitOfWork.MeasureUnit.FindAsync(Guid.Parse("0dc0841c-66f4-218e-956c-08d14ef29855"), asTrucking: false);
-        var measureUnitPice = await UnitOfWork.MeasureUnit.FindAsync(Guid.Parse("0dc5541c-96f4-488e-996c-08d89ef29810"), asTrucking: false);
-        var category = await UnitOfWork.Category.FindAsync(Guid.Parse("0dc0841c-21f4-488e-956c-08d86ef29889"), asTrucking: false);
+        var measureUnitBox = await UnitOfWork.MeasureUnit.FindAsync(Guid.Parse("0dc0841c-66f4-218e-956c-08d14ef29855"));
+        var measureUnitPice = await UnitOfWork.MeasureUnit.FindAsync(Guid.Parse("0dc5541c-96f4-488e-996c-08d89ef29810"));
+        var category = await UnitOfWork.Category.FindAsync(Guid.Parse("0dc0841c-21f4-488e-956c-08d86ef29889"));
         var itemNumber = await UnitOfWork.Item.GetNextItemNumberAsync();
         var sizelevel = SizeLevel.Onelevel;
         List<ItemMeasureUnit> itemMeasureUnits = [];
@@ -781,9 +781,9 @@ public class PurchaseFirstProductosBusiness(
 
          foreach (var itemGroup in groupedItems)
          {
-            var measureUnitBox = await UnitOfWork.MeasureUnit.FindAsync(Guid.Parse("0dc0841c-66f4-218e-956c-08d14ef29855"), asTrucking: false);
-            var measureUnitPice = await UnitOfWork.MeasureUnit.FindAsync(Guid.Parse("0dc5541c-96f4-488e-996c-08d89ef29810"), asTrucking: false);
-             var category = await UnitOfWork.Category.FindAsync(Guid.Parse("0dc0841c-21f4-488e-956c-08d86ef29889"), asTrucking: false);
+            var measureUnitBox = await UnitOfWork.MeasureUnit.FindAsync(Guid.Parse("0dc0841c-66f4-218e-956c-08d14ef29855"));
+            var measureUnitPice = await UnitOfWork.MeasureUnit.FindAsync(Guid.Parse("0dc5541c-96f4-488e-996c-08d89ef29810"));
+             var category = await UnitOfWork.Category.FindAsync(Guid.Parse("0dc0841c-21f4-488e-956c-08d86ef29889"));
             var itemMeasureUnit = measureUnitPice.ToKeyValuePair();
             
                 string itemName = itemGroup.ItemName;
@@ -994,9 +994,9 @@ public class PurchaseFirstProductosBusiness(
 
     public async Task<Response<List<ImportJalnolixPurshaseInvoice>>> CreateItemAsync(List<ImportJalnolixPurshaseInvoice> importJalnolixPurshaseInvoices)
     {
-        var measureUnitBox = await UnitOfWork.MeasureUnit.FindAsync(Guid.Parse("0dc0841c-66f4-218e-956c-08d14ef29855"), asTrucking: false);
-        var measureUnitPice = await UnitOfWork.MeasureUnit.FindAsync(Guid.Parse("0dc5541c-96f4-488e-996c-08d89ef29810"), asTrucking: false);
-        var category = await UnitOfWork.Category.FindAsync(Guid.Parse("0dc0841c-21f4-488e-956c-08d86ef29889"), asTrucking: false);
+        var measureUnitBox = await UnitOfWork.MeasureUnit.FindAsync(Guid.Parse("0dc0841c-66f4-218e-956c-08d14ef29855"));
+        var measureUnitPice = await UnitOfWork.MeasureUnit.FindAsync(Guid.Parse("0dc5541c-96f4-488e-996c-08d89ef29810"));
+        var category = await UnitOfWork.Category.FindAsync(Guid.Parse("0dc0841c-21f4-488e-956c-08d86ef29889"));
         var itemNumber = await UnitOfWork.Item.GetNextItemNumberAsync();
         var sizelevel = SizeLevel.Onelevel;
         List<ItemMeasureUnit> itemMeasureUnits = [];

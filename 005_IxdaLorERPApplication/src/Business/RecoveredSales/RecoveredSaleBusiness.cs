@@ -130,19 +130,19 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
         if (salesInvoice.IsInternalBranchInvoice)
             return Response.Fail(ResponseState.Unacceptable, Messages.CannotModifyInternalBranchInvoice);
 
-        var paymentAccount = await UnitOfWork.Accounts.FindAsync(model.PaymentAccountId, asNoTracking: false);
+        var paymentAccount = await UnitOfWork.Accounts.FindAsync(model.PaymentAccountId);
         if (paymentAccount == null)
             return Response.Fail(ResponseState.NotFound, Messages.PaymentMethodNotFound);
 
         if (!WriteGuard.CheckOwnership(paymentAccount.DepartmentId, out var guardResult3)) return guardResult3;
 
-        var targetAccount = await UnitOfWork.Accounts.FindAsync(salesInvoice.TargetAccountId, asNoTracking: false);
+        var targetAccount = await UnitOfWork.Accounts.FindAsync(salesInvoice.TargetAccountId);
         if (targetAccount == null)
             return Response.Fail(ResponseState.NotFound, Messages.CustomerNotFound);
 
         if (!WriteGuard.CheckOwnership(targetAccount.DepartmentId, out var guardResult4)) return guardResult4;
 
-        var user = await UnitOfWork.Users.FindAsync(CurrentUser.Id, asNoTracking: false);
+        var user = await UnitOfWork.Users.FindAsync(CurrentUser.Id);
         if (user == null)
             return Response.Fail(ResponseState.NotFound, Messages.CurrentUserNotFound);
 
@@ -422,15 +422,15 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
         if (salesInvoice.Type == PaymentType.Delayed) // Deferred
             return Response.Fail(ResponseState.NotFound, Messages.CannotCancelSalesInvoice);
 
-        var paymentAccount = await UnitOfWork.Accounts.FindAsync(salesInvoice.PaymentAccountId, asNoTracking: false);
+        var paymentAccount = await UnitOfWork.Accounts.FindAsync(salesInvoice.PaymentAccountId);
         if (paymentAccount == null)
             return Response.Fail(ResponseState.NotFound, Messages.PaymentMethodNotFound);
         
-        var targetAccount = await UnitOfWork.Accounts.FindAsync(salesInvoice.TargetAccountId, asNoTracking: false);
+        var targetAccount = await UnitOfWork.Accounts.FindAsync(salesInvoice.TargetAccountId);
         if (targetAccount == null)
             return Response.Fail(ResponseState.NotFound, Messages.CustomerNotFound);
 
-        var user = await UnitOfWork.Users.FindAsync(CurrentUser.Id, asNoTracking: false);
+        var user = await UnitOfWork.Users.FindAsync(CurrentUser.Id);
         if (user == null)
             return Response.Fail(ResponseState.NotFound, Messages.CurrentUserNotFound);
 
@@ -705,13 +705,13 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
         if (salesInvoice == null)
             return Response.Fail(ResponseState.NotFound, Messages.SalesInvoiceNotFound);
 
-        var targetAccount = await UnitOfWork.Accounts.FindAsync(salesInvoice.TargetAccountId, asNoTracking: false);
+        var targetAccount = await UnitOfWork.Accounts.FindAsync(salesInvoice.TargetAccountId);
         if (targetAccount == null)
             return Response.Fail(ResponseState.NotFound, Messages.CustomerNotFound);
 
         if (!WriteGuard.CheckOwnership(targetAccount.DepartmentId, out var guardResult2)) return guardResult2;
 
-        var newPaymentAccount = await UnitOfWork.Accounts.FindAsync(model.PaymentAccountId, asNoTracking: false);
+        var newPaymentAccount = await UnitOfWork.Accounts.FindAsync(model.PaymentAccountId);
         if (newPaymentAccount == null)
             return Response.Fail(ResponseState.NotFound, Messages.PaymentMethodNotFound);
 
@@ -719,10 +719,10 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
 
         // Recover old refund account — snapshot stamped at creation, fallback to new if null (legacy rows)
         var oldPaymentAccount = invoice.PaymentAccountId.HasValue
-            ? await UnitOfWork.Accounts.FindAsync(invoice.PaymentAccountId.Value, asNoTracking: false) ?? newPaymentAccount
+            ? await UnitOfWork.Accounts.FindAsync(invoice.PaymentAccountId.Value) ?? newPaymentAccount
             : newPaymentAccount;
 
-        var user = await UnitOfWork.Users.FindAsync(CurrentUser.Id, asNoTracking: false);
+        var user = await UnitOfWork.Users.FindAsync(CurrentUser.Id);
         if (user == null)
             return Response.Fail(ResponseState.NotFound, Messages.CurrentUserNotFound);
 

@@ -16,6 +16,7 @@ using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 using FilterModel = IxdaLor.ERP.Core.Models.TransferVouchers.FilterModel;
 using OutputModel = IxdaLor.ERP.Core.Models.TransferVouchers.OutputModel;
+using static IxdaLor.ERP.Core.Shared.Common.ResponseTools;
 
 namespace IxdaLor.ERP.Application.Business.TransferVouchers;
 

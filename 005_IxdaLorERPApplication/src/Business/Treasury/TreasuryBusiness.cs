@@ -110,7 +110,7 @@ public class TreasuryBusiness : Business
         if (!await _validation.IsCorrectAsync(id, model, EnumPermission.EditTreasury))
             return _validation.Response!;
 
-        var treasury = await UnitOfWork.Treasuries.FindAsync(id, track: true);
+        var treasury = await UnitOfWork.Treasuries.FindAsync(id);
         if (treasury is null)
             return Response.Fail(ResponseState.NotFound, Messages.TreasuryNotFound);
 
@@ -140,7 +140,7 @@ public class TreasuryBusiness : Business
         if (!await _validation.IsCorrectAsync(EnumPermission.ViewTreasury))
             return _validation.Response!;
 
-        Core.Entities.Treasuries.Treasury? treasury = await UnitOfWork.Treasuries.FindAsync(id, track: true);
+        Core.Entities.Treasuries.Treasury? treasury = await UnitOfWork.Treasuries.FindAsync(id);
         if (treasury is null)
             return Response.Fail(ResponseState.NotFound, Messages.TreasuryNotFound);
 
@@ -189,12 +189,12 @@ public class TreasuryBusiness : Business
         // 1. Reset old treasury availability
         if (oldId != default)
         {
-            Core.Entities.Treasuries.Treasury? oldTreasury = await UnitOfWork.Treasuries.FindAsync(oldId, track: true);
+            Core.Entities.Treasuries.Treasury? oldTreasury = await UnitOfWork.Treasuries.FindAsync(oldId);
             oldTreasury?.ChangeAvailability(status: true, updatedBy: CurrentUser.Id);
         }
 
         // 2. Check and set new treasury
-        Core.Entities.Treasuries.Treasury? newTreasury = await UnitOfWork.Treasuries.FindAsync(newId, track: true);
+        Core.Entities.Treasuries.Treasury? newTreasury = await UnitOfWork.Treasuries.FindAsync(newId);
 
         // When the new desk is missing or already in use, the old desk's availability change is
         // not saved, because completion is skipped.

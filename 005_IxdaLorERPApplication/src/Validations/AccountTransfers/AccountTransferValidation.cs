@@ -20,7 +20,7 @@ namespace IxdaLor.ERP.Application.Validations.AccountTransfers
 
         public async Task<bool> IsCorrectAsync(InputModel model, Core.EnumPermission permission)
         {
-            if (!await base.IsCorrectAsync(permission, transactionAdmin: false)) return false;
+            if (!await base.IsCorrectAsync(permission, fromController: false)) return false;
             if (!await ValidatePropertyAsync(model)) return false;
             // Uniqueness is by Number only. Two transfers with equal values and accounts are
             // allowed if their numbers differ.
@@ -34,7 +34,7 @@ namespace IxdaLor.ERP.Application.Validations.AccountTransfers
 
         public async Task<bool> IsCorrectAsync(Guid id, InputModel model, Core.EnumPermission permission)
         {
-            if (!await base.IsCorrectAsync(permission, transactionAdmin: false)) return false;
+            if (!await base.IsCorrectAsync(permission, fromController: false)) return false;
             if (!await ValidatePropertyAsync(model)) return false;
             // On update the transfer's own id is excluded so its existing number does not clash
             // with itself.

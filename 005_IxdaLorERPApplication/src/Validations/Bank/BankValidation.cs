@@ -22,7 +22,7 @@ namespace IxdaLor.ERP.Application.Validations.Bank
         /// </summary>
         public async Task<bool> IsCorrectAsync(InputModel model, Core.EnumPermission permission)
         {
-            if (!await base.IsCorrectAsync(permission, transactionAdmin: true)) return await Task.FromResult(false);
+            if (!await base.IsCorrectAsync(permission, fromController: true)) return await Task.FromResult(false);
             if (!await ValidatePropertyAsync(model)) return await Task.FromResult(false);
             if (await _unitOfWork.Banks.IsExistAsync(model.Name))
             {
@@ -37,7 +37,7 @@ namespace IxdaLor.ERP.Application.Validations.Bank
         /// </summary>
         public async Task<bool> IsCorrectAsync(Guid id, InputModel model, Core.EnumPermission permission)
         {
-            if (!await base.IsCorrectAsync(permission, transactionAdmin: true)) return await Task.FromResult(false);
+            if (!await base.IsCorrectAsync(permission, fromController: true)) return await Task.FromResult(false);
             if (!await ValidatePropertyAsync(model)) return await Task.FromResult(false);
             if (await _unitOfWork.Banks.IsExistAsync(id, model.Name))
             {

@@ -19,14 +19,14 @@ namespace IxdaLor.ERP.Application.Validations.ClaimsMenus
 
         public async Task<bool> IsCorrectAsync(IClaimsMenu model, Core.EnumPermission permission)
         {
-            if (! await base.IsCorrectAsync(permission, transactionAdmin: false)) return await Task.FromResult(false);
+            if (! await base.IsCorrectAsync(permission, fromController: false)) return await Task.FromResult(false);
             if (!await ValidatePropertyAsync(model)) return await Task.FromResult(false);
             return await Task.FromResult(true);
         }
 
         public async Task<bool> IsCorrectAsync(Guid id, IClaimsMenu model, Core.EnumPermission permission)
         {
-            if (!await base.IsCorrectAsync(permission, transactionAdmin: false)) return await Task.FromResult(false);
+            if (!await base.IsCorrectAsync(permission, fromController: false)) return await Task.FromResult(false);
             if (!await ValidatePropertyAsync(model)) return await Task.FromResult(false);
             return await Task.FromResult(true);
         }

@@ -23,7 +23,7 @@ namespace IxdaLor.ERP.Application.Validations.CompanyProfiles
         /// </summary>
         public async Task<bool> IsCorrectAsync(InputModel model, Core.EnumPermission permission)
         {
-            if (!await base.IsCorrectAsync(permission, transactionAdmin: true)) return await Task.FromResult(false);
+            if (!await base.IsCorrectAsync(permission, fromController: true)) return await Task.FromResult(false);
             if (!await ValidatePropertyAsync(model)) return await Task.FromResult(false);
             if (await _unitOfWork.CompanyProfiles.IsExistAsync(model.Name))
             {
@@ -38,7 +38,7 @@ namespace IxdaLor.ERP.Application.Validations.CompanyProfiles
         /// </summary>
         public async Task<bool> IsCorrectAsync(Guid id, InputModel model, Core.EnumPermission permission)
         {
-            if (!await base.IsCorrectAsync(permission, transactionAdmin: true)) return await Task.FromResult(false);
+            if (!await base.IsCorrectAsync(permission, fromController: true)) return await Task.FromResult(false);
             if (!await ValidatePropertyAsync(model)) return await Task.FromResult(false);
             if (await _unitOfWork.CompanyProfiles.IsExistAsync(id, model.Name))
             {

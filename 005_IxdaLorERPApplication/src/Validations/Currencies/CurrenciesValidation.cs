@@ -24,7 +24,7 @@ namespace IxdaLor.ERP.Application.Validations.Currencies
         /// </summary>
         public async Task<bool> IsCorrectAsync(InputModel model, Core.EnumPermission permission)
         {
-            if (!await base.IsCorrectAsync(permission, transactionAdmin: true)) return await Task.FromResult(false);
+            if (!await base.IsCorrectAsync(permission, fromController: true)) return await Task.FromResult(false);
             if (!await ValidatePropertyAsync(model)) return await Task.FromResult(false);
             if (await _unitOfWork.Currencies.IsExistAsync(model.Name))
             {
@@ -39,7 +39,7 @@ namespace IxdaLor.ERP.Application.Validations.Currencies
         /// </summary>
         public async Task<bool> IsCorrectAsync(Guid id, InputModel model, Core.EnumPermission permission)
         {
-            if (!await base.IsCorrectAsync(permission, transactionAdmin: true)) return await Task.FromResult(false);
+            if (!await base.IsCorrectAsync(permission, fromController: true)) return await Task.FromResult(false);
             if (!await ValidatePropertyAsync(model)) return await Task.FromResult(false);
             if (await _unitOfWork.Currencies.IsExistAsync(id, model.Name))
             {
@@ -72,7 +72,7 @@ namespace IxdaLor.ERP.Application.Validations.Currencies
         /// </summary>
         public async Task<bool> IsCorrectAsync(Core.EnumPermission permission, Guid id)
         {
-            if (!await base.IsCorrectAsync(permission, transactionAdmin: true)) return await Task.FromResult(false);
+            if (!await base.IsCorrectAsync(permission, fromController: true)) return await Task.FromResult(false);
             if (await _unitOfWork.Currencies.HasItemAsync(id)) 
             {
                 this.Response = Response.Fail(Core.Shared.ResponseState.Unavailable, Core.Resources.Messages.CurrenciesHasItem);

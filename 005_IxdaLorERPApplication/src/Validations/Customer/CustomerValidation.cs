@@ -20,7 +20,7 @@ namespace IxdaLor.ERP.Application.Validations.Customer
 
         public async Task<bool> IsCorrectAsync(InputModel model, Core.EnumPermission permission)
         {
-            if (! await base.IsCorrectAsync(permission, transactionAdmin: false)) return await Task.FromResult(false);
+            if (! await base.IsCorrectAsync(permission, fromController: false)) return await Task.FromResult(false);
             if (!await ValidatePropertyAsync(model)) return await Task.FromResult(false);
             // On create the name is checked without a customer type, while the number check is
             // limited to Client.
@@ -42,7 +42,7 @@ namespace IxdaLor.ERP.Application.Validations.Customer
         /// </summary>
         public async Task<bool> IsCorrectAsync(Guid id, InputModel model, Core.EnumPermission permission)
         {
-            if (!await base.IsCorrectAsync(permission, transactionAdmin: false)) return await Task.FromResult(false);
+            if (!await base.IsCorrectAsync(permission, fromController: false)) return await Task.FromResult(false);
             if (!await ValidatePropertyAsync(model)) return await Task.FromResult(false);
             if (await _unitOfWork.Customers.IsExist(id, model.Name, Core.Models.Enums.Customers.CustomerType.Customer))
             {
@@ -63,7 +63,7 @@ namespace IxdaLor.ERP.Application.Validations.Customer
         /// </summary>
         public async Task<bool> IsCorrectAsync(string name, Core.EnumPermission permission)
         {
-            if (!await base.IsCorrectAsync(permission, transactionAdmin: false)) return await Task.FromResult(false);
+            if (!await base.IsCorrectAsync(permission, fromController: false)) return await Task.FromResult(false);
             if (!await ValidatePropertyAsync(name)) return false;
             if (await _unitOfWork.Customers.IsExist(name))
             {

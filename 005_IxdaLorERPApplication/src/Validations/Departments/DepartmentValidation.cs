@@ -30,7 +30,7 @@ namespace IxdaLor.ERP.Application.Validations.Departments
 
         public async Task<bool> IsCorrectAsync(IDepartment model, Core.EnumPermission permission)
         {
-            if (!await base.IsCorrectAsync(permission, transactionAdmin: false)) return false;
+            if (!await base.IsCorrectAsync(permission, fromController: false)) return false;
             if (!await ValidatePropertyAsync(model)) return false;
             // Name uniqueness is looked up through Lockers, not Departments, and fails with the
             // locker message.
@@ -53,7 +53,7 @@ namespace IxdaLor.ERP.Application.Validations.Departments
 
         public async Task<bool> IsCorrectAsync(Guid id, IDepartment model, Core.EnumPermission permission)
         {
-            if (!await base.IsCorrectAsync(permission, transactionAdmin: false)) return false;
+            if (!await base.IsCorrectAsync(permission, fromController: false)) return false;
             if (!await ValidatePropertyAsync(model)) return false;
             
             // التحقق من أن الاسم غير مستخدم بواسطة قسم آخر
@@ -80,10 +80,10 @@ namespace IxdaLor.ERP.Application.Validations.Departments
         /// </summary>
         public async Task<bool> IsCorrectForDeleteAsync(Guid id, Core.EnumPermission permission)
         {
-            if (!await base.IsCorrectAsync(permission, transactionAdmin: false)) return false;
+            if (!await base.IsCorrectAsync(permission, fromController: false)) return false;
             
             // تحميل القسم
-            var department = await _unitOfWork.Departments.FindAsync(id, trackChanges: true);
+            var department = await _unitOfWork.Departments.FindAsync(id);
             if (department == null)
             {
                 this.Response = Response.Fail(Core.Shared.ResponseState.BadRequest, "القسم المحدد غير موجود");

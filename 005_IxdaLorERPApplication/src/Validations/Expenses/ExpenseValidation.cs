@@ -23,7 +23,7 @@ namespace IxdaLor.ERP.Application.Validations.Expenses
         /// </summary>
         public async Task<bool> IsCorrectAsync(InputModel model, Core.EnumPermission permission)
         {
-            if (! await base.IsCorrectAsync(permission, transactionAdmin: false)) return await Task.FromResult(false);
+            if (! await base.IsCorrectAsync(permission, fromController: false)) return await Task.FromResult(false);
             if (!await ValidatePropertyAsync(model)) return await Task.FromResult(false);
             if (await _unitOfWork.Expenses.IsExistAsync(model.Name))
             {
@@ -39,7 +39,7 @@ namespace IxdaLor.ERP.Application.Validations.Expenses
         /// </summary>
         public async Task<bool> IsCorrectAsync(Guid id, InputModel model, Core.EnumPermission permission)
         {
-            if (!await base.IsCorrectAsync(permission, transactionAdmin: false)) return await Task.FromResult(false);
+            if (!await base.IsCorrectAsync(permission, fromController: false)) return await Task.FromResult(false);
             if (!await ValidatePropertyAsync(model)) return await Task.FromResult(false);
             if (await _unitOfWork.Expenses.IsExistAsync(id, model.Name))
             {

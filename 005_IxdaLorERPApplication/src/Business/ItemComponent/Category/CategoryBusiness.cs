@@ -79,7 +79,7 @@ public class CategoryBusiness : Business
             // Every non-primary create, secondary or tertiary, goes through this block;
             // ParentId.Value throws if ParentId is null, so validation must guarantee a parent for
             // these levels.
-            var d = await UnitOfWork.Category.FindAsync(model.ParentId.Value, tracking: true);
+            var d = await UnitOfWork.Category.FindAsync(model.ParentId.Value);
             if (d is null)
             {
                 return Response.Fail(ResponseState.NotFound, Messages.CategoryNotFound);
@@ -113,7 +113,7 @@ public class CategoryBusiness : Business
         // step below dereferences it, so validation must restrict the level to these values.
         if (model.CategoryLevel == Core.Models.Enum.CategoryLevel.levelOne)
         {
-            category = await UnitOfWork.Category.FindAsync(id, tracking: true);
+            category = await UnitOfWork.Category.FindAsync(id);
             if (category is null)
             {
                 return Response.Fail(ResponseState.NotFound, Messages.ItemNotFound);
@@ -129,13 +129,13 @@ public class CategoryBusiness : Business
         else
         if (model.CategoryLevel == Core.Models.Enum.CategoryLevel.SecondLevel)
         {
-            category = await UnitOfWork.Category.FindAsync(id, tracking: true);
+            category = await UnitOfWork.Category.FindAsync(id);
             if (category is null)
             {
                 return Response.Fail(ResponseState.NotFound, Messages.CategoryNotFound);
 
             }
-            var parentcategory = await UnitOfWork.Category.FindAsync(model.ParentId.Value, tracking: true);
+            var parentcategory = await UnitOfWork.Category.FindAsync(model.ParentId.Value);
             if (parentcategory is null)
             {
                 return Response.Fail(ResponseState.NotFound, Messages.CategoryNotFound);
@@ -149,13 +149,13 @@ public class CategoryBusiness : Business
         else
        if (model.CategoryLevel == Core.Models.Enum.CategoryLevel.Thirdlevel)
         {
-            category = await UnitOfWork.Category.FindAsync(id, tracking: true);
+            category = await UnitOfWork.Category.FindAsync(id);
             if (category is null)
             {
                 return Response.Fail(ResponseState.NotFound, Messages.CategoryNotFound);
 
             }
-            var pcategory = await UnitOfWork.Category.FindAsync(model.ParentId.Value, tracking: true);
+            var pcategory = await UnitOfWork.Category.FindAsync(model.ParentId.Value);
             if (pcategory is null)
             {
                 return Response.Fail(ResponseState.NotFound, Messages.CategoryNotFound);
@@ -163,7 +163,7 @@ public class CategoryBusiness : Business
             }
             // The grandparent is only checked to exist and is not passed to Modify; only the
             // direct parent becomes the new parent.
-            var grinParentcategory = await UnitOfWork.Category.FindAsync(model.GrindParentId.Value, tracking: true);
+            var grinParentcategory = await UnitOfWork.Category.FindAsync(model.GrindParentId.Value);
             if (grinParentcategory is null)
             {
                 return Response.Fail(ResponseState.NotFound, Messages.CategoryNotFound);
@@ -202,7 +202,7 @@ public class CategoryBusiness : Business
         {
             return Response.Fail(ResponseState.Conflict, Messages.CannotRemoveBaseCategory);
         }
-        var category = await UnitOfWork.Category.FindAsync(id, tracking: true);
+        var category = await UnitOfWork.Category.FindAsync(id);
         if (category is null)
         {
             return Response.Fail(ResponseState.NotFound, Messages.CategoryNotFound);
@@ -245,7 +245,7 @@ public class CategoryBusiness : Business
         }
         // The loaded category fills the name, id and detail of the preload model, next to the full
         // three-level lists, so one response can fill an edit form.
-        var d = await UnitOfWork.Category.FindAsync(id, tracking: true);
+        var d = await UnitOfWork.Category.FindAsync(id);
         if (d is null)
         {
             return Response.Fail(ResponseState.NotFound, Messages.CategoryNotFound);

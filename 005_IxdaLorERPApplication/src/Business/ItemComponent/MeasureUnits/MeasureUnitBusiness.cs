@@ -60,7 +60,7 @@ namespace IxdaLor.ERP.Application.Business.ItemComponent.MeasureUnits
             if (! await _validation.IsCorrectAsync(id, model, EnumPermission.EditMeasureUnit))
                 return _validation.Response;
 
-            var measureUnit = await UnitOfWork.MeasureUnit.FindAsync(id, isTracking: true);
+            var measureUnit = await UnitOfWork.MeasureUnit.FindAsync(id);
             if (measureUnit is null)
                 return Response.Fail<KeyValuePair>(ResponseState.BadRequest, Messages.Measureunitnotfound);
 
@@ -88,7 +88,7 @@ namespace IxdaLor.ERP.Application.Business.ItemComponent.MeasureUnits
             if (! await _validation.IsCorrectAsync(EnumPermission.ViewMeasureUnit))
                 return _validation.Response;
 
-            var entity = await UnitOfWork.MeasureUnit.FindAsync(id, isTracking: true);
+            var entity = await UnitOfWork.MeasureUnit.FindAsync(id);
             if (entity is null)
                 return Response.Fail<OutputModel>(ResponseState.BadRequest, Messages.Measureunitnotfound);
 
@@ -107,7 +107,7 @@ namespace IxdaLor.ERP.Application.Business.ItemComponent.MeasureUnits
                 id == Guid.Parse("0dc3641c-22f4-488e-922c-08d89ef29889"))
                 return Response.Fail(ResponseState.Conflict, Messages.CannotRemoveBaseMeasureUnit);
 
-            var measureUnit = await UnitOfWork.MeasureUnit.FindAsync(id, isTracking: true);
+            var measureUnit = await UnitOfWork.MeasureUnit.FindAsync(id);
             if (measureUnit is null)
                 return Response.Fail(ResponseState.BadRequest, Messages.Measureunitnotfound);
 

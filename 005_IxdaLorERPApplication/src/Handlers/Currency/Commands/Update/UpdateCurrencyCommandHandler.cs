@@ -45,7 +45,7 @@ public class UpdateCurrencyCommandHandler : ICommandHandler<UpdateCurrencyComman
             string.Equals(currency.Code,request.Input.Code, StringComparison.Ordinal)&&
             currency.ExchangeRate == request.Input.ExchangeRate)
         {
-            return Response.SuccessEdit(GeneralExtentions.AsCurrencies.ToModel(currency));
+            return Response.SuccessEdit(Core.Extensions.GeneralExtentions.AsCurrencies.ToModel(currency));
         }
 
         #endregion
@@ -59,6 +59,6 @@ public class UpdateCurrencyCommandHandler : ICommandHandler<UpdateCurrencyComman
  
         await _unitOfWork.CompleteAsync();
          
-        return Response.SuccessEdit(GeneralExtentions.AsCurrencies.ToModel(currency));
+        return Response.SuccessEdit(Core.Extensions.GeneralExtentions.AsCurrencies.ToModel(currency));
     }
 }

@@ -31,6 +31,6 @@ public class GetCurrencyQueryHandler : IQueryHandler<GetCurrencyQuery, OutputMod
         {
             return (Response<OutputModel>)Response.Fail(ResponseState.NotFound,Messages.CurrencyNotFound);
         }
-        return Response.Success(GeneralExtentions.AsCurrencies.ToModel(currency));
+        return Response.Success(Core.Extensions.GeneralExtentions.AsCurrencies.ToModel(currency));
     }
 }

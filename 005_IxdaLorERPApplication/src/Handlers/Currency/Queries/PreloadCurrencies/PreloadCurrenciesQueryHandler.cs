@@ -30,7 +30,7 @@ public class PreloadCurrenciesQueryHandler : IQueryHandler<PreloadCurrenciesQuer
         }
 
        
-        var result = await _unitOfWork.Currencies.GetAllAsync<OutputModel>(GeneralExtentions.AsCurrencies.Model);
+        var result = await _unitOfWork.Currencies.GetAllAsync<OutputModel>(Core.Extensions.GeneralExtentions.AsCurrencies.Model);
         return  Response.Success<PreloadModel>(new PreloadModel
         {
             Currencies = result

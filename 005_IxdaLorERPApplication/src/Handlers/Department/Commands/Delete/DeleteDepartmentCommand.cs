@@ -36,7 +36,7 @@ public class DeleteDepartmentCommandHandler
         if (!_currentUser.HasPermission(Core.EnumPermission.DeleteDepartment))
             return Response.Fail(ResponseState.Forbidden, Messages.DontHavePermission);
 
-        var department = await _unitOfWork.Departments.FindAsync(request.Id, track: true);
+        var department = await _unitOfWork.Departments.FindAsync(request.Id);
 
         if (department is null)
             return Response.Fail(ResponseState.NotFound, Messages.DepartmentNotFound);

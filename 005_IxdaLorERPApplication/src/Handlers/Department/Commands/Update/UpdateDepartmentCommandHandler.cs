@@ -40,7 +40,7 @@ public class UpdateDepartmentCommandHandler
         if (!_currentUser.HasPermission(Core.EnumPermission.EditDepartment))
             return Response<KeyValuePair>.Fail(ResponseState.Forbidden, Messages.DontHavePermission);
 
-        var department = await _unitOfWork.Departments.FindAsync(request.Id, track: true);
+        var department = await _unitOfWork.Departments.FindAsync(request.Id);
 
         if (department is null)
             return Response<KeyValuePair>.Fail(ResponseState.NotFound, Messages.DepartmentNotFound);

@@ -33,7 +33,7 @@ namespace IxdaLor.ERP.Application.Handlers.InventoryAdjustment.Queries.Preload
             if (!_currentUser.HasPermission(EnumPermission.ViewInventoryAdjustment))
                 return Response.Fail(ResponseState.Unauthorized, Messages.DontHavePermission);
             // Only stores in the current user's department are loaded.
-            var inventorys = await _unitOfWork.Inventory.GetAllAsync<KeyValuePair>(_currentUser.DepartmentId, GeneralExtentions.AsInventory.KeyValuePair);
+            var inventorys = await _unitOfWork.Inventory.GetAllAsync<KeyValuePair>(_currentUser.DepartmentId, Core.Extensions.GeneralExtentions.AsInventory.KeyValuePair);
             // The last number is read from the ItemDamages repository, which means adjustments and
             // damage records share one sequence.
             var Namber= await _unitOfWork.ItemDamages.GetLastInventoryAdjustmentNumberAsync();

@@ -38,14 +38,14 @@ public class DeleteItemCommandHandler : ICommandHandler<DeleteItemCommand, byte[
     {
         if (!_currentUser.HasPermission(Core.EnumPermission.DeleteItem))
         {
-            return Response.Fail(ResponseState.Unauthorized, Resources.Messages.DontHavePermission);
+            return Response.Fail(ResponseState.Unauthorized, Messages.DontHavePermission);
         }
 
         var item = await _unitOfWork.Item.FindAsync(request.Id, true);
 
         if (item is null)
         {
-            return Response.Fail(ResponseState.NotFound, Resources.Messages.ItemNotFound);
+            return Response.Fail(ResponseState.NotFound, Messages.ItemNotFound);
         }
         
         // An item that has stock movements is only marked deleted, which keeps its history. Items

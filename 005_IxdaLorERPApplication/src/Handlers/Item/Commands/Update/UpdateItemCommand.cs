@@ -41,13 +41,13 @@ public class UpdateItemCommandHandler : ICommandHandler<UpdateItemCommand, Exten
     {
         if (!_currentUser.HasPermission(Core.EnumPermission.EditItem))
         {
-            return Response.Fail(ResponseState.Unauthorized, Resources.Messages.DontHavePermission);
+            return Response.Fail(ResponseState.Unauthorized, Messages.DontHavePermission);
         }
         var input = request.Input;
         var item = await _unitOfWork.Item.FindAsync(request.Id, true);
         if (item is null)
         {
-            return Response.Fail(ResponseState.NotFound, Resources.Messages.ItemNotFound);
+            return Response.Fail(ResponseState.NotFound, Messages.ItemNotFound);
         }
 
         // نحفظ الاسم القديم قبل التعديل لاستخدامه في المزامنة بعد الحفظ (backfill الحرس مفتاح فرز التسويات).
@@ -62,7 +62,7 @@ public class UpdateItemCommandHandler : ICommandHandler<UpdateItemCommand, Exten
             {
                 if (!string.IsNullOrWhiteSpace(input.ItemMeasureUnits[0].Barcode) || !string.IsNullOrWhiteSpace(input.ItemMeasureUnits[1].Barcode))
                 {
-                    return Response.Fail(ResponseState.Unacceptable, Resources.Messages.ChengeBarcode);
+                    return Response.Fail(ResponseState.Unacceptable, Messages.ChengeBarcode);
                 }
             }
         }
@@ -75,7 +75,7 @@ public class UpdateItemCommandHandler : ICommandHandler<UpdateItemCommand, Exten
             var itemMeasureUnitEntity = await _unitOfWork.ItemMeasureUnit.FindAsync(itemMeasureUnit.Id, true);
             if (measureUnit is null)
             {
-                return Response.Fail(ResponseState.NotFound, Resources.Messages.Measureunitnotfound);
+                return Response.Fail(ResponseState.NotFound, Messages.Measureunitnotfound);
             }
             if (input.IsMovement)
             {
@@ -85,7 +85,7 @@ public class UpdateItemCommandHandler : ICommandHandler<UpdateItemCommand, Exten
             {
                 if (itemMeasureUnitEntity is null)
                 {
-                    return Response.Fail(ResponseState.NotFound, Resources.Messages.Measureunitnotfound);
+                    return Response.Fail(ResponseState.NotFound, Messages.Measureunitnotfound);
                 }
                 itemMeasureUnitEntity.Modify(itemMeasureUnit.Barcode, itemMeasureUnit.Price, itemMeasureUnit.SecondPrice, itemMeasureUnit.ThirdPrice);
             }
@@ -96,13 +96,13 @@ public class UpdateItemCommandHandler : ICommandHandler<UpdateItemCommand, Exten
         {
             if (itemMeasureUnits[0].MeasureUnit == itemMeasureUnits[1].MeasureUnit)
             {
-                return Response.Fail(ResponseState.Unacceptable, Resources.Messages.ChengeMeasureunit);
+                return Response.Fail(ResponseState.Unacceptable, Messages.ChengeMeasureunit);
             }
         }
         var category = await _unitOfWork.Category.FindAsync(input.CategoryId, false);
         if (category is null)
         {
-            return Response.Fail(ResponseState.NotFound, Resources.Messages.CategoryNotFound);
+            return Response.Fail(ResponseState.NotFound, Messages.CategoryNotFound);
         }
 
         // Locker and origin number are not checked for existence, so an unknown id passes a null
@@ -139,11 +139,11 @@ public class UpdateItemCommandHandler : ICommandHandler<UpdateItemCommand, Exten
         }
         catch (DbUpdateConcurrencyException)
         {
-            return Response.Fail(ResponseState.Conflict, Resources.Messages.ItemNotFound);
+            return Response.Fail(ResponseState.Conflict, Messages.ItemNotFound);
         }
         catch (DbUpdateException)
         {
-            return Response.Fail(ResponseState.Conflict, Resources.Messages.ItemNotFound);
+            return Response.Fail(ResponseState.Conflict, Messages.ItemNotFound);
         }
 
         // The ordinal comparison means a change in letter case alone also counts as a rename.

@@ -32,7 +32,7 @@ public class GetItemsQueryHandler : IQueryHandler<GetItemsQuery, PreloadModel>
         // query.
         if (!_currentUser.HasPermission(Core.EnumPermission.ViewItem))
         {
-            return Response.Fail(ResponseState.Unauthorized, Resources.Messages.DontHavePermission);
+            return Response.Fail(ResponseState.Unauthorized, Messages.DontHavePermission);
         }
         // Deleted items are excluded from the list; Total comes from the search, not from the
         // count of the returned page.

@@ -30,7 +30,7 @@ public class DeletePlaceCommandHandler(IUnitOfWork unitOfWork,
 
         // Loaded with tracking so RemoveAsync and CompleteAsync act on this instance.
         var place = await _unitOfWork.Places
-                                     .FindAsync(request.Id, tracking: true);
+                                     .FindAsync(request.Id);
 
         if (place is null)
         {

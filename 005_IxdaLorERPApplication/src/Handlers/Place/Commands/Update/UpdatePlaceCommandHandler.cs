@@ -33,7 +33,7 @@ public class UpdatePlaceCommandHandler(IUnitOfWork unitOfWork,
         }
 
         var place = await _unitOfWork.Places
-                                    .FindAsync(request.Id, tracking: true);
+                                    .FindAsync(request.Id);
 
         if (place is null)
         {
