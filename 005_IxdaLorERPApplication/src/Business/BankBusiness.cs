@@ -114,7 +114,7 @@ public class BankBusiness : Business
     public async Task<Response> DeleteAsync(Guid id)
     {
         // Deleting also checks the subscription status, unlike create and edit.
-        if (!await _validation.IsCorrectAsync(EnumPermission.DeleteBank, checkSubscriptionStatus: true))
+        if (!await _validation.IsCorrectAsync(EnumPermission.DeleteBank, fromController: true))
         {
             return _validation.Response;
         }

@@ -27,7 +27,7 @@ public class CompanyProfileBusiness : Business
     public async Task<Response<ICollection<OutputModel>>> IndexAsync(string? searchTerm = null)
     {
         // Reading profiles needs the subscription status check as well as the read permission.
-        if (!await _validation.IsCorrectAsync(EnumPermission.ViewCompanyProfile, checkSubscriptionStatus: true))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewCompanyProfile, fromController: true))
         {
             return _validation.Response;
         }
@@ -129,7 +129,7 @@ public class CompanyProfileBusiness : Business
 
     public async Task<Response> DeleteAsync(Guid id)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.DeleteCompanyProfile, checkSubscriptionStatus: true))
+        if (!await _validation.IsCorrectAsync(EnumPermission.DeleteCompanyProfile, fromController: true))
         {
             return _validation.Response;
         }

@@ -106,12 +106,12 @@ namespace IxdaLor.ERP.Application.Helpers
                     itemId: item.Id,
                     quantityPurchases: quantityPurchases,
                     purchasePrice: purchasePrice,
-                    scrap: scrapQuantity,
+                    scrapQuantity,
                     expirationDate: expirationDate,
                     state: itemState,
                     salesDiscount: salesDiscount,
                     source: localRandomInts[intsIndex++ % localRandomInts.Length] < 85 ? InventorySource.Purchase : InventorySource.Purchase,
-                    salePrice: null
+                    null
                 );
             }
 
@@ -236,36 +236,36 @@ namespace IxdaLor.ERP.Application.Helpers
 
                         // Create item measure unit
                         var itemMeasureUnit = new ItemMeasureUnit(
-                            purchasePriceUSD: random.Next(1, 11),
+                            random.Next(1, 11),
                             purchasePrice: purchasePrice,
                             wholesalePrice: wholesalePrice,
                             retailPrice: retailPrice,
                             measureUnit: measureUnit,
                             barcode: $"TEST{itemNumber:D10}",
-                            isSelected: true,
+                            true,
                             minimumPrice: minimumPrice
                         );
 
                         // Create the item
                         var item = new Item(
                             name: itemName,
-                            mark: itemName,
-                            madeIn: random.Next(100) < 30 ? "ليبيا" : (random.Next(100) < 50 ? "مصر" : "تركيا"),
-                            weight: (float)(random.NextDouble() * 50),
-                            leastLimitOfProduct: random.Next(0, 100),
-                            alarmLimitOfProduct: random.Next(0, 50),
+                            itemName,
+                            random.Next(100) < 30 ? "ليبيا" : (random.Next(100) < 50 ? "مصر" : "تركيا"),
+                            (float)(random.NextDouble() * 50),
+                            random.Next(0, 100),
+                            random.Next(0, 50),
                             image: null,
-                            madeInTarken: random.Next(100) < 50 ? $"TAR{random.Next(1000, 9999)}" : "",
-                            minimumProfitMargin: random.Next(0, 100),
-                            maximumDiscountRate: random.Next(0, 20),
-                            itemMeasureUnit: new List<ItemMeasureUnit> { itemMeasureUnit },
+                            random.Next(100) < 50 ? $"TAR{random.Next(1000, 9999)}" : "",
+                            random.Next(0, 100),
+                            random.Next(0, 20),
+                            new List<ItemMeasureUnit> { itemMeasureUnit },
                             category: category,
                             itemNumber: itemNumber,
-                            dailyProduction: random.Next(5, 30),
-                            sizeLevel: random.Next(100) < 80 ? Core.Models.Enum.SizeLevel.Onelevel : Core.Models.Enum.SizeLevel.Towlevel,
-                            hasExpirationDate: random.Next(100) < 30,
-                            isProhibitedToSell: random.Next(100) < 20,
-                            preventSubUnits: random.Next(100) < 25
+                            random.Next(5, 30),
+                            random.Next(100) < 80 ? Core.Models.Enum.SizeLevel.Onelevel : Core.Models.Enum.SizeLevel.Towlevel,
+                            random.Next(100) < 30,
+                            random.Next(100) < 20,
+                            random.Next(100) < 25
                         );
 
                         items.Add(item);

@@ -39,7 +39,7 @@ namespace IxdaLor.ERP.Application.Business.BalanceSheets
                 return Response.Fail(ResponseState.BadRequest, Messages.CrossDepartmentOperationNotAllowed);
 
             // The report is not restricted by the period start date.
-            if (!await _validation.IsCorrectAsync(EnumPermission.ViewAccountingReport, checkStartDate: false))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewAccountingReport, false))
                 return _validation.Response!;
 
             var accountTreeFirstLevel = await UnitOfWork.AccountsTrees.GetFirstLevelBalanceAsync(

@@ -43,7 +43,7 @@ public class ClaimsMenusBusiness : Business
 
         // Permissions are passed as the enum's hash code, which for an enum is its underlying
         // integer value.
-        if (!await _validation.IsCorrectAsync(EnumClaimsMenusPermission.Index.GetHashCode()))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewClaimsMenu))
             return _validation.Response;
 
         var result = await UnitOfWork.ClaimsMenus
@@ -56,7 +56,7 @@ public class ClaimsMenusBusiness : Business
     public async Task<Response<List<OutputModel>>> SearchAcync(FilterModel model)
     {
 
-        if (!await _validation.IsCorrectAsync(EnumClaimsMenusPermission.Index.GetHashCode()))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewClaimsMenu))
             return _validation.Response;
 
         // The search returns one row per matching detail, so a list with several matching claims
@@ -73,7 +73,7 @@ public class ClaimsMenusBusiness : Business
     public async Task<Response<OutputModel>> CreateAsync(InputModel model)
     {
 
-        if (!await _validation.IsCorrectAsync(model, EnumClaimsMenusPermission.Create))
+        if (!await _validation.IsCorrectAsync(model, EnumPermission.AddClaimsMenu))
             return _validation.Response;
 
         // The new list's number comes from the repository before saving; two creates running at
@@ -100,7 +100,7 @@ public class ClaimsMenusBusiness : Business
     public async Task<Response<OutputModel>> EditAsync(Guid id, InputModel model)
     {
 
-        if (!await _validation.IsCorrectAsync(id, model, EnumClaimsMenusPermission.Edit))
+        if (!await _validation.IsCorrectAsync(id, model, EnumPermission.EditClaimsMenu))
             return _validation.Response;
 
         var ClaimsMenus = await UnitOfWork.ClaimsMenus.FindAsync(id, false);
@@ -133,7 +133,7 @@ public class ClaimsMenusBusiness : Business
     public async Task<Response> EditValueAsync(Guid claimId, decimal value)
     {
 
-        if (!await _validation.IsCorrectAsync(EnumClaimsMenusPermission.EditValue))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ChangeValueClaim))
             return _validation.Response;
 
         var ClaimsMenusItem = await UnitOfWork.ClaimsMenuDetails.FindAsync(claimId, false);
@@ -161,7 +161,7 @@ public class ClaimsMenusBusiness : Business
     public async Task<Response<bool>> ChangeStatusAsync(Guid claimId)
     {
 
-        if (!await _validation.IsCorrectAsync(EnumClaimsMenusPermission.ChangeStatus))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ChangeStatusClaim))
             return _validation.Response;
 
         var ClaimsMenusItem = await UnitOfWork.ClaimsMenuDetails.FindAsync(claimId, false);
@@ -196,7 +196,7 @@ public class ClaimsMenusBusiness : Business
     public async Task<Response> MigrationClaimAsync(Guid claimId)
     {
 
-        if (!await _validation.IsCorrectAsync(EnumClaimsMenusPermission.MigrationClaim))
+        if (!await _validation.IsCorrectAsync(EnumPermission.MigrationClaim))
             return _validation.Response;
 
         // This lookup omits the false argument the other lookups pass, and the code reads
@@ -244,7 +244,7 @@ public class ClaimsMenusBusiness : Business
     public async Task<Response<OutputModel>> FindAsync(Guid id)
     {
 
-        if (!await _validation.IsCorrectAsync(EnumClaimsMenusPermission.Index.GetHashCode()))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewClaimsMenu))
             return _validation.Response;
 
         var ClaimsMenus = await UnitOfWork.ClaimsMenus.FindAsync(id);
@@ -260,7 +260,7 @@ public class ClaimsMenusBusiness : Business
     public async Task<Response> DeleteAsync(Guid id)
     {
 
-        if (!await _validation.IsCorrectAsync(EnumClaimsMenusPermission.Delete))
+        if (!await _validation.IsCorrectAsync(EnumPermission.DeleteClaimsMenu))
             return _validation.Response;
 
         var ClaimsMenus = await UnitOfWork.ClaimsMenus.FindAsync(id, false);
@@ -283,7 +283,7 @@ public class ClaimsMenusBusiness : Business
     public async Task<Response> DeleteClaimFromClaimsMenusAsync(Guid iClaimsMenuId, Guid ClaimsMenuDetailId)
     {
 
-        if (!await _validation.IsCorrectAsync(EnumClaimsMenusPermission.DeleteClaimFromClaimsMenus.GetHashCode()))
+        if (!await _validation.IsCorrectAsync(EnumPermission.DeleteClaim))
             return _validation.Response;
 
         // The list lookup only checks that the list exists; the detail is not checked to belong to
@@ -313,7 +313,7 @@ public class ClaimsMenusBusiness : Business
 
 
         // Supplier lookup is gated by the Create permission, since it serves building new claims.
-        if (!await _validation.IsCorrectAsync(EnumClaimsMenusPermission.Create))
+        if (!await _validation.IsCorrectAsync(EnumPermission.AddClaimsMenu))
             return _validation.Response;
 
         var supplier = await UnitOfWork.ClaimsMenus.GetSupplierAsync(searchType, number);
@@ -328,7 +328,7 @@ public class ClaimsMenusBusiness : Business
     {
 
 
-        if (!await _validation.IsCorrectAsync(EnumClaimsMenusPermission.Index.GetHashCode()))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewClaimsMenu))
             return _validation.Response;
 
         var listItem = await UnitOfWork.ClaimsMenuDetails.GetDetailsByClaimsMenusId(id);
@@ -342,7 +342,7 @@ public class ClaimsMenusBusiness : Business
     public async Task<Response> CreateClaimsMenusAsync(List<Core.Models.ClaimsMenuDetails.InputModel> clims, Guid claimsMenuId)
     {
 
-        if (!await _validation.IsCorrectAsync(EnumClaimsMenusPermission.Create))
+        if (!await _validation.IsCorrectAsync(EnumPermission.AddClaimsMenu))
             return _validation.Response;
 
         var claimsMenu = await UnitOfWork.ClaimsMenus

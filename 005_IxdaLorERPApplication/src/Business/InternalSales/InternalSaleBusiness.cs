@@ -127,9 +127,9 @@ public class InternalSaleBusiness(ApplicationParameters parameters) : Business(p
                     0m,
                     detail.ItemExpiryDate,
                     detail.State,
-                    unitPrice: itemInput.UnitPrice / imu.Quantity,
+                    itemInput.UnitPrice / imu.Quantity,
                     source: Core.Models.Enums.InventoryDetails.InventorySource.Purchase,
-                    originalCostBasisOverride: detail.OriginalCostBasis ?? detail.PurchasePrice
+                    detail.OriginalCostBasis ?? detail.PurchasePrice
                 );
 
                 newTargetInventoryDetails.Add(purchasedCopy);
@@ -234,8 +234,7 @@ public class InternalSaleBusiness(ApplicationParameters parameters) : Business(p
             sourceInventory,
             user,
             salesInvoiceDetails,
-            null,
-            isInternalBranch: true);
+            null);
 
         await UnitOfWork.SalesInvoices.AddAsync(salesInvoice);
 
@@ -262,8 +261,7 @@ public class InternalSaleBusiness(ApplicationParameters parameters) : Business(p
             1m,
             0m,
             purchaseInvoicedetails,
-            new List<Core.Entities.PurchaseExpenses.PurchaseExpense>(),
-            isInternalBranch: true);
+            new List<Core.Entities.PurchaseExpenses.PurchaseExpense>());
 
         purchaseInvoice.SetDepartmentId(model.TargetDepartmentId);
         await UnitOfWork.PurchaseInvoice.AddAsync(purchaseInvoice);

@@ -251,11 +251,11 @@ namespace IxdaLor.ERP.Application.Business.InventoryAdjustments
 
                 ItemMovement movement = new(
                     itemMeasureUnit: itemMeasureUnit,
-                    movementQuantity: itemDamageDetil.SizingPieceQuantity,
-                    notes: string.Empty,
+                    itemDamageDetil.SizingPieceQuantity,
+                    string.Empty,
                     itemMovementType: ItemMovementType.Adjustment,
-                    referenceId: number,
-                    movementValue: lineValue,
+                    number,
+                    lineValue,
                     departmentId: CurrentUser.CurrentBranchId.Value);
                 movement.SetBalances(globalBefore, globalAfter);
                 itemMovements.Add(movement);
@@ -371,11 +371,11 @@ namespace IxdaLor.ERP.Application.Business.InventoryAdjustments
 
                     ItemMovement movement = new(
                         itemMeasureUnit: itemMeasureUnit,
-                        movementQuantity: itemDamageDetil.SizingPieceQuantity,
-                        notes: string.Empty,
+                        itemDamageDetil.SizingPieceQuantity,
+                        string.Empty,
                         itemMovementType: ItemMovementType.Adjustment,
-                        referenceId: model.Number,
-                        movementValue: lineValue,
+                        model.Number,
+                        lineValue,
                         departmentId: CurrentUser.CurrentBranchId!.Value);
                     movement.SetBalances(globalBefore, globalBefore + (newQuantity - oldQuantity));
                     await UnitOfWork.ItemMovements.AddAsync(movement);
@@ -478,11 +478,11 @@ namespace IxdaLor.ERP.Application.Business.InventoryAdjustments
                     totalLineValue += lineValue;
                     ItemMovement movement = new(
                         itemMeasureUnit: itemMeasureUnit,
-                        movementQuantity: burn,
-                        notes: string.Empty,
+                        burn,
+                        string.Empty,
                         itemMovementType: ItemMovementType.Adjustment,
-                        referenceId: model.Number,
-                        movementValue: lineValue,
+                        model.Number,
+                        lineValue,
                         departmentId: CurrentUser.CurrentBranchId!.Value);
                     movement.SetBalances(globalCurrent, globalCurrent - burn);
                     globalCurrent -= burn;
@@ -501,11 +501,11 @@ namespace IxdaLor.ERP.Application.Business.InventoryAdjustments
                 totalLineValue += lineValue;
                 ItemMovement movement = new(
                     itemMeasureUnit: itemMeasureUnit,
-                    movementQuantity: delta,
-                    notes: string.Empty,
+                    delta,
+                    string.Empty,
                     itemMovementType: ItemMovementType.Adjustment,
-                    referenceId: model.Number,
-                    movementValue: lineValue,
+                    model.Number,
+                    lineValue,
                     departmentId: CurrentUser.CurrentBranchId!.Value);
                 movement.SetBalances(globalCurrent, globalCurrent + delta);
                 globalCurrent += delta;

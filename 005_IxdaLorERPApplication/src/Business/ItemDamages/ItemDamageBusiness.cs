@@ -82,7 +82,7 @@ namespace IxdaLor.ERP.Application.Business.ItemDamages
         {
             var guard = await EnsurePreconditionsAsync(
                 EnumPermission.AddItemDamage,
-                documentDate: model.Date);
+                model.Date);
             if (guard != null) return guard.Value;
 
             if (!await _validation.IsCorrectAsync(model, EnumPermission.AddItemDamage))

@@ -56,7 +56,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
     /// </summary>
     public async Task<Response<PreloadModel>> LoadAsync()
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.AddManufacturing, showWarehouseAlert: false))
+        if (!await _validation.IsCorrectAsync(EnumPermission.AddManufacturing, fromController: false))
             return _validation.Response;
         // فلترة المخازن حسب DepartmentId إذا كان مطلوباً
         Guid? filterDepartmentId = null;
@@ -83,7 +83,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
 
     public async Task<Response<IEnumerable<OutputModel>>> IndexAsync(FilterModel model)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.EditManufacturing, showWarehouseAlert: false))
+        if (!await _validation.IsCorrectAsync(EnumPermission.EditManufacturing, fromController: false))
             return _validation.Response;
 
         // فلترة حسب القسم (DepartmentId)
@@ -102,7 +102,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
 
     public async Task<Response<OutputModel>> GetByIdAsync(Guid id)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.EditManufacturing, showWarehouseAlert: false))
+        if (!await _validation.IsCorrectAsync(EnumPermission.EditManufacturing, fromController: false))
             return _validation.Response;
 
         // The entity is loaded with tracking even though this path only reads it.
@@ -1402,7 +1402,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
 
     public async Task<Response<bool>> DeleteAsync(Guid id)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.DeleteManufacturing, showWarehouseAlert: false))
+        if (!await _validation.IsCorrectAsync(EnumPermission.DeleteManufacturing, fromController: false))
             return _validation.Response;
 
         if (!WriteGuard.CanPerformFinancialOperation(out var guardBlocked))
@@ -1502,7 +1502,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
 
     public async Task<Response<ICollection<MeasureUnitWQuntityModelCostom>>> FilterItemMAsync(string? itemSearchValue, DetailType? detailType = null)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.AddManufacturing, showWarehouseAlert: false))
+        if (!await _validation.IsCorrectAsync(EnumPermission.AddManufacturing, fromController: false))
             return _validation.Response;
 
         var items = await UnitOfWork.Item.GetPurchaseItem(itemSearchValue, CancellationToken.None);
@@ -1512,7 +1512,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
 
     public async Task<Response<IEnumerable<KeyValuePair>>> GetPaymentMethodsAsync()
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.AddManufacturing, showWarehouseAlert: false))
+        if (!await _validation.IsCorrectAsync(EnumPermission.AddManufacturing, fromController: false))
             return _validation.Response;
 
         // Payment methods are limited to payment and treasury accounts, returned as key-value
@@ -1526,7 +1526,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
 
     public async Task<Response<IEnumerable<KeyValuePair>>> GetUsersAsync()
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.EditManufacturing, showWarehouseAlert: false))
+        if (!await _validation.IsCorrectAsync(EnumPermission.EditManufacturing, fromController: false))
             return _validation.Response;
 
         // Deleted users are excluded from the list.

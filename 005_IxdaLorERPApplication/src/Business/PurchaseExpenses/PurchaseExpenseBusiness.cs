@@ -57,7 +57,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseExpenses
             }
 
             IEnumerable<Core.Models.AccountingModels.AccountModels.CustomModel> paymentAccounts = await UnitOfWork.Accounts.GetAccountsAsync(
-                 predicate: null, selector: AsAccount.CustomModel, filterAccounts: AsAccount.GetPaymentAndTreasuryAccounts);
+                 predicate: null, AsAccount.CustomModel, AsAccount.GetPaymentAndTreasuryAccounts);
             List<Core.Models.Currencies.OutputModel> currenciesModel = await UnitOfWork.Currencies.GetAllAsync(AsCurrencies.Model);
 
             // DepartmentId is read with .Value, so a user without a department throws here instead
@@ -78,7 +78,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseExpenses
 
             // Only expense types that pass the purchase-expense filter are returned, as key/value
             // pairs for a picker.
-            return Response<IEnumerable<KeyValuePair>>.Success(await UnitOfWork.Expenses.SearchAsync(selector: AsExpense.KeyValuePair, filterPurchaseExpense: AsExpense.GetPurchaseExpense));
+            return Response<IEnumerable<KeyValuePair>>.Success(await UnitOfWork.Expenses.SearchAsync(AsExpense.KeyValuePair, AsExpense.GetPurchaseExpense));
 
         }
 
@@ -90,7 +90,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseExpenses
             }
 
             return Response<IEnumerable<KeyValuePair>>.Success(await UnitOfWork.Accounts.GetAccountsAsync(
-                predicate: null, selector: AsAccount.KeyVal, filterAccounts: AsAccount.GetPaymentAndTreasuryAccounts));
+                predicate: null, AsAccount.KeyVal, AsAccount.GetPaymentAndTreasuryAccounts));
 
 
         }

@@ -59,7 +59,7 @@ public partial class FirstPurchaseInvoiceBusiness : Business
             targetAccount,
             user,
             CurrentUser.CurrentBranchId.Value,
-            stampDate: purchaseInvoice.Date);
+            purchaseInvoice.Date);
 
         await AddWalletStampedDetailAsync(accountDetail, targetAccount);
     }
@@ -111,7 +111,7 @@ public partial class FirstPurchaseInvoiceBusiness : Business
             targetAccount,
             user,
             CurrentUser.CurrentBranchId.Value,
-            stampDate: purchaseInvoice.Date);
+            purchaseInvoice.Date);
 
         await AddWalletStampedDetailAsync(accountDetail, targetAccount);
     }

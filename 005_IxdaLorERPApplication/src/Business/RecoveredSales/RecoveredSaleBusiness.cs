@@ -203,13 +203,13 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
 
             itemMovements.Add(
                 new ItemMovement(
-                    measureUnit: itemMeasureUnit,
+                    itemMeasureUnit,
                     quantity: recoverdDetail.Quantity,
-                    customerName: targetAccount.Name.ToString(),
-                    processType: ItemMovementType.RecoveredSale,
-                    number: model.Number,
-                    price: recoverdDetail.Price * recoverdDetail.Quantity * -1,
-                    branchId: CurrentUser.CurrentBranchId!.Value
+                    targetAccount.Name.ToString(),
+                    ItemMovementType.RecoveredSale,
+                    model.Number,
+                    recoverdDetail.Price * recoverdDetail.Quantity * -1,
+                    CurrentUser.CurrentBranchId!.Value
                 )
             );
         }
@@ -257,7 +257,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
 
             await UnitOfWork.SessionDetails.AddAsync(new SessionDetail(
                     sessionId: model.SessionId,
-                    accountId: refundAccount.Id,
+                    refundAccount.Id,
                     operationType: OperationType.RecoveredSale,
                     value: refundValue * -1,
                     operationNumber: model.Number
@@ -369,7 +369,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
         var history = new InventoryDetailAccountingHistory(
                          operationType: OperationType.RecoveredSale,
                          invoiceNumber: model.Number,
-                         price: averagePrice);
+                         averagePrice);
         await UnitOfWork.InventoryDetailAccountingHistories.AddAsync(history);
         await UnitOfWork.CompleteAsync();
 
@@ -480,14 +480,14 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
 
                 itemMovements.Add(
              new ItemMovement(
-                    measureUnit: itemMeasureUnit,
+                    itemMeasureUnit,
                     quantity: newItemMeasureUnitQuantity,
-                    customerName: targetAccount.Name,
-                    processType: ItemMovementType.RecoveredSale,
-                    number: invoiceNumber,
-                    price: (decimal.Round(itemDetail.NetValue / itemDetail. Quantity, 3) * 
+                    targetAccount.Name,
+                    ItemMovementType.RecoveredSale,
+                    invoiceNumber,
+                    (decimal.Round(itemDetail.NetValue / itemDetail. Quantity, 3) * 
                         newItemMeasureUnitQuantity) * -1,
-                    branchId: CurrentUser.CurrentBranchId !.Value
+                    CurrentUser.CurrentBranchId !.Value
                 )
             );
             }
@@ -595,7 +595,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
          
             var sessionDetail = new SessionDetail(
                     sessionId: currentSessionId,
-                    accountId: refundAccount.Id,
+                    refundAccount.Id,
                     operationType: OperationType.RecoveredSale,
                     value: refundValue,
                     operationNumber: invoiceNumber
@@ -624,10 +624,10 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
         await Services.ItemMovementBalanceStamper.StampAsync(itemMovements, UnitOfWork.InventoryDetails);
         await UnitOfWork.ItemMovements.AddRangeAsync(itemMovements);
         await UnitOfWork.UserLogs.AddAsync(new UserLog(
-                 user: CurrentUser.Id,
-                 userLogProcessType: LogProcessType.Add,
-                 note: string.Format(Messages.InsertMessageNumber, "فاتورة مسترد مبيعات", recoveredSalesInvoice.Number),
-                 idForeign: salesInvoice.Id
+                 CurrentUser.Id,
+                 LogProcessType.Add,
+                 string.Format(Messages.InsertMessageNumber, "فاتورة مسترد مبيعات", recoveredSalesInvoice.Number),
+                 salesInvoice.Id
                  ));
         await UnitOfWork.CompleteAsync();
 
@@ -636,7 +636,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
         var history = new InventoryDetailAccountingHistory(
                          operationType: OperationType.RecoveredSale,
                          invoiceNumber: invoiceNumber,
-                         price: averagePrice);
+                         averagePrice);
         await UnitOfWork.InventoryDetailAccountingHistories.AddAsync(history);
         await UnitOfWork.CompleteAsync();
         return Response.Success(currentSessionId, Messages.SuccessCancelSalesInvoice);
@@ -759,15 +759,15 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
 
             var detail = new AccountDetail(
                 number: maxNum,
-                debitValue: nature == AccountNature.Debtor ? value : 0,
-                creditValue: nature == AccountNature.Creditor ? value : 0,
-                notes: note,
+                nature == AccountNature.Debtor ? value : 0,
+                nature == AccountNature.Creditor ? value : 0,
+                note,
                 operationType: OperationType.RecoveredSale,
                 operationNumber: invoiceNumber,
-                currentBalance: balance,
+                balance,
                 account: account,
                 user: user,
-                branchId: CurrentUser.CurrentBranchId!.Value,
+                CurrentUser.CurrentBranchId!.Value,
                 date: model.Date
             );
             // Stamp the DENAR wallet
@@ -929,7 +929,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
             // Session detail records the refund change as a negative value
             await UnitOfWork.SessionDetails.AddAsync(new SessionDetail(
                 sessionId: model.SessionId,
-                accountId: refundAccount.Id,
+                refundAccount.Id,
                 operationType: OperationType.RecoveredSale,
                 value: -refundDelta,
                 operationNumber: invoiceNumber
@@ -965,7 +965,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
         var history = new InventoryDetailAccountingHistory(
                          operationType: OperationType.RecoveredSale,
                          invoiceNumber: invoiceNumber,
-                         price: averagePrice);
+                         averagePrice);
         await UnitOfWork.InventoryDetailAccountingHistories.AddAsync(history);
         await UnitOfWork.CompleteAsync();
 
@@ -1024,13 +1024,13 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
                 totalPrice: newRow.TotalPrice));
 
             itemMovements.Add(new ItemMovement(
-                measureUnit: itemMeasureUnit,
+                itemMeasureUnit,
                 quantity: newRow.Quantity,
-                customerName: targetAccountName,
-                processType: ItemMovementType.RecoveredSale,
-                number: invoice.Number,
-                price: newRow.Price * newRow.Quantity * -1,
-                branchId: CurrentUser.CurrentBranchId!.Value));
+                targetAccountName,
+                ItemMovementType.RecoveredSale,
+                invoice.Number,
+                newRow.Price * newRow.Quantity * -1,
+                CurrentUser.CurrentBranchId!.Value));
         }
         return null;
     }

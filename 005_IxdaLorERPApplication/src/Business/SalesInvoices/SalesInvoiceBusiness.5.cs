@@ -408,9 +408,9 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                 description,
                 operationType: operationType,
                 invoiceNumber: invoiceNumber,
-                accountBalance: targetNewBalance,
+                targetNewBalance,
                 account: targetAccount,
-                receiver: user,
+                user,
                 departmentId: CurrentUser.CurrentBranchId.Value,
                 date: operationDate);
 
@@ -459,9 +459,9 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                 description,
                 operationType: operationType,
                 invoiceNumber: invoiceNumber,
-                accountBalance: targetNewBalance,
+                targetNewBalance,
                 account: targetAccount,
-                receiver: user,
+                user,
                 departmentId: CurrentUser.CurrentBranchId.Value,
                 date: operationDate);
 

@@ -140,7 +140,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                 model.TotalValue, scaledReduction, model.NetValue, model.PaidValue,
                 model.Note, model.Type, paymentAcc!, targetAcc!);
 
-            sale.Modify(inventoryChange: false);
+            sale.Modify(false);
 
             // ════════ [CUR / P5-2] ════════
             var editCurErr = await ApplyForeignAndShipAsync(sale, model);

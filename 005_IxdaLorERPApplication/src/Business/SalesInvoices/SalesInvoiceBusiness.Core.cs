@@ -47,7 +47,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
 
         public async Task<Response<PreLoadModel>> LoadAsync()
         {
-            if (!await _validation.IsCorrectAsync(Permissions.SalesInvoices.Create))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddSalesInvoice))
                 return _validation.Response;
 
             // جلب حساب العميل
@@ -94,7 +94,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
 
         public async Task<Response<IEnumerable<Core.Models.SalesInvoice.OutputModel>>> IndexAsync(Core.Models.SalesInvoice.FilterModel model)
         {
-            if (!await _validation.IsCorrectAsync(Permissions.SalesInvoices.List))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewSalesInvoice))
                 return _validation.Response;
 
             // تطبيق فلتر القسم: إما قسم المستخدم أو تجاوز بقسم 1
@@ -117,7 +117,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
 
         public async Task<Response<IEnumerable<Core.Models.SalesInvoiceDetail.OutputModel>>> GetDetailsByInvoiceIdAsync(Guid invoiceId)
         {
-            if (!await _validation.IsCorrectAsync(Permissions.SalesInvoices.List))
+            if (!await _validation.IsCorrectAsync(EnumPermission.ViewSalesInvoice))
                 return _validation.Response;
 
             return Response.Success(await UnitOfWork.SalesDetails.GetByInvoiceIdAsync(invoiceId, AsSalesInvoiceDetail.Model));

@@ -173,7 +173,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                 IBatchAllocationStrategy allocationStrategy = (invoiceDetail.BatchPicks?.Count > 0)
                     ? new ManualSelectionStrategy(invoiceDetail.BatchPicks)
                     : _batchAllocator;
-                var allocation = allocationStrategy.Allocate(existingInventoryDetails, requiredQuantity, takenQuantity: 0);
+                var allocation = allocationStrategy.Allocate(existingInventoryDetails, requiredQuantity, 0);
                 salesDetailLocations.AddRange(allocation.Locations);
 
                 if (allocation.UnallocatedQuantity > 0)

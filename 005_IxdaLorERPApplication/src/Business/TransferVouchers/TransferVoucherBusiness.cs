@@ -535,13 +535,13 @@ public class TransferVoucherBusiness : Business
                 ProcessType = AccountNature.Debtor,
                 Value = model.Value
             },
-            causerDepartmentId: model.SourceDepartmentId);
+            model.SourceDepartmentId);
 
         var sourceRow2MaxNumber = await UnitOfWork.AccountDetails.GetMaxNumberAcrossBranchesAsync(
             sourceInterAccount.Id, model.SourceDepartmentId);
         var sourceRow2 = new AccountDetail(sourceRow2MaxNumber, model.Value, decimal.Zero, note,
             OperationType.InterBranchTransfer, model.Number, sourceInterDrBalance, sourceInterAccount, user,
-            causerDepartmentId: model.SourceDepartmentId,
+            model.SourceDepartmentId,
             model.Date);
         await AddWalletStampedDetailAsync(sourceRow2, sourceInterAccount);
 
@@ -553,13 +553,13 @@ public class TransferVoucherBusiness : Business
                 ProcessType = AccountNature.Debtor,
                 Value = model.Value
             },
-            causerDepartmentId: model.TargetDepartmentId);
+            model.TargetDepartmentId);
 
         var targetDrMaxNumber = await UnitOfWork.AccountDetails.GetMaxNumberAcrossBranchesAsync(
             targetAccount.Id, model.TargetDepartmentId);
         var targetRow3 = new AccountDetail(targetDrMaxNumber, model.Value, decimal.Zero, note,
             OperationType.InterBranchTransfer, model.Number, targetDrBalance, targetAccount, user,
-            causerDepartmentId: model.TargetDepartmentId,
+            model.TargetDepartmentId,
             model.Date);
         await AddWalletStampedDetailAsync(targetRow3, targetAccount);
 
@@ -571,13 +571,13 @@ public class TransferVoucherBusiness : Business
                 ProcessType = AccountNature.Creditor,
                 Value = model.Value
             },
-            causerDepartmentId: model.TargetDepartmentId);
+            model.TargetDepartmentId);
 
         var targetInterCrMaxNumber = await UnitOfWork.AccountDetails.GetMaxNumberAcrossBranchesAsync(
             targetInterAccount.Id, model.TargetDepartmentId);
         var targetRow4 = new AccountDetail(targetInterCrMaxNumber, decimal.Zero, model.Value, note,
             OperationType.InterBranchTransfer, model.Number, targetInterCrBalance, targetInterAccount, user,
-            causerDepartmentId: model.TargetDepartmentId,
+            model.TargetDepartmentId,
             model.Date);
         await AddWalletStampedDetailAsync(targetRow4, targetInterAccount);
 

@@ -117,7 +117,7 @@ public class TreasuryBusiness : Business
         var oldName = treasury.Account.Name;
         // Capture the old name before modifying so both update events can carry the previous
         // value.
-        treasury.Account.Modify(model.Name, createdBy: default);
+        treasury.Account.Modify(model.Name, default);
 
         // The account event is persisted before the cash desk event, each with its own sequence,
         // and both are saved together below.
@@ -190,7 +190,7 @@ public class TreasuryBusiness : Business
         if (oldId != default)
         {
             Core.Entities.Treasuries.Treasury? oldTreasury = await UnitOfWork.Treasuries.FindAsync(oldId);
-            oldTreasury?.ChangeAvailability(status: true, updatedBy: CurrentUser.Id);
+            oldTreasury?.ChangeAvailability(true, updatedBy: CurrentUser.Id);
         }
 
         // 2. Check and set new treasury

@@ -17,7 +17,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.ItemDamages.V1
     {
         public string AggregateType => nameof(ItemDamage);
 
-        public string EventType => nameof(ItemDamageDtoEventType.Created);
+        public string EventType => "Created";
 
         public int Version => 1;
 

@@ -15,7 +15,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.ItemDamages.V1
     public class ItemDamageDetailAddedDto : IAuditableEvent
     {
         public string AggregateType => nameof(ItemDamage);
-        public string EventType => nameof(ItemDamageDtoEventType.DetailAdded);
+        public string EventType => "DetailAdded";
         public int Version => 1;
         public Guid ItemDamageId { get; set; }
         public Guid DetailId { get; set; }

@@ -16,7 +16,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.ItemGroups.V1
     {
         public string AggregateType => nameof(ItemGroup);
 
-        public string EventType => nameof(ItemGroupDtoEventType.Created);
+        public string EventType => "Created";
 
         public int Version => 1;
 

@@ -14,7 +14,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.ItemGroups.V1
     {
         public string AggregateType => nameof(ItemGroup);
 
-        public string EventType => nameof(ItemGroupDtoEventType.Deleted);
+        public string EventType => "Deleted";
 
         public int Version => 1;
 

@@ -15,7 +15,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.ItemGroups.V1
     {
         public string AggregateType => nameof(ItemGroup);
 
-        public string EventType => nameof(ItemGroupDtoEventType.Updated);
+        public string EventType => "Updated";
 
         public int Version => 1;
 

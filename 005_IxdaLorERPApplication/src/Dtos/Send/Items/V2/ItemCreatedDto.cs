@@ -15,7 +15,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Items.V2
     {
         public string AggregateType => nameof(Item);
 
-        public string EventType => nameof(ItemDtoEventType.Created);
+        public string EventType => "Created";
 
         public int Version => 1;
 

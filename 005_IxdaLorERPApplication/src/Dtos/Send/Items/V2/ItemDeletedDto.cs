@@ -14,7 +14,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Items.V2
     {
         public string AggregateType => nameof(Item);
 
-        public string EventType => nameof(ItemDtoEventType.Deleted);
+        public string EventType => "Deleted";
 
         public int Version => 1;
 

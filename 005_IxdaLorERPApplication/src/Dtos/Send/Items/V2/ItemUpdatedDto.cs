@@ -15,7 +15,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Items.V2
     {
         public string AggregateType => nameof(Item);
 
-        public string EventType => nameof(ItemDtoEventType.Updated);
+        public string EventType => "Updated";
 
         public int Version => 1;
 

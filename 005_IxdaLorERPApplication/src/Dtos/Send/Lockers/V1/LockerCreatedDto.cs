@@ -16,7 +16,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Lockers.V1
     {
         public string AggregateType => nameof(Locker);
 
-        public string EventType => nameof(LockerDtoEventTyp.Created);
+        public string EventType => "Created";
 
         public int Version => 1;
 

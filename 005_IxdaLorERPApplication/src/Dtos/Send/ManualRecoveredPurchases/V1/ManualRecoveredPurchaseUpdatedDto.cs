@@ -16,7 +16,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.ManualRecoveredPurchases.V1
     {
         public string AggregateType => nameof(ManualRecoveredPurchase);
 
-        public string EventType => nameof(ManualRecoveredPurchaseDtoEventType.Updated);
+        public string EventType => "Updated";
 
         /// <summary>
         /// Version is fixed per class. A change to the payload shape needs a new class in a new

@@ -14,7 +14,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.SalesInvoices.V1
     public class SalesInvoiceCreatedDto : IAuditableEvent
     {
         public string AggregateType => nameof(SalesInvoice);
-        public string EventType => nameof(LogEventTypes.Created);
+        public string EventType => "Created";
         public int Version => 1;
         public Guid Id { get; set; }
         public Guid? DepartmentId { get; set; }

@@ -12,7 +12,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.SalesInvoices.V1
     public class SalesInvoiceDeletedDto : IAuditableEvent
     {
         public string AggregateType => nameof(SalesInvoice);
-        public string EventType => nameof(LogEventTypes.Deleted);
+        public string EventType => "Deleted";
         public int Version => 1;
         public Guid Id { get; set; }
         public Guid? DepartmentId { get; set; }

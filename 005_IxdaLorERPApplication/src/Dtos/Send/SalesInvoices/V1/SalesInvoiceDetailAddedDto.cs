@@ -12,7 +12,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.SalesInvoices.V1
     public class SalesInvoiceDetailAddedDto : IAuditableEvent
     {
         public string AggregateType => nameof(SalesInvoice);
-        public string EventType => nameof(LogEventTypes.DetailAdded);
+        public string EventType => "DetailAdded";
         public int Version => 1;
         public Guid InvoiceId { get; set; }
         public Guid? DepartmentId { get; set; }

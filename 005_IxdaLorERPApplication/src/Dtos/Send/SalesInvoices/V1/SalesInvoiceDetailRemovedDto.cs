@@ -15,7 +15,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.SalesInvoices.V1
         /// Version must stay with this removal contract even though it shares a line with
         /// EventType.
         /// </summary>
-        public string EventType => nameof(LogEventTypes.DetailRemoved);public int Version => 1;
+        public string EventType => "DetailRemoved";public int Version => 1;
         public Guid InvoiceId { get; set; }
         public Guid? DepartmentId { get; set; }
         public Guid DetailId { get; set; }

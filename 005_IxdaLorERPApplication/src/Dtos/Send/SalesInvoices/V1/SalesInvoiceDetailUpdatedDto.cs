@@ -11,7 +11,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.SalesInvoices.V1
     public class SalesInvoiceDetailUpdatedDto : IAuditableEvent
     {
         public string AggregateType => nameof(SalesInvoice);
-        public string EventType => nameof(LogEventTypes.DetailUpdated);
+        public string EventType => "DetailUpdated";
         public int Version => 1;
         public Guid InvoiceId { get; set; }
         public Guid? DepartmentId { get; set; }

@@ -13,7 +13,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.SalesInvoices.V1
     public class SalesInvoiceUpdatedDto : IAuditableEvent
     {
         public string AggregateType => nameof(SalesInvoice);
-        public string EventType => nameof(LogEventTypes.Updated);
+        public string EventType => "Updated";
         public int Version => 1;
         public Guid Id { get; set; }
         public Guid? DepartmentId { get; set; }

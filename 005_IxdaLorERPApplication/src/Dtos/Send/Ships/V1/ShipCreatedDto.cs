@@ -12,7 +12,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Ships.V1
     public class ShipCreatedDto : IAuditableEvent
     {
         public string AggregateType => nameof(Ship);
-        public string EventType => nameof(LogEventTypes.Created);
+        public string EventType => "Created";
         public int Version => 1;
         public Guid Id { get; set; }
         public string Name { get; set; }

@@ -14,7 +14,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Ships.V1
     public class ShipDeletedDto : IAuditableEvent
     {
         public string AggregateType => nameof(Ship);
-        public string EventType => nameof(LogEventTypes.Deleted);
+        public string EventType => "Deleted";
         public int Version => 1;
 
         /// <summary>

@@ -13,7 +13,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Ships.V1
     public class ShipUpdatedDto : IAuditableEvent
     {
         public string AggregateType => nameof(Ship);
-        public string EventType => nameof(LogEventTypes.Updated);
+        public string EventType => "Updated";
         public int Version => 1;
         public Guid Id { get; set; }
         public string Name { get; set; }

@@ -16,7 +16,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Suppliers.V2
         /// Version must change whenever the serialized shape changes.
         /// </summary>
         public string AggregateType => nameof(Supplier);
-        public string EventType => nameof(LogEventTypes.Created);
+        public string EventType => "Created";
         public int Version => 2;
 
         // معرف السجل في جدول الموردين

@@ -14,7 +14,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Suppliers.V2
     public class SupplierDeletedDto : IAuditableEvent
     {
         public string AggregateType => nameof(Supplier);
-        public string EventType => nameof(LogEventTypes.Deleted);
+        public string EventType => "Deleted";
         public int Version => 2;
         public Guid? DepartmentId { get; set; }
         /// <summary>

@@ -14,7 +14,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Suppliers.V2
     public class SupplierUpdatedDto : IAuditableEvent
     {
         public string AggregateType => nameof(Supplier);
-        public string EventType => nameof(LogEventTypes.Updated);
+        public string EventType => "Updated";
         public int Version => 2;
         public Guid SupplierId { get; set; }
         // تعديل جوهري: AccountId

@@ -32,7 +32,7 @@ public class DeleteFastMenuCommandHandler(
         }
 
         // A missing menu returns NotFound before anything is removed or published.
-        var fastMenu = await _unitOfWork.FastMenu.FindAsync(request.Id, isAsTracking: false);
+        var fastMenu = await _unitOfWork.FastMenu.FindAsync(request.Id, false);
         if (fastMenu == null)
         {
             return Response.Fail(ResponseState.NotFound, Messages.FastMenunotfound);

@@ -35,7 +35,7 @@ public class UpdateFastMenuCommandHandler(
 
         // Loaded without tracking, so the later save depends on how the repository persists
         // Modify.
-        var fastMenu = await _unitOfWork.FastMenu.FindAsync(request.Id, isAsTracking: false);
+        var fastMenu = await _unitOfWork.FastMenu.FindAsync(request.Id, false);
         if (fastMenu == null)
         {
             return Response.Fail(ResponseState.NotFound, Messages.FastMenunotfound);

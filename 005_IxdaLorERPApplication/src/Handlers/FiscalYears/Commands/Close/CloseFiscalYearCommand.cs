@@ -135,14 +135,14 @@ public class CloseFiscalYearCommandHandler : ICommandHandler<CloseFiscalYearComm
                 number: closeNumber,
                 debit: debit,
                 credit: credit,
-                description: $"إقفال {fy.Code}",
+                $"إقفال {fy.Code}",
                 operationType: OperationType.CloseYear,
-                operationId: -1,
-                price: 0m,
+                -1,
+                0m,
                 account: account,
-                userBy: user,
+                user,
                 departmentId: departmentId,
-                recordDate: fy.EndDate);
+                fy.EndDate);
 
             await AddWalletStampedDetailAsync(detail);
 
@@ -163,14 +163,14 @@ public class CloseFiscalYearCommandHandler : ICommandHandler<CloseFiscalYearComm
                 number: profitNumber,
                 debit: debit,
                 credit: credit,
-                description: $"صافي ربح/خسارة {fy.Code}",
+                $"صافي ربح/خسارة {fy.Code}",
                 operationType: OperationType.CloseYear,
-                operationId: -1,
-                price: netProfit,
+                -1,
+                netProfit,
                 account: profitAccount,
-                userBy: user,
+                user,
                 departmentId: departmentId,
-                recordDate: fy.EndDate);
+                fy.EndDate);
 
             await AddWalletStampedDetailAsync(profitDetail);
         }
@@ -195,14 +195,14 @@ public class CloseFiscalYearCommandHandler : ICommandHandler<CloseFiscalYearComm
             number: profitNumber,
             debit: debit,
             credit: credit,
-            description: $"تحويل ربح {fy.Code} إلى رأس المال",
+            $"تحويل ربح {fy.Code} إلى رأس المال",
             operationType: OperationType.CloseYear,
-            operationId: -1,
-            price: 0m,
+            -1,
+            0m,
             account: profitAccount,
-            userBy: user,
+            user,
             departmentId: departmentId,
-            recordDate: fy.EndDate);
+            fy.EndDate);
 
         await AddWalletStampedDetailAsync(profitClose);
 
@@ -216,14 +216,14 @@ public class CloseFiscalYearCommandHandler : ICommandHandler<CloseFiscalYearComm
             number: capitalNumber,
             debit: capitalDebit,
             credit: capitalCredit,
-            description: $"رصيد {fy.Code} المُحوَّل من الأرباح",
+            $"رصيد {fy.Code} المُحوَّل من الأرباح",
             operationType: OperationType.CloseYear,
-            operationId: -1,
-            price: 0m,
+            -1,
+            0m,
             account: shareCapital,
-            userBy: user,
+            user,
             departmentId: departmentId,
-            recordDate: fy.EndDate);
+            fy.EndDate);
 
         await AddWalletStampedDetailAsync(capitalDetail);
     }

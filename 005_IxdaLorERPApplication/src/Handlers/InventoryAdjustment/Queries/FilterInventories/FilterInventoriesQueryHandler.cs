@@ -26,7 +26,7 @@ namespace IxdaLor.ERP.Application.Handlers.InventoryAdjustment.Queries.FilterInv
         {
             // Same adjustments permission as the locker lookup and the commands.
             if (!_currentUser.HasPermission(EnumPermission.AddItemDamage))
-                return Response.Fail<List<KeyValuePair>>(ResponseState.Unauthorized, text: Messages.DontHavePermission);
+                return Response.Fail<List<KeyValuePair>>(ResponseState.Unauthorized, Messages.DontHavePermission);
 
             return Response.Success(await _unitOfWork.Inventory.GetAsync(request.Name));
         }

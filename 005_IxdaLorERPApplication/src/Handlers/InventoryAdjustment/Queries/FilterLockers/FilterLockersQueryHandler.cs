@@ -26,7 +26,7 @@ namespace IxdaLor.ERP.Application.Handlers.InventoryAdjustment.Queries.FilterLoc
         {
             // Uses the adjustments permission, the same one that guards recording an adjustment.
             if (!_currentUser.HasPermission(EnumPermission.AddItemDamage))
-                return Response.Fail<List<KeyValuePair>>(ResponseState.Unauthorized, text: Messages.DontHavePermission);
+                return Response.Fail<List<KeyValuePair>>(ResponseState.Unauthorized, Messages.DontHavePermission);
 
             // The repository result is converted to key/value pairs here, unlike the inventory
             // lookup whose repository already returns them.

@@ -26,7 +26,7 @@ namespace IxdaLor.ERP.Application.Handlers.InventoryAdjustment.Queries.GetInvent
         public async Task<Response<IEnumerable<CustomDamageModelV3>>> Handle(GetInventoryDetailsByInventoryQuery request, CancellationToken cancellationToken)
         {
             if (!_currentUser.HasPermission(EnumPermission.AddItemDamage))
-                return Response.Fail<IEnumerable<CustomDamageModelV3>>(ResponseState.Unauthorized, text: Messages.DontHavePermission);
+                return Response.Fail<IEnumerable<CustomDamageModelV3>>(ResponseState.Unauthorized, Messages.DontHavePermission);
 
             // The GetWithZeroQuantity option keeps rows whose quantity is zero, so items already
             // at zero can still be adjusted upward.

@@ -29,7 +29,7 @@ namespace IxdaLor.ERP.Application.Handlers.InventoryAdjustment.Queries.GetItemDa
             // The permission check runs before any repository call, so an unauthorized caller
             // never triggers a query.
             if (!_currentUser.HasPermission(EnumPermission.ViewItemDamage))
-                return Response.Fail<IEnumerable<OutputModel>>(ResponseState.Unauthorized, text: Messages.DontHavePermission);
+                return Response.Fail<IEnumerable<OutputModel>>(ResponseState.Unauthorized, Messages.DontHavePermission);
 
             IEnumerable<Core.Entities.ItemDamageDetails.ItemDamageDetail> damageDetail = await _unitOfWork.ItemDamages.GetItemDamageDetailsById(request.Id);
 

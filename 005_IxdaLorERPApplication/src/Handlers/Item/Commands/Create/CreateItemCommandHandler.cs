@@ -97,7 +97,7 @@ public class CreateItemCommandHandler : ICommandHandler<CreateItemCommand, Outpu
 
         var item = new Core.Entities.ItemComponent.Item(
             name:input.Name,
-            Discription:input.Name,
+            input.Name,
             country: input.Country,
             weightbox: input.Weightbox,
             boxescontainer20: input.Boxescontainer20,
@@ -113,7 +113,7 @@ public class CreateItemCommandHandler : ICommandHandler<CreateItemCommand, Outpu
             sizelevel: input.Sizelevel ,
             alertInPurchase: input.AlertInPurchase,
             isSizing: input.IsSizing,
-            isInSales: input.AlertInSales,
+            input.AlertInSales,
             locker: locker ,
             origenNumber:origenNumber 
         );

@@ -1,4 +1,5 @@
 using IxdaLor.ERP.Core.Models.ItemComponent;
+using IxdaLor.ERP.Core.Extensions;
 namespace IxdaLor.ERP.Application.Handlers.Item.Queries.GetItem;
 
 public class GetItemQueryHandler : IQueryHandler<GetItemQuery, ExtendOutputModel>

@@ -1,4 +1,5 @@
 using IxdaLor.ERP.Application.Dtos.Send.Lockers.V1;
+using IxdaLor.ERP.Core.Extensions.Lockers;
 
 namespace IxdaLor.ERP.Application.Handlers.Locker.Commands.Create;
 

@@ -33,7 +33,7 @@ public class FilterMarketQueryHandler : IQueryHandler<FilterMarketQuery, Paginat
     public async Task<Response<PaginationModel<OutputModel>>> Handle(FilterMarketQuery request, CancellationToken cancellationToken)
     {
         // التحقق من الصلاحيات - Check permissions
-        if (!_currentUser.HasPermission(Permissions.ViewCustomers))
+        if (!_currentUser.HasPermission(EnumPermission.ViewCustomer))
         {
             // The permission check runs before the search, so no query reaches the database for an
             // unauthorised caller.

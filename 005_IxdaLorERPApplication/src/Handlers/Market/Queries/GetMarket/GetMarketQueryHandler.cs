@@ -33,7 +33,7 @@ namespace IxdaLor.ERP.Application.Handlers.Market.Queries.GetMarket;
         public async Task<Response<ExtendOutputModel>> Handle(GetMarketQuery request, CancellationToken cancellationToken)
         {
             // التحقق من الصلاحيات - Check permissions
-            if (!_currentUser.HasPermission(Permissions.ViewCustomers))
+            if (!_currentUser.HasPermission(EnumPermission.ViewCustomer))
             {
                 // Forbidden is returned before the lookup, so an unauthorised caller cannot probe
                 // which ids exist.

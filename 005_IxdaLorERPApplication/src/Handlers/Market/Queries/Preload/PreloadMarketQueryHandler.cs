@@ -34,7 +34,7 @@ public class PreloadMarketQueryHandler : IQueryHandler<PreloadMarketQuery, PreLo
     public async Task<Response<PreLoadModel>> Handle(PreloadMarketQuery request, CancellationToken cancellationToken)
     {
         // التحقق من الصلاحيات - Check permissions
-        if (!_currentUser.HasPermission(Permissions.ViewCustomers))
+        if (!_currentUser.HasPermission(EnumPermission.ViewCustomer))
         {
             // Viewing markets is gated by the customers permission, the same one the get and
             // filter handlers check.

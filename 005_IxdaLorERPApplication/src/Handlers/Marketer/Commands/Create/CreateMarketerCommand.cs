@@ -112,7 +112,7 @@ namespace IxdaLor.ERP.Application.Handlers.Marketer.Commands.Create
                 cardNumber: request.Input.CardNumber,
                 passportNumber: request.Input.PassportNumber,
                 classification: request.Input.Classification,
-                userId: _currentUser.Id
+                _currentUser.Id
                 );
 
             await _unitOfWork.Marketers.AddAsync(marketer);
@@ -152,7 +152,7 @@ namespace IxdaLor.ERP.Application.Handlers.Marketer.Commands.Create
             // throws, this handler saves nothing.
             await _unitOfWork.CompleteAsync();
 
-            return Response.SuccessCreate(data: marketer.ToExtendModel());
+            return Response.SuccessCreate(marketer.ToExtendModel());
         }
     }
 }

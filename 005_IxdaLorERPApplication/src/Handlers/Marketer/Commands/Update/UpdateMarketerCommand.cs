@@ -82,10 +82,10 @@ namespace IxdaLor.ERP.Application.Handlers.Marketer.Commands.Update
                 email: request.Input.Email,
                 note: request.Input.Note,
                 startDate: request.Input.StartDate,
-                userId: _currentUser.Id,
+                _currentUser.Id,
                 secondPhoneNumber: request.Input.SecondPhoneNumber,
-                paymentType:null ,
-                discountRatio:1);
+                null ,
+                1);
 
             supplier.Modify(
                 street: street,
@@ -93,7 +93,7 @@ namespace IxdaLor.ERP.Application.Handlers.Marketer.Commands.Update
                 cardNumber: request.Input.CardNumber,
                 passportNumber: request.Input.PassportNumber,
                 classification: request.Input.Classification,
-                userId:_currentUser.Id
+                _currentUser.Id
                 );
 
             // Customer and marketer update events are published on every call, even when no field
@@ -115,7 +115,7 @@ namespace IxdaLor.ERP.Application.Handlers.Marketer.Commands.Update
             // handler's changes unsaved.
             await _unitOfWork.CompleteAsync();
 
-            return Response.SuccessEdit(data: supplier.ToExtendModel());
+            return Response.SuccessEdit(supplier.ToExtendModel());
         }
     }
 }

@@ -41,7 +41,7 @@ public class CreateMeasureUnitCommandHandler : ICommandHandler<CreateMeasureUnit
     public async Task<Response<OutputModel>> Handle(CreateMeasureUnitCommand request, CancellationToken cancellationToken)
     {
         // Check if current user does not have the required permission
-        if (!_currentUser.HasPermission(Permissions.ManageMeasureUnits))
+        if (!_currentUser.HasPermission(EnumPermission.AddMeasureUnit))
         {
             // Returning before any repository call means a caller without the permission gets
             // Forbidden and never learns whether the name already exists.

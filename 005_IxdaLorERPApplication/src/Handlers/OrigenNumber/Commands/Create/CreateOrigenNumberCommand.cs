@@ -1,5 +1,7 @@
 using Messages = IxdaLor.ERP.Core.Resources.Messages;
 using IxdaLor.ERP.Core.Models.OrigenNumbers;
+using IxdaLor.ERP.Application.Dtos.Send.OrigenNumbers.V1;
+using IxdaLor.ERP.Core.Extensions.OrigenNumbers;
 
 namespace IxdaLor.ERP.Application.Handlers.OrigenNumber.Commands.Create;
 

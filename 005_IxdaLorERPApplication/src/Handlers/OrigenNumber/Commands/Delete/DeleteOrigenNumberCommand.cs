@@ -1,3 +1,4 @@
+using IxdaLor.ERP.Application.Dtos.Send.OrigenNumbers.V1;
 using Messages = IxdaLor.ERP.Core.Resources.Messages;
 
 namespace IxdaLor.ERP.Application.Handlers.OrigenNumber.Commands.Delete;

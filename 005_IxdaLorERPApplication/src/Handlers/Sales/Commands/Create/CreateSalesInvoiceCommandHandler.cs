@@ -41,7 +41,7 @@ public class CreateSalesInvoiceCommandHandler(
                 // Auto-open a session so the first sale doesn't silently go
                 // unattributed to any session.
                 var session = new Core.Entities.Sessions.Session(
-                    currentUser.Id, openingBalance: 0, branchId: currentUser.RequireAuthenticated().CurrentBranchId);
+                    currentUser.Id, 0, currentUser.RequireAuthenticated().CurrentBranchId);
                 // The new session opens with a zero balance, on the caller's current branch.
                 await unitOfWork.Sessions.AddAsync(session);
                 // The session is saved before the invoice is created, so the invoice never points

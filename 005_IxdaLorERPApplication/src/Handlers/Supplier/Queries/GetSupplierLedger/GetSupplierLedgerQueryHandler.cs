@@ -30,7 +30,7 @@ namespace IxdaLor.ERP.Application.Handlers.Supplier.Queries.GetSupplierLedger
 
             // Deleted suppliers are included, so a statement can still be produced for history
             // after a supplier is removed.
-            var supplier = await _unitOfWork.Suppliers.FindAsync(request.SupplierId, ignoreDeleted: false);
+            var supplier = await _unitOfWork.Suppliers.FindAsync(request.SupplierId, false);
             if (supplier is null)
                 return Response.Fail<SupplierLedgerResult>(ResponseState.NotFound, Messages.SupplierNotFound);
 
