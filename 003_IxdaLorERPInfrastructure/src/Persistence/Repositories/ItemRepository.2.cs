@@ -20,6 +20,7 @@ using System.Threading.Tasks;
 using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Core.Entities.OrigenNumbers;
 using IxdaLor.ERP.Core.Models.Enums.ItemDamages;
+using IxdaLor.ERP.Core.Models.Enum.ItemMovements;
 using FilterModel = IxdaLor.ERP.Core.Models.ItemComponent.FilterModel;
 
 namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
@@ -265,16 +266,16 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
                .Include(i => i.OrigenNumber)
               .Where(i => i.IsDeleted == false).OrderBy(i => i.Name);
 
-            // Only WithItems and WithOriginNumber narrow the results; any other ProductSearch
+            // Only ByName and OrigenNumber narrow the results; any other ProductSearch
             // value returns the first 30 non-deleted items unfiltered.
-            if (productSearch == ProductSearch.WithItems)
+            if (productSearch == ProductSearch.ByName)
             {
                 if (!string.IsNullOrWhiteSpace(itemName))
                 {
                     items = items.Where(c => c.Name.ToLower().Contains(itemName.ToLower()));
                 }
             }
-            else if (productSearch == ProductSearch.WithOriginNumber)
+            else if (productSearch == ProductSearch.OrigenNumber)
             {
                 if (!string.IsNullOrWhiteSpace(itemName))
                 {
@@ -295,7 +296,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
                 OrigenNumber = item.OrigenNumber.Name,
                 ItemColor = item.ItemColor,
                 ItemSize = item.ItemSize,
-                DisplayText = (int)productSearch == (int)ProductSearch.WithItems ? item.Name : item.OrigenNumber.Name,
+                DisplayText = (int)productSearch == (int)ProductSearch.ByName ? item.Name : item.OrigenNumber.Name,
                 
                 ItemMeasureUnit = item.ItemMeasureUnits.Select(itemUnit => new Core.Models.ItemComponent.ItemMeasureUnit.ItemMeasureUnitCostom
                 {
@@ -374,80 +375,39 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
             return await items.Select(target).Take(10).ToListAsync();
         }
 
+        /// <summary>
+        /// One row per item sold or returned in the range (whole days, both ends included): sales
+        /// and returns on the single-piece unit and on the first box unit, with the stock on hand.
+        /// A missing box unit gives 0 for the box figures.
+        /// </summary>
         public async Task<IEnumerable<MovementOutputModel>> SearchPrepareOrderAsync(MovementFilterModel model)
         {
-            IQueryable<Item> items = _context.Items.Where(i => !i.IsDeleted);
+            var from = model.DateFrom.Date;
+            var to = model.DateTo.Date;
+            var movements = _context.ItemMovements
+                .Where(m => (m.ItemMovementType == ItemMovementType.SaleBill || m.ItemMovementType == ItemMovementType.RecoveredSale)
+                            && m.Date.Date >= from && m.Date.Date <= to);
 
-            if (!string.IsNullOrWhiteSpace(model.ItemName))
-            {
-                items = items.Where(i => i.Name.ToLower().Contains(model.ItemName.ToLower()));
-            }
-
-            if (!string.IsNullOrWhiteSpace(model.OrigenNumber))
-            {
-                // Matches OrigenNumberId exactly against the given string, unlike the name
-                // filters, which match substrings.
-                items = items.Where(i => i.ItemOrigenNumbers.Any(ion => ion.OrigenNumberId == model.OrigenNumber));
-            }
-
-            if (model.ItemCategoryId!=null)
-            {
-                items = items.Where(i => i.CategoryId == model.ItemCategoryId);
-            }
-
-            if (model.VehicleId != null)
-            {
-                // The vehicle link table depends on Status: sales use ItemVehSales and purchases
-                // use ItemVehPurchases. With any other Status the VehicleId filter is not applied
-                // at all.
-                if(model.Status==(int)ItemStatus.Sales)
-                    items = items.Where(i => _context.ItemVehSales.Any(iv => iv.ItemId == i.Id && iv.VehicleId==model.VehicleId));
-                else if (model.Status == (int)ItemStatus.Purchase)
-                    items = items.Where(i => _context.ItemVehPurchases.Any(iv => iv.ItemId == i.Id && iv.VehicleId == model.VehicleId));
-            }
-
-            if (model.Status == (int)ItemStatus.Sales)
-            {
-                // An item whose AlertInSaleTypeId is WithStock passes only if at least one of its
-                // units has TotalQuantity above zero; other items pass unconditionally, since the
-                // 1.Equals(1) branch is always true and keeps the conditional translatable to SQL.
-                items = items.Where(i => i.AlertInSaleTypeId == (int)ItemAlertTypeStatus.WithStock ? i.ItemMeasureUnits.Any(iv => iv.TotalQuantity > 0) : 1.Equals(1));
-                items = items.Where(i => i.OutOfStock == false);
-            }
-            else if (model.Status == (int)ItemStatus.Purchase)
-            {
-                items = items.Where(i => i.IsDeleted == false);
-                // Same stock rule as the sales branch, keyed on AlertInPurchaseTypeId instead:
-                // WithStock items need a unit with TotalQuantity above zero, all others pass.
-                items = items.Where(i => i.AlertInPurchaseTypeId == (int)ItemAlertTypeStatus.WithStock ? i.ItemMeasureUnits.Any(iv => iv.TotalQuantity > 0) : 1.Equals(1));
-            }
-
-            // At most 30 rows, ordered by name; the limit is applied before projection, so only
-            // those items are shaped.
-            return await items.OrderBy(i => i.Name).Take(30)
-                .Select(i => new MovementOutputModel()
+            return await _context.Items.AsNoTracking()
+                .Where(i => movements.Any(m => m.ItemMeasureUnit.ItemId == i.Id))
+                .OrderBy(i => i.Name)
+                .Select(i => new MovementOutputModel
                 {
-                    Id = i.Id,
-                    Code = i.ItemNumber,
-                    Name = i.Name,
-                    CurrentBalance = i.ItemMeasureUnits.Sum(j => j.TotalQuantity),
-                    EnglishName = i.EnglishName,
-                    Color = new KeyValuePairModel
+                    ItemName = i.Name,
+                    IsSizing = i.IsSizing,
+                    MeasureUnits = i.ItemMeasureUnits.Select(iu => new Core.Models.ItemComponent.ItemMeasureUnit.ItemMeasureUnitModel
                     {
-                        Key = i.ItemColor.Id,
-                        Value = i.ItemColor.Name
-                    },                    
-
-                    Size = new KeyValuePairModel
-                    {
-                        Key = i.ItemSize.Id,
-                        Value = i.ItemSize.Name
-                    },
-                    OriginNumbers = i.ItemOrigenNumbers.Select(ion => new OriginNumbers
-                    {
-                        Key = ion.OriginNumber.Id,
-                        Value = ion.OriginNumber.Name
-                    }).ToList()
+                        Quantity = iu.Quantity
+                    }).ToList(),
+                    SalesSizingPiece = movements.Where(m => m.ItemMeasureUnit.ItemId == i.Id && m.ItemMeasureUnit.Quantity == 1
+                                                            && m.ItemMovementType == ItemMovementType.SaleBill).Sum(m => (decimal?)m.Quantity) ?? 0,
+                    SalesSizingBox = movements.Where(m => m.ItemMeasureUnit.ItemId == i.Id && m.ItemMeasureUnit.Quantity > 1
+                                                          && m.ItemMovementType == ItemMovementType.SaleBill).Sum(m => (decimal?)m.Quantity) ?? 0,
+                    RecoverySizingPiece = movements.Where(m => m.ItemMeasureUnit.ItemId == i.Id && m.ItemMeasureUnit.Quantity == 1
+                                                               && m.ItemMovementType == ItemMovementType.RecoveredSale).Sum(m => (decimal?)m.Quantity) ?? 0,
+                    RecoverySizingBox = movements.Where(m => m.ItemMeasureUnit.ItemId == i.Id && m.ItemMeasureUnit.Quantity > 1
+                                                             && m.ItemMovementType == ItemMovementType.RecoveredSale).Sum(m => (decimal?)m.Quantity) ?? 0,
+                    AvailableQuantity = i.InventoryDetails.Sum(d => (decimal?)d.AvailableQuantity) ?? 0
                 })
                 .ToListAsync();
         }

@@ -98,53 +98,48 @@ public partial class ItemRepository : Repository<Item>, IItemRepository
     {
         var itemQuery = _context.Items.Where(i => !i.IsDeleted);
 
-        // A null or empty category list applies no category filter.
-        if (filter.ItemCategoryIds != null && filter.ItemCategoryIds.Count > 0)
-            itemQuery = itemQuery.Where(i => filter.ItemCategoryIds.Contains(i.ItemCategory.Id));
-
-        if (!string.IsNullOrWhiteSpace(filter.Term))
+        if (!string.IsNullOrWhiteSpace(filter.Barcode))
         {
-            var term = filter.Term.Trim().ToLower();
-            itemQuery = itemQuery.Where(i =>
-                i.ItemMeasureUnits.Any(iu => iu.BarcodesV2.Any(b => b.Value.ToLower().Trim() == term)) ||
-                i.Name.ToLower().Contains(term) ||
-                (i.InternalReference != null && i.InternalReference.ToLower().Contains(term)));
+            var barcode = filter.Barcode.Trim().ToLower();
+            itemQuery = itemQuery.Where(i => i.ItemMeasureUnits.Any(iu => iu.BarcodesV2.Any(b => b.Value.ToLower().Trim() == barcode)));
         }
+
+        if (!string.IsNullOrWhiteSpace(filter.Name))
+            itemQuery = itemQuery.Where(NameMatchesAnyTerm(filter.Name));
+
+        var sellable = SellableForSync();
+        // Without IncludeZeroQuantities only items with sellable stock are listed.
+        if (!filter.IncludeZeroQuantities)
+            itemQuery = itemQuery.Where(i => sellable.Any(d => d.ItemId == i.Id));
 
         // Total count is taken before paging so the caller can compute page numbers.
         var totalCount = await itemQuery.CountAsync(cancellationToken);
 
-        var pageQuery = itemQuery.OrderBy(i => i.Name);
-        // PageNumber is zero-based: page 2 with size 20 skips 40 items.
-        var page = await pageQuery
-            .Skip(filter.PageNumber * filter.PageSize)
+        // CurrentPage is one-based: page 3 with size 20 skips 40 items.
+        var page = await itemQuery
+            .OrderBy(i => i.Name).ThenBy(i => i.Id)
+            .Skip((filter.CurrentPage - 1) * filter.PageSize)
             .Take(filter.PageSize)
             .Select(i => new CatalogItemModel
             {
-                Id = i.Id,
-                WarehouseId = null,
-                MeasureUnitId = i.ItemMeasureUnits.Select(iu => iu.MeasureUnit.Id).FirstOrDefault(),
-                MainBarcode = i.ItemMeasureUnits.SelectMany(iu => iu.BarcodesV2.Select(b => b.Value)).FirstOrDefault()
-                    ?? i.ItemMeasureUnits.Select(iu => iu.MeasureUnit.Name).FirstOrDefault(),
-                ItemNumber = i.ItemNumber,
-                Name = i.Name,
-                SalePrice = i.SalePrice,
-                TaxRate = i.TaxRate ?? i.ItemCategory.TaxRate ?? 0,
-                QuantityAvailable = 0,
-                AngleImageUrl = i.AngleImageUrl,
-                FrontImageUrl = i.FrontImageUrl,
-                Description = i.Name,
-                ItemCategoryId = i.ItemCategory.Id,
-                ItemCategoryName = i.ItemCategory.Name,
-                ItemCategoryNumber = i.ItemCategory.Number,
-                UnitPerPackage = i.ItemMeasureUnits.Select(iu => (decimal?)iu.PackageSize).FirstOrDefault(),
-                DisplayText = i.Name + (i.ItemNumber.HasValue ? " [" + i.ItemNumber + "]" : string.Empty) +
-                    (!string.IsNullOrWhiteSpace(i.InternalReference) ? " " + i.InternalReference : string.Empty),
-                IsFrequentlySearched = i.Favorites != null
+                Item = new KeyValuePair { Key = i.Id, Value = i.Name },
+                IsSizing = i.IsSizing,
+                AvailablePieces = sellable.Where(d => d.ItemId == i.Id).Sum(d => (decimal?)d.AvailableQuantity) ?? 0,
+                BoxSizeQuantity = i.ItemMeasureUnits.Where(mu => mu.Quantity > 1).OrderBy(mu => mu.Quantity).Select(mu => mu.Quantity).FirstOrDefault(),
+                MeasureUnites = i.ItemMeasureUnits.OrderBy(mu => mu.Quantity).Select(mu => new UnitsModel
+                {
+                    MeasureUnitId = mu.MeasureUnit.Id,
+                    Name = mu.MeasureUnit.Name,
+                    Barcode = mu.BarcodesV2.Where(b => b.IsDefault).Select(b => b.Value).FirstOrDefault(),
+                    Price = mu.Price,
+                    PiceQuantity = mu.Quantity,
+                    SecondPrice = mu.SecondPrice,
+                    ThirdPrice = mu.ThirdPrice
+                }).ToList()
             })
             .ToListAsync(cancellationToken);
 
-        return new PaginationModel<CatalogItemModel> { DataCollection = page, Count = totalCount };
+        return new PaginationModel<CatalogItemModel> { Data = page, Total = totalCount, CurrentPage = filter.CurrentPage, PageSize = filter.PageSize };
     }
 
     public async Task<IEnumerable<TResult>> GetItemsByBarCodeAsync<TResult>(string barcode, Guid inventoryId, System.Linq.Expressions.Expression<Func<Item, TResult>> target)
@@ -153,7 +148,7 @@ public partial class ItemRepository : Repository<Item>, IItemRepository
         // the barcode.
         var query = _context.Items
             .Where(i => i.ItemMeasureUnits.Any(iu =>
-                _context.InventoryDetails.Any(id => id.InventoryId == inventoryId && id.ItemId == i.Id && id.IsInInventory) &&
+                _context.InventoryDetails.Any(id => id.InventoryId == inventoryId && id.ItemId == i.Id && id.AvailableQuantity > 0) &&
                 iu.BarcodesV2.Any(b => b.Value.ToLower().Trim() == barcode.ToLower().Trim())))
             .Select(target);
 
@@ -177,7 +172,7 @@ public partial class ItemRepository : Repository<Item>, IItemRepository
             .ToLower()
             .Split(' ', StringSplitOptions.RemoveEmptyEntries)
             .Distinct()
-            .Take(8);
+            .Take(MaxSearchTerms);
 
     public async Task<List<CatalogSyncItemModel>> SyncCatalogByIdsAsync(IReadOnlyCollection<Guid> ids, CancellationToken cancellationToken = default)
     {
@@ -188,103 +183,57 @@ public partial class ItemRepository : Repository<Item>, IItemRepository
         return await _context.Items
             .AsNoTracking()
             .Where(i => ids.Contains(i.Id))
-            .Select(SellableForSync().CatalogSyncModel())
+            .Select(AsItem.CatalogSyncModel(SellableForSync()))
             .ToListAsync(cancellationToken);
     }
 
     public async Task<PaginationModel<CatalogSyncItemModel>> SyncCatalogAsync(CatalogSyncFilterModel filter, CancellationToken cancellationToken = default)
     {
-        var itemQuery = _context.Items.AsQueryable();
+        var itemQuery = _context.Items.AsNoTracking();
 
-        if (filter.ItemCategoryIds != null && filter.ItemCategoryIds.Count > 0)
-            itemQuery = itemQuery.Where(i => filter.ItemCategoryIds.Contains(i.ItemCategory.Id));
+        if (!filter.IncludeDeleted)
+            itemQuery = itemQuery.Where(i => !i.IsDeleted);
 
-        if (!string.IsNullOrWhiteSpace(filter.Term))
+        if (!string.IsNullOrWhiteSpace(filter.Barcode))
         {
-            // At most eight distinct lowercase words are used; "Red red  cup" gives "red" and
-            // "cup".
-            var terms = SearchTerms(filter.Term);
-
-            // Guards the case where splitting yields no words, so the filter matches nothing
-            // rather than everything.
-            if (!terms.Any())
-            {
-                itemQuery = itemQuery.Where(_ => false);
-            }
-            else
-            {
-                Expression<Func<Item, bool>> termPredicate = null;
-
-                foreach (var term in terms)
-                {
-                    // Copied into a local so each expression captures its own term instead of the
-                    // loop variable.
-                    var query = term;
-
-                    var expression = ((Expression<Func<Item, bool>>)
-                        (i => i.Name.ToLower().Contains(query) ||
-                              (i.InternalReference != null && i.InternalReference.ToLower().Contains(query))));
-
-                    // The prior predicate is captured before reassignment; referring to
-                    // termPredicate inside the lambda would make it call itself.
-                    var previous = termPredicate;
-                    // Terms are ORed: an item matches if any single word is in its name or
-                    // internal reference.
-                    termPredicate = previous == null
-                        ? expression
-                        : (Expression<Func<Item, bool>>)
-                            (i => (previous.Invoke(i) || expression.Invoke(i)));
-                }
-
-                // Expand inlines the Invoke calls so EF Core can translate the combined predicate
-                // to SQL.
-                if (termPredicate != null)
-                    itemQuery = itemQuery.Where(termPredicate.Expand());
-            }
+            var barcode = filter.Barcode.Trim().ToLower();
+            itemQuery = itemQuery.Where(i => i.ItemMeasureUnits.Any(iu => iu.BarcodesV2.Any(b => b.Value.ToLower().Trim() == barcode)));
         }
 
-        // The count is taken before the IsDeleted filter below, so Count includes deleted items
-        // that never appear in any page.
+        if (!string.IsNullOrWhiteSpace(filter.Name))
+            itemQuery = itemQuery.Where(NameMatchesAnyTerm(filter.Name));
+
+        var sellable = SellableForSync();
+        if (!filter.IncludeZeroQuantities)
+            itemQuery = itemQuery.Where(i => sellable.Any(d => d.ItemId == i.Id));
+
         var totalCount = await itemQuery.CountAsync(cancellationToken);
 
-        // CreatedAt then Id gives a stable order for Skip/Take; items with the same CreatedAt are
-        // split only by Id.
-        var pageQuery = itemQuery.Where(i => !i.IsDeleted).OrderBy(i => i.CreatedAt).ThenBy(i => i.Id);
-
-        var page = await pageQuery
-            .Skip(filter.PageNumber * filter.PageSize)
+        // Item number then Id gives a stable order for Skip/Take across calls.
+        var page = await itemQuery
+            .OrderBy(i => i.ItemNumber).ThenBy(i => i.Id)
+            .Skip((filter.CurrentPage - 1) * filter.PageSize)
             .Take(filter.PageSize)
-            .Select(i => new CatalogSyncItemModel
-            {
-                Id = i.Id,
-                WarehouseId = null,
-                MeasureUnitId = i.ItemMeasureUnits.Select(iu => iu.MeasureUnit.Id).FirstOrDefault(),
-                MainBarcode = i.ItemMeasureUnits.SelectMany(iu => iu.BarcodesV2.Select(b => b.Value)).FirstOrDefault() ?? i.ItemMeasureUnits.Select(iu => iu.MeasureUnit.Name).FirstOrDefault(),
-                ItemNumber = i.ItemNumber,
-                Name = i.Name,
-                SalePrice = i.SalePrice,
-                TaxRate = i.TaxRate ?? i.ItemCategory.TaxRate ?? 0,
-                QuantityAvailable = 0,
-                AngleImageUrl = i.AngleImageUrl,
-                FrontImageUrl = i.FrontImageUrl,
-                Description = i.Name,
-                ItemCategoryId = i.ItemCategory.Id,
-                ItemCategoryName = i.ItemCategory.Name,
-                ItemCategoryNumber = i.ItemCategory.Number,
-                UnitPerPackage = i.ItemMeasureUnits.Select(iu => (decimal?)iu.PackageSize).FirstOrDefault(),
-                DisplayText = i.Name + (i.InternalReference != null ? (" " + i.InternalReference) : string.Empty),
-                IsFrequentlySearched = i.Favorites != null,
-                CursorKey = i.CreatedAt ?? DateTime.MinValue
-            })
+            .Select(AsItem.CatalogSyncModel(sellable))
             .ToListAsync(cancellationToken);
 
-        // A next cursor is issued only when the page came back full; a short or empty page ends
-        // the feed. It carries CreatedAt of the last row, MinValue when that was null.
-        var nextCursor = page.Count > 0 && page.Count == filter.PageSize
-            ? page[page.Count - 1].CursorKey.ToString("O")
-            : null;
+        return new PaginationModel<CatalogSyncItemModel> { Data = page, Total = totalCount, CurrentPage = filter.CurrentPage, PageSize = filter.PageSize };
+    }
 
-        return new PaginationModel<CatalogSyncItemModel> { DataCollection = page, Count = totalCount, NextCursor = nextCursor };
+    /// <summary>
+    /// Name search: at most eight distinct lowercase words, ORed; "Red red  cup" matches names
+    /// holding "red" or "cup". A name that splits into no words matches nothing.
+    /// </summary>
+    private static Expression<Func<Item, bool>> NameMatchesAnyTerm(string name)
+    {
+        var predicate = PredicateBuilder.New<Item>(false);
+        foreach (var term in SearchTerms(name))
+        {
+            // Copied into a local so each expression captures its own term.
+            var word = term;
+            predicate = predicate.Or(i => i.NameLower.Contains(word));
+        }
+        return predicate;
     }
 
     private static string FormatCursor(DateTime value) => value.ToString("O");
@@ -303,72 +252,51 @@ public partial class ItemRepository : Repository<Item>, IItemRepository
         return false;
     }
 
+    /// <summary>
+    /// Items whose stock moved after the cursor, each with its current sellable stock. The window
+    /// ends StockDeltaOverlapSeconds before now, so movements still being written are left to the
+    /// next call; a missing or unreadable cursor asks the client for a full baseline.
+    /// </summary>
     public async Task<StockDeltaResultModel> GetStockDeltaAsync(StockDeltaFilterModel filter, CancellationToken cancellationToken = default)
     {
-        // A page size of zero or less falls back to 100.
-        var pageSize = filter.PageSize <= 0 ? 100 : filter.PageSize;
-        // One extra row is fetched so a full page can be told apart from the last one; with
-        // pageSize 100, 101 rows mean more remain.
-        var take = pageSize + 1;
+        var upperBound = DateTime.Now.AddSeconds(-StockDeltaOverlapSeconds);
 
-        var query = _context.InventoryMovements
-            .Where(m => !m.IsDeleted);
+        if (string.IsNullOrWhiteSpace(filter.Cursor) || !TryParseCursor(filter.Cursor, out var since))
+            return new StockDeltaResultModel { Cursor = FormatCursor(upperBound), BaselineRequired = true };
 
-        if (filter.AfterSyncId.HasValue)
-        {
-            var afterSyncId = filter.AfterSyncId.Value;
-            DateTime cursorTick = default;
-            var hasCursor = !string.IsNullOrWhiteSpace(filter.Cursor) && TryParseCursor(filter.Cursor!, out cursorTick);
-            // Rows sharing afterSyncId are kept only when a parsed cursor exists and they are
-            // strictly older than it; without a cursor, every row at that SyncId is dropped and
-            // only higher SyncIds pass.
-            query = query.Where(m =>
-                m.SyncId > afterSyncId ||
-                (m.SyncId == afterSyncId && hasCursor && m.CreatedAt < cursorTick));
-        }
-        else if (!string.IsNullOrWhiteSpace(filter.Cursor))
-        {
-            if (TryParseCursor(filter.Cursor!, out var cursorTick))
-                query = query.Where(m => m.CreatedAt < cursorTick);
-        }
+        // Many movements of one item collapse to one row carrying its latest movement time, so
+        // the cursor advances monotonically.
+        var changed = await _context.ItemMovements.AsNoTracking()
+            .Where(m => m.CreatedAt != null && m.CreatedAt > since && m.CreatedAt <= upperBound)
+            .GroupBy(m => m.ItemMeasureUnit.ItemId)
+            .Select(g => new { ItemId = g.Key, LastMovedAt = g.Max(m => m.CreatedAt!.Value) })
+            .OrderBy(x => x.LastMovedAt)
+            .Take(filter.MaxItems + 1)
+            .ToListAsync(cancellationToken);
 
-        if (filter.FromSyncDate.HasValue)
-            query = query.Where(m => m.CreatedAt >= filter.FromSyncDate.Value);
+        // The row beyond MaxItems only tells that more remain.
+        var hasMore = changed.Count > filter.MaxItems;
+        if (hasMore)
+            changed = changed.Take(filter.MaxItems).ToList();
 
-        // Newest first by SyncId, then CreatedAt, then Id; Id gives a total order so equal
-        // timestamps do not shuffle between pages.
-        var invalidations = await query
-            .OrderByDescending(m => m.SyncId)
-            .ThenByDescending(m => m.CreatedAt)
-            .ThenByDescending(m => m.Id)
-            .Take(take)
-            .Select(m => new StockInvalidationRecordModel
+        // A full batch resumes one second before its newest time, so items of that second cut
+        // off by MaxItems come again; clients apply rows as idempotent upserts.
+        var nextCursor = hasMore && changed.Count > 0 ? changed[^1].LastMovedAt.AddSeconds(-1) : upperBound;
+
+        var ids = changed.Select(x => x.ItemId).ToList();
+        var sellable = SellableForSync();
+        // Deleted items are kept and flagged, so a client can remove them locally.
+        var rows = await _context.Items.AsNoTracking()
+            .Where(i => ids.Contains(i.Id))
+            .Select(i => new StockDeltaItemModel
             {
-                ItemId = m.ItemId,
-                InventoryId = m.ToEntityId,
-                SyncDate = m.CreatedAt ?? DateTime.MinValue,
-                SyncId = m.SyncId,
-                Reason = m.Reason ?? "InventoryMovement",
-                EntityId = m.Id
+                Item = new KeyValuePair { Key = i.Id, Value = i.Name },
+                IsDeleted = i.IsDeleted,
+                StockQuantity = sellable.Where(d => d.ItemId == i.Id).Sum(d => (decimal?)d.AvailableQuantity) ?? 0
             })
             .ToListAsync(cancellationToken);
 
-        var hasMore = invalidations.Count > pageSize;
-
-        // The probe row is dropped before the cursor is taken, so the cursor is the SyncDate of
-        // the last row actually returned.
-        if (hasMore)
-            invalidations.RemoveAt(invalidations.Count - 1);
-
-        var nextCursor = hasMore && invalidations.Count > 0
-            ? invalidations[invalidations.Count - 1].SyncDate.ToString("O")
-            : null;
-
-        return new StockDeltaResultModel
-        {
-            Invalidations = invalidations,
-            NextCursor = nextCursor
-        };
+        return new StockDeltaResultModel { Items = rows, Cursor = FormatCursor(nextCursor), HasMore = hasMore };
     }
 
 }

@@ -15,7 +15,24 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
     public partial class ItemRepository : Repository<Item>, IItemRepository
     {
         private readonly ERPDbContext _context;
-        private static readonly Expression<Func<Item, BarcodeReaderModel>> ToBarcodeReaderModel;
+        /// <summary>
+        /// An item with all its units, each with its default barcode, prices and pieces.
+        /// </summary>
+        private static readonly Expression<Func<Item, BarcodeReaderModel>> ToBarcodeReaderModel = i => new BarcodeReaderModel
+        {
+            Item = new Core.Shared.KeyValuePair { Key = i.Id, Value = i.Name },
+            IsSizing = i.IsSizing,
+            MeasureUnites = i.ItemMeasureUnits.OrderBy(mu => mu.Quantity).Select(mu => new UnitsModel
+            {
+                MeasureUnitId = mu.MeasureUnit.Id,
+                Name = mu.MeasureUnit.Name,
+                Barcode = mu.BarcodesV2.Where(b => b.IsDefault).Select(b => b.Value).FirstOrDefault(),
+                Price = mu.Price,
+                PiceQuantity = mu.Quantity,
+                SecondPrice = mu.SecondPrice,
+                ThirdPrice = mu.ThirdPrice
+            }).ToList()
+        };
         internal const int MaxSearchTerms = 8;
         private const int StockDeltaOverlapSeconds = 60;
         public ItemRepository(ERPDbContext context) : base(context)

@@ -7,67 +7,44 @@ using IxdaLor.ERP.Core.Models;
 using IxdaLor.ERP.Core.Models.Pagination;
 using IxdaLor.ERP.Application.IRepositories.InventoryDetails;
 using IxdaLor.ERP.Core.Models.InventoryDetails;
+using IxdaLor.ERP.Core.Extensions.ItemDamages;
 
 namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.InventoryDetails
 {
     public partial class InventoryDetailRepository : Repository<InventoryDetail>, IInventoryDetailRepository
     {
+        /// <summary>
+        /// Batches of one inventory for damage and adjustment entry, oldest first. With getAll
+        /// false, number 0 keeps the batches in stock and any other number the batches that
+        /// adjustment number produced. The locker is the item's; null applies no locker filter.
+        /// </summary>
         public async Task<IEnumerable<CustomDamageModelV2>> GetInventoryDetailsAsync(bool getAll, Guid? inventoryId, Guid? lockerId, int number = 0,
             Expression<Func<InventoryDetail, bool>>? predicate = null)
         {
-            // Rows are ordered by DateCreated and loaded before projecting, so the mapping runs in
-            // memory. With getAll false, number 0 keeps only rows that are not Removed or
-            // Complete; any other number keeps only rows with that Number. Null inventoryId or
-            // lockerId still goes into the equality test.
-            var details = (await _context.InventoryDetails
-            .Where(x => (x.InventoryId == inventoryId) && (x.LockerId == lockerId) && (getAll ? true : (number == 0 ? x.StatusI != Status.Removed && x.StatusI != Status.Complete : x.Number == number)))
-            .Where(predicate ?? (x => true))
-            .OrderBy(x => x.DateCreated).ToListAsync()).Select(inv => new CustomDamageModelV2()
-            {
-                Id = inv.Id,
-                ItemId = inv.ItemId,
-                ItemImage = inv.Item.ItemImage,
-                ItemName = inv.Item.Name,
-                NameUnitMeasure = inv.ItemMeasureUnit.NameWithFactor,
-                Quantity = inv.Quantity,
-                Date = inv.DateCreated,
-                OrigenNumber = inv.Item.OrigenNumber?.Name,
-                Status = inv.StatusI,
-                Category = inv.Item.Category.Name,
-                IsKit = inv.Item.IsKit == true,
-            }).ToList();
-            return details;
+            return await InventoryDetailsFor(getAll, inventoryId, lockerId, number, predicate)
+                .Select(AsItemDamage.DamageModelV2)
+                .ToListAsync();
+        }
+
+
+
+        private IQueryable<InventoryDetail> InventoryDetailsFor(bool getAll, Guid? inventoryId, Guid? lockerId, int number,
+            Expression<Func<InventoryDetail, bool>>? predicate)
+        {
+            var query = _context.InventoryDetails.Where(x => x.InventoryId == inventoryId);
+            if (lockerId.HasValue)
+                query = query.Where(x => x.Item.LockerId == lockerId);
+            if (!getAll)
+                query = number == 0
+                    ? query.Where(x => x.AvailableQuantity > 0)
+                    : query.Where(x => x.ItemDamageDetail != null && x.ItemDamageDetail.ItemDamage.Number == number);
+            return query.Where(predicate ?? (x => true)).OrderBy(x => x.Id);
         }
 
         public async Task<IEnumerable<CustomDamageModelV3>> GetInventoryDetailsV3Async(bool getAll, Guid? inventoryId, Guid? lockerId, int number = 0,
             Expression<Func<InventoryDetail, bool>>? predicate = null)
         {
-            // This uses the same filter and order as GetInventoryDetailsAsync, and also fills the
-            // quantity and DateCreated fields.
-            var sourceQuery =  _context.InventoryDetails
-            .Where(x => (x.InventoryId == inventoryId) && (x.LockerId == lockerId) && (getAll ? true : (number == 0 ? x.StatusI != Status.Removed && x.StatusI != Status.Complete : x.Number == number)))
-            .Where(predicate ?? (x => true))
-            .OrderBy(x => x.DateCreated);
-
-            var details = (await  sourceQuery.ToListAsync()).Select(inv => new CustomDamageModelV3()
-            {
-                Id = inv.Id,
-                ItemId = inv.ItemId,
-                ItemImage = inv.Item.ItemImage,
-                ItemName = inv.Item.Name,
-                NameUnitMeasure = inv.ItemMeasureUnit.NameWithFactor,
-                Quantity = inv.Quantity,
-                Date = inv.DateCreated,
-                OrigenNumber = inv.Item.OrigenNumber?.Name,
-                Status = inv.StatusI,
-                Category = inv.Item.Category.Name,
-                IsKit = inv.Item.IsKit == true,
-                DateCreated = inv.DateCreated,
-                QuantityIssued = inv.QuantityIssued,
-                QuantityReceived = inv.QuantityReceived,
-                QuantityPending = inv.QuantityPending
-            }).ToList();
-            return details;
+            return (await GetInventoryDetailsAsync(getAll, inventoryId, lockerId, number, predicate)).Select(ToV3).ToList();
         }
 
         /// <summary>
@@ -159,92 +136,22 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.InventoryDetails
                 (i.Item.OrigenNumber != null && i.Item.OrigenNumber.Name.Contains(searchTerm)));
         }
 
-        /// <summary>FilterModelV3-based search using ItemId decomposition + InventoryDetail.ItemId IN (...).</summary>
+        /// <summary>
+        /// The adjustment batches matching the filter (see AdjustmentSourceAsync), one page of
+        /// rows ordered by item name and expiry.
+        /// </summary>
         public async Task<PaginationModel<CustomDamageModelV3>> SearchItemV3Async(FilterModelV3 model)
         {
-            const int badgeCapDistinctItems = 25;
-            const int badgeMaxScanRows = 8_000;
+            var source = await AdjustmentSourceAsync(model);
+            var total = await source.CountAsync();
+            var rows = await source
+                .OrderBy(i => i.Item.Name).ThenBy(i => i.ItemExpiryDate)
+                .Skip((model.CurrentPage - 1) * model.PageSize)
+                .Take(model.PageSize)
+                .Select(AsItemDamage.DamageModelV2)
+                .ToListAsync();
 
-            // A given model.Status filters on that status alone. Without one, Removed and Complete
-            // rows are left out.
-            var source = _context.InventoryDetails
-                .Where(i => i.InventoryId == model.InventoryId && i.LockerId == model.LockerId
-                    && (model.Status != null || (i.StatusI != Status.Removed && i.StatusI != Status.Complete)))
-                .Where(i => model.Status == null || (i.StatusI == model.Status));
-
-            // Adjust runs before SearchItem and the paging values are read, so the search and the
-            // slice use the adjusted model.
-            model.Adjust();
-            if (!string.IsNullOrWhiteSpace(model.SearchItem))
-                source = await ApplyItemSearchAsync(source, model.SearchItem);
-
-            var filtered = source
-                .Where(i => (model.OriginNumber == null || model.OriginNumber == ""
-                        || i.Item.OrigenNumber.Name.ToLower().Contains(model.OriginNumber.ToLower()))
-                    && (model.Category == null || model.Category == ""
-                        || i.Item.Category.Name.ToLower().Contains(model.Category.ToLower()))
-                    && (model.Kit == null || model.Kit == string.Empty
-                        || (model.Kit == "1" && i.Item.IsKit == true)
-                        || (model.Kit == "0" && i.Item.IsKit != true)));
-
-            // Validamos largos conjuntos sin `CountAsync` irrestricto.
-            const int countDetailRowsProbeLimit = 2_000_001;
-            // The count stops at countDetailRowsProbeLimit, so rowsThisLocker is never more than
-            // 2,000,001 even when more rows match.
-            int rowsThisLocker = await filtered.Take(countDetailRowsProbeLimit).CountAsync();
-
-            // Paging is newest first, while the list methods above return oldest first. Without
-            // values, Skip defaults to 0 and Take to 50.
-            var sliceItems = filtered
-                .OrderByDescending(i => i.DateCreated)
-                .Skip(model.Skip ?? 0)
-                .Take(model.Take ?? 50)
-                .AsNoTracking();
-
-            var watchPageMaterialize = System.Diagnostics.Stopwatch.StartNew();
-
-            // Rows are loaded first and mapped in memory. The navigation properties read here
-            // (Item, ItemMeasureUnit, Category, BarcodesV2) must be loaded by then.
-            var list = (await sliceItems.ToListAsync()).Select(inv => new CustomDamageModelV3
-            {
-                Id = inv.Id,
-                ItemId = inv.ItemId,
-                ItemImage = inv.Item.ItemImage,
-                ItemName = inv.Item.Name,
-                NameUnitMeasure = inv.ItemMeasureUnit.NameWithFactor,
-                Quantity = inv.Quantity,
-                Date = inv.DateCreated,
-                OrigenNumber = inv.Item.OrigenNumber?.Name,
-                Status = inv.Status,
-                Category = inv.Item.Category.Name,
-                IsKit = inv.Item.IsKit == true,
-                DateCreated = inv.DateCreated,
-                QuantityIssued = inv.QuantityIssued,
-                QuantityReceived = inv.QuantityReceived,
-                QuantityPending = inv.QuantityPending,
-                ReadOnly = (inv.ItemMeasureUnit.BarcodesV2.Count == 0 && inv.Item.IsKit == null) || (KitsDetails.Where(x => x.Count != 0 && x.Item != null && x.Item.IsKit != null && x.Count == x.Item.KitsDetails.Where(i => i.Child != null && i.Child.IsKit == null && i.ParentId == x.ParentId).Count()).Select(i => i.Item).Contains(inv.Item)) == true
-            }).ToList();
-
-            var mat = watchPageMaterialize.ElapsedMilliseconds;
-            System.Diagnostics.Trace.TraceInformation(
-                "SearchItemV3Async materialize {0} ms rows={1}.", mat, list.Count);
-
-            // The distinct-item count is run only for small result sets. Above badgeMaxScanRows
-            // (8,000) rows, or when more than badgeCapDistinctItems (25) distinct items are
-            // probed, the row count is returned instead. The total is then the number of detail
-            // rows, not the number of items.
-            int totalItems = rowsThisLocker > badgeMaxScanRows
-                    ? rowsThisLocker
-                    : await filtered
-                        .Select(i => (Guid?)i.ItemId)
-                        .Distinct()
-                        .Take(badgeCapDistinctItems + 1)
-                        .CountAsync() is var distinctCap
-                        && distinctCap > badgeCapDistinctItems
-                    ? rowsThisLocker
-                    : await filtered.Select(i => i.ItemId).Distinct().CountAsync();
-
-            return new PaginationModel<CustomDamageModelV3>(list, totalItems);
+            return new PaginationModel<CustomDamageModelV3> { Data = rows.Select(ToV3).ToList(), Total = total, CurrentPage = model.CurrentPage, PageSize = model.PageSize };
         }
 
         /// <summary>

@@ -20,6 +20,9 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Threading;
 using System.Threading.Tasks;
+using IxdaLor.ERP.Core.Models.Enums.ItemDamages;
+using IxdaLor.ERP.Core.Extensions.ItemDamages;
+using IxdaLor.ERP.Core.Models.ItemComponent.ItemMeasureUnit;
 using OutputModel = IxdaLor.ERP.Core.Models.InventoryDetails.OutputModel;
 using FilterModel = IxdaLor.ERP.Core.Models.InventoryDetails.FilterModel;
 
@@ -28,201 +31,154 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.InventoryDetails
     public partial class InventoryDetailRepository : Repository<Core.Entities.InventoryDetails.InventoryDetail>, IInventoryDetailRepository
     {
         /// <summary>
-        /// Filters are combined with AND. A null filter value turns its own condition off.
-        /// IgnoreQueryFilters removes the global filters, so the deleted state is chosen here by
-        /// DeletedInventory.
+        /// The adjustment screen's rows: one per batch of the inventory, with the box split, the
+        /// default barcode and whether (and when last) the item was adjusted in that inventory.
         /// </summary>
         public async Task<PaginationModel<CustomAdjustmentModelV3>> SearchV3Async(FilterModelV3 model )
         {
-            model.LoadOptions?.Normalize<InventoryDetailConfiguration>();
-            // Both the date bounds are inclusive. ReferenceType is compared as an int against the
-            // requested list.
-            var q =  _context.InventoryDetails.IgnoreQueryFilters().AsNoTracking()
-                .Where(i=>i.IsDeleted==model.DeletedInventory)
-                // 1) الفلاتر
-                .Where(i => model.InventoryId== null || i.InventoryId==model.InventoryId )
-                .Where(i => model.ToDate == null || i.TransDate <= model.ToDate)
-                .Where(i => model.FromDate == null || i.TransDate >= model.FromDate)
-                .Where(i => model.ItemsId == null || (model.ItemsId!.Contains(i.ItemId)))
-                .Where(i => model.ReferenceType == null || (model.ReferenceType!.Contains((int)i.ReferenceType)));
-                
+            var source = await AdjustmentSourceAsync(model);
+            var total = await source.CountAsync();
+            var adjustments = _context.ItemDamageDetails.Where(dd => dd.ItemDamage.DamageState == DamageState.Adjustment);
 
-            // The first projection is the shape the loader works on for filtering and sorting; the
-            // second shapes the rows that are returned.
-            var result = await q.ProjectToWithDxAsync(
-                p => new CustomAdjustmentModelV3
+            var data = await source
+                .OrderBy(i => i.Item.Name).ThenBy(i => i.ItemExpiryDate)
+                .Skip((model.CurrentPage - 1) * model.PageSize)
+                .Take(model.PageSize)
+                .Select(i => new CustomAdjustmentModelV3
                 {
-                    Id = p.Id,
-                    TransDate = p.TransDate,
-                    BatchNumber = p.BatchNumber,
-                    BarCode = p.BarCode,
-                    Notes = p.Notes,
-                    CreatedByName = p.CreatedAuditEntry != null ? p.CreatedAuditEntry.UserName : null,
-                    UpdatedByName = p.UpdatedAuditEntry != null ? p.UpdatedAuditEntry.UserName : null,
+                    InventoryDetailId = i.Id,
+                    ExpirationDate = i.ItemExpiryDate,
+                    IsTwoMeasureUnits = i.Item.ItemMeasureUnits.Any(mu => mu.Quantity > 1),
+                    Inventory = new KeyValuePair { Key = i.InventoryId, Value = i.Inventory.Name },
+                    Item = new KeyValuePair { Key = i.ItemId, Value = i.Item.Name },
+                    AvailableQuantity = i.AvailableQuantity,
+                    QuantityOfPieces = i.Item.ItemMeasureUnits.Where(mu => mu.Quantity > 1).OrderBy(mu => mu.Quantity).Select(mu => mu.Quantity).FirstOrDefault(),
+                    ItemAdjustment = adjustments.Any(dd => dd.ItemId == i.ItemId && dd.InventoryId == i.InventoryId),
+                    Barcode = i.Item.ItemMeasureUnits.Where(mu => mu.Quantity == 1).SelectMany(mu => mu.BarcodesV2).Where(b => b.IsDefault).Select(b => b.Value).FirstOrDefault(),
+                    Category = i.Item.Category.Name,
+                    LastAdjustedAt = adjustments.Where(dd => dd.ItemId == i.ItemId && dd.InventoryId == i.InventoryId).Max(dd => (DateTime?)dd.ItemDamage.Date)
+                })
+                .ToListAsync();
 
-                    Inventory = p.Inventory != null && p.Inventory.Name!="default"? new DropdownWithUnitsModelV3 { Id = p.Inventory.Id, Name = p.Inventory.Name } : null,
+            return new PaginationModel<CustomAdjustmentModelV3> { Data = data, Total = total, CurrentPage = model.CurrentPage, PageSize = model.PageSize };
+        }
 
-                    Item = p.Item != null ? new ItemDropdownModel { Id = p.Item.Id, Name = p.Item.Name, ExpireBasedOnBatches = p.Item.ExpireBasedOnBatches } : null,
-                    Quantity = p.AvailableQuantity==null?0: p.AvailableQuantity,
-
-                    MeasureUnit = p.ItemMeasureUnit != null && p.ItemMeasureUnit.MeasureUnit != null
-                                    ? new MeasureUnitDropdownModel { Id = p.ItemMeasureUnit.MeasureUnit.Id, Name = p.ItemMeasureUnit.MeasureUnit.Name }
-                                    : null,
-
-                    DamageType = p.DamagesType != null
-                                    ? new DamageTypeLookupV3 { Id = p.DamagesType.Id, Name = p.DamagesType.Type }
-                                    : null,
-
-                    PurchaseInvoice = p.PurchaseInvoicedetail != null && p.PurchaseInvoicedetail.PurchaseInvoice != null
-                                    ? new DropdownModel { Id = p.PurchaseInvoicedetail.PurchaseInvoice.Id, Name = p.PurchaseInvoicedetail.PurchaseInvoice.No }
-                                    : null,
-
-                    PricePerUnit = p.PurchasePrice,
-                    ItemExpiryDate = (DateTime)p.ItemExpiryDate!,
-
-                    Department = p.Inventory != null && p.Inventory.Department != null
-                                    ? new DepartmentLookupModel3 { Id = p.Inventory.Department.Id, Name = p.Inventory.Department.Name }
-                                    : null
-                },
-                model.LoadOptions,
-                p => p.Select(i => new CustomAdjustmentModelV3
-                    {
-                        Id = i.Id,
-                        TransDate = i.TransDate,
-                        Inventory = new DropdownWithUnitsModelV3 { Id = (Guid)i.InventoryId!, Name = i.Inventory!.Name },
-                        Item = new ItemDropdownModel { Id = (Guid)i.ItemId!, Name = i.Item!.Name, Code = i.Item.Code, ExpireBasedOnBatches = i.Item.ExpireBasedOnBatches },
-                        MeasureUnit = new MeasureUnitDropdownModel { Id = (Guid)i.ItemMeasureUnitId!, Name = i.ItemMeasureUnit!.MeasureUnit!.Name },
-                        Quantity = i.AvailableQuantity,
-                        BarCode = i.BarCode,
-                        BatchNumber = i.BatchNumber,
-                        CreatedByName = i.CreatedAuditEntry!.UserName,
-                        UpdatedByName = i.UpdatedAuditEntry!.UserName,
-                        PurchaseInvoice = i.PurchaseInvoicedetail != null ? new DropdownModel { Id = (Guid)i.PurchaseInvoicedetail.PurchaseInvoiceId!, Name = i.PurchaseInvoicedetail.PurchaseInvoice!.No } : null,
-                        DamageType = new DamageTypeLookupV3 { Id = (Guid)i.DamagesTypeId!, Name = i.DamagesType!.Type },
-                        Department = new DepartmentLookupModel3 { Id = (Guid)i.Inventory!.DepartmentId!, Name = i.Inventory.Department!.Name },
-                        DepartmentType = i.Inventory.Department.DepartmentType,
-                        PricePerUnit = i.PurchasePrice!.GetValueOrDefault(),
-                        ItemExpiryDate = i.ItemExpiryDate!.Value  
-                    }));
-
-            return new PaginationModel<CustomAdjustmentModelV3>
+        /// <summary>
+        /// Batches of the chosen inventory narrowed by the filter: the item's locker, finished
+        /// batches only when asked, the batches an adjustment number produced, adjusted or not yet
+        /// adjusted items (both or neither flag means no such filter), and the item search.
+        /// </summary>
+        private async Task<IQueryable<InventoryDetail>> AdjustmentSourceAsync(FilterModelV3 model)
+        {
+            var source = _context.InventoryDetails.Where(i => i.InventoryId == model.InventoryId);
+            if (model.LockerId.HasValue)
+                source = source.Where(i => i.Item.LockerId == model.LockerId);
+            if (!model.ShowFinishedQuntity)
+                source = source.Where(i => i.AvailableQuantity > 0);
+            if (model.Number > 0)
+                source = source.Where(i => i.ItemDamageDetail != null && i.ItemDamageDetail.ItemDamage.Number == model.Number);
+            if (model.ShowEditItem != model.ShowNotEditItem)
             {
-                Data = result.Data,
-                TotalCount = result.TotalCount,
-                Summary = result.Summary
-            };
+                var adjusted = _context.ItemDamageDetails.Where(dd => dd.ItemDamage.DamageState == DamageState.Adjustment);
+                source = source.Where(i => adjusted.Any(dd => dd.ItemId == i.ItemId && dd.InventoryId == i.InventoryId) == model.ShowEditItem);
+            }
+            if (!string.IsNullOrWhiteSpace(model.SearchItem))
+                source = await ApplyItemSearchAsync(source, model.SearchItem);
+            return source;
         }
         /// <summary>
-        /// Unlike the other overloads, this one keeps only entries whose ReferenceType is 1, on top
-        /// of the filters below.
+        /// Stock lines filtered by the inventory (Guid.Empty means every inventory), the purchase
+        /// date range, the supplier account and the item search (name, barcode or origin number
+        /// by SelectedProductSearch). The target shapes each row.
         /// </summary>
         public async Task<IEnumerable<TResult>> SearchAsync<TResult>(FilterModel model, Expression<Func<InventoryDetail, TResult>> target)
         {
-            var q =  _context.InventoryDetails.IgnoreQueryFilters().AsNoTracking()
-                .Where(i => i.IsDeleted == model.DeletedInventory && (int)i.ReferenceType==1)
-                // 1) الفلاتر
-                .Where(i => model.InventoryId == null || i.InventoryId == model.InventoryId)
-                .Where(i => model.ToDate == null || i.TransDate <= model.ToDate)
-                .Where(i => model.FromDate == null || i.TransDate >= model.FromDate)
-                .Where(i => model.ItemsId == null || (model.ItemsId!.Contains(i.ItemId)))
-                .Where(i => model.ReferenceType == null || (model.ReferenceType!.Contains((int)i.ReferenceType)));
-                
-
-            // 2) الإسقاط
-            var projected = q.Select(target);
-
-            // 3) الفرز
-            if (projected is IQueryable<TResult> qq)
-                projected = qq.OrderByDescending("Id");
-
-            // 4) التنفيذ
-            var list = await projected.ToListAsync();
-            return list;
+            return await Filter(model).OrderByDescending(i => i.Id).Select(target).ToListAsync();
         }
+
+        private IQueryable<InventoryDetail> Filter(FilterModel model)
+        {
+            var q = _context.InventoryDetails.AsNoTracking().Where(i => i.AvailableQuantity != 0);
+            if (model.SearchInventoryId != Guid.Empty)
+                q = q.Where(i => i.InventoryId == model.SearchInventoryId);
+            // Both ends of the range are whole days; a null end leaves that side open.
+            if (model.StartDate.HasValue)
+                q = q.Where(i => i.PurchaseInvoicedetail.PurchaseInvoice.Date.Date >= model.StartDate.Value.Date);
+            if (model.EndDate.HasValue)
+                q = q.Where(i => i.PurchaseInvoicedetail.PurchaseInvoice.Date.Date <= model.EndDate.Value.Date);
+            if (model.AccountId.HasValue)
+                q = q.Where(i => i.PurchaseInvoicedetail.PurchaseInvoice.TargetAccountId == model.AccountId.Value);
+
+            var term = (model.SelectedProductSearch == ProductSearch.ByBarcode ? model.ItemBarcode : model.SearchItem)?.Trim().ToLower();
+            if (!string.IsNullOrEmpty(term))
+            {
+                q = model.SelectedProductSearch switch
+                {
+                    ProductSearch.ByBarcode => q.Where(i => i.Item.ItemMeasureUnits.Any(mu => mu.BarcodesV2.Any(b => b.Value == term))),
+                    ProductSearch.OrigenNumber => q.Where(i => i.Item.OrigenNumber != null && i.Item.OrigenNumber.Name.Contains(term)),
+                    _ => q.Where(i => i.Item.NameLower.Contains(term))
+                };
+            }
+            return q;
+        }
+
+        /// <summary>
+        /// One stock line with its purchase invoice, costs, expiry, inventory and the item's units.
+        /// </summary>
+        private static readonly Expression<Func<InventoryDetail, OutputModel>> ToOutputModel = i => new OutputModel
+        {
+            Id = i.Id,
+            Item = new KeyValuePair { Key = i.ItemId, Value = i.Item.Name },
+            Quantity = i.AvailableQuantity,
+            PurchaseInvoiceNumber = i.PurchaseInvoicedetail != null ? i.PurchaseInvoicedetail.PurchaseInvoice.Number : 0,
+            PurchasePrice = i.PurchasePrice,
+            PurchaseExpenses = i.PurchaseExpenses,
+            ItemExpiryDate = i.ItemExpiryDate,
+            InventoryName = i.Inventory.Name,
+            PurchaseInvoiceDetailId = i.PurchaseInvoicedetailId ?? Guid.Empty,
+            NumberAlarmDays = i.Item.NumberAlarmDays,
+            MeasureUnits = i.Item.ItemMeasureUnits.Select(mu => new ItemMeasureUnitModel
+            {
+                MeasureUnit = new KeyValuePair { Key = mu.MeasureUnit.Id, Value = mu.MeasureUnit.Name },
+                Quantity = mu.Quantity,
+                Price = mu.Price,
+                Barcode = mu.BarcodesV2.Where(b => b.IsDefault).Select(b => b.Value).FirstOrDefault(),
+                LastPurchasePrice = mu.LastPurchasePrice,
+                SecondPrice = mu.SecondPrice,
+                ThirdPrice = mu.ThirdPrice
+            }).ToList()
+        };
 
         public async Task<IEnumerable<OutputModel>> SearchAsync(FilterModel model)
         {
-            var q = _context.InventoryDetails.IgnoreQueryFilters().AsNoTracking()
-                .Where(i => i.IsDeleted == model.DeletedInventory)
-                // 1) الفلاتر
-                .Where(i => model.InventoryId == null || i.InventoryId == model.InventoryId)
-                .Where(i => model.ToDate == null || i.TransDate <= model.ToDate)
-                .Where(i => model.FromDate == null || i.TransDate >= model.FromDate)
-                .Where(i => model.ItemsId == null || (model.ItemsId!.Contains(i.ItemId)))
-                .Where(i => model.ReferenceType == null || (model.ReferenceType!.Contains((int)i.ReferenceType)));
-
-            // AsDropDown and AsDropdown must be translatable by EF for this query to run on the
-            // server.
-            var result = q.Select(i => new OutputModel
-            {
-                Inventory=i.Inventory!.AsDropDown(),
-                Item = i.Item!.AsDropDown(),
-                ItemsUnit=i.ItemMeasureUnit!.MeasureUnit!.AsDropdown(),
-                Quantity=i.AvailableQuantity,
-                PurchasePrice = i.PurchasePrice,
-                BarCode = i.BarCode,
-                BatchNumber = i.BatchNumber,
-                ExpiryDate=i.ItemExpiryDate,
-                // آمن مع TPH
-                DamagesId = i.DamagesTypeId,
-                DamageType = i.DamagesType!.Type,
-                CreatedByName = i.CreatedAuditEntry!.UserName??"",
-                UpdatedByName = i.UpdatedAuditEntry!.UserName??"",
-                Department =i.Inventory!.Department!.AsDropDown(),
-                DepartmentType = i.Inventory.Department != null ? i.Inventory.Department.DepartmentType : null
-            });
-            return await result.ToListAsync();
+            return await Filter(model).OrderBy(i => i.Item.Name).Select(ToOutputModel).ToListAsync();
         }
 
         /// <summary>
-        /// Finds entries whose expiry falls within the item's AlertDaysInSales. The day count
-        /// truncates toward zero, so an entry that expired 0.9 days ago counts as 0 days and is
-        /// included. With isExpiry set, only items that expire by batches qualify; otherwise only
-        /// entries whose DamagesTypeId is 3 do.
+        /// Stock lines of items with alarm days: with isExpiry the lines already expired, otherwise
+        /// those expiring within the item's NumberAlarmDays. Only dates are compared.
         /// </summary>
         public async Task<IEnumerable<TResult>> GetExpirationAlertItemAsync<TResult>(Expression<Func<InventoryDetail, TResult>> target,bool isExpiry)
         {
-            var q =  _context.InventoryDetails.IgnoreQueryFilters().AsNoTracking().Where(p=>p.Item.AlertDaysInSales>0&& p.ItemExpiryDate!=null)
-                               .Where(i => (DiffDays((DateTime)i.ItemExpiryDate!, DateTime.Now) <= i.Item.AlertDaysInSales)
-                               && (isExpiry ? i.Item.ExpireBasedOnBatches : i.DamagesTypeId == 3));
-            // الإسقاط
-            var projected = q.Select(target);
-            var list = await projected.ToListAsync();
-            return list;
+            return await ExpirationAlert(isExpiry).Select(target).ToListAsync();
         }
+
+        private IQueryable<InventoryDetail> ExpirationAlert(bool isExpiry)
+        {
+            var today = DateTime.Now.Date;
+            var q = _context.InventoryDetails.AsNoTracking()
+                .Where(i => i.AvailableQuantity > 0 && i.ItemExpiryDate != null && i.Item.NumberAlarmDays > 0);
+            return isExpiry
+                ? q.Where(i => i.ItemExpiryDate!.Value.Date <= today).OrderBy(i => i.ItemExpiryDate)
+                : q.Where(i => i.ItemExpiryDate!.Value.Date > today
+                               && i.ItemExpiryDate!.Value.Date <= today.AddDays(i.Item.NumberAlarmDays)).OrderBy(i => i.ItemExpiryDate);
+        }
+
         public async Task<IEnumerable<OutputModel>> GetExpirationAlertItemAsync(bool isExpiry)
         {
-            var q = _context.InventoryDetails.IgnoreQueryFilters().AsNoTracking().Where(p => p.Item.AlertDaysInSales > 0 && p.ItemExpiryDate != null)
-                               .Where(i => (DiffDays((DateTime)i.ItemExpiryDate!, DateTime.Now) <= i.Item.AlertDaysInSales)
-                               && (isExpiry ? i.Item.ExpireBasedOnBatches : i.DamagesTypeId == 3));
+            return await ExpirationAlert(isExpiry).Select(ToOutputModel).ToListAsync();
+        }
 
-            var result = q.Select(i => new OutputModel
-            {
-                Inventory = i.Inventory!.AsDropDown(),
-                Item = i.Item!.AsDropDown(),
-                ItemsUnit = i.ItemMeasureUnit!.MeasureUnit!.AsDropdown(),
-                Quantity = i.AvailableQuantity,
-                PurchasePrice = i.PurchasePrice,
-                BarCode = i.BarCode,
-                BatchNumber = i.BatchNumber,
-                ExpiryDate = i.ItemExpiryDate,
-                // آمن مع TPH
-                DamagesId = i.DamagesTypeId,
-                DamageType = i.DamagesType!.Type,
-                CreatedByName = i.CreatedAuditEntry!.UserName ?? "",
-                UpdatedByName = i.UpdatedAuditEntry!.UserName ?? "",
-                Department = i.Inventory!.Department!.AsDropDown(),
-                DepartmentType = i.Inventory.Department != null ? i.Inventory.Department.DepartmentType : null
-            });
-            return await result.ToListAsync();
-        }
-        /// <summary>
-        /// The cast truncates toward zero. For example, 2.9 days gives 2 and -1.5 days gives -1.
-        /// </summary>
-        int DiffDays(DateTime date1, DateTime date2)
-        {
-            return (int)(date1 - date2).TotalDays;
-        }
         public async Task<IEnumerable<ItemNearFinishModel>> GetItemNearFinishAsync(Guid? departmentId = null)
         {
             // Includes load Item with its units, the purchase invoice chain down to TargetAccount,
@@ -250,188 +206,148 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.InventoryDetails
                     MeasureUnit =new Core.Shared.KeyValuePair { Key= g.Key.ItemMeasureUnits.Where(i=>i.Quantity==1).FirstOrDefault()?.MeasureUnitId?? Guid.Empty, Value= g.Key.ItemMeasureUnits.Where(i => i.Quantity == 1).FirstOrDefault()?.MeasureUnit?.Name?? string.Empty },PicePrice=g.First().PurchasePrice }).ToList();
             return list;
         }
+        /// <summary>
+        /// Stock value per item, the piece priced by the calculation type: the plain average of
+        /// the item's batch prices, the real cost of the pieces left (their own batch prices), or
+        /// the item's last purchase price. Box figures use the item's first box unit.
+        /// </summary>
         public async Task<IEnumerable<InventoriesPriceModel>> CalculateInventoriesPrice(CalculationType calculationType)
         {
-            var invPrice = await GetInventoriesPriceAsync(calculationType);
-            return
-                [
-                    new InventoriesPriceModel
-                    {
-                        // The amount is formatted with the current culture's default decimal
-                        // format.
-                        Text = $"{Messages.InventoriesPrice}: {invPrice} {Messages.PoundCurrency}"
+            var items = await _context.InventoryDetails.IgnoreQueryFilters()
+                .GroupBy(d => new { d.ItemId, d.Item.Name })
+                .Select(g => new
+                {
+                    g.Key.ItemId,
+                    g.Key.Name,
+                    Quantity = g.Sum(d => d.AvailableQuantity),
+                    AveragePrice = g.Average(d => d.PurchasePrice),
+                    RealValue = g.Sum(d => d.AvailableQuantity * d.PurchasePrice),
+                    LastPrice = _context.ItemMeasureUnits.Where(mu => mu.ItemId == g.Key.ItemId && mu.Quantity == 1).Select(mu => mu.LastPurchasePrice).FirstOrDefault(),
+                    BoxSize = _context.ItemMeasureUnits.Where(mu => mu.ItemId == g.Key.ItemId && mu.Quantity > 1).OrderBy(mu => mu.Quantity).Select(mu => mu.Quantity).FirstOrDefault()
+                })
+                .Where(x => x.Quantity != 0)
+                .OrderBy(x => x.Name)
+                .ToListAsync();
 
-                    }
-                ];
+            return items.Select(x =>
+            {
+                var piecePrice = calculationType switch
+                {
+                    CalculationType.Average => x.AveragePrice,
+                    CalculationType.RealPrice => x.RealValue / x.Quantity,
+                    _ => x.LastPrice
+                };
+                var boxSize = x.BoxSize > 0 ? x.BoxSize : 1;
+                return new InventoriesPriceModel
+                {
+                    ProductId = x.ItemId,
+                    ProductName = x.Name,
+                    PicesQuantity = x.Quantity,
+                    PicesPrice = piecePrice,
+                    BoxQuantity = x.Quantity / boxSize,
+                    BoxPrice = piecePrice * boxSize,
+                    TotalPicesPrice = x.Quantity * piecePrice,
+                    TotalBoxPrice = x.Quantity * piecePrice
+                };
+            }).ToList();
         }
+
         public async Task<decimal> GetInventoriesPriceAsync(CalculationType calculationType)
         {
-            // Any value other than AveragePrice and RealPrice, including new enum members, falls
-            // back to the last purchase price.
-            decimal invPrice = calculationType switch
-            {
-                CalculationType.AveragePrice => await CalculateAveragePriceAsync(),
-                CalculationType.RealPrice => await CalculateRealPriceAsync(),
-                _ => await CalculateLastPurchasePriceAsync()
-            };
-            return invPrice;
+            return (await CalculateInventoriesPrice(calculationType)).Sum(r => r.TotalPicesPrice);
         }
 
+        /// <summary>
+        /// Sales picker by name. A term of digits only is matched against the item number; AnyWord
+        /// matches names holding any single word; IncludeSpace also matches with the spaces left
+        /// out. With inclusive, items without stock in the inventory are listed too.
+        /// </summary>
         public async Task<IEnumerable<SalesModel>> GetItemsByNameAsync(string name, Guid inventoryId, bool inclusive = false, bool IncludeSpace = false, bool AnyWord = false, CancellationToken cancellationToken = default)
         {
-            // Only entries in the given inventory with a nonzero quantity are searched; negative
-            // quantities are included.
-            var query = _context.InventoryDetails.IgnoreQueryFilters().Where(i => i.AvailableQuantity != 0 && i.InventoryId == inventoryId);
-            #region Data
-            // Diacritics are removed from the term only. Names stored with diacritics are compared
-            // unchanged.
-            var nameClean = name.Trim().DiacriticsInsensitive();
-            // Builds the item filter as an expression so EF can translate it. A term made only of
-            // digits, or one holding any dash character, is matched against Code; anything else is
-            // matched against Name. An empty or blank term yields a predicate that matches
-            // nothing.
-            Func<string, Expression<Func<Item, bool>>> buildNamePredicate = searchTerm =>
+            var term = (name ?? string.Empty).Trim().ToLower();
+            // An empty or blank term matches nothing.
+            if (term.Length == 0)
+                return new List<SalesModel>();
+
+            IQueryable<Item> items = _context.Items;
+            if (term.All(char.IsDigit))
             {
-                var nameClean = searchTerm.Trim();
-                if (string.IsNullOrWhiteSpace(nameClean))
-                    return p => false;
-
-                // These are the hyphen and the Unicode dash characters, so a code typed with any
-                // of them is treated as a code search.
-                string dashVariants = "-‐‑‒–—―";
-
-                bool hasDash = dashVariants.Any(d => nameClean.Contains(d));
-                bool isCode = hasDash || nameClean.All(char.IsDigit);
-
-                if (isCode)
+                items = items.Where(i => i.ItemNumber.ToString().Contains(term));
+            }
+            else if (AnyWord)
+            {
+                // Splitting with RemoveEmptyEntries keeps an empty word, which would match every
+                // name, out of the search.
+                var anyWord = PredicateBuilder.New<Item>(false);
+                foreach (var word in term.Split(' ', StringSplitOptions.RemoveEmptyEntries))
                 {
-                    // With IncludeSpace, spaces are removed from both sides before comparing, so a
-                    // term "AB 12" also matches a code "AB12".
-                    if (IncludeSpace)
-                    {
-                        return p =>
-                            p.Code != null && (
-                                p.Code.Contains(nameClean) ||
-                                p.Code.ToLower().Contains(nameClean.ToLower()) ||
-                                p.Code.Replace(" ", "").Contains(nameClean.Replace(" ", "")) ||
-                                p.Code.Replace(" ", "").ToLower().Contains(nameClean.Replace(" ", "").ToLower())
-                            );
-                    }
-                    else
-                    {
-                        return p =>
-                            p.Code != null && (
-                                p.Code.Contains(nameClean) ||
-                                p.Code.ToLower().Contains(nameClean.ToLower())
-                            );
-                    }
+                    var w = word;
+                    anyWord = anyWord.Or(i => i.NameLower.Contains(w));
                 }
-                else
-                {
-                    // With AnyWord, an item matches when its name holds any single word of the
-                    // term. For example, "red box" matches both "red pen" and "box lid".
-                    if (AnyWord)
-                    {
-                        // Splitting on spaces with RemoveEmptyEntries means repeated spaces do not
-                        // produce empty words. An empty word would match every name.
-                        var words = nameClean.Split([' '], StringSplitOptions.RemoveEmptyEntries);
-                        return p => words.Any(word =>
-                            p.Name.Contains(word) || p.Name.ToLower().Contains(word.ToLower())
-                        );
-                    }
-                    else
-                    {
-                        if (IncludeSpace)
-                        {
-                            return p =>
-                                p.Name.Contains(nameClean) ||
-                                p.Name.ToLower().Contains(nameClean.ToLower()) ||
-                                p.Name.Replace(" ", "").Contains(nameClean.Replace(" ", "")) ||
-                                p.Name.Replace(" ", "").ToLower().Contains(nameClean.Replace(" ", "").ToLower());
-                        }
-                        else
-                        {
-                            return p =>
-                                p.Name.Contains(nameClean) ||
-                                p.Name.ToLower().Contains(nameClean.ToLower());
-                        }
-                    }
-                }
-            };
-            var predicateItems = buildNamePredicate(nameClean);
-            #endregion
+                items = items.Where(anyWord);
+            }
+            else if (IncludeSpace)
+            {
+                var compact = term.Replace(" ", "");
+                items = items.Where(i => i.NameLower.Contains(term) || i.NameLower.Replace(" ", "").Contains(compact));
+            }
+            else
+            {
+                items = items.Where(i => i.NameLower.Contains(term));
+            }
 
-            // AsExpandable lets LinqKit inline predicateItems.Invoke into SQL. Without it, EF
-            // cannot translate the invoked expression.
-            var q = await query
-      .AsNoTracking()
-      .AsExpandable()
-      .Where(i => predicateItems.Invoke(i.Item!))
-      .Select(item => new SalesModel()
-      {
-          Item = item.Item!.AsDropDown(),
-          ItemId = (Guid)item.ItemId!,
-          InventoryId = item.Inventory!.AsDropDown(),
-          ItemsUnit = item.ItemMeasureUnit!.MeasureUnit!.AsDropdown(),
-          Barcode = item.Item.Barcode,
-          QtyAvailable = item.AvailableQuantity,
-          ItemUnitId = item.ItemMeasureUnit!.MeasureUnitId!.Value,
-          PriceAfterDiscount = item.SalesPrice ?? 0,
-          HasTax = true,
-          ItemTaxes = item.Item.ItemTaxes.Select(it => new ItemTaxDropdownModel
-          {
-              Id = it.Id,
-              Percentage = it.Percentage ?? 0,
-          }).ToList(),
-          Code = item.Item.Code,
-          ExpireBasedOnBatches = item.Item.ExpireBasedOnBatches,
-          MustHaveExpiry = item.ItemExpiryDate != null && item.Item.ExpireBasedOnBatches,
-          ExpiryData = item.ItemExpiryDate,
-          BatchNumber = item.BatchNumber,
-          SalesPrice = item.SalesPrice ?? 0,
-          Quantity = 1
-      })
-      .Distinct()
-      .Take(900)
-      .ToListAsync(cancellationToken);
-
-
-            return q;
+            return await ToSalesModelsAsync(items, inventoryId, inclusive, cancellationToken);
         }
+        /// <summary>
+        /// Sales picker by origin number: items whose origin number holds the text and that have
+        /// stock in the inventory.
+        /// </summary>
         public async Task<IEnumerable<SalesModel>> AdvancedSearchOrigenNumberAsync(string name, Guid inventoryId)
         {
-            var result = await _context.InventoryDetails.IgnoreQueryFilters().Where(i => i.AvailableQuantity != 0
-                                                    && i.InventoryId == inventoryId
-                                                    && i.Item.Name.Contains(name)).Select(item => new SalesModel()
-                                                    {
-                                                        Item = item.Item!.AsDropDown(),
-                                                        ItemId = (Guid)item.ItemId!,
-                                                        InventoryId = item.Inventory!.AsDropDown(),
-                                                        ItemsUnit = item.ItemMeasureUnit!.MeasureUnit!.AsDropdown(),
-                                                        Barcode = item.Item.Barcode,
-                                                        QtyAvailable = item.AvailableQuantity,
-                                                        ItemUnitId = item.ItemMeasureUnit!.MeasureUnitId!.Value,
-                                                        PriceAfterDiscount = item.SalesPrice ?? 0,
-                                                        HasTax = true,
-                                                        ItemTaxes = item.Item.ItemTaxes.Select(it => new ItemTaxDropdownModel
-                                                        {
-                                                            Id = it.Id,
-                                                            Percentage = it.Percentage ?? 0,
-                                                        }).ToList(),
-                                                        Code = item.Item.Code,
-                                                        ExpireBasedOnBatches = item.Item.ExpireBasedOnBatches,
-                                                        MustHaveExpiry = item.ItemExpiryDate != null && item.Item.ExpireBasedOnBatches,
-                                                        ExpiryData = item.ItemExpiryDate,
-                                                        BatchNumber = item.BatchNumber,
-                                                        SalesPrice = item.SalesPrice ?? 0,
-                                                        Quantity = 1
-                                                    })
-                                                    ?.Distinct()
-                                                    .Take(900)
-                                                    .ToListAsync();
-            return result;
+            var items = _context.Items.Where(i => i.OrigenNumber != null && i.OrigenNumber.Name.Contains(name));
+            return await ToSalesModelsAsync(items, inventoryId, inclusive: false, CancellationToken.None);
         }
 
+        /// <summary>
+        /// The sales picker rows of the matched items: one row per item with its stock in the
+        /// inventory, sale and last purchase prices of the piece and the box, and every unit.
+        /// Without inclusive only items holding stock there are listed; at most 900, by name.
+        /// </summary>
+        private async Task<IEnumerable<SalesModel>> ToSalesModelsAsync(IQueryable<Item> items, Guid inventoryId, bool inclusive, CancellationToken cancellationToken)
+        {
+            var stock = _context.InventoryDetails.Where(d => d.InventoryId == inventoryId);
+            if (!inclusive)
+                items = items.Where(i => stock.Any(d => d.ItemId == i.Id && d.AvailableQuantity != 0));
+
+            return await items.AsNoTracking()
+                .Where(i => !i.IsDeleted)
+                .OrderBy(i => i.Name)
+                .Take(900)
+                .Select(i => new SalesModel
+                {
+                    Item = new KeyValuePair { Key = i.Id, Value = i.Name },
+                    IsAlertInSale = i.AlertInSales,
+                    AllAvailableQuantity = stock.Where(d => d.ItemId == i.Id).Sum(d => (decimal?)d.AvailableQuantity) ?? 0,
+                    BoxSizeQuantity = i.ItemMeasureUnits.Where(mu => mu.Quantity > 1).OrderBy(mu => mu.Quantity).Select(mu => mu.Quantity).FirstOrDefault(),
+                    SalePrice = i.ItemMeasureUnits.Where(mu => mu.Quantity == 1).Select(mu => mu.Price).FirstOrDefault(),
+                    SalePriceBoxSize = i.ItemMeasureUnits.Where(mu => mu.Quantity > 1).OrderBy(mu => mu.Quantity).Select(mu => mu.Price).FirstOrDefault(),
+                    LastPurchasePrice = i.ItemMeasureUnits.Where(mu => mu.Quantity == 1).Select(mu => mu.LastPurchasePrice).FirstOrDefault(),
+                    LastPurchasePriceBoxSize = i.ItemMeasureUnits.Where(mu => mu.Quantity > 1).OrderBy(mu => mu.Quantity).Select(mu => mu.LastPurchasePrice).FirstOrDefault(),
+                    Locker = i.Locker != null ? i.Locker.Name : null,
+                    ThirdCategory = i.Category.Name,
+                    MeasureUnites = i.ItemMeasureUnits.OrderBy(mu => mu.Quantity).Select(mu => new ItemUnitsModel
+                    {
+                        Id = mu.MeasureUnit.Id,
+                        Name = mu.MeasureUnit.Name,
+                        Barcode = mu.BarcodesV2.Where(b => b.IsDefault).Select(b => b.Value).FirstOrDefault(),
+                        Price = mu.Price,
+                        SecondPrice = mu.SecondPrice,
+                        ThirdPrice = mu.ThirdPrice,
+                        PiceQuantity = mu.Quantity
+                    }).ToList()
+                })
+                .ToListAsync(cancellationToken);
+        }
 
         /// <summary>
         /// Sums AvailableQuantity across all units and batches of the item in one inventory,
@@ -449,176 +365,63 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.InventoryDetails
                                  .Where(i => i.ItemId == itemId)
                                  .SumAsync(i => i.AvailableQuantity, cancellationToken);
         }
-        /// <summary>
-        /// Values the stock as the sum over entries of AvailableQuantity times BaseConversionFactor
-        /// times PurchasePrice divided by BaseConversionFactor. For example, 5 units, factor 12 and
-        /// price 24 give 5 * 12 * (24 / 12) = 120. Entries without a purchase price or item are
-        /// skipped. Grouping by a constant lets both sums come back in one row. On an empty table
-        /// FirstOrDefaultAsync gives null, and the method returns 0.
-        /// </summary>
-        private async Task<decimal> CalculateAveragePriceAsync()
-        {
-            var summary = await _context.InventoryDetails.IgnoreQueryFilters()
-                .Where(id => id.PurchasePrice != null && id.Item != null)
-                .GroupBy(id => 1)
-                .Select(g => new
-                {
-                    TotalQuantity = g.Sum(id => id.AvailableQuantity * id.Item.BaseConversionFactor),
-                    TotalValue = g.Sum(id =>
-                        id.AvailableQuantity * id.Item.BaseConversionFactor *
-                        (id.PurchasePrice /id.Item.BaseConversionFactor))
-                })
-                .FirstOrDefaultAsync();
-            // Only TotalValue is returned. TotalQuantity is computed but not read here.
-            decimal totalValue = (decimal)(summary?.TotalValue ?? 0);
-            return totalValue;
-        }
-
 
         private static readonly ConcurrentDictionary<string, int> _barcodesNumericByDatabase = new();
-        private async Task<decimal> CalculateRealPriceAsync()
-        {
-            var query = _context.InventoryDetails.IgnoreQueryFilters().Include(id => id.PurchasePrice);
-            var total = await query.SumAsync(i => i.AvailableQuantity * i.PurchasePrice);
-            return total ?? 0;
-        }
-        private async Task<decimal> CalculateLastPurchasePriceAsync()
-        {
-            var query = _context.InventoryDetails.IgnoreQueryFilters().Include(id => id.PurchasePrice);
-            var total = await query.SumAsync(i => i.AvailableQuantity * i.PurchasePrice); ;
-            return total??0;
-        }
-
 
         /// <summary>
-        /// Reports per item and measure unit the purchase invoice quantity received minus the
-        /// on-hand quantity. For example, 100 received and 70 still on hand gives 30. Both sides
-        /// use the same inventory, date and item filters, the purchase side by InvoiceDate and the
-        /// on-hand side by TransDate.
+        /// One row per item of the filtered batches: the batch with the nearest expiry (undated
+        /// batches last) carrying the item's whole quantity in the inventory. Items are paged by name.
         /// </summary>
         public async Task<PaginationModel<CustomDamageModelV3>> SearchItemAggregatedV3Async(FilterModelV3 model)
         {
-            // Normalize load options with model-specific configuration
-            model.LoadOptions?.Normalize<InventoryDetailConfiguration>();
+            var source = await AdjustmentSourceAsync(model);
+            var itemIds = source.Select(i => i.ItemId).Distinct();
+            var total = await itemIds.CountAsync();
 
-            // Subquery: Total received quantities from purchase invoices
-            var receivedSubQ = _context.PurchaseInvoicedetails.IgnoreQueryFilters().AsNoTracking()
-                .Where(pii => (model.InventoryId == null || pii.PurchaseInvoice!.InventoryId == model.InventoryId))
-                .Where(pii => (model.ToDate == null || pii.PurchaseInvoice!.InvoiceDate <= model.ToDate))
-                .Where(pii => (model.FromDate == null || pii.PurchaseInvoice!.InvoiceDate >= model.FromDate))
-                .Where(pii => (model.ItemsId == null || model.ItemsId.Contains(pii.ItemId)))
-                .GroupBy(pii => new
+            var pageIds = await _context.Items
+                .Where(i => itemIds.Contains(i.Id))
+                .OrderBy(i => i.Name)
+                .Skip((model.CurrentPage - 1) * model.PageSize)
+                .Take(model.PageSize)
+                .Select(i => i.Id)
+                .ToListAsync();
+
+            var rows = await source.Where(i => pageIds.Contains(i.ItemId)).Select(AsItemDamage.DamageModelV2).ToListAsync();
+            var data = rows
+                .GroupBy(r => r.Item.Item.Key)
+                .OrderBy(g => pageIds.IndexOf(g.Key))
+                .Select(g =>
                 {
-                    pii.ItemId,
-                    pii.ItemMeasureUnitId,
-                    ItemName = pii.Item!.Name,
-                    ItemCode = pii.Item.Code,
-                    pii.Item.ExpireBasedOnBatches,
-                    MeasureUnitId = pii.ItemMeasureUnit!.MeasureUnitId,
-                    MeasureUnitName = pii.ItemMeasureUnit.MeasureUnit!.Name
+                    var nearest = g.OrderBy(r => r.ExpirationDate == null).ThenBy(r => r.ExpirationDate).First();
+                    var row = ToV3(nearest);
+                    row.Quantity = g.Sum(r => r.Quantity);
+                    return row;
                 })
-                .Select(g => new
-                {
-                    g.Key.ItemId,
-                    g.Key.ItemMeasureUnitId,
-                    g.Key.ItemName,
-                    g.Key.ItemCode,
-                    g.Key.ExpireBasedOnBatches,
-                    g.Key.MeasureUnitId,
-                    g.Key.MeasureUnitName,
-                    Received = g.Sum(x => x.Quantity)
-                });
+                .ToList();
 
-            // Subquery: Current on-hand quantities from inventory details
-            var onHandSubQ = _context.InventoryDetails.IgnoreQueryFilters().AsNoTracking()
-                .Where(id => (int)id.ReferenceType == 1)
-                .Where(id => (model.InventoryId == null || id.InventoryId == model.InventoryId))
-                .Where(id => (model.ToDate == null || id.TransDate <= model.ToDate))
-                .Where(id => (model.FromDate == null || id.TransDate >= model.FromDate))
-                .Where(id => (model.ItemsId == null || model.ItemsId.Contains(id.ItemId)))
-                .GroupBy(id => new { id.ItemId, id.ItemMeasureUnitId })
-                .Select(g => new
-                {
-                    g.Key.ItemId,
-                    g.Key.ItemMeasureUnitId,
-                    OnHandSum = g.Sum(x => x.AvailableQuantity)
-                });
-
-            // Main query: Calculate net quantities (received - on-hand) per item/unit combination
-            var q = from x in receivedSubQ
-                    join y in onHandSubQ
-                        on new { x.ItemId, x.ItemMeasureUnitId }
-                        equals new { y.ItemId, y.ItemMeasureUnitId } into joined
-                    from y in joined.DefaultIfEmpty()
-                    let qty = (x.Received ?? 0m) - (y != null ? y.OnHandSum : 0m)
-                    where (model.NonAvailableQuantity!.AsBool() || qty > 0)
-                    where (model.ItemsId == null || model.ItemsId.Contains(x.ItemId))
-                          && (model.DamagesTypesId == null || !model.DamagesTypesId.Any() || model.DamagesTypesId.Contains(ConstantValues.DamagesTypes.Damaged))
-                    select new CustomDamageModelV3
-                    {
-                        // The damage type is filled in only when exactly one damage type was
-                        // requested.
-                        DamagesType = new DamageTypeLookupV3
-                        {
-                            Id = (model.DamagesTypesId != null && model.DamagesTypesId!.Count() == 1) ? ConstantValues.DamagesTypes.Damaged : null as Guid?,
-                            Name = (model.DamagesTypesId != null && model.DamagesTypesId!.Count() == 1) ? "تالف" : null!
-                        },
-                        Item = new ItemDropdownModel
-                        {
-                            Id = (Guid)x.ItemId!,
-                            Name = x.ItemName,
-                            Code = x.ItemCode,
-                            ExpireBasedOnBatches = x.ExpireBasedOnBatches
-                        },
-                        ItemMeasureUnit = new MeasureUnitDropdownModel
-                        {
-                            Id = (Guid)x.MeasureUnitId!,
-                            Name = x.MeasureUnitName
-                        },
-                        Quantity = qty
-                    };
-
-            // Apply loader with normalized options
-            var loadOpts = model.LoadOptions;
-            var result = await q.ProjectToWithDxAsync(
-                p => new CustomDamageModelV3
-                {
-                    Item = new ItemDropdownModel
-                    {
-                        Id = p.Item.Id,
-                        Name = p.Item.Name,
-                        Code = p.Item.Code,
-                        ExpireBasedOnBatches = p.Item.ExpireBasedOnBatches
-                    },
-                    ItemMeasureUnit = p.ItemMeasureUnit,
-                    Quantity = p.Quantity,
-                },
-                loadOpts,
-                p => p.Select(i => new CustomDamageModelV3
-                {
-                    Item = new ItemDropdownModel
-                    {
-                        Id = i.Item.Id,
-                        Name = i.Item.Name,
-                        Code = i.Item.Code,
-                        ExpireBasedOnBatches = i.Item.ExpireBasedOnBatches
-                    },
-                    ItemMeasureUnit = i.ItemMeasureUnit,
-                    Quantity = i.Quantity
-                }));
-
-            return new PaginationModel<CustomDamageModelV3>
-            {
-                Data = result.Data,
-                TotalCount = result.TotalCount,
-                Summary=result.Summary
-            };
+            return new PaginationModel<CustomDamageModelV3> { Data = data, Total = total, CurrentPage = model.CurrentPage, PageSize = model.PageSize };
         }
 
+        /// <summary>
+        /// The V3 row is the V2 row under another name: every member is copied.
+        /// </summary>
+        private static CustomDamageModelV3 ToV3(CustomDamageModelV2 row) => new()
+        {
+            Id = row.Id,
+            Inventory = row.Inventory,
+            Item = row.Item,
+            Locker = row.Locker,
+            ExpirationDate = row.ExpirationDate,
+            Quantity = row.Quantity,
+            InventoryDetailId = row.InventoryDetailId,
+            ItemAdjustment = row.ItemAdjustment,
+            MeasureUnits = row.MeasureUnits
+        };
 
         /// <summary>
         /// Returns batches with stock above zero in the order: entries with an expiry date first,
-        /// then earliest expiry, then the earliest created. Entries with no expiry date come last.
+        /// then earliest expiry, then insertion order (ids are generated sequentially). Entries with
+        /// no expiry date come last.
         /// </summary>
         public async Task<IEnumerable<InventoryDetail>> GetBatchesForItemInInventoryAsync(Guid itemId, Guid inventoryId)
         {
@@ -626,209 +429,31 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.InventoryDetails
                 .Where(i => i.ItemId == itemId && i.InventoryId == inventoryId && i.AvailableQuantity > 0)
                 .OrderBy(i => i.ItemExpiryDate == null)
                 .ThenBy(i => i.ItemExpiryDate)
-                .ThenBy(i => i.CreatedAuditEntry!.Created)
+                .ThenBy(i => i.Id)
                 .ToListAsync();
         }
 
         /// <summary>
-        /// The barcode must equal the item's Barcode exactly.
+        /// Sales picker by barcode: a unit's barcode equal to the text, or a positive item number
+        /// equal to it, among items with stock in the inventory.
         /// </summary>
         public async Task<IEnumerable<SalesModel>> GetItemsByBarCodeAsync(string barcode, Guid inventoryId, CancellationToken cancellationToken = default)
         {
-            var result = await _context.InventoryDetails.IgnoreQueryFilters().Where(i => i.AvailableQuantity != 0
-                                                    && i.InventoryId == inventoryId
-                                                    && i.Item.Barcode==barcode)
-                .Select(item => new SalesModel()
-                {
-                    Item = item.Item!.AsDropDown(),
-                    ItemId = (Guid)item.ItemId!,
-                    InventoryId = item.Inventory!.AsDropDown(),
-                    ItemsUnit = item.ItemMeasureUnit!.MeasureUnit!.AsDropdown(),
-                    Barcode = item.Item.Barcode,
-                    QtyAvailable = item.AvailableQuantity,
-                    ItemUnitId = item.ItemMeasureUnit!.MeasureUnitId!.Value,
-                    PriceAfterDiscount = item.SalesPrice ?? 0,
-                    HasTax = true,
-                    ItemTaxes = item.Item.ItemTaxes.Select(it => new ItemTaxDropdownModel
-                    {
-                        Id = it.Id,
-                        Percentage = it.Percentage ?? 0,
-                    }).ToList(),
-                    Code = item.Item.Code,
-                    ExpireBasedOnBatches = item.Item.ExpireBasedOnBatches,
-                    MustHaveExpiry = item.ItemExpiryDate != null && item.Item.ExpireBasedOnBatches,
-                    ExpiryData = item.ItemExpiryDate,
-                    BatchNumber = item.BatchNumber,
-                    SalesPrice = item.SalesPrice ?? 0,
-                    Quantity = 1
-                })
-                ?.Distinct()
-                .Take(900)
-                .ToListAsync(cancellationToken);
-            return result;
+            var term = (barcode ?? string.Empty).Trim();
+            int.TryParse(term, out var number);
+            var items = _context.Items.Where(i =>
+                i.ItemMeasureUnits.Any(mu => mu.BarcodesV2.Any(b => b.Value == term)) || (number > 0 && i.ItemNumber == number));
+            return await ToSalesModelsAsync(items, inventoryId, inclusive: false, cancellationToken);
         }
 
-        public async Task<IEnumerable<SalesModel>> GetItemsByNameAsync1(string name, Guid inventoryId, bool inclusive = false, bool IncludeSpace = false, bool AnyWord = false, CancellationToken cancellationToken = default)
-        {
-            var query = _context.InventoryDetails.IgnoreQueryFilters().Where(i => i.AvailableQuantity != 0
-                                                    && i.InventoryId == inventoryId);
-            #region Data
-            var nameClean =name.Trim().DiacriticsInsensitive();
-            // Unlike the other overload, this builder tests the outer nameClean and ignores
-            // searchTerm, so the argument passed below is what is used only because both values
-            // are the same.
-            Func<string, Expression<Func<Item, bool>>> buildNamePredicate = searchTerm =>
-            {
-                if (string.IsNullOrWhiteSpace(nameClean))
-                {
-                    return p => false;
-                }
-
-                string dashVariants = DashHelper.GetDashVariants();
-
-                bool hasDash = dashVariants.Any(d => nameClean.Contains(d));
-                bool isCode = hasDash || nameClean.All(char.IsDigit);
-
-                if (isCode)
-                {
-                    if (IncludeSpace)
-                    {
-                        // With inclusive set, the code search is a plain case-sensitive Contains
-                        // with no lowercase or space-stripping variants.
-                        if (inclusive)
-                            return p => p.Code != null && p.Code.Contains(nameClean);
-                        else
-                            return p => p.Code != null &&
-                                (
-                                    p.Code.Contains(nameClean) ||
-                                    p.Code.ToLower().Contains(nameClean.ToLower()) ||
-                                    p.Code.Replace(" ", "").Contains(nameClean.Replace(" ", "")) ||
-                                    p.Code.Replace(" ", "").ToLower().Contains(nameClean.Replace(" ", "").ToLower()) 
-                                );
-                    }
-                    else
-                    {
-                        if (inclusive)
-                            return p => p.Code != null && p.Code.Contains(nameClean);
-                        else
-                            return p => p.Code != null &&
-                                (p.Code.Contains(nameClean) ||
-                                 p.Code.ToLower().Contains(nameClean.ToLower()));
-                    }
-                }
-                else
-                {
-                    if (AnyWord)
-                    {
-                        var words = nameClean.Split([' '], StringSplitOptions.RemoveEmptyEntries);
-
-                        return p => words.Any(word =>
-                              p.Name.Contains(word) ||
-                             p.Name.ToLower().Contains(word.ToLower())
-                        );
-                    }
-                    else
-                    {
-                        if (IncludeSpace)
-                        {
-                            // The name search here also checks FullDedication. With inclusive set,
-                            // only plain Contains is used on both fields.
-                            if (inclusive)
-                                return p => p.Name.Contains(nameClean) || p.FullDedication.Contains(nameClean);
-                            else
-                                return p => p.Name.Contains(nameClean) ||
-                                            p.Name.ToLower().Contains(nameClean.ToLower()) || p.FullDedication.Contains(nameClean) || p.FullDedication.ToLower().Contains(nameClean.ToLower()) ||
-                                            p.Name.Replace(" ", "").Contains(nameClean.Replace(" ", "")) ||
-                                            p.Name.Replace(" ", "").ToLower().Contains(nameClean.Replace(" ", "").ToLower()) || p.FullDedication.Replace(" ", "").ToLower().Contains(nameClean.Replace(" ", "").ToLower()) ||
-
-                                                p.FullDedication.Replace(" ", "").ToLower().Contains(nameClean.Replace(" ", "").ToLower());
-                        }
-                        else
-                        {
-                            // Without IncludeSpace, FullDedication must equal the term exactly
-                            // rather than contain it.
-                            if (inclusive)
-                                return p => p.Name.Contains(nameClean) || p.FullDedication==(nameClean);
-                            else
-                                return p => p.Name.Contains(nameClean) ||
-                                            p.Name.ToLower().Contains(nameClean.ToLower())
-                                             || p.FullDedication == (nameClean);
-                        }
-                    }
-                }
-            };
-            var predicateItems = buildNamePredicate(nameClean);
-            #endregion
-            return await query
-              .AsExpandable()
-              .Where(i => predicateItems.Invoke(i.Item!))
-                .Select(item => new SalesModel()
-                {
-                    Item = item.Item!.AsDropDown(),
-                    ItemId = (Guid)item.ItemId!,
-                    InventoryId = item.Inventory!.AsDropDown(),
-                    ItemsUnit = item.ItemMeasureUnit!.MeasureUnit!.AsDropdown(),
-                    Barcode = item.Item.Barcode,
-                    QtyAvailable = item.AvailableQuantity,
-                    Balance = item.AvailableQuantity/item.ItemMeasureUnit!.Quantity!.Value.Abs(),
-                    ItemUnitId = item.ItemMeasureUnit!.MeasureUnitId!.Value,
-                    PriceAfterDiscount = item.SalesPrice ?? 0,
-                    HasTax = true,
-                    ItemTaxes = item.Item.ItemTaxes.Select(it => new ItemTaxDropdownModel
-                    {
-                        Id = it.Id,
-                        Percentage = it.Percentage ?? 0,
-                    }).ToList(),
-                    Code =item.Item.Code,
-                    ExpireBasedOnBatches = item.Item.ExpireBasedOnBatches,
-                    MustHaveExpiry = item.ItemExpiryDate != null && item.Item.ExpireBasedOnBatches,
-                    ExpiryData = item.ItemExpiryDate ,
-                    BatchNumber = item.BatchNumber,
-                    PricePurchase=item.PurchasePrice??0,
-                    SalesPrice = item.SalesPrice ?? 0,
-                    Quantity = 1
-                })
-                ?.Distinct()
-                .Take(900)
-                .ToListAsync(cancellationToken);
-        }
         
         /// <summary>
-        /// This overload uses a plain Contains on Name, with no code detection or space handling.
+        /// This overload uses a plain Contains on the name, with no number detection or space handling.
         /// </summary>
         public async Task<IEnumerable<SalesModel>> GetItemsByNameAsync(string name, Guid inventoryId)
         {
-            return await _context.InventoryDetails.IgnoreQueryFilters()
-                .Where(i => i.AvailableQuantity != 0
-                         && i.InventoryId == inventoryId
-                         && i.Item!.Name.Contains(name))
-                .Select(item => new SalesModel()
-                {
-                    Item = item.Item!.AsDropDown(),
-                    ItemId = (Guid)item.ItemId!,
-                    InventoryId = item.Inventory!.AsDropDown(),
-                    ItemsUnit = item.ItemMeasureUnit!.MeasureUnit.AsDropdown(),
-                    Barcode = item.Item.Barcode,
-                    QtyAvailable = item.AvailableQuantity,
-                    ItemUnitId = item.ItemMeasureUnit!.MeasureUnitId!.Value,
-                    PriceAfterDiscount = item.SalesPrice ?? 0,
-                    HasTax = true,
-                    ExpireBasedOnBatches = item.Item.ExpireBasedOnBatches,
-
-                    ItemTaxes = item.Item.ItemTaxes.Select(it => new ItemTaxDropdownModel
-                    {
-                        Id = it.Id,
-                        Percentage = it.Percentage ?? 0,
-                    }).ToList(),
-                    MustHaveExpiry = item.ItemExpiryDate != null && item.Item.ExpireBasedOnBatches,
-                    ExpiryData = item.ItemExpiryDate,
-                    BatchNumber = item.BatchNumber,
-                    SalesPrice = item.SalesPrice ?? 0,
-                    Quantity = 1
-                })
-                ?.Distinct()
-                .Take(900)
-                .ToListAsync();
+            var term = (name ?? string.Empty).ToLower();
+            return await ToSalesModelsAsync(_context.Items.Where(i => i.NameLower.Contains(term)), inventoryId, inclusive: false, CancellationToken.None);
         }
 
         /// <summary>
