@@ -116,15 +116,15 @@ namespace IxdaLor.ERP.Application.Business.IncomeStatements
                 // gives credit -500 and debit 0.
                 var detail = new Core.Entities.AccountingComponent.BonodAccount.AccountDetail(
                     number: await UnitOfWork.AccountDetails.GetMaxNumber(profitAccount.Id),
-                    creditoPart: profit < 0 ? profit : 0,
-                    debtorPart: profit > 0 ? profit : 0,
-                    details: Messages.TotalProfit,
-                    type: OperationType.PrepareIncomeStatement,
-                    relatedOperationType: -1,
+                    creditor: profit < 0 ? profit : 0,
+                    debtor: profit > 0 ? profit : 0,
+                    note: Messages.TotalProfit,
+                    operationType: OperationType.PrepareIncomeStatement,
+                    operationNumber: -1,
                     balance: profitAccountNewBalance,
                     account: profitAccount,
                     user: user!,
-                    date: DateTime.Now,
+                    operationDate: DateTime.Now,
                     departmentId: CurrentUser.CurrentBranchId!.Value);
 
                 detail.SetWalletId(wallet.Id);
@@ -206,15 +206,15 @@ namespace IxdaLor.ERP.Application.Business.IncomeStatements
 
             var detail = new Core.Entities.AccountingComponent.BonodAccount.AccountDetail(
                 number: await UnitOfWork.AccountDetails.GetMaxNumber(lastPeriodProducts.Id),
-                creditoPart: itemsPrice,
-                debtorPart: 0,
-                details: Messages.TotalItemsPrice,
-                type: OperationType.PrepareIncomeStatement,
-                relatedOperationType: -1,
+                creditor: itemsPrice,
+                debtor: 0,
+                note: Messages.TotalItemsPrice,
+                operationType: OperationType.PrepareIncomeStatement,
+                operationNumber: -1,
                 balance: periodProductsNewBalance,
                 account: lastPeriodProducts,
                 user: user!,
-                date: DateTime.Now,
+                operationDate: DateTime.Now,
                 departmentId: CurrentUser.CurrentBranchId!.Value);
 
             detail.SetWalletId(wallet.Id);

@@ -57,7 +57,7 @@ namespace IxdaLor.ERP.Application.Business.ItemDamages
                 ? _departmentFilterService.GetFilterDepartmentId()
                 : null;
 
-            var inventorys = await UnitOfWork.Inventory.GetAllAsync(filterDeptId, m => m.KeyValuePair());
+            var inventorys = await UnitOfWork.Inventory.GetAllAsync(filterDeptId, m => m.ToKeyValuePair());
             var lastNamber = await UnitOfWork.ItemDamages.GetLastItemDamageNumberAsync();
             return Response.Success(new PreloadModel
             {
@@ -197,7 +197,7 @@ namespace IxdaLor.ERP.Application.Business.ItemDamages
                 }
             }
 
-            return Response.Success<ICollection<OutputModel>>(new List<OutputModel>((await UnitOfWork.ItemDamages.SearchAsync(model, p => p.Model())).ToList()));
+            return Response.Success<ICollection<OutputModel>>(new List<OutputModel>((await UnitOfWork.ItemDamages.SearchAsync(model, p => p.ToModel())).ToList()));
         }
 
         public async Task<Response<IEnumerable<Core.Models.ItemDamageDetils.OutputModel>>> GetItemDamageDetailsById(Guid id)

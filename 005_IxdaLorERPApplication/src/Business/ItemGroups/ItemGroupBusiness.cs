@@ -31,7 +31,7 @@ namespace IxdaLor.ERP.Application.Business.ItemGroups
         public async Task<Response<List<OutputModel>>> IndexAsync()
         {
             if (!await _validation.IsCorrectAsync(EnumPermission.ViewItemGroup)) return _validation.Response;
-            return Response.Success(await UnitOfWork.ItemGroups.GetAllAsync(x => x.Model));
+            return Response.Success(await UnitOfWork.ItemGroups.GetAllAsync(x => x.ToModel()));
         }
 
         public async Task<Response<OutputModel>> CreateAsync(InputModel model)

@@ -21,7 +21,7 @@ namespace IxdaLor.ERP.Application.Business.Lockers
         public async Task<Response<List<KeyValuePair>>> IndexAsync()
         {
             if (!await _validation.IsCorrectAsync(EnumPermission.ViewLocker)) return _validation.Response;
-            return Response.Success(await UnitOfWork.Lockers.GetAllAsync(x => x.KeyValuePair));
+            return Response.Success(await UnitOfWork.Lockers.GetAllAsync(x => x.ToKeyValuePair()));
         }
 
         public async Task<Response<OutputModel>> CreateAsync(InputModel model)

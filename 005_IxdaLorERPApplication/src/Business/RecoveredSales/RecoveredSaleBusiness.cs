@@ -234,16 +234,16 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
            var paymentWallet = await UnitOfWork.WalletResolver.EnsureDenarWalletAsync(refundAccount);
         var paymentAccountDetail = new AccountDetail(
                    number: await UnitOfWork.AccountDetails.GetMaxNumber(refundAccount.Id),
-                   debitValue: 0,
-                   creditValue: refundValue,
-                   notes: Messages.PaidValueFromRecoveredSalesInvoice,
+                   debtor: 0,
+                   creditor: refundValue,
+                   note: Messages.PaidValueFromRecoveredSalesInvoice,
                    operationType: OperationType.RecoveredSale,
                    operationNumber: model.Number,
-                   currentBalance: paymentNewBalance,
+                   balance: paymentNewBalance,
                    account: refundAccount,
                    user: user,
-                   branchId: CurrentUser.CurrentBranchId!.Value,
-                   date: model.Date
+                   departmentId: CurrentUser.CurrentBranchId!.Value,
+                   operationDate: model.Date
                );
 
         // Stamp the DENAR wallet
@@ -279,16 +279,16 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
 
         var recoveredSalesAccountDetail = new AccountDetail(
            number: await UnitOfWork.AccountDetails.GetMaxNumber(recoveredSales.Id),
-           debitValue: model.Total,
-           creditValue: 0,
-          notes: Messages.PaidValueFromRecoveredSalesInvoice,
+           debtor: model.Total,
+           creditor: 0,
+          note: Messages.PaidValueFromRecoveredSalesInvoice,
            operationType: OperationType.RecoveredSale,
            operationNumber: model.Number,
-           currentBalance: recoveredSalesNewBalance,
+           balance: recoveredSalesNewBalance,
            account: recoveredSales,
            user: user,
-           branchId: CurrentUser.CurrentBranchId!.Value,
-           date: model.Date
+           departmentId: CurrentUser.CurrentBranchId!.Value,
+           operationDate: model.Date
        );
 
         // Stamp the DENAR wallet
@@ -316,16 +316,16 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
 
             var paymentAccountDetail = new AccountDetail(
                        number: await UnitOfWork.AccountDetails.GetMaxNumber(targetAccount.Id),
-                       debitValue: 0,
-                       creditValue: reminder,
-                       notes: Messages.RequiredValueFromRecoveredSalesInvoice,
+                       debtor: 0,
+                       creditor: reminder,
+                       note: Messages.RequiredValueFromRecoveredSalesInvoice,
                        operationType: OperationType.RecoveredSale,
                        operationNumber: model.Number,
-                       currentBalance: refundValue,
+                       balance: refundValue,
                        account: targetAccount,
                        user: user,
-                       branchId: CurrentUser.CurrentBranchId!.Value,
-                       date: model.Date
+                       departmentId: CurrentUser.CurrentBranchId!.Value,
+                       operationDate: model.Date
                    );
 
             // Stamp the DENAR wallet
@@ -349,7 +349,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
                        date: model.Date,
                        paidValue: model.PaidValue,
                        paymentAccount: primaryRefundAccount,
-                       recoveredDetails: recoveredDetails);
+                       recoveredSaleDetails: recoveredDetails);
 
         await UnitOfWork.RecoveredSales.AddAsync(recoveredSalesInvoice);
 
@@ -368,7 +368,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
          var averagePrice = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.Average);
         var history = new InventoryDetailAccountingHistory(
                          operationType: OperationType.RecoveredSale,
-                         invoiceNumber: model.Number,
+                         operationNumber: model.Number,
                          averagePrice);
         await UnitOfWork.InventoryDetailAccountingHistories.AddAsync(history);
         await UnitOfWork.CompleteAsync();
@@ -514,16 +514,16 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
 
         var recoveredSalesAccountDetail = new AccountDetail(
            number: await UnitOfWork.AccountDetails.GetMaxNumber(recoveredSales.Id),
-           debitValue: totalValue,
-           creditValue: 0,
-           notes: Messages.PaidValueFromRecoveredSalesInvoice,
+           debtor: totalValue,
+           creditor: 0,
+           note: Messages.PaidValueFromRecoveredSalesInvoice,
            operationType: OperationType.RecoveredSale,
            operationNumber: invoiceNumber,
-           currentBalance: recoveredSalesNewBalance,
+           balance: recoveredSalesNewBalance,
            account: recoveredSales,
            user: user,
-           branchId: CurrentUser.CurrentBranchId!.Value,
-           date: date
+           departmentId: CurrentUser.CurrentBranchId!.Value,
+           operationDate: date
        );
 
         // Stamp the DENAR wallet
@@ -556,16 +556,16 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
 
             var paymentAccountDetail = new AccountDetail(
                        number: await UnitOfWork.AccountDetails.GetMaxNumber(refundAccount.Id),
-                       debitValue: 0,
-                       creditValue: refundValue,
-                       notes: Messages.PaidValueFromRecoveredSalesInvoice,
+                       debtor: 0,
+                       creditor: refundValue,
+                       note: Messages.PaidValueFromRecoveredSalesInvoice,
                        operationType: OperationType.RecoveredSale,
                        operationNumber: invoiceNumber,
-                       currentBalance: paymentNewBalance,
+                       balance: paymentNewBalance,
                        account: refundAccount,
                        user: user,
-                       branchId: CurrentUser.CurrentBranchId!.Value,
-                       date: date
+                       departmentId: CurrentUser.CurrentBranchId!.Value,
+                       operationDate: date
                    );
 
             // Stamp the DENAR wallet
@@ -616,7 +616,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
                        date: date,
                        paidValue: totalValue,
                        paymentAccount: refundPaymentAccount,
-                        recoveredDetails: recoveredDetails);
+                        recoveredSaleDetails: recoveredDetails);
 
         await UnitOfWork.RecoveredSales.AddAsync(recoveredSalesInvoice);
 
@@ -635,7 +635,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
         var averagePrice = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.Average);
         var history = new InventoryDetailAccountingHistory(
                          operationType: OperationType.RecoveredSale,
-                         invoiceNumber: invoiceNumber,
+                         operationNumber: invoiceNumber,
                          averagePrice);
         await UnitOfWork.InventoryDetailAccountingHistories.AddAsync(history);
         await UnitOfWork.CompleteAsync();
@@ -768,7 +768,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
                 account: account,
                 user: user,
                 CurrentUser.CurrentBranchId!.Value,
-                date: model.Date
+                operationDate: model.Date
             );
             // Stamp the DENAR wallet
             detail.SetWalletId(wallet.Id);
@@ -964,7 +964,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
         var averagePrice = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.Average);
         var history = new InventoryDetailAccountingHistory(
                          operationType: OperationType.RecoveredSale,
-                         invoiceNumber: invoiceNumber,
+                         operationNumber: invoiceNumber,
                          averagePrice);
         await UnitOfWork.InventoryDetailAccountingHistories.AddAsync(history);
         await UnitOfWork.CompleteAsync();

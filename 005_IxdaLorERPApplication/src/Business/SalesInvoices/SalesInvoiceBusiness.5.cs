@@ -407,12 +407,12 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                 creditor: creditor,
                 description,
                 operationType: operationType,
-                invoiceNumber: invoiceNumber,
+                operationNumber: invoiceNumber,
                 targetNewBalance,
                 account: targetAccount,
                 user,
                 departmentId: CurrentUser.CurrentBranchId.Value,
-                date: operationDate);
+                operationDate: operationDate);
 
             await AddWalletStampedDetailAsync(detail);
         }
@@ -458,12 +458,12 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                 creditor: creditor,
                 description,
                 operationType: operationType,
-                invoiceNumber: invoiceNumber,
+                operationNumber: invoiceNumber,
                 targetNewBalance,
                 account: targetAccount,
                 user,
                 departmentId: CurrentUser.CurrentBranchId.Value,
-                date: operationDate);
+                operationDate: operationDate);
 
             await AddWalletStampedDetailAsync(detail);
         }

@@ -43,7 +43,7 @@ public class TransferVoucherBusiness : Business
         if (!await _validation.IsCorrectAsync(EnumPermission.AddVoucher))
             return _validation.Response!;
 
-        var paymentAccounts = await UnitOfWork.Accounts.GetAccountsAsync(null, x => x.CustomModel(), x => x.GetPaymentAndTreasuryAccounts());
+        var paymentAccounts = await UnitOfWork.Accounts.GetAccountsAsync(null, x => x.ToCustomModel(), x => x.GetPaymentAndTreasuryAccounts());
         var maxNumber = await UnitOfWork.TransferVouchers.GetMaxNumberAsync(type);
         return Success(new PreLoadModel { PaymentAccounts = paymentAccounts, MaxNumber = maxNumber });
     }
@@ -53,11 +53,11 @@ public class TransferVoucherBusiness : Business
         if (!await _validation.IsCorrectAsync(EnumPermission.AddVoucher))
             return _validation.Response!;
 
-        var paymentAccounts = await UnitOfWork.Accounts.GetAccountsAsync(null, x => x.CustomModel(), x => x.GetPaymentAndTreasuryAccounts());
+        var paymentAccounts = await UnitOfWork.Accounts.GetAccountsAsync(null, x => x.ToCustomModel(), x => x.GetPaymentAndTreasuryAccounts());
 
         var sessionValue = await UnitOfWork.SessionDetails.GetSessionValueAsync(sessionId);
 
-        await UnitOfWork.Banks.SearchAsync(x => x.KeyValuePair(), x => x.IgnoreDeleted());
+        await UnitOfWork.Banks.SearchAsync(x => x.ToKeyValuePair(), x => x.IgnoreDeleted());
 
         var maxNumber = await UnitOfWork.TransferVouchers.GetMaxNumberAsync(type);
         return Success(new PreLoadSessionModel
@@ -73,7 +73,7 @@ public class TransferVoucherBusiness : Business
         if (!await _validation.IsCorrectAsync(EnumPermission.AddVoucher))
             return _validation.Response!;
 
-        var paymentAccounts = await UnitOfWork.Accounts.GetAccountsAsync(null, x => x.CustomModel(), x => x.GetActiveAccounts());
+        var paymentAccounts = await UnitOfWork.Accounts.GetAccountsAsync(null, x => x.ToCustomModel(), x => x.GetActiveAccounts());
 
         var ClaimDetail = await UnitOfWork.ClaimsMenuDetails.FindAsync(claimId);
         if (ClaimDetail == null)
@@ -414,7 +414,7 @@ public class TransferVoucherBusiness : Business
 
         var sourceAccounts = await UnitOfWork.Accounts.GetAccountsAsync(
             null,
-            x => x.CustomModel(),
+            x => x.ToCustomModel(),
             x => x.GetPaymentAndTreasuryAccounts());
 
         var allDepartments = await UnitOfWork.Departments.GetAllAsync();
@@ -698,8 +698,7 @@ public class TransferVoucherBusiness : Business
                     detail.ItemExpiryDate,
                     detail.State,
                     detail.PurchaseOutReduction,
-                    Core.Models.Enums.InventoryDetails.InventorySource.Transfer,
-                    PurchaseInvoiceId: null);
+                    Core.Models.Enums.InventoryDetails.InventorySource.Transfer);
 
                 await UnitOfWork.InventoryDetails.AddAsync(mirrorDetail);
             }

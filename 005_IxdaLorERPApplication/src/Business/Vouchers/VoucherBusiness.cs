@@ -354,7 +354,7 @@ public class VoucherBusiness : Business
             user: user,
             bank: bank,
             operationType: model.Type == VoucherType.Exchange ? OperationType.ReceiptVoucher : OperationType.ExchangeVoucher,
-            operationNumber: model.Number.ToString(),
+            oprationRefrence: model.Number.ToString(),
             departmentId: CurrentUser.CurrentBranchId!.Value,
             isReserved: false
         );
@@ -541,7 +541,7 @@ public class VoucherBusiness : Business
             user: user,
             bank: bank,
             operationType: model.Type == VoucherType.Receive ? OperationType.ExchangeVoucher : OperationType.ReceiptVoucher,
-            operationNumber: model.Number.ToString(),
+            oprationRefrence: model.Number.ToString(),
             departmentId: CurrentUser.CurrentBranchId!.Value,
             isReserved: model.IsReserved
         );

@@ -64,7 +64,7 @@ namespace IxdaLor.ERP.Application.Handlers.Customer.Commands.Create
             // The account is created in the base currency with the CUSTOMER type and is attached
             // to the parent tree node.
             var account = new Account(request.Input.Name, accountNumber, AccountType.Customer,
-                request.Input.IsActive, accountTree, currency: baseCurrency);
+                request.Input.IsActive, accountTree, baseCurrency: baseCurrency);
 
             // Customers created here are always of type BUYER.
             var customerResult = new Core.Entities.Customers.Customer(account, CustomerType.Customer, request.Input.AllowedValue,

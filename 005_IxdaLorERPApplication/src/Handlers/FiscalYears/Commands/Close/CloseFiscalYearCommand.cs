@@ -133,8 +133,8 @@ public class CloseFiscalYearCommandHandler : ICommandHandler<CloseFiscalYearComm
 
             var detail = new Core.Entities.AccountingComponent.BonodAccount.AccountDetail(
                 number: closeNumber,
-                debit: debit,
-                credit: credit,
+                debtor: debit,
+                creditor: credit,
                 $"إقفال {fy.Code}",
                 operationType: OperationType.CloseYear,
                 -1,
@@ -161,8 +161,8 @@ public class CloseFiscalYearCommandHandler : ICommandHandler<CloseFiscalYearComm
 
             var profitDetail = new Core.Entities.AccountingComponent.BonodAccount.AccountDetail(
                 number: profitNumber,
-                debit: debit,
-                credit: credit,
+                debtor: debit,
+                creditor: credit,
                 $"صافي ربح/خسارة {fy.Code}",
                 operationType: OperationType.CloseYear,
                 -1,
@@ -193,8 +193,8 @@ public class CloseFiscalYearCommandHandler : ICommandHandler<CloseFiscalYearComm
 
         var profitClose = new Core.Entities.AccountingComponent.BonodAccount.AccountDetail(
             number: profitNumber,
-            debit: debit,
-            credit: credit,
+            debtor: debit,
+            creditor: credit,
             $"تحويل ربح {fy.Code} إلى رأس المال",
             operationType: OperationType.CloseYear,
             -1,
@@ -214,8 +214,8 @@ public class CloseFiscalYearCommandHandler : ICommandHandler<CloseFiscalYearComm
 
         var capitalDetail = new Core.Entities.AccountingComponent.BonodAccount.AccountDetail(
             number: capitalNumber,
-            debit: capitalDebit,
-            credit: capitalCredit,
+            debtor: capitalDebit,
+            creditor: capitalCredit,
             $"رصيد {fy.Code} المُحوَّل من الأرباح",
             operationType: OperationType.CloseYear,
             -1,

@@ -108,7 +108,7 @@ public class CreateItemCommandHandler : ICommandHandler<CreateItemCommand, Outpu
             boxesBalaita:input.BoxesBalaita,
             itemMeasureUnits:itemMeasureUnits,
             category:category,
-            number: number,
+            itemNumber: number,
             numberAlarmDays:input.NumberAlarmDays,
             sizelevel: input.Sizelevel ,
             alertInPurchase: input.AlertInPurchase,

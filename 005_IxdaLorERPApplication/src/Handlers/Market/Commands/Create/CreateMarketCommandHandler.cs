@@ -43,7 +43,7 @@ public  class CreateMarketCommandHandler(IUnitOfWork _unitOfWork,ICurrentUser _c
         // Example: with 41 children the new number is "10301" + "00042" = "1030100042".
         string accountNumberMarket = accountTreeMarket.Number + maxMarket.ToString().PadLeft(5, '0');
         var currency = await _unitOfWork.Currencies.GetBaseCurrencyAsync();
-        var account = new Account(request.Input.Name, accountNumberMarket, AccountType.Market, request.Input.IsActive, accountTreeMarket,currentUserId:default,currency);
+        var account = new Account(request.Input.Name, accountNumberMarket, AccountType.Market, request.Input.IsActive, accountTreeMarket,createdBy:default,currency);
         var customer = new Customer(account, CustomerType.Market,  request.Input.AllowedValue, request.Input.MaximumPaymentPeriod, request.Input.Number, request.Input.PhoneNumber, request.Input.IsVIP, request.Input.IsCompletedData, request.Input.Email, request.Input.Note, request.Input.StartDate, _currentUser.Id,request.Input.SecondPhoneNumber);
         var market = new Core.Entities.Markets.Market(customer,street, request.Input.OwnerName, request.Input.Classification, _currentUser.Id);
         // Added before the branch is set; the values are assigned on the tracked entities and

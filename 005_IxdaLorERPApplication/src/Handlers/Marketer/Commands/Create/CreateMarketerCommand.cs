@@ -83,8 +83,8 @@ namespace IxdaLor.ERP.Application.Handlers.Marketer.Commands.Create
                 number: accountNumber,
                 type: AccountType.Customer,
                 isActive: request.Input.IsActive,
-                accountTree: accountTree,
-                currency:baseCurrancy);
+                accountsTree: accountTree,
+                baseCurrency:baseCurrancy);
 
 
             var customer = new Core.Entities.Customers.Customer(
@@ -99,7 +99,7 @@ namespace IxdaLor.ERP.Application.Handlers.Marketer.Commands.Create
                 email: request.Input.Email,
                 note: request.Input.Note,
                 startDate: request.Input.StartDate,
-                userId: _currentUser.Id,
+                createdBy: _currentUser.Id,
                 secondPhoneNumber: request.Input.SecondPhoneNumber,
                 discountRatio:1);
 

@@ -52,7 +52,7 @@ namespace IxdaLor.ERP.Application.Handlers.Marketer.Queries.Preload
             var maxNumber = await _unitOfWork.Customers.GetMaxNumberAsync(CustomerType.Marketer);
             // Only places of type City are loaded, each shaped as a key/value pair for a selection
             // list.
-            var cities = await _unitOfWork.Places.GetAllAsync(PlaceType.City, p => p.KeyValuePair());
+            var cities = await _unitOfWork.Places.GetAllAsync(PlaceType.City, p => p.ToKeyValuePair());
 
             // Number holds the current highest marketer number as returned by the repository; any
             // increment for the new marketer is not done here.

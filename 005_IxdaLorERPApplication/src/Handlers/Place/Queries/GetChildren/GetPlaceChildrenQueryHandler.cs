@@ -30,7 +30,7 @@ public class GetPlaceChildrenQueryHandler(IUnitOfWork unitOfWork,
         // An unknown parent or a place with no children both yield an empty list, not a failure.
         var places = await _unitOfWork.Places
                                       .GetAllAsync<KeyValuePair>(request.ParentId,
-                                                                 static model => model.KeyValuePair());
+                                                                 static model => model.ToKeyValuePair());
 
         return Response.Success(places);
     }

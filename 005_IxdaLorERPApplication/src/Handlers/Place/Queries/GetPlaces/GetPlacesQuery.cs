@@ -36,7 +36,7 @@ namespace IxdaLor.ERP.Application.Handlers.Place.Queries.GetPlaces
             }
             // The search result is passed through as it is, so an empty result is still returned
             // as Success.
-            return Response<IEnumerable<OutputModel>>.Success(await _unitOfWork.Places.SearchAsync<OutputModel>(request.Filter.Name, request.Type, (Core.Entities.Places.Place c) => c.Model()));
+            return Response<IEnumerable<OutputModel>>.Success(await _unitOfWork.Places.SearchAsync<OutputModel>(request.Filter.Name, request.Type, (Core.Entities.Places.Place c) => c.ToModel()));
         }
     }
 }

@@ -38,15 +38,15 @@ namespace IxdaLor.ERP.Application.Handlers.Place.Queries.Preload
             }
             // Each place type is read in its own query, one after another. That makes seven
             // queries in all: four full models and three key/value lists.
-            List<OutputModel> countries = await _unitOfWork.Places.GetAllAsync<OutputModel>(PlaceType.Country, (Core.Entities.Places.Place c) => c.Model());
-            List<OutputModel> cities = await _unitOfWork.Places.GetAllAsync<OutputModel>(PlaceType.City, (Core.Entities.Places.Place c) => c.Model());
-            List<OutputModel> locations = await _unitOfWork.Places.GetAllAsync<OutputModel>(PlaceType.Location, (Core.Entities.Places.Place c) => c.Model());
-            List<OutputModel> streets = await _unitOfWork.Places.GetAllAsync<OutputModel>(PlaceType.Street, (Core.Entities.Places.Place c) => c.Model());
+            List<OutputModel> countries = await _unitOfWork.Places.GetAllAsync<OutputModel>(PlaceType.Country, (Core.Entities.Places.Place c) => c.ToModel());
+            List<OutputModel> cities = await _unitOfWork.Places.GetAllAsync<OutputModel>(PlaceType.City, (Core.Entities.Places.Place c) => c.ToModel());
+            List<OutputModel> locations = await _unitOfWork.Places.GetAllAsync<OutputModel>(PlaceType.Location, (Core.Entities.Places.Place c) => c.ToModel());
+            List<OutputModel> streets = await _unitOfWork.Places.GetAllAsync<OutputModel>(PlaceType.Street, (Core.Entities.Places.Place c) => c.ToModel());
             // Key/value lists of countries, cities and locations are loaded as the choices for a
             // parent place. Streets are never a parent, so no list is loaded for them.
-            List<Core.Shared.KeyValuePair> parentCountries = await _unitOfWork.Places.GetAllAsync<Core.Shared.KeyValuePair>(PlaceType.Country, (Core.Entities.Places.Place c) => c.KeyValuePair());
-            List<Core.Shared.KeyValuePair> parentCities = await _unitOfWork.Places.GetAllAsync<Core.Shared.KeyValuePair>(PlaceType.City, (Core.Entities.Places.Place c) => c.KeyValuePair());
-            List<Core.Shared.KeyValuePair> parentLocations = await _unitOfWork.Places.GetAllAsync<Core.Shared.KeyValuePair>(PlaceType.Location, (Core.Entities.Places.Place c) => c.KeyValuePair());
+            List<Core.Shared.KeyValuePair> parentCountries = await _unitOfWork.Places.GetAllAsync<Core.Shared.KeyValuePair>(PlaceType.Country, (Core.Entities.Places.Place c) => c.ToKeyValuePair());
+            List<Core.Shared.KeyValuePair> parentCities = await _unitOfWork.Places.GetAllAsync<Core.Shared.KeyValuePair>(PlaceType.City, (Core.Entities.Places.Place c) => c.ToKeyValuePair());
+            List<Core.Shared.KeyValuePair> parentLocations = await _unitOfWork.Places.GetAllAsync<Core.Shared.KeyValuePair>(PlaceType.Location, (Core.Entities.Places.Place c) => c.ToKeyValuePair());
             return Response<PreloadModel>.Success(new PreloadModel
             {
                 Countrys = countries,
