@@ -16,6 +16,9 @@ using System.Data;
 using System.Linq;
 using System.Text.Json;
 using System.Threading.Tasks;
+using IxdaLor.ERP.Core.Resources;
+using IxdaLor.ERP.Core.Models.Enums.BonodAccount;
+using IxdaLor.ERP.Resource;
 
 using Account = IxdaLor.ERP.Core.Entities.AccountingComponent.BonodAccount.Account;
 
@@ -48,7 +51,7 @@ namespace IxdaLor.ERP.Infrastructure.Seeders
                 if (transportAccount is not null)
                 {
                     transportExpense = new Expense(
-                        ExpenseClassifications.Classification.Administrative, 
+                        Core.Models.Enums.ExpenseClassifications.Classification.ShippingExpenses, 
                         transportAccount);
                     
                     await context.Expenses.AddAsync(transportExpense);
@@ -355,6 +358,76 @@ namespace IxdaLor.ERP.Infrastructure.Seeders
                     new Setting(SystemTreeNamesHealedKey, "true", SettingScope.Department, null));
                 await context.SaveChangesAsync();
             }
+        }
+
+        /// <summary>
+        /// The first level of the chart of accounts: assets, liabilities, revenues, expenses and
+        /// goods (AccountTreeNumbers).
+        /// </summary>
+        private static List<AccountsTree> GetFirstLevelAccountsTree() =>
+        [
+            new AccountsTree("الأصول", AccountTreeNumbers.Assets, false, AccountNature.Debtor, null),
+            new AccountsTree("الخصوم", AccountTreeNumbers.Liabilities, false, AccountNature.Creditor, null),
+            new AccountsTree("الإيرادات", AccountTreeNumbers.Revenues, false, AccountNature.Creditor, null),
+            new AccountsTree("المصروفات", AccountTreeNumbers.Expenses, false, AccountNature.Debtor, null),
+            new AccountsTree(Titles.Productos, AccountTreeNumbers.Productos, false, AccountNature.Debtor, null)
+        ];
+
+        /// <summary>
+        /// The second level, under the saved first-level nodes; the names are the ones the shared
+        /// system accounts look their parents up by.
+        /// </summary>
+        private static List<AccountsTree> GetSecondLevelAccountsTree(ERPDbContext context) =>
+            BuildLevel(context,
+            [
+                ("الأصول الثابتة", AccountTreeNumbers.FixedAssets),
+                ("الأصول المتداولة", AccountTreeNumbers.CurrentAssets),
+                ("المدينون", AccountTreeNumbers.Debtors),
+                (Titles.InterBranchAccounts, AccountTreeNumbers.InterBranchAccounts),
+                ("دائنون آخرون", AccountTreeNumbers.OtherCreditors),
+                (Titles.ShareCapital, AccountTreeNumbers.ShareCapital),
+                (Titles.Profit, AccountTreeNumbers.Profit),
+                (Titles.DiscountPayments, AccountTreeNumbers.DiscountPayments),
+                (Titles.SalesRevenue, AccountTreeNumbers.SalesRevenue),
+                (Titles.RecoveredPurchases, AccountTreeNumbers.RecoveredPurchases),
+                (Titles.GeneralExpenses1, AccountTreeNumbers.GeneralExpenses),
+                (Titles.ShippingExpenses, AccountTreeNumbers.ShippingExpenses),
+                (Titles.DiscountReceipts, AccountTreeNumbers.DiscountReceipts),
+                (Titles.Purchases, AccountTreeNumbers.Purchases),
+                (Titles.WagesAndSalaries, AccountTreeNumbers.WagesAndSalaries),
+                (Titles.RecoveredSales, AccountTreeNumbers.RecoveredSales),
+                (Titles.ExchangeRateDifference, AccountTreeNumbers.ExchangeRateDifferences),
+                (Titles.firstPeriodProductos, AccountTreeNumbers.FirstPeriodProductos),
+                (Titles.lastPeriodProducts, AccountTreeNumbers.LastPeriodProducts)
+            ]);
+
+        /// <summary>
+        /// The third level: cash, bank, cheques, customers, the inter-branch accounts and suppliers.
+        /// </summary>
+        private static List<AccountsTree> GetThirdLevelAccountsTree(ERPDbContext context) =>
+            BuildLevel(context,
+            [
+                (Titles.Cash, AccountTreeNumbers.Cash),
+                (Titles.Bank, AccountTreeNumbers.Bank),
+                (Titles.ChequesUnderCollection, AccountTreeNumbers.ChequesUnderCollection),
+                (Titles.Customers, AccountTreeNumbers.Customers),
+                (Titles.InterBranch, AccountsNumbers.InterBranchPrefix),
+                ("الموردون", AccountTreeNumbers.Supplier)
+            ]);
+
+        /// <summary>
+        /// Each node hangs under the saved node whose number is its own without the last two digits
+        /// and takes that parent's nature; a node whose parent is missing is left out.
+        /// </summary>
+        private static List<AccountsTree> BuildLevel(ERPDbContext context, (string Name, string Number)[] nodes)
+        {
+            var parentNumbers = nodes.Select(n => n.Number[..^2]).Distinct().ToList();
+            var parents = context.AccountsTrees.Where(t => parentNumbers.Contains(t.Number)).ToList();
+            return nodes
+                .Select(n => (n.Name, n.Number, Parent: parents.FirstOrDefault(p => p.Number == n.Number[..^2])))
+                .Where(n => n.Parent != null)
+                .Select(n => new AccountsTree(n.Name, n.Number, false, n.Parent!.Nature, n.Parent))
+                .ToList();
         }
     }
 }

@@ -11,6 +11,7 @@ using IxdaLor.ERP.Core.Domains.Departments;
 using IxdaLor.ERP.Core.Entities.Treasuries;
 using IxdaLor.ERP.Core.Entities;
 using IxdaLor.ERP.Core.Entities.Lockers;
+using IxdaLor.ERP.Core.Entities.CompanyInfos;
 
 namespace IxdaLor.ERP.Infrastructure.Seeders
 {
@@ -423,6 +424,33 @@ namespace IxdaLor.ERP.Infrastructure.Seeders
                 // Save changes to database
                 await context.SaveChangesAsync();
             }
+        }
+
+        /// <summary>
+        /// The base currency, the Denar (exchange rate 1, not editable), looked up by its code.
+        /// </summary>
+        public async Task SeedCurrenciesAsync(ERPDbContext context)
+        {
+            if (await context.Currencies.IgnoreQueryFilters().AnyAsync(c => c.Code == Titles.DenarCode))
+                return;
+
+            await context.Currencies.AddAsync(new Currency("دينار", Titles.DenarCode, 1m, false, Guid.Empty));
+            await context.SaveChangesAsync();
+        }
+
+        /// <summary>
+        /// The company information keys CompanyInfoRepository reads, each added empty when missing.
+        /// </summary>
+        public async Task SeedInfosAsync(ERPDbContext context)
+        {
+            string[] keys = ["Name", "Image", "CompanyNote", "Phone", "Email", "Address"];
+            var existing = await context.Infos.Select(i => i.Id).ToListAsync();
+            var missing = keys.Except(existing).Select(key => new Info { Id = key, Value = string.Empty }).ToList();
+            if (missing.Count == 0)
+                return;
+
+            await context.Infos.AddRangeAsync(missing);
+            await context.SaveChangesAsync();
         }
     }
 }

@@ -10,6 +10,24 @@ using IxdaLor.ERP.Core.Entities.ItemComponent.ItemMovements;
 using IxdaLor.ERP.Core.Extensions;
 using IxdaLor.ERP.Core.Models.Enums.ItemDamages;
 using IxdaLor.ERP.Core.Resources;
+using IxdaLor.ERP.Core.Entities.AccountTransfers;
+using IxdaLor.ERP.Core.Entities.Customers;
+using IxdaLor.ERP.Core.Entities.InventoryDetailAccountingHistories;
+using IxdaLor.ERP.Core.Entities.ItemDamages;
+using IxdaLor.ERP.Core.Entities.ManualRecoveredPurchases;
+using IxdaLor.ERP.Core.Entities.ManualRecoveredSales;
+using IxdaLor.ERP.Core.Entities.Marketers;
+using IxdaLor.ERP.Core.Entities.Markets;
+using IxdaLor.ERP.Core.Entities.PurchaseExpenses;
+using IxdaLor.ERP.Core.Entities.PurchaseInvoices;
+using IxdaLor.ERP.Core.Entities.RecoveredPurchases;
+using IxdaLor.ERP.Core.Entities.RecoveredSales;
+using IxdaLor.ERP.Core.Entities.SalesInvoices;
+using IxdaLor.ERP.Core.Entities.Sessions;
+using IxdaLor.ERP.Core.Entities.TransferVouchers;
+using IxdaLor.ERP.Core.Entities.Treasuries;
+using IxdaLor.ERP.Core.Entities.UserLogs;
+using IxdaLor.ERP.Core.Entities.Vouchers;
 
 namespace IxdaLor.ERP.Infrastructure.Seeders;
 
@@ -406,4 +424,141 @@ INNER JOIN renumbered r ON r.[Id] = t.[Id];
     }
 
     private static readonly IPasswordHasherService PasswordHasher = new PasswordHasherService();
+
+    /// <summary>
+    /// Invoices and returns with no department move to the main department.
+    /// </summary>
+    public async Task BackfillInvoiceDepartmentsAsync(ERPDbContext context)
+    {
+        if (await ExistingMainDepartmentIdAsync(context) is not Guid mainId) return;
+        await AssignMainDepartmentAsync<SalesInvoice>(context, mainId, []);
+        await AssignMainDepartmentAsync<PurchaseInvoice>(context, mainId, []);
+        await AssignMainDepartmentAsync<RecoveredSale>(context, mainId, []);
+        await AssignMainDepartmentAsync<RecoveredPurchase>(context, mainId, []);
+        await AssignMainDepartmentAsync<ManualRecoveredSale>(context, mainId, []);
+        await AssignMainDepartmentAsync<ManualRecoveredPurchase>(context, mainId, []);
+    }
+
+    /// <summary>
+    /// Vouchers, transfers, account entries and purchase expenses.
+    /// </summary>
+    public async Task BackfillAccountingDepartmentsAsync(ERPDbContext context)
+    {
+        if (await ExistingMainDepartmentIdAsync(context) is not Guid mainId) return;
+        await AssignMainDepartmentAsync<Voucher>(context, mainId, ["Type"]);
+        await AssignMainDepartmentAsync<TransferVoucher>(context, mainId, ["Type"]);
+        await AssignMainDepartmentAsync<AccountTransfer>(context, mainId, []);
+        await AssignMainDepartmentAsync<AccountDetail>(context, mainId);
+        await AssignMainDepartmentAsync<PurchaseExpense>(context, mainId);
+    }
+
+    /// <summary>
+    /// Stock movements, damages, cash sessions, the user log and the inventory accounting history.
+    /// </summary>
+    public async Task BackfillMovementAndAuditDepartmentsAsync(ERPDbContext context)
+    {
+        if (await ExistingMainDepartmentIdAsync(context) is not Guid mainId) return;
+        await AssignMainDepartmentAsync<ItemMovement>(context, mainId);
+        await AssignMainDepartmentAsync<ItemDamage>(context, mainId, ["DamageState"]);
+        await AssignMainDepartmentAsync<Session>(context, mainId);
+        await AssignMainDepartmentAsync<UserLog>(context, mainId);
+        await AssignMainDepartmentAsync<InventoryDetailAccountingHistory>(context, mainId);
+    }
+
+    /// <summary>
+    /// Customers, suppliers, treasuries, inventories and users.
+    /// </summary>
+    public async Task BackfillCustomerSupplierTreasuryDepartmentsAsync(ERPDbContext context)
+    {
+        if (await ExistingMainDepartmentIdAsync(context) is not Guid mainId) return;
+        await AssignMainDepartmentAsync<Customer>(context, mainId, ["Type"]);
+        await AssignMainDepartmentAsync<Supplier>(context, mainId, []);
+        await AssignMainDepartmentAsync<Treasury>(context, mainId);
+        await AssignMainDepartmentAsync<Inventory>(context, mainId);
+        await AssignMainDepartmentAsync<User>(context, mainId);
+    }
+
+    public async Task BackfillMarketerDepartmentsAsync(ERPDbContext context)
+    {
+        if (await ExistingMainDepartmentIdAsync(context) is not Guid mainId) return;
+        await AssignMainDepartmentAsync<Marketer>(context, mainId);
+    }
+
+    public async Task BackfillMarketDepartmentsAsync(ERPDbContext context)
+    {
+        if (await ExistingMainDepartmentIdAsync(context) is not Guid mainId) return;
+        await AssignMainDepartmentAsync<Market>(context, mainId);
+    }
+
+    /// <summary>
+    /// Accounts of customers, suppliers and treasuries take their owner's department when they
+    /// have none, unless that department already holds an account with the same number. Shared
+    /// system accounts (no owner) keep no department.
+    /// </summary>
+    public async Task BackfillDepartmentalAccountDepartmentsAsync(ERPDbContext context)
+    {
+        var accounts = context.Accounts.IgnoreQueryFilters();
+        var customers = context.Customers.IgnoreQueryFilters().Where(c => c.DepartmentId != null).Select(c => new { c.AccountId, c.DepartmentId });
+        var suppliers = context.Suppliers.IgnoreQueryFilters().Where(s => s.DepartmentId != null).Select(s => new { s.AccountId, s.DepartmentId });
+        var treasuries = context.Treasuries.IgnoreQueryFilters().Where(t => t.DepartmentId != null).Select(t => new { t.AccountId, t.DepartmentId });
+
+        foreach (var owners in new[] { customers, suppliers, treasuries })
+        {
+            await accounts
+                .Where(a => a.DepartmentId == null
+                            && owners.Any(o => o.AccountId == a.Id
+                                               && !accounts.Any(other => other.Number == a.Number && other.DepartmentId == o.DepartmentId)))
+                .ExecuteUpdateAsync(s => s.SetProperty(a => a.DepartmentId,
+                    a => owners.Where(o => o.AccountId == a.Id).Select(o => o.DepartmentId).First()));
+        }
+    }
+
+    /// <summary>
+    /// The main department's id when its row exists, otherwise null (nothing to move rows to).
+    /// </summary>
+    private static async Task<Guid?> ExistingMainDepartmentIdAsync(ERPDbContext context)
+    {
+        var mainId = await GetMainDepartmentIdAsync(context);
+        return await context.Departments.IgnoreQueryFilters().AnyAsync(d => d.Id == mainId) ? mainId : null;
+    }
+
+    /// <summary>
+    /// Rows of T with no department move to the main department. When T numbers its rows per
+    /// department (numberPartition given), rows whose number would clash are renumbered first.
+    /// </summary>
+    private static async Task AssignMainDepartmentAsync<T>(ERPDbContext context, Guid mainId, string[]? numberPartition = null) where T : class
+    {
+        if (numberPartition is not null)
+            await RenumberConflictingNullDepartmentRowsAsync(context, context.Model.FindEntityType(typeof(T))!.GetTableName()!, numberPartition, mainId);
+
+        await context.Set<T>()
+            .IgnoreQueryFilters()
+            .Where(e => EF.Property<Guid?>(e, "DepartmentId") == null)
+            .ExecuteUpdateAsync(s => s.SetProperty(e => EF.Property<Guid?>(e, "DepartmentId"), (Guid?)mainId));
+    }
+
+    private const string InventoryCostsUpdatedAfterYearKey = "InventoryCostsUpdatedAfterYear";
+
+    /// <summary>
+    /// Once a year has passed since the first purchase invoice, each batch is costed at its
+    /// purchase-out cost (PurchaseOutReduction, where set), as the inventory screen's yearly update
+    /// reads it. Runs once, recorded by a Settings row.
+    /// </summary>
+    public async Task UpdateInventoryCostsAfterYearAsync(ERPDbContext context)
+    {
+        if (await context.Settings.AnyAsync(s => s.Key == InventoryCostsUpdatedAfterYearKey))
+            return;
+
+        var firstInvoiceDate = await context.PurchaseInvoices.IgnoreQueryFilters().MinAsync(p => (DateTime?)p.Date);
+        if (firstInvoiceDate is null || DateTime.Now < firstInvoiceDate.Value.AddYears(1))
+            return;
+
+        await context.InventoryDetails
+            .IgnoreQueryFilters()
+            .Where(d => d.PurchaseOutReduction > 0 && d.PurchasePrice != d.PurchaseOutReduction)
+            .ExecuteUpdateAsync(s => s.SetProperty(d => d.PurchasePrice, d => d.PurchaseOutReduction));
+
+        await context.Settings.AddAsync(new Setting(InventoryCostsUpdatedAfterYearKey, "true", SettingScope.Global, null));
+        await context.SaveChangesAsync();
+    }
 }

@@ -11,6 +11,23 @@ using IxdaLor.ERP.Core.Entities.ItemComponent.ItemMovements;
 using IxdaLor.ERP.Core.Entities.Outbox;
 using IxdaLor.ERP.Core.Extensions.ItemMovements;
 using IxdaLor.ERP.Core.Resources;
+using IxdaLor.ERP.Application.Dtos.Send.Wallets.V1;
+using IxdaLor.ERP.Core.Entities.AccountTransfers;
+using IxdaLor.ERP.Core.Entities.ItemDamages;
+using IxdaLor.ERP.Core.Entities.ManualRecoveredPurchases;
+using IxdaLor.ERP.Core.Entities.ManualRecoveredSales;
+using IxdaLor.ERP.Core.Entities.ManufacturingExpenses;
+using IxdaLor.ERP.Core.Entities.PurchaseInvoices;
+using IxdaLor.ERP.Core.Entities.RecoveredPurchases;
+using IxdaLor.ERP.Core.Entities.RecoveredSales;
+using IxdaLor.ERP.Core.Entities.SalesInvoices;
+using IxdaLor.ERP.Core.Entities.Sessions;
+using IxdaLor.ERP.Core.Entities.Shortcomings;
+using IxdaLor.ERP.Core.Entities.TransferVouchers;
+using IxdaLor.ERP.Core.Entities.Vouchers;
+using IxdaLor.ERP.Core.Models.Enum.ItemMovements;
+using IxdaLor.ERP.Core.Models.Enums.BonodAccount;
+using IxdaLor.ERP.Resource;
 
 namespace IxdaLor.ERP.Infrastructure.Seeders;
 
@@ -144,129 +161,76 @@ public partial class Seeder(
     }
 
     /// <summary>
-    /// Recomputes running stock balances for every non-deleted movement with BalanceVersion 0,
-    /// grouped by item, department and inventory. A null department or inventory is keyed as
-    /// Guid.Empty, so null and empty ids share one scope.
+    /// Fills the running stock balance (QuantityBefore/QuantityAfter) of the movements that carry
+    /// none. A movement's balance is the item's on-hand stock over all inventories, as the
+    /// movement stamper writes it, so the chain is per item: movements are replayed in date order,
+    /// then creation order, and a movement that already carries a balance restarts the chain at
+    /// its stored after-quantity. An item's first movements start from zero.
     /// </summary>
     public async Task BackfillItemMovementBalancesAsync(ERPDbContext context)
     {
-        var movements = await context.ItemMovements
-            .IgnoreQueryFilters()
-            .Where(m => !m.IsDeleted)
-            .ToListAsync();
-
-        // Nothing is created or saved when there are no movements.
-        if (movements.Count == 0)
+        // Nothing is loaded or saved when every movement already carries its balance.
+        if (!await context.ItemMovements.IgnoreQueryFilters().AnyAsync(m => m.QuantityAfter == null))
             return;
 
-        var adjustmentDeltas = await LoadAdjustmentDeltasAsync(context);
-
-        var measureUnitIds = movements
-            .Select(m => m.ItemMeasureUnitId)
-            .Distinct()
-            .ToArray();
-
-        var measureUnits = await context.ItemMeasureUnits
+        var movements = await context.ItemMovements
             .IgnoreQueryFilters()
-            .Where(m => measureUnitIds.Contains(m.Id))
+            .Include(m => m.ItemMeasureUnit)
             .ToListAsync();
 
-        var measureUnitsById = measureUnits.ToDictionary(m => m.Id);
-        var balanceScopes = movements
-            .Select(m => new
-            {
-                m.ItemMeasureUnit.ItemId,
-                m.DepartmentId,
-                m.InventoryId
-            })
-            .Distinct()
-            .ToArray();
-
-        // Balances are loaded only by item id, so rows for other departments or inventories of the
-        // same items come back as well. The dictionary below keeps the first row per scope.
-        var existingBalances = await context.ItemMovementBalances
-            .IgnoreQueryFilters()
-            .Where(b => balanceScopes.Select(s => s.ItemId).Contains(b.ItemId))
-            .ToListAsync();
-
-        var balancesByScope = existingBalances
-            .GroupBy(b => (
-                b.ItemId,
-                DepartmentKey: b.DepartmentId ?? Guid.Empty,
-                InventoryKey: b.InventoryId ?? Guid.Empty))
-            .ToDictionary(g => g.Key, g => g.First());
-
-        var scopes = await context.ItemMovementBalances
-            .IgnoreQueryFilters()
-            .Where(b => balanceScopes.Select(s => s.ItemId).Contains(b.ItemId))
-            .Select(b => new
-            {
-                b.ItemId,
-                b.DepartmentId,
-                b.InventoryId
-            })
-            .Distinct()
-            .ToDictionaryAsync(
-                s => (
-                    s.ItemId,
-                    DepartmentKey: s.DepartmentId ?? Guid.Empty,
-                    InventoryKey: s.InventoryId ?? Guid.Empty),
-                s => true);
-
-        foreach (var scope in balanceScopes)
-        {
-            var key = (scope.ItemId, scope.DepartmentId ?? Guid.Empty, scope.InventoryId ?? Guid.Empty);
-            if (scopes.ContainsKey(key))
-                continue;
-
-            var balance = new ItemMovementBalance(scope.ItemId, scope.DepartmentId, scope.InventoryId);
-            context.ItemMovementBalances.Add(balance);
-            balancesByScope[key] = balance;
-        }
-
-        // Movements with BalanceVersion 0 are replayed in date order, then creation order, so each
-        // one's before and after quantities chain from the one before it in the same item,
-        // department and inventory scope.
-        foreach (var movement in movements.Where(m => m.BalanceVersion == 0).OrderBy(m => m.Date).ThenBy(m => m.CreatedAt))
-        {
-            // A movement whose delta cannot be worked out is skipped, leaving its ledger
-            // quantities and the balance untouched.
-            if (!TryGetBackfillDelta(movement, adjustmentDeltas, out var delta))
-                continue;
-
-            var unit = measureUnitsById[movement.ItemMeasureUnitId];
-            var key = (
-                unit.ItemId,
-                movement.DepartmentId ?? Guid.Empty,
-                movement.InventoryId ?? Guid.Empty);
-
-            // Movements whose scope was not in the first pass still get a balance row here, so the
-            // loop never depends on the pre-created set being complete.
-            if (!balancesByScope.TryGetValue(key, out var balance))
-            {
-                balance = new ItemMovementBalance(unit.ItemId, movement.DepartmentId, movement.InventoryId);
-                context.ItemMovementBalances.Add(balance);
-                balancesByScope[key] = balance;
-            }
-
-            // Both sides are normalized, so the before value written to the movement matches the
-            // balance after rounding to the balance scale.
-            var before = ItemMovementBalance.NormalizeQuantity(balance.Quantity);
-            var after = ItemMovementBalance.NormalizeQuantity(before + delta);
-
-            balance.SetQuantity(after);
-            movement.SetLedgerQuantities(before, after);
-        }
-
+        ReplayBalances(movements, BuildAdjustmentDeltas(movements));
         await context.SaveChangesAsync();
     }
+
+    /// <summary>
+    /// The balance walk of BackfillItemMovementBalancesAsync over loaded movements (their units
+    /// loaded). Internal so the rules can be exercised without a database.
+    /// </summary>
+    internal static void ReplayBalances(
+        IEnumerable<ItemMovement> movements,
+        IReadOnlyDictionary<(int OperationNumber, Guid? DepartmentId, Guid ItemId), decimal> adjustmentDeltas)
+    {
+        foreach (var item in movements.GroupBy(m => m.ItemMeasureUnit.ItemId))
+        {
+            decimal running = 0m;
+            foreach (var movement in item.OrderBy(m => m.Date).ThenBy(m => m.CreatedAt))
+            {
+                // An already stamped movement keeps its snapshot and carries the chain on.
+                if (movement.QuantityAfter is not null)
+                {
+                    running = movement.QuantityAfter.Value;
+                    continue;
+                }
+
+                // A movement whose delta cannot be worked out is skipped, leaving its ledger
+                // quantities and the running balance untouched.
+                if (!TryGetBackfillDelta(movement, adjustmentDeltas, out var delta))
+                    continue;
+
+                // Both sides are normalized, so the before value matches the column scale.
+                var before = NormalizeQuantity(running);
+                var after = NormalizeQuantity(before + delta);
+
+                movement.SetBalances(before, after);
+                running = after;
+            }
+        }
+    }
+
+    /// <summary>
+    /// The balance columns are decimal(18, 9).
+    /// </summary>
+    private const int BalanceScale = 9;
+
+    private static decimal NormalizeQuantity(decimal quantity) =>
+        decimal.Round(quantity, BalanceScale, MidpointRounding.ToPositiveInfinity);
 
     /// <summary>
     /// Resolves how much a movement changes stock, in base units. The type's sign comes first, then
     /// any stored before and after pair, then the adjustment lookup. A false return means the
     /// movement is skipped.
     /// </summary>
-    private static bool TryGetBackfillDelta(
+    internal static bool TryGetBackfillDelta(
         ItemMovement movement,
         IReadOnlyDictionary<(int OperationNumber, Guid? DepartmentId, Guid ItemId), decimal> adjustmentDeltas,
         out decimal delta)
@@ -287,68 +251,41 @@ public partial class Seeder(
         }
 
         // The adjustment key is operation number, department and item, which is the same key
-        // LoadAdjustmentDeltasAsync builds.
+        // BuildAdjustmentDeltas builds.
         var adjustmentKey = (movement.OperationNumber, movement.DepartmentId, movement.ItemMeasureUnit.ItemId);
         return adjustmentDeltas.TryGetValue(adjustmentKey, out delta);
     }
 
     /// <summary>
-    /// Builds a delta per adjustment key from its stored before and after quantities. Adjustments
-    /// missing either value add no entry.
+    /// Builds a delta per adjustment key from the stored before and after quantities of the
+    /// adjustment movements. Adjustments missing either value add no entry.
     /// </summary>
-    private static async Task<Dictionary<(int OperationNumber, Guid? DepartmentId, Guid ItemId), decimal>>
-        LoadAdjustmentDeltasAsync(ERPDbContext context)
+    internal static Dictionary<(int OperationNumber, Guid? DepartmentId, Guid ItemId), decimal>
+        BuildAdjustmentDeltas(IEnumerable<ItemMovement> movements)
     {
-        var adjustments = await context.ItemMovements
-            .IgnoreQueryFilters()
-            .Where(m => !m.IsDeleted && m.ItemMovementType == ItemMovementType.Adjustment)
-            .ToListAsync();
-
-        var measureUnitIds = adjustments
-            .Select(a => a.ItemMeasureUnitId)
-            .Distinct()
-            .ToArray();
-
-        var units = await context.ItemMeasureUnits
-            .IgnoreQueryFilters()
-            .Where(m => measureUnitIds.Contains(m.Id))
-            .ToListAsync();
-
-        var unitsById = units.ToDictionary(m => m.Id);
-        var documentIds = adjustments.Select(a => a.DocumentId).Distinct().ToArray();
-
-        var documentInfos = await context.DocumentHeaders
-            .IgnoreQueryFilters()
-            .Where(d => documentIds.Contains(d.Id))
-            .Select(d => new { d.Id, d.CreatedAt })
-            .ToListAsync();
-
-        var documentCreatedAtById = documentInfos.ToDictionary(d => d.Id, d => d.CreatedAt);
         var adjustmentDeltas = new Dictionary<(int OperationNumber, Guid? DepartmentId, Guid ItemId), decimal>();
 
-        // Adjustments are ordered by their document's creation time, falling back to the movement
-        // date when the document is not found. A later adjustment with the same key overwrites an
-        // earlier one, so the last in this order wins.
-        foreach (var adjustment in adjustments
-            .OrderBy(a => documentCreatedAtById.GetValueOrDefault(a.DocumentId, a.Date))
-            .ThenBy(a => a.Date)
+        // Adjustments are taken in date, then creation order. A later adjustment with the same key
+        // overwrites an earlier one, so the last in this order wins.
+        foreach (var adjustment in movements
+            .Where(m => m.ItemMovementType == ItemMovementType.Adjustment)
+            .OrderBy(a => a.Date)
             .ThenBy(a => a.CreatedAt))
         {
             if (adjustment.QuantityBefore is null || adjustment.QuantityAfter is null)
                 continue;
 
-            var unit = unitsById[adjustment.ItemMeasureUnitId];
             var key = (
                 adjustment.OperationNumber,
                 adjustment.DepartmentId,
-                unit.ItemId);
+                adjustment.ItemMeasureUnit.ItemId);
 
             // The delta is the distance from before to the midpoint of before and after, rounded
             // up at the balance scale. For example, before 10 and after 15 give a midpoint of 12.5
             // and a delta of 2.5.
             var median = decimal.Round(
                 (adjustment.QuantityBefore.Value + adjustment.QuantityAfter.Value) / 2m,
-                ItemMovementBalance.Scale,
+                BalanceScale,
                 MidpointRounding.ToPositiveInfinity);
 
             adjustmentDeltas[key] = median - adjustment.QuantityBefore.Value;
@@ -357,528 +294,218 @@ public partial class Seeder(
         return adjustmentDeltas;
     }
 
+    /// <summary>
+    /// Accounts whose creation time was never set (the DateTime minimum) take their register date.
+    /// </summary>
     public async Task BackfillAccountCreatedAtAsync(ERPDbContext context)
     {
-        // Fills creation times that still hold the DateTimeOffset minimum from the earliest linked
-        // document header, trying each link in the COALESCE order. Rows that match no link are set
-        // to NULL by the COALESCE.
-        await context.Database.ExecuteSqlInterpolatedAsync($"""
-            UPDATE [Core].[Accounts]
-            SET [CreatedAt] = COALESCE(
-                (SELECT MIN(dh.[CreatedAt]) FROM [Core].[DocumentHeaders] dh WHERE dh.[Id] = [DocumentHeaderId]),
-                (SELECT MIN(dh.[CreatedAt]) FROM [Core].[DocumentHeaders] dh WHERE dh.[SalesInvoiceId] = [SalesInvoiceId]),
-                (SELECT MIN(dh.[CreatedAt]) FROM [Core].[DocumentHeaders] dh WHERE dh.[PurchaseInvoiceId] = [PurchaseInvoiceId]),
-                (SELECT MIN(dh.[CreatedAt]) FROM [Core].[DocumentHeaders] dh WHERE dh.[VoucherId] = [VoucherId]),
-                (SELECT MIN(dh.[CreatedAt]) FROM [Core].[DocumentHeaders] dh WHERE dh.[AccountTransferId] = [AccountTransferId]),
-                (SELECT MIN(dh.[CreatedAt]) FROM [Core].[DocumentHeaders] dh WHERE dh.[RecoverySaleId] = [RecoverySaleId]),
-                (SELECT MIN(dh.[CreatedAt]) FROM [Core].[DocumentHeaders] dh WHERE dh.[RecoveryPurchaseId] = [RecoveryPurchaseId]),
-                (SELECT MIN(dh.[CreatedAt]) FROM [Core].[DocumentHeaders] dh WHERE dh.[InventoryId] = [InventoryId] AND dh.[DocumentType] = N'InventoryTransferReception'),
-                (SELECT MIN(dh.[CreatedAt]) FROM [Core].[DocumentHeaders] dh WHERE dh.[Date] = [CreatedAt] AND dh.[CreatedAt] = [CreatedAt]),
-                (SELECT MIN(mo.[CreatedAt]) FROM [Core].[ManufacturingOperations] mo WHERE mo.[Id] = [ManufacturingOperationId]),
-                (SELECT MIN(id.[CreatedAt]) FROM [Core].[InventoryDetails] id WHERE id.[Id] = [InventoryDetailId]),
-                (SELECT MIN(idam.[CreatedAt]) FROM [Core].[ItemDamageMovements] idam WHERE idam.[Id] = [ItemDamageId]),
-                (SELECT MIN(dh.[CreatedAt]) FROM [Core].[DocumentHeaders] dh WHERE dh.[Id] = [CreatedAt]))
-            WHERE [CreatedAt] = CAST('0001-01-01T00:00:00.0000000+00:00' AS datetimeoffset);
-            """);
-    }
-
-    public async Task BackfillItemMovementCreatedAtAsync(ERPDbContext context)
-    {
-        // Pulls a movement's creation time back to its document's time when the movement is later.
-        // Documents still at the minimum value are skipped, so they never drag movements back to
-        // it.
-        await context.Database.ExecuteSqlRawAsync(
-            """
-            UPDATE m
-            SET m.[CreatedAt] = dh.[CreatedAt]
-            FROM [Core].[ItemMovements] m
-            INNER JOIN [Core].[DocumentHeaders] dh ON dh.[Id] = m.[DocumentId]
-            WHERE m.[CreatedAt] > dh.[CreatedAt]
-                AND dh.[CreatedAt] <> CAST('0001-01-01T00:00:00.0000000+00:00' AS datetimeoffset);
-            """);
-    }
-
-    public async Task BackfillDocumentCreatedAtAsync(ERPDbContext context)
-    {
-        // Sets a document header's creation time to the earliest non-minimum time among its
-        // movements, reception lines, inventories and departmental accounts, falling back to the
-        // document date when none exist. The WHERE repeats the same subquery to pick rows that are
-        // unset, equal to Date, or later than their earliest child.
-        await context.Database.ExecuteSqlInterpolatedAsync($"""
-            UPDATE d
-            SET d.[CreatedAt] = ISNULL(
-                (
-                    SELECT MIN(v.Dt)
-                    FROM (
-                        SELECT m.[CreatedAt] AS Dt
-                        FROM [Core].[ItemMovements] m
-                        WHERE m.[DocumentId] = d.[Id] AND m.[CreatedAt] <> CAST('0001-01-01T00:00:00.0000000+00:00' AS datetimeoffset)
-                        UNION ALL
-                        SELECT mol.[CreatedAt]
-                        FROM [Core].[ManufacturingOperationLines] mol
-                        INNER JOIN [Core].[InventoryTransferReceptions] itr ON itr.[Id] = mol.[InventoryTransferReceptionId]
-                        WHERE itr.[DocumentHeaderId] = d.[Id] AND mol.[CreatedAt] <> CAST('0001-01-01T00:00:00.0000000+00:00' AS datetimeoffset)
-                        UNION ALL
-                        SELECT ii.[CreatedAt]
-                        FROM [Core].[ItemInventories] ii
-                        INNER JOIN [Core].[InventoryTransferReceptions] itr ON itr.[Id] = ii.[InventoryTransferReceptionId]
-                        WHERE itr.[DocumentHeaderId] = d.[Id] AND ii.[CreatedAt] <> CAST('0001-01-01T00:00:00.0000000+00:00' AS datetimeoffset)
-                        UNION ALL
-                        SELECT dpa.[CreatedAt]
-                        FROM [Core].[DepartmentalAccounts] dpa
-                        WHERE dpa.[DocumentHeaderId] = d.[Id] AND dpa.[CreatedAt] <> CAST('0001-01-01T00:00:00.0000000+00:00' AS datetimeoffset)
-                        UNION ALL
-                        SELECT d.[Date] WHERE d.[CreatedAt] <> CAST('0001-01-01T00:00:00.0000000+00:00' AS datetimeoffset)
-                    ) v
-                ),
-                d.[Date]
-            )
-            FROM [Core].[DocumentHeaders] d
-            WHERE d.[CreatedAt] = CAST('0001-01-01T00:00:00.0000000+00:00' AS datetimeoffset)
-               OR d.[CreatedAt] = d.[Date]
-               OR d.[CreatedAt] > ISNULL(
-                    (
-                        SELECT MIN(v.Dt)
-                        FROM (
-                            SELECT m.[CreatedAt] AS Dt
-                            FROM [Core].[ItemMovements] m
-                            WHERE m.[DocumentId] = d.[Id] AND m.[CreatedAt] <> CAST('0001-01-01T00:00:00.0000000+00:00' AS datetimeoffset)
-                            UNION ALL
-                            SELECT mol.[CreatedAt]
-                            FROM [Core].[ManufacturingOperationLines] mol
-                            INNER JOIN [Core].[InventoryTransferReceptions] itr ON itr.[Id] = mol.[InventoryTransferReceptionId]
-                            WHERE itr.[DocumentHeaderId] = d.[Id] AND mol.[CreatedAt] <> CAST('0001-01-01T00:00:00.0000000+00:00' AS datetimeoffset)
-                            UNION ALL
-                            SELECT ii.[CreatedAt]
-                            FROM [Core].[ItemInventories] ii
-                            INNER JOIN [Core].[InventoryTransferReceptions] itr ON itr.[Id] = ii.[InventoryTransferReceptionId]
-                            WHERE itr.[DocumentHeaderId] = d.[Id] AND ii.[CreatedAt] <> CAST('0001-01-01T00:00:00.0000000+00:00' AS datetimeoffset)
-                            UNION ALL
-                            SELECT dpa.[CreatedAt]
-                            FROM [Core].[DepartmentalAccounts] dpa
-                            WHERE dpa.[DocumentHeaderId] = d.[Id] AND dpa.[CreatedAt] <> CAST('0001-01-01T00:00:00.0000000+00:00' AS datetimeoffset)
-                            UNION ALL
-                            SELECT d.[Date] WHERE d.[CreatedAt] <> CAST('0001-01-01T00:00:00.0000000+00:00' AS datetimeoffset)
-                        ) v
-                    ),
-                    d.[CreatedAt]
-                );
-            """);
-    }
-
-    public async Task BackfillDocumentHeaderCreatedAtAsync(ERPDbContext context)
-    {
-        // Aligns a header's creation time with its source record, choosing the first link that is
-        // set in CASE order. Only rows whose source time differs are updated.
-        await context.Database.ExecuteSqlInterpolatedAsync($"""
-            UPDATE d
-            SET d.[CreatedAt] = CASE
-                WHEN d.[SalesInvoiceId] IS NOT NULL THEN (SELECT [CreatedAt] FROM [Core].[SalesInvoices] WHERE [Id] = d.[SalesInvoiceId])
-                WHEN d.[PurchaseInvoiceId] IS NOT NULL THEN (SELECT [CreatedAt] FROM [Core].[PurchaseInvoices] WHERE [Id] = d.[PurchaseInvoiceId])
-                WHEN d.[VoucherId] IS NOT NULL THEN (SELECT [CreatedAt] FROM [Core].[Vouchers] WHERE [Id] = d.[VoucherId])
-                WHEN d.[AccountTransferId] IS NOT NULL THEN (SELECT [CreatedAt] FROM [Core].[AccountTransfers] WHERE [Id] = d.[AccountTransferId])
-                WHEN d.[RecoverySaleId] IS NOT NULL THEN (SELECT [CreatedAt] FROM [Core].[RecoverySales] WHERE [Id] = d.[RecoverySaleId])
-                WHEN d.[RecoveryPurchaseId] IS NOT NULL THEN (SELECT [CreatedAt] FROM [Core].[RecoveryPurchases] WHERE [Id] = d.[RecoveryPurchaseId])
-                WHEN d.[PortExpenseId] IS NOT NULL THEN (SELECT [CreatedAt] FROM [Core].[PortExpenses] WHERE [Id] = d.[PortExpenseId])
-                WHEN d.[AdvanceVoucherPortionId] IS NOT NULL THEN (SELECT [CreatedAt] FROM [Core].[AdvanceVoucherPortions] WHERE [Id] = d.[AdvanceVoucherPortionId])
-                WHEN d.[DocumentType] = N'InventoryTransferReception' AND d.[InventoryId] IS NOT NULL THEN (SELECT [CreatedAt] FROM [Core].[Inventories] WHERE [Id] = d.[InventoryId])
-                ELSE d.[CreatedAt]
-            END
-            FROM [Core].[DocumentHeaders] d
-            WHERE (d.[SalesInvoiceId] IS NOT NULL OR d.[PurchaseInvoiceId] IS NOT NULL OR d.[VoucherId] IS NOT NULL OR d.[AccountTransferId] IS NOT NULL OR d.[RecoverySaleId] IS NOT NULL OR d.[RecoveryPurchaseId] IS NOT NULL OR d.[PortExpenseId] IS NOT NULL OR d.[AdvanceVoucherPortionId] IS NOT NULL OR (d.[DocumentType] = N'InventoryTransferReception' AND d.[InventoryId] IS NOT NULL))
-              AND (SELECT src.[CreatedAt] FROM (
-                    SELECT [CreatedAt] FROM [Core].[SalesInvoices] WHERE [Id] = d.[SalesInvoiceId]
-                    UNION ALL SELECT [CreatedAt] FROM [Core].[PurchaseInvoices] WHERE [Id] = d.[PurchaseInvoiceId]
-                    UNION ALL SELECT [CreatedAt] FROM [Core].[Vouchers] WHERE [Id] = d.[VoucherId]
-                    UNION ALL SELECT [CreatedAt] FROM [Core].[AccountTransfers] WHERE [Id] = d.[AccountTransferId]
-                    UNION ALL SELECT [CreatedAt] FROM [Core].[RecoverySales] WHERE [Id] = d.[RecoverySaleId]
-                    UNION ALL SELECT [CreatedAt] FROM [Core].[RecoveryPurchases] WHERE [Id] = d.[RecoveryPurchaseId]
-                    UNION ALL SELECT [CreatedAt] FROM [Core].[PortExpenses] WHERE [Id] = d.[PortExpenseId]
-                    UNION ALL SELECT [CreatedAt] FROM [Core].[AdvanceVoucherPortions] WHERE [Id] = d.[AdvanceVoucherPortionId]
-                    UNION ALL SELECT [CreatedAt] FROM [Core].[Inventories] WHERE [Id] = d.[InventoryId] AND d.[DocumentType] = N'InventoryTransferReception'
-                ) src) != d.[CreatedAt];
-            """);
-    }
-
-    public async Task BackfillItemMovementCreatedAtFromDocumentsAsync(ERPDbContext context)
-    {
-        // Unlike the earlier movement pass, this copies the document time onto the movement
-        // whenever the two differ, not only when the movement is later.
-        await context.Database.ExecuteSqlRawAsync(
-            """
-            UPDATE m
-            SET m.[CreatedAt] = dh.[CreatedAt]
-            FROM [Core].[ItemMovements] m
-            INNER JOIN [Core].[DocumentHeaders] dh ON dh.[Id] = m.[DocumentId]
-            WHERE (m.[CreatedAt] <> dh.[CreatedAt])
-                AND dh.[CreatedAt] <> CAST('0001-01-01T00:00:00.0000000+00:00' AS datetimeoffset);
-            """);
-    }
-
-    public async Task DisableOrphanMainTreasuryAccountsAsync(ERPDbContext context)
-    {
-        // Moves main-treasury accounts from State 2 to State 1 when nothing refers to them: no
-        // warehouse, customer, supplier, departmental account, movement, document, transfer,
-        // cheque or third-person link.
-        await context.Database.ExecuteSqlInterpolatedAsync($"""
-            UPDATE a
-            SET a.[State] = 1
-            FROM [Core].[Accounts] a
-            WHERE a.[State] = 2
-                AND a.[IsDeleted] = 0
-                AND a.[TreasuryId] IN (SELECT [Id] FROM [Core].[Treasuries] WHERE [Type] = 0)
-                AND NOT EXISTS (SELECT 1 FROM [Core].[Accounts] wh WHERE wh.[WarehouseId] = a.[TreasuryId])
-                AND NOT EXISTS (SELECT 1 FROM [Core].[Customers] c WHERE c.[AccountingTreeNodeId] = a.[AccountingTreeNodeId])
-                AND NOT EXISTS (SELECT 1 FROM [Core].[Suppliers] sup WHERE sup.[AccountingTreeNodeId] = a.[AccountingTreeNodeId])
-                AND NOT EXISTS (SELECT 1 FROM [Core].[DepartmentalAccounts] dep WHERE dep.[AccountId] = a.[Id])
-                AND NOT EXISTS (SELECT 1 FROM [Core].[ItemMovements] im WHERE im.[AccountId] = a.[Id])
-                AND NOT EXISTS (SELECT 1 FROM [Core].[DocumentHeaders] dh WHERE dh.[AccountId] = a.[Id])
-                AND NOT EXISTS (SELECT 1 FROM [Core].[AccountTransfers] at WHERE at.[SourceAccountId] = a.[Id] OR at.[DestinationAccountId] = a.[Id])
-                AND NOT EXISTS (SELECT 1 FROM [Core].[ChequeTransactions] ct WHERE ct.[SourceTreasuryId] = a.[Id] OR ct.[DestinationTreasuryId] = a.[Id])
-                AND NOT EXISTS (SELECT 1 FROM [Core].[RecoveryThirdPersons] rtp WHERE rtp.[AccountId] = a.[Id]);
-            """);
+        await context.Accounts
+            .IgnoreQueryFilters()
+            .Where(a => a.CreatedAt == DateTime.MinValue)
+            .ExecuteUpdateAsync(s => s.SetProperty(a => a.CreatedAt, a => a.RegisterDate));
     }
 
     /// <summary>
-    /// Creates one wallet per transfer and settlement account for settlements that have no wallet,
-    /// and reuses an existing wallet that has the same transfer and account. Then it gives
-    /// transfers that have no operation date the earliest date of their document headers.
+    /// Movements with no creation time take their movement date.
+    /// </summary>
+    public async Task BackfillItemMovementCreatedAtAsync(ERPDbContext context)
+    {
+        await FillCreatedAtFromDateAsync<ItemMovement>(context);
+    }
+
+    /// <summary>
+    /// Rows of T (which has a nullable CreatedAt and a Date) with no creation time take their date.
+    /// </summary>
+    private static Task<int> FillCreatedAtFromDateAsync<T>(ERPDbContext context) where T : class =>
+        context.Set<T>()
+            .IgnoreQueryFilters()
+            .Where(e => EF.Property<DateTime?>(e, "CreatedAt") == null)
+            .ExecuteUpdateAsync(s => s.SetProperty(e => EF.Property<DateTime?>(e, "CreatedAt"), e => (DateTime?)EF.Property<DateTime>(e, "Date")));
+
+    /// <summary>
+    /// Invoices and returns with no creation time take their document date.
+    /// </summary>
+    public async Task BackfillDocumentCreatedAtAsync(ERPDbContext context)
+    {
+        await FillCreatedAtFromDateAsync<SalesInvoice>(context);
+        await FillCreatedAtFromDateAsync<PurchaseInvoice>(context);
+        await FillCreatedAtFromDateAsync<RecoveredSale>(context);
+        await FillCreatedAtFromDateAsync<RecoveredPurchase>(context);
+        await FillCreatedAtFromDateAsync<ManualRecoveredSale>(context);
+        await FillCreatedAtFromDateAsync<ManualRecoveredPurchase>(context);
+    }
+
+    /// <summary>
+    /// Vouchers, transfers, damages and shortcoming lists with no creation time take their date.
+    /// </summary>
+    public async Task BackfillDocumentHeaderCreatedAtAsync(ERPDbContext context)
+    {
+        await FillCreatedAtFromDateAsync<Voucher>(context);
+        await FillCreatedAtFromDateAsync<TransferVoucher>(context);
+        await FillCreatedAtFromDateAsync<AccountTransfer>(context);
+        await FillCreatedAtFromDateAsync<ItemDamage>(context);
+        await FillCreatedAtFromDateAsync<Shortcoming>(context);
+    }
+
+    /// <summary>
+    /// Sale and purchase movements take the creation time of their invoice (same number and
+    /// department) whenever the two differ; invoices with no creation time are skipped.
+    /// </summary>
+    public async Task BackfillItemMovementCreatedAtFromDocumentsAsync(ERPDbContext context)
+    {
+        var movements = context.ItemMovements.IgnoreQueryFilters();
+        var sales = context.SalesInvoices.IgnoreQueryFilters();
+        var purchases = context.PurchaseInvoices.IgnoreQueryFilters();
+
+        await movements
+            .Where(m => m.ItemMovementType == ItemMovementType.SaleBill
+                        && sales.Any(si => si.Number == m.OperationNumber && si.DepartmentId == m.DepartmentId
+                                           && si.CreatedAt != null && si.CreatedAt != m.CreatedAt))
+            .ExecuteUpdateAsync(s => s.SetProperty(m => m.CreatedAt,
+                m => sales.Where(si => si.Number == m.OperationNumber && si.DepartmentId == m.DepartmentId).Select(si => si.CreatedAt).First()));
+
+        await movements
+            .Where(m => m.ItemMovementType == ItemMovementType.PurchaseBill
+                        && purchases.Any(pi => pi.Number == m.OperationNumber && pi.DepartmentId == m.DepartmentId
+                                               && pi.CreatedAt != null && pi.CreatedAt != m.CreatedAt))
+            .ExecuteUpdateAsync(s => s.SetProperty(m => m.CreatedAt,
+                m => purchases.Where(pi => pi.Number == m.OperationNumber && pi.DepartmentId == m.DepartmentId).Select(pi => pi.CreatedAt).First()));
+    }
+
+    /// <summary>
+    /// Deactivates main-treasury accounts (number 1020100001) that no treasury uses and that have
+    /// no entries.
+    /// </summary>
+    public async Task DisableOrphanMainTreasuryAccountsAsync(ERPDbContext context)
+    {
+        var treasuries = context.Treasuries.IgnoreQueryFilters();
+        var details = context.AccountDetails.IgnoreQueryFilters();
+
+        await context.Accounts
+            .IgnoreQueryFilters()
+            .Where(a => a.IsActive
+                        && a.Type == AccountType.Treasury
+                        && a.Number == AccountsNumbers.CashTreasury
+                        && !treasuries.Any(t => t.AccountId == a.Id)
+                        && !details.Any(d => d.AccountId == a.Id))
+            .ExecuteUpdateAsync(s => s.SetProperty(a => a.IsActive, false));
+    }
+
+    /// <summary>
+    /// Every account without a wallet gets its wallet in the base (Denar) currency. Nothing is done
+    /// while the Denar currency is not seeded.
     /// </summary>
     public async Task BackfillWalletsAsync(ERPDbContext context)
     {
-        var oldIssueSettlements = await context.AccountTransferIssueSettlements
-            .Where(s => !s.IsDeleted && s.WalletId == null)
-            .Include(s => s.AccountTransfer)
+        var denar = await context.Currencies
+            .OrderBy(c => c.IsDeleted)
+            .FirstOrDefaultAsync(c => c.Code == Titles.DenarCode);
+        if (denar is null)
+            return;
+
+        var accounts = await context.Accounts
+            .IgnoreQueryFilters()
+            .Where(a => !context.Wallets.Any(w => w.AccountId == a.Id))
             .ToListAsync();
+        if (accounts.Count == 0)
+            return;
 
-        // Date and department are part of the Distinct key, so one transfer and account pair with
-        // several dates goes round the loop more than once. The existing-wallet lookup then reuses
-        // the wallet whenever it can be seen by the query.
-        var pairGroups = oldIssueSettlements
-            .Select(s => new
-            {
-                s.AccountTransferId,
-                AccountId = s.SettlementAccountId,
-                s.Account.CurrencyId,
-                s.Date,
-                s.DepartmentId
-            })
-            .Distinct()
-            .ToList();
-
-        foreach (var pair in pairGroups)
-        {
-            var existingWallet = await context.Wallets
-                .FirstOrDefaultAsync(w => w.AccountTransferId == pair.AccountTransferId
-                    && w.AccountId == pair.AccountId);
-
-            Guid walletId;
-            if (existingWallet is not null)
-            {
-                walletId = existingWallet.Id;
-            }
-            else
-            {
-                var wallet = new Wallet
-                {
-                    Recordable = Recordable.Create(pair.Date, pair.DepartmentId),
-                    AccountTransferId = pair.AccountTransferId,
-                    WalletType = WalletType.Issue,
-                    WalletStatus = WalletStatus.Arrived,
-                    DepartmentPermissionLevel = DepartmentPermissionLevel.None,
-                    DepartmentListId = null,
-                    TreasuryId = null,
-                    DepartmentId = pair.DepartmentId,
-                    CurrencyId = pair.CurrencyId,
-                    AccountId = pair.AccountId,
-                    Amount = null,
-                    Code = null,
-                    CodingPart = null,
-                    RequestNumber = null,
-                    LinkCode = null,
-                    DocumentNumber = null,
-                    Archive = false,
-                    Confirmed = false
-                };
-
-                // The new wallet is only tracked and not yet saved. The Id read here is the one
-                // written to the transactions by ExecuteUpdateAsync straight away.
-                await context.Wallets.AddAsync(wallet);
-                walletId = wallet.Id;
-            }
-
-            // ExecuteUpdateAsync writes directly to the database, outside the change tracker and
-            // before SaveChangesAsync runs.
-            await context.AccountTransactions
-                .Where(s => s.AccountTransferId == pair.AccountTransferId
-                    && s.SettlementAccountId == pair.AccountId
-                    && !s.IsDeleted
-                    && s.WalletId == null)
-                .ExecuteUpdateAsync(s => s.SetProperty(p => p.WalletId, walletId));
-        }
-
-        var oldReceiveSettlements = await context.AccountTransferReceiveSettlements
-            .Where(s => !s.IsDeleted && s.WalletId == null)
-            .Include(s => s.AccountTransfer)
-            .ToListAsync();
-
-        var receivePairGroups = oldReceiveSettlements
-            .Select(s => new
-            {
-                s.AccountTransferId,
-                AccountId = s.SettlementAccountId,
-                s.Account.CurrencyId,
-                s.Date,
-                s.DepartmentId
-            })
-            .Distinct()
-            .ToList();
-
-        foreach (var pair in receivePairGroups)
-        {
-            var existingWallet = await context.Wallets
-                .FirstOrDefaultAsync(w => w.AccountTransferId == pair.AccountTransferId
-                    && w.AccountId == pair.AccountId);
-
-            Guid walletId;
-            if (existingWallet is not null)
-            {
-                walletId = existingWallet.Id;
-            }
-            else
-            {
-                var wallet = new Wallet
-                {
-                    Recordable = Recordable.Create(pair.Date, pair.DepartmentId),
-                    AccountTransferId = pair.AccountTransferId,
-                    WalletType = WalletType.Receive,
-                    WalletStatus = WalletStatus.Arrived,
-                    DepartmentPermissionLevel = DepartmentPermissionLevel.None,
-                    DepartmentListId = null,
-                    TreasuryId = null,
-                    DepartmentId = pair.DepartmentId,
-                    CurrencyId = pair.CurrencyId,
-                    AccountId = pair.AccountId,
-                    Amount = null,
-                    Code = null,
-                    CodingPart = null,
-                    RequestNumber = null,
-                    LinkCode = null,
-                    DocumentNumber = null,
-                    Archive = false,
-                    Confirmed = false
-                };
-
-                await context.Wallets.AddAsync(wallet);
-                walletId = wallet.Id;
-            }
-
-            await context.AccountTransactions
-                .Where(s => s.AccountTransferId == pair.AccountTransferId
-                    && s.SettlementAccountId == pair.AccountId
-                    && !s.IsDeleted
-                    && s.WalletId == null)
-                .ExecuteUpdateAsync(s => s.SetProperty(p => p.WalletId, walletId));
-        }
-
-        var withoutDate = await context.AccountTransfers
-            .Where(t => t.OperationDate == DateOnly.MinValue)
-            .Include(t => t.SourceAccount)
-            .Include(t => t.DestinationAccount)
-            .ToListAsync();
-        
-        var transferIds = withoutDate.Select(t => t.Id).ToList();
-        var dochs = await context.DocumentHeaders.IgnoreQueryFilters()
-            .Where(d => !d.IsDeleted && d.AccountTransferId != null && transferIds.Contains(d.AccountTransferId!.Value))
-            .Select(d => new { d.AccountTransferId, d.Date })
-            .ToListAsync();
-        
-        var dochMap = dochs.GroupBy(d => d.AccountTransferId!.Value)
-            .ToDictionary(g => g.Key, g => g.Min(d => d.Date));
-
-        foreach (var transfer in withoutDate)
-        {
-            // Transfers with no linked document header keep their minimum operation date.
-            if (!dochMap.TryGetValue(transfer.Id, out var date)) continue;
-            transfer.OperationDate = date;
-            transfer.Date = date.ToDateTime(TimeOnly.MinValue);
-
-            if (transfer.SourceAccount is not null)
-                transfer.SourceAccount.OperationDate = date;
-            if (transfer.DestinationAccount is not null)
-                transfer.DestinationAccount.OperationDate = date;
-
-            // Only wallets still on the minimum document date are changed, so dates that are
-            // already set are kept.
-            await context.Wallets
-                .Where(w => w.AccountTransferId == transfer.Id && w.DocumentDate == DateOnly.MinValue)
-                .ExecuteUpdateAsync(w => w.SetProperty(x => x.DocumentDate, date));
-        }
+        foreach (var account in accounts)
+            await context.Wallets.AddAsync(new Wallet(account, denar));
 
         await context.SaveChangesAsync();
+    }
+
+    public async Task BackfillAccountTransferWalletsAsync(ERPDbContext context)
+    {
+        await BackfillDocumentWalletsAsync<AccountTransfer>(context, ("DebitWalletId", "DebitAccountId"), ("CreditWalletId", "CreditAccountId"));
+    }
+
+    public async Task BackfillPurchaseInvoiceWalletsAsync(ERPDbContext context)
+    {
+        await BackfillDocumentWalletsAsync<PurchaseInvoice>(context, ("TargetWalletId", "TargetAccountId"), ("PaymentWalletId", "PaymentAccountId"));
+    }
+
+    public async Task BackfillSalesInvoiceWalletsAsync(ERPDbContext context)
+    {
+        await BackfillDocumentWalletsAsync<SalesInvoice>(context, ("TargetWalletId", "TargetAccountId"), ("PaymentWalletId", "PaymentAccountId"));
+        await BackfillDocumentWalletsAsync<SalesInvoicePayment>(context, ("PaymentWalletId", "PaymentAccountId"));
     }
 
     /// <summary>
-    /// Works like BackfillWalletsAsync, but for voucher issue and receive settlements. Vouchers
-    /// without an operation date take the earliest date of their document headers.
+    /// Sales and purchase returns, manual ones included.
+    /// </summary>
+    public async Task BackfillRecoveredWalletsAsync(ERPDbContext context)
+    {
+        await BackfillDocumentWalletsAsync<RecoveredSale>(context, ("PaymentWalletId", "PaymentAccountId"));
+        await BackfillDocumentWalletsAsync<RecoveredPurchase>(context, ("PaymentWalletId", "PaymentAccountId"));
+        await BackfillDocumentWalletsAsync<ManualRecoveredSale>(context, ("PaymentWalletId", "PaymentAccountId"));
+        await BackfillDocumentWalletsAsync<ManualRecoveredPurchase>(context, ("PaymentWalletId", "PaymentAccountId"));
+    }
+
+    /// <summary>
+    /// The remaining wallet links: account entries, cash-session lines and manufacturing expenses.
+    /// </summary>
+    public async Task BackfillMiscDocumentWalletsAsync(ERPDbContext context)
+    {
+        await BackfillDocumentWalletsAsync<AccountDetail>(context, ("WalletId", "AccountId"));
+        await BackfillDocumentWalletsAsync<SessionDetail>(context, ("PaymentWalletId", "PaymentAccountId"));
+        await BackfillDocumentWalletsAsync<ManufacturingExpense>(context, ("PaymentWalletId", "PaymentAccountId"), ("TargetWalletId", "TargetAccountId"));
+    }
+
+    /// <summary>
+    /// Sets each wallet id a row of T left empty to the wallet of the paired account in the row's
+    /// currency (a CurrencyId column when T has one, else the Denar). Rows whose account has no
+    /// such wallet keep null.
+    /// </summary>
+    private static async Task BackfillDocumentWalletsAsync<T>(ERPDbContext context, params (string Wallet, string Account)[] links) where T : class
+    {
+        var denarId = await GetDenarIdAsync(context);
+        if (denarId is null)
+            return;
+
+        var entityType = context.Model.FindEntityType(typeof(T))!;
+        var hasCurrency = entityType.FindProperty("CurrencyId") != null;
+        Dictionary<(Guid AccountId, Guid CurrencyId), Guid>? wallets = null;
+
+        foreach (var (walletProperty, accountProperty) in links)
+        {
+            var rows = await context.Set<T>()
+                .IgnoreQueryFilters()
+                .Where(e => EF.Property<Guid?>(e, walletProperty) == null)
+                .ToListAsync();
+            if (rows.Count == 0)
+                continue;
+
+            wallets ??= (await context.Wallets.IgnoreQueryFilters()
+                    .Select(w => new { w.Id, w.AccountId, w.CurrencyId })
+                    .ToListAsync())
+                .GroupBy(w => (w.AccountId, w.CurrencyId))
+                .ToDictionary(g => g.Key, g => g.First().Id);
+
+            foreach (var row in rows)
+            {
+                var entry = context.Entry(row);
+                var accountId = entry.Property(accountProperty).CurrentValue as Guid?;
+                var currencyId = (hasCurrency ? entry.Property("CurrencyId").CurrentValue as Guid? : null) ?? denarId.Value;
+                if (accountId is Guid account && wallets.TryGetValue((account, currencyId), out var walletId))
+                    entry.Property(walletProperty).CurrentValue = (Guid?)walletId;
+            }
+
+            await context.SaveChangesAsync();
+        }
+    }
+
+    /// <summary>
+    /// Vouchers and transfer vouchers left without wallets take their accounts' wallets in the
+    /// voucher's currency (transfer vouchers in the Denar).
     /// </summary>
     public async Task BackfillVoucherWalletsAsync(ERPDbContext context)
     {
-        var backfilled = await context.VoucherIssueSettlements
-            .Where(s => !s.IsDeleted && s.WalletId == null)
-            .Include(s => s.Account)
-            .Include(s => s.Voucher)
-            .ToListAsync();
-
-        var pairGroups = backfilled
-            .Select(s => new
-            {
-                VoucherId = s.VoucherId,
-                AccountId = s.SettlementAccountId,
-                s.Account.CurrencyId,
-                s.Date,
-                s.DepartmentId
-            })
-            .Distinct()
-            .ToList();
-
-        foreach (var pair in pairGroups)
-        {
-            var existingWallet = await context.Wallets
-                .FirstOrDefaultAsync(w => w.VoucherId == pair.VoucherId
-                    && w.AccountId == pair.AccountId);
-
-            Guid walletId;
-            if (existingWallet is not null)
-            {
-                walletId = existingWallet.Id;
-            }
-            else
-            {
-                var wallet = new Wallet
-                {
-                    Recordable = Recordable.Create(pair.Date, pair.DepartmentId),
-                    VoucherId = pair.VoucherId,
-                    WalletType = WalletType.Issue,
-                    WalletStatus = WalletStatus.Arrived,
-                    DepartmentPermissionLevel = DepartmentPermissionLevel.None,
-                    DepartmentListId = null,
-                    TreasuryId = null,
-                    DepartmentId = pair.DepartmentId,
-                    CurrencyId = pair.CurrencyId,
-                    AccountId = pair.AccountId,
-                    Amount = null,
-                    Code = null,
-                    CodingPart = null,
-                    RequestNumber = null,
-                    LinkCode = null,
-                    DocumentNumber = null,
-                    Archive = false,
-                    Confirmed = false
-                };
-
-                await context.Wallets.AddAsync(wallet);
-                walletId = wallet.Id;
-            }
-
-            await context.AccountTransactions
-                .Where(s => s.VoucherId == pair.VoucherId
-                    && s.SettlementAccountId == pair.AccountId
-                    && !s.IsDeleted
-                    && s.WalletId == null)
-                .ExecuteUpdateAsync(s => s.SetProperty(p => p.WalletId, walletId));
-        }
-
-        var receiveSettlements = await context.VoucherReceiveSettlements
-            .Where(s => !s.IsDeleted && s.WalletId == null)
-            .Include(s => s.Account)
-            .Include(s => s.Voucher)
-            .ToListAsync();
-
-        var receivePairGroups = receiveSettlements
-            .Select(s => new
-            {
-                VoucherId = s.VoucherId,
-                AccountId = s.SettlementAccountId,
-                s.Account.CurrencyId,
-                s.Date,
-                s.DepartmentId
-            })
-            .Distinct()
-            .ToList();
-
-        foreach (var pair in receivePairGroups)
-        {
-            var existingWallet = await context.Wallets
-                .FirstOrDefaultAsync(w => w.VoucherId == pair.VoucherId
-                    && w.AccountId == pair.AccountId);
-
-            Guid walletId;
-            if (existingWallet is not null)
-            {
-                walletId = existingWallet.Id;
-            }
-            else
-            {
-                var wallet = new Wallet
-                {
-                    Recordable = Recordable.Create(pair.Date, pair.DepartmentId),
-                    VoucherId = pair.VoucherId,
-                    WalletType = WalletType.Receive,
-                    WalletStatus = WalletStatus.Arrived,
-                    DepartmentPermissionLevel = DepartmentPermissionLevel.None,
-                    DepartmentListId = null,
-                    TreasuryId = null,
-                    DepartmentId = pair.DepartmentId,
-                    CurrencyId = pair.CurrencyId,
-                    AccountId = pair.AccountId,
-                    Amount = null,
-                    Code = null,
-                    CodingPart = null,
-                    RequestNumber = null,
-                    LinkCode = null,
-                    DocumentNumber = null,
-                    Archive = false,
-                    Confirmed = false
-                };
-
-                await context.Wallets.AddAsync(wallet);
-                walletId = wallet.Id;
-            }
-
-            await context.AccountTransactions
-                .Where(s => s.VoucherId == pair.VoucherId
-                    && s.SettlementAccountId == pair.AccountId
-                    && !s.IsDeleted
-                    && s.WalletId == null)
-                .ExecuteUpdateAsync(s => s.SetProperty(p => p.WalletId, walletId));
-        }
-
-        var withoutDate = await context.Vouchers
-            .Where(v => v.OperationDate == DateOnly.MinValue)
-            .ToListAsync();
-
-        var voucherIds = withoutDate.Select(v => v.Id).ToList();
-        var dochs = await context.DocumentHeaders.IgnoreQueryFilters()
-            .Where(d => !d.IsDeleted && d.VoucherId != null && voucherIds.Contains(d.VoucherId!.Value))
-            .Select(d => new { d.VoucherId, d.Date })
-            .ToListAsync();
-
-        var dochMap = dochs.GroupBy(d => d.VoucherId!.Value)
-            .ToDictionary(g => g.Key, g => g.Min(d => d.Date));
-
-        foreach (var voucher in withoutDate)
-        {
-            if (!dochMap.TryGetValue(voucher.Id, out var date)) continue;
-            voucher.OperationDate = date;
-
-            await context.Wallets
-                .Where(w => w.VoucherId == voucher.Id && w.DocumentDate == DateOnly.MinValue)
-                .ExecuteUpdateAsync(w => w.SetProperty(x => x.DocumentDate, date));
-        }
-
-        await context.SaveChangesAsync();
+        await BackfillDocumentWalletsAsync<Voucher>(context, ("TargetWalletId", "TargetAccountId"), ("PaymentWalletId", "PaymentAccountId"));
+        await BackfillDocumentWalletsAsync<TransferVoucher>(context, ("TargetWalletId", "TargetAccountId"), ("PaymentWalletId", "PaymentAccountId"));
     }
+
 
     /// <summary>
     /// Looks up the currency with the Denar code, preferring a row that is not deleted, since false
@@ -894,9 +521,7 @@ public partial class Seeder(
     }
 
     /// <summary>
-    /// Writes a created event and a link-code event for each wallet with no Wallet events, plus a
-    /// deleted event for soft-deleted wallets. Sequences continue from the highest one already
-    /// stored.
+    /// Writes a created event with sequence 1 for each wallet with no Wallet events.
     /// </summary>
     public async Task BuildWalletEventsAsync(ERPDbContext context)
     {
@@ -904,118 +529,61 @@ public partial class Seeder(
 
         var wallets = await context.Wallets
             .IgnoreQueryFilters()
+            .Include(w => w.Currency)
             .Where(w => !existingIds.Contains(w.Id))
             .ToListAsync();
 
         if (wallets.Count == 0) return;
 
-        var latestSeqByWallet = await context.EventStore
-            .IgnoreQueryFilters()
-            .Where(e => e.AggregateType == "Wallet" && wallets.Select(w => w.Id).Contains(e.AggregateId))
-            .GroupBy(e => e.AggregateId)
-            .Select(g => new { AggregateId = g.Key, LatestSequence = g.Max(e => e.Sequence) })
-            .ToDictionaryAsync(x => x.AggregateId, x => x.LatestSequence);
-
         foreach (var wallet in wallets)
         {
-            // The query above already leaves these out, so this check only guards against the set
-            // changing.
-            if (existingIds.Contains(wallet.Id)) continue;
-
-            // Sequences start after the latest stored one, or after 0 when there is none, so the
-            // first event is 1.
-            var latestSeq = latestSeqByWallet.TryGetValue(wallet.Id, out var seq) ? seq : 0L;
-            wallet.SetSequence(latestSeq);
-
-            var createdDto = WalletDtoExtensions.ToCreatedDto(wallet);
-            await context.EventStore.AddAsync(new IxdaLor.ERP.Core.Entities.Events.StoredEvent
-            {
-                Id = Guid.NewGuid(),
-                AggregateId = wallet.Id,
-                AggregateType = "Wallet",
-                EventType = nameof(WalletCreatedDto),
-                Payload = System.Text.Json.JsonSerializer.SerializeToUtf8Bytes(createdDto,
-                    createdDto.GetType(), EventPayloadExtensions.SerializerOptions),
-                OccurredAt = wallet.CreatedAt,
-                Sequence = ++latestSeq,
-                IdempotencyKey = Guid.NewGuid().ToString()
-            });
-
-            await context.EventStore.AddAsync(new IxdaLor.ERP.Core.Entities.Events.StoredEvent
-            {
-                Id = Guid.NewGuid(),
-                AggregateId = wallet.Id,
-                AggregateType = "Wallet",
-                EventType = nameof(WalletLinkCodeUpdatedDto),
-                Payload = System.Text.Json.JsonSerializer.SerializeToUtf8Bytes(
-                    WalletDtoExtensions.ToLinkCodeUpdatedDto(wallet),
-                    typeof(WalletLinkCodeUpdatedDto),
-                    EventPayloadExtensions.SerializerOptions),
-                OccurredAt = DateTimeOffset.UtcNow,
-                Sequence = ++latestSeq,
-                IdempotencyKey = Guid.NewGuid().ToString()
-            });
-
-            if (wallet.IsDeleted)
-            {
-                await context.EventStore.AddAsync(new IxdaLor.ERP.Core.Entities.Events.StoredEvent
-                {
-                    Id = Guid.NewGuid(),
-                    AggregateId = wallet.Id,
-                    AggregateType = "Wallet",
-                    EventType = nameof(WalletDeletedDto),
-                    Payload = System.Text.Json.JsonSerializer.SerializeToUtf8Bytes(
-                        WalletDtoExtensions.ToDeletedDto(wallet),
-                        typeof(WalletDeletedDto),
-                        EventPayloadExtensions.SerializerOptions),
-                    OccurredAt = DateTimeOffset.UtcNow,
-                    Sequence = ++latestSeq,
-                    IdempotencyKey = Guid.NewGuid().ToString()
-                });
-            }
-
-            // Changes are saved once per wallet, so a failure partway through leaves earlier
-            // wallets with events, and the existingIds filter skips them on the next run.
-            await context.SaveChangesAsync();
-            Console.WriteLine($"  [Wallet Event] {wallet.Id} built with {wallet.NextSequence()} events");
-        }
-    }
-
-    /// <summary>
-    /// Builds one created event with sequence 1 for each transaction that has no events and is not
-    /// archived.
-    /// </summary>
-    public async Task BuildWalletTransactionEventsAsync(ERPDbContext context)
-    {
-        var existingIds = await GetAggregatesWithEventsAsync(context, nameof(WalletTransaction));
-
-        var transactions = await context.WalletTransactions
-            .Where(w => !existingIds.Contains(w.Id) && w.IsArchived == false)
-            .Include(w => w.Wallet)
-            .ToListAsync();
-
-        if (transactions.Count == 0) return;
-
-        foreach (var transaction in transactions)
-        {
-            var createdDto = WalletTransactionCreatedDtoExtensions.ToCreatedDto(transaction);
-            await context.EventStore.AddAsync(new IxdaLor.ERP.Core.Entities.Events.StoredEvent
-            {
-                Id = Guid.NewGuid(),
-                AggregateId = transaction.Id,
-                AggregateType = nameof(WalletTransaction),
-                EventType = createdDto.GetType().Name,
-                Payload = System.Text.Json.JsonSerializer.SerializeToUtf8Bytes(createdDto,
-                    createdDto.GetType(), EventPayloadExtensions.SerializerOptions),
-                OccurredAt = transaction.CreatedAt,
-                Sequence = 1,
-                IdempotencyKey = Guid.NewGuid().ToString()
-            });
+            await context.EventStore.AddAsync(wallet.ToCreatedDto().ToBackfillStoredEvent(wallet.Id, 1));
+            wallet.SetSequence(1);
         }
 
         await context.SaveChangesAsync();
-        Console.WriteLine($"  [WalletTransaction Event] {transactions.Count} transactions built");
     }
+
+    /// <summary>
+    /// For each wallet whose only event is its creation, writes a transaction event per account
+    /// entry posted to it, in date then number order, continuing the wallet's sequence.
+    /// </summary>
+    public async Task BuildWalletTransactionEventsAsync(ERPDbContext context)
+    {
+        var walletIds = await context.EventStore
+            .IgnoreQueryFilters()
+            .Where(e => e.AggregateType == "Wallet")
+            .GroupBy(e => e.AggregateId)
+            .Where(g => g.Count() == 1)
+            .Select(g => g.Key)
+            .ToListAsync();
+        if (walletIds.Count == 0) return;
+
+        var wallets = await context.Wallets
+            .IgnoreQueryFilters()
+            .Where(w => walletIds.Contains(w.Id))
+            .ToListAsync();
+
+        foreach (var wallet in wallets)
+        {
+            var details = await context.AccountDetails
+                .IgnoreQueryFilters()
+                .Where(ad => ad.WalletId == wallet.Id)
+                .OrderBy(ad => ad.Date).ThenBy(ad => ad.Number)
+                .ToListAsync();
+            if (details.Count == 0) continue;
+
+            foreach (var detail in details)
+            {
+                var dto = detail.ToTransactionCreatedDto(wallet.Id, wallet.CurrencyId);
+                await context.EventStore.AddAsync(dto.ToBackfillStoredEvent(wallet.Id, wallet.NextSequence()));
+            }
+        }
+
+        await context.SaveChangesAsync();
+    }
+
+
 
     /// <summary>
     /// Reads the global EventSourcing.Enabled setting. A missing row or a value that does not parse
@@ -1030,6 +598,19 @@ public partial class Seeder(
             .FirstOrDefaultAsync();
 
         return bool.TryParse(value, out var enabled) ? enabled : appsettingsDefault;
+    }
+
+    /// <summary>
+    /// Empties the outbox and the event store and resets wallet sequences, so the builders that
+    /// follow start every stream at 1.
+    /// </summary>
+    public async Task WipeEventStoreAsync(ERPDbContext context)
+    {
+        await context.OutboxMessages.IgnoreQueryFilters().ExecuteDeleteAsync();
+        await context.EventStore.IgnoreQueryFilters().ExecuteDeleteAsync();
+        await context.Wallets.IgnoreQueryFilters()
+            .Where(w => w.Sequence != 0)
+            .ExecuteUpdateAsync(s => s.SetProperty(w => w.Sequence, 0L));
     }
 
     /// <summary>
