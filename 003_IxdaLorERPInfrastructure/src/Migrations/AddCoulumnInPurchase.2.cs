@@ -2,7 +2,6 @@ using System;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Metadata;
-using IxdaLor.ERP.Infrastructure.Persistence.Contexts;
 
 namespace IxdaLor.ERP.Infrastructure.Migrations
 {

@@ -4,7 +4,6 @@ using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Metadata;
 using Microsoft.EntityFrameworkCore.Migrations;
 using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
-using IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount;
 
 namespace IxdaLor.ERP.Infrastructure.Migrations
 {

@@ -3,36 +3,7 @@ using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Metadata;
 using Microsoft.EntityFrameworkCore.Migrations;
 using Microsoft.EntityFrameworkCore;
-using IxdaLor.ERP.Core.Domains.AccountingComponent.BonodAccount;
-using IxdaLor.ERP.Core.Domains.ClaimsMenuDetails;
-using IxdaLor.ERP.Core.Domains.ClaimsMenus;
-using IxdaLor.ERP.Core.Domains.CustomerCommissions;
-using IxdaLor.ERP.Core.Domains.Customers;
-using IxdaLor.ERP.Core.Domains.Expenses;
-using IxdaLor.ERP.Core.Domains.FastMenus;
-using IxdaLor.ERP.Core.Domains.FastMenusItems;
-using IxdaLor.ERP.Core.Domains.InventoryDetails;
-using IxdaLor.ERP.Core.Domains.InventoryMovementDetails;
-using IxdaLor.ERP.Core.Domains.InventoryMovements;
 using IxdaLor.ERP.Core.Domains.ItemComponent;
-using IxdaLor.ERP.Core.Domains.ItemComponent.ItemMovements;
-using IxdaLor.ERP.Core.Domains.ItemDamageDetails;
-using IxdaLor.ERP.Core.Domains.ItemDamages;
-using IxdaLor.ERP.Core.Domains.ItemGroupItems;
-using IxdaLor.ERP.Core.Domains.ItemGroups;
-using IxdaLor.ERP.Core.Domains.Marketers;
-using IxdaLor.ERP.Core.Domains.Markets;
-using IxdaLor.ERP.Core.Domains.Places;
-using IxdaLor.ERP.Core.Domains.PurchaseExpenses;
-using IxdaLor.ERP.Core.Domains.PurchaseInvoices;
-using IxdaLor.ERP.Core.Domains.RecoveredPurchaseDetails;
-using IxdaLor.ERP.Core.Domains.RecoveredPurchases;
-using IxdaLor.ERP.Core.Domains.RecoveredSales;
-using IxdaLor.ERP.Core.Domains.SalesInvoices;
-using IxdaLor.ERP.Core.Domains.Sessions;
-using IxdaLor.ERP.Core.Domains.Treasuries;
-using IxdaLor.ERP.Core.Domains.UserLogs;
-using IxdaLor.ERP.Core.Domains.Vouchers;
 
 namespace IxdaLor.ERP.Infrastructure.Migrations
 {

@@ -2,8 +2,6 @@ using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Metadata;
 using Microsoft.EntityFrameworkCore.Migrations;
 using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
-using IxdaLor.ERP.Core.Enums;
-using IxdaLor.ERP.Core.Messaging.Events;
 using IxdaLor.ERP.Infrastructure.Persistence;
 
 #nullable disable

@@ -2,7 +2,6 @@
 
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Migrations;
-using IxdaLor.ERP.Infrastructure.DataContext;
 
 namespace IxdaLor.ERP.Infrastructure.Migrations
 {

@@ -4,8 +4,6 @@ using System;
 
 namespace IxdaLor.ERP.Infrastructure.Migrations
 {
-    [DbContext(typeof(ERPDbContext))]
-    [Migration("20191124150054_RemoveExpensesClassificationTable")]
     public partial class RemoveExpensesClassificationTable : Migration
     {
         protected override void Up(MigrationBuilder migrationBuilder)

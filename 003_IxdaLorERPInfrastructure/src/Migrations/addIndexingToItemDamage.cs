@@ -2,7 +2,6 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Metadata;
 using Microsoft.EntityFrameworkCore.Migrations;
-using IxdaLor.ERP.Infrastructure.Data.EFCore;
 using System;
 
 namespace IxdaLor.ERP.Infrastructure.Migrations

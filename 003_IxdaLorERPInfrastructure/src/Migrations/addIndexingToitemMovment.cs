@@ -6,6 +6,7 @@ namespace IxdaLor.ERP.Infrastructure.Migrations
     using Microsoft.EntityFrameworkCore.Infrastructure;
     using Microsoft.EntityFrameworkCore.Metadata;
     using Microsoft.EntityFrameworkCore.Migrations;
+    using Microsoft.EntityFrameworkCore;
 
     [DbContext(typeof(ERPDbContext))]
     [Migration("20220316125856_add-Indexing-To-itemMovment")]

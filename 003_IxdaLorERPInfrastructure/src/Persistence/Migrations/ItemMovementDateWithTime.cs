@@ -1,6 +1,5 @@
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Migrations;
-using IxdaLor.ERP.Infrastructure.Persistence.Context;
 
 #nullable disable
 
