@@ -21,6 +21,7 @@ using Microsoft.Extensions.Logging;
 using Microsoft.EntityFrameworkCore;
 using IxdaLor.ERP.Application.Dtos.Send.Wallets.V1;
 using VoucherOutputModel = IxdaLor.ERP.Core.Models.Voucher.OutputModel;
+using OutputModel = IxdaLor.ERP.Core.Models.CustomerCommissions.OutputModel;
 
 namespace IxdaLor.ERP.Application.Business.CustomerCommissions
 {

@@ -21,6 +21,8 @@ using IxdaLor.ERP.Application.Dtos.Send.Accounts.V1;
 using IxdaLor.ERP.Application.Dtos.Send.Customers.V1;
 using IxdaLor.ERP.Application.Dtos.Send.Marketers.V1;
 using InputModel = IxdaLor.ERP.Core.Models.Marketers.InputModel;
+using OutputModel = IxdaLor.ERP.Core.Models.Marketers.OutputModel;
+using FilterModel = IxdaLor.ERP.Core.Models.Marketers.FilterModel;
 
 namespace IxdaLor.ERP.Application.Business.Marketers
 {

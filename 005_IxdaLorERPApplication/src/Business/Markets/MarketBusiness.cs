@@ -22,6 +22,8 @@ using IxdaLor.ERP.Application.Dtos.Send.Customers.V1;
 using IxdaLor.ERP.Application.Dtos.Send.Accounts.V1;
 using ExtendOutputModel = IxdaLor.ERP.Core.Models.Markets.ExtendOutputModel;
 using InputModel = IxdaLor.ERP.Core.Models.Markets.InputModel;
+using OutputModel = IxdaLor.ERP.Core.Models.Markets.OutputModel;
+using FilterModel = IxdaLor.ERP.Core.Models.Markets.FilterModel;
 
 namespace IxdaLor.ERP.Application.Business.Markets
 {

@@ -7,6 +7,7 @@ using IxdaLor.ERP.Core.Models.PurchaseInvoicedetails;
 using IxdaLor.ERP.Core.Models.PurchaseInvoices;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
+using CustemExtendOutputModel = IxdaLor.ERP.Core.Models.PurchaseInvoicedetails.CustemExtendOutputModel;
 
 namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos;
 

@@ -19,6 +19,7 @@ using IxdaLor.ERP.Core.Models.PurchaseInvoices;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Core.Validations;
+using InputModel = IxdaLor.ERP.Core.Models.PurchaseInvoices.InputModel;
 
 namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
 {

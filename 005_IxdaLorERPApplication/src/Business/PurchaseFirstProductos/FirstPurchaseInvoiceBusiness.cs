@@ -27,6 +27,8 @@ using IxdaLor.ERP.Core.Models.PurchaseInvoicedetails;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Core.Validations;
+using InputModel = IxdaLor.ERP.Core.Models.PurchaseInvoices.InputModel;
+using PreloadModel = IxdaLor.ERP.Core.Models.PurchaseInvoices.PreloadModel;
 
 namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos;
 

@@ -32,6 +32,8 @@ using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 using System.Collections.Concurrent;
 using PreloadModel = IxdaLor.ERP.Core.Models.PurchaseFirstProductos.PreloadModel;
+using InputModel = IxdaLor.ERP.Core.Models.PurchaseFirstProductos.InputModel;
+using EditModel = IxdaLor.ERP.Core.Models.PurchaseInvoices.EditModel;
 
 namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos;
 

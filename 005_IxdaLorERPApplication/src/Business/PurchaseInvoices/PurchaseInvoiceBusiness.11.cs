@@ -15,13 +15,10 @@ using IxdaLor.ERP.Application.Dtos.Send.Inventories.V1;
 using IxdaLor.ERP.Core.Entities.InventoryDetails;
 using IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice;
 using IxdaLor.ERP.Core.Models.PurchaseExpenses;
-using ItemMeasureUnitInputModel = IxdaLor.ERP.Core.Models.Invoices.ItemMeasureUnit.InputModel;
 
 
 
 
-using AccountsJournalRoundingResult = IxdaLor.ERP.Core.Models.AccountingComponent.Account.AccountsJournalRoundingResult;
-using TransactionType = IxdaLor.ERP.Core.Entities.AccountingComponent.BonodAccount.TransactionType;
 using IxdaLor.ERP.Core.Entities.ItemComponent.ItemMovements;
 using IxdaLor.ERP.Core.Entities.ItemComponent;
 

@@ -36,7 +36,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
 {
     public partial class PurchaseInvoiceBusiness : Business
     {
-        public async Task<Response> Update(Guid id, PurchaseInvoiceUpdateModel model)
+        public async Task<Response> Update(Guid id, Core.Models.PurchaseInvoices.EditModel model)
         {
             var rejection = await EnsurePreconditionsAsync(EnumPermission.EditPurchaseInvoice, model.Date);
             if (rejection is { } rejected) return rejected;

@@ -21,6 +21,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using InputModel = IxdaLor.ERP.Core.Models.PurchaseInvoices.InputModel;
+using CustemExtendOutputModel = IxdaLor.ERP.Core.Models.PurchaseInvoicedetails.CustemExtendOutputModel;
 
 namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
 {

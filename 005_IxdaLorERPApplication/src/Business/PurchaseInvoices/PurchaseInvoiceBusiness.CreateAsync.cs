@@ -17,6 +17,7 @@ using IxdaLor.ERP.Core.Models.Enums.InventoryDetails;
 using IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice;
 using IxdaLor.ERP.Core.Models.Enums.Vouchers;
 using IxdaLor.ERP.Core.Models.PurchaseInvoices;
+using OutputModel = IxdaLor.ERP.Core.Models.PurchaseInvoices.OutputModel;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 
@@ -25,7 +26,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices;
 
 public partial class PurchaseInvoiceBusiness
 {
-    public async Task<Response<OutputModel>> UpdateAsync(Guid id, UpdateInputModel model)
+    public async Task<Response<OutputModel>> UpdateAsync(Guid id, ReceivedEditModel model)
     {
         var precondition = await this.EnsurePreconditionsAsync(EnumPermission.EditPurchaseInvoice, null);
         if (precondition.HasValue) return precondition.Value;

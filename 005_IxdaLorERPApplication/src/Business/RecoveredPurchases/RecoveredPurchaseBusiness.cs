@@ -37,6 +37,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using RecoveredPurchaseDetailModels = IxdaLor.ERP.Core.Models.RecoveredPurchaseDetails;
+using OutputModel = IxdaLor.ERP.Core.Models.RecoveredPurchases.OutputModel;
+using FilterModel = IxdaLor.ERP.Core.Models.RecoveredPurchases.FilterModel;
+using InputModel = IxdaLor.ERP.Core.Models.RecoveredPurchases.InputModel;
 
 namespace IxdaLor.ERP.Application.Business.RecoveredPurchases
 {

@@ -13,6 +13,8 @@ using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 
 namespace IxdaLor.ERP.Application.Handlers.Expense.Commands.Create;
+using AccountsTree = IxdaLor.ERP.Core.Entities.AccountingComponent.BonodAccount.AccountsTree;
+using ExpenseClassifications = IxdaLor.ERP.Core.Models.Enums.ExpenseClassifications;
 
 /// <summary>
 /// Creates an expense together with its own ledger account, after checking the create permission.

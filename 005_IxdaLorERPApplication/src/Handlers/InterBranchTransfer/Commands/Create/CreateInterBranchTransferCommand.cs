@@ -37,7 +37,7 @@ namespace IxdaLor.ERP.Application.Handlers.InterBranchTransfer.Commands.Create
                 request.Input.SourceDepartmentId = _parameters.CurrentUser.CurrentBranchId ?? Guid.Empty;
             }
 
-            return new TransferVoucherBusiness(_parameters, _resolver).CreateInterBranchTransferAsync(request.Input);
+            return new TransferVoucherBusiness(_parameters, interBranchAccountResolver: _resolver).CreateInterBranchTransferAsync(request.Input);
         }
     }
 }

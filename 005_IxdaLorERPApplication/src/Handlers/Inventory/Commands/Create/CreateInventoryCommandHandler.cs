@@ -12,6 +12,7 @@ using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 
 namespace IxdaLor.ERP.Application.Handlers.Inventory.Commands.Create;
+using Department = IxdaLor.ERP.Core.Domains.Departments.Department;
 /// <summary>
 /// Creates a warehouse under an existing department and publishes its Created event as sequence 1.
 /// </summary>

@@ -17,6 +17,8 @@ using IxdaLor.ERP.Core.Shared;
 #endregion
 
 namespace IxdaLor.ERP.Application.Handlers.Item.Commands.Create;
+using OrigenNumber = IxdaLor.ERP.Core.Entities.OrigenNumbers.OrigenNumber;
+using Locker = IxdaLor.ERP.Core.Entities.Lockers.Locker;
 
 public class CreateItemCommandHandler : ICommandHandler<CreateItemCommand, OutputModel>
 {

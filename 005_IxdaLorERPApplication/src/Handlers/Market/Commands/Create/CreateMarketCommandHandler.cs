@@ -17,6 +17,7 @@ using AccountType = IxdaLor.ERP.Core.Models.Enums.BonodAccount.AccountType;
 using CustomerType = IxdaLor.ERP.Core.Models.Enums.Customers.CustomerType;
 
 namespace IxdaLor.ERP.Application.Handlers.Market.Commands.Create;
+using Customer = IxdaLor.ERP.Core.Entities.Customers.Customer;
 /// <summary>
 /// Opens a ledger account under group 10301, wraps it in a customer and a shop, and ties both to
 /// the user's current branch.

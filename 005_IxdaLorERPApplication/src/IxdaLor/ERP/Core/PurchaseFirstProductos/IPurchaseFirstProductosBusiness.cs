@@ -4,6 +4,7 @@ using IxdaLor.ERP.Core.Shared;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using PreloadModel = IxdaLor.ERP.Core.Models.PurchaseFirstProductos.PreloadModel;
+using InputModel = IxdaLor.ERP.Core.Models.PurchaseFirstProductos.InputModel;
 
 namespace IxdaLor.ERP.Core.PurchaseFirstProductos;
 
