@@ -11,6 +11,8 @@ namespace IxdaLor.ERP.Core.Shared.Common
 
         public static Response<TModel> Success<TModel>(TModel model) => Response.Success(model);
 
+        public static Response<TModel> Success<TModel>(TModel model, string message) => Response.Success(model, message);
+
         public static Response<TModel> SuccessCreate<TModel>(TModel model) => Response.SuccessCreate(model);
     }
 }
