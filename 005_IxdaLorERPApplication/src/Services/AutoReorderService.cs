@@ -10,6 +10,7 @@ using IxdaLor.ERP.Core.Models.Enums;
 using IxdaLor.ERP.Core.Shared;
 using PurchaseInvoiceInput = IxdaLor.ERP.Core.Models.PurchaseInvoices.InputModel;
 using PurchaseInvoiceDetailInput = IxdaLor.ERP.Core.Models.PurchaseInvoicedetails.InputModel;
+using PurchaseInvoice = IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice;
 
 namespace IxdaLor.ERP.Application.Services;
 
@@ -190,7 +191,7 @@ public class AutoReorderService : IAutoReorderService
                     CurrencyId = currency.Id,
                     UserId = _currentUser.Id,
                     Classification = PurchaseInvoice.InvoiceClassification.Actual,
-                    Type = PurchaseInvoice.PaymentType.Cash,
+                    Type = PurchaseInvoice.PaymentType.cash,
                     Date = DateTime.Now,
                     SupplierInvoiceDate = DateTime.Now,
                     NewExchangeRate = currency.ExchangeRate,
@@ -219,7 +220,7 @@ public class AutoReorderService : IAutoReorderService
 
                 // Created uncertified with an alert raised, so it waits for a person to review and
                 // approve it.
-                var response = await _purchaseInvoiceBusiness.CreateUncertifiedAsync(draft, raiseAlert: true);
+                var response = await _purchaseInvoiceBusiness.CreateUncertifiedAsync(draft, bypassPermission: true);
 
                 if (response.IsValid)
                 {

@@ -71,7 +71,7 @@ namespace IxdaLor.ERP.Application.Business.ItemDamages
             if (!await _validation.IsCorrectAsync(EnumPermission.AddItemDamage))
                 return _validation.Response;
 
-            var inventoryDetails = await UnitOfWork.InventoryDetails.GetInventoryDetailsByInventoryId(id, p => p.IgnoreZeroQuantity());
+            var inventoryDetails = await UnitOfWork.InventoryDetails.GetInventoryDetailsByInventoryId(id, AsInventoryDetails.IgnoreZeroQuantity);
             if (inventoryDetails.Count() == 0)
                 return Response.Fail<IEnumerable<CustomDamageModel>>(ResponseState.BadRequest, Messages.inventoryIsEmpty);
 

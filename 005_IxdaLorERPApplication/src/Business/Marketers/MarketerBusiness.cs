@@ -126,7 +126,7 @@ namespace IxdaLor.ERP.Application.Business.Marketers
             // the 99999 check above keeps the suffix at exactly five digits.
             var realAccountNumber = accountTree.Number + accountNumber.ToString().PadLeft(5, '0');
 
-            var account = new Account(accountData.Name, realAccountNumber, accountData.AccountType, accountData.IsActive, accountTree, currency: await UnitOfWork.Currencies.GetBaseCurrencyAsync());
+            var account = new Account(accountData.Name, realAccountNumber, accountData.AccountType, accountData.IsActive, accountTree, baseCurrency: await UnitOfWork.Currencies.GetBaseCurrencyAsync());
             if (account == null)
                 return Response.Fail(ResponseState.Conflict, Messages.AccountsTreeIsFull + Titles.Customers);
 

@@ -119,10 +119,10 @@ namespace IxdaLor.ERP.Application.Business.Markets
 
             var account = new Account(
                name: accountData.Name,
-               code: code,
+               number: code,
                type: accountData.AccountType,
                isActive: accountData.IsActive,
-               accountTree: accountTree,
+               accountsTree: accountTree,
                baseCurrency: await UnitOfWork.Currencies.GetBaseCurrencyAsync());
 
             if (account is null)
@@ -133,7 +133,7 @@ namespace IxdaLor.ERP.Application.Business.Markets
                 type: CustomerType.Marketer,
                 number: model.Number,
                 phoneNumber: model.PhoneNumber,
-                isVip: model.IsVIP,
+                isVIP: model.IsVIP,
                 isCompletedData: model.IsCompletedData,
                 email: model.Email,
                 note: model.Note,
@@ -147,7 +147,7 @@ namespace IxdaLor.ERP.Application.Business.Markets
                 street: street,
                 ownerName: model.OwnerName,
                 classification: model.Classification,
-                userId: _userId);
+                createdBy: _userId);
 
             await UnitOfWork.Markets.AddAsync(market);
 
@@ -207,12 +207,12 @@ namespace IxdaLor.ERP.Application.Business.Markets
             market.Customer.Modify(
                 number: model.Number,
                 phoneNumber: model.PhoneNumber,
-                isVip: model.IsVIP,
+                isVIP: model.IsVIP,
                 isCompletedData: model.IsCompletedData,
                 email: model.Email,
                 note: model.Note,
                 startDate: model.StartDate,
-                modifyBy: _userId,
+                updatedBy: _userId,
                 maximumPaymentPeriod: model.MaximumPaymentPeriod,
                 allowedValue: model.AllowedValue);
 
@@ -220,7 +220,7 @@ namespace IxdaLor.ERP.Application.Business.Markets
                 street: street,
                 ownerName: model.OwnerName,
                 classification: model.Classification,
-                userId: _userId);
+                updatedBy: _userId);
 
             // The customer and market always get an update event, even when none of their fields
             // changed.

@@ -57,7 +57,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseExpenses
             }
 
             IEnumerable<Core.Models.AccountingModels.AccountModels.CustomModel> paymentAccounts = await UnitOfWork.Accounts.GetAccountsAsync(
-                 predicate: null, AsAccount.CustomModel, AsAccount.GetPaymentAndTreasuryAccounts);
+                 null, AsAccount.CustomModel, AsAccount.GetPaymentAndTreasuryAccounts);
             List<Core.Models.Currencies.OutputModel> currenciesModel = await UnitOfWork.Currencies.GetAllAsync(AsCurrencies.Model);
 
             // DepartmentId is read with .Value, so a user without a department throws here instead
@@ -90,7 +90,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseExpenses
             }
 
             return Response<IEnumerable<KeyValuePair>>.Success(await UnitOfWork.Accounts.GetAccountsAsync(
-                predicate: null, AsAccount.KeyVal, AsAccount.GetPaymentAndTreasuryAccounts));
+                null, AsAccount.KeyVal, AsAccount.GetPaymentAndTreasuryAccounts));
 
 
         }

@@ -184,7 +184,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
         public async Task<Response<ICollection<KeyValuePair>>> FilterAccountMAsync(string accountSeacrchValue)
         {
             //عملية فحص
-            if (!await _validation.IsCorrectAsync(action: EnumPermission.AddPurchaseInvoice))
+            if (!await _validation.IsCorrectAsync(permission: EnumPermission.AddPurchaseInvoice))
                 return _validation.Response;
 
             // Only accounts matched by the purchase account filter are offered, returned as key
@@ -195,7 +195,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
         public async Task<Response<decimal>> GetAccountBalanceAsync(Guid key)
         {
             //عملية فحص
-            if (!await _validation.IsCorrectAsync(action: EnumPermission.AddPurchaseInvoice))
+            if (!await _validation.IsCorrectAsync(permission: EnumPermission.AddPurchaseInvoice))
                 return _validation.Response;
             // Reports the stored balance without any change applied.
             return Response.Success(await UnitOfWork.Accounts.GetAccountBalanceAsync(key));
@@ -204,7 +204,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
         public async Task<Response<decimal>> GetNextAccountBalanceAsync(Guid key, decimal value)
         {
             //عملية فحص
-            if (!await _validation.IsCorrectAsync(action: EnumPermission.AddPurchaseInvoice))
+            if (!await _validation.IsCorrectAsync(permission: EnumPermission.AddPurchaseInvoice))
                 return _validation.Response;
             // Previews the balance after a credit of the given value; nothing is written.
             var result = new CalculateBalanceModel()
@@ -222,7 +222,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
         public async Task<Response<ICollection<MeasureUnitWQuntityModelCostom>>> FilterItemMAsync(string itemSeacrchValue)
         {
             //عملية فحص
-            if (!await _validation.IsCorrectAsync(action: EnumPermission.AddPurchaseInvoice)) return _validation.Response;
+            if (!await _validation.IsCorrectAsync(permission: EnumPermission.AddPurchaseInvoice)) return _validation.Response;
 
             // Search is by the given text over items available for purchase.
             return Response.Success(await UnitOfWork.Item.GetPurchaseItem(itemSeacrchValue));
@@ -237,7 +237,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
         public async Task<Response<int>> GetLastInvoiceNumberAsync()
         {
             //عملية فحص
-            if (!await _validation.IsCorrectAsync(action: EnumPermission.AddPurchaseInvoice)) return _validation.Response;
+            if (!await _validation.IsCorrectAsync(permission: EnumPermission.AddPurchaseInvoice)) return _validation.Response;
 
             //الحصول على رقم الفاتورة التالي لآخر فاتورة تم تثبيت حركاتها
             return Response.Success(await UnitOfWork.PurchaseInvoice.GetLastInvoiceNumberAsync() + 1);
@@ -246,7 +246,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
         public async Task<Response<IEnumerable<MeasureUnitWQuntityModelCostom>>> GetProductByBarCodeAsync(string itemBarcode)
         {
             //عملية فحص
-            if (!await _validation.IsCorrectAsync(action: EnumPermission.AddPurchaseInvoice)) return _validation.Response;
+            if (!await _validation.IsCorrectAsync(permission: EnumPermission.AddPurchaseInvoice)) return _validation.Response;
 
             // Returns every unit row matching the barcode rather than a single item.
             var items = await UnitOfWork.Item.GetProductByBarCodeAsync(itemBarcode);
@@ -259,7 +259,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
         public async Task<Response<IEnumerable<MeasureUnitWQuntityModelCostom>>> GetItemsByBarCodeAsync(string itemBarcode)
         {
             //عملية فحص
-            if (!await _validation.IsCorrectAsync(action: EnumPermission.AddPurchaseInvoice)) return _validation.Response;
+            if (!await _validation.IsCorrectAsync(permission: EnumPermission.AddPurchaseInvoice)) return _validation.Response;
 
             // Same rule as above: an empty list counts as success.
             var items = await UnitOfWork.Item.GetItemsByBarCodeAsync(itemBarcode);
@@ -271,7 +271,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
         public async Task<Response<IEnumerable<MeasureUnitWQuntityModelCostom>>> GetItemByIdAsync(Guid itemId)
         {
             //عملية فحص
-            if (!await _validation.IsCorrectAsync(action: EnumPermission.AddPurchaseInvoice)) return _validation.Response;
+            if (!await _validation.IsCorrectAsync(permission: EnumPermission.AddPurchaseInvoice)) return _validation.Response;
 
             // Returns all unit rows of the item, each with its own quantity and prices.
             var items = await UnitOfWork.Item.GetItemByIdAsync(itemId);
@@ -283,7 +283,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
         public async Task<Response<IEnumerable<MeasureUnitWQuntityModelCostom>>> GetProductByIdAsync(Guid itemId)
         {
             //عملية فحص
-            if (!await _validation.IsCorrectAsync(action: EnumPermission.AddPurchaseInvoice)) return _validation.Response;
+            if (!await _validation.IsCorrectAsync(permission: EnumPermission.AddPurchaseInvoice)) return _validation.Response;
             // The id is passed to a lookup by product id, not by item id.
             var product = await UnitOfWork.Item.GetItemByProductIdAsync(itemId);
             if (product == null) return Response.Fail(ResponseState.NotFound, Messages.ItemNotFound);
@@ -294,7 +294,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
         public async Task<Response<MeasureUnitWQuntityModel>> GetItemByBarCodeAsync(string itemBarcode)
         {
             //عملية فحص
-            if (!await _validation.IsCorrectAsync(action: EnumPermission.AddPurchaseInvoice)) return _validation.Response;
+            if (!await _validation.IsCorrectAsync(permission: EnumPermission.AddPurchaseInvoice)) return _validation.Response;
             // Unlike the list lookups, this returns a single unit row shaped as
             // MeasureUnitWQuntityModel.
             var result = await UnitOfWork.Item.GetItemByBarCodeAsync(itemBarcode, AsItem.MeasureUnitWQuntityModel);
@@ -310,14 +310,14 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
         public async Task<Response<PricesItemMeasuerUnits>> GetPricesMeasureUnitsByItemId(Guid itemId)
         {
             //عملية فحص
-            if (!await _validation.IsCorrectAsync(action: EnumPermission.AddPurchaseInvoice)) return _validation.Response;
+            if (!await _validation.IsCorrectAsync(permission: EnumPermission.AddPurchaseInvoice)) return _validation.Response;
             return Response.Success(await UnitOfWork.ItemMeasureUnit.GetPricesMeasureUnitsByItemId(itemId));
         }
         //fetching invoice by id 
         public async Task<Response<CustemExtendOutputModel>> GetExtendPurchaseWithDetailsById(Guid id)
         {
             //عملية فحص
-            if (!await _validation.IsCorrectAsync(action: EnumPermission.ViewPurchaseInvoice))
+            if (!await _validation.IsCorrectAsync(permission: EnumPermission.ViewPurchaseInvoice))
                 return _validation.Response;
             // Reading an invoice needs the find permission, not the add permission used by the
             // other lookups.

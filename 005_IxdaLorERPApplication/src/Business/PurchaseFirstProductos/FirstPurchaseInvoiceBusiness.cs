@@ -29,6 +29,7 @@ using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Core.Validations;
 using InputModel = IxdaLor.ERP.Core.Models.PurchaseInvoices.InputModel;
 using PreloadModel = IxdaLor.ERP.Core.Models.PurchaseInvoices.PreloadModel;
+using AsAccount = IxdaLor.ERP.Core.Extensions.Accounts.AsAccount;
 
 namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos;
 
@@ -49,7 +50,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos;
                 return (Response<PreloadModel>)_validation.Response;
 
             var paymentAccounts = await UnitOfWork.Accounts.GetAccountsAsync<CustomModel>(null, AsAccount.CustomModel, AsAccount.GetPaymentAndTreasuryAccounts);
-            var currencies = await UnitOfWork.Currencies.GetAllAsync<OutputModel>(AsCurrencies.Model);
+            var currencies = await UnitOfWork.Currencies.GetAllAsync<Core.Models.Currencies.OutputModel>(AsCurrencies.Model);
             var inventory = await UnitOfWork.Inventory.GetAllByDepartmentIdAsync(_user.DepartmentId);
             // The preload offers this single account as the only choice.
             var account = await UnitOfWork.Accounts.GetByNumberAsync("50100001");
@@ -252,13 +253,13 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos;
                 var supplierNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(accountDetailmodel);
                 var supplierNumber = await UnitOfWork.AccountDetails.GetMaxNumber(targetAccount.Id);
                 var supplierAccountDetailcr = new AccountDetail(number: supplierNumber,
-                    debit: model.PaidValue,
-                    credit: default,
+                    debtor: model.PaidValue,
+                    creditor: default,
                     noteAr: Messages.BeginningInventoryValue,
-                    type: OperationType.StartedPurchaseBill,
+                    operationType: OperationType.StartedPurchaseBill,
                    operationIdentity: invoiceNumber,newBalance: supplierNewBalance,
                     account: targetAccount,
-                    user: user, branchId: CurrentUser.CurrentBranchId!.Value, dateMiladi: model.Date);
+                    user: user, departmentId: CurrentUser.CurrentBranchId!.Value, dateMiladi: model.Date);
                 await AddWalletStampedDetailAsync(supplierAccountDetailcr, targetAccount);
 
                 // This account is looked up by a fixed number and is not checked for null or
@@ -274,25 +275,25 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos;
                 var purchasesForSaleNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(accountDetailmodel2);
                 var purchasesForSaleNumber = await UnitOfWork.AccountDetails.GetMaxNumber(shareCapitalAccount.Id);
                 var purchasesForSaleAccountDetailcr = new AccountDetail(number: purchasesForSaleNumber,
-                    debit: default,
-                    credit: model.PaidValue,
+                    debtor: default,
+                    creditor: model.PaidValue,
                     noteAr: Messages.FirstPurchasePriceValue,
-                    type: OperationType.StartedPurchaseBill,
+                    operationType: OperationType.StartedPurchaseBill,
                     operationIdentity: invoiceNumber,
                     newBalance: purchasesForSaleNewBalance,
                     account: shareCapitalAccount,
-                    user: user, branchId: CurrentUser.CurrentBranchId!.Value, dateMiladi: model.Date);
+                    user: user, departmentId: CurrentUser.CurrentBranchId!.Value, dateMiladi: model.Date);
                 await AddWalletStampedDetailAsync(purchasesForSaleAccountDetailcr, shareCapitalAccount);
             }
 
-            var purchaseInvoice = new PurchaseInvoice(paymentAccount: targetAccount, paymentMethod: paymentAccount,
-                currencies: currencies, user: user, inventory: inventory, number: invoiceNumber,
-                model.TotelNet, totalPurchaseLiby: model.TotalPurchaseLiby, exchangeRate: model.NewExchangeRate,
+            var purchaseInvoice = new PurchaseInvoice(targetAccount: targetAccount, paymentAccount: paymentAccount,
+                currency: currencies, user: user, inventory: inventory, number: invoiceNumber,
+                model.TotelNet, totelLiby: model.TotalPurchaseLiby, newExchangeRate: model.NewExchangeRate,
                 totelReduction: model.TotelReduction, date: model.Date,
-                supplierInvoiceDate: model.SupplierInvoiceDate, status: invoiceStatus, type: model.Type,
+                supplierInvoiceDate: model.SupplierInvoiceDate, invoiceStatus: invoiceStatus, type: model.Type,
                 classification: model.Classification, supplierInvoiceNumber: model.SupplierInvoiceNumber,
                 imagePath: model.ImagePath, note: model.Note, paidValue: model.PaidValue,
-                libyPrice: currencies.ExchangeRate, totelExpenses: model.TotelExpenses,
+                exchangeRate: currencies.ExchangeRate, totelExpenses: model.TotelExpenses,
                 purchaseInvoicedetails: purchaseInvoicedetails, purchaseExpenses: purchaseExpenses, true);
 
             await UnitOfWork.PurchaseInvoice.AddAsync(purchaseInvoice);

@@ -198,7 +198,7 @@ public class PurchaseFirstProductosBusiness(
             var maxNumber = await UnitOfWork.AccountDetails.GetMaxNumber(targetAccount.Id);
             var accountDetailTarget = new AccountDetail(
               number: maxNumber,
-              debtorValue: model.PaidValue,
+              debtor: model.PaidValue,
               creditorValue: 0,
               clarification: Messages.BeginningInventoryValue,
               operationType: Core.Models.Enums.BonodAccount.OperationType.StartedPurchaseBill,
@@ -206,8 +206,8 @@ public class PurchaseFirstProductosBusiness(
               newBalance: newBalance,
               account: targetAccount,
               user: currentUser,
-              branchId: CurrentUser.CurrentBranchId!.Value,
-              date: model.Date
+              departmentId: CurrentUser.CurrentBranchId!.Value,
+              operationDate: model.Date
             );
             accountDetailTarget.SetWalletId(wallet.Id);
             if (!accountDetailTarget.DepartmentId.HasValue)
@@ -236,7 +236,7 @@ public class PurchaseFirstProductosBusiness(
             var maxNumber2 = await UnitOfWork.AccountDetails.GetMaxNumber(accountOnCreditor.Id);
             var accountDetailCreditor = new AccountDetail(
               number: maxNumber2,
-              debtorValue: 0,
+              debtor: 0,
               creditorValue: model.PaidValue,
               clarification: Messages.FirstPurchasePriceValue,
               operationType: Core.Models.Enums.BonodAccount.OperationType.StartedPurchaseBill,
@@ -244,8 +244,8 @@ public class PurchaseFirstProductosBusiness(
               newBalance: newBalance2,
               account: accountOnCreditor,
               user: currentUser,
-              branchId: CurrentUser.CurrentBranchId!.Value,
-              date: model.Date
+              departmentId: CurrentUser.CurrentBranchId!.Value,
+              operationDate: model.Date
             );
             accountDetailCreditor.SetWalletId(wallet2.Id);
             if (!accountDetailCreditor.DepartmentId.HasValue)
@@ -550,7 +550,7 @@ public class PurchaseFirstProductosBusiness(
             var maxNumber = await UnitOfWork.AccountDetails.GetMaxNumber(targetAccount.Id);
             var accountDetail = new AccountDetail(
                number: maxNumber,
-               debtorValue: calculateBalanceValue > 0 ? Math.Abs(calculateBalanceValue) : 0,
+               debtor: calculateBalanceValue > 0 ? Math.Abs(calculateBalanceValue) : 0,
                creditorValue: calculateBalanceValue < 0 ? Math.Abs(calculateBalanceValue) : 0,
                clarification: calculateBalanceValue>0?debtorMessage:creditorMessage,
                operationType: OperationType.UpdateFirstPurchaseBill,
@@ -558,8 +558,8 @@ public class PurchaseFirstProductosBusiness(
                newBalance: targetNewBalance,
                account: targetAccount,
                user: user,
-               branchId: CurrentUser.CurrentBranchId!.Value,
-               date: purchaseInvoice.Date
+               departmentId: CurrentUser.CurrentBranchId!.Value,
+               operationDate: purchaseInvoice.Date
              );
             accountDetail.SetWalletId(wallet.Id);
             if (!accountDetail.DepartmentId.HasValue)
@@ -588,7 +588,7 @@ public class PurchaseFirstProductosBusiness(
                 var maxNumber = await UnitOfWork.AccountDetails.GetMaxNumber(targetAccount.Id);
                 var accountDetail = new AccountDetail(
                    number: maxNumber,
-                   debtorValue: 0,
+                   debtor: 0,
                    creditorValue: newValue,
                    clarification: creditorMessage,
                    operationType: OperationType.UpdateFirstPurchaseBill,
@@ -596,8 +596,8 @@ public class PurchaseFirstProductosBusiness(
                    newBalance: targetNewBalance,
                    account: targetAccount,
                    user: user,
-                   branchId: CurrentUser.CurrentBranchId!.Value,
-                   date: purchaseInvoice.Date
+                   departmentId: CurrentUser.CurrentBranchId!.Value,
+                   operationDate: purchaseInvoice.Date
                  );
                 accountDetail.SetWalletId(wallet.Id);
                 if (!accountDetail.DepartmentId.HasValue)
@@ -633,7 +633,7 @@ public class PurchaseFirstProductosBusiness(
             var maxNumber = await UnitOfWork.AccountDetails.GetMaxNumber(targetAccount.Id);
             var accountDetail = new AccountDetail(
                number: maxNumber,
-               debtorValue: calculateBalanceValue < 0 ? Math.Abs(calculateBalanceValue) : 0,
+               debtor: calculateBalanceValue < 0 ? Math.Abs(calculateBalanceValue) : 0,
                creditorValue: calculateBalanceValue > 0 ? Math.Abs(calculateBalanceValue) : 0,
                clarification: calculateBalanceValue < 0 ? debtorMessage : creditorMessage,
                operationType: OperationType.UpdateFirstPurchaseBill,
@@ -641,8 +641,8 @@ public class PurchaseFirstProductosBusiness(
                newBalance: targetNewBalance,
                account: targetAccount,
                user: user,
-               branchId: CurrentUser.CurrentBranchId!.Value,
-               date: purchaseInvoice.Date
+               departmentId: CurrentUser.CurrentBranchId!.Value,
+               operationDate: purchaseInvoice.Date
              );
             accountDetail.SetWalletId(wallet.Id);
             if (!accountDetail.DepartmentId.HasValue)
@@ -671,7 +671,7 @@ public class PurchaseFirstProductosBusiness(
                 var maxNumber = await UnitOfWork.AccountDetails.GetMaxNumber(targetAccount.Id);
                 var accountDetail = new AccountDetail(
                    number: maxNumber,
-                   debtorValue: newValue,
+                   debtor: newValue,
                    creditorValue: 0,
                    clarification: debtorMessage,
                    operationType: OperationType.UpdateFirstPurchaseBill,
@@ -679,8 +679,8 @@ public class PurchaseFirstProductosBusiness(
                    newBalance: targetNewBalance,
                    account: targetAccount,
                    user: user,
-                   branchId: CurrentUser.CurrentBranchId!.Value,
-                   date: purchaseInvoice.Date
+                   departmentId: CurrentUser.CurrentBranchId!.Value,
+                   operationDate: purchaseInvoice.Date
                  );
                 accountDetail.SetWalletId(wallet.Id);
                 if (!accountDetail.DepartmentId.HasValue)

@@ -1,3 +1,4 @@
+using IxdaLor.ERP.Core.Extensions;
 using IxdaLor.ERP.Application.Application;
 using IxdaLor.ERP.Application.Contracts.Services;
 using IxdaLor.ERP.Application.Dtos.Send.TransferVouchers.V1;
@@ -43,7 +44,7 @@ public class TransferVoucherBusiness : Business
         if (!await _validation.IsCorrectAsync(EnumPermission.AddVoucher))
             return _validation.Response!;
 
-        var paymentAccounts = await UnitOfWork.Accounts.GetAccountsAsync(null, x => x.ToCustomModel(), x => x.GetPaymentAndTreasuryAccounts());
+        var paymentAccounts = await UnitOfWork.Accounts.GetAccountsAsync(null, AsAccount.CustomModel, AsAccount.GetPaymentAndTreasuryAccounts);
         var maxNumber = await UnitOfWork.TransferVouchers.GetMaxNumberAsync(type);
         return Success(new PreLoadModel { PaymentAccounts = paymentAccounts, MaxNumber = maxNumber });
     }
@@ -53,11 +54,11 @@ public class TransferVoucherBusiness : Business
         if (!await _validation.IsCorrectAsync(EnumPermission.AddVoucher))
             return _validation.Response!;
 
-        var paymentAccounts = await UnitOfWork.Accounts.GetAccountsAsync(null, x => x.ToCustomModel(), x => x.GetPaymentAndTreasuryAccounts());
+        var paymentAccounts = await UnitOfWork.Accounts.GetAccountsAsync(null, AsAccount.CustomModel, AsAccount.GetPaymentAndTreasuryAccounts);
 
         var sessionValue = await UnitOfWork.SessionDetails.GetSessionValueAsync(sessionId);
 
-        await UnitOfWork.Banks.SearchAsync(x => x.ToKeyValuePair(), x => x.IgnoreDeleted());
+        await UnitOfWork.Banks.SearchAsync(AsBank.KeyValuePair, AsBank.IgnoreDeleted);
 
         var maxNumber = await UnitOfWork.TransferVouchers.GetMaxNumberAsync(type);
         return Success(new PreLoadSessionModel
@@ -73,7 +74,7 @@ public class TransferVoucherBusiness : Business
         if (!await _validation.IsCorrectAsync(EnumPermission.AddVoucher))
             return _validation.Response!;
 
-        var paymentAccounts = await UnitOfWork.Accounts.GetAccountsAsync(null, x => x.ToCustomModel(), x => x.GetActiveAccounts());
+        var paymentAccounts = await UnitOfWork.Accounts.GetAccountsAsync(null, AsAccount.CustomModel, AsAccount.GetActiveAccounts);
 
         var ClaimDetail = await UnitOfWork.ClaimsMenuDetails.FindAsync(claimId);
         if (ClaimDetail == null)
@@ -111,7 +112,7 @@ public class TransferVoucherBusiness : Business
             model.DepartmentId = _departmentFilterService.GetFilterDepartmentId();
         }
 
-        return Success(await UnitOfWork.TransferVouchers.SearchAsync(type, model, x => x.IndexModel()));
+        return Success(await UnitOfWork.TransferVouchers.SearchAsync(type, model, AsTransferVoucher.IndexModel));
     }
 
     public async Task<Response<(decimal TargetBalance, Guid SessionId)>> CreateExchangeAsync(InputModel model)
@@ -295,7 +296,7 @@ public class TransferVoucherBusiness : Business
         if (!await _validation.IsCorrectAsync(EnumPermission.AddVoucher))
             return _validation.Response!;
 
-        return Success(await UnitOfWork.Accounts.GetAccountsAsync(accountName, x => x.KeyVal(), x => x.GetActiveAccounts()));
+        return Success(await UnitOfWork.Accounts.GetAccountsAsync(accountName, AsAccount.KeyVal, AsAccount.GetActiveAccounts));
     }
 
     public async Task<Response<int>> GetTransferVoucherNumberAsync(VoucherType type)
@@ -414,8 +415,8 @@ public class TransferVoucherBusiness : Business
 
         var sourceAccounts = await UnitOfWork.Accounts.GetAccountsAsync(
             null,
-            x => x.ToCustomModel(),
-            x => x.GetPaymentAndTreasuryAccounts());
+            AsAccount.CustomModel,
+            AsAccount.GetPaymentAndTreasuryAccounts);
 
         var allDepartments = await UnitOfWork.Departments.GetAllAsync();
         var currentBranchId = CurrentUser.CurrentBranchId ?? Guid.Empty;

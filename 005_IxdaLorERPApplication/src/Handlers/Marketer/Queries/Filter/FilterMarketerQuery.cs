@@ -51,8 +51,8 @@ namespace IxdaLor.ERP.Application.Handlers.Marketer.Queries.Filter
             // that drops soft-deleted rows.
             return Response.Success(await _unitOfWork.Marketers.SearchAsync(
                 request.Filter,
-                m => m.Model(),
-                m => m!.IgnoreDeleted()));
+                AsMarketer.Model,
+                AsMarketer.IgnoreDeleted));
         }
     }
 }
