@@ -21,6 +21,8 @@ using IxdaLor.ERP.Application.Dtos.Send.Accounts.V1;
 using IxdaLor.ERP.Application.Dtos.Send.Customers.V1;
 using IxdaLor.ERP.Application.Dtos.Send.Marketers.V1;
 using InputModel = IxdaLor.ERP.Core.Models.Marketers.InputModel;
+using OutputModel = IxdaLor.ERP.Core.Models.Marketers.OutputModel;
+using FilterModel = IxdaLor.ERP.Core.Models.Marketers.FilterModel;
 
 namespace IxdaLor.ERP.Application.Business.Marketers
 {
@@ -124,7 +126,7 @@ namespace IxdaLor.ERP.Application.Business.Marketers
             // the 99999 check above keeps the suffix at exactly five digits.
             var realAccountNumber = accountTree.Number + accountNumber.ToString().PadLeft(5, '0');
 
-            var account = new Account(accountData.Name, realAccountNumber, accountData.AccountType, accountData.IsActive, accountTree, currency: await UnitOfWork.Currencies.GetBaseCurrencyAsync());
+            var account = new Account(accountData.Name, realAccountNumber, accountData.AccountType, accountData.IsActive, accountTree, baseCurrency: await UnitOfWork.Currencies.GetBaseCurrencyAsync());
             if (account == null)
                 return Response.Fail(ResponseState.Conflict, Messages.AccountsTreeIsFull + Titles.Customers);
 
