@@ -8,6 +8,19 @@ namespace IxdaLor.ERP.Core.Extensions.InventoryDetails
     public static class AsInventoryDetails
     {
         /// <summary>
+        /// Stock batch for the batch picker. A stock line carries no batch code, so BatchCode is left
+        /// empty and the picker shows its own.
+        /// </summary>
+        public static Func<InventoryDetail, Models.InventoryDetails.BatchInfoModel> BatchInfoModel =>
+            d => new Models.InventoryDetails.BatchInfoModel
+            {
+                InventoryDetailId = d.Id,
+                ExpiryDate = d.ItemExpiryDate,
+                AvailableQuantity = d.AvailableQuantity,
+                Source = d.Source
+            };
+
+        /// <summary>
         /// Stock line projection for pickers: Id and InventoryDetailId both carry the same value,
         /// and Quantity is the available quantity.
         /// </summary>
