@@ -36,8 +36,6 @@ namespace IxdaLor.ERP.Core.Shared
 
         public static Response<TModel> Fail<TModel>(ResponseState state, string message = null) => Fail(state, message);
 
-        public static Response<TModel> Fail<TModel>(string message, ResponseState state = ResponseState.BadRequest) => Fail(state, message);
-
         /// <summary>
         /// The same result typed for a method that returns a model; the model is left default.
         /// </summary>
