@@ -106,7 +106,7 @@ public class ShipInvoiceBusiness : Business
 
         if (model.ClearCurrency)
         {
-            salesInvoice.SetCurrency(null);
+            salesInvoice.SetCurrency(null, null);
         }
         else if (model.CurrencyId is { } currencyId)
         {

@@ -104,12 +104,12 @@ namespace IxdaLor.ERP.Application.Helpers
                 detailsArray[j] = new InventoryDetail(
                     inventory: inventory,
                     itemId: item.Id,
-                    quantityPurchases: quantityPurchases,
+                    availableQuantity: quantityPurchases,
                     purchasePrice: purchasePrice,
                     scrapQuantity,
-                    expirationDate: expirationDate,
+                    itemExpiryDate: expirationDate,
                     state: itemState,
-                    salesDiscount: salesDiscount,
+                    purchaseOutReduction: salesDiscount,
                     source: localRandomInts[intsIndex++ % localRandomInts.Length] < 85 ? InventorySource.Purchase : InventorySource.Purchase,
                     null
                 );
@@ -237,13 +237,13 @@ namespace IxdaLor.ERP.Application.Helpers
                         // Create item measure unit
                         var itemMeasureUnit = new ItemMeasureUnit(
                             random.Next(1, 11),
-                            purchasePrice: purchasePrice,
-                            wholesalePrice: wholesalePrice,
-                            retailPrice: retailPrice,
+                            price: purchasePrice,
+                            secondPrice: wholesalePrice,
+                            thirdPrice: retailPrice,
                             measureUnit: measureUnit,
                             barcode: $"TEST{itemNumber:D10}",
                             true,
-                            minimumPrice: minimumPrice
+                            lastPurchasePrice: minimumPrice
                         );
 
                         // Create the item
@@ -265,7 +265,9 @@ namespace IxdaLor.ERP.Application.Helpers
                             random.Next(100) < 80 ? Core.Models.Enum.SizeLevel.Onelevel : Core.Models.Enum.SizeLevel.Towlevel,
                             random.Next(100) < 30,
                             random.Next(100) < 20,
-                            random.Next(100) < 25
+                            random.Next(100) < 25,
+                            null,
+                            null
                         );
 
                         items.Add(item);

@@ -21,7 +21,7 @@ public interface ICategoryRepository : IRepository<Category>
     /// top-level categories.</param>
     /// <returns>A list of <see cref="Category"/> objects representing the child categories. Returns an empty list if no child
     /// categories are found.</returns>
-    Task<List<Category>> GetChildCategoryAsync(Guid? id);
+    Task<List<Category>> GetChildCategoryAsync(Guid? id = null);
 
     /// <summary>
     /// Determines whether a category with the specified name exists.

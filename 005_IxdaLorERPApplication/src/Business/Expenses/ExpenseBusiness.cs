@@ -14,6 +14,7 @@ using IxdaLor.ERP.Core.Entities;
 using IxdaLor.ERP.Application.Dtos.Send.Accounts.V1;
 using IxdaLor.ERP.Application.Events;
 using IxdaLor.ERP.Core.Extensions;
+using ExpenseClassifications = IxdaLor.ERP.Core.Models.Enums.ExpenseClassifications;
 
 namespace IxdaLor.ERP.Application.Business.Expenses;
 

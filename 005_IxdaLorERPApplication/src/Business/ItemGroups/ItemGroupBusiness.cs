@@ -137,12 +137,12 @@ namespace IxdaLor.ERP.Application.Business.ItemGroups
             // Item search and barcode lookup need CreateItemGroup, since they serve adding items
             // to a group.
             if (!await _validation.IsCorrectAsync(EnumPermission.AddItemGroup)) return _validation.Response;
-            return Response.Success((await UnitOfWork.Item.GetPurchaseItemByNameAsync(itemSeacrchValue, x => x.ItemGroupItemModel)).ToList());
+            return Response.Success((await UnitOfWork.Item.GetPurchaseItemByNameAsync(itemSeacrchValue, AsItem.ItemGroupItemModel)).ToList());
         }
         public async Task<Response<ItemGroupItemModel>> GetItemByBarCodeAsync(string itemBarcode)
         {
             if (!await _validation.IsCorrectAsync(EnumPermission.AddItemGroup)) return _validation.Response;
-            var model = await UnitOfWork.Item.GetItemByBarCodeAsync(itemBarcode, x => x.ItemGroupItemModel);
+            var model = await UnitOfWork.Item.GetItemByBarCodeAsync(itemBarcode, AsItem.ItemGroupItemModel);
             if (model == null) return Response.Fail<ItemGroupItemModel>(ResponseState.NotFound, Messages.ItemNotFound);
             return Response.Success(model);
         }

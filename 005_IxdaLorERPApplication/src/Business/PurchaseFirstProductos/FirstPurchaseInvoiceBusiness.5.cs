@@ -249,7 +249,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
             if (!await _validation.IsCorrectAsync(permission: EnumPermission.AddPurchaseInvoice)) return _validation.Response;
 
             // Returns every unit row matching the barcode rather than a single item.
-            var items = await UnitOfWork.Item.GetProductByBarCodeAsync(itemBarcode);
+            var items = await UnitOfWork.Item.GetProductByBarCodeAsync(itemBarcode, Guid.Empty);
             // Only a null result is treated as not found; an empty list is returned as a success.
             if (items == null) return Response.Fail(ResponseState.NotFound, Messages.ItemNotFound);
 
@@ -262,7 +262,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
             if (!await _validation.IsCorrectAsync(permission: EnumPermission.AddPurchaseInvoice)) return _validation.Response;
 
             // Same rule as above: an empty list counts as success.
-            var items = await UnitOfWork.Item.GetItemsByBarCodeAsync(itemBarcode);
+            var items = await UnitOfWork.Item.GetItemsByBarCodeAsync(itemBarcode, Guid.Empty);
             if (items == null) return Response.Fail(ResponseState.NotFound, Messages.ItemNotFound);
 
             return Response.Success(items);

@@ -218,7 +218,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos;
                         // currency's exchange rate, plus this line's expenses spread over the base
                         // quantity. With an exchange rate of 5 and expenses of 30 over 60 pieces,
                         // that is 9.5 * 5 + 0.5 = 48.
-                        inventoryDetails.Add(new InventoryDetail(inventory: inventory,itemId:invoicedetail.ItemId,invoiceDetail:invoicedetailRecord,
+                        inventoryDetails.Add(new InventoryDetail(inventory: inventory,itemId:invoicedetail.ItemId,purchaseInvoicedetail:invoicedetailRecord,
                             (decimal)invoicedetail.Quantity * invoicedetailRecord.Quantity, itemPriceAfterRedactions*currencePrice+invoicedetailRecord.TotalExpenses/invoiceQuantity,
                             invoicedetailRecord.TotalExpenses/invoiceQuantity, invoicedetailRecord.ExpiryDate, ItemState.Available,itemPublicCost));
                     }
@@ -255,11 +255,11 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos;
                 var supplierAccountDetailcr = new AccountDetail(number: supplierNumber,
                     debtor: model.PaidValue,
                     creditor: default,
-                    noteAr: Messages.BeginningInventoryValue,
+                    note: Messages.BeginningInventoryValue,
                     operationType: OperationType.StartedPurchaseBill,
-                   operationIdentity: invoiceNumber,newBalance: supplierNewBalance,
+                   operationNumber: invoiceNumber,balance: supplierNewBalance,
                     account: targetAccount,
-                    user: user, departmentId: CurrentUser.CurrentBranchId!.Value, dateMiladi: model.Date);
+                    user: user, departmentId: CurrentUser.CurrentBranchId!.Value, operationDate: model.Date);
                 await AddWalletStampedDetailAsync(supplierAccountDetailcr, targetAccount);
 
                 // This account is looked up by a fixed number and is not checked for null or
@@ -277,12 +277,12 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos;
                 var purchasesForSaleAccountDetailcr = new AccountDetail(number: purchasesForSaleNumber,
                     debtor: default,
                     creditor: model.PaidValue,
-                    noteAr: Messages.FirstPurchasePriceValue,
+                    note: Messages.FirstPurchasePriceValue,
                     operationType: OperationType.StartedPurchaseBill,
-                    operationIdentity: invoiceNumber,
-                    newBalance: purchasesForSaleNewBalance,
+                    operationNumber: invoiceNumber,
+                    balance: purchasesForSaleNewBalance,
                     account: shareCapitalAccount,
-                    user: user, departmentId: CurrentUser.CurrentBranchId!.Value, dateMiladi: model.Date);
+                    user: user, departmentId: CurrentUser.CurrentBranchId!.Value, operationDate: model.Date);
                 await AddWalletStampedDetailAsync(purchasesForSaleAccountDetailcr, shareCapitalAccount);
             }
 

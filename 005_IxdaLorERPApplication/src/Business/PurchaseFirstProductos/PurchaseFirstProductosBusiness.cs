@@ -56,15 +56,15 @@ public class PurchaseFirstProductosBusiness(
         }
 
         // Get data from base
-        var paymentAccounts = await UnitOfWork.Accounts.GetAccountsAsync<Core.Models.AccountingModels.AccountModels.CustomModel>(asModel: AsAccount.CustomModel, asQuarable: AsAccount.GetPaymentAndTreasuryAccounts);
-        var currencies = await UnitOfWork.Currencies.GetAllAsync<Core.Models.Currencies.OutputModel>(asModel: AsCurrencies.Model);
+        var paymentAccounts = await UnitOfWork.Accounts.GetAccountsAsync<Core.Models.AccountingModels.AccountModels.CustomModel>(target: AsAccount.CustomModel, asQuarable: AsAccount.GetPaymentAndTreasuryAccounts);
+        var currencies = await UnitOfWork.Currencies.GetAllAsync<Core.Models.Currencies.OutputModel>(target: AsCurrencies.Model);
         // Apply department filter if service is available
         Guid? departmentId = (_departmentFilterService?.ShouldApplyFilter() ?? false)
             ? _departmentFilterService.GetFilterDepartmentId()
             : null;
         var inventory = await UnitOfWork.Inventory.GetAllAsync<KeyValuePair>(departmentId: departmentId, AsInventory.KeyValuePair);
         var account = await UnitOfWork.Accounts.GetByNumberAsync("50100001");
-        var items = await UnitOfWork.Item.GetPurchaseItemByNameAsync<MeasureUnitWQuntityModel>(query: null, AsItem.MeasureUnitWQuntityModel);
+        var items = await UnitOfWork.Item.GetPurchaseItemByNameAsync<MeasureUnitWQuntityModel>(itemName: null, AsItem.MeasureUnitWQuntityModel);
         var lastInvoiceNumber = await UnitOfWork.PurchaseInvoice.GetLastInvoiceNumberAsync();
 
         // Return success response
@@ -199,11 +199,11 @@ public class PurchaseFirstProductosBusiness(
             var accountDetailTarget = new AccountDetail(
               number: maxNumber,
               debtor: model.PaidValue,
-              creditorValue: 0,
-              clarification: Messages.BeginningInventoryValue,
+              creditor: 0,
+              note: Messages.BeginningInventoryValue,
               operationType: Core.Models.Enums.BonodAccount.OperationType.StartedPurchaseBill,
               operationNumber: invoiceNumber,
-              newBalance: newBalance,
+              balance: newBalance,
               account: targetAccount,
               user: currentUser,
               departmentId: CurrentUser.CurrentBranchId!.Value,
@@ -237,11 +237,11 @@ public class PurchaseFirstProductosBusiness(
             var accountDetailCreditor = new AccountDetail(
               number: maxNumber2,
               debtor: 0,
-              creditorValue: model.PaidValue,
-              clarification: Messages.FirstPurchasePriceValue,
+              creditor: model.PaidValue,
+              note: Messages.FirstPurchasePriceValue,
               operationType: Core.Models.Enums.BonodAccount.OperationType.StartedPurchaseBill,
               operationNumber: invoiceNumber,
-              newBalance: newBalance2,
+              balance: newBalance2,
               account: accountOnCreditor,
               user: currentUser,
               departmentId: CurrentUser.CurrentBranchId!.Value,
@@ -551,11 +551,11 @@ public class PurchaseFirstProductosBusiness(
             var accountDetail = new AccountDetail(
                number: maxNumber,
                debtor: calculateBalanceValue > 0 ? Math.Abs(calculateBalanceValue) : 0,
-               creditorValue: calculateBalanceValue < 0 ? Math.Abs(calculateBalanceValue) : 0,
-               clarification: calculateBalanceValue>0?debtorMessage:creditorMessage,
+               creditor: calculateBalanceValue < 0 ? Math.Abs(calculateBalanceValue) : 0,
+               note: calculateBalanceValue>0?debtorMessage:creditorMessage,
                operationType: OperationType.UpdateFirstPurchaseBill,
                operationNumber: purchaseInvoice.Number,
-               newBalance: targetNewBalance,
+               balance: targetNewBalance,
                account: targetAccount,
                user: user,
                departmentId: CurrentUser.CurrentBranchId!.Value,
@@ -589,11 +589,11 @@ public class PurchaseFirstProductosBusiness(
                 var accountDetail = new AccountDetail(
                    number: maxNumber,
                    debtor: 0,
-                   creditorValue: newValue,
-                   clarification: creditorMessage,
+                   creditor: newValue,
+                   note: creditorMessage,
                    operationType: OperationType.UpdateFirstPurchaseBill,
                    operationNumber: purchaseInvoice.Number,
-                   newBalance: targetNewBalance,
+                   balance: targetNewBalance,
                    account: targetAccount,
                    user: user,
                    departmentId: CurrentUser.CurrentBranchId!.Value,
@@ -634,11 +634,11 @@ public class PurchaseFirstProductosBusiness(
             var accountDetail = new AccountDetail(
                number: maxNumber,
                debtor: calculateBalanceValue < 0 ? Math.Abs(calculateBalanceValue) : 0,
-               creditorValue: calculateBalanceValue > 0 ? Math.Abs(calculateBalanceValue) : 0,
-               clarification: calculateBalanceValue < 0 ? debtorMessage : creditorMessage,
+               creditor: calculateBalanceValue > 0 ? Math.Abs(calculateBalanceValue) : 0,
+               note: calculateBalanceValue < 0 ? debtorMessage : creditorMessage,
                operationType: OperationType.UpdateFirstPurchaseBill,
                operationNumber: purchaseInvoice.Number,
-               newBalance: targetNewBalance,
+               balance: targetNewBalance,
                account: targetAccount,
                user: user,
                departmentId: CurrentUser.CurrentBranchId!.Value,
@@ -672,11 +672,11 @@ public class PurchaseFirstProductosBusiness(
                 var accountDetail = new AccountDetail(
                    number: maxNumber,
                    debtor: newValue,
-                   creditorValue: 0,
-                   clarification: debtorMessage,
+                   creditor: 0,
+                   note: debtorMessage,
                    operationType: OperationType.UpdateFirstPurchaseBill,
                    operationNumber: purchaseInvoice.Number,
-                   newBalance: targetNewBalance,
+                   balance: targetNewBalance,
                    account: targetAccount,
                    user: user,
                    departmentId: CurrentUser.CurrentBranchId!.Value,
@@ -710,7 +710,7 @@ public class PurchaseFirstProductosBusiness(
         var itemMeasureUnit = new KeyValuePair();
         foreach (var item in importNorroTixPurshaseInvoices)
         {
-            var itemFind = await UnitOfWork.Item.GetItemBySameNameAsync<ImportModel>(item.ItemName, AsItem.VelvaniaImportModel);
+            var itemFind = await UnitOfWork.Item.GetItemBySameNameAsync<ImportModel>(item.ItemName, AsItem.AlsahlImportModel);
             sizelevel = SizeLevel.Onelevel;
             quantityOfBox = 1;
             itemMeasureUnits = [];
@@ -789,7 +789,7 @@ public class PurchaseFirstProductosBusiness(
             var itemMeasureUnit = measureUnitPice.ToKeyValuePair();
             
                 string itemName = itemGroup.ItemName;
-                var itemFind = await UnitOfWork.Item.GetItemBySameNameAsync<ImportModel>(itemName, AsItem.VelvaniaImportModel);
+                var itemFind = await UnitOfWork.Item.GetItemBySameNameAsync<ImportModel>(itemName, AsItem.AlsahlImportModel);
                 List<ItemMeasureUnit> itemMeasureUnits = new();
                 // نحتاج هنا إلى قائمة الباركودات المخصصة (BarcodeModel) لمطابقة الـ Constructor الجديد:
                 List<Core.Entities.ItemComponent.BarcodeModel> finalBarcodes = new();
@@ -1008,7 +1008,7 @@ public class PurchaseFirstProductosBusiness(
 
         foreach (var item in importJalnolixPurshaseInvoices)
         {
-            var itemFind = await UnitOfWork.Item.GetItemBySameNameAsync<ImportModel>(item.ItemName, AsItem.VelvaniaImportModel);
+            var itemFind = await UnitOfWork.Item.GetItemBySameNameAsync<ImportModel>(item.ItemName, AsItem.AlsahlImportModel);
             if (!items.Any(c => c.Name == item.ItemName))
             {
                 quantityOfBox = 1;
@@ -1064,7 +1064,7 @@ public class PurchaseFirstProductosBusiness(
             return _validation.Response!;
         }
         
-        var items = await UnitOfWork.Item.GetPurchaseItemByNameAsync<MeasureUnitWQuntityModel>(query: itemSeacrchValue, AsItem.MeasureUnitWQuntityModel);
+        var items = await UnitOfWork.Item.GetPurchaseItemByNameAsync<MeasureUnitWQuntityModel>(itemName: itemSeacrchValue, AsItem.MeasureUnitWQuntityModel);
         return Response.Success<List<MeasureUnitWQuntityModel>>(items.ToList());
     }
 

@@ -1,3 +1,25 @@
+using IxdaLor.ERP.Application.Dtos.Send.PurchaseInvoices.V1;
+using IxdaLor.ERP.Application.Events;
+using IxdaLor.ERP.Core.Entities.AccountingComponent.BonodAccount;
+using IxdaLor.ERP.Core.Entities.InventoryDetails;
+using IxdaLor.ERP.Core.Entities.ItemComponent.ItemMovements;
+using IxdaLor.ERP.Core.Entities.PurchaseExpenses;
+using IxdaLor.ERP.Core.Entities.Sessions;
+using IxdaLor.ERP.Core.Shared;
+using IxdaLor.ERP.Core.Entities.Vouchers;
+using IxdaLor.ERP.Core.Models.AccountingModels.AccountDetailModels;
+using IxdaLor.ERP.Core.Models.Enums.BonodAccount;
+using IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice;
+using IxdaLor.ERP.Core.Models.Enums.Vouchers;
+using IxdaLor.ERP.Core.Models.Enum.ItemMovements;
+using IxdaLor.ERP.Core.Models.Enums.InventoryDetails;
+using IxdaLor.ERP.Core.Models.PurchaseInvoices;
+using IxdaLor.ERP.Core.Resources;
+using IxdaLor.ERP.Application.Services;
+using IxdaLor.ERP.Core.Entities.InventoryDetailAccountingHistories;
+using IxdaLor.ERP.Core.Entities.PurchaseInvoices;
+using IxdaLor.ERP.Core.Entities.ItemComponent;
+
 namespace IxdaLor.ERP.Application.Business.PurchaseInvoices;
 
 public partial class PurchaseInvoiceBusiness

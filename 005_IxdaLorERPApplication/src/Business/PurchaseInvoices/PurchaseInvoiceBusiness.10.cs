@@ -15,6 +15,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Messages = IxdaLor.ERP.Core.Resources.Messages;
+using IxdaLor.ERP.Core.Extensions;
 
 
 namespace IxdaLor.ERP.Application.Business.PurchaseInvoices

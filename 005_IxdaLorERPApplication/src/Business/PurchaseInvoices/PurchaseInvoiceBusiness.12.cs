@@ -371,7 +371,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                     model.SupplierInvoiceDate, purchaseInvoice.Status,
                     model.Type, purchaseInvoice.Classification, model.SupplierInvoiceNumber, model.ImagePath, model.Note, model.PaidValue, purchaseInvoice.ExchangeRate,
                     purchaseInvoice.TotelExpenses,
-                    purchaseInvoice.PurchaseInvoicedetails.ToList(), purchaseInvoice.PurchaseExpenses.ToList(), autoCommit: true);
+                    purchaseInvoice.PurchaseInvoicedetails.ToList(), purchaseInvoice.PurchaseExpenses.ToList(), isCertified: true);
 
             // Movement running balances are stamped before the movements are added. The batch
             // changes above are not committed until CompleteAsync runs.
@@ -379,7 +379,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
             await UnitOfWork.ItemMovements.AddRangeAsync(itemMovements);
             // The inventory value is read before the commit, so changes made in this update may
             // not yet be reflected in it.
-            var oldInventoryValue = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync();
+            var oldInventoryValue = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(Core.Models.Enums.InventoryDetails.CalculationType.RealPrice);
             var newInventoryValue = inventoryDetails.Sum(c => c.AvailableQuantity * c.PurchasePrice);
             await purchaseInvoice.ToUpdatedDto(oldNumber).PersistAsync(purchaseInvoice.Id, purchaseInvoice.NextSequence(), CurrentUser, UnitOfWork);
             // The invoice and its event are committed before the history row, so the history is

@@ -21,6 +21,7 @@ using IxdaLor.ERP.Core.Models.PurchaseInvoices;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Application.Services;
 using IxdaLor.ERP.Core.Entities.InventoryDetailAccountingHistories;
+using IxdaLor.ERP.Core.Entities.PurchaseInvoices;
 
 namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
 {

@@ -14,6 +14,7 @@ using IxdaLor.ERP.Core.Entities.PurchaseInvoices;
 using IxdaLor.ERP.Core.Models.PurchaseInvoicedetails;
 using IxdaLor.ERP.Core.Models.PurchaseInvoices;
 using IxdaLor.ERP.Core.Shared;
+using IxdaLor.ERP.Core.Extensions.PurchaseInvoiceDetails;
 
 namespace IxdaLor.ERP.Application.Business.PurchaseInvoices;
 

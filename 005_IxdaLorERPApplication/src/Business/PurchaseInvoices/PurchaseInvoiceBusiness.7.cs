@@ -22,6 +22,7 @@ using IxdaLor.ERP.Core.Models.PurchaseInvoices;
 using IxdaLor.ERP.Core.Models.SalesInvoice;
 using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Core.Validations;
+using ExtendOutputModel = IxdaLor.ERP.Core.Models.PurchaseInvoices.ExtendOutputModel;
 
 namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
 {

@@ -27,7 +27,7 @@ public partial class PurchaseInvoiceBusiness : Business
         }
 
         // Fetch the item based on the barcode
-        var item = await UnitOfWork.Item.GetItemByBarCodeOrItemOrIdNameAsync(id, barcode, name, q => q.ImportModel());
+        var item = await UnitOfWork.Item.GetItemByBarCodeOrItemOrIdNameAsync(id, barcode, name, AsItem.ImportModel);
 
         if (item is null)
         {

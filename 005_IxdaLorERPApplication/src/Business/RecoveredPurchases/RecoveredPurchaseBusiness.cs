@@ -108,7 +108,7 @@ namespace IxdaLor.ERP.Application.Business.RecoveredPurchases
             await ApplyDepartmentFilterAsync(filterModel);
 
             var result = (await UnitOfWork.RecoveredPurchases.SearchAsync(filterModel, AsRecoveredPurchase.Model)).ToList();
-            return Response.Success(new List<OutputModel>(result));
+            return Response.Success<ICollection<OutputModel>>(new List<OutputModel>(result));
         }
 
         public async Task<Response<IEnumerable<RecoveredPurchaseDetailModels.OutputModel>>> GetRecoveredPurchaseDetailsById(Guid id)
@@ -138,7 +138,7 @@ namespace IxdaLor.ERP.Application.Business.RecoveredPurchases
 
             var result = (await UnitOfWork.RecoveredPurchases.SearchAsync(model, AsRecoveredPurchase.Model)).ToList();
 
-            return Response.Success(new List<OutputModel>(result));
+            return Response.Success<ICollection<OutputModel>>(new List<OutputModel>(result));
         }
 
         public async Task<Response<int>> GetLastInvoiceNumberAsync()

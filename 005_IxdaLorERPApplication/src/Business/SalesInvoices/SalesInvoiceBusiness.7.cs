@@ -190,7 +190,7 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
         {
             var itemMeasureUnits = await UnitOfWork.ItemMeasureUnit.GetItemMeasureUnitsByItemId(model.InvoiceDetails.Where(sd => sd.Id.Equals(salesDetail.Id)).SingleOrDefault()!.ItemId);
             var oldItemMeasureUnit = itemMeasureUnits.Where(s => s.Id == salesDetail.ItemMeasureUnitId).FirstOrDefault();
-            var newItemMeasureUnit = itemMeasureUnits.Where(s => s.Id == model.InvoiceDetails.Where(sd => sd.Id.Equals(salesDetail.Id)).SingleOrDefault()!.ItemMeasureUnitId).FirstOrDefault();
+            var newItemMeasureUnit = itemMeasureUnits.Where(s => s.MeasureUnitId == model.InvoiceDetails.Where(sd => sd.Id.Equals(salesDetail.Id)).SingleOrDefault()!.MeasureUnitId).FirstOrDefault();
 
             decimal theOldSalesDetailValue = ((decimal)oldItemMeasureUnit!.Quantity * salesDetail.Quantity);    //multiply quantity and old measuerUnit quantity
             decimal theEditedSalesDetailValue = ((decimal)newItemMeasureUnit!.Quantity * model.InvoiceDetails.Where(sd => sd.Id.Equals(salesDetail.Id)).SingleOrDefault()!.Quantity); // edited quantity and theEditedQunatity
@@ -260,7 +260,7 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
             var salesDetailLocations = new List<SalesDetailLocation>();
             var itemMeasureUnits = await UnitOfWork.ItemMeasureUnit.GetItemMeasureUnitsByItemId(newSalesDetail.ItemId);
 
-            var newItemMeasureUnit = itemMeasureUnits.Where(s => s.Id == newSalesDetail.ItemMeasureUnitId).FirstOrDefault();
+            var newItemMeasureUnit = itemMeasureUnits.Where(s => s.MeasureUnitId == newSalesDetail.MeasureUnitId).FirstOrDefault();
             if (itemMeasureUnits.Count() < 1) return (Response<string>)Response.Fail(ResponseState.NotFound, Messages.ItemMeasureunitnotfound + newSalesDetail.ItemName);
             if (newItemMeasureUnit == null) return (Response<string>)Response.Fail(ResponseState.NotFound, Messages.ItemMeasureunitnotfound + newSalesDetail.ItemName);
 

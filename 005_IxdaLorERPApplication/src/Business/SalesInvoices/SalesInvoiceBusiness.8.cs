@@ -121,7 +121,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
             foreach (var detail in model.InvoiceDetails)
             {
                 var measure = (await UnitOfWork.ItemMeasureUnit.GetItemMeasureUnitsByItemId(detail.ItemId))
-                                .FirstOrDefault(u => u.MeasureUnitsId == detail.ItemMeasuringId);
+                                .FirstOrDefault(u => u.MeasureUnitId == detail.MeasureUnitId);
                 // A missing measure unit returns before save, but the lines already removed stay
                 // removed on the tracked entity.
                 if (measure is null) return Response.Fail(ResponseState.NotFound, $"{Messages.ItemMeasureunitnotfound}{detail.ItemName}");

@@ -67,7 +67,8 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                         ? _departmentFilterService.GetFilterDepartmentId()
                         : null,
                 },
-                AsInventory.SaleModelFunc
+                AsInventory.SaleModelFunc,
+                AsInventory.IgnoreDeleted
             );
 
             // جلب القوائم السريعة المحملة بالأصناف
@@ -125,7 +126,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
 
 
         public async Task<Response<IEnumerable<BatchInfoModel>>> GetAvailableBatchesAsync(Guid inventoryId, Guid itemId) =>
-            Response.Success((await UnitOfWork.InventoryDetails.GetByItemId(inventoryId, itemId)).Select(AsInventoryDetail.BatchInfoModel).ToList().AsEnumerable());
+            Response.Success((await UnitOfWork.InventoryDetails.GetByItemId(inventoryId, itemId)).Select(AsInventoryDetails.BatchInfoModel).ToList().AsEnumerable());
 
 
     }

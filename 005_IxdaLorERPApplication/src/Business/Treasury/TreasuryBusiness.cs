@@ -69,7 +69,7 @@ public class TreasuryBusiness : Business
             number    : accountNumber,
             type      : accountData.AccountType,
             isActive  : accountData.IsActive,
-            tree      : accountTree,
+            accountsTree: accountTree,
             baseCurrency: await UnitOfWork.Currencies.GetBaseCurrencyAsync()
         );
         

@@ -4,4 +4,4 @@ using IxdaLor.ERP.Core.Shared;
 
 namespace IxdaLor.ERP.Application.Requests.Item;
 
-public record GetItemsRequest(FilterModel Filter) : IRequest<Response<ItemComponent.Item.PreloadModel>>;
+public record GetItemsRequest(FilterModel Filter) : IRequest<Response<Core.Models.ItemComponent.Item.PreloadModel>>;

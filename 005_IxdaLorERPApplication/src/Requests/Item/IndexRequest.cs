@@ -4,4 +4,4 @@ using IxdaLor.ERP.Core.Shared;
 
 namespace IxdaLor.ERP.Application.Requests.Item;
 
-public record IndexRequest : IRequest<Response<ItemComponent.Item.PreloadModel>>;
+public record IndexRequest : IRequest<Response<Core.Models.ItemComponent.Item.PreloadModel>>;

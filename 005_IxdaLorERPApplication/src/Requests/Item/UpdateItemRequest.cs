@@ -4,4 +4,4 @@ using IxdaLor.ERP.Core.Shared;
 
 namespace IxdaLor.ERP.Application.Requests.Item;
 
-public record UpdateItemRequest(Guid Id, ItemComponent.Item.EditModel Input) : IRequest<Response<ExtendOutputModel>>;
+public record UpdateItemRequest(Guid Id, Core.Models.ItemComponent.Item.EditModel Input) : IRequest<Response<ExtendOutputModel>>;

@@ -4,7 +4,7 @@ using IxdaLor.ERP.Application.Abstractions.Messaging;
 using IxdaLor.ERP.Application.Application;
 using IxdaLor.ERP.Application.Business.CustomerCommissions;
 using IxdaLor.ERP.Core.Models.CustomerCommissions;
-using OutputModel = IxdaLor.ERP.Core.Models.CustomerCommissions.OutputModel;
+using OutputModel = IxdaLor.ERP.Core.Models.Voucher.OutputModel;
  
 namespace IxdaLor.ERP.Application.Handlers.CustomerCommission.Commands.Exchange;
 

@@ -10,7 +10,6 @@ using IxdaLor.ERP.Core.Models.Enums.BonodAccount;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 using System.Diagnostics.CodeAnalysis;
-using IResponse = IxdaLor.ERP.Core.Shared.IResponse;
 
 namespace IxdaLor.ERP.Application.Handlers.FastMenu.Queries.Preload;
 

@@ -1,3 +1,4 @@
+using IxdaLor.ERP.Core.Extensions;
 namespace IxdaLor.ERP.Application.Handlers.Item.Queries.Preload;
 
 using Preload = IxdaLor.ERP.Core.Models.ItemComponent.Item.Preload;

@@ -38,7 +38,7 @@ namespace IxdaLor.ERP.Application.Handlers.ItemGroup.Commands.Create
         public async Task<Response<OutputModel>> Handle(CreateItemGroupCommand request, CancellationToken cancellationToken)
         {
             if (!_currentUser.HasPermission(EnumPermission.AddItemGroup))
-                return Core.Shared.Response.Fail<OutputModel>(Messages.DontHavePermission, state: ResponseState.Unauthorized);
+                return Core.Shared.Response.Fail<OutputModel>(ResponseState.Unauthorized, Messages.DontHavePermission);
 
             var input = request.Input;
             var itemGroup = new Core.Entities.ItemGroups.ItemGroup(

@@ -38,11 +38,11 @@ namespace IxdaLor.ERP.Application.Handlers.ItemGroup.Commands.Delete
         public async Task<Response> Handle(DeleteItemGroupCommand request, CancellationToken cancellationToken)
         {
             if (!_currentUser.HasPermission(EnumPermission.DeleteItemGroup))
-                return Core.Shared.Response.Fail(Messages.DontHavePermission, state: ResponseState.Unauthorized);
+                return Core.Shared.Response.Fail(ResponseState.Unauthorized, Messages.DontHavePermission);
 
             var itemGroup = await _unitOfWork.ItemGroups.FindAsync(request.Id);
             if (itemGroup == null)
-                return Core.Shared.Response.Fail(Messages.itemGroupnotfound, state: ResponseState.NotFound);
+                return Core.Shared.Response.Fail(ResponseState.NotFound, Messages.itemGroupnotfound);
 
             // Removal is staged before publishing, and NextSequence is read from the entity after
             // removal, so the event follows the group's last event.

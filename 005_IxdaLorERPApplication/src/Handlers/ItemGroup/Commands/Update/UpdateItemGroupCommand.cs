@@ -40,18 +40,18 @@ namespace IxdaLor.ERP.Application.Handlers.ItemGroup.Commands.Update
         public async Task<Response<OutputModel>> Handle(UpdateItemGroupCommand request, CancellationToken cancellationToken)
         {
             if (!_currentUser.HasPermission(EnumPermission.EditItemGroup))
-                return Core.Shared.Response.Fail<OutputModel>(Messages.DontHavePermission, state: ResponseState.Unauthorized);
+                return Core.Shared.Response.Fail<OutputModel>(ResponseState.Unauthorized, Messages.DontHavePermission);
 
             var itemGroup = await _unitOfWork.ItemGroups.FindAsync(request.Id);
             if (itemGroup == null)
-                return Core.Shared.Response.Fail<OutputModel>(Messages.itemGroupnotfound, state: ResponseState.NotFound);
+                return Core.Shared.Response.Fail<OutputModel>(ResponseState.NotFound, Messages.itemGroupnotfound);
 
             // ✅ منع التعديل إذا كانت المجموعة مرتبطة بأصناف
             var itemGroupItems = await _unitOfWork.ItemGroupItems.GetItemsByItemGroupId(request.Id);
             // A group linked to any item cannot be edited; the failure carries the NotFound state,
             // not a conflict state.
             if (itemGroupItems.Count > 0)
-                return Core.Shared.Response.Fail<OutputModel>(Messages.CannotEditItemGroupItemsItHaveItems, state: ResponseState.NotFound);
+                return Core.Shared.Response.Fail<OutputModel>(ResponseState.NotFound, Messages.CannotEditItemGroupItemsItHaveItems);
 
             // ✅ حفظ الاسم القديم قبل التعديل
             var oldName = itemGroup.Name ?? string.Empty;

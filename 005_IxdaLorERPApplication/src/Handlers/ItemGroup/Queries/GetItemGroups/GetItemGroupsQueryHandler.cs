@@ -43,7 +43,7 @@ namespace IxdaLor.ERP.Application.Handlers.ItemGroup.Queries.GetItemGroups
             // failure before any data is read.
             var permission = _currentUser.HasPermission(EnumPermission.ViewItemGroup);
             if (!permission)
-                return Core.Shared.Response.Fail<List<OutputModel>>(Messages.DontHavePermission, state: ResponseState.Unauthorized);
+                return Core.Shared.Response.Fail<List<OutputModel>>(ResponseState.Unauthorized, Messages.DontHavePermission);
 
             // The mediator may be null here and is passed on to the business layer as it is.
             var parameters = new ApplicationParameters(_unitOfWork, _currentUser, _mediator);

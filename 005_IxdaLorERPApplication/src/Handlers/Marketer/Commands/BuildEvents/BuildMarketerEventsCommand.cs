@@ -56,7 +56,7 @@ namespace IxdaLor.ERP.Application.Handlers.Marketer.Commands.BuildEvents
             // These id sets are read once before the loop and never refreshed, so a customer or
             // account shared by two marketers gets sequence 1 written twice.
             var existingCustomerIds = await _unitOfWork.EventStore.GetAggregateIdsAsync(nameof(Core.Entities.Customers.Customer));
-            var existingAccountIds = await _unitOfWork.EventStore.GetAggregateIdsAsync(nameof(Core.Entities.Accounts.Account));
+            var existingAccountIds = await _unitOfWork.EventStore.GetAggregateIdsAsync(nameof(Core.Entities.AccountingComponent.BonodAccount.Account));
 
             int successCount = 0;
             foreach (var marketer in marketersWithoutEvents)

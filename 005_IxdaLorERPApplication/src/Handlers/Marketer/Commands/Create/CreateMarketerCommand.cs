@@ -101,7 +101,7 @@ namespace IxdaLor.ERP.Application.Handlers.Marketer.Commands.Create
                 startDate: request.Input.StartDate,
                 createdBy: _currentUser.Id,
                 secondPhoneNumber: request.Input.SecondPhoneNumber,
-                discountRatio:1);
+                priceLevel: 1);
 
             // The marketer is linked to its customer, which owns the account, so adding the
             // marketer below carries all three records.

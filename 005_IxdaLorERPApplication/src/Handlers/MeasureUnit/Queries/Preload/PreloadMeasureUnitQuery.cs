@@ -1,3 +1,4 @@
+using IxdaLor.ERP.Core.Extensions;
 using Messages = IxdaLor.ERP.Core.Resources.Messages;
 using IxdaLor.ERP.Core.Models.ItemComponent.MeasureUnit;
 

@@ -1,3 +1,4 @@
+using Microsoft.EntityFrameworkCore;
 using Messages = IxdaLor.ERP.Core.Resources.Messages;
 using IxdaLor.ERP.Core.Models.OrigenNumbers;
 using IxdaLor.ERP.Application.Dtos.Send.OrigenNumbers.V1;

@@ -23,7 +23,7 @@ public class DeletePlaceCommandHandler(IUnitOfWork unitOfWork,
     public async Task<Response> Handle(DeletePlaceCommand request,
                                        CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(PlacePermission.Delete))
+        if (!_currentUser.HasPermission(EnumPermission.DeletePlace))
         {
             return Response.Fail(ResponseState.Forbidden, Messages.DontHavePermission);
         }

@@ -27,7 +27,7 @@ public class UpdatePlaceCommandHandler(IUnitOfWork unitOfWork,
     public async Task<Response<OutputModel>> Handle(UpdatePlaceCommand request,
                                                     CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(PlacePermission.Update))
+        if (!_currentUser.HasPermission(EnumPermission.EditPlace))
         {
             return Response.Fail<OutputModel>(ResponseState.Forbidden, Messages.DontHavePermission);
         }

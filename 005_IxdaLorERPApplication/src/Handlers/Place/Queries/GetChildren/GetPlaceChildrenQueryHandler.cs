@@ -22,7 +22,7 @@ public class GetPlaceChildrenQueryHandler(IUnitOfWork unitOfWork,
     {
         // Permission is checked before any repository access, so a user without it never triggers
         // a query.
-        if (!_currentUser.HasPermission(Core.EnumPermission.ViewPlace.Query))
+        if (!_currentUser.HasPermission(Core.EnumPermission.ViewPlace))
         {
             return Response.Fail<List<KeyValuePair>>(ResponseState.Forbidden, Messages.DontHavePermission);
         }
