@@ -55,7 +55,7 @@ namespace IxdaLor.ERP.Application.Service
 
             if (!response.IsValid)
             {
-                return Response.Fail(ResponseState.InternalError, Messages.LoginFail);
+                return Response.Fail(ResponseState.Unacceptable, Messages.LoginFail);
             }
             CurrentAccount = new UserLogin(response.Model.User.Id, response.Model.User.Name, response.Model.User.PermissionsNames.ToList(), response.Model.User.DepartmentId, response.Model.User.IsMainDepartment);
             _sessionStore.Save(CurrentAccount);
@@ -70,7 +70,7 @@ namespace IxdaLor.ERP.Application.Service
 
             if (!response.IsValid)
             {
-                return Response.Fail(ResponseState.InternalError, Messages.LoginFail);
+                return Response.Fail(ResponseState.Unacceptable, Messages.LoginFail);
             }
             CurrentAccount = new UserLogin(response.Model.Id, response.Model.Name, response.Model.PermissionsNames.ToList(), response.Model.DepartmentId, response.Model.IsMainDepartment);
             _sessionStore.Save(CurrentAccount);
@@ -85,7 +85,7 @@ namespace IxdaLor.ERP.Application.Service
 
             if (!response.IsValid)
             {
-                return Response.Fail(ResponseState.InternalError, Messages.LoginFail);
+                return Response.Fail(ResponseState.Unacceptable, Messages.LoginFail);
             }
             CurrentAccount = new UserLogin(response.Model.User.Id, response.Model.User.Name, response.Model.User.PermissionsNames.ToList(), response.Model.User.DepartmentId, response.Model.User.IsMainDepartment);
             _sessionStore.Save(CurrentAccount);
@@ -126,7 +126,7 @@ namespace IxdaLor.ERP.Application.Service
                
             if (CurrentAccount is null || !CurrentAccount.HasPermission(permission))
             {
-                Response.Fail(CurrentAccount is null ? ResponseState.AuthRequired : ResponseState.AuthInsufficient);
+                Response.Fail(CurrentAccount is null ? ResponseState.Unauthorized : ResponseState.Forbidden);
                 return Task.FromResult(false);
             }
 
