@@ -56,7 +56,7 @@ public class PurchaseFirstProductosBusiness(
         }
 
         // Get data from base
-        var paymentAccounts = await UnitOfWork.Accounts.GetAccountsAsync<Core.Models.AccountingModels.AccountModels.CustomModel>(target: AsAccount.CustomModel, asQuarable: AsAccount.GetPaymentAndTreasuryAccounts);
+        var paymentAccounts = await UnitOfWork.Accounts.GetAccountsAsync<Core.Models.AccountingModels.AccountModels.CustomModel>(searchName: null, target: AsAccount.CustomModel, predicate: AsAccount.GetPaymentAndTreasuryAccounts);
         var currencies = await UnitOfWork.Currencies.GetAllAsync<Core.Models.Currencies.OutputModel>(target: AsCurrencies.Model);
         // Apply department filter if service is available
         Guid? departmentId = (_departmentFilterService?.ShouldApplyFilter() ?? false)

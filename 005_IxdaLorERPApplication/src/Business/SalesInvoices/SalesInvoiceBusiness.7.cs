@@ -274,7 +274,7 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
             // explicit batches, the picks are the source of truth; with no
             // picks the generic strategy applies.
             IBatchAllocationStrategy editLineStrategy = newSalesDetail.BatchPicks?.Count > 0
-                ? new Application.Services.ManualSelectionStrategy(newSalesDetail.BatchPicks)
+                ? new Services.ManualSelectionStrategy(newSalesDetail.BatchPicks)
                 : _batchAllocator;
 
             // Consume returned batches first for lines without manual picks.

@@ -81,15 +81,15 @@ namespace IxdaLor.ERP.Application.Handlers.ItemGroup.Commands.Update
             {
                 // إذا تم حذف السجل بواسطة معالج آخر
                 return Core.Shared.Response.Fail<OutputModel>(
-                    Messages.itemGroupnotfound,
-                    state: ResponseState.Conflict);
+                    ResponseState.Conflict,
+                    Messages.itemGroupnotfound);
             }
             catch (DbUpdateException)
             {
                 // أخطاء أخرى في قاعدة البيانات
                 return Core.Shared.Response.Fail<OutputModel>(
-                    Messages.itemGroupnotfound,
-                    state: ResponseState.Conflict);
+                    ResponseState.Conflict,
+                    Messages.itemGroupnotfound);
             }
 
             return Core.Shared.Response.SuccessEdit(itemGroup.ToModel());
