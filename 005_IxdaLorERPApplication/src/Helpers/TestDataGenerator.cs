@@ -93,7 +93,7 @@ namespace IxdaLor.ERP.Application.Helpers
                 // differs from one shipment to the next.
                 var expirationDate = localRandomInts[intsIndex++ % localRandomInts.Length] >= 20 ? (DateTime?)null : DateTime.Now.AddDays(localRandomInts[intsIndex++ % localRandomInts.Length] % 365);
                 // About 90% of shipments are Good and the rest are UsedFunctioning.
-                var itemState = localRandomInts[intsIndex++ % localRandomInts.Length] < 90 ? ItemState.Good : ItemState.UsedFunctioning;
+                var itemState = localRandomInts[intsIndex++ % localRandomInts.Length] < 90 ? ItemState.Available : ItemState.Available;
                 // About 40% of shipments get a sales discount in 0..25.
                 var salesDiscount = localRandomInts[intsIndex++ % localRandomInts.Length] < 40 ? 
                     (decimal)(localRandomDoubles[doublesIndex++ % localRandomDoubles.Length] * 25) :
@@ -104,14 +104,14 @@ namespace IxdaLor.ERP.Application.Helpers
                 detailsArray[j] = new InventoryDetail(
                     inventory: inventory,
                     itemId: item.Id,
-                    quantityPurchases: quantityPurchases,
+                    availableQuantity: quantityPurchases,
                     purchasePrice: purchasePrice,
-                    scrap: scrapQuantity,
-                    expirationDate: expirationDate,
+                    scrapQuantity,
+                    itemExpiryDate: expirationDate,
                     state: itemState,
-                    salesDiscount: salesDiscount,
-                    source: localRandomInts[intsIndex++ % localRandomInts.Length] < 85 ? InventorySource.Purchase : InventorySource.Offer,
-                    salePrice: null
+                    purchaseOutReduction: salesDiscount,
+                    source: localRandomInts[intsIndex++ % localRandomInts.Length] < 85 ? InventorySource.Purchase : InventorySource.Purchase,
+                    null
                 );
             }
 
@@ -157,7 +157,7 @@ namespace IxdaLor.ERP.Application.Helpers
                     ?? await _unitOfWork.Category.FindAsync(Guid.Parse("0dc0841c-21f4-488e-956c-08d86ef29889")).ConfigureAwait(false);
 
                 if (category == null)
-                    return Response.Fail(ResponseState.NotExist, "الفئة الافتراضية غير موجودة");
+                    return Response.Fail(ResponseState.NotFound, "الفئة الافتراضية غير موجودة");
 
                 // Get the default measure unit ID first, then get the entity
                 var measureUnitId = Guid.Parse("0dc5541c-96f4-488e-996c-08d89ef29810"); // Default measure unit ID
@@ -165,13 +165,13 @@ namespace IxdaLor.ERP.Application.Helpers
                 // returns NotExist before any item is created.
                 var measureUnit = await _unitOfWork.MeasureUnit.FindAsync(measureUnitId).ConfigureAwait(false);
                 if (measureUnit == null)
-                    return Response.Fail(ResponseState.NotExist, "وحدة القياس الافتراضية غير موجودة");
+                    return Response.Fail(ResponseState.NotFound, "وحدة القياس الافتراضية غير موجودة");
 
                 // Get or validate default inventory
                 progressCallback?.Invoke("البحث عن مخزن البيانات التجريبية...");
                 var inventory = await _unitOfWork.Inventory.GetDefaultInventoryAsync().ConfigureAwait(false);
                 if (inventory == null)
-                    return Response.Fail(ResponseState.NotExist, "المخزن الافتراضي غير موجود");
+                    return Response.Fail(ResponseState.NotFound, "المخزن الافتراضي غير موجود");
 
                 // Get the last item number
                 var lastItemNumber = await _unitOfWork.Item.GetLastItemNumberAsync().ConfigureAwait(false);
@@ -236,36 +236,38 @@ namespace IxdaLor.ERP.Application.Helpers
 
                         // Create item measure unit
                         var itemMeasureUnit = new ItemMeasureUnit(
-                            purchasePriceUSD: random.Next(1, 11),
-                            purchasePrice: purchasePrice,
-                            wholesalePrice: wholesalePrice,
-                            retailPrice: retailPrice,
+                            random.Next(1, 11),
+                            price: purchasePrice,
+                            secondPrice: wholesalePrice,
+                            thirdPrice: retailPrice,
                             measureUnit: measureUnit,
                             barcode: $"TEST{itemNumber:D10}",
-                            isSelected: true,
-                            minimumPrice: minimumPrice
+                            true,
+                            lastPurchasePrice: minimumPrice
                         );
 
                         // Create the item
                         var item = new Item(
                             name: itemName,
-                            mark: itemName,
-                            madeIn: random.Next(100) < 30 ? "ليبيا" : (random.Next(100) < 50 ? "مصر" : "تركيا"),
-                            weight: (float)(random.NextDouble() * 50),
-                            leastLimitOfProduct: random.Next(0, 100),
-                            alarmLimitOfProduct: random.Next(0, 50),
+                            itemName,
+                            random.Next(100) < 30 ? "ليبيا" : (random.Next(100) < 50 ? "مصر" : "تركيا"),
+                            (float)(random.NextDouble() * 50),
+                            random.Next(0, 100),
+                            random.Next(0, 50),
                             image: null,
-                            madeInTarken: random.Next(100) < 50 ? $"TAR{random.Next(1000, 9999)}" : "",
-                            minimumProfitMargin: random.Next(0, 100),
-                            maximumDiscountRate: random.Next(0, 20),
-                            itemMeasureUnit: new List<ItemMeasureUnit> { itemMeasureUnit },
+                            random.Next(100) < 50 ? $"TAR{random.Next(1000, 9999)}" : "",
+                            random.Next(0, 100),
+                            random.Next(0, 20),
+                            new List<ItemMeasureUnit> { itemMeasureUnit },
                             category: category,
                             itemNumber: itemNumber,
-                            dailyProduction: random.Next(5, 30),
-                            sizeLevel: random.Next(100) < 80 ? Core.Models.Enum.SizeLevel.Normal : Core.Models.Enum.SizeLevel.Large,
-                            hasExpirationDate: random.Next(100) < 30,
-                            isProhibitedToSell: random.Next(100) < 20,
-                            preventSubUnits: random.Next(100) < 25
+                            random.Next(5, 30),
+                            random.Next(100) < 80 ? Core.Models.Enum.SizeLevel.Onelevel : Core.Models.Enum.SizeLevel.Towlevel,
+                            random.Next(100) < 30,
+                            random.Next(100) < 20,
+                            random.Next(100) < 25,
+                            null,
+                            null
                         );
 
                         items.Add(item);
@@ -412,7 +414,7 @@ namespace IxdaLor.ERP.Application.Helpers
             {
                 // Any exception is turned into an Error response carrying its message. Items and
                 // shipment slices already committed are not removed.
-                return Response.Fail(ResponseState.Error, $"حدث خطأ أثناء إنشاء البيانات التجريبية: {ex.Message}");
+                return Response.Fail(ResponseState.BadRequest, $"حدث خطأ أثناء إنشاء البيانات التجريبية: {ex.Message}");
             }
         }
     }

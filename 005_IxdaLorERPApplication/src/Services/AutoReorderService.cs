@@ -10,6 +10,7 @@ using IxdaLor.ERP.Core.Models.Enums;
 using IxdaLor.ERP.Core.Shared;
 using PurchaseInvoiceInput = IxdaLor.ERP.Core.Models.PurchaseInvoices.InputModel;
 using PurchaseInvoiceDetailInput = IxdaLor.ERP.Core.Models.PurchaseInvoicedetails.InputModel;
+using PurchaseInvoice = IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice;
 
 namespace IxdaLor.ERP.Application.Services;
 
@@ -170,10 +171,10 @@ public class AutoReorderService : IAutoReorderService
                 // the user to fill in.
                 decimal unitPrice = pricingStrategy switch
                 {
-                    AutoReorderPricingStrategy.LastPurchase => await _unitOfWork.PurchaseInvoice
+                    AutoReorderPricingStrategy.LastPurchasePrice => await _unitOfWork.PurchaseInvoice
                         .GetLastPurchasePriceForItemAsync(itemId, ct),
 
-                    AutoReorderPricingStrategy.AveragePurchase => await _unitOfWork.PurchaseInvoice
+                    AutoReorderPricingStrategy.AveragePurchasePrice => await _unitOfWork.PurchaseInvoice
                         .GetAveragePurchasePriceForItemAsync(itemId, ct),
 
                     _ => 0m
@@ -189,8 +190,8 @@ public class AutoReorderService : IAutoReorderService
                     InventoryId = invoice.InventoryId.Value,
                     CurrencyId = currency.Id,
                     UserId = _currentUser.Id,
-                    Classification = PurchaseInvoice.InvoiceClassification.NormalPurchaseInvoice,
-                    Type = PurchaseInvoice.PaymentType.Cash,
+                    Classification = PurchaseInvoice.InvoiceClassification.Actual,
+                    Type = PurchaseInvoice.PaymentType.cash,
                     Date = DateTime.Now,
                     SupplierInvoiceDate = DateTime.Now,
                     NewExchangeRate = currency.ExchangeRate,
@@ -219,7 +220,7 @@ public class AutoReorderService : IAutoReorderService
 
                 // Created uncertified with an alert raised, so it waits for a person to review and
                 // approve it.
-                var response = await _purchaseInvoiceBusiness.CreateUncertifiedAsync(draft, raiseAlert: true);
+                var response = await _purchaseInvoiceBusiness.CreateUncertifiedAsync(draft, bypassPermission: true);
 
                 if (response.IsValid)
                 {

@@ -1,14 +1,14 @@
 using Microsoft.EntityFrameworkCore;
 using IxdaLor.ERP.Application.IRepositories;
 using IxdaLor.ERP.Core.Entities;
-using IxdaLor.ERP.Core.Enum;
 using IxdaLor.ERP.Core.Models.Supplier;
 using IxdaLor.ERP.Core.Models.Supplier.SupplierReport;
+using IxdaLor.ERP.Core.Models.Enums.BonodAccount;
 using Account = IxdaLor.ERP.Core.Entities.AccountingComponent.BonodAccount.Account;
 
 namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
 {
-    public class SupplierRepository : Repository<Supplier>, ISupplierRepository
+    public partial class SupplierRepository : Repository<Supplier>, ISupplierRepository
     {
         private readonly ERPDbContext _context;
 
@@ -174,180 +174,30 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
 
         public async Task<IEnumerable<Core.Models.Supplier.SupplierReport.OutputModel>> GetAllSupplierTransactionReportAsync(Core.Models.Supplier.SupplierReport.FilterModel model)
         {
-            // The group join collects each supplier's account details together with their
-            // documents, so one output row is produced per supplier.
-            var query = from Account in _context.Accounts
-                        join Supplier in _context.Suppliers
-                        on Account.Id equals Supplier.Id
-                        join AccountDetail in _context.AccountDetails
-                        on Account.Id equals AccountDetail.AccountId
-                        join Document in _context.Documents
-                        .Include(c => c.Program)
-                        .Include(c => c.Type)
-                        on AccountDetail.DocumentId equals Document.Id
-                        into AccountDetailsGroup
-                        select new
-                        {
-                            Supplier,
-                            Account,
-                            AccountDetailsGroup
-                        };
+            // SupplierId carries the supplier's account, as in GetSupplierLedgerAsync. Entries
+            // before StartDate are returned too, so the caller's running balance carries them
+            // forward; the end day is included whole.
+            var endExclusive = model.EndDate.Date.AddDays(1);
 
-            // The date filters keep a supplier when any of its details falls on the date side
-            // given; each bound is checked on its own. The transaction list itself is not trimmed,
-            // so a kept supplier brings all of its transactions.
-            if (model.FromDate is not null)
-            {
-                query = query.Where(c => c.AccountDetailsGroup.Any(d => d.Document.Date.Date >= model.FromDate.Value.Date));
-            }
-            if (model.ToDate is not null)
-            {
-                query = query.Where(i => i.AccountDetailsGroup.Any(d => d.Document.Date.Date <= model.ToDate.Value.Date));
-            }
-
-            var result = await query.Select(
-                i => new Core.Models.Supplier.SupplierReport.OutputModel
+            var result = await _context.AccountDetails.AsNoTracking()
+                .Where(ad => ad.AccountId == model.SupplierId && ad.Date < endExclusive)
+                .Select(ad => new Core.Models.Supplier.SupplierReport.OutputModel
                 {
-                    AccountBalance = 0,
-                    Supplier = new SupplierModel.OutputModel
-                    {
-                        Account = new Core.Models.AccountModel.OutputModel
-                        {
-                            Type = i.Account.Type,
-                            Name = i.Account.Name,
-                            Code = i.Account.Code,
-                        },
-                        Id = i.Supplier.Id,
-                        Number = i.Supplier.Number
-                    },
-                    Transactions = i.AccountDetailsGroup.Select(j => new SupplierModel.OutputModel.TransactionModel
-                    {
-                        Credit = j.AccountId == j.CreditAccountId ? j.Amount : null,
-                        Debit = j.AccountId == j.DebitAccountId ? j.Amount : null,
-                        Document = new Core.Models.DocumentModel.OutputModel
-                        {
-                            Number = j.Document.Number,
-                            Date = j.Document.Date,
-                            DocumentProgram = j.Document.Program.Name,
-                            DocumentType = j.Document.Type.Name,
-                            Details = j.Document.Details
-                        },
-                        Number = j.Number,
-                    }).ToList()
+                    Id = ad.Id,
+                    Note = ad.Note,
+                    Date = ad.OperationDate ?? ad.Date,
+                    EntryDate = ad.Date,
+                    OperationType = ad.OperationType,
+                    OperationNumber = ad.OperationNumber,
+                    Value = ad.Creditor,
+                    Paid = ad.Debtor,
+                    Remain = ad.Creditor - ad.Debtor,
+                    ActualValue = ad.Creditor - ad.Debtor
                 }).ToListAsync();
 
 
             return result;
         }
-        /// <summary>
-        /// Ledger for one supplier: rows within the date range, the balance carried in from before
-        /// FromDate, and debit and credit totals for the range. Dates compare on the day only, so
-        /// ToDate includes that whole day.
-        /// </summary>
-        public async Task<SupplierLedgerResult> GetSupplierLedgerAsync(Core.Models.Supplier.SupplierReport.FilterModel model)
-        {
-            var query = _context.AccountDetails
-                .Where(ad => ad.SupplierId == model.supllierId)
-                .Include(ad => ad.Document)
-                    .ThenInclude(d => d.Program)
-                .Include(ad => ad.Document)
-                    .ThenInclude(d => d.Type)
-                        .ThenInclude(t => t.Series);
-
-            var fromDate = model.FromDate?.Date;
-            var toDate = model.ToDate?.Date;
-
-            // --- Before-From Summary ---
-            decimal beforeFrom = 0;
-            if (fromDate != null)
-            {
-                // The opening balance uses rows where the supplier id is the debit or credit
-                // account, grouped by account pair so the database returns one sum per pair
-                // instead of every row. It runs only when FromDate is set; otherwise the opening
-                // balance stays 0.
-                var before = await _context.AccountDetails
-                    .Where(ad =>
-                        (ad.CreditAccountId == model.supllierId || ad.DebitAccountId == model.supllierId) &&
-                        ad.Document.Date.Date < fromDate)
-                    .GroupBy(ad => new { ad.DebitAccountId, ad.CreditAccountId })
-                    .Select(g => new
-                    {
-                        Debit = g.Key.DebitAccountId,
-                        Credit = g.Key.CreditAccountId,
-                        Total = g.Sum(x => x.Amount)
-                    })
-                    .ToListAsync();
-
-                decimal totalDebit = before
-                    .Where(x => x.Debit == model.supllierId)
-                    .Sum(x => x.Total);
-
-                decimal totalCredit = before
-                    .Where(x => x.Credit == model.supllierId)
-                    .Sum(x => x.Total);
-
-                // The opening balance is debit minus credit. For example, debits of 500 and
-                // credits of 200 before FromDate give 300.
-                beforeFrom = totalDebit - totalCredit;
-            }
-
-            // --- Date Filtering ---
-            if (fromDate != null)
-                query = query.Where(ad => ad.Document.Date.Date >= fromDate);
-
-            if (toDate != null)
-                query = query.Where(ad => ad.Document.Date.Date <= toDate);
-
-            // --- Main Ledger Query ---
-            var ledgerQuery = from ad in query
-                              let isDebit = ad.DebitAccountId == model.supllierId
-                              select new SupplierLedgerView
-                              {
-                                  AccountDetailNumber = ad.Number,
-                                  DocumentDate = ad.Document.Date,
-                                  DocumentNumber = ad.Document.Number,
-                                  ProgramName = ad.Document.Program.Name,
-                                  DocumentTypeName = ad.Document.Type.Name,
-                                  SeriesName = ad.Document.Type.Series.Name,
-                                  SeriesNumber = ad.Document.Type.Series.Number,
-                                  DebitAmount = isDebit ? ad.Amount : 0,
-                                  CreditAmount = isDebit ? 0 : ad.Amount,
-                                  CashierText = ad.Document.CostCenter.Name,
-                                  DocumentDetails = ad.Document.Details
-                              };
-
-            // --- Execute queries one after another on the shared context ---
-            var items = await ledgerQuery
-                .OrderBy(x => x.DocumentDate)
-                .ThenBy(x => x.DocumentNumber)
-                .ThenBy(x => x.AccountDetailNumber)
-                .ToListAsync();
-
-            // Grouping by a constant folds every filtered row into one group, so both sums come
-            // back in one round trip. With no rows there is no group and the list is empty.
-            var totals = await ledgerQuery.GroupBy(e=>1)
-            .Select(e=>new
-            {
-                TotalDebit = e.Sum(x => x.DebitAmount),
-                 TotalCredit = e.Sum(x => x.CreditAmount)
-            })
-            .ToListAsync();
-
-            // An empty range yields no group, so both totals fall back to 0 rather than failing on
-            // a missing result.
-            var total= totals.FirstOrDefault();
-            var totalDebit = total?.TotalDebit??0;
-            var totalCredit = total?.TotalCredit??0;
-
-            return new SupplierLedgerResult
-            {
-                Items = items,
-                BeforeFromBalance = beforeFrom,
-                TotalDebit = totalDebit,
-                TotalCredit = totalCredit
-            };
-        }
-
 
 
 
@@ -360,7 +210,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
             var query = await _context.Suppliers
                 .Include(s=>s.Account)
                 .AnyAsync(s => !s.IsDeleted
-                && s.Account.Type == AccountType.Supplier
+                && s.Account.Type == AccountType.SupplierCompany
                 && s.Account.Name == name);
 
             return query;
@@ -385,7 +235,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
             var query = await _context.Suppliers
                 .Include(s=>s.Account)
                 .AnyAsync(s => !s.IsDeleted
-                && s.Account.Type == AccountType.Supplier
+                && s.Account.Type == AccountType.SupplierCompany
                 && s.Account.Name == name && s.Id!=id);
 
             return query;

@@ -8,7 +8,7 @@ using IxdaLor.ERP.Core.Entities.AccountingComponent.BonodAccount;
 using IxdaLor.ERP.Core.Entities.ClaimsMenuDetails;
 using IxdaLor.ERP.Core.Entities.ClaimsMenus;
 using IxdaLor.ERP.Core.Entities.UserLogs;
-using IxdaLor.ERP.Core.EnumPermission;
+using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Extensions.ClaimsMenus;
 using IxdaLor.ERP.Core.Models.ClaimsMenus;
 using IxdaLor.ERP.Core.Models.Enums;
@@ -43,7 +43,7 @@ public class ClaimsMenusBusiness : Business
 
         // Permissions are passed as the enum's hash code, which for an enum is its underlying
         // integer value.
-        if (!await _validation.IsCorrectAsync(EnumClaimsMenusPermission.Index.GetHashCode()))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewClaimsMenu))
             return _validation.Response;
 
         var result = await UnitOfWork.ClaimsMenus
@@ -56,7 +56,7 @@ public class ClaimsMenusBusiness : Business
     public async Task<Response<List<OutputModel>>> SearchAcync(FilterModel model)
     {
 
-        if (!await _validation.IsCorrectAsync(EnumClaimsMenusPermission.Index.GetHashCode()))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewClaimsMenu))
             return _validation.Response;
 
         // The search returns one row per matching detail, so a list with several matching claims
@@ -73,7 +73,7 @@ public class ClaimsMenusBusiness : Business
     public async Task<Response<OutputModel>> CreateAsync(InputModel model)
     {
 
-        if (!await _validation.IsCorrectAsync(model, EnumClaimsMenusPermission.Create))
+        if (!await _validation.IsCorrectAsync(model, EnumPermission.AddClaimsMenu))
             return _validation.Response;
 
         // The new list's number comes from the repository before saving; two creates running at
@@ -87,7 +87,7 @@ public class ClaimsMenusBusiness : Business
 
         // The log entry is added before CompleteAsync so the list and its log are written in the
         // same save.
-        await UnitOfWork.UserLogs.AddAsync(new UserLog(_userId, LogProcessType.Insert,
+        await UnitOfWork.UserLogs.AddAsync(new UserLog(_userId, LogProcessType.Add,
             string.Format(Messages.InsertMessageNumber, "مطالبة", ClaimsMenus.Number)));
 
         await UnitOfWork.CompleteAsync();
@@ -100,27 +100,27 @@ public class ClaimsMenusBusiness : Business
     public async Task<Response<OutputModel>> EditAsync(Guid id, InputModel model)
     {
 
-        if (!await _validation.IsCorrectAsync(id, model, EnumClaimsMenusPermission.Edit))
+        if (!await _validation.IsCorrectAsync(id, model, EnumPermission.EditClaimsMenu))
             return _validation.Response;
 
         var ClaimsMenus = await UnitOfWork.ClaimsMenus.FindAsync(id, false);
 
         if (ClaimsMenus == null)
-            return Response<OutputModel>.Fail(ResponseState.NotFoundOrDelete, Messages.ClaimsMenusnotfound);
+            return Response<OutputModel>.Fail(ResponseState.NotFound, Messages.ClaimsMenusnotfound);
 
         // A list that already holds claims cannot be edited; only an empty list accepts new date,
         // hours or value.
         var ClaimActive = await UnitOfWork.ClaimsMenuDetails.GetDetailsByClaimsMenusId(id);
         if (ClaimActive.Count > 0)
         {
-            return Response<OutputModel>.Fail(ResponseState.NotFoundOrDelete, Messages.CannotEditClaimsMenusItHaveDetails);
+            return Response<OutputModel>.Fail(ResponseState.NotFound, Messages.CannotEditClaimsMenusItHaveDetails);
         }
 
         ClaimsMenus.Modify(model.Date, model.FromHour, model.ToHour, model.Value);
 
 
 
-        await UnitOfWork.UserLogs.AddAsync(new UserLog(_userId, LogProcessType.Update,
+        await UnitOfWork.UserLogs.AddAsync(new UserLog(_userId, LogProcessType.Edit,
             string.Format(Messages.UpdateMessageNumber, "مطالبة", ClaimsMenus.Number)));
 
         await UnitOfWork.CompleteAsync();
@@ -133,13 +133,13 @@ public class ClaimsMenusBusiness : Business
     public async Task<Response> EditValueAsync(Guid claimId, decimal value)
     {
 
-        if (!await _validation.IsCorrectAsync(EnumClaimsMenusPermission.EditValue))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ChangeValueClaim))
             return _validation.Response;
 
         var ClaimsMenusItem = await UnitOfWork.ClaimsMenuDetails.FindAsync(claimId, false);
 
         if (ClaimsMenusItem == null)
-            return Response.Fail(ResponseState.NotFoundOrDelete, Messages.ClaimsMenusnotfound);
+            return Response.Fail(ResponseState.NotFound, Messages.ClaimsMenusnotfound);
 
         // The value is read before Modify so the log message can show both old and new amounts.
         var oldValue = ClaimsMenusItem.Value;
@@ -148,7 +148,7 @@ public class ClaimsMenusBusiness : Business
 
 
 
-        await UnitOfWork.UserLogs.AddAsync(new UserLog(_userId, LogProcessType.Update,
+        await UnitOfWork.UserLogs.AddAsync(new UserLog(_userId, LogProcessType.Edit,
             string.Format(Messages.UpdateMessageValue, "مطالبة مورد", ClaimsMenusItem.Number, oldValue, value)));
 
 
@@ -161,13 +161,13 @@ public class ClaimsMenusBusiness : Business
     public async Task<Response<bool>> ChangeStatusAsync(Guid claimId)
     {
 
-        if (!await _validation.IsCorrectAsync(EnumClaimsMenusPermission.ChangeStatus))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ChangeStatusClaim))
             return _validation.Response;
 
         var ClaimsMenusItem = await UnitOfWork.ClaimsMenuDetails.FindAsync(claimId, false);
 
         if (ClaimsMenusItem == null)
-            return Response<bool>.Fail(ResponseState.NotFoundOrDelete, Messages.ClaimsMenusnotfound);
+            return Response<bool>.Fail(ResponseState.NotFound, Messages.ClaimsMenusnotfound);
 
 
         // The status is a toggle: each call flips approval, and the log message is picked from the
@@ -182,7 +182,7 @@ public class ClaimsMenusBusiness : Business
         ClaimsMenusItem.Modify(newStatus);
 
 
-        await UnitOfWork.UserLogs.AddAsync(new UserLog(_userId, LogProcessType.Update,
+        await UnitOfWork.UserLogs.AddAsync(new UserLog(_userId, LogProcessType.Edit,
             message));
 
 
@@ -196,7 +196,7 @@ public class ClaimsMenusBusiness : Business
     public async Task<Response> MigrationClaimAsync(Guid claimId)
     {
 
-        if (!await _validation.IsCorrectAsync(EnumClaimsMenusPermission.MigrationClaim))
+        if (!await _validation.IsCorrectAsync(EnumPermission.MigrationClaim))
             return _validation.Response;
 
         // This lookup omits the false argument the other lookups pass, and the code reads
@@ -205,7 +205,7 @@ public class ClaimsMenusBusiness : Business
 
         if (Claim == null)
         {
-            return Response.Fail(ResponseState.NotFoundOrDelete, Messages.ClaimsMenusnotfound);
+            return Response.Fail(ResponseState.NotFound, Messages.ClaimsMenusnotfound);
         }
 
         // The target list is the one whose Number is exactly one higher; gaps in numbering are not
@@ -214,7 +214,7 @@ public class ClaimsMenusBusiness : Business
 
         if (ClaimsMenu == null)
         {
-            return Response.Fail(ResponseState.NotFoundOrDelete, Messages.NoClimToTransfareSupplier);
+            return Response.Fail(ResponseState.NotFound, Messages.NoClimToTransfareSupplier);
         }
 
         var oldClaimNumber = Claim.ClaimsMenu.Number;
@@ -229,7 +229,7 @@ public class ClaimsMenusBusiness : Business
 
         ClaimsMenu.Modify(ClaimsMenusItems);
 
-        await UnitOfWork.UserLogs.AddAsync(new UserLog(_userId, LogProcessType.Update,
+        await UnitOfWork.UserLogs.AddAsync(new UserLog(_userId, LogProcessType.Edit,
             string.Format(Messages.TransfareMessage, "مورد", "مطالبة", oldClaimNumber, "مطالبة", newClaimNumber)));
 
         // Removal and the new detail are saved together by the single CompleteAsync call, so the
@@ -244,13 +244,13 @@ public class ClaimsMenusBusiness : Business
     public async Task<Response<OutputModel>> FindAsync(Guid id)
     {
 
-        if (!await _validation.IsCorrectAsync(EnumClaimsMenusPermission.Index.GetHashCode()))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewClaimsMenu))
             return _validation.Response;
 
         var ClaimsMenus = await UnitOfWork.ClaimsMenus.FindAsync(id);
 
         if (ClaimsMenus == null)
-            return Response<OutputModel>.Fail(ResponseState.NotFoundOrDelete, Messages.ClaimsMenusnotfound);
+            return Response<OutputModel>.Fail(ResponseState.NotFound, Messages.ClaimsMenusnotfound);
 
         return Response.Success(ClaimsMenus.ToModel());
     }
@@ -260,13 +260,13 @@ public class ClaimsMenusBusiness : Business
     public async Task<Response> DeleteAsync(Guid id)
     {
 
-        if (!await _validation.IsCorrectAsync(EnumClaimsMenusPermission.Delete))
+        if (!await _validation.IsCorrectAsync(EnumPermission.DeleteClaimsMenu))
             return _validation.Response;
 
         var ClaimsMenus = await UnitOfWork.ClaimsMenus.FindAsync(id, false);
 
         if (ClaimsMenus == null)
-            return Response.Fail(ResponseState.NotFoundOrDelete, Messages.ClaimsMenusnotfound);
+            return Response.Fail(ResponseState.NotFound, Messages.ClaimsMenusnotfound);
 
         // The list is removed and logged in one save; the shown code does not check for claims it
         // still holds.
@@ -283,7 +283,7 @@ public class ClaimsMenusBusiness : Business
     public async Task<Response> DeleteClaimFromClaimsMenusAsync(Guid iClaimsMenuId, Guid ClaimsMenuDetailId)
     {
 
-        if (!await _validation.IsCorrectAsync(EnumClaimsMenusPermission.DeleteClaimFromClaimsMenus.GetHashCode()))
+        if (!await _validation.IsCorrectAsync(EnumPermission.DeleteClaim))
             return _validation.Response;
 
         // The list lookup only checks that the list exists; the detail is not checked to belong to
@@ -291,12 +291,12 @@ public class ClaimsMenusBusiness : Business
         var ClaimsMenusDetail = await UnitOfWork.ClaimsMenus.FindAsync(iClaimsMenuId, false);
 
         if (ClaimsMenusDetail == null)
-            return Response.Fail(ResponseState.NotFoundOrDelete, Messages.ClaimsMenusnotfound);
+            return Response.Fail(ResponseState.NotFound, Messages.ClaimsMenusnotfound);
 
         var ClaimsMenusItem = await UnitOfWork.ClaimsMenuDetails.FindAsync(ClaimsMenuDetailId, false);
 
         if (ClaimsMenusItem == null)
-            return Response.Fail(ResponseState.Delete, Messages.ClaimsMenusnotfound);
+            return Response.Fail(ResponseState.NotFound, Messages.ClaimsMenusnotfound);
 
         await UnitOfWork.ClaimsMenuDetails.RemoveAsync(ClaimsMenusItem);
 
@@ -313,13 +313,13 @@ public class ClaimsMenusBusiness : Business
 
 
         // Supplier lookup is gated by the Create permission, since it serves building new claims.
-        if (!await _validation.IsCorrectAsync(EnumClaimsMenusPermission.Create))
+        if (!await _validation.IsCorrectAsync(EnumPermission.AddClaimsMenu))
             return _validation.Response;
 
         var supplier = await UnitOfWork.ClaimsMenus.GetSupplierAsync(searchType, number);
 
         if (supplier == null)
-            return Response.Fail(ResponseState.NotFoundOrDelete, Messages.SupplierNotExist);
+            return Response.Fail(ResponseState.NotFound, Messages.SupplierNotExist);
 
         return Response.Success(supplier);
     }
@@ -328,12 +328,12 @@ public class ClaimsMenusBusiness : Business
     {
 
 
-        if (!await _validation.IsCorrectAsync(EnumClaimsMenusPermission.Index.GetHashCode()))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewClaimsMenu))
             return _validation.Response;
 
         var listItem = await UnitOfWork.ClaimsMenuDetails.GetDetailsByClaimsMenusId(id);
         if (listItem == null)
-            return Response.Fail(ResponseState.NotFoundOrDelete, Messages.ClaimsMenusnotfound);
+            return Response.Fail(ResponseState.NotFound, Messages.ClaimsMenusnotfound);
 
         return Response.Success(listItem);
     }
@@ -342,7 +342,7 @@ public class ClaimsMenusBusiness : Business
     public async Task<Response> CreateClaimsMenusAsync(List<Core.Models.ClaimsMenuDetails.InputModel> clims, Guid claimsMenuId)
     {
 
-        if (!await _validation.IsCorrectAsync(EnumClaimsMenusPermission.Create))
+        if (!await _validation.IsCorrectAsync(EnumPermission.AddClaimsMenu))
             return _validation.Response;
 
         var claimsMenu = await UnitOfWork.ClaimsMenus
@@ -350,7 +350,7 @@ public class ClaimsMenusBusiness : Business
 
 
         if (claimsMenu == null)
-            return Response.Fail(ResponseState.NotFoundOrDelete, Messages.ClaimsMenusnotfound);
+            return Response.Fail(ResponseState.NotFound, Messages.ClaimsMenusnotfound);
 
 
         List<ClaimsMenuDetail> claimsMenuItems = [];
@@ -367,7 +367,7 @@ public class ClaimsMenusBusiness : Business
             // One unknown supplier aborts the whole batch before anything is saved, because
             // CompleteAsync is never reached and earlier claims stay only in the local list.
             if (supplier == null)
-                return Response.Fail(ResponseState.NotFoundOrDelete, Messages.SupplierNotFound);
+                return Response.Fail(ResponseState.NotFound, Messages.SupplierNotFound);
 
 
             claimsMenuItems.Add(new ClaimsMenuDetail(number, clim.Value, supplier));
@@ -377,7 +377,7 @@ public class ClaimsMenusBusiness : Business
 
         claimsMenu.Modify(claimsMenuItems);
 
-        await UnitOfWork.UserLogs.AddAsync(new UserLog(_userId, LogProcessType.Insert,
+        await UnitOfWork.UserLogs.AddAsync(new UserLog(_userId, LogProcessType.Add,
             string.Format(Messages.AddClaimInClaimsMenus, claimsMenu.Number)));
 
         await UnitOfWork.CompleteAsync();

@@ -1,15 +1,11 @@
 using IxdaLor.ERP.Application.Application;
 using IxdaLor.ERP.Application.Contracts;
-using IxdaLor.ERP.Application.Dtos.Send.Expenses.V1;
-using IxdaLor.ERP.Application.Queries.Expenses;
 using IxdaLor.ERP.Application.Validations.PurchaseInvoices;
 using IxdaLor.ERP.Core;
-using IxdaLor.ERP.Core.Entities.Accounting;
 using IxdaLor.ERP.Core.Extensions.Accounts;
 using IxdaLor.ERP.Core.Extensions.Expenses;
 using IxdaLor.ERP.Core.Extensions.GeneralExtentions;
 using IxdaLor.ERP.Core.Models.PurchaseExpenses;
-using IxdaLor.ERP.Core.Models.UserProfiles;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 using System;
@@ -55,13 +51,13 @@ namespace IxdaLor.ERP.Application.Business.PurchaseExpenses
         /// </summary>
         public async Task<Response<PreloadExpensesModel>> PreloadAsync()
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.PurchaseExpense, false))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddExpense, false))
             {
                 return _validation.Response;
             }
 
             IEnumerable<Core.Models.AccountingModels.AccountModels.CustomModel> paymentAccounts = await UnitOfWork.Accounts.GetAccountsAsync(
-                 predicate: null, selector: AsAccount.CustomModel, filterAccounts: AsAccount.GetPaymentAndTreasuryAccounts);
+                 null, AsAccount.CustomModel, AsAccount.GetPaymentAndTreasuryAccounts);
             List<Core.Models.Currencies.OutputModel> currenciesModel = await UnitOfWork.Currencies.GetAllAsync(AsCurrencies.Model);
 
             // DepartmentId is read with .Value, so a user without a department throws here instead
@@ -75,26 +71,26 @@ namespace IxdaLor.ERP.Application.Business.PurchaseExpenses
         }
         public async Task<Response<IEnumerable<KeyValuePair>>> GetExpensesAsync()
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.PurchaseExpense, false))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddExpense, false))
             {
                 return _validation.Response;
             }
 
             // Only expense types that pass the purchase-expense filter are returned, as key/value
             // pairs for a picker.
-            return Response<IEnumerable<KeyValuePair>>.Success(await UnitOfWork.Expenses.SearchAsync(selector: AsExpense.KeyValuePair, filterPurchaseExpense: AsExpense.GetPurchaseExpense));
+            return Response<IEnumerable<KeyValuePair>>.Success(await UnitOfWork.Expenses.SearchAsync(AsExpense.KeyValuePair, AsExpense.GetPurchaseExpense));
 
         }
 
         public async Task<Response<IEnumerable<KeyValuePair>>> GetPaymentMethodsAsync()
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.PurchaseExpense, false))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddExpense, false))
             {
                 return _validation.Response;
             }
 
             return Response<IEnumerable<KeyValuePair>>.Success(await UnitOfWork.Accounts.GetAccountsAsync(
-                predicate: null, selector: AsAccount.KeyVal, filterAccounts: AsAccount.GetPaymentAndTreasuryAccounts));
+                null, AsAccount.KeyVal, AsAccount.GetPaymentAndTreasuryAccounts));
 
 
         }

@@ -24,18 +24,16 @@ using IxdaLor.ERP.Core.Models.Enums.Vouchers;
 using IxdaLor.ERP.Core.Models.Enums.InventoryDetails;
 using IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice;
 using IxdaLor.ERP.Core.Models.Enums.UserLogs;
-using IxdaLor.ERP.Core.Models.Item;
-using IxdaLor.ERP.Core.Models.ItemComponent.BarcodeModels.Request;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
 using IxdaLor.ERP.Core.Models.PurchaseFirstProductos;
-using IxdaLor.ERP.Core.Models.PurchaseInvoiceOrders;
 using IxdaLor.ERP.Core.Models.PurchaseInvoices;
 using IxdaLor.ERP.Core.Models.UserLogs;
-using IxdaLor.ERP.Core.Models.Vouchers.VoucherDetails;
-using IxdaLor.ERP.Core.Models.Vouchers.Vouchers;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 using System.Collections.Concurrent;
+using PreloadModel = IxdaLor.ERP.Core.Models.PurchaseFirstProductos.PreloadModel;
+using InputModel = IxdaLor.ERP.Core.Models.PurchaseFirstProductos.InputModel;
+using EditModel = IxdaLor.ERP.Core.Models.PurchaseInvoices.EditModel;
 
 namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos;
 
@@ -52,21 +50,21 @@ public class PurchaseFirstProductosBusiness(
     public async Task<Response<PreloadModel>> PreloadAsync()
     {
         // Validate user permissions
-        if (!await _validation.IsCorrectAsync(EnumPermission.PreloadPurchaseFirstProductos))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewPurchaseFirstProductos))
         {
             return _validation.Response!;
         }
 
         // Get data from base
-        var paymentAccounts = await UnitOfWork.Accounts.GetAccountsAsync<Core.Models.AccountingModels.AccountModels.CustomModel>(asModel: AsAccount.CustomModel, asQuarable: AsAccount.GetPaymentAndTreasuryAccounts);
-        var currencies = await UnitOfWork.Currencies.GetAllAsync<Core.Models.Currencies.OutputModel>(asModel: AsCurrencies.Model);
+        var paymentAccounts = await UnitOfWork.Accounts.GetAccountsAsync<Core.Models.AccountingModels.AccountModels.CustomModel>(searchName: null, target: AsAccount.CustomModel, predicate: AsAccount.GetPaymentAndTreasuryAccounts);
+        var currencies = await UnitOfWork.Currencies.GetAllAsync<Core.Models.Currencies.OutputModel>(target: AsCurrencies.Model);
         // Apply department filter if service is available
         Guid? departmentId = (_departmentFilterService?.ShouldApplyFilter() ?? false)
             ? _departmentFilterService.GetFilterDepartmentId()
             : null;
         var inventory = await UnitOfWork.Inventory.GetAllAsync<KeyValuePair>(departmentId: departmentId, AsInventory.KeyValuePair);
         var account = await UnitOfWork.Accounts.GetByNumberAsync("50100001");
-        var items = await UnitOfWork.Item.GetPurchaseItemByNameAsync<MeasureUnitWQuntityModel>(query: null, AsItem.MeasureUnitWQuntityModel);
+        var items = await UnitOfWork.Item.GetPurchaseItemByNameAsync<MeasureUnitWQuntityModel>(itemName: null, AsItem.MeasureUnitWQuntityModel);
         var lastInvoiceNumber = await UnitOfWork.PurchaseInvoice.GetLastInvoiceNumberAsync();
 
         // Return success response
@@ -83,7 +81,7 @@ public class PurchaseFirstProductosBusiness(
 
     public async Task<Response> CreateAsync(InputModel model)
     {
-        var isValid = await _validation.IsCorrectAsync(model,EnumPermission.PurchaseFirstProductos);
+        var isValid = await _validation.IsCorrectAsync(model,EnumPermission.AddPurchaseFirstProductos);
         if (!isValid)
             return _validation.Response!;
 
@@ -91,7 +89,7 @@ public class PurchaseFirstProductosBusiness(
         if (!WriteGuard.CanPerformFinancialOperation(out var writeError))
             return writeError!;
 
-        var inventory = await UnitOfWork.Inventory.FindAsync(model.InventoryId,asTrucking: false);
+        var inventory = await UnitOfWork.Inventory.FindAsync(model.InventoryId);
         if (inventory is null)
             return Response.Fail(ResponseState.BadRequest, Messages.InventoryNotFound);
 
@@ -99,7 +97,7 @@ public class PurchaseFirstProductosBusiness(
         if (!WriteGuard.CheckOwnership(inventory.DepartmentId, out writeError))
             return writeError!;
 
-        var paymentAccount = await UnitOfWork.Accounts.FindAsync(model.PaymentMethodId,asTrucking: false);
+        var paymentAccount = await UnitOfWork.Accounts.FindAsync(model.PaymentMethodId);
         if (paymentAccount is null)
             return Response.Fail(ResponseState.BadRequest, Messages.PaymentMethodNotFound);
 
@@ -127,7 +125,7 @@ public class PurchaseFirstProductosBusiness(
         List<InventoryDetail> inventoryDetails = [];
         List<ItemMovement> itemMovements = [];
         List<PurchaseExpense> purchaseExpenses = [];
-        InvoiceStatus invoiceStatus = InvoiceStatus.Incomplete;
+        InvoiceStatus invoiceStatus = InvoiceStatus.Initial;
         var exchangeRate = currencies.ExchangeRate;
 
         foreach (var purchaseInvoiceDetail in model.PurchaseInvoicedetails)
@@ -153,9 +151,9 @@ public class PurchaseFirstProductosBusiness(
             );
             purchaseInvoicedetails.Add(piView);
 
-            if (model.Classification == InvoiceClassification.Direct)
+            if (model.Classification == InvoiceClassification.Actual)
             {
-                invoiceStatus = InvoiceStatus.Complete;
+                invoiceStatus = InvoiceStatus.Received;
 
                 var quantity = (decimal)im.Quantity * piView.Quantity;
                 decimal purchasePrice = 0;
@@ -172,20 +170,20 @@ public class PurchaseFirstProductosBusiness(
                         purchasePrice * exchangeRate + (piView.TotalExpenses / quantity),
                         piView.TotalExpenses / quantity,
                         piView.ExpiryDate,
-                        Core.Models.Enums.InventoryDetails.ItemState.New,
+                        Core.Models.Enums.InventoryDetails.ItemState.Available,
                         purchaseOutReduction
                     )
                     );
-                    itemMovements.Add(new ItemMovement(im, piView.Quantity, targetAccount.Name.ToString(), Core.Models.Enum.ItemMovements.ItemMovementType.Input, invoiceNumber, (purchasePrice * exchangeRate + (piView.TotalExpenses / quantity)) * ((decimal)im.Quantity * piView.Quantity * -1),CurrentUser.CurrentBranchId!.Value));
+                    itemMovements.Add(new ItemMovement(im, piView.Quantity, targetAccount.Name.ToString(), Core.Models.Enum.ItemMovements.ItemMovementType.FirstPeriodProductos, invoiceNumber, (purchasePrice * exchangeRate + (piView.TotalExpenses / quantity)) * ((decimal)im.Quantity * piView.Quantity * -1),CurrentUser.CurrentBranchId!.Value));
                 }
             }
             else
             {
-                invoiceStatus = InvoiceStatus.Pending;
+                invoiceStatus = InvoiceStatus.Initial;
             }
         }
 
-        if (model.Classification == InvoiceClassification.Direct)
+        if (model.Classification == InvoiceClassification.Actual)
         {
             IxdaLor.ERP.Core.Models.AccountingModels.AccountDetailModels.CalculateBalanceModel calculateBalance = new()
             {
@@ -200,16 +198,16 @@ public class PurchaseFirstProductosBusiness(
             var maxNumber = await UnitOfWork.AccountDetails.GetMaxNumber(targetAccount.Id);
             var accountDetailTarget = new AccountDetail(
               number: maxNumber,
-              debtorValue: model.PaidValue,
-              creditorValue: 0,
-              clarification: Messages.BeginningInventoryValue,
-              operationType: Core.Models.Enums.BonodAccount.OperationType.AutomaticVoucher,
+              debtor: model.PaidValue,
+              creditor: 0,
+              note: Messages.BeginningInventoryValue,
+              operationType: Core.Models.Enums.BonodAccount.OperationType.StartedPurchaseBill,
               operationNumber: invoiceNumber,
-              newBalance: newBalance,
+              balance: newBalance,
               account: targetAccount,
               user: currentUser,
-              branchId: CurrentUser.CurrentBranchId!.Value,
-              date: model.Date
+              departmentId: CurrentUser.CurrentBranchId!.Value,
+              operationDate: model.Date
             );
             accountDetailTarget.SetWalletId(wallet.Id);
             if (!accountDetailTarget.DepartmentId.HasValue)
@@ -238,16 +236,16 @@ public class PurchaseFirstProductosBusiness(
             var maxNumber2 = await UnitOfWork.AccountDetails.GetMaxNumber(accountOnCreditor.Id);
             var accountDetailCreditor = new AccountDetail(
               number: maxNumber2,
-              debtorValue: 0,
-              creditorValue: model.PaidValue,
-              clarification: Messages.FirstPurchasePriceValue,
-              operationType: Core.Models.Enums.BonodAccount.OperationType.AutomaticVoucher,
+              debtor: 0,
+              creditor: model.PaidValue,
+              note: Messages.FirstPurchasePriceValue,
+              operationType: Core.Models.Enums.BonodAccount.OperationType.StartedPurchaseBill,
               operationNumber: invoiceNumber,
-              newBalance: newBalance2,
+              balance: newBalance2,
               account: accountOnCreditor,
               user: currentUser,
-              branchId: CurrentUser.CurrentBranchId!.Value,
-              date: model.Date
+              departmentId: CurrentUser.CurrentBranchId!.Value,
+              operationDate: model.Date
             );
             accountDetailCreditor.SetWalletId(wallet2.Id);
             if (!accountDetailCreditor.DepartmentId.HasValue)
@@ -291,11 +289,11 @@ public class PurchaseFirstProductosBusiness(
         await UnitOfWork.InventoryDetails.AddRangeAsync(inventoryDetails);
         await IxdaLor.ERP.Application.Services.ItemMovementBalanceStamper.StampAsync(itemMovements, UnitOfWork.InventoryDetails);
         await UnitOfWork.ItemMovements.AddRangeAsync(itemMovements);
-        var valuePoolAfterCreation = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(IxdaLor.ERP.Core.Models.Enums.InventoryDetails.CalculationType.Sale);
+        var valuePoolAfterCreation = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(IxdaLor.ERP.Core.Models.Enums.InventoryDetails.CalculationType.RealPrice);
         var totalValueAfterCreation = inventoryDetails.Sum(c => (c.AvailableQuantity * c.PurchasePrice));
-        var inventoryDetailAccountingHistory = new IxdaLor.ERP.Core.Entities.InventoryDetailAccountingHistories.InventoryDetailAccountingHistory(IxdaLor.ERP.Core.Models.Enums.BonodAccount.OperationType.AutomaticVoucher, invoiceNumber, valuePoolAfterCreation + totalValueAfterCreation);
+        var inventoryDetailAccountingHistory = new IxdaLor.ERP.Core.Entities.InventoryDetailAccountingHistories.InventoryDetailAccountingHistory(IxdaLor.ERP.Core.Models.Enums.BonodAccount.OperationType.StartedPurchaseBill, invoiceNumber, valuePoolAfterCreation + totalValueAfterCreation);
         await UnitOfWork.InventoryDetailAccountingHistories.AddAsync(inventoryDetailAccountingHistory);
-        await UnitOfWork.UserLogs.AddAsync(new UserLog(CurrentUser.Id, LogProcessType.Create, string.Format(Messages.InsertMessageNumber, "فاتورة شراء ( بضاعة أول المدة) ", model2.Number), null));
+        await UnitOfWork.UserLogs.AddAsync(new UserLog(CurrentUser.Id, LogProcessType.Add, string.Format(Messages.InsertMessageNumber, "فاتورة شراء ( بضاعة أول المدة) ", model2.Number), null));
         await UnitOfWork.CompleteAsync();
 
         return Response.SuccessCreate();
@@ -304,7 +302,7 @@ public class PurchaseFirstProductosBusiness(
     public async Task<Response<CustemExtendOutputModel>> GetExtendPurchaseWithDetailsById(Guid id)
     {
         // Validate user permissions
-        if (!await _validation.IsCorrectAsync(EnumPermission.ShowPurchaseFirstProductos))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewPurchaseFirstProductos))
         {
             return _validation.Response!;
         }
@@ -318,7 +316,7 @@ public class PurchaseFirstProductosBusiness(
 
     public async Task<Response> EditAsync(Guid id, EditModel model)
     {
-        var isValid = await _validation.IsCorrectAsync(id, model, EnumPermission.UpdatePurchaseFirstProductos);
+        var isValid = await _validation.IsCorrectAsync(id, model, EnumPermission.AddPurchaseFirstProductos);
         if(!isValid)
             return _validation.Response!;
 
@@ -371,7 +369,7 @@ public class PurchaseFirstProductosBusiness(
 
             await UnitOfWork.InventoryDetails.RemoveAsync(inventoryDetail);
             purchaseInvoiceDetails.Remove(purchaseInvoiceDetail);
-            var itemMovement = purchaseInvoiceDetail.ItemMeasureUnit.ItemMovements.Where(i => i.ItemMovementType == ItemMovementType.Input && i.OperationNumber == purchaseInvoice.Number).FirstOrDefault()!;
+            var itemMovement = purchaseInvoiceDetail.ItemMeasureUnit.ItemMovements.Where(i => i.ItemMovementType == ItemMovementType.FirstPeriodProductos && i.OperationNumber == purchaseInvoice.Number).FirstOrDefault()!;
             await UnitOfWork.ItemMovements.RemoveAsync(itemMovement);
         }
 
@@ -429,10 +427,10 @@ public class PurchaseFirstProductosBusiness(
                     purchasePrice * purchaseInvoice.ExchangeRate,
                     0,
                     purchaseInvoiceDetail.ExpiryDate,
-                    Core.Models.Enums.InventoryDetails.ItemState.New,
+                    Core.Models.Enums.InventoryDetails.ItemState.Available,
                     purchaseOutReduction
                     ));
-                itemMovements.Add(new ItemMovement(itemMeasureUnit, im.Quantity, targetAccount.Name.ToString(), ItemMovementType.Input, model.Number, purchaseInvoiceDetail.Price * im.Quantity * -1,CurrentUser.CurrentBranchId!.Value));
+                itemMovements.Add(new ItemMovement(itemMeasureUnit, im.Quantity, targetAccount.Name.ToString(), ItemMovementType.FirstPeriodProductos, model.Number, purchaseInvoiceDetail.Price * im.Quantity * -1,CurrentUser.CurrentBranchId!.Value));
                 purchaseInvoice.PurchaseInvoicedetails.Add(im);
             }
             else
@@ -450,7 +448,7 @@ public class PurchaseFirstProductosBusiness(
                     availableQauntity,
                     purchasePrice * purchaseInvoice.ExchangeRate,
                     purchaseInvoiceDetail.ExpiryDate,
-                    Core.Models.Enums.InventoryDetails.ItemState.New,
+                    Core.Models.Enums.InventoryDetails.ItemState.Available,
                     purchaseOutReduction
                     );
 
@@ -464,8 +462,8 @@ public class PurchaseFirstProductosBusiness(
                  purchaseInvoiceDetail.Reduction,
                  purchaseInvoiceDetail.LibyPrice
                );
-                var itemMovement = purchaseInvoiceDetail2.ItemMeasureUnit.ItemMovements.Where(i => i.ItemMovementType == ItemMovementType.Input && i.OperationNumber == purchaseInvoice.Number).FirstOrDefault()!;
-                itemMovement.Modfiy(itemMeasureUnit, purchaseInvoiceDetail.Quantity, targetAccount.Name.ToString(), model.Date, ItemMovementType.Input, model.Number, purchaseInvoiceDetail.Price);
+                var itemMovement = purchaseInvoiceDetail2.ItemMeasureUnit.ItemMovements.Where(i => i.ItemMovementType == ItemMovementType.FirstPeriodProductos && i.OperationNumber == purchaseInvoice.Number).FirstOrDefault()!;
+                itemMovement.Modfiy(itemMeasureUnit, purchaseInvoiceDetail.Quantity, targetAccount.Name.ToString(), model.Date, ItemMovementType.FirstPeriodProductos, model.Number, purchaseInvoiceDetail.Price);
             }
         }
 
@@ -521,13 +519,13 @@ public class PurchaseFirstProductosBusiness(
         
         await Services.ItemMovementBalanceStamper.StampAsync(itemMovements, UnitOfWork.InventoryDetails);
         await UnitOfWork.ItemMovements.AddRangeAsync(itemMovements);
-        await UnitOfWork.UserLogs.AddAsync(new UserLog(CurrentUser.Id, LogProcessType.Update, string.Format(Messages.UpdateMessage, "فاتورة شراء ( بضاعة أول المدة) ", oldNumber, model.Number), null));
+        await UnitOfWork.UserLogs.AddAsync(new UserLog(CurrentUser.Id, LogProcessType.Edit, string.Format(Messages.UpdateMessage, "فاتورة شراء ( بضاعة أول المدة) ", oldNumber, model.Number), null));
 
         await UnitOfWork.CompleteAsync();
 
         //calculate value pool after modify
-        var valuePoolAfterModify = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(IxdaLor.ERP.Core.Models.Enums.InventoryDetails.CalculationType.Sale);
-        var inventoryDetailAccountingHistory = new IxdaLor.ERP.Core.Entities.InventoryDetailAccountingHistories.InventoryDetailAccountingHistory(IxdaLor.ERP.Core.Models.Enums.BonodAccount.OperationType.AutomaticVoucher, purchaseInvoice.Number, valuePoolAfterModify);
+        var valuePoolAfterModify = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(IxdaLor.ERP.Core.Models.Enums.InventoryDetails.CalculationType.RealPrice);
+        var inventoryDetailAccountingHistory = new IxdaLor.ERP.Core.Entities.InventoryDetailAccountingHistories.InventoryDetailAccountingHistory(IxdaLor.ERP.Core.Models.Enums.BonodAccount.OperationType.StartedPurchaseBill, purchaseInvoice.Number, valuePoolAfterModify);
         await UnitOfWork.InventoryDetailAccountingHistories.AddAsync(inventoryDetailAccountingHistory);
         await UnitOfWork.CompleteAsync();
         return Response.SuccessEdit();
@@ -535,7 +533,7 @@ public class PurchaseFirstProductosBusiness(
 
     private async Task FixAccountBalanceForCreditorAfterUpdate(PurchaseInvoice purchaseInvoice, Account targetAccount, decimal newValue, string debtorMessage, string creditorMessage, User user)
     {
-        if (await UnitOfWork.AccountDetails.GetSpecificAccountDetailAsync(targetAccount.Id, OperationType.AutomaticVoucher, purchaseInvoice.Number, purchaseInvoice.Date) is not null)
+        if (await UnitOfWork.AccountDetails.GetSpecificAccountDetailAsync(targetAccount.Id, OperationType.StartedPurchaseBill, purchaseInvoice.Number, purchaseInvoice.Date) is not null)
         {
             var calculateBalanceValue = newValue;
             if (calculateBalanceValue == 0)
@@ -552,16 +550,16 @@ public class PurchaseFirstProductosBusiness(
             var maxNumber = await UnitOfWork.AccountDetails.GetMaxNumber(targetAccount.Id);
             var accountDetail = new AccountDetail(
                number: maxNumber,
-               debtorValue: calculateBalanceValue > 0 ? Math.Abs(calculateBalanceValue) : 0,
-               creditorValue: calculateBalanceValue < 0 ? Math.Abs(calculateBalanceValue) : 0,
-               clarification: calculateBalanceValue>0?debtorMessage:creditorMessage,
-               operationType: OperationType.AutomaticVoucherUpdate,
+               debtor: calculateBalanceValue > 0 ? Math.Abs(calculateBalanceValue) : 0,
+               creditor: calculateBalanceValue < 0 ? Math.Abs(calculateBalanceValue) : 0,
+               note: calculateBalanceValue>0?debtorMessage:creditorMessage,
+               operationType: OperationType.UpdateFirstPurchaseBill,
                operationNumber: purchaseInvoice.Number,
-               newBalance: targetNewBalance,
+               balance: targetNewBalance,
                account: targetAccount,
                user: user,
-               branchId: CurrentUser.CurrentBranchId!.Value,
-               date: purchaseInvoice.Date
+               departmentId: CurrentUser.CurrentBranchId!.Value,
+               operationDate: purchaseInvoice.Date
              );
             accountDetail.SetWalletId(wallet.Id);
             if (!accountDetail.DepartmentId.HasValue)
@@ -590,16 +588,16 @@ public class PurchaseFirstProductosBusiness(
                 var maxNumber = await UnitOfWork.AccountDetails.GetMaxNumber(targetAccount.Id);
                 var accountDetail = new AccountDetail(
                    number: maxNumber,
-                   debtorValue: 0,
-                   creditorValue: newValue,
-                   clarification: creditorMessage,
-                   operationType: OperationType.AutomaticVoucherUpdate,
+                   debtor: 0,
+                   creditor: newValue,
+                   note: creditorMessage,
+                   operationType: OperationType.UpdateFirstPurchaseBill,
                    operationNumber: purchaseInvoice.Number,
-                   newBalance: targetNewBalance,
+                   balance: targetNewBalance,
                    account: targetAccount,
                    user: user,
-                   branchId: CurrentUser.CurrentBranchId!.Value,
-                   date: purchaseInvoice.Date
+                   departmentId: CurrentUser.CurrentBranchId!.Value,
+                   operationDate: purchaseInvoice.Date
                  );
                 accountDetail.SetWalletId(wallet.Id);
                 if (!accountDetail.DepartmentId.HasValue)
@@ -618,7 +616,7 @@ public class PurchaseFirstProductosBusiness(
 
     private async Task FixAccountBalanceForDebtorAfterUpdate(PurchaseInvoice purchaseInvoice, Account targetAccount, decimal newValue, string debtorMessage, string creditorMessage, User user)
     {
-        if (await UnitOfWork.AccountDetails.GetSpecificAccountDetailAsync(targetAccount.Id, OperationType.AutomaticVoucher, purchaseInvoice.Number, purchaseInvoice.Date) is not null)
+        if (await UnitOfWork.AccountDetails.GetSpecificAccountDetailAsync(targetAccount.Id, OperationType.StartedPurchaseBill, purchaseInvoice.Number, purchaseInvoice.Date) is not null)
         {
             var calculateBalanceValue = newValue;
             if (calculateBalanceValue == 0)
@@ -635,16 +633,16 @@ public class PurchaseFirstProductosBusiness(
             var maxNumber = await UnitOfWork.AccountDetails.GetMaxNumber(targetAccount.Id);
             var accountDetail = new AccountDetail(
                number: maxNumber,
-               debtorValue: calculateBalanceValue < 0 ? Math.Abs(calculateBalanceValue) : 0,
-               creditorValue: calculateBalanceValue > 0 ? Math.Abs(calculateBalanceValue) : 0,
-               clarification: calculateBalanceValue < 0 ? debtorMessage : creditorMessage,
-               operationType: OperationType.AutomaticVoucherUpdate,
+               debtor: calculateBalanceValue < 0 ? Math.Abs(calculateBalanceValue) : 0,
+               creditor: calculateBalanceValue > 0 ? Math.Abs(calculateBalanceValue) : 0,
+               note: calculateBalanceValue < 0 ? debtorMessage : creditorMessage,
+               operationType: OperationType.UpdateFirstPurchaseBill,
                operationNumber: purchaseInvoice.Number,
-               newBalance: targetNewBalance,
+               balance: targetNewBalance,
                account: targetAccount,
                user: user,
-               branchId: CurrentUser.CurrentBranchId!.Value,
-               date: purchaseInvoice.Date
+               departmentId: CurrentUser.CurrentBranchId!.Value,
+               operationDate: purchaseInvoice.Date
              );
             accountDetail.SetWalletId(wallet.Id);
             if (!accountDetail.DepartmentId.HasValue)
@@ -673,16 +671,16 @@ public class PurchaseFirstProductosBusiness(
                 var maxNumber = await UnitOfWork.AccountDetails.GetMaxNumber(targetAccount.Id);
                 var accountDetail = new AccountDetail(
                    number: maxNumber,
-                   debtorValue: newValue,
-                   creditorValue: 0,
-                   clarification: debtorMessage,
-                   operationType: OperationType.AutomaticVoucherUpdate,
+                   debtor: newValue,
+                   creditor: 0,
+                   note: debtorMessage,
+                   operationType: OperationType.UpdateFirstPurchaseBill,
                    operationNumber: purchaseInvoice.Number,
-                   newBalance: targetNewBalance,
+                   balance: targetNewBalance,
                    account: targetAccount,
                    user: user,
-                   branchId: CurrentUser.CurrentBranchId!.Value,
-                   date: purchaseInvoice.Date
+                   departmentId: CurrentUser.CurrentBranchId!.Value,
+                   operationDate: purchaseInvoice.Date
                  );
                 accountDetail.SetWalletId(wallet.Id);
                 if (!accountDetail.DepartmentId.HasValue)
@@ -701,19 +699,19 @@ public class PurchaseFirstProductosBusiness(
     
     public async Task<Response<List<ImportNorroTixPurshaseInvoice>>> CreateItemAsync(List<ImportNorroTixPurshaseInvoice> importNorroTixPurshaseInvoices)
     {
-        var measureUnitBox = await UnitOfWork.MeasureUnit.FindAsync(Guid.Parse("0dc0841c-66f4-218e-956c-08d14ef29855"), asTrucking: false);
-        var measureUnitPice = await UnitOfWork.MeasureUnit.FindAsync(Guid.Parse("0dc5541c-96f4-488e-996c-08d89ef29810"), asTrucking: false);
-        var category = await UnitOfWork.Category.FindAsync(Guid.Parse("0dc0841c-21f4-488e-956c-08d86ef29889"), asTrucking: false);
+        var measureUnitBox = await UnitOfWork.MeasureUnit.FindAsync(Guid.Parse("0dc0841c-66f4-218e-956c-08d14ef29855"));
+        var measureUnitPice = await UnitOfWork.MeasureUnit.FindAsync(Guid.Parse("0dc5541c-96f4-488e-996c-08d89ef29810"));
+        var category = await UnitOfWork.Category.FindAsync(Guid.Parse("0dc0841c-21f4-488e-956c-08d86ef29889"));
         var itemNumber = await UnitOfWork.Item.GetNextItemNumberAsync();
-        var sizelevel = SizeLevel.Simple;
+        var sizelevel = SizeLevel.Onelevel;
         List<ItemMeasureUnit> itemMeasureUnits = [];
         List<Item> items = [];
         var quantityOfBox = 1;
         var itemMeasureUnit = new KeyValuePair();
         foreach (var item in importNorroTixPurshaseInvoices)
         {
-            var itemFind = await UnitOfWork.Item.GetItemBySameNameAsync<ImportModel>(item.ItemName, AsItem.VelvaniaImportModel);
-            sizelevel = SizeLevel.Simple;
+            var itemFind = await UnitOfWork.Item.GetItemBySameNameAsync<ImportModel>(item.ItemName, AsItem.AlsahlImportModel);
+            sizelevel = SizeLevel.Onelevel;
             quantityOfBox = 1;
             itemMeasureUnits = [];
             itemMeasureUnit = measureUnitPice.ToKeyValuePair();
@@ -723,7 +721,7 @@ public class PurchaseFirstProductosBusiness(
                 var itemUnitsImportModelBox = itemFind.MeasureUnites.Where(i => i.Quantity > 1).FirstOrDefault();
                 if (itemUnitsImportModelBox is not null)
                 {
-                    sizelevel = SizeLevel.Wholsale;
+                    sizelevel = SizeLevel.Towlevel;
                     quantityOfBox = itemUnitsImportModelBox.Quantity;
                 }
 
@@ -746,7 +744,7 @@ public class PurchaseFirstProductosBusiness(
                     item.QuantityOfBox * item.SecondSalesPicePrice,
                     item.QuantityOfBox * item.ThiedSalesPicePrice, measureUnitBox, "", true, 0);
                 itemMeasureUnits.Add(im);
-                sizelevel = SizeLevel.Wholsale;
+                sizelevel = SizeLevel.Towlevel;
             }
 
             var im2 = new ItemMeasureUnit(1, item.SalesPicePrice, item.SecondSalesPicePrice, item.ThiedSalesPicePrice,
@@ -772,7 +770,7 @@ public class PurchaseFirstProductosBusiness(
     public async Task<Response> CreateJalnolixItemAsync(List<ItemWithUnitsJalnolixImportModel> importJalnolixPurshaseInvoices)
     {
         var itemNumber = await UnitOfWork.Item.GetNextItemNumberAsync();
-        var sizelevel = SizeLevel.Simple;
+        var sizelevel = SizeLevel.Onelevel;
         List<Item> items = [];
         // استخدام Try-Catch لتشخيص أي خطأ في قاعدة البيانات عند الحفظ النهائي
       
@@ -785,13 +783,13 @@ public class PurchaseFirstProductosBusiness(
 
          foreach (var itemGroup in groupedItems)
          {
-            var measureUnitBox = await UnitOfWork.MeasureUnit.FindAsync(Guid.Parse("0dc0841c-66f4-218e-956c-08d14ef29855"), asTrucking: false);
-            var measureUnitPice = await UnitOfWork.MeasureUnit.FindAsync(Guid.Parse("0dc5541c-96f4-488e-996c-08d89ef29810"), asTrucking: false);
-             var category = await UnitOfWork.Category.FindAsync(Guid.Parse("0dc0841c-21f4-488e-956c-08d86ef29889"), asTrucking: false);
+            var measureUnitBox = await UnitOfWork.MeasureUnit.FindAsync(Guid.Parse("0dc0841c-66f4-218e-956c-08d14ef29855"));
+            var measureUnitPice = await UnitOfWork.MeasureUnit.FindAsync(Guid.Parse("0dc5541c-96f4-488e-996c-08d89ef29810"));
+             var category = await UnitOfWork.Category.FindAsync(Guid.Parse("0dc0841c-21f4-488e-956c-08d86ef29889"));
             var itemMeasureUnit = measureUnitPice.ToKeyValuePair();
             
                 string itemName = itemGroup.ItemName;
-                var itemFind = await UnitOfWork.Item.GetItemBySameNameAsync<ImportModel>(itemName, AsItem.VelvaniaImportModel);
+                var itemFind = await UnitOfWork.Item.GetItemBySameNameAsync<ImportModel>(itemName, AsItem.AlsahlImportModel);
                 List<ItemMeasureUnit> itemMeasureUnits = new();
                 // نحتاج هنا إلى قائمة الباركودات المخصصة (BarcodeModel) لمطابقة الـ Constructor الجديد:
                 List<Core.Entities.ItemComponent.BarcodeModel> finalBarcodes = new();
@@ -879,7 +877,7 @@ public class PurchaseFirstProductosBusiness(
                         
                         itemMeasureUnits.Add(smallItemMeasureUnit);
                         
-                        sizelevel = SizeLevel.Wholsale;
+                        sizelevel = SizeLevel.Towlevel;
                     }
                     else
                     {
@@ -911,7 +909,7 @@ public class PurchaseFirstProductosBusiness(
                             );
                             itemMeasureUnits.Add(singleItemMeasureUnit);
                             
-                            sizelevel = SizeLevel.Simple;
+                            sizelevel = SizeLevel.Onelevel;
                         }
                         else if (itemGroup.Items.FirstOrDefault() is var anyItem && anyItem != null)
                         {
@@ -938,7 +936,7 @@ public class PurchaseFirstProductosBusiness(
                             );
                             itemMeasureUnits.Add(fallbackItemMeasureUnit);
                             
-                            sizelevel = SizeLevel.Simple;
+                            sizelevel = SizeLevel.Onelevel;
                         }
                     }
                     
@@ -972,23 +970,23 @@ public class PurchaseFirstProductosBusiness(
                     // معالجة خاصة لخطأ التكرار (Primary Key or Unique Constraint)
                     if (sqlException.Number == 2601 || sqlException.Number == 2627)
                     {
-                        return Response.Fail(Core.Shared.ResponseState.Error, 
+                        return Response.Fail(Core.Shared.ResponseState.BadRequest, 
                             $"خطأ في قاعدة البيانات: مفتاح مكرر. {sqlException.Message}");
                     }
                     // معالجة خطأ القيود
                     else if (sqlException.Number == 547)
                     {
-                        return Response.Fail(Core.Shared.ResponseState.Error, 
+                        return Response.Fail(Core.Shared.ResponseState.BadRequest, 
                             $"خطأ في قاعدة البيانات: انتهاك قيد المفتاح الخارجي. {sqlException.Message}");
                     }
                 }
             }
-            return Response.Fail(Core.Shared.ResponseState.Error, 
+            return Response.Fail(Core.Shared.ResponseState.BadRequest, 
                 $"خطأ في حفظ البيانات: {dbEx.Message}. التفاصيل: {dbEx.InnerException?.Message ?? dbEx.ToString()}");
         }
         catch (Exception ex)
         {
-            return Response.Fail(Core.Shared.ResponseState.Error, 
+            return Response.Fail(Core.Shared.ResponseState.BadRequest, 
                 $"خطأ غير متوقع: {ex.Message}. التفاصيل: {ex.ToString()}");
         }
         
@@ -998,11 +996,11 @@ public class PurchaseFirstProductosBusiness(
 
     public async Task<Response<List<ImportJalnolixPurshaseInvoice>>> CreateItemAsync(List<ImportJalnolixPurshaseInvoice> importJalnolixPurshaseInvoices)
     {
-        var measureUnitBox = await UnitOfWork.MeasureUnit.FindAsync(Guid.Parse("0dc0841c-66f4-218e-956c-08d14ef29855"), asTrucking: false);
-        var measureUnitPice = await UnitOfWork.MeasureUnit.FindAsync(Guid.Parse("0dc5541c-96f4-488e-996c-08d89ef29810"), asTrucking: false);
-        var category = await UnitOfWork.Category.FindAsync(Guid.Parse("0dc0841c-21f4-488e-956c-08d86ef29889"), asTrucking: false);
+        var measureUnitBox = await UnitOfWork.MeasureUnit.FindAsync(Guid.Parse("0dc0841c-66f4-218e-956c-08d14ef29855"));
+        var measureUnitPice = await UnitOfWork.MeasureUnit.FindAsync(Guid.Parse("0dc5541c-96f4-488e-996c-08d89ef29810"));
+        var category = await UnitOfWork.Category.FindAsync(Guid.Parse("0dc0841c-21f4-488e-956c-08d86ef29889"));
         var itemNumber = await UnitOfWork.Item.GetNextItemNumberAsync();
-        var sizelevel = SizeLevel.Simple;
+        var sizelevel = SizeLevel.Onelevel;
         List<ItemMeasureUnit> itemMeasureUnits = [];
         List<Item> items = [];
         var quantityOfBox = 1;
@@ -1010,7 +1008,7 @@ public class PurchaseFirstProductosBusiness(
 
         foreach (var item in importJalnolixPurshaseInvoices)
         {
-            var itemFind = await UnitOfWork.Item.GetItemBySameNameAsync<ImportModel>(item.ItemName, AsItem.VelvaniaImportModel);
+            var itemFind = await UnitOfWork.Item.GetItemBySameNameAsync<ImportModel>(item.ItemName, AsItem.AlsahlImportModel);
             if (!items.Any(c => c.Name == item.ItemName))
             {
                 quantityOfBox = 1;
@@ -1061,19 +1059,19 @@ public class PurchaseFirstProductosBusiness(
     public async Task<Response<List<MeasureUnitWQuntityModel>>> FilterItemoldAsync(string itemSeacrchValue)
     {
         // Validate user permissions
-        if (!await _validation.IsCorrectAsync(EnumPermission.PurchaseFirstProductos))
+        if (!await _validation.IsCorrectAsync(EnumPermission.AddPurchaseFirstProductos))
         {
             return _validation.Response!;
         }
         
-        var items = await UnitOfWork.Item.GetPurchaseItemByNameAsync<MeasureUnitWQuntityModel>(query: itemSeacrchValue, AsItem.MeasureUnitWQuntityModel);
+        var items = await UnitOfWork.Item.GetPurchaseItemByNameAsync<MeasureUnitWQuntityModel>(itemName: itemSeacrchValue, AsItem.MeasureUnitWQuntityModel);
         return Response.Success<List<MeasureUnitWQuntityModel>>(items.ToList());
     }
 
     public async Task<Response<MeasureUnitWQuntityModel>> GetItemByBarCodeAsync(string itemBarcode)
     {
         // Validate user permissions
-        if (!await _validation.IsCorrectAsync(EnumPermission.PurchaseFirstProductos))
+        if (!await _validation.IsCorrectAsync(EnumPermission.AddPurchaseFirstProductos))
         {
             return _validation.Response!;
         }

@@ -1,10 +1,7 @@
-using IxdaLor.ERP.Application.Dtos.Outgoing.PurchaseInvoices.V1;
 using IxdaLor.ERP.Application.Dtos.Send.PurchaseInvoices.V1;
 using IxdaLor.ERP.Application.Events;
-using IxdaLor.ERP.Application.Notification;
 using IxdaLor.ERP.Application.Services;
 using IxdaLor.ERP.Core;
-using IxdaLor.ERP.Core.Entities.Errors;
 using IxdaLor.ERP.Core.Entities.Expenses;
 using IxdaLor.ERP.Core.Entities.InventoryDetailAccountingHistories;
 using IxdaLor.ERP.Core.Entities.InventoryDetails;
@@ -12,7 +9,6 @@ using IxdaLor.ERP.Core.Entities.ItemComponent.ItemMovements;
 using IxdaLor.ERP.Core.Entities.PurchaseExpenses;
 using IxdaLor.ERP.Core.Entities.PurchaseInvoices;
 using IxdaLor.ERP.Core.Entities.Vouchers;
-using IxdaLor.ERP.Core.Events.PurchaseInvoiceEvents;
 using IxdaLor.ERP.Core.Models;
 using IxdaLor.ERP.Core.Models.AccountingModels.AccountDetailModels;
 using IxdaLor.ERP.Core.Models.Enum.ItemMovements;
@@ -21,6 +17,7 @@ using IxdaLor.ERP.Core.Models.Enums.InventoryDetails;
 using IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice;
 using IxdaLor.ERP.Core.Models.Enums.Vouchers;
 using IxdaLor.ERP.Core.Models.PurchaseInvoices;
+using OutputModel = IxdaLor.ERP.Core.Models.PurchaseInvoices.OutputModel;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 
@@ -29,9 +26,9 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices;
 
 public partial class PurchaseInvoiceBusiness
 {
-    public async Task<Response<OutputModel>> UpdateAsync(Guid id, UpdateInputModel model)
+    public async Task<Response<OutputModel>> UpdateAsync(Guid id, ReceivedEditModel model)
     {
-        var precondition = await this.EnsurePreconditionsAsync(EnumPermission.UpdatePurchaseInvoice, null);
+        var precondition = await this.EnsurePreconditionsAsync(EnumPermission.EditPurchaseInvoice, null);
         if (precondition.HasValue) return precondition.Value;
 
         var purchaseInvoice = await this.UnitOfWork.PurchaseInvoice.FindAsync(id, true);
@@ -39,7 +36,7 @@ public partial class PurchaseInvoiceBusiness
 
         if (!this.WriteGuard.CheckOwnership(purchaseInvoice.DepartmentId, out var ownershipFail)) return ownershipFail;
 
-        if (purchaseInvoice.Status == InvoiceStatus.Canceled)
+        if (purchaseInvoice.Status == InvoiceStatus.Received)
             return Response.Fail(ResponseState.Conflict, Messages.InvoiceStatusItWasChanged);
 
         var targetAccount = await this.UnitOfWork.Accounts.FindAsync(purchaseInvoice.TargetAccountId);
@@ -82,11 +79,11 @@ public partial class PurchaseInvoiceBusiness
                 Value = newPurchaseExpense.Value,
             };
             var newBalance = await this.UnitOfWork.AccountDetails.CalculateNewBalance(cloneNewDetail);
-            var newNumberOperations = await this.UnitOfWork.Vouchers.GetMaxNumberAsync(VoucherType.Payment);
+            var newNumberOperations = await this.UnitOfWork.Vouchers.GetMaxNumberAsync(VoucherType.Exchange);
 
             var voucher = new Voucher(
               newNumberOperations,
-              VoucherType.Payment,
+              VoucherType.Exchange,
               DateTime.Now,
               newPurchaseExpense.Value,
               newPurchaseExpense.Value,
@@ -99,7 +96,7 @@ public partial class PurchaseInvoiceBusiness
               wallet,
               user!,
               null,
-              OperationType.PurchaseInvoice,
+              OperationType.PurchaseBill,
               purchaseInvoice.Number.ToString(),
               this.CurrentUser.CurrentBranchId!.Value
               );
@@ -107,7 +104,7 @@ public partial class PurchaseInvoiceBusiness
             var newMaxNumberForAccountPaymentOperation = await this.UnitOfWork.AccountDetails.GetMaxNumber(ExpenseAccount!.Id);
             await this.AddWalletStampedDetailAsync(new(newMaxNumberForAccountPaymentOperation,
                   newPurchaseExpense.Value, 0, $"{Messages.PurchaseExpenseNote}{purchaseInvoice.Number}",
-                 OperationType.PurchaseInvoice, newNumberOperations, newBalance, ExpenseAccount, user!,
+                 OperationType.PurchaseBill, newNumberOperations, newBalance, ExpenseAccount, user!,
                   this.CurrentUser.CurrentBranchId!.Value, purchaseInvoice.Date));
         }
         #endregion
@@ -167,13 +164,13 @@ public partial class PurchaseInvoiceBusiness
                 inventoryDetails.Add(new(inventory, itemMeasureUnitById.ItemId, newPurchaseInvoiceDetail, totelQuantity,
                                       (realCostForQuantity*curancy!.ExchangeRate)+((newPurchaseInvoiceDetail.TotalExpenses) / totelQuantity), 
                                      (newPurchaseInvoiceDetail.TotalExpenses) / totelQuantity,
-                                      newPurchaseInvoiceDetail.ExpiryDate, ItemState.Unspoiled, realExpenses));
+                                      newPurchaseInvoiceDetail.ExpiryDate, ItemState.Available, realExpenses));
 
                 var itemMovement = new ItemMovement(
                    itemMeasureUnitById,
                    totelQuantity,
                    targetAccount!.Name.ToString(),
-                   ItemMovementType.Purchase,
+                   ItemMovementType.PurchaseBill,
                    purchaseInvoice.Number,
                    (((realCostForQuantity*curancy!.ExchangeRate) + ((newPurchaseInvoiceDetail.TotalExpenses) / (totelQuantity))) * (totelQuantity)) * -1,
                    this.CurrentUser.CurrentBranchId!.Value);
@@ -202,7 +199,7 @@ public partial class PurchaseInvoiceBusiness
 
             await this.AddWalletStampedDetailAsync(new(newMaxNumberForAccountMain,
                     0, totelCashPurchasseInvoice, $"{Messages.SupplierPurchaseNote}",
-                    OperationType.Debtor, purchaseInvoice.Number, newBalanceTotelCash, targetAccount, user!,
+                    OperationType.PurchaseBill, purchaseInvoice.Number, newBalanceTotelCash, targetAccount, user!,
                      this.CurrentUser.CurrentBranchId!.Value, purchaseInvoice.Date));
 
         }
@@ -221,7 +218,7 @@ public partial class PurchaseInvoiceBusiness
 
             await this.AddWalletStampedDetailAsync(new(newMaxNumberForAccountMainReduction, 0,
                 purchaseInvoice.TotelReduction * curancy!.ExchangeRate, $"{Messages.EarnedDiscountPurchase}",
-                    OperationType.Debtor, purchaseInvoice.Number, newBalanceTotelReduction, earnedDiscountAccount, user!,
+                    OperationType.PurchaseBill, purchaseInvoice.Number, newBalanceTotelReduction, earnedDiscountAccount, user!,
                      this.CurrentUser.CurrentBranchId!.Value, purchaseInvoice.Date));
         }
 
@@ -238,7 +235,7 @@ public partial class PurchaseInvoiceBusiness
 
         await this.AddWalletStampedDetailAsync(new(newMaxNumberPurchaseAccount,
             (purchaseInvoice.Totel + purchaseInvoice.TotelReduction) * curancy!.ExchangeRate, 0, $"{Messages.PurchaseInvoiceValue}",
-                OperationType.Debtor, purchaseInvoice.Number, newBalanceTotel, purchaseAccount, user!,
+                OperationType.PurchaseBill, purchaseInvoice.Number, newBalanceTotel, purchaseAccount, user!,
                  this.CurrentUser.CurrentBranchId!.Value, purchaseInvoice.Date));
 
         if (totelCost > 0)
@@ -255,7 +252,7 @@ public partial class PurchaseInvoiceBusiness
 
             await this.AddWalletStampedDetailAsync(new(newMaxNumberForPuyment,
                 0, totelCost + model.PaidValue, $"{Messages.PaymentPurchaseAndExpensesNote}",
-                OperationType.Debtor, purchaseInvoice.Number, newBalanceWallet, wallet, user!,
+                OperationType.PurchaseBill, purchaseInvoice.Number, newBalanceWallet, wallet, user!,
                  this.CurrentUser.CurrentBranchId!.Value, purchaseInvoice.Date));
         }
         else
@@ -270,7 +267,7 @@ public partial class PurchaseInvoiceBusiness
             var newMaxNumberForPuyment = await this.UnitOfWork.AccountDetails.GetMaxNumber(wallet!.Id);
             await this.AddWalletStampedDetailAsync(new(newMaxNumberForPuyment,
                 0, model.PaidValue, $"{Messages.PaymentPurchaseNote}",
-                OperationType.Debtor, purchaseInvoice.Number, newBalanceWallet, wallet, user!,
+                OperationType.PurchaseBill, purchaseInvoice.Number, newBalanceWallet, wallet, user!,
                  this.CurrentUser.CurrentBranchId!.Value, purchaseInvoice.Date));
         }
         #endregion
@@ -283,10 +280,10 @@ public partial class PurchaseInvoiceBusiness
         await ItemMovementBalanceStamper.StampAsync(itemMovements, this.UnitOfWork.InventoryDetails);
         await this.UnitOfWork.ItemMovements.AddRangeAsync(itemMovements);
 
-        var newAvgC = await this.UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.AverageCost);
+        var newAvgC = await this.UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.Average);
         var totelValueEx = inventoryDetails.Sum(c => c.AvailableQuantity * c.PurchasePrice);
 
-        await this.UnitOfWork.InventoryDetailAccountingHistories.AddAsync(new(OperationType.Debtor, purchaseInvoice.Number,
+        await this.UnitOfWork.InventoryDetailAccountingHistories.AddAsync(new(OperationType.PurchaseBill, purchaseInvoice.Number,
                           (newAvgC + totelValueEx)));
 
         await purchaseInvoice.ToUpdatedDto(oldNumber).PersistAsync(

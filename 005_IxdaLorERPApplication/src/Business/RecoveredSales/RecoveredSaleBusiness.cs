@@ -31,6 +31,10 @@ using IxdaLor.ERP.Core.Models.SalesInvoiceDetail;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 using System.Linq;
+using OutputModel = IxdaLor.ERP.Core.Models.RecoveredSales.OutputModel;
+using EditModel = IxdaLor.ERP.Core.Models.RecoveredSales.EditModel;
+using FilterModel = IxdaLor.ERP.Core.Models.RecoveredSales.FilterModel;
+using InputModel = IxdaLor.ERP.Core.Models.RecoveredSales.InputModel;
 
 namespace IxdaLor.ERP.Application.Business.RecoveredSales;
 
@@ -42,7 +46,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
 
     public async Task<Response<PreloadModel>> LoadAsync()
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.RecoveredSalesAdd))
+        if (!await _validation.IsCorrectAsync(EnumPermission.AddRecoveredSales))
             return _validation.Response;
 
         var maxNumber = await UnitOfWork.RecoveredSales.GetMaxNumber();
@@ -61,7 +65,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
 
     public async Task<Response<OutputEditModel>> LoadEditAsync(Guid id)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.RecoveredSalesEdit))
+        if (!await _validation.IsCorrectAsync(EnumPermission.EditRecoveredSales))
             return _validation.Response;
 
         return Response.Success(await UnitOfWork.RecoveredSales.GetRecoveredSalesWithDetailsAsync(id));
@@ -84,7 +88,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
 
     public async Task<Response<IEnumerable<OutputModel>>> IndexAsync()
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.RecoveredSalesView))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewRecoveredSales))
             return _validation.Response;
 
         var filterModel = new FilterModel { IncludeSubDepartments = true };
@@ -95,7 +99,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
 
     public async Task<Response<IEnumerable<OutputModel>>> IndexAsync(FilterModel model)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.RecoveredSalesView))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewRecoveredSales))
             return _validation.Response;
 
         // Apply department filtering
@@ -105,16 +109,16 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
     }
     public async Task<Response<int>> CreateAsync(InputModel model)
     {
-        var guardResult1 = await EnsurePreconditionsAsync(EnumPermission.RecoveredSalesAdd, model.Date);
+        var guardResult1 = await EnsurePreconditionsAsync(EnumPermission.AddRecoveredSales, model.Date);
         if (guardResult1.HasValue) return guardResult1.Value;
 
         // Reject when the manual recovered-sale mode is enabled.
         if (_settings?.Get<bool>("ManualRecoveredSale.Enabled") == true)
         {
-            return Response.Fail(ResponseState.BusinessLogicError, Messages.ReferencedRecoveredSaleModeDisabled);
+            return Response.Fail(ResponseState.Unacceptable, Messages.ReferencedRecoveredSaleModeDisabled);
         }
 
-        if (!await _validation.IsCorrectAsync(model, EnumPermission.RecoveredSalesAdd))
+        if (!await _validation.IsCorrectAsync(model, EnumPermission.AddRecoveredSales))
             return _validation.Response;
 
         var salesInvoice = await UnitOfWork.SalesInvoices.FindAsync(model.SalesInvoiceId);
@@ -124,21 +128,21 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
         if (!WriteGuard.CheckOwnership(salesInvoice.DepartmentId, out var guardResult2)) return guardResult2;
 
         if (salesInvoice.IsInternalBranchInvoice)
-            return Response.Fail(ResponseState.BusinessLogicError, Messages.CannotModifyInternalBranchInvoice);
+            return Response.Fail(ResponseState.Unacceptable, Messages.CannotModifyInternalBranchInvoice);
 
-        var paymentAccount = await UnitOfWork.Accounts.FindAsync(model.PaymentAccountId, asNoTracking: false);
+        var paymentAccount = await UnitOfWork.Accounts.FindAsync(model.PaymentAccountId);
         if (paymentAccount == null)
             return Response.Fail(ResponseState.NotFound, Messages.PaymentMethodNotFound);
 
         if (!WriteGuard.CheckOwnership(paymentAccount.DepartmentId, out var guardResult3)) return guardResult3;
 
-        var targetAccount = await UnitOfWork.Accounts.FindAsync(salesInvoice.TargetAccountId, asNoTracking: false);
+        var targetAccount = await UnitOfWork.Accounts.FindAsync(salesInvoice.TargetAccountId);
         if (targetAccount == null)
             return Response.Fail(ResponseState.NotFound, Messages.CustomerNotFound);
 
         if (!WriteGuard.CheckOwnership(targetAccount.DepartmentId, out var guardResult4)) return guardResult4;
 
-        var user = await UnitOfWork.Users.FindAsync(CurrentUser.Id, asNoTracking: false);
+        var user = await UnitOfWork.Users.FindAsync(CurrentUser.Id);
         if (user == null)
             return Response.Fail(ResponseState.NotFound, Messages.CurrentUserNotFound);
 
@@ -188,7 +192,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
             }
 
             if (quantityToIncrease > 0)
-                return Response.Fail(ResponseState.InsufficientFunds, string.Format(Messages.QuantityForRecoveredNotAvailable, recoverdDetail.Item.Value));
+                return Response.Fail(ResponseState.Unacceptable, string.Format(Messages.QuantityForRecoveredNotAvailable, recoverdDetail.Item.Value));
 
             recoveredDetails.Add(new RecoveredSaleDetail(
                    itemMeasureUnitId: itemMeasureUnit.Id,
@@ -199,13 +203,13 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
 
             itemMovements.Add(
                 new ItemMovement(
-                    measureUnit: itemMeasureUnit,
+                    itemMeasureUnit,
                     quantity: recoverdDetail.Quantity,
-                    customerName: targetAccount.Name.ToString(),
-                    processType: ItemMovementType.RecoveredSales,
-                    number: model.Number,
-                    price: recoverdDetail.Price * recoverdDetail.Quantity * -1,
-                    branchId: CurrentUser.CurrentBranchId!.Value
+                    targetAccount.Name.ToString(),
+                    ItemMovementType.RecoveredSale,
+                    model.Number,
+                    recoverdDetail.Price * recoverdDetail.Quantity * -1,
+                    CurrentUser.CurrentBranchId!.Value
                 )
             );
         }
@@ -230,16 +234,16 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
            var paymentWallet = await UnitOfWork.WalletResolver.EnsureDenarWalletAsync(refundAccount);
         var paymentAccountDetail = new AccountDetail(
                    number: await UnitOfWork.AccountDetails.GetMaxNumber(refundAccount.Id),
-                   debitValue: 0,
-                   creditValue: refundValue,
-                   notes: Messages.PaidValueFromRecoveredSalesInvoice,
-                   operationType: OperationType.RecoveredSales,
+                   debtor: 0,
+                   creditor: refundValue,
+                   note: Messages.PaidValueFromRecoveredSalesInvoice,
+                   operationType: OperationType.RecoveredSale,
                    operationNumber: model.Number,
-                   currentBalance: paymentNewBalance,
+                   balance: paymentNewBalance,
                    account: refundAccount,
                    user: user,
-                   branchId: CurrentUser.CurrentBranchId!.Value,
-                   date: model.Date
+                   departmentId: CurrentUser.CurrentBranchId!.Value,
+                   operationDate: model.Date
                );
 
         // Stamp the DENAR wallet
@@ -253,8 +257,8 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
 
             await UnitOfWork.SessionDetails.AddAsync(new SessionDetail(
                     sessionId: model.SessionId,
-                    accountId: refundAccount.Id,
-                    operationType: OperationType.RecoveredSales,
+                    refundAccount.Id,
+                    operationType: OperationType.RecoveredSale,
                     value: refundValue * -1,
                     operationNumber: model.Number
               ));
@@ -275,16 +279,16 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
 
         var recoveredSalesAccountDetail = new AccountDetail(
            number: await UnitOfWork.AccountDetails.GetMaxNumber(recoveredSales.Id),
-           debitValue: model.Total,
-           creditValue: 0,
-          notes: Messages.PaidValueFromRecoveredSalesInvoice,
-           operationType: OperationType.RecoveredSales,
+           debtor: model.Total,
+           creditor: 0,
+          note: Messages.PaidValueFromRecoveredSalesInvoice,
+           operationType: OperationType.RecoveredSale,
            operationNumber: model.Number,
-           currentBalance: recoveredSalesNewBalance,
+           balance: recoveredSalesNewBalance,
            account: recoveredSales,
            user: user,
-           branchId: CurrentUser.CurrentBranchId!.Value,
-           date: model.Date
+           departmentId: CurrentUser.CurrentBranchId!.Value,
+           operationDate: model.Date
        );
 
         // Stamp the DENAR wallet
@@ -312,16 +316,16 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
 
             var paymentAccountDetail = new AccountDetail(
                        number: await UnitOfWork.AccountDetails.GetMaxNumber(targetAccount.Id),
-                       debitValue: 0,
-                       creditValue: reminder,
-                       notes: Messages.RequiredValueFromRecoveredSalesInvoice,
-                       operationType: OperationType.RecoveredSales,
+                       debtor: 0,
+                       creditor: reminder,
+                       note: Messages.RequiredValueFromRecoveredSalesInvoice,
+                       operationType: OperationType.RecoveredSale,
                        operationNumber: model.Number,
-                       currentBalance: refundValue,
+                       balance: refundValue,
                        account: targetAccount,
                        user: user,
-                       branchId: CurrentUser.CurrentBranchId!.Value,
-                       date: model.Date
+                       departmentId: CurrentUser.CurrentBranchId!.Value,
+                       operationDate: model.Date
                    );
 
             // Stamp the DENAR wallet
@@ -345,7 +349,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
                        date: model.Date,
                        paidValue: model.PaidValue,
                        paymentAccount: primaryRefundAccount,
-                       recoveredDetails: recoveredDetails);
+                       recoveredSaleDetails: recoveredDetails);
 
         await UnitOfWork.RecoveredSales.AddAsync(recoveredSalesInvoice);
 
@@ -361,11 +365,11 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
         await UnitOfWork.CompleteAsync();
 
         // جاري معدل سعر الوحدة
-         var averagePrice = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.WeightedAverageFIFO);
+         var averagePrice = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.Average);
         var history = new InventoryDetailAccountingHistory(
-                         operationType: OperationType.RecoveredSales,
-                         invoiceNumber: model.Number,
-                         price: averagePrice);
+                         operationType: OperationType.RecoveredSale,
+                         operationNumber: model.Number,
+                         averagePrice);
         await UnitOfWork.InventoryDetailAccountingHistories.AddAsync(history);
         await UnitOfWork.CompleteAsync();
 
@@ -375,7 +379,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
 
     public async Task<Response<IEnumerable<Core.Models.SalesInvoice.OutputModel>>> GetSalesAsync(SalesInvoiceFilterModel model)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.RecoveredSalesAdd))
+        if (!await _validation.IsCorrectAsync(EnumPermission.AddRecoveredSales))
             return _validation.Response;
 
         return Response.Success(await UnitOfWork.SalesInvoices.GetSalesInvoiceAsync(model, AsSalesInvoice.Model));
@@ -383,7 +387,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
 
     public async Task<Response<IEnumerable<RecoveredModel>>> GetSalesDetailAsync(Guid salesInvoiceId)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.RecoveredSalesAdd))
+        if (!await _validation.IsCorrectAsync(EnumPermission.AddRecoveredSales))
             return _validation.Response;
 
         return Response.Success(await UnitOfWork.SalesDetails.GetByInvoiceIdAsync(salesInvoiceId, AsSalesInvoiceDetail.RecoveredModel));
@@ -391,7 +395,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
 
     public async Task<Response<IEnumerable<IxdaLor.ERP.Core.Models.RecoveredSalesDetails.OutputModel>>> GetRecoveredSaleDetailAsync(Guid rerecoveredSaleId)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.RecoveredSalesView))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewRecoveredSales))
             return _validation.Response;
 
         return Response.Success(await UnitOfWork.RecoveredDetails.GetByRecoveredSaleIdAsync(rerecoveredSaleId, AsRecoveredSaleDetail.Model));
@@ -399,7 +403,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
 
     public async Task<Response<Guid>> CancelSalesInvoiceAsync(Guid salesInvoiceId, Guid sessionId)
     {
-        if (!await _validation.IsCorrectAsync(salesInvoiceId, EnumPermission.SalesInvoicesCancel))
+        if (!await _validation.IsCorrectAsync(salesInvoiceId, EnumPermission.CancelSalesInvoice))
             return _validation.Response;
 
         if (!WriteGuard.CanPerformFinancialOperation(out var writeGuardResult)) return writeGuardResult;
@@ -413,20 +417,20 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
         if (!WriteGuard.CheckOwnership(salesInvoice.DepartmentId, out var guardResult1)) return guardResult1;
 
         if (salesInvoice.IsInternalBranchInvoice)
-            return Response.Fail(ResponseState.BusinessLogicError, Messages.CannotModifyInternalBranchInvoice);
+            return Response.Fail(ResponseState.Unacceptable, Messages.CannotModifyInternalBranchInvoice);
 
-        if (salesInvoice.Type == PaymentType.Credit) // Deferred
+        if (salesInvoice.Type == PaymentType.Delayed) // Deferred
             return Response.Fail(ResponseState.NotFound, Messages.CannotCancelSalesInvoice);
 
-        var paymentAccount = await UnitOfWork.Accounts.FindAsync(salesInvoice.PaymentAccountId, asNoTracking: false);
+        var paymentAccount = await UnitOfWork.Accounts.FindAsync(salesInvoice.PaymentAccountId);
         if (paymentAccount == null)
             return Response.Fail(ResponseState.NotFound, Messages.PaymentMethodNotFound);
         
-        var targetAccount = await UnitOfWork.Accounts.FindAsync(salesInvoice.TargetAccountId, asNoTracking: false);
+        var targetAccount = await UnitOfWork.Accounts.FindAsync(salesInvoice.TargetAccountId);
         if (targetAccount == null)
             return Response.Fail(ResponseState.NotFound, Messages.CustomerNotFound);
 
-        var user = await UnitOfWork.Users.FindAsync(CurrentUser.Id, asNoTracking: false);
+        var user = await UnitOfWork.Users.FindAsync(CurrentUser.Id);
         if (user == null)
             return Response.Fail(ResponseState.NotFound, Messages.CurrentUserNotFound);
 
@@ -476,14 +480,14 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
 
                 itemMovements.Add(
              new ItemMovement(
-                    measureUnit: itemMeasureUnit,
+                    itemMeasureUnit,
                     quantity: newItemMeasureUnitQuantity,
-                    customerName: targetAccount.Name,
-                    processType: ItemMovementType.RecoveredSales,
-                    number: invoiceNumber,
-                    price: (decimal.Round(itemDetail.NetValue / itemDetail. Quantity, 3) * 
+                    targetAccount.Name,
+                    ItemMovementType.RecoveredSale,
+                    invoiceNumber,
+                    (decimal.Round(itemDetail.NetValue / itemDetail. Quantity, 3) * 
                         newItemMeasureUnitQuantity) * -1,
-                    branchId: CurrentUser.CurrentBranchId !.Value
+                    CurrentUser.CurrentBranchId !.Value
                 )
             );
             }
@@ -510,16 +514,16 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
 
         var recoveredSalesAccountDetail = new AccountDetail(
            number: await UnitOfWork.AccountDetails.GetMaxNumber(recoveredSales.Id),
-           debitValue: totalValue,
-           creditValue: 0,
-           notes: Messages.PaidValueFromRecoveredSalesInvoice,
-           operationType: OperationType.RecoveredSales,
+           debtor: totalValue,
+           creditor: 0,
+           note: Messages.PaidValueFromRecoveredSalesInvoice,
+           operationType: OperationType.RecoveredSale,
            operationNumber: invoiceNumber,
-           currentBalance: recoveredSalesNewBalance,
+           balance: recoveredSalesNewBalance,
            account: recoveredSales,
            user: user,
-           branchId: CurrentUser.CurrentBranchId!.Value,
-           date: date
+           departmentId: CurrentUser.CurrentBranchId!.Value,
+           operationDate: date
        );
 
         // Stamp the DENAR wallet
@@ -552,16 +556,16 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
 
             var paymentAccountDetail = new AccountDetail(
                        number: await UnitOfWork.AccountDetails.GetMaxNumber(refundAccount.Id),
-                       debitValue: 0,
-                       creditValue: refundValue,
-                       notes: Messages.PaidValueFromRecoveredSalesInvoice,
-                       operationType: OperationType.RecoveredSales,
+                       debtor: 0,
+                       creditor: refundValue,
+                       note: Messages.PaidValueFromRecoveredSalesInvoice,
+                       operationType: OperationType.RecoveredSale,
                        operationNumber: invoiceNumber,
-                       currentBalance: paymentNewBalance,
+                       balance: paymentNewBalance,
                        account: refundAccount,
                        user: user,
-                       branchId: CurrentUser.CurrentBranchId!.Value,
-                       date: date
+                       departmentId: CurrentUser.CurrentBranchId!.Value,
+                       operationDate: date
                    );
 
             // Stamp the DENAR wallet
@@ -591,8 +595,8 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
          
             var sessionDetail = new SessionDetail(
                     sessionId: currentSessionId,
-                    accountId: refundAccount.Id,
-                    operationType: OperationType.RecoveredSales,
+                    refundAccount.Id,
+                    operationType: OperationType.RecoveredSale,
                     value: refundValue,
                     operationNumber: invoiceNumber
               );
@@ -612,7 +616,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
                        date: date,
                        paidValue: totalValue,
                        paymentAccount: refundPaymentAccount,
-                        recoveredDetails: recoveredDetails);
+                        recoveredSaleDetails: recoveredDetails);
 
         await UnitOfWork.RecoveredSales.AddAsync(recoveredSalesInvoice);
 
@@ -620,19 +624,19 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
         await Services.ItemMovementBalanceStamper.StampAsync(itemMovements, UnitOfWork.InventoryDetails);
         await UnitOfWork.ItemMovements.AddRangeAsync(itemMovements);
         await UnitOfWork.UserLogs.AddAsync(new UserLog(
-                 user: CurrentUser.Id,
-                 userLogProcessType: LogProcessType.Insert,
-                 note: string.Format(Messages.InsertMessageNumber, "فاتورة مسترد مبيعات", recoveredSalesInvoice.Number),
-                 idForeign: salesInvoice.Id
+                 CurrentUser.Id,
+                 LogProcessType.Add,
+                 string.Format(Messages.InsertMessageNumber, "فاتورة مسترد مبيعات", recoveredSalesInvoice.Number),
+                 salesInvoice.Id
                  ));
         await UnitOfWork.CompleteAsync();
 
         // جاري معدل سعر الوحدة
-        var averagePrice = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.WeightedAverageFIFO);
+        var averagePrice = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.Average);
         var history = new InventoryDetailAccountingHistory(
-                         operationType: OperationType.RecoveredSales,
-                         invoiceNumber: invoiceNumber,
-                         price: averagePrice);
+                         operationType: OperationType.RecoveredSale,
+                         operationNumber: invoiceNumber,
+                         averagePrice);
         await UnitOfWork.InventoryDetailAccountingHistories.AddAsync(history);
         await UnitOfWork.CompleteAsync();
         return Response.Success(currentSessionId, Messages.SuccessCancelSalesInvoice);
@@ -673,7 +677,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
 
     public async Task<Response<string>> EditAsync(EditModel model)
     {
-        var guardResult = await EnsurePreconditionsAsync(EnumPermission.RecoveredSalesEdit, model.Date);
+        var guardResult = await EnsurePreconditionsAsync(EnumPermission.EditRecoveredSales, model.Date);
         if (guardResult.HasValue) return guardResult.Value;
 
         // التحقق من وجود الجلسة
@@ -681,10 +685,10 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
             return Response.Fail(ResponseState.NotFound, Messages.SessionNotFound);
 
         if (model.PaidValue < 0)
-            return Response.Fail(ResponseState.BusinessLogicError, Messages.PaidValueShouldBeZeroOrMore);
+            return Response.Fail(ResponseState.Unacceptable, Messages.PaidValueShouldBeZeroOrMore);
 
         if (model.PaidValue > model.Total)
-            return Response.Fail(ResponseState.BusinessLogicError, Messages.TotelPaidValueMustBelessThanItemTotel);
+            return Response.Fail(ResponseState.Unacceptable, Messages.TotelPaidValueMustBelessThanItemTotel);
 
         // Load composite aggregate root (invoice + details)
         var invoice = await UnitOfWork.RecoveredSales.GetCompleteRecoveredSalesInvoiceAsync(model.Id);
@@ -694,20 +698,20 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
         if (!WriteGuard.CheckOwnership(invoice.DepartmentId, out var guardResult1)) return guardResult1;
 
         if (invoice.SalesInvoice.IsInternalBranchInvoice)
-            return Response.Fail(ResponseState.BusinessLogicError, Messages.CannotModifyInternalBranchInvoice);
+            return Response.Fail(ResponseState.Unacceptable, Messages.CannotModifyInternalBranchInvoice);
 
         // Load sales invoice for target account (customer account) — needed for customer account movement
         var salesInvoice = await UnitOfWork.SalesInvoices.FindAsync(invoice.SalesInvoiceId);
         if (salesInvoice == null)
             return Response.Fail(ResponseState.NotFound, Messages.SalesInvoiceNotFound);
 
-        var targetAccount = await UnitOfWork.Accounts.FindAsync(salesInvoice.TargetAccountId, asNoTracking: false);
+        var targetAccount = await UnitOfWork.Accounts.FindAsync(salesInvoice.TargetAccountId);
         if (targetAccount == null)
             return Response.Fail(ResponseState.NotFound, Messages.CustomerNotFound);
 
         if (!WriteGuard.CheckOwnership(targetAccount.DepartmentId, out var guardResult2)) return guardResult2;
 
-        var newPaymentAccount = await UnitOfWork.Accounts.FindAsync(model.PaymentAccountId, asNoTracking: false);
+        var newPaymentAccount = await UnitOfWork.Accounts.FindAsync(model.PaymentAccountId);
         if (newPaymentAccount == null)
             return Response.Fail(ResponseState.NotFound, Messages.PaymentMethodNotFound);
 
@@ -715,10 +719,10 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
 
         // Recover old refund account — snapshot stamped at creation, fallback to new if null (legacy rows)
         var oldPaymentAccount = invoice.PaymentAccountId.HasValue
-            ? await UnitOfWork.Accounts.FindAsync(invoice.PaymentAccountId.Value, asNoTracking: false) ?? newPaymentAccount
+            ? await UnitOfWork.Accounts.FindAsync(invoice.PaymentAccountId.Value) ?? newPaymentAccount
             : newPaymentAccount;
 
-        var user = await UnitOfWork.Users.FindAsync(CurrentUser.Id, asNoTracking: false);
+        var user = await UnitOfWork.Users.FindAsync(CurrentUser.Id);
         if (user == null)
             return Response.Fail(ResponseState.NotFound, Messages.CurrentUserNotFound);
 
@@ -755,16 +759,16 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
 
             var detail = new AccountDetail(
                 number: maxNum,
-                debitValue: nature == AccountNature.Debtor ? value : 0,
-                creditValue: nature == AccountNature.Creditor ? value : 0,
-                notes: note,
-                operationType: OperationType.RecoveredSales,
+                nature == AccountNature.Debtor ? value : 0,
+                nature == AccountNature.Creditor ? value : 0,
+                note,
+                operationType: OperationType.RecoveredSale,
                 operationNumber: invoiceNumber,
-                currentBalance: balance,
+                balance,
                 account: account,
                 user: user,
-                branchId: CurrentUser.CurrentBranchId!.Value,
-                date: model.Date
+                CurrentUser.CurrentBranchId!.Value,
+                operationDate: model.Date
             );
             // Stamp the DENAR wallet
             detail.SetWalletId(wallet.Id);
@@ -798,7 +802,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
                 }
             }
             invoice.RemoveSalesInvoiceDetails(model.RemovedDetails.Select(rd => rd.Id).ToList());
-            var itemMovementsTobeDeleted = await UnitOfWork.ItemMovements.FindAllAsync(ItemMovementType.RecoveredSales, invoiceNumber, removedItemMeasureUnitIds);
+            var itemMovementsTobeDeleted = await UnitOfWork.ItemMovements.FindAllAsync(ItemMovementType.RecoveredSale, invoiceNumber, removedItemMeasureUnitIds);
             await UnitOfWork.ItemMovements.RemoveRangeAsync(itemMovementsTobeDeleted);
         }
 
@@ -848,7 +852,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
                 }
 
                 if (additional > 0)
-                    return Response.Fail(ResponseState.InsufficientFunds,
+                    return Response.Fail(ResponseState.Unacceptable,
                         string.Format(Messages.QuantityForRecoveredNotAvailable, editedRow.Item.Value));
             }
             else if (newBaseQty < oldBaseQty)
@@ -862,8 +866,8 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
 
             // Modify the recovered detail
             recoveredDetail.Modify(newMeasureUnit.Id, editedRow.Quantity, editedRow.Price, editedRow.TotalPrice);
-            var movement = await UnitOfWork.ItemMovements.FindAsync(ItemMovementType.RecoveredSales, invoiceNumber, oldMeasureUnit.Id);
-            movement?.Modfiy(newMeasureUnit, editedRow.Quantity, targetAccount.Name, model.Date, ItemMovementType.RecoveredSales, invoiceNumber, editedRow.Price);
+            var movement = await UnitOfWork.ItemMovements.FindAsync(ItemMovementType.RecoveredSale, invoiceNumber, oldMeasureUnit.Id);
+            movement?.Modfiy(newMeasureUnit, editedRow.Quantity, targetAccount.Name, model.Date, ItemMovementType.RecoveredSale, invoiceNumber, editedRow.Price);
         }
 
         // Add new detail rows
@@ -925,8 +929,8 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
             // Session detail records the refund change as a negative value
             await UnitOfWork.SessionDetails.AddAsync(new SessionDetail(
                 sessionId: model.SessionId,
-                accountId: refundAccount.Id,
-                operationType: OperationType.RecoveredSales,
+                refundAccount.Id,
+                operationType: OperationType.RecoveredSale,
                 value: -refundDelta,
                 operationNumber: invoiceNumber
             ));
@@ -957,16 +961,16 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
         await UnitOfWork.CompleteAsync();
 
         // جاري معدل سعر الوحدة
-        var averagePrice = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.WeightedAverageFIFO);
+        var averagePrice = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.Average);
         var history = new InventoryDetailAccountingHistory(
-                         operationType: OperationType.RecoveredSales,
-                         invoiceNumber: invoiceNumber,
-                         price: averagePrice);
+                         operationType: OperationType.RecoveredSale,
+                         operationNumber: invoiceNumber,
+                         averagePrice);
         await UnitOfWork.InventoryDetailAccountingHistories.AddAsync(history);
         await UnitOfWork.CompleteAsync();
 
         return Response.SuccessEdit<string>(
-            primaryRefundAccount.Type == AccountType.Cash ? Titles.Cash : primaryRefundAccount.Name
+            primaryRefundAccount.Type == AccountType.Treasury ? Titles.Cash : primaryRefundAccount.Name
         );
     }
 
@@ -1010,7 +1014,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
             }
 
             if (quantityToIncrease > 0)
-                return Response.Fail(ResponseState.InsufficientFunds,
+                return Response.Fail(ResponseState.Unacceptable,
                     string.Format(Messages.QuantityForRecoveredNotAvailable, newRow.Item.Value));
 
             invoice.RecoveredSaleDetails.Add(new RecoveredSaleDetail(
@@ -1020,13 +1024,13 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
                 totalPrice: newRow.TotalPrice));
 
             itemMovements.Add(new ItemMovement(
-                measureUnit: itemMeasureUnit,
+                itemMeasureUnit,
                 quantity: newRow.Quantity,
-                customerName: targetAccountName,
-                processType: ItemMovementType.RecoveredSales,
-                number: invoice.Number,
-                price: newRow.Price * newRow.Quantity * -1,
-                branchId: CurrentUser.CurrentBranchId!.Value));
+                targetAccountName,
+                ItemMovementType.RecoveredSale,
+                invoice.Number,
+                newRow.Price * newRow.Quantity * -1,
+                CurrentUser.CurrentBranchId!.Value));
         }
         return null;
     }
@@ -1045,7 +1049,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
             remaining -= toUnrecover;
         }
         if (remaining > 0)
-            return Response.Fail(ResponseState.InsufficientFunds,
+            return Response.Fail(ResponseState.Unacceptable,
                 string.Format(Messages.ItemQuantityNotAvailable, itemName));
         return null;
     }

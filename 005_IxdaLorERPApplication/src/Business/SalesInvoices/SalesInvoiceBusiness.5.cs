@@ -1,37 +1,25 @@
 using Microsoft.EntityFrameworkCore;
-using IxdaLor.ERP.Application.Dtos.Receive.BonodAccounts;
-using IxdaLor.ERP.Application.IBusiness.Accounting;
-using IxdaLor.ERP.Application.IBusiness.BonodAccounts;
 using IxdaLor.ERP.Application.IBusiness.SalesInvoices;
-using IxdaLor.ERP.Application.IBusiness.User;
 using IxdaLor.ERP.Application.Validations.SalesInvoices;
-using IxdaLor.ERP.Application.ViewModels.SalesInvoiceViewModels;
 using IxdaLor.ERP.Application.Dtos.Send.Wallets.V1;
 using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Entities;
 using IxdaLor.ERP.Core.Entities.AccountingComponent.BonodAccount;
 using IxdaLor.ERP.Core.Entities.InventoryDetails;
 using IxdaLor.ERP.Core.Entities.SalesInvoices;
-using IxdaLor.ERP.Core.Entities.UserTrack;
 using IxdaLor.ERP.Core.Extensions;
-using IxdaLor.ERP.Core.IServices;
 using IxdaLor.ERP.Core.Models.AccountingModels.AccountDetailModels;
 using IxdaLor.ERP.Core.Models.AccountingModels.AccountModels;
-using IxdaLor.ERP.Core.Models.Common;
 using IxdaLor.ERP.Core.Models.Enums.BonodAccount;
-using IxdaLor.ERP.Core.Models.Enums.InventoryModels;
-using IxdaLor.ERP.Core.Models.Enums.ItemModels;
-using IxdaLor.ERP.Core.Models.Enums.SellingPointModels;
-using IxdaLor.ERP.Core.Models.Enums.User;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
 using IxdaLor.ERP.Core.Models.ItemComponent.ItemMeasureUnit;
 using IxdaLor.ERP.Core.Models.SalesInvoice;
 using IxdaLor.ERP.Core.Models.SalesInvoiceDetail;
-using IxdaLor.ERP.Core.Options;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Core.Validations;
 using static IxdaLor.ERP.Core.Shared.Common.ResponseTools;
+using ExtendOutputModel = IxdaLor.ERP.Core.Models.SalesInvoice.ExtendOutputModel;
 
 namespace IxdaLor.ERP.Application.Business.SalesInvoices
 {
@@ -43,7 +31,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
         {
             // Each lookup here requires the invoice create permission, and a failed check returns
             // the validation response as it is.
-            if (!await _validation.IsCorrectAsync(EnumPermission.SalesInvoice_Create))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddSalesInvoice))
             {
                 return _validation.Response;
             }
@@ -58,7 +46,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
             (string name, Guid inventoryId, bool includeZeroQuantities, bool IncludeSpace, bool AnyWord,
                CancellationToken cancellationToken = default)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.SalesInvoice_Create))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddSalesInvoice))
             {
                 return _validation.Response;
             }
@@ -71,7 +59,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
 
         public async Task<Response<IEnumerable<SalesModel>>> AdvancedSearchOrigenNumberAsync(string name, Guid inventoryId)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.SalesInvoice_Create))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddSalesInvoice))
             {
                 return _validation.Response;
             }
@@ -82,7 +70,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
 
         public async Task<Response<IEnumerable<SalesModel>>> GetItemByBarCodeAsync(string itemBarcode, Guid inventoryId)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.SalesInvoice_Create))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddSalesInvoice))
             {
                 return _validation.Response;
             }
@@ -96,7 +84,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
 
         public async Task<Response<ItemQuantityModel>> GetItemAvailableQuantityAsync(Guid inventoryId, Guid itemId)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.SalesInvoice_Create))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddSalesInvoice))
             {
                 return _validation.Response;
             }
@@ -123,7 +111,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
         public async Task<Response<List<GroupItemSalesModel>>> GetOtherItemsInGroupAsync(Guid inventoryId,
             KeyValuePair item)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.SalesInvoice_Create))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddSalesInvoice))
             {
                 return _validation.Response;
             }
@@ -133,7 +121,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
             // is shown in the message.
             if (groupId == Guid.Empty)
             {
-                return Fail(state: ResponseState.ModelError,
+                return Fail(state: ResponseState.BadRequest,
                     message: string.Format(Messages.ProductNotHaveGroup, item.Value));
             }
 
@@ -141,7 +129,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
             // An empty list of other items is returned as a failure, not as an empty success.
             if (othersInGroup.Count == 0)
             {
-                return Fail(state: ResponseState.ModelError,
+                return Fail(state: ResponseState.BadRequest,
                     message: string.Format(Messages.ItemGroupItemsNotAvailable, item.Value));
             }
 
@@ -166,7 +154,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
         public async Task<Response<List<GroupItemSalesModel>>> GetAllItemsInGroupAsync(Guid inventoryId,
             KeyValuePair item)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.SalesInvoice_Create))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddSalesInvoice))
             {
                 return _validation.Response;
             }
@@ -175,7 +163,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
 
             if (groupId == Guid.Empty)
             {
-                return Fail(state: ResponseState.ModelError,
+                return Fail(state: ResponseState.BadRequest,
                     message: string.Format(Messages.ProductNotHaveGroup, item.Value));
             }
 
@@ -183,7 +171,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
 
             if (othersInGroup.Count == 0)
             {
-                return Fail(state: ResponseState.ModelError,
+                return Fail(state: ResponseState.BadRequest,
                     message: string.Format(Messages.ItemGroupItemsNotAvailable, item.Value));
             }
 
@@ -204,7 +192,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
 
         public async Task<Response<ExtendOutputModel>> GetSalesInvoiceAsync(Guid salesInvoiceId)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.SalesInvoice_Create))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddSalesInvoice))
             {
                 return _validation.Response;
             }
@@ -215,7 +203,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
             // A missing invoice is reported as a model error, not as an empty success.
             if (res is null)
             {
-                return Fail(state: ResponseState.ModelError,
+                return Fail(state: ResponseState.BadRequest,
                     message: Messages.SaleInvoiceNotFound);
             }
 
@@ -224,7 +212,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
 
         public async Task<Response<List<SalesModel>>> GetItemsByFastMenuIdAsync(Guid id)
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.SalesInvoice_Create))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddSalesInvoice))
             {
                 return _validation.Response;
             }
@@ -237,7 +225,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
         public async Task<Response<IEnumerable<SaleDetailExportModel>>> GetSalesDetailsAsync(Guid invoiceId)
         {
             // Reading invoice lines requires the edit permission, unlike the other lookups here.
-            if (!await _validation.IsCorrectAsync(EnumPermission.SalesInvoice_Edit))
+            if (!await _validation.IsCorrectAsync(EnumPermission.EditSalesInvoice))
             {
                 return _validation.Response;
             }
@@ -419,12 +407,12 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                 creditor: creditor,
                 description,
                 operationType: operationType,
-                invoiceNumber: invoiceNumber,
-                accountBalance: targetNewBalance,
+                operationNumber: invoiceNumber,
+                targetNewBalance,
                 account: targetAccount,
-                receiver: user,
+                user,
                 departmentId: CurrentUser.CurrentBranchId.Value,
-                date: operationDate);
+                operationDate: operationDate);
 
             await AddWalletStampedDetailAsync(detail);
         }
@@ -470,12 +458,12 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                 creditor: creditor,
                 description,
                 operationType: operationType,
-                invoiceNumber: invoiceNumber,
-                accountBalance: targetNewBalance,
+                operationNumber: invoiceNumber,
+                targetNewBalance,
                 account: targetAccount,
-                receiver: user,
+                user,
                 departmentId: CurrentUser.CurrentBranchId.Value,
-                date: operationDate);
+                operationDate: operationDate);
 
             await AddWalletStampedDetailAsync(detail);
         }

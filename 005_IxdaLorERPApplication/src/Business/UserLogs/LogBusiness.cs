@@ -1,7 +1,6 @@
 using IxdaLor.ERP.Application.Application;
 using IxdaLor.ERP.Application.Validations.UserLogs;
 using IxdaLor.ERP.Core;
-using IxdaLor.ERP.Core.Extensions.UserLogs;
 using IxdaLor.ERP.Core.Models.Pagination;
 using IxdaLor.ERP.Core.Models.UserLogs;
 using IxdaLor.ERP.Core.Shared;
@@ -23,7 +22,7 @@ public class LogBusiness : Business
 
     public async Task<Response<PaginationModel<OutputModel>>> IndexAsync()
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.ViewAuditTrail))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewUserLog))
             return _validation.Response!;
 
         // An empty filter searches with whatever defaults the filter model carries, so the index
@@ -33,7 +32,7 @@ public class LogBusiness : Business
     
     public async Task<Response<PaginationModel<OutputModel>>> SearchAsync(FilterModel model)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.ViewAuditTrail))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewUserLog))
             return _validation.Response!;
 
         return Response.Success(await UnitOfWork.UserLogs.SearchAsync(model));
@@ -41,7 +40,7 @@ public class LogBusiness : Business
     
     public async Task<Response<List<OutputModel>>> GetInvoiceLogAsync(Guid invoiceId, int invoiceNumber)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.ViewAuditTrail))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewUserLog))
             return _validation.Response!;
 
         return Response.Success(await UnitOfWork.UserLogs.GetInvoiceLogAsync(invoiceId, invoiceNumber));
@@ -49,7 +48,7 @@ public class LogBusiness : Business
     
     public async Task<Response<OutputModel>> GetLastEntityLogAsync(Guid entityId)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.ViewAuditTrail))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewUserLog))
             return _validation.Response!;
 
         OutputModel? log = await UnitOfWork.UserLogs.GetLastEntityLogAsync(entityId);

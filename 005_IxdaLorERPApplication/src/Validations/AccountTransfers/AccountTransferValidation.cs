@@ -20,13 +20,13 @@ namespace IxdaLor.ERP.Application.Validations.AccountTransfers
 
         public async Task<bool> IsCorrectAsync(InputModel model, Core.EnumPermission permission)
         {
-            if (!await base.IsCorrectAsync(permission, transactionAdmin: false)) return false;
+            if (!await base.IsCorrectAsync(permission, fromController: false)) return false;
             if (!await ValidatePropertyAsync(model)) return false;
             // Uniqueness is by Number only. Two transfers with equal values and accounts are
             // allowed if their numbers differ.
             if (await _unitOfWork.AccountTransfers.IsExistAsync(model.Number))
             {
-                this.Response = Response.Fail(Core.Shared.ResponseState.ExceptionInformation, Core.Resources.Messages.ReciptNumberExist);
+                this.Response = Response.Fail(Core.Shared.ResponseState.Unavailable, Core.Resources.Messages.ReciptNumberExist);
                 return false;
             }
             return true;
@@ -34,13 +34,13 @@ namespace IxdaLor.ERP.Application.Validations.AccountTransfers
 
         public async Task<bool> IsCorrectAsync(Guid id, InputModel model, Core.EnumPermission permission)
         {
-            if (!await base.IsCorrectAsync(permission, transactionAdmin: false)) return false;
+            if (!await base.IsCorrectAsync(permission, fromController: false)) return false;
             if (!await ValidatePropertyAsync(model)) return false;
             // On update the transfer's own id is excluded so its existing number does not clash
             // with itself.
             if (await _unitOfWork.AccountTransfers.IsExistAsync(id, model.Number))
             {
-                this.Response = Response.Fail(Core.Shared.ResponseState.ExceptionInformation, Core.Resources.Messages.ReciptNumberExist);
+                this.Response = Response.Fail(Core.Shared.ResponseState.Unavailable, Core.Resources.Messages.ReciptNumberExist);
                 return false;
             }
             return true;
@@ -59,14 +59,14 @@ namespace IxdaLor.ERP.Application.Validations.AccountTransfers
 
             if (Validator.Errors.Keys.Count > 0)
             {
-                this.Response = Response.Fail(Validator, Core.Shared.ResponseState.ValidationFailed);
+                this.Response = Response.Fail(Validator, Core.Shared.ResponseState.BadRequest);
                 return false;
             }
 
             // منع التحويل من حساب لنفسه
             if (model.DebitAccountId == model.CreditAccountId)
             {
-                this.Response = Response.Fail(Core.Shared.ResponseState.ExceptionInformation, "لا يمكن التحويل من حساب إلى نفسه — اختر حسابين مختلفين.");
+                this.Response = Response.Fail(Core.Shared.ResponseState.Unavailable, "لا يمكن التحويل من حساب إلى نفسه — اختر حسابين مختلفين.");
                 return false;
             }
 

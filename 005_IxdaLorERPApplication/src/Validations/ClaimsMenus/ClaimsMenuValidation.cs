@@ -19,14 +19,14 @@ namespace IxdaLor.ERP.Application.Validations.ClaimsMenus
 
         public async Task<bool> IsCorrectAsync(IClaimsMenu model, Core.EnumPermission permission)
         {
-            if (! await base.IsCorrectAsync(permission, transactionAdmin: false)) return await Task.FromResult(false);
+            if (! await base.IsCorrectAsync(permission, fromController: false)) return await Task.FromResult(false);
             if (!await ValidatePropertyAsync(model)) return await Task.FromResult(false);
             return await Task.FromResult(true);
         }
 
         public async Task<bool> IsCorrectAsync(Guid id, IClaimsMenu model, Core.EnumPermission permission)
         {
-            if (!await base.IsCorrectAsync(permission, transactionAdmin: false)) return await Task.FromResult(false);
+            if (!await base.IsCorrectAsync(permission, fromController: false)) return await Task.FromResult(false);
             if (!await ValidatePropertyAsync(model)) return await Task.FromResult(false);
             return await Task.FromResult(true);
         }
@@ -41,7 +41,7 @@ namespace IxdaLor.ERP.Application.Validations.ClaimsMenus
             await Validator.MoreThanZero(model.Value, nameof(model.Value), Core.Resources.Titles.ClaimsMenuValue);
             if (Validator.Errors.Keys.Count > 0)
             {
-                this.Response = Response.Fail(Validator, Core.Shared.ResponseState.ValidationFailed);
+                this.Response = Response.Fail(Validator, Core.Shared.ResponseState.BadRequest);
                 return await Task.FromResult(false);
             }
             return await Task.FromResult(true);

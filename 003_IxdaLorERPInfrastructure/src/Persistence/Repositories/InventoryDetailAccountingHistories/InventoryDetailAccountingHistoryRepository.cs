@@ -2,6 +2,7 @@ using IxdaLor.ERP.Application.IRepositories.InventoryDetailAccountingHistories;
 using IxdaLor.ERP.Core.Entities.InventoryDetailAccountingHistories;
 using IxdaLor.ERP.Core.Models.InventoryDetailAccountingHistories;
 using IxdaLor.ERP.Core.Models.Pagination;
+using Microsoft.EntityFrameworkCore;
 using ProfitReportFilterModel = IxdaLor.ERP.Core.Models.ProfitReports.FilterModel;
 
 namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.InventoryDetailAccountingHistories;
@@ -54,7 +55,7 @@ public class InventoryDetailAccountingHistoryRepository(ERPDbContext context) : 
     /// Rows are sorted newest first, so First() is the newest recorded value and Last() the oldest.
     /// Both tuple values come from FirstPeriodProductionsValue.
     /// </summary>
-    public async Task<(decimal firstPeriodValue, decimal lastPeriodValue)> GetInventoryDetailAccountingHistoryAsync(ProfitReportFilterModel model)
+    public async Task<(decimal TotalCost, decimal TotalExpenses)> GetInventoryDetailAccountingHistoryAsync(ProfitReportFilterModel model)
     {
         var inventoryDetailAccountings = _context.InventoryDetailAccountingHistories.AsNoTracking().OrderByDescending(ul => ul.Date).ThenByDescending(ul => ul.Id);
 

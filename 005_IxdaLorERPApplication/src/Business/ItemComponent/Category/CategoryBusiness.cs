@@ -26,15 +26,15 @@ public class CategoryBusiness : Business
 
     public async Task<Response<PreloadModel>> IndexAsync()
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.Item_View, false))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewItem, false))
         {
             return _validation.Response;
         }
         // All three levels are loaded in full on every call; first and second levels also feed the
         // key-value lists used for choosing a parent.
-        var Firstcategory = await UnitOfWork.Category.GetAllAsync(Core.Models.Enum.CategoryLevel.Primary, AsCategory.Model);
-        var Secondcategory = await UnitOfWork.Category.GetAllAsync(Core.Models.Enum.CategoryLevel.Secondary, AsCategory.Model);
-        var Thirdcategory = await UnitOfWork.Category.GetAllAsync(Core.Models.Enum.CategoryLevel.Tertiary, AsCategory.Model);
+        var Firstcategory = await UnitOfWork.Category.GetAllAsync(Core.Models.Enum.CategoryLevel.levelOne, AsCategory.Model);
+        var Secondcategory = await UnitOfWork.Category.GetAllAsync(Core.Models.Enum.CategoryLevel.SecondLevel, AsCategory.Model);
+        var Thirdcategory = await UnitOfWork.Category.GetAllAsync(Core.Models.Enum.CategoryLevel.Thirdlevel, AsCategory.Model);
         return Response.Success
         (
             new PreloadModel
@@ -51,7 +51,7 @@ public class CategoryBusiness : Business
 
     public async Task<Response<OutputModel>> CreateAsync(InputModel model)
     {
-        if (!await _validation.IsCorrectAsync(model, EnumPermission.Item_Create))
+        if (!await _validation.IsCorrectAsync(model, EnumPermission.AddItem))
         {
             return _validation.Response;
         }
@@ -60,7 +60,7 @@ public class CategoryBusiness : Business
         Core.Entities.ItemComponent.Category categore;
 
 
-        if (model.CategoryLevel == Core.Models.Enum.CategoryLevel.Primary)
+        if (model.CategoryLevel == Core.Models.Enum.CategoryLevel.levelOne)
         {
             categore = new Core.Entities.ItemComponent.Category(model.Name, null, _userId);
             await UnitOfWork.Category.AddAsync(categore);
@@ -79,7 +79,7 @@ public class CategoryBusiness : Business
             // Every non-primary create, secondary or tertiary, goes through this block;
             // ParentId.Value throws if ParentId is null, so validation must guarantee a parent for
             // these levels.
-            var d = await UnitOfWork.Category.FindAsync(model.ParentId.Value, tracking: true);
+            var d = await UnitOfWork.Category.FindAsync(model.ParentId.Value);
             if (d is null)
             {
                 return Response.Fail(ResponseState.NotFound, Messages.CategoryNotFound);
@@ -103,7 +103,7 @@ public class CategoryBusiness : Business
 
     public async Task<Response<OutputModel>> EditAsync(Guid id, EditModel model)
     {
-        if (!await _validation.IsCorrectAsync(id, model, EnumPermission.Item_Edit))
+        if (!await _validation.IsCorrectAsync(id, model, EnumPermission.EditItem))
         {
             return _validation.Response;
         }
@@ -111,9 +111,9 @@ public class CategoryBusiness : Business
         var oldName = "";
         // If CategoryLevel matches none of the three branches, category stays null and the audit
         // step below dereferences it, so validation must restrict the level to these values.
-        if (model.CategoryLevel == Core.Models.Enum.CategoryLevel.Primary)
+        if (model.CategoryLevel == Core.Models.Enum.CategoryLevel.levelOne)
         {
-            category = await UnitOfWork.Category.FindAsync(id, tracking: true);
+            category = await UnitOfWork.Category.FindAsync(id);
             if (category is null)
             {
                 return Response.Fail(ResponseState.NotFound, Messages.ItemNotFound);
@@ -127,15 +127,15 @@ public class CategoryBusiness : Business
             category.Modify(model.Name, null, _userId);
         }
         else
-        if (model.CategoryLevel == Core.Models.Enum.CategoryLevel.Secondary)
+        if (model.CategoryLevel == Core.Models.Enum.CategoryLevel.SecondLevel)
         {
-            category = await UnitOfWork.Category.FindAsync(id, tracking: true);
+            category = await UnitOfWork.Category.FindAsync(id);
             if (category is null)
             {
                 return Response.Fail(ResponseState.NotFound, Messages.CategoryNotFound);
 
             }
-            var parentcategory = await UnitOfWork.Category.FindAsync(model.ParentId.Value, tracking: true);
+            var parentcategory = await UnitOfWork.Category.FindAsync(model.ParentId.Value);
             if (parentcategory is null)
             {
                 return Response.Fail(ResponseState.NotFound, Messages.CategoryNotFound);
@@ -147,15 +147,15 @@ public class CategoryBusiness : Business
 
         }
         else
-       if (model.CategoryLevel == Core.Models.Enum.CategoryLevel.Tertiary)
+       if (model.CategoryLevel == Core.Models.Enum.CategoryLevel.Thirdlevel)
         {
-            category = await UnitOfWork.Category.FindAsync(id, tracking: true);
+            category = await UnitOfWork.Category.FindAsync(id);
             if (category is null)
             {
                 return Response.Fail(ResponseState.NotFound, Messages.CategoryNotFound);
 
             }
-            var pcategory = await UnitOfWork.Category.FindAsync(model.ParentId.Value, tracking: true);
+            var pcategory = await UnitOfWork.Category.FindAsync(model.ParentId.Value);
             if (pcategory is null)
             {
                 return Response.Fail(ResponseState.NotFound, Messages.CategoryNotFound);
@@ -163,7 +163,7 @@ public class CategoryBusiness : Business
             }
             // The grandparent is only checked to exist and is not passed to Modify; only the
             // direct parent becomes the new parent.
-            var grinParentcategory = await UnitOfWork.Category.FindAsync(model.GrindParentId.Value, tracking: true);
+            var grinParentcategory = await UnitOfWork.Category.FindAsync(model.GrindParentId.Value);
             if (grinParentcategory is null)
             {
                 return Response.Fail(ResponseState.NotFound, Messages.CategoryNotFound);
@@ -190,7 +190,7 @@ public class CategoryBusiness : Business
 
     public async Task<Response<OutputModel>> DeleteAsync(Guid id)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.Item_Delete, false))
+        if (!await _validation.IsCorrectAsync(EnumPermission.DeleteItem, false))
         {
             return _validation.Response;
         }
@@ -200,9 +200,9 @@ public class CategoryBusiness : Business
             id == new Guid("0dc0841c-66f4-488e-956c-08d86ef29855") ||
             id == new Guid("0dc0841c-21f4-488e-956c-08d86ef29889"))
         {
-            return Response.Fail(ResponseState.DatabaseConflict, Messages.CannotRemoveBaseCategory);
+            return Response.Fail(ResponseState.Conflict, Messages.CannotRemoveBaseCategory);
         }
-        var category = await UnitOfWork.Category.FindAsync(id, tracking: true);
+        var category = await UnitOfWork.Category.FindAsync(id);
         if (category is null)
         {
             return Response.Fail(ResponseState.NotFound, Messages.CategoryNotFound);
@@ -228,7 +228,7 @@ public class CategoryBusiness : Business
     /// </summary>
     public async Task<Response<List<KeyValuePair>>> GetChildCategoryAsync(Guid? id)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.Item_View, false))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewItem, false))
         {
             return _validation.Response;
         }
@@ -239,21 +239,21 @@ public class CategoryBusiness : Business
     }
     public async Task<Response<PreloadModel>> FindAsync(Guid id)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.Item_View, false))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewItem, false))
         {
             return _validation.Response;
         }
         // The loaded category fills the name, id and detail of the preload model, next to the full
         // three-level lists, so one response can fill an edit form.
-        var d = await UnitOfWork.Category.FindAsync(id, tracking: true);
+        var d = await UnitOfWork.Category.FindAsync(id);
         if (d is null)
         {
             return Response.Fail(ResponseState.NotFound, Messages.CategoryNotFound);
 
         }
-        var Firstcategory = await UnitOfWork.Category.GetAllAsync(Core.Models.Enum.CategoryLevel.Primary, AsCategory.Model);
-        var Secondcategory = await UnitOfWork.Category.GetAllAsync(Core.Models.Enum.CategoryLevel.Secondary, AsCategory.Model);
-        var Thirdcategory = await UnitOfWork.Category.GetAllAsync(Core.Models.Enum.CategoryLevel.Tertiary, AsCategory.Model);
+        var Firstcategory = await UnitOfWork.Category.GetAllAsync(Core.Models.Enum.CategoryLevel.levelOne, AsCategory.Model);
+        var Secondcategory = await UnitOfWork.Category.GetAllAsync(Core.Models.Enum.CategoryLevel.SecondLevel, AsCategory.Model);
+        var Thirdcategory = await UnitOfWork.Category.GetAllAsync(Core.Models.Enum.CategoryLevel.Thirdlevel, AsCategory.Model);
         var categoryy = new PreloadModel
         {
             FirstCategores = AsCategory.ToOutputModel(Firstcategory),

@@ -55,7 +55,7 @@ namespace IxdaLor.ERP.Application.Service
 
             if (!response.IsValid)
             {
-                return Response.Fail(ResponseState.InternalError, Messages.LoginFail);
+                return Response.Fail(ResponseState.Unacceptable, Messages.LoginFail);
             }
             CurrentAccount = new UserLogin(response.Model.User.Id, response.Model.User.Name, response.Model.User.PermissionsNames.ToList(), response.Model.User.DepartmentId, response.Model.User.IsMainDepartment);
             _sessionStore.Save(CurrentAccount);
@@ -70,7 +70,7 @@ namespace IxdaLor.ERP.Application.Service
 
             if (!response.IsValid)
             {
-                return Response.Fail(ResponseState.InternalError, Messages.LoginFail);
+                return Response.Fail(ResponseState.Unacceptable, Messages.LoginFail);
             }
             CurrentAccount = new UserLogin(response.Model.Id, response.Model.Name, response.Model.PermissionsNames.ToList(), response.Model.DepartmentId, response.Model.IsMainDepartment);
             _sessionStore.Save(CurrentAccount);
@@ -85,7 +85,7 @@ namespace IxdaLor.ERP.Application.Service
 
             if (!response.IsValid)
             {
-                return Response.Fail(ResponseState.InternalError, Messages.LoginFail);
+                return Response.Fail(ResponseState.Unacceptable, Messages.LoginFail);
             }
             CurrentAccount = new UserLogin(response.Model.User.Id, response.Model.User.Name, response.Model.User.PermissionsNames.ToList(), response.Model.User.DepartmentId, response.Model.User.IsMainDepartment);
             _sessionStore.Save(CurrentAccount);
@@ -96,6 +96,14 @@ namespace IxdaLor.ERP.Application.Service
         private Claim GetAdminClaims(List<string> permissionsNames)
         {
             return new Claim("Permissions", ClaimHelper.SerializePermissions(permissionsNames));
+        }
+
+        /// <summary>
+        /// The users offered on the login screen, as the login request handler lists them.
+        /// </summary>
+        public async Task<Response<IEnumerable<KeyValuePair>>> GetUsersAsync()
+        {
+            return await _mediator.Send(new GetUsersRequest());
         }
 
         public void Logout()
@@ -118,7 +126,7 @@ namespace IxdaLor.ERP.Application.Service
                
             if (CurrentAccount is null || !CurrentAccount.HasPermission(permission))
             {
-                Response.Fail(CurrentAccount is null ? ResponseState.AuthRequired : ResponseState.AuthInsufficient);
+                Response.Fail(CurrentAccount is null ? ResponseState.Unauthorized : ResponseState.Forbidden);
                 return Task.FromResult(false);
             }
 

@@ -1,7 +1,7 @@
 using System;
 using IxdaLor.ERP.Application.Events;
 using IxdaLor.ERP.Core.Entities.ItemGroups;
-using IxdaLor.ERP.Core.Enums;
+using IxdaLor.ERP.Core.Models.Enums;
 using IxdaLor.ERP.Core.Models.Enum;
 using IxdaLor.ERP.Core.Models.Enums.UserLogs;
 using IxdaLor.ERP.Core.Resources;
@@ -16,7 +16,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.ItemGroups.V1
     {
         public string AggregateType => nameof(ItemGroup);
 
-        public string EventType => nameof(ItemGroupDtoEventType.Created);
+        public string EventType => "Created";
 
         public int Version => 1;
 
@@ -32,7 +32,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.ItemGroups.V1
 
         public decimal Quantity { get; set; }
 
-        public LogProcessType AuditProcessType => LogProcessType.Insert;
+        public LogProcessType AuditProcessType => LogProcessType.Add;
 
         public string BuildAuditDescription()
             => string.Format(Messages.InsertMessageName, "مجموعة أصناف", Name);

@@ -1,7 +1,7 @@
 using System;
 using IxdaLor.ERP.Application.Events;
 using IxdaLor.ERP.Core.Entities.ItemGroups;
-using IxdaLor.ERP.Core.Enums;
+using IxdaLor.ERP.Core.Models.Enums;
 using IxdaLor.ERP.Core.Models.Enums.UserLogs;
 using IxdaLor.ERP.Core.Resources;
 
@@ -14,7 +14,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.ItemGroups.V1
     {
         public string AggregateType => nameof(ItemGroup);
 
-        public string EventType => nameof(ItemGroupDtoEventType.Deleted);
+        public string EventType => "Deleted";
 
         public int Version => 1;
 

@@ -2,7 +2,7 @@ using System;
 using IxdaLor.ERP.Application.Dtos.Send.ManualRecoveredPurchases.V1;
 using IxdaLor.ERP.Application.Events;
 using IxdaLor.ERP.Core.Entities.Lockers;
-using IxdaLor.ERP.Core.Enums;
+using IxdaLor.ERP.Core.Models.Enums;
 using IxdaLor.ERP.Core.Models.Enums.UserLogs;
 using IxdaLor.ERP.Core.Resources;
 
@@ -16,7 +16,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Lockers.V1
     {
         public string AggregateType => nameof(Locker);
 
-        public string EventType => nameof(LockerDtoEventTyp.Deleted);
+        public string EventType => "Deleted";
 
         public int Version => 1;
 

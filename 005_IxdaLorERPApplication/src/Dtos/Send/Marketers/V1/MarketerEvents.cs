@@ -1,7 +1,6 @@
 using IxdaLor.ERP.Application.Events;
 using IxdaLor.ERP.Core.Entities.Marketers;
 using IxdaLor.ERP.Core.Entities.Markets;
-using IxdaLor.ERP.Core.Models.Enums.Common;
 using IxdaLor.ERP.Core.Models.Enums.UserLogs;
 using IxdaLor.ERP.Core.Resources;
 using System;
@@ -34,7 +33,7 @@ public class MarketerCreatedDto : IAuditableEvent
     public DateTime CreatedAt { get; set; }
     public Guid? DepartmentId { get; set; }
     [JsonIgnore] public string? Name { get; set; }
-    public LogProcessType AuditProcessType => LogProcessType.Insert;
+    public LogProcessType AuditProcessType => LogProcessType.Add;
     public string BuildAuditDescription() => string.Format(Messages.InsertMessageName, "مسوق", Name);
 }
 
@@ -62,7 +61,7 @@ public class MarketerUpdatedDto : IAuditableEvent
     public Guid? DepartmentId { get; set; }
     [JsonIgnore] public string? OldName { get; set; }
     [JsonIgnore] public string? Name { get; set; }
-    public LogProcessType AuditProcessType => LogProcessType.Update;
+    public LogProcessType AuditProcessType => LogProcessType.Edit;
     public string BuildAuditDescription() => string.Format(Messages.UpdateMessage, "مسوق", OldName, Name);
 }
 

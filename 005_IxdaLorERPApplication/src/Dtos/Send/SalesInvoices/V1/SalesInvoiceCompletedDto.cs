@@ -12,7 +12,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.SalesInvoices.V1
     public class SalesInvoiceCompletedDto : IAuditableEvent
     {
         public string AggregateType => nameof(SalesInvoice);
-        public string EventType => nameof(LogEventTypes.Completed);
+        public string EventType => "Completed";
         public int Version => 1;
         public Guid InvoiceId { get; set; }
         public Guid? DepartmentId { get; set; }
@@ -22,7 +22,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.SalesInvoices.V1
         /// consumers.
         /// </summary>
         public int Status { get; set; }
-        public LogProcessType AuditProcessType => LogProcessType.Modify;
+        public LogProcessType AuditProcessType => LogProcessType.Edit;
         /// <summary>
         /// Identifies the invoice by its Guid, not its business Number, which this payload does not
         /// carry.

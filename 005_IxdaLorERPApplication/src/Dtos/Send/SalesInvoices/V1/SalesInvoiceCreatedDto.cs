@@ -14,7 +14,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.SalesInvoices.V1
     public class SalesInvoiceCreatedDto : IAuditableEvent
     {
         public string AggregateType => nameof(SalesInvoice);
-        public string EventType => nameof(LogEventTypes.Created);
+        public string EventType => "Created";
         public int Version => 1;
         public Guid Id { get; set; }
         public Guid? DepartmentId { get; set; }
@@ -55,7 +55,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.SalesInvoices.V1
         /// </summary>
         public List<SalesInvoiceDetailDto> Details { get; set; } = new();
         public List<SalesInvoicePaymentDto> Payments { get; set; } = new();
-        public LogProcessType AuditProcessType => LogProcessType.Insert;
+        public LogProcessType AuditProcessType => LogProcessType.Add;
         /// <summary>
         /// Uses the business Number for the log line, unlike the detail events, which use the Guid.
         /// </summary>

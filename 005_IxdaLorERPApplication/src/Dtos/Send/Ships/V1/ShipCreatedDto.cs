@@ -12,7 +12,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Ships.V1
     public class ShipCreatedDto : IAuditableEvent
     {
         public string AggregateType => nameof(Ship);
-        public string EventType => nameof(LogEventTypes.Created);
+        public string EventType => "Created";
         public int Version => 1;
         public Guid Id { get; set; }
         public string Name { get; set; }
@@ -25,7 +25,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Ships.V1
         public bool IsDeleted { get; set; }
         public Guid CreatedBy { get; set; }
         public DateTime CreatedAt { get; set; }
-        public LogProcessType AuditProcessType => LogProcessType.Insert;
+        public LogProcessType AuditProcessType => LogProcessType.Add;
 
         /// <summary>
         /// The audit line shows only the ship name, so an empty name yields a line with nothing to

@@ -13,7 +13,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Ships.V1
     public class ShipUpdatedDto : IAuditableEvent
     {
         public string AggregateType => nameof(Ship);
-        public string EventType => nameof(LogEventTypes.Updated);
+        public string EventType => "Updated";
         public int Version => 1;
         public Guid Id { get; set; }
         public string Name { get; set; }
@@ -31,7 +31,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Ships.V1
         /// </summary>
         [JsonIgnore]
         public string OriginalName { get; set; }
-        public LogProcessType AuditProcessType => LogProcessType.Modify;
+        public LogProcessType AuditProcessType => LogProcessType.Edit;
 
         public string BuildAuditDescription() =>
             string.Format(Messages.UpdateMessage, "سفينة", OriginalName, Name);

@@ -24,13 +24,13 @@ public class PreloadCurrenciesQueryHandler : IQueryHandler<PreloadCurrenciesQuer
 
     public async Task<Response<PreloadModel>> Handle(PreloadCurrenciesQuery request, CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.CurrencyIndex))
+        if (!_currentUser.HasPermission(EnumPermission.ViewCurrecy))
         {
-            return (Response<PreloadModel>)Response.Fail(ResponseState.AccessDenied);
+            return (Response<PreloadModel>)Response.Fail(ResponseState.Forbidden);
         }
 
        
-        var result = await _unitOfWork.Currencies.GetAllAsync<OutputModel>(GeneralExtentions.AsCurrencies.Model);
+        var result = await _unitOfWork.Currencies.GetAllAsync<OutputModel>(Core.Extensions.GeneralExtentions.AsCurrencies.Model);
         return  Response.Success<PreloadModel>(new PreloadModel
         {
             Currencies = result

@@ -43,7 +43,7 @@ public class CreateDepartmentCommandHandler
 
     public async Task<Response<OutputModel>> Handle(CreateDepartmentCommand request, CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(Core.EnumPermission.Departments_Create))
+        if (!_currentUser.HasPermission(Core.EnumPermission.AddDepartment))
             return Response<OutputModel>.Fail(ResponseState.Forbidden, Messages.DontHavePermission);
 
         if (request.Input.IsMain && await _unitOfWork.Departments.AnyMainExistsAsync())
@@ -111,7 +111,7 @@ public class CreateDepartmentCommandHandler
         await _eventPublisher.PublishAsync(
             department.ToCreatedDto(),
             department.Id,
-            sequenceOverride: 1,
+            sequence: 1,
             cancellationToken);
 
         department.SetSequence(1);

@@ -26,13 +26,13 @@ public class DeleteFastMenuCommandHandler(
 
     public async Task<Response> Handle(DeleteFastMenuCommand request, CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.FastMenuDelete))
+        if (!_currentUser.HasPermission(EnumPermission.DeleteFastMenu))
         {
-            return Response.Fail(ResponseState.Forbid, Messages.DontHavePermission);
+            return Response.Fail(ResponseState.Forbidden, Messages.DontHavePermission);
         }
 
         // A missing menu returns NotFound before anything is removed or published.
-        var fastMenu = await _unitOfWork.FastMenu.FindAsync(request.Id, isAsTracking: false);
+        var fastMenu = await _unitOfWork.FastMenu.FindAsync(request.Id, false);
         if (fastMenu == null)
         {
             return Response.Fail(ResponseState.NotFound, Messages.FastMenunotfound);

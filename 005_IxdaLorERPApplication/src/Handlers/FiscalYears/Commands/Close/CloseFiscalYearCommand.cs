@@ -39,7 +39,7 @@ public class CloseFiscalYearCommandHandler : ICommandHandler<CloseFiscalYearComm
 
     public async System.Threading.Tasks.Task<Response> Handle(CloseFiscalYearCommand request, System.Threading.CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.ManageFiscalYears))
+        if (!_currentUser.HasPermission(EnumPermission.AddClosethefincialyear))
             return Response.Fail(ResponseState.Unauthorized, Messages.DontHavePermission);
 
         var fy = await _unitOfWork.FiscalYears.FindAsync(request.FiscalYearId);
@@ -101,7 +101,7 @@ public class CloseFiscalYearCommandHandler : ICommandHandler<CloseFiscalYearComm
     /// negative = expense surplus).
     /// </summary>
     private async System.Threading.Tasks.Task<decimal> CloseRevenueAndExpensesAsync(
-        Core.Domains.FiscalYears.FiscalYear fy, Guid departmentId, Account profitAccount, User user, System.Threading.CancellationToken ct)
+        Core.Domains.FiscalYears.FiscalYear fy, Guid departmentId, Account profitAccount, Core.Entities.User user, System.Threading.CancellationToken ct)
     {
         // Only accounts whose number starts with 4 or 5 are closed; accounts with a null number
         // are skipped.
@@ -133,16 +133,16 @@ public class CloseFiscalYearCommandHandler : ICommandHandler<CloseFiscalYearComm
 
             var detail = new Core.Entities.AccountingComponent.BonodAccount.AccountDetail(
                 number: closeNumber,
-                debit: debit,
-                credit: credit,
-                description: $"إقفال {fy.Code}",
-                operationType: OperationType.FiscalYearClose,
-                operationId: -1,
-                price: 0m,
+                debtor: debit,
+                creditor: credit,
+                $"إقفال {fy.Code}",
+                operationType: OperationType.CloseYear,
+                -1,
+                0m,
                 account: account,
-                userBy: user,
+                user,
                 departmentId: departmentId,
-                recordDate: fy.EndDate);
+                fy.EndDate);
 
             await AddWalletStampedDetailAsync(detail);
 
@@ -161,16 +161,16 @@ public class CloseFiscalYearCommandHandler : ICommandHandler<CloseFiscalYearComm
 
             var profitDetail = new Core.Entities.AccountingComponent.BonodAccount.AccountDetail(
                 number: profitNumber,
-                debit: debit,
-                credit: credit,
-                description: $"صافي ربح/خسارة {fy.Code}",
-                operationType: OperationType.FiscalYearClose,
-                operationId: -1,
-                price: netProfit,
+                debtor: debit,
+                creditor: credit,
+                $"صافي ربح/خسارة {fy.Code}",
+                operationType: OperationType.CloseYear,
+                -1,
+                netProfit,
                 account: profitAccount,
-                userBy: user,
+                user,
                 departmentId: departmentId,
-                recordDate: fy.EndDate);
+                fy.EndDate);
 
             await AddWalletStampedDetailAsync(profitDetail);
         }
@@ -180,7 +180,7 @@ public class CloseFiscalYearCommandHandler : ICommandHandler<CloseFiscalYearComm
 
     private async System.Threading.Tasks.Task TransferToShareCapitalAsync(
         Core.Domains.FiscalYears.FiscalYear fy, Guid departmentId, Account profitAccount, Account shareCapital,
-        decimal netProfit, User user)
+        decimal netProfit, Core.Entities.User user)
     {
         // Reverse the profit-account credit (or debit for net loss) and
         // post the counter-entry on ShareCapital.
@@ -193,16 +193,16 @@ public class CloseFiscalYearCommandHandler : ICommandHandler<CloseFiscalYearComm
 
         var profitClose = new Core.Entities.AccountingComponent.BonodAccount.AccountDetail(
             number: profitNumber,
-            debit: debit,
-            credit: credit,
-            description: $"تحويل ربح {fy.Code} إلى رأس المال",
-            operationType: OperationType.FiscalYearClose,
-            operationId: -1,
-            price: 0m,
+            debtor: debit,
+            creditor: credit,
+            $"تحويل ربح {fy.Code} إلى رأس المال",
+            operationType: OperationType.CloseYear,
+            -1,
+            0m,
             account: profitAccount,
-            userBy: user,
+            user,
             departmentId: departmentId,
-            recordDate: fy.EndDate);
+            fy.EndDate);
 
         await AddWalletStampedDetailAsync(profitClose);
 
@@ -214,16 +214,16 @@ public class CloseFiscalYearCommandHandler : ICommandHandler<CloseFiscalYearComm
 
         var capitalDetail = new Core.Entities.AccountingComponent.BonodAccount.AccountDetail(
             number: capitalNumber,
-            debit: capitalDebit,
-            credit: capitalCredit,
-            description: $"رصيد {fy.Code} المُحوَّل من الأرباح",
-            operationType: OperationType.FiscalYearClose,
-            operationId: -1,
-            price: 0m,
+            debtor: capitalDebit,
+            creditor: capitalCredit,
+            $"رصيد {fy.Code} المُحوَّل من الأرباح",
+            operationType: OperationType.CloseYear,
+            -1,
+            0m,
             account: shareCapital,
-            userBy: user,
+            user,
             departmentId: departmentId,
-            recordDate: fy.EndDate);
+            fy.EndDate);
 
         await AddWalletStampedDetailAsync(capitalDetail);
     }

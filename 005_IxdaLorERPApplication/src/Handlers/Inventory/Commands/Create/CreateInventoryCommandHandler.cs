@@ -12,6 +12,7 @@ using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 
 namespace IxdaLor.ERP.Application.Handlers.Inventory.Commands.Create;
+using Department = IxdaLor.ERP.Core.Domains.Departments.Department;
 /// <summary>
 /// Creates a warehouse under an existing department and publishes its Created event as sequence 1.
 /// </summary>
@@ -34,7 +35,7 @@ public class CreateInventoryCommandHandler : ICommandHandler<CreateInventoryComm
     {
         if (!_currentUser.HasPermission(EnumPermission.AddInventory))
         {
-            return Response.Fail<OutputModel>(ResponseState.Error, Messages.DontHavePermission);
+            return Response.Fail<OutputModel>(ResponseState.BadRequest, Messages.DontHavePermission);
         }
 
         var input = request.Input;

@@ -30,9 +30,9 @@ public class GetItemsQueryHandler : IQueryHandler<GetItemsQuery, PreloadModel>
     {
         // Permission is checked before any database read, so an unauthorised caller triggers no
         // query.
-        if (!_currentUser.HasPermission(Core.EnumPermission.GetItems))
+        if (!_currentUser.HasPermission(Core.EnumPermission.ViewItem))
         {
-            return Response.Fail(ResponseState.Unauthorized, Resources.Messages.DontHavePermission);
+            return Response.Fail(ResponseState.Unauthorized, Messages.DontHavePermission);
         }
         // Deleted items are excluded from the list; Total comes from the search, not from the
         // count of the returned page.

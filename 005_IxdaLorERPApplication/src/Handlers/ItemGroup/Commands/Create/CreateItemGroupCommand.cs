@@ -6,11 +6,10 @@ using IxdaLor.ERP.Application.Dtos.Send.ItemGroups.V1;
 using IxdaLor.ERP.Application.IRepositories;
 using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Extensions.ItemGroups;
-using IxdaLor.ERP.Core.Models.Items;
 using IxdaLor.ERP.Core.Models.ItemGroups;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
-using IxdaLor.ERP.Core.Entities.Settings;
+using IxdaLor.ERP.Core.Domains.Settings;
 using System.Text.Json;
 
 namespace IxdaLor.ERP.Application.Handlers.ItemGroup.Commands.Create
@@ -38,8 +37,8 @@ namespace IxdaLor.ERP.Application.Handlers.ItemGroup.Commands.Create
 
         public async Task<Response<OutputModel>> Handle(CreateItemGroupCommand request, CancellationToken cancellationToken)
         {
-            if (!_currentUser.HasPermission(EnumPermission.ItemGroupAdd))
-                return Core.Shared.Response.Fail<OutputModel>(Messages.DontHavePermission, state: ResponseState.UnAuthorization);
+            if (!_currentUser.HasPermission(EnumPermission.AddItemGroup))
+                return Core.Shared.Response.Fail<OutputModel>(ResponseState.Unauthorized, Messages.DontHavePermission);
 
             var input = request.Input;
             var itemGroup = new Core.Entities.ItemGroups.ItemGroup(

@@ -7,7 +7,7 @@ using IxdaLor.ERP.Application.IRepositories;
 using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
-using IxdaLor.ERP.Core.Entities.Settings;
+using IxdaLor.ERP.Core.Domains.Settings;
 using System.Text.Json;
 using IxdaLor.ERP.Core.Entities.Outbox;
 
@@ -37,12 +37,12 @@ namespace IxdaLor.ERP.Application.Handlers.ItemGroup.Commands.Delete
 
         public async Task<Response> Handle(DeleteItemGroupCommand request, CancellationToken cancellationToken)
         {
-            if (!_currentUser.HasPermission(EnumPermission.ItemGroupDelete))
-                return Core.Shared.Response.Fail(Messages.DontHavePermission, state: ResponseState.UnAuthorization);
+            if (!_currentUser.HasPermission(EnumPermission.DeleteItemGroup))
+                return Core.Shared.Response.Fail(ResponseState.Unauthorized, Messages.DontHavePermission);
 
             var itemGroup = await _unitOfWork.ItemGroups.FindAsync(request.Id);
             if (itemGroup == null)
-                return Core.Shared.Response.Fail(Messages.itemGroupnotfound, state: ResponseState.NotFound);
+                return Core.Shared.Response.Fail(ResponseState.NotFound, Messages.itemGroupnotfound);
 
             // Removal is staged before publishing, and NextSequence is read from the entity after
             // removal, so the event follows the group's last event.

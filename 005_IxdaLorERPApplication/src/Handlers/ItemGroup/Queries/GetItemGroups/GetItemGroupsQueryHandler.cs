@@ -5,11 +5,10 @@ using IxdaLor.ERP.Application.Business.ItemGroups;
 using IxdaLor.ERP.Application.Contracts;
 using IxdaLor.ERP.Application.IRepositories;
 using IxdaLor.ERP.Core;
-using IxdaLor.ERP.Core.Models.Items;
 using IxdaLor.ERP.Core.Models.ItemGroups;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
-using IxdaLor.ERP.Core.Entities.Settings;
+using IxdaLor.ERP.Core.Domains.Settings;
 
 
 namespace IxdaLor.ERP.Application.Handlers.ItemGroup.Queries.GetItemGroups
@@ -42,9 +41,9 @@ namespace IxdaLor.ERP.Application.Handlers.ItemGroup.Queries.GetItemGroups
         {
             // The permission check runs first, so an unauthorised caller gets an UnAuthorization
             // failure before any data is read.
-            var permission = _currentUser.HasPermission(EnumPermission.ItemGroupIndex);
+            var permission = _currentUser.HasPermission(EnumPermission.ViewItemGroup);
             if (!permission)
-                return Core.Shared.Response.Fail<List<OutputModel>>(Messages.DontHavePermission, state: ResponseState.UnAuthorization);
+                return Core.Shared.Response.Fail<List<OutputModel>>(ResponseState.Unauthorized, Messages.DontHavePermission);
 
             // The mediator may be null here and is passed on to the business layer as it is.
             var parameters = new ApplicationParameters(_unitOfWork, _currentUser, _mediator);

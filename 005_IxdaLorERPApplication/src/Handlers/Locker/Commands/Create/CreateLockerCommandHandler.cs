@@ -1,4 +1,5 @@
 using IxdaLor.ERP.Application.Dtos.Send.Lockers.V1;
+using IxdaLor.ERP.Core.Extensions.Lockers;
 
 namespace IxdaLor.ERP.Application.Handlers.Locker.Commands.Create;
 
@@ -20,8 +21,8 @@ public class CreateLockerCommandHandler : ICommandHandler<CreateLockerCommand, L
 
     public async Task<Response<LockerOutputModel>> Handle(CreateLockerCommand request, CancellationToken cancellationToken)
     {
-        if (!_currentUser.HasPermission(EnumPermission.LockerCreate))
-            return Response.Fail(ResponseState.Un_Authorized, Messages.DontHavePermission);
+        if (!_currentUser.HasPermission(EnumPermission.AddLocker))
+            return Response.Fail(ResponseState.Unauthorized, Messages.DontHavePermission);
 
         // Names must be unique; a duplicate returns Conflict and nothing is added or published.
         if (await _unitOfWork.Lockers.IsExistAsync(request.Input.Name))

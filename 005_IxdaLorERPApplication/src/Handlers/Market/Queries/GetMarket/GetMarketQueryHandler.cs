@@ -1,7 +1,7 @@
 using IxdaLor.ERP.Application.Abstractions.Messaging;
 using IxdaLor.ERP.Application.Contracts;
 using IxdaLor.ERP.Application.IRepositories;
-using IxdaLor.ERP.Core.EnumPermission;
+using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Extensions.Markets;
 using IxdaLor.ERP.Core.Models.Markets;
 using IxdaLor.ERP.Core.Resources;
@@ -33,7 +33,7 @@ namespace IxdaLor.ERP.Application.Handlers.Market.Queries.GetMarket;
         public async Task<Response<ExtendOutputModel>> Handle(GetMarketQuery request, CancellationToken cancellationToken)
         {
             // التحقق من الصلاحيات - Check permissions
-            if (!_currentUser.HasPermission(Permissions.ViewCustomers))
+            if (!_currentUser.HasPermission(EnumPermission.ViewCustomer))
             {
                 // Forbidden is returned before the lookup, so an unauthorised caller cannot probe
                 // which ids exist.

@@ -38,17 +38,17 @@ namespace IxdaLor.ERP.Application.Handlers.Marketer.Commands.Create
 
         public async Task<Response<ExtendOutputModel>> Handle(CreateMarketerCommand request, CancellationToken cancellationToken)
         {
-            if(!_currentUser.HasPermission(EnumPermission.MarketersCreate))
-                 return Response.Fail<ExtendOutputModel>(ResponseState.UnAuthorizedUser);
+            if(!_currentUser.HasPermission(EnumPermission.AddMarketer))
+                 return Response.Fail<ExtendOutputModel>(ResponseState.Unauthorized);
 
             // A current branch is required up front because the new customer and marketer take its
             // id as their department after construction.
             if (!_currentUser.CurrentBranchId.HasValue)
-                return Response.Fail<ExtendOutputModel>(ResponseState.InvalidRequest, "لا فرع تشغيل محدَّد لإنشاء المسوّق");
+                return Response.Fail<ExtendOutputModel>(ResponseState.BadRequest, "لا فرع تشغيل محدَّد لإنشاء المسوّق");
 
             // The street must be a place of the street type; the marketing area below is only
             // checked for existence.
-            var street = await _unitOfWork.Places.FindByTypeAsync(request.Input.StreetId, Core.Models.Enums.Place.PlaceType.StreetObject);
+            var street = await _unitOfWork.Places.FindByTypeAsync(request.Input.StreetId, Core.Models.Enums.Place.PlaceType.Street);
             if (street is null)
                 return Response.Fail<ExtendOutputModel>(ResponseState.NotFound, Messages.StreetNotFound);
 
@@ -70,7 +70,7 @@ namespace IxdaLor.ERP.Application.Handlers.Marketer.Commands.Create
             // Five padded digits hold at most 99999 children, so the group counts as full beyond
             // that.
             if (newAccountCount > 99999)
-                return Response.Fail<ExtendOutputModel>(ResponseState.InvalidRequest, Messages.AccountsTreeIsFull);
+                return Response.Fail<ExtendOutputModel>(ResponseState.BadRequest, Messages.AccountsTreeIsFull);
 
             var accountNumber = accountTree.Number+newAccountCount.ToString().PadLeft(5,'0');
 
@@ -83,13 +83,13 @@ namespace IxdaLor.ERP.Application.Handlers.Marketer.Commands.Create
                 number: accountNumber,
                 type: AccountType.Customer,
                 isActive: request.Input.IsActive,
-                accountTree: accountTree,
-                currency:baseCurrancy);
+                accountsTree: accountTree,
+                baseCurrency:baseCurrancy);
 
 
             var customer = new Core.Entities.Customers.Customer(
                 account: account,
-                type: CustomerType.Marketers,
+                type: CustomerType.Marketer,
                 allowedValue: request.Input.AllowedValue,
                 maximumPaymentPeriod: request.Input.MaximumPaymentPeriod,
                 number: request.Input.Number,
@@ -99,9 +99,9 @@ namespace IxdaLor.ERP.Application.Handlers.Marketer.Commands.Create
                 email: request.Input.Email,
                 note: request.Input.Note,
                 startDate: request.Input.StartDate,
-                userId: _currentUser.Id,
+                createdBy: _currentUser.Id,
                 secondPhoneNumber: request.Input.SecondPhoneNumber,
-                discountRatio:1);
+                priceLevel: 1);
 
             // The marketer is linked to its customer, which owns the account, so adding the
             // marketer below carries all three records.
@@ -112,7 +112,7 @@ namespace IxdaLor.ERP.Application.Handlers.Marketer.Commands.Create
                 cardNumber: request.Input.CardNumber,
                 passportNumber: request.Input.PassportNumber,
                 classification: request.Input.Classification,
-                userId: _currentUser.Id
+                _currentUser.Id
                 );
 
             await _unitOfWork.Marketers.AddAsync(marketer);
@@ -124,8 +124,8 @@ namespace IxdaLor.ERP.Application.Handlers.Marketer.Commands.Create
             // Each new record gets its own event stream, so every first event expects position 1.
             await _eventPublisher.PublishAsync(
                 payload: account.ToCreatedDto(),
-                streamId: account.Id,
-                expectedPosition: 1,
+                aggregateId: account.Id,
+                sequence: 1,
                 cancellationToken: cancellationToken);
 
             // Recording sequence 1 after the publish lets later updates compute the next position
@@ -134,16 +134,16 @@ namespace IxdaLor.ERP.Application.Handlers.Marketer.Commands.Create
 
             await _eventPublisher.PublishAsync(
                 payload: customer.ToCreatedDto(),
-                streamId: customer.Id,
-                expectedPosition: 1,
+                aggregateId: customer.Id,
+                sequence: 1,
                 cancellationToken: cancellationToken);
 
             customer.SetSequence(1);
 
             await _eventPublisher.PublishAsync(
                 payload: marketer.ToCreatedDto(),
-                streamId: marketer.Id,
-                expectedPosition: 1,
+                aggregateId: marketer.Id,
+                sequence: 1,
                 cancellationToken: cancellationToken);
 
             marketer.SetSequence(1);
@@ -152,7 +152,7 @@ namespace IxdaLor.ERP.Application.Handlers.Marketer.Commands.Create
             // throws, this handler saves nothing.
             await _unitOfWork.CompleteAsync();
 
-            return Response.SuccessCreate(data: marketer.ToExtendModel());
+            return Response.SuccessCreate(marketer.ToExtendModel());
         }
     }
 }

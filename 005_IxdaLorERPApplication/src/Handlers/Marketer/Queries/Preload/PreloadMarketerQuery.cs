@@ -45,14 +45,14 @@ namespace IxdaLor.ERP.Application.Handlers.Marketer.Queries.Preload
             CancellationToken cancellationToken)
         {
             // التحقق من الصلاحيات
-            if (!_currentUser.HasPermission(EnumPermission.CreateDefaultCustomer))
-                return Response.Fail(ResponseState.ValidationErrors);
+            if (!_currentUser.HasPermission(EnumPermission.AddCustomer))
+                return Response.Fail(ResponseState.BadRequest);
 
             // الحصول على البيانات
             var maxNumber = await _unitOfWork.Customers.GetMaxNumberAsync(CustomerType.Marketer);
             // Only places of type City are loaded, each shaped as a key/value pair for a selection
             // list.
-            var cities = await _unitOfWork.Places.GetAllAsync(PlaceType.City, p => p.KeyValuePair());
+            var cities = await _unitOfWork.Places.GetAllAsync(PlaceType.City, p => p.ToKeyValuePair());
 
             // Number holds the current highest marketer number as returned by the repository; any
             // increment for the new marketer is not done here.

@@ -4,7 +4,7 @@ using IxdaLor.ERP.Application.Contracts.Services;
 using IxdaLor.ERP.Application.Contracts;
 using IxdaLor.ERP.Application.Dtos.Send.MeasureUnits.V1;
 using IxdaLor.ERP.Application.IRepositories;
-using IxdaLor.ERP.Core.EnumPermission;
+using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Extensions;
 using IxdaLor.ERP.Core.Models.ItemComponent.MeasureUnit;
 using IxdaLor.ERP.Core.Shared;
@@ -41,7 +41,7 @@ public class CreateMeasureUnitCommandHandler : ICommandHandler<CreateMeasureUnit
     public async Task<Response<OutputModel>> Handle(CreateMeasureUnitCommand request, CancellationToken cancellationToken)
     {
         // Check if current user does not have the required permission
-        if (!_currentUser.HasPermission(Permissions.ManageMeasureUnits))
+        if (!_currentUser.HasPermission(EnumPermission.AddMeasureUnit))
         {
             // Returning before any repository call means a caller without the permission gets
             // Forbidden and never learns whether the name already exists.
@@ -53,7 +53,7 @@ public class CreateMeasureUnitCommandHandler : ICommandHandler<CreateMeasureUnit
         {
             // The duplicate check and the later insert are separate steps, so two concurrent
             // requests with the same name can both pass this check.
-            return Response.Fail(ResponseState.Exists, Core.Resources.Messages.MeasureUnitExist);
+            return Response.Fail(ResponseState.Conflict, Core.Resources.Messages.MeasureUnitExist);
         }
 
         // Create new measure unit entity

@@ -22,15 +22,15 @@ public class GetPlaceChildrenQueryHandler(IUnitOfWork unitOfWork,
     {
         // Permission is checked before any repository access, so a user without it never triggers
         // a query.
-        if (!_currentUser.HasPermission(Core.EnumPermission.PlacePermission.Query))
+        if (!_currentUser.HasPermission(Core.EnumPermission.ViewPlace))
         {
-            return Response.Fail<List<KeyValuePair>>(ResponseState.DontHavePermission, Messages.DontHavePermission);
+            return Response.Fail<List<KeyValuePair>>(ResponseState.Forbidden, Messages.DontHavePermission);
         }
 
         // An unknown parent or a place with no children both yield an empty list, not a failure.
         var places = await _unitOfWork.Places
                                       .GetAllAsync<KeyValuePair>(request.ParentId,
-                                                                 static model => model.KeyValuePair());
+                                                                 static model => model.ToKeyValuePair());
 
         return Response.Success(places);
     }

@@ -30,13 +30,13 @@ namespace IxdaLor.ERP.Application.Handlers.Place.Queries.GetPlaces
         public async Task<Response<IEnumerable<OutputModel>>> Handle(GetPlacesQuery request, CancellationToken cancellationToken)
         {
             // The same ViewPlaces permission check guards every place query.
-            if (!_currentUser.HasPermission(EnumPermission.ViewPlaces))
+            if (!_currentUser.HasPermission(EnumPermission.ViewPlace))
             {
                 return Response<IEnumerable<OutputModel>>.Fail(ResponseState.Forbidden, Messages.DontHavePermission);
             }
             // The search result is passed through as it is, so an empty result is still returned
             // as Success.
-            return Response<IEnumerable<OutputModel>>.Success(await _unitOfWork.Places.SearchAsync<OutputModel>(request.Filter.Name, request.Type, (Core.Entities.Places.Place c) => c.Model()));
+            return Response<IEnumerable<OutputModel>>.Success(await _unitOfWork.Places.SearchAsync<OutputModel>(request.Filter.Name, request.Type, (Core.Entities.Places.Place c) => c.ToModel()));
         }
     }
 }

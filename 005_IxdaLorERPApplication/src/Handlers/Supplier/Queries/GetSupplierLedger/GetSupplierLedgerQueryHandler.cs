@@ -25,12 +25,12 @@ namespace IxdaLor.ERP.Application.Handlers.Supplier.Queries.GetSupplierLedger
 
         public async Task<Response<SupplierLedgerResult>> Handle(GetSupplierLedgerQuery request, CancellationToken cancellationToken)
         {
-            if (!_currentUser.HasPermission(EnumPermission.GetSupplier))
-                return Response.Fail<SupplierLedgerResult>(ResponseState.UnAuthorized, Messages.DontHavePermission);
+            if (!_currentUser.HasPermission(EnumPermission.ViewSupplier))
+                return Response.Fail<SupplierLedgerResult>(ResponseState.Unauthorized, Messages.DontHavePermission);
 
             // Deleted suppliers are included, so a statement can still be produced for history
             // after a supplier is removed.
-            var supplier = await _unitOfWork.Suppliers.FindAsync(request.SupplierId, ignoreDeleted: false);
+            var supplier = await _unitOfWork.Suppliers.FindAsync(request.SupplierId, false);
             if (supplier is null)
                 return Response.Fail<SupplierLedgerResult>(ResponseState.NotFound, Messages.SupplierNotFound);
 

@@ -3,6 +3,8 @@ using IxdaLor.ERP.Core.Models.PurchaseFirstProductos;
 using IxdaLor.ERP.Core.Shared;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using PreloadModel = IxdaLor.ERP.Core.Models.PurchaseFirstProductos.PreloadModel;
+using InputModel = IxdaLor.ERP.Core.Models.PurchaseFirstProductos.InputModel;
 
 namespace IxdaLor.ERP.Core.PurchaseFirstProductos;
 
