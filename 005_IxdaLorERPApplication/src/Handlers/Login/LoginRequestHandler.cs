@@ -1,8 +1,6 @@
 using MediatR;
 using IxdaLor.ERP.Application.Service;
 using IxdaLor.ERP.Application.Requests.Login;
-using LoginRequest = IxdaLor.ERP.Application.Requests.Login.LoginRequest;
-using IAuthenticator = IxdaLor.ERP.Application.Service.IAuthenticator;
 using IxdaLor.ERP.Core.Models.Login;
 using IxdaLor.ERP.Core.Shared;
 

@@ -1,6 +1,5 @@
 using FluentValidation;
 using IxdaLor.ERP.Application.Requests.Login;
-using LoginRequest = IxdaLor.ERP.Application.Requests.Login.LoginRequest;
 
 namespace IxdaLor.ERP.Application.Validators.Login
 {
