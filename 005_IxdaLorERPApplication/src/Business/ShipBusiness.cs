@@ -6,11 +6,9 @@ using EntityFramework.Exceptions.Common;
 using IxdaLor.ERP.Application.Application;
 using IxdaLor.ERP.Application.Dtos.Send.Ships.V1;
 using IxdaLor.ERP.Application.Events;
-using IxdaLor.ERP.Application.Notifications;
 using IxdaLor.ERP.Application.Validations.Ships;
 using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Domains.Ships;
-using IxdaLor.ERP.Core.EntityValidations.Ships;
 using IxdaLor.ERP.Core.Extensions;
 using IxdaLor.ERP.Core.Models.Ships;
 using IxdaLor.ERP.Core.Resources;
@@ -33,7 +31,7 @@ public class ShipBusiness : Business
 
     public async Task<Response<ICollection<OutputModel>>> IndexAsync(string? searchTerm = null)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.ShipViewAll))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewShip))
             return _validation.Response!;
 
         var ships = await UnitOfWork.Ships.SearchAsync(searchTerm);
@@ -42,7 +40,7 @@ public class ShipBusiness : Business
 
     public async Task<Response<OutputModel>> CreateAsync(InputModel model)
     {
-        if (!await _validation.IsCorrectAsync(model, EnumPermission.ShipCreate))
+        if (!await _validation.IsCorrectAsync(model, EnumPermission.AddShip))
             return _validation.Response!;
 
         var ship = new Ship(model.Name, model.Number, model.OwnerName, model.ReferenceNumber, CurrentUser.Id);
@@ -74,7 +72,7 @@ public class ShipBusiness : Business
 
     public async Task<Response<OutputModel>> EditAsync(Guid id, InputModel model)
     {
-        if (!await _validation.IsCorrectAsync(id, model, EnumPermission.ShipEdit))
+        if (!await _validation.IsCorrectAsync(id, model, EnumPermission.EditShip))
             return _validation.Response!;
 
         var ship = await UnitOfWork.Ships.FindAsync(id);
@@ -120,7 +118,7 @@ public class ShipBusiness : Business
     /// </summary>
     public async Task<Response> DeleteAsync(Guid id)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.ShipDelete))
+        if (!await _validation.IsCorrectAsync(EnumPermission.DeleteShip))
             return _validation.Response!;
 
         var ship = await UnitOfWork.Ships.FindAsync(id);
@@ -143,7 +141,7 @@ public class ShipBusiness : Business
 
     public async Task<Response<OutputModel>> FindAsync(Guid id)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.ShipViewAll))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewShip))
             return _validation.Response!;
 
         var ship = await UnitOfWork.Ships.FindAsync(id);

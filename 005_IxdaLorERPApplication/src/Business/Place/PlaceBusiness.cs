@@ -3,9 +3,7 @@ using IxdaLor.ERP.Application.Dtos.Send.Places.V1;
 using IxdaLor.ERP.Application.Events;
 using IxdaLor.ERP.Application.Validations.Place;
 using IxdaLor.ERP.Core;
-using IxdaLor.ERP.Core.Entities.AggregateDomain.Places;
 using IxdaLor.ERP.Core.Extensions.Place;
-using IxdaLor.ERP.Core.Models.Screen;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Models.Place;
 using IxdaLor.ERP.Core.Shared;
@@ -42,7 +40,7 @@ public class PlaceBusiness : Business
     #region OTHER
     public async Task<Response<PreloadModel>> IndexAsync()
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.AdministrationCountryCityLocationStreetSearch, false))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewPlace, false))
         {
             return _validation.Response!;
         }
@@ -69,7 +67,7 @@ public class PlaceBusiness : Business
 
     public async Task<Response<PreloadModel>> IndexAsync(Guid placeId)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.AdministrationCountryCityLocationStreetSearch, false))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewPlace, false))
         {
             return _validation.Response!;
         }
@@ -88,7 +86,7 @@ public class PlaceBusiness : Business
     /// </summary>
     public async Task<Response<Core.Models.Place.OutputModel>> CreateAsync(InputModel model)
     {
-        if (!await _validation.IsCorrectAsync(model, EnumPermission.AdministrationCountryCityLocationStreetAddNew))
+        if (!await _validation.IsCorrectAsync(model, EnumPermission.AddPlace))
         {
             return _validation.Response!;
         }
@@ -159,7 +157,7 @@ public class PlaceBusiness : Business
     /// </summary>
     public async Task<Response<Core.Models.Place.OutputModel>> EditAsync(Guid placeId, InputModel model)
     {
-        if (!await _validation.IsCorrectAsync(model, EnumPermission.AdministrationCountryCityLocationStreetUpdate))
+        if (!await _validation.IsCorrectAsync(model, EnumPermission.EditPlace))
         {
             return _validation.Response!;
         }
@@ -252,7 +250,7 @@ public class PlaceBusiness : Business
     /// </summary>
     public async Task<Response> DeleteAsync(Guid id)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.AdministrationCountryCityLocationStreetDelete, id))
+        if (!await _validation.IsCorrectAsync(EnumPermission.DeletePlace, id))
         {
             return _validation.Response!;
         }
@@ -290,7 +288,7 @@ public class PlaceBusiness : Business
     /// </summary>
     public async Task<Response<List<KeyValuePair>>> GetPlaces(Guid placeId)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.AdministrationCountryCityLocationStreetSearch, false))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewPlace, false))
         {
             return _validation.Response!;
         }
@@ -304,7 +302,7 @@ public class PlaceBusiness : Business
     /// </summary>
     public async Task<Response<KeyValuePair>> FindAsync(Guid placeId)
     {
-        if (!await _validation.IsCorrectAsync(EnumPermission.AdministrationCountryCityLocationStreetSearch, false))
+        if (!await _validation.IsCorrectAsync(EnumPermission.ViewPlace, false))
         {
             return _validation.Response!;
         }

@@ -1,15 +1,11 @@
 using IxdaLor.ERP.Application.Application;
 using IxdaLor.ERP.Application.Contracts;
-using IxdaLor.ERP.Application.Dtos.Send.Expenses.V1;
-using IxdaLor.ERP.Application.Queries.Expenses;
 using IxdaLor.ERP.Application.Validations.PurchaseInvoices;
 using IxdaLor.ERP.Core;
-using IxdaLor.ERP.Core.Entities.Accounting;
 using IxdaLor.ERP.Core.Extensions.Accounts;
 using IxdaLor.ERP.Core.Extensions.Expenses;
 using IxdaLor.ERP.Core.Extensions.GeneralExtentions;
 using IxdaLor.ERP.Core.Models.PurchaseExpenses;
-using IxdaLor.ERP.Core.Models.UserProfiles;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 using System;
@@ -55,7 +51,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseExpenses
         /// </summary>
         public async Task<Response<PreloadExpensesModel>> PreloadAsync()
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.PurchaseExpense, false))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddExpense, false))
             {
                 return _validation.Response;
             }
@@ -75,7 +71,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseExpenses
         }
         public async Task<Response<IEnumerable<KeyValuePair>>> GetExpensesAsync()
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.PurchaseExpense, false))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddExpense, false))
             {
                 return _validation.Response;
             }
@@ -88,7 +84,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseExpenses
 
         public async Task<Response<IEnumerable<KeyValuePair>>> GetPaymentMethodsAsync()
         {
-            if (!await _validation.IsCorrectAsync(EnumPermission.PurchaseExpense, false))
+            if (!await _validation.IsCorrectAsync(EnumPermission.AddExpense, false))
             {
                 return _validation.Response;
             }

@@ -2,7 +2,7 @@ using System;
 using IxdaLor.ERP.Application.Dtos.Send.ManualRecoveredPurchases.V1;
 using IxdaLor.ERP.Application.Events;
 using IxdaLor.ERP.Core.Entities.Lockers;
-using IxdaLor.ERP.Core.Enums;
+using IxdaLor.ERP.Core.Models.Enums;
 using IxdaLor.ERP.Core.Models.Enums.UserLogs;
 using IxdaLor.ERP.Core.Resources;
 
@@ -34,7 +34,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Lockers.V1
 
         public DateTime? UpdatedAt { get; set; }
 
-        public LogProcessType AuditProcessType => LogProcessType.Update;
+        public LogProcessType AuditProcessType => LogProcessType.Edit;
 
         /// <summary>
         /// Placeholders are label, old name, then new name, in that order.

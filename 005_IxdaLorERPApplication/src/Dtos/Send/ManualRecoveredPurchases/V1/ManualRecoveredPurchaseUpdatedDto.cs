@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using IxdaLor.ERP.Application.Events;
 using IxdaLor.ERP.Core.Entities.ManualRecoveredPurchases;
-using IxdaLor.ERP.Core.Enums;
+using IxdaLor.ERP.Core.Models.Enums;
 using IxdaLor.ERP.Core.Models.Enums.UserLogs;
 using IxdaLor.ERP.Core.Resources;
 
@@ -44,7 +44,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.ManualRecoveredPurchases.V1
         /// </summary>
         public List<ManualRecoveredPurchaseDetailDto> Details { get; set; } = new();
 
-        public LogProcessType AuditProcessType => LogProcessType.Update;
+        public LogProcessType AuditProcessType => LogProcessType.Edit;
 
         public string BuildAuditDescription()
             => string.Format(Messages.UpdateMessageNumber, "مسترد مشتريات يدوي", Number);

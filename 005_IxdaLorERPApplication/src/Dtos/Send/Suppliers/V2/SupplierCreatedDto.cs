@@ -1,6 +1,5 @@
 using IxdaLor.ERP.Application.Events;
 using IxdaLor.ERP.Core.Entities;
-using IxdaLor.ERP.Core.Entities.Base;
 using IxdaLor.ERP.Core.Models.Enums.UserLogs;
 using IxdaLor.ERP.Core.Resources;
 using System;
@@ -47,7 +46,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Suppliers.V2
         /// <summary>
         /// Fixed per payload type, so a created event is always logged as an insert.
         /// </summary>
-        public LogProcessType AuditProcessType => LogProcessType.Insert;
+        public LogProcessType AuditProcessType => LogProcessType.Add;
 
         /// <summary>
         /// The name is filled into the resource format string, so the log line follows whatever

@@ -1,5 +1,4 @@
 using IxdaLor.ERP.Application.Events;
-using IxdaLor.ERP.Core.Models.BonodAccount;
 using IxdaLor.ERP.Core.Models.Enums.Vouchers;
 using IxdaLor.ERP.Core.Models.Enums.BonodAccount;
 using IxdaLor.ERP.Core.Models.Enums.UserLogs;
@@ -42,13 +41,13 @@ public class VoucherUpdatedDto : IAuditableEvent
     public DateTime? ReleasedDate { get; set; }
     public Guid? DepartmentId { get; set; }
 
-    public LogProcessType AuditProcessType => LogProcessType.Update;
+    public LogProcessType AuditProcessType => LogProcessType.Edit;
 
     /// <summary>
     /// Uses the same type test as creation, so both describe a voucher with the same label.
     /// </summary>
     public string BuildAuditDescription()
         => string.Format(Messages.UpdateMessageNumber,
-            Type == VoucherType.LinkExchange ? "واصل صرف" : "واصل قبض",
+            Type == VoucherType.Exchange ? "واصل صرف" : "واصل قبض",
             Number);
 }

@@ -1,5 +1,5 @@
 using IxdaLor.ERP.Application.Abstractions.Messaging;
-using IxdaLor.ERP.Application.Constants;
+using IxdaLor.ERP.Core.Constants;
 using IxdaLor.ERP.Application.Contracts;
 using IxdaLor.ERP.Application.Contracts.Services;
 using IxdaLor.ERP.Application.Dtos.Send.Items.V2;
@@ -62,7 +62,7 @@ public class UpdateItemCommandHandler : ICommandHandler<UpdateItemCommand, Exten
             {
                 if (!string.IsNullOrWhiteSpace(input.ItemMeasureUnits[0].Barcode) || !string.IsNullOrWhiteSpace(input.ItemMeasureUnits[1].Barcode))
                 {
-                    return Response.Fail(ResponseState.UnprocessableEntity, Resources.Messages.ChengeBarcode);
+                    return Response.Fail(ResponseState.Unacceptable, Resources.Messages.ChengeBarcode);
                 }
             }
         }
@@ -96,7 +96,7 @@ public class UpdateItemCommandHandler : ICommandHandler<UpdateItemCommand, Exten
         {
             if (itemMeasureUnits[0].MeasureUnit == itemMeasureUnits[1].MeasureUnit)
             {
-                return Response.Fail(ResponseState.UnprocessableEntity, Resources.Messages.ChengeMeasureunit);
+                return Response.Fail(ResponseState.Unacceptable, Resources.Messages.ChengeMeasureunit);
             }
         }
         var category = await _unitOfWork.Category.FindAsync(input.CategoryId, false);

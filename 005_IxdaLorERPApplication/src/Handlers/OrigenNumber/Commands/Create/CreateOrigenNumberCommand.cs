@@ -1,4 +1,5 @@
 using Messages = IxdaLor.ERP.Core.Resources.Messages;
+using IxdaLor.ERP.Core.Models.OrigenNumbers;
 
 namespace IxdaLor.ERP.Application.Handlers.OrigenNumber.Commands.Create;
 
@@ -41,9 +42,9 @@ public class CreateOrigenNumberCommandHandler : ICommandHandler<CreateOrigenNumb
     {
         // The permission check is the only gate here; the name is passed on unchecked to the
         // entity constructor.
-        if (!_currentUser.HasPermission(EnumPermission.OrigenNumber_Create))
+        if (!_currentUser.HasPermission(EnumPermission.AddOrigenNumber))
         {
-            return Response.Fail<OutputModel>(ResponseState.InvalidPermission, Messages.DontHavePermission);
+            return Response.Fail<OutputModel>(ResponseState.Forbidden, Messages.DontHavePermission);
         }
 
         OrigenNumber origenNumber = new(request.Input.Name, _currentUser.Id);

@@ -2,7 +2,6 @@ using IxdaLor.ERP.Application.Abstractions.Messaging;
 using IxdaLor.ERP.Application.Application;
 using IxdaLor.ERP.Application.Business;
 using IxdaLor.ERP.Core;
-using IxdaLor.ERP.Core.Extensions.PaymentMethod;
 using IxdaLor.ERP.Core.Models.PaymentMethods;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
@@ -24,8 +23,8 @@ namespace IxdaLor.ERP.Application.Handlers.PaymentMethods.Queries.Index
         public async Task<Response<PreloadModel>> Handle(IndexPaymentMethodsQuery request, CancellationToken cancellationToken)
         {
             // Fails with no message text, unlike the place handler, which passes one.
-            if (!_parameters.CurrentUser.HasPermission(EnumPermission.PaymentMethodView))
-                return Response.Fail<PreloadModel>(ResponseState.DontHavePermission);
+            if (!_parameters.CurrentUser.HasPermission(EnumPermission.ViewPaymentMethod))
+                return Response.Fail<PreloadModel>(ResponseState.Forbidden);
 
             // The business object gets the same parameters, including the current user already
             // checked here.
