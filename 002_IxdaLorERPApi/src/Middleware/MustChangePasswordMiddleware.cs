@@ -45,7 +45,7 @@ public class MustChangePasswordMiddleware
         // The header lets a client tell this 403 apart from other forbidden replies.
         context.Response.Headers[ResponseHeader] = "1";
         context.Response.ContentType = "application/json; charset=utf-8";
-        var body = Response.Fail(ResponseState.NotAllowed,
+        var body = Response.Fail(ResponseState.Forbidden,
             "كلمة المرور مؤقّتة — يجب تغييرها قبل استخدام النظام.");
         // Default serializer options, so the property names stay PascalCase, unlike the camelCase
         // error middleware.

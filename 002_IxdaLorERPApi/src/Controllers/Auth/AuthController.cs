@@ -35,7 +35,8 @@ namespace IxdaLor.ERP.Api.Controllers.Auth
             try
             {
                 var user = await _authenticator.LoginAsync(
-                    new Application.Contracts.LoginRequest(model.Username, model.Password));
+                    new Application.Contracts.LoginRequest(model.Username, model.Password),
+                    HttpContext.RequestAborted);
 
                 // The session starts in the user's own department as its branch, tied to the
                 // request IP and user agent.
@@ -60,13 +61,13 @@ namespace IxdaLor.ERP.Api.Controllers.Auth
             }
             catch (UnauthorizedAccessException ex)
             {
-                var failed = Core.Shared.Response.Fail(ResponseState.NotAuthenticated, ex.Message);
+                var failed = Core.Shared.Response.Fail(ResponseState.Unauthorized, ex.Message);
                 return Unauthorized(failed);
             }
             catch (Exception ex)
             {
                 _logger.LogError(ex, "عطب أثناء تسجيل الدخول | مرجع={TraceId}", HttpContext.TraceIdentifier);
-                var failed = Core.Shared.Response.Fail(ResponseState.Error,
+                var failed = Core.Shared.Response.Fail(ResponseState.Unavailable,
                     "تعذّر إتمام تسجيل الدخول — راجع مسؤول النظام. رقم المرجع: " + HttpContext.TraceIdentifier);
                 return BadRequest(failed);
             }
@@ -90,7 +91,7 @@ namespace IxdaLor.ERP.Api.Controllers.Auth
             // 400, so clients can treat it as "sign in again".
             if (!result.Succeeded)
             {
-                return Unauthorized(Core.Shared.Response.Fail(ResponseState.NotAuthenticated, result.Error));
+                return Unauthorized(Core.Shared.Response.Fail(ResponseState.Unauthorized, result.Error));
             }
 
             // Refresh returns only the new token pair; user details and MustChangePassword are
@@ -121,7 +122,7 @@ namespace IxdaLor.ERP.Api.Controllers.Auth
         {
             if (!currentUser.IsAuthenticated)
             {
-                return Unauthorized(Core.Shared.Response.Fail(ResponseState.NotAuthenticated, Messages.NotAuthenticated));
+                return Unauthorized(Core.Shared.Response.Fail(ResponseState.Unauthorized, Messages.NotAuthenticated));
             }
             // Only users of the main department may switch branch; everyone else gets 403 before
             // any session or token work.

@@ -14,9 +14,8 @@ using IxdaLor.ERP.Application.Handlers.Sales.Queries.GetCartDraftStatus;
 using IxdaLor.ERP.Application.Handlers.Sales.Queries.Preload;
 using IxdaLor.ERP.Application.Handlers.Sales.Queries.SearchAccounts;
 using IxdaLor.ERP.Application.Requests.Sales;
-using IxdaLor.ERP.Core.Models.AccountingModels.AccountModels;
+using CustomerAccountModel = IxdaLor.ERP.Core.Models.AccountingModels.AccountModels.CustomerAccountModel;
 using IxdaLor.ERP.Core.Models.SalesInvoice;
-using IxdaLor.ERP.Core.Models.SalesInvoice.Tour;
 
 namespace IxdaLor.ERP.Api.Controllers.SalesInvoice
 {

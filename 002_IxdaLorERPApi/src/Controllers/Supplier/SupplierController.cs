@@ -8,7 +8,7 @@ using IxdaLor.ERP.Application.Handlers.Supplier.Queries.GetSuppliers;
 using IxdaLor.ERP.Application.Handlers.Supplier.Queries.GetSupplierLedger;
 using IxdaLor.ERP.Application.Handlers.Supplier.Queries.Preload;
 using IxdaLor.ERP.Core.Models.Supplier;
-using IxdaLor.ERP.Core.Models.Supplier.SupplierReport;
+using SupplierLedgerResult = IxdaLor.ERP.Core.Models.Supplier.SupplierReport.SupplierLedgerResult;
 using IxdaLor.ERP.Core.Shared;
 
 namespace IxdaLor.ERP.Api.Controllers.Supplier;

@@ -44,8 +44,8 @@ public class TransferVoucherController(IMediator mediator) : ApiController
         var response = await _mediator.Send(new CreateTransferVoucherCommand(input));
         // A null message becomes an empty string, so Fail always gets a non-null text.
         return Ok(response.IsValid
-            ? Response.SuccessCreate()
-            : Response.Fail(response.State, response.Message ?? string.Empty));
+            ? Core.Shared.Response.SuccessCreate()
+            : Core.Shared.Response.Fail(response.State, response.Message ?? string.Empty));
     }
 
 }

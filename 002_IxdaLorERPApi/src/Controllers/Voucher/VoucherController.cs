@@ -1,7 +1,6 @@
 using MediatR;
 using Microsoft.AspNetCore.Mvc;
 using IxdaLor.ERP.Application.Handlers.Voucher.Commands.Create;
-using IxdaLor.ERP.Application.Handlers.Voucher.Queries.CreateOpeningVoucher;
 using IxdaLor.ERP.Application.Handlers.Voucher.Queries.GetVouchers;
 using IxdaLor.ERP.Application.Handlers.Voucher.Queries.Preload;
 using IxdaLor.ERP.Core.Models.Enums.Vouchers;
