@@ -10,6 +10,7 @@ using Microsoft.IdentityModel.Tokens;
 using IxdaLor.ERP.Api.HostBuilders;
 using IxdaLor.ERP.Application.Contracts;
 using IxdaLor.ERP.Application.IRepositories;
+using IxdaLor.ERP.Application.Requests.Login;
 using IxdaLor.ERP.Core.Abstractions;
 using IxdaLor.ERP.Core.Application;
 using IxdaLor.ERP.Core.Entities;

@@ -1,10 +1,11 @@
-using IxdaLor.ERP.Application.Contracts;
+using IxdaLor.ERP.Application.Requests.Login;
 using IxdaLor.ERP.Core.Abstractions;
 
 namespace IxdaLor.ERP.Api.Services;
 
-public interface IApiAuthenticator : IAuthenticator
+public interface IApiAuthenticator
 {
+    Task<IUserLogin> LoginAsync(LoginRequest request, CancellationToken ct);
     Task<string> GenerateTokenAsync(IUserLogin user);
     /// <summary>
     /// branchId and sessionId are nullable, and sessionId defaults to null when the caller omits

@@ -35,7 +35,7 @@ namespace IxdaLor.ERP.Api.Controllers.Auth
             try
             {
                 var user = await _authenticator.LoginAsync(
-                    new Application.Contracts.LoginRequest(model.Username, model.Password),
+                    new Application.Requests.Login.LoginRequest(model.Username, model.Password),
                     HttpContext.RequestAborted);
 
                 // The session starts in the user's own department as its branch, tied to the
