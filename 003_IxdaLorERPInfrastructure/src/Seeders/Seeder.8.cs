@@ -210,7 +210,7 @@ INNER JOIN renumbered r ON r.[Id] = t.[Id];
         // '0001-01-01' is DateTime.MinValue, the value a non-nullable date holds when it was never
         // set, so it is treated like NULL on both columns.
         var query = "SELECT COUNT(1) as Value FROM [AccountDetails] WHERE (OperationDate IS NULL OR OperationDate = '0001-01-01') " +
-                    "AND (CreatedAt IS NOT NULL AND CreatedAt <> '0001-01-01')";
+                    "AND ([Date] IS NOT NULL AND [Date] <> '0001-01-01')";
         var nullOperationDateCount = await context.Database.SqlQueryRaw<int>(query).SingleAsync();
 
         if (nullOperationDateCount == 0)
@@ -218,8 +218,8 @@ INNER JOIN renumbered r ON r.[Id] = t.[Id];
             return;
         }
 
-        var nextQuery = "UPDATE [AccountDetails] SET OperationDate = CreatedAt WHERE (OperationDate IS NULL OR OperationDate = '0001-01-01') " +
-                              "AND (CreatedAt IS NOT NULL AND CreatedAt <> '0001-01-01')";
+        var nextQuery = "UPDATE [AccountDetails] SET OperationDate = [Date] WHERE (OperationDate IS NULL OR OperationDate = '0001-01-01') " +
+                              "AND ([Date] IS NOT NULL AND [Date] <> '0001-01-01')";
         await context.Database.ExecuteSqlRawAsync(nextQuery);
     }
 

@@ -1,0 +1,65 @@
+// Stand-in for SQL Server (not SQL Server, which does not run here). It starts the Api's own entry point
+// (Program) with its own registrations, interceptors and start-up work, and points ERPDbContext at a
+// SQLite file instead: the options the program builds (UseSqlServer, the exception processor, its
+// interceptors, logging) are built as written, then SQL Server's provider is taken out and EF Core's
+// SQLite provider put in. With no migrations loaded, InitializeDatabaseAsync creates the schema from the
+// model (EnsureCreated). TSqlDialect gives the connection the T-SQL functions the program's statements
+// and column defaults call.
+//
+// Run: dotnet run --project stubs/SqlServerStandIn (it runs in the Api's folder and reads the Api's
+// appsettings.json). The file is SqlServerStandIn:DataSource, by default IxdaLorERP.db beside this
+// program; a missing file starts a fresh database.
+//
+// What still cannot run on it (README, "Stand-ins"): T-SQL syntax SQLite has no form for: table
+// variables (DECLARE @Batch TABLE), TRY_CAST, UPDATE <alias> ... FROM (the Seeder's renumbering of
+// clashing rows, its InventoryDetails item-name backfill and the payload-department backfill of stored
+// events: each runs only when old rows need it, never on a fresh database); rowversion columns are not
+// stamped, so there is no optimistic concurrency check; the importers and the master-database diagnosis
+// talk to real SQL Servers over SqlClient.
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.Extensions.DependencyInjection.Extensions;
+using IxdaLor.ERP.Infrastructure;
+
+[assembly: HostingStartup(typeof(SqlServerStandIn.StandIn))]
+
+namespace SqlServerStandIn;
+
+public sealed class StandIn : IHostingStartup
+{
+    public const string DataSourceSetting = "SqlServerStandIn:DataSource";
+
+    public static void Main(string[] args)
+    {
+        // The Api's builder runs this assembly's IHostingStartup before the program's registrations.
+        Environment.SetEnvironmentVariable("ASPNETCORE_HOSTINGSTARTUPASSEMBLIES", typeof(StandIn).Assembly.GetName().Name);
+        typeof(Program).Assembly.EntryPoint!.Invoke(null, [args]);
+    }
+
+    public void Configure(IWebHostBuilder builder) => builder.ConfigureServices(services =>
+    {
+        // AddDbContext only adds its options when none are registered, so this holds before or after it.
+        services.RemoveAll<DbContextOptions<ERPDbContext>>();
+        services.AddScoped(OptionsOnSqlite);
+    });
+
+    private static DbContextOptions<ERPDbContext> OptionsOnSqlite(IServiceProvider services)
+    {
+        var program = new DbContextOptionsBuilder<ERPDbContext>(
+            new DbContextOptions<ERPDbContext>(new Dictionary<Type, IDbContextOptionsExtension>()));
+        program.UseApplicationServiceProvider(services);
+        foreach (var configuration in services.GetServices<IDbContextOptionsConfiguration<ERPDbContext>>())
+            configuration.Configure(services, program);
+
+        var kept = program.Options.Extensions
+            .Where(extension => extension is not RelationalOptionsExtension)
+            .ToDictionary(extension => extension.GetType());
+        var dataSource = services.GetRequiredService<IConfiguration>()[DataSourceSetting]
+                         ?? Path.Combine(AppContext.BaseDirectory, "IxdaLorERP.db");
+        return new DbContextOptionsBuilder<ERPDbContext>(new DbContextOptions<ERPDbContext>(kept))
+            .UseSqlite("Data Source=" + dataSource)
+            .AddInterceptors(new TSqlDialect())
+            .Options;
+    }
+}
