@@ -607,6 +607,9 @@ public partial class Seeder(
     public async Task WipeEventStoreAsync(ERPDbContext context)
     {
         await context.OutboxMessages.IgnoreQueryFilters().ExecuteDeleteAsync();
+        // User-log lines keep their entry and lose the link to the event they recorded.
+        await context.UserLogs.IgnoreQueryFilters().Where(l => l.StoredEventId != null)
+            .ExecuteUpdateAsync(s => s.SetProperty(l => l.StoredEventId, (Guid?)null));
         await context.EventStore.IgnoreQueryFilters().ExecuteDeleteAsync();
         await context.Wallets.IgnoreQueryFilters()
             .Where(w => w.Sequence != 0)
