@@ -1,8 +1,9 @@
 // Part of the SQL Server stand-in (see StandIn.cs): the T-SQL that the program's statements and column
 // defaults use, on SQLite. Each connection gets the T-SQL functions, doing their work: GETDATE, NEWID,
-// ISNULL, JSON_VALUE, DATEPART, and LIKE with T-SQL's patterns ([a-z], [^0-9], case-insensitive). Each
-// command has the T-SQL forms SQLite cannot parse put in SQLite's: N'text' literals, (max) sizes of column types,
-// DATEPART's bare date part, and a leading SELECT TOP n as LIMIT n.
+// JSON_VALUE, DATEPART, and LIKE with T-SQL's patterns ([a-z], [^0-9], case-insensitive). Each command
+// has the T-SQL forms SQLite cannot parse put in SQLite's: N'text' literals, (max) sizes of column
+// types, ISNULL( (a keyword in SQLite) as IFNULL(, DATEPART's bare date part, and a leading SELECT TOP n
+// as LIMIT n.
 using System.Collections.Concurrent;
 using System.Data.Common;
 using System.Globalization;
@@ -36,6 +37,8 @@ internal sealed class TSqlDialect : DbCommandInterceptor, IDbConnectionIntercept
     {
         sql = Regex.Replace(sql, @"(?<![\w'])N'", "'");
         sql = Regex.Replace(sql, @"\b(n?varchar|varbinary)\s*\(\s*max\s*\)", "$1", RegexOptions.IgnoreCase);
+        // ISNULL is a keyword in SQLite (x ISNULL); its IFNULL does the same work.
+        sql = Regex.Replace(sql, @"\bISNULL\s*\(", "IFNULL(", RegexOptions.IgnoreCase);
         sql = Regex.Replace(sql, @"\bDATEPART\(\s*(\w+)\s*,", "DATEPART('$1',", RegexOptions.IgnoreCase);
         var top = Regex.Match(sql, @"^(\s*SELECT\s+)TOP\s*\(?\s*(\d+)\s*\)?\s", RegexOptions.IgnoreCase);
         if (top.Success)
@@ -49,7 +52,6 @@ internal sealed class TSqlDialect : DbCommandInterceptor, IDbConnectionIntercept
         connection.CreateFunction("GETDATE", () => DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.FFFFFFF", CultureInfo.InvariantCulture));
         // Upper-case text, as EF Core's SQLite provider stores a Guid.
         connection.CreateFunction("NEWID", () => Guid.NewGuid().ToString().ToUpperInvariant());
-        connection.CreateFunction("ISNULL", (object? value, object? replacement) => value ?? replacement);
         connection.CreateFunction("JSON_VALUE", (string? json, string? path) => JsonValue(json, path));
         connection.CreateFunction("DATEPART", (string part, string? date) => date is null ? (int?)null : DatePart(part, date));
         connection.CreateFunction("like", (string? pattern, string? value) => Like(pattern, value, null));
