@@ -8,14 +8,20 @@
 //
 // Run: dotnet run --project stubs/SqlServerStandIn (it runs in the Api's folder and reads the Api's
 // appsettings.json). The file is SqlServerStandIn:DataSource, by default IxdaLorERP.db beside this
-// program; a missing file starts a fresh database.
+// program; a missing file starts a fresh database. The Api's tests apply the same IHostingStartup to
+// their WebApplicationFactory<Program>.
 //
-// What still cannot run on it (README, "Stand-ins"): T-SQL syntax SQLite has no form for: table
-// variables (DECLARE @Batch TABLE), TRY_CAST, UPDATE <alias> ... FROM (the Seeder's renumbering of
-// clashing rows, its InventoryDetails item-name backfill and the payload-department backfill of stored
-// events: each runs only when old rows need it, never on a fresh database); rowversion columns are not
-// stamped, so there is no optimistic concurrency check; the importers and the master-database diagnosis
-// talk to real SQL Servers over SqlClient.
+// What still cannot run on it (also in the README, "Stand-ins"):
+// - T-SQL with no SQLite form: table variables (DECLARE @Batch TABLE), TOP inside a subquery, TRY_CAST,
+//   UPDATE <alias> ... FROM. The Seeder uses them in its InventoryDetails item-name backfill, its
+//   renumbering of clashing rows without a department and its stored-event department backfill; each
+//   runs only when old rows need it, never on a fresh database.
+// - rowversion columns are not stamped, so there is no optimistic concurrency check.
+// - SQLite's = and ORDER BY are case-sensitive where SQL Server's default collation is not; a [ in
+//   searched text reads as a LIKE class, as EF Core's SQLite provider does not escape it.
+// - A date stored as 0001-01-01 reads as '0001-01-01 00:00:00', so the Seeder's operation-date backfill
+//   only fills empty ones.
+// - The importers and the diagnosis of an unreachable database speak to real SQL Servers over SqlClient.
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Infrastructure;
