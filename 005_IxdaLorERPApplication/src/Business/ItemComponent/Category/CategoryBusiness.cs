@@ -202,7 +202,7 @@ public class CategoryBusiness : Business
         {
             return Response.Fail(ResponseState.Conflict, Messages.CannotRemoveBaseCategory);
         }
-        var category = await UnitOfWork.Category.FindAsync(id);
+        var category = await UnitOfWork.Category.FindAsync(id, true);
         if (category is null)
         {
             return Response.Fail(ResponseState.NotFound, Messages.CategoryNotFound);

@@ -42,7 +42,7 @@ public class DeleteCategoryCommandHandler : ICommandHandler<DeleteCategoryComman
             return Response.Fail<OutputModel>(ResponseState.BadRequest, Messages.CannotRemoveBaseCategory);
         }
 
-        var category = await _unitOfWork.Category.FindAsync(request.Id);
+        var category = await _unitOfWork.Category.FindAsync(request.Id, true);
 
         if (category == null)
         {

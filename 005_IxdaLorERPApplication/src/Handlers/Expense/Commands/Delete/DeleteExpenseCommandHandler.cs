@@ -36,7 +36,7 @@ public class DeleteExpenseCommandHandler : ICommandHandler<DeleteExpenseCommand>
             return Response.Fail(state: ResponseState.Forbidden, message: Messages.DontHavePermission);
         }
 
-        Core.Entities.Expenses.Expense? record = await _unitOfWork.Expenses.FindAsync(request.Id);
+        Core.Entities.Expenses.Expense? record = await _unitOfWork.Expenses.FindAsync(request.Id, true);
 
         if (record == null)
         {

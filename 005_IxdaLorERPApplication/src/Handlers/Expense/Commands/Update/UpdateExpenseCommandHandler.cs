@@ -37,7 +37,7 @@ public class UpdateExpenseCommandHandler : ICommandHandler<UpdateExpenseCommand,
             return Response.Fail(state: ResponseState.Forbidden, message: Messages.DontHavePermission);
         }
 
-        var record = await _unitOfWork.Expenses.FindAsync(request.Id);
+        var record = await _unitOfWork.Expenses.FindAsync(request.Id, true);
         if (record == null)
         {
             return Response.Fail(state: ResponseState.NotFound, message: Messages.ExpenseNotFound);
