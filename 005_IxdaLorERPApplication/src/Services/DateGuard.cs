@@ -58,7 +58,8 @@ namespace IxdaLor.ERP.Application.Services
 
             if (fiscalYear.Status == FiscalYearStatus.Closed)
             {
-                return Response.Fail(Core.Shared.ResponseState.Unacceptable, Messages.DateInClosedFiscalYear);
+                return Response.Fail(Core.Shared.ResponseState.Unacceptable,
+                    string.Format(Messages.DateInClosedFiscalYear, entryDate.ToString("dd/MM/yyyy")));
             }
 
             var backdateDays = _settings?.Get<int>("DateGuard.BackdateWindowDays", 7) ?? 7;

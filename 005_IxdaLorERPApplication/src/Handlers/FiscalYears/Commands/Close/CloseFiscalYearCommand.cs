@@ -103,11 +103,11 @@ public class CloseFiscalYearCommandHandler : ICommandHandler<CloseFiscalYearComm
     private async System.Threading.Tasks.Task<decimal> CloseRevenueAndExpensesAsync(
         Core.Domains.FiscalYears.FiscalYear fy, Guid departmentId, Account profitAccount, Core.Entities.User user, System.Threading.CancellationToken ct)
     {
-        // Only accounts whose number starts with 4 or 5 are closed; accounts with a null number
-        // are skipped.
+        // Only revenue (3) and expense (4) accounts are closed; accounts with a null number are
+        // skipped.
         var revenueOrExpenseAccounts = (await _unitOfWork.Accounts.GetAllAsync(square => square))
             .Where(a => a.Number is not null
-                     && (a.Number.StartsWith("4") || a.Number.StartsWith("5"))
+                     && (a.Number.StartsWith("3") || a.Number.StartsWith("4"))
                      && a.Number != "20300001"
                      && a.Number != "20200001")
             .ToList();
@@ -146,8 +146,8 @@ public class CloseFiscalYearCommandHandler : ICommandHandler<CloseFiscalYearComm
 
             await AddWalletStampedDetailAsync(detail);
 
-            // Net is the plain sum of signed balances: 150 and -80 give 70.
-            netProfit += balanceAcrossDates;
+            // Balances are debit minus credit, so net profit is their negated sum: -150 and 80 give 70.
+            netProfit -= balanceAcrossDates;
         }
 
         // When the branch nets to zero, the profit account gets no entry here.
