@@ -1,0 +1,249 @@
+using System.IdentityModel.Tokens.Jwt;
+using System.Net;
+using System.Net.Http.Json;
+using System.Text.Json.Nodes;
+using Microsoft.Extensions.DependencyInjection;
+using IxdaLor.ERP.Application.Contracts;
+using IxdaLor.ERP.Core.Domains.Settings;
+using IxdaLor.ERP.Core.Resources;
+using IxdaLor.ERP.Core.Shared;
+
+namespace IxdaLor.ERP.Api.Tests;
+
+/// <summary>
+/// Reading the Api's replies: the Response envelope of a job that ran or was refused, and the 400 the
+/// validators answer with.
+/// </summary>
+internal static class Jobs
+{
+    /// <summary>The reply's Response after checking the job succeeded.</summary>
+    public static async Task<JsonNode> DoneAsync(Task<HttpResponseMessage> call)
+    {
+        var body = await ApiFactory.ReadAsync(await call);
+        Assert.True((bool)body["isValid"]!, body.ToJsonString());
+        return body;
+    }
+
+    public static async Task<JsonNode> ModelAsync(Task<HttpResponseMessage> call) => (await DoneAsync(call))["model"]!;
+
+    public static async Task<JsonArray> ListAsync(Task<HttpResponseMessage> call) => (await ModelAsync(call)).AsArray();
+
+    /// <summary>A job the program refused: the Response's state and message.</summary>
+    public static async Task<(ResponseState State, string Message)> RefusedAsync(Task<HttpResponseMessage> call)
+    {
+        var body = await ApiFactory.ReadAsync(await call);
+        Assert.False((bool)body["isValid"]!, body.ToJsonString());
+        return ((ResponseState)(int)body["state"]!, (string)body["message"]!);
+    }
+
+    /// <summary>A request the validators refused: 400 with the messages of the fields.</summary>
+    public static async Task<string[]> InvalidAsync(Task<HttpResponseMessage> call)
+    {
+        var reply = await call;
+        var body = JsonNode.Parse(await reply.Content.ReadAsStringAsync())!;
+        Assert.True(reply.StatusCode == HttpStatusCode.BadRequest, body.ToJsonString());
+        return body["details"]!.AsArray().Select(detail => (string)detail!["message"]!).ToArray();
+    }
+
+    public static string[] Values(JsonArray pairs) => pairs.Select(pair => (string)pair!["value"]!).ToArray();
+
+    public static string KeyOf(JsonArray pairs, string value) => (string)pairs.First(pair => (string)pair!["value"]! == value)!["key"]!;
+
+    public static string[] Permissions(string token)
+        => new JwtSecurityTokenHandler().ReadJwtToken(token).Claims.Where(c => c.Type == "permission").Select(c => c.Value).Order().ToArray();
+}
+
+/// <summary>
+/// Users, permission groups, branches, settings and the company's details, run as the seeded user.
+/// </summary>
+public class AdministrationTests(ApiFactory api) : IClassFixture<ApiFactory>
+{
+    private async Task<(HttpClient Client, string MainBranch)> AdminAsync()
+    {
+        var client = await api.SignedInClientAsync();
+        var branches = await Jobs.ListAsync(client.GetAsync("api/Department"));
+        return (client, Jobs.KeyOf(branches, "01 - الادارة الرئيسية"));
+    }
+
+    [Fact]
+    public async Task User_is_created_with_its_group_and_branch_then_read_updated_and_deleted()
+    {
+        var (client, branch) = await AdminAsync();
+        var group = await Jobs.ModelAsync(client.PostAsJsonAsync("api/Group", new { Name = "أمناء الصندوق", PermissionNames = new[] { "ViewUser" } }));
+        var number = (int)(await Jobs.ModelAsync(client.GetAsync("api/User/preload")))["maxNumber"]!;
+
+        var created = await Jobs.ModelAsync(client.PostAsJsonAsync("api/User",
+            new { Name = "سالم", Number = number, Password = "Salem-123", GroupId = group["id"], DepartmentId = branch }));
+        var id = (string)created["id"]!;
+        Assert.Equal("أمناء الصندوق", (string)created["groupName"]!);
+        Assert.Equal("الادارة الرئيسية", (string)created["departmentName"]!);
+
+        var preload = await Jobs.ModelAsync(client.GetAsync("api/User/preload"));
+        Assert.Equal(number + 1, (int)preload["maxNumber"]!);
+        Assert.Contains("أمناء الصندوق", Jobs.Values(preload["groups"]!.AsArray()));
+        Assert.Contains(preload["users"]!.AsArray(), user => (string)user!["id"]! == id);
+
+        await Jobs.ModelAsync(client.PutAsJsonAsync($"api/User/{id}",
+            new { Name = "سالم علي", Number = number + 5, Password = "", GroupId = group["id"], DepartmentId = branch }));
+        var read = await Jobs.ModelAsync(client.GetAsync($"api/User/{id}"));
+        Assert.Equal(("سالم علي", number + 5), ((string)read["name"]!, (int)read["number"]!));
+        Assert.Contains("سالم علي", Jobs.Values(await Jobs.ListAsync(client.GetAsync("api/User"))));
+
+        await Jobs.DoneAsync(client.DeleteAsync($"api/User/{id}"));
+        Assert.DoesNotContain("سالم علي", Jobs.Values(await Jobs.ListAsync(client.GetAsync("api/User"))));
+        Assert.Equal((ResponseState.NotFound, Messages.UserNotFound), await Jobs.RefusedAsync(client.GetAsync($"api/User/{id}")));
+    }
+
+    [Fact]
+    public async Task User_and_group_mistakes_are_refused_with_the_programs_messages()
+    {
+        var (client, branch) = await AdminAsync();
+        var groups = await Jobs.ListAsync(client.GetAsync("api/Group"));
+        var systemGroup = Jobs.KeyOf(groups, "مجموعة النظام");
+        var systemUser = Jobs.KeyOf(await Jobs.ListAsync(client.GetAsync("api/User")), ApiFactory.UserName);
+
+        Assert.Contains("اسم المستخدم موجود مسبقاً", await Jobs.InvalidAsync(client.PostAsJsonAsync("api/User",
+            new { Name = ApiFactory.UserName, Number = 90, Password = "Pass-999", GroupId = systemGroup, DepartmentId = branch })));
+        Assert.Equal((ResponseState.BadRequest, Messages.GroupNotFound), await Jobs.RefusedAsync(client.PostAsJsonAsync("api/User",
+            new { Name = "خالد", Number = 91, Password = "Pass-999", GroupId = Guid.NewGuid(), DepartmentId = branch })));
+        Assert.Equal((ResponseState.Unacceptable, Messages.CannotRemoveSystemUser), await Jobs.RefusedAsync(client.DeleteAsync($"api/User/{systemUser}")));
+
+        Assert.Contains("اسم المجموعة موجود مسبقاً", await Jobs.InvalidAsync(client.PostAsJsonAsync("api/Group", new { Name = "مجموعة النظام", PermissionNames = Array.Empty<string>() })));
+        Assert.Equal((ResponseState.BadRequest, Messages.CannotMakeProccessOnSystemGroup), await Jobs.RefusedAsync(
+            client.PutAsJsonAsync($"api/Group/{systemGroup}", new { Name = "مجموعة أخرى", PermissionNames = Array.Empty<string>() })));
+        Assert.Equal((ResponseState.BadRequest, Messages.CannotMakeProccessOnSystemGroup), await Jobs.RefusedAsync(client.DeleteAsync($"api/Group/{systemGroup}")));
+        var group = await Jobs.ModelAsync(client.PostAsJsonAsync("api/Group", new { Name = "المندوبون", PermissionNames = Array.Empty<string>() }));
+        await Jobs.ModelAsync(client.PostAsJsonAsync("api/User", new { Name = "مندوب", Number = 92, Password = "Pass-999", GroupId = group["id"], DepartmentId = branch }));
+        Assert.Equal((ResponseState.BadRequest, Messages.GroupHasUsers), await Jobs.RefusedAsync(client.DeleteAsync($"api/Group/{group["id"]}")));
+    }
+
+    [Fact]
+    public async Task Group_permissions_are_stored_and_granted_at_the_next_login_and_a_missing_one_is_refused()
+    {
+        var (client, branch) = await AdminAsync();
+        var group = await Jobs.ModelAsync(client.PostAsJsonAsync("api/Group", new { Name = "المراجعون", PermissionNames = new[] { "ViewUser", "NoSuchPermission" } }));
+        var groupId = (string)group["id"]!;
+        Assert.Equal(new[] { "ViewUser" }, group["permissionNames"]!.AsArray().Select(p => (string)p!));
+        await Jobs.ModelAsync(client.PostAsJsonAsync("api/User",
+            new { Name = "مراجع", Number = 70, Password = "Review-123", GroupId = groupId, DepartmentId = branch }));
+
+        var reviewer = api.CreateClient();
+        var login = (await ApiFactory.LoginAsync(reviewer, "مراجع", "Review-123"))["model"]!;
+        Assert.True((bool)login["mustChangePassword"]!);
+        ApiFactory.Authorize(reviewer, (string)login["token"]!);
+        var token = (string)(await ApiFactory.ChangePasswordAsync(reviewer, "Review-123", "Review-456"))["model"]!;
+        Assert.Equal(new[] { "ViewUser" }, Jobs.Permissions(token));
+        ApiFactory.Authorize(reviewer, token);
+        await Jobs.ListAsync(reviewer.GetAsync("api/User"));
+        Assert.Equal((ResponseState.Forbidden, Messages.DontHavePermission), await Jobs.RefusedAsync(
+            reviewer.PostAsJsonAsync("api/Group", new { Name = "مجموعة المراجع", PermissionNames = Array.Empty<string>() })));
+
+        await Jobs.ModelAsync(client.PutAsJsonAsync($"api/Group/{groupId}", new { Name = "المراجعون", PermissionNames = new[] { "ViewUser", "AddGroup" } }));
+        Assert.Equal(new[] { "AddGroup", "ViewUser" }, (await Jobs.ModelAsync(client.GetAsync($"api/Group/{groupId}")))["permissionNames"]!.AsArray().Select(p => (string)p!).Order());
+        Assert.Equal(new[] { "ViewUser" }, Jobs.Permissions(token));
+
+        token = (string)(await ApiFactory.LoginAsync(reviewer, "مراجع", "Review-456"))["model"]!["token"]!;
+        Assert.Equal(new[] { "AddGroup", "ViewUser" }, Jobs.Permissions(token));
+        ApiFactory.Authorize(reviewer, token);
+        var made = await Jobs.ModelAsync(reviewer.PostAsJsonAsync("api/Group", new { Name = "مجموعة المراجع", PermissionNames = Array.Empty<string>() }));
+
+        await Jobs.DoneAsync(client.DeleteAsync($"api/Group/{made["id"]}"));
+        Assert.DoesNotContain("مجموعة المراجع", Jobs.Values(await Jobs.ListAsync(client.GetAsync("api/Group"))));
+        Assert.Equal((ResponseState.BadRequest, Messages.GroupNotFound), await Jobs.RefusedAsync(client.GetAsync($"api/Group/{made["id"]}")));
+    }
+
+    [Fact]
+    public async Task New_branch_gets_its_inventory_treasury_and_cash_customer_and_is_renamed()
+    {
+        var (client, _) = await AdminAsync();
+        var branch = await Jobs.ModelAsync(client.PostAsJsonAsync("api/Department", new
+        {
+            Name = "فرع بنغازي", IsMain = false, ParentNumber = "01", CreateInventory = true, CreateTreasury = true, CreateCashCustomer = true
+        }));
+        var id = (string)branch["id"]!;
+        Assert.Equal(("0101", 2), ((string)branch["number"]!, (int)branch["level"]!));
+
+        var inBranch = ApiFactory.Authorize(api.CreateClient(), (string)(await Jobs.ModelAsync(
+            client.PostAsJsonAsync("api/Auth/switch-branch", new { BranchId = id })))["token"]!);
+        Assert.Equal(new[] { Titles.DefaultInventory + " - 0101" }, (await Jobs.ListAsync(inBranch.GetAsync("api/Inventory"))).Select(i => (string)i!["name"]!));
+        Assert.Equal(new[] { Titles.MainTreasury }, (await Jobs.ListAsync(inBranch.GetAsync("api/Treasury"))).Select(t => (string)t!["name"]!));
+        var customers = (await Jobs.ModelAsync(inBranch.GetAsync("api/Customer?isCompletedData=false")))["customers"]!.AsArray();
+        Assert.Equal(new[] { (Titles.CashCustomer, 1) }, customers.Select(c => ((string)c!["name"]!, (int)c["number"]!)));
+
+        await Jobs.ModelAsync(client.PutAsJsonAsync($"api/Department/{id}", new { Name = "فرع بنغازي الجديد", IsMain = false, ParentNumber = "01" }));
+        Assert.Equal("فرع بنغازي الجديد", (string)(await Jobs.ModelAsync(client.GetAsync($"api/Department/{id}")))["name"]!);
+        Assert.Contains("0101 - فرع بنغازي الجديد", Jobs.Values(await Jobs.ListAsync(client.GetAsync("api/Department"))));
+    }
+
+    [Fact]
+    public async Task Branch_without_defaults_gets_none_and_branch_mistakes_are_refused()
+    {
+        var (client, _) = await AdminAsync();
+        var bare = await Jobs.ModelAsync(client.PostAsJsonAsync("api/Department", new { Name = "فرع سبها", IsMain = false, ParentNumber = "01", NumberSuffix = "07" }));
+        Assert.Equal("0107", (string)bare["number"]!);
+        var inBranch = ApiFactory.Authorize(api.CreateClient(), (string)(await Jobs.ModelAsync(
+            client.PostAsJsonAsync("api/Auth/switch-branch", new { BranchId = bare["id"] })))["token"]!);
+        Assert.Empty(await Jobs.ListAsync(inBranch.GetAsync("api/Inventory")));
+        Assert.Empty(await Jobs.ListAsync(inBranch.GetAsync("api/Treasury")));
+
+        Assert.Equal((ResponseState.Conflict, Messages.DepartmentNameAlreadyExists), await Jobs.RefusedAsync(
+            client.PostAsJsonAsync("api/Department", new { Name = "فرع سبها", IsMain = false, ParentNumber = "01" })));
+        Assert.Equal((ResponseState.Conflict, Messages.MainDepartmentAlreadyExists), await Jobs.RefusedAsync(
+            client.PostAsJsonAsync("api/Department", new { Name = "إدارة ثانية", IsMain = true, ParentNumber = "" })));
+        Assert.Equal((ResponseState.NotFound, Messages.DepartmentNotFound), await Jobs.RefusedAsync(
+            client.PostAsJsonAsync("api/Department", new { Name = "فرع مصراتة", IsMain = false, ParentNumber = "99" })));
+        Assert.Contains("اسم الفرع مطلوب", await Jobs.InvalidAsync(client.PostAsJsonAsync("api/Department", new { Name = "", IsMain = false, ParentNumber = "01" })));
+        // Every branch gets the default payment method's account, so none is ever empty of accounts.
+        Assert.Equal((ResponseState.Unacceptable, Messages.DepartmentHasItem), await Jobs.RefusedAsync(client.DeleteAsync($"api/Department/{bare["id"]}")));
+    }
+
+    [Fact]
+    public async Task Settings_are_read_by_scope_set_and_deleted_back_to_the_default()
+    {
+        var (client, branch) = await AdminAsync();
+        var settings = api.Services.GetRequiredService<ISettingsService>();
+        Assert.Equal(7, settings.Get("DateGuard.BackdateWindowDays", 7));
+
+        await Jobs.DoneAsync(client.PutAsJsonAsync("api/Setting", new { Key = "DateGuard.BackdateWindowDays", Value = "30", Scope = 0 }));
+        await Jobs.DoneAsync(client.PutAsJsonAsync("api/Setting", new { Key = "DateGuard.BackdateWindowDays", Value = "3", Scope = 1, ScopeId = branch }));
+        Assert.Equal("30", (string)(await Jobs.ModelAsync(client.GetAsync("api/Setting?scope=0")))["DateGuard.BackdateWindowDays"]!);
+        Assert.Equal("""{"DateGuard.BackdateWindowDays":"3"}""", (await Jobs.ModelAsync(client.GetAsync($"api/Setting?scope=1&scopeId={branch}"))).ToJsonString());
+        Assert.Equal(30, settings.Get("DateGuard.BackdateWindowDays", 7));
+
+        await Jobs.DoneAsync(client.DeleteAsync("api/Setting?key=DateGuard.BackdateWindowDays&scope=0"));
+        Assert.Null((await Jobs.ModelAsync(client.GetAsync("api/Setting?scope=0")))["DateGuard.BackdateWindowDays"]);
+        Assert.Equal(7, settings.Get("DateGuard.BackdateWindowDays", 7));
+        Assert.Equal(3, settings.Get("DateGuard.BackdateWindowDays", 7, SettingScope.Department, Guid.Parse(branch)));
+
+        Assert.Equal((ResponseState.BadRequest, "مفتاح الإعداد مطلوب"), await Jobs.RefusedAsync(
+            client.PutAsJsonAsync("api/Setting", new { Key = " ", Value = "1", Scope = 0 })));
+    }
+
+    [Fact]
+    public async Task Protected_setting_is_stored_encrypted_shown_masked_and_kept_when_the_mask_comes_back()
+    {
+        var (client, _) = await AdminAsync();
+        const string key = "Email.SmtpPassword.Protected";
+
+        await Jobs.DoneAsync(client.PutAsJsonAsync("api/Setting", new { Key = key, Value = "smtp-secret", Scope = 0 }));
+        Assert.Equal(Setting.ProtectedMask, (string)(await Jobs.ModelAsync(client.GetAsync("api/Setting?scope=0")))[key]!);
+        await Jobs.DoneAsync(client.PutAsJsonAsync("api/Setting", new { Key = key, Value = Setting.ProtectedMask, Scope = 0 }));
+
+        var stored = (await api.Services.GetRequiredService<ISettingsService>().GetAllAsync())[key];
+        Assert.NotEqual("smtp-secret", stored);
+        Assert.Equal("smtp-secret", api.Services.GetRequiredService<ISecretProtector>().Unprotect(stored));
+    }
+
+    [Fact]
+    public async Task Company_info_is_saved_and_loaded_back()
+    {
+        var (client, _) = await AdminAsync();
+        var info = new { Name = "شركة الأمل", CompanyNote = "تجارة عامة", Phone = "0912345678", Email = "info@amal.ly", Image = "", Address = "طرابلس" };
+
+        await Jobs.ModelAsync(client.PostAsJsonAsync("api/client/v1/CompanyInfo/Save", info));
+
+        var loaded = await Jobs.ModelAsync(client.GetAsync("api/client/v1/CompanyInfo/Load"));
+        Assert.Equal((info.Name, info.CompanyNote, info.Phone, info.Email, info.Address),
+            ((string)loaded["name"]!, (string)loaded["companyNote"]!, (string)loaded["phone"]!, (string)loaded["email"]!, (string)loaded["address"]!));
+    }
+}
