@@ -247,3 +247,66 @@ public class AdministrationTests(ApiFactory api) : IClassFixture<ApiFactory>
             ((string)loaded["name"]!, (string)loaded["companyNote"]!, (string)loaded["phone"]!, (string)loaded["email"]!, (string)loaded["address"]!));
     }
 }
+
+/// <summary>
+/// Fiscal years on a database of their own: closing the current year refuses every later entry in it.
+/// </summary>
+public class FiscalYearTests(ApiFactory api) : IClassFixture<ApiFactory>
+{
+    [Fact]
+    public async Task Fiscal_year_is_created_listed_read_and_closed_once()
+    {
+        var client = await api.SignedInClientAsync();
+        var code = $"FY{DateTime.Now.Year - 3}";
+        var created = await Jobs.ModelAsync(client.PostAsJsonAsync("api/FiscalYear",
+            new { Code = code, StartDate = new DateTime(DateTime.Now.Year - 3, 1, 1), EndDate = new DateTime(DateTime.Now.Year - 3, 12, 31) }));
+        var id = (string)created["key"]!;
+        Assert.Equal(code, (string)created["value"]!);
+        Assert.Contains(await Jobs.ListAsync(client.GetAsync("api/FiscalYear")), year => (string)year!["code"]! == code);
+        var read = await Jobs.ModelAsync(client.GetAsync($"api/FiscalYear/{id}"));
+        Assert.Equal((1, null), ((int)read["status"]!, (DateTime?)read["closedAt"]));
+
+        await Jobs.DoneAsync(client.PostAsync($"api/FiscalYear/{id}/close", null));
+        read = await Jobs.ModelAsync(client.GetAsync($"api/FiscalYear/{id}"));
+        Assert.Equal(2, (int)read["status"]!);
+        Assert.NotNull((DateTime?)read["closedAt"]);
+
+        Assert.Equal(ResponseState.Conflict, (await Jobs.RefusedAsync(client.PostAsync($"api/FiscalYear/{id}/close", null))).State);
+        Assert.Contains("رمز السنة المالية موجود مسبقاً", await Jobs.InvalidAsync(client.PostAsJsonAsync("api/FiscalYear",
+            new { Code = code, StartDate = new DateTime(2001, 1, 1), EndDate = new DateTime(2001, 12, 31) })));
+    }
+
+    [Fact]
+    public async Task Closing_the_year_zeroes_revenues_and_expenses_into_profit_then_capital_and_refuses_later_entries()
+    {
+        var client = await api.SignedInClientAsync();
+        await Jobs.ModelAsync(client.PostAsJsonAsync("api/Expense", new { Name = "كهرباء", Classification = 1 }));
+        var accounts = await Jobs.ListAsync(client.GetAsync("api/Account"));
+        string Account(string name) => Jobs.KeyOf(accounts, name);
+        var user = (string)(await Jobs.ListAsync(client.GetAsync("api/User")))[0]!["key"]!;
+        var branch = Jobs.KeyOf(await Jobs.ListAsync(client.GetAsync("api/Department")), "01 - الادارة الرئيسية");
+        Task<HttpResponseMessage> Transfer(int number, decimal value, string debit, string credit) => client.PostAsJsonAsync("api/AccountTransfer",
+            new { Number = number, Date = DateTime.Now, Value = value, Note = "", DebitAccountId = Account(debit), CreditAccountId = Account(credit), UserId = user });
+        await Jobs.ModelAsync(Transfer(1, 150m, "كهرباء", "الخزينة الرئيسية"));
+        await Jobs.ModelAsync(Transfer(2, 400m, "الخزينة الرئيسية", "مبيعات"));
+
+        var year = (await Jobs.ListAsync(client.GetAsync("api/FiscalYear"))).Single(y => (int)y!["status"]! == 1)!;
+        await Jobs.DoneAsync(client.PostAsync($"api/FiscalYear/{year["id"]}/close", null));
+
+        async Task<(decimal Debit, decimal Credit)> Closing(string name)
+        {
+            var ledger = await Jobs.ModelAsync(client.GetAsync(
+                $"api/Account/{Account(name)}/ledger?startDate={year["startDate"]}&endDate={year["endDate"]}&departmentId={branch}"));
+            var lines = ledger["entries"]!.AsArray().Where(e => (string)e!["note"]! != "سند تحويل بين حسابين").ToArray();
+            return (lines.Sum(e => (decimal)e!["debtor"]!), lines.Sum(e => (decimal)e!["creditor"]!));
+        }
+        Assert.Equal((0m, 150m), await Closing("كهرباء"));
+        Assert.Equal((400m, 0m), await Closing("مبيعات"));
+        Assert.Equal((250m, 250m), await Closing("الربح"));
+        Assert.Equal((0m, 250m), await Closing("راسمال"));
+        Assert.Equal((0m, 0m), await Closing("الخزينة الرئيسية"));
+
+        Assert.Equal((ResponseState.Unacceptable, string.Format(Messages.DateInClosedFiscalYear, DateTime.Now.ToString("dd/MM/yyyy"))),
+            await Jobs.RefusedAsync(Transfer(3, 10m, "كهرباء", "الخزينة الرئيسية")));
+    }
+}
