@@ -4,7 +4,8 @@
 // interceptors, logging) are built as written, then SQL Server's provider is taken out and EF Core's
 // SQLite provider put in. With no migrations loaded, InitializeDatabaseAsync creates the schema from the
 // model (EnsureCreated). TSqlDialect gives the connection the T-SQL functions the program's statements
-// and column defaults call.
+// and column defaults call; SqlServerTranslations translates the LINQ that SQL Server's provider takes
+// and SQLite's refuses.
 //
 // Run: dotnet run --project stubs/SqlServerStandIn (it runs in the Api's folder and reads the Api's
 // appsettings.json). The file is SqlServerStandIn:DataSource, by default IxdaLorERP.db beside this
@@ -61,6 +62,7 @@ public sealed class StandIn : IHostingStartup
         var kept = program.Options.Extensions
             .Where(extension => extension is not RelationalOptionsExtension)
             .ToDictionary(extension => extension.GetType());
+        kept[typeof(SqlServerTranslations)] = new SqlServerTranslations();
         var dataSource = services.GetRequiredService<IConfiguration>()[DataSourceSetting]
                          ?? Path.Combine(AppContext.BaseDirectory, "IxdaLorERP.db");
         return new DbContextOptionsBuilder<ERPDbContext>(new DbContextOptions<ERPDbContext>(kept))

@@ -53,12 +53,12 @@ namespace IxdaLor.ERP.Application.Services
 
             if (fiscalYear == null)
             {
-                return Response.Fail(Core.Shared.ResponseState.Unacceptable, Messages.DateNotInAnyFiscalYear);
+                return Response.Fail(Core.Shared.ResponseState.Unacceptable, string.Format(Messages.DateNotInAnyFiscalYear, entryDate.ToString("dd/MM/yyyy")));
             }
 
             if (fiscalYear.Status == FiscalYearStatus.Closed)
             {
-                return Response.Fail(Core.Shared.ResponseState.Unacceptable, Messages.DateInClosedFiscalYear);
+                return Response.Fail(Core.Shared.ResponseState.Unacceptable, string.Format(Messages.DateInClosedFiscalYear, entryDate.ToString("dd/MM/yyyy")));
             }
 
             var backdateDays = _settings?.Get<int>("DateGuard.BackdateWindowDays", 7) ?? 7;
@@ -76,7 +76,7 @@ namespace IxdaLor.ERP.Application.Services
             {
                 return Response.Fail(
                     Core.Shared.ResponseState.Unacceptable,
-                    string.Format(Messages.DateBeyondBackdateWindow, cutoff.ToString("dd/MM/yyyy")));
+                    string.Format(Messages.DateBeyondBackdateWindow, backdateDays));
             }
 
             return null;

@@ -49,8 +49,6 @@ namespace IxdaLor.ERP.Application.Business.BalanceSheets
             var accountTreeThirdLevel = await UnitOfWork.AccountsTrees.GetThirdLevelBalanceAsync(
                 AsBalanceSheet.ThirdLevelPredicate, departmentId, excludeInternal, crossBranches);
 
-            // The level queries are already finished here, so the totals below work on loaded
-            // rows.
             var balanceSheet = GenerateBalanceSheet(accountTreeFirstLevel, accountTreeSecondLevel, accountTreeThirdLevel).ToList();
 
             // Cross-department (+ exclude-internal): deduct the unrealized inter-company stock profit
@@ -90,31 +88,8 @@ namespace IxdaLor.ERP.Application.Business.BalanceSheets
         {
             List<TrialBalanceModel> retVal = new();
 
-            //commpute totals
-            foreach (var secondLevel in secondLevels)
-            {
-                var balance = thirdLevels
-                    .Where(a => a.Number.StartsWith(secondLevel.Number))
-                    .Sum(a => a.Balance);
-
-                // The account's own balance is kept and its children are added on top. With an own
-                // balance of 100 and children of 40 and 60, the result is 200.
-                secondLevel.Balance += balance;
-            }
-
-            // This loop must run after the second-level loop, because each first-level total sums
-            // the second-level balances that already include their third-level children.
-            foreach (var firstLevel in firstLevels)
-            {
-                var balance = secondLevels
-                    .Where(a => a.Number.StartsWith(firstLevel.Number))
-                    .Sum(a => a.Balance);
-
-                firstLevel.Balance += balance;
-            }
-
-            // Zero rows are dropped only after the totals are computed, so a parent whose children
-            // cancel out is dropped as well.
+            // Each level's balance already takes in the accounts under it (its number is their
+            // prefix), so the levels are listed as they come, with no child totals added again.
             retVal.AddRange(firstLevels);
             retVal.AddRange(secondLevels);
             retVal.AddRange(thirdLevels);
