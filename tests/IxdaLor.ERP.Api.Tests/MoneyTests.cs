@@ -1,0 +1,203 @@
+using System.IdentityModel.Tokens.Jwt;
+using System.Net.Http.Json;
+using System.Text.Json.Nodes;
+using IxdaLor.ERP.Core.Resources;
+
+namespace IxdaLor.ERP.Api.Tests;
+
+/// <summary>
+/// Vouchers and transfers: each moves its value between the right accounts.
+/// </summary>
+public class MoneyTests(ApiFactory api) : IClassFixture<ApiFactory>
+{
+    private const int Exchange = 1, Receive = 2;
+
+    private static async Task<(int Number, string Customer, string Treasury)> VoucherPreloadAsync(HttpClient client, int type)
+    {
+        var preload = await client.GetOkAsync($"api/Voucher/preload?type={type}");
+        return ((int)preload["maxNumber"]!, Books.IdOf(preload["targetAccounts"]!, Books.CashCustomer),
+            Books.IdOf(preload["paymentAccounts"]!, Books.Treasury));
+    }
+
+    [Fact]
+    public async Task Receipt_voucher_credits_the_customer_and_debits_the_treasury_and_the_allowed_discount()
+    {
+        var client = await api.SignedInClientAsync();
+        var (number, customer, treasury) = await VoucherPreloadAsync(client, Receive);
+        var (customerBefore, treasuryBefore, before) = (await client.BalanceAsync(customer), await client.BalanceAsync(treasury), await client.TrialBalanceAsync());
+
+        await client.PostOkAsync("api/Voucher", new
+        {
+            Number = number, Type = Receive, Date = Books.Now, Value = 500m, Paid = 450m, Discount = 50m, Note = "دفعة من العميل",
+            TargetAccountId = customer, PaymentAccountId = treasury
+        });
+
+        Assert.Equal(customerBefore - 500m, await client.BalanceAsync(customer));
+        Assert.Equal(treasuryBefore + 450m, await client.BalanceAsync(treasury));
+        Assert.Equal(before.GetValueOrDefault("403") + 50m, (await client.TrialBalanceAsync())["403"]);
+        var listed = await client.GetOkAsync($"api/Voucher?type={Receive}&StartDate={Books.Today}&EndDate={Books.Today}");
+        Assert.Contains(listed.AsArray(), v => (int)v!["number"]! == number && (decimal)v["value"]! == 500m && (decimal)v["paid"]! == 450m);
+
+        var ledger = await client.GetOkAsync($"api/Account/{treasury}/ledger?startDate={Books.Today}&endDate={Books.Today}");
+        var entry = ledger["entries"]!.AsArray().Last()!;
+        Assert.Equal((450m, number), ((decimal)entry["debtor"]!, (int)entry["operationNumber"]!));
+        Assert.Equal(treasuryBefore + 450m, (decimal)entry["balance"]!);
+        var yesterday = DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd");
+        Assert.Empty((await client.GetOkAsync($"api/Account/{treasury}/ledger?startDate={yesterday}&endDate={yesterday}"))["entries"]!.AsArray());
+    }
+
+    [Fact]
+    public async Task Payment_voucher_debits_the_customer_and_credits_the_treasury_and_the_earned_discount()
+    {
+        var client = await api.SignedInClientAsync();
+        var (number, customer, treasury) = await VoucherPreloadAsync(client, Exchange);
+        var (customerBefore, treasuryBefore, before) = (await client.BalanceAsync(customer), await client.BalanceAsync(treasury), await client.TrialBalanceAsync());
+
+        await client.PostOkAsync("api/Voucher", new
+        {
+            Number = number, Type = Exchange, Date = Books.Now, Value = 200m, Paid = 180m, Discount = 20m,
+            TargetAccountId = customer, PaymentAccountId = treasury
+        });
+
+        Assert.Equal(customerBefore + 200m, await client.BalanceAsync(customer));
+        Assert.Equal(treasuryBefore - 180m, await client.BalanceAsync(treasury));
+        Assert.Equal(before.GetValueOrDefault("301") - 20m, (await client.TrialBalanceAsync())["301"]);
+        Assert.Contains((await client.GetOkAsync($"api/Voucher?type={Exchange}&StartDate={Books.Today}&EndDate={Books.Today}")).AsArray(),
+            v => (int)v!["number"]! == number && (decimal)v["value"]! == 200m);
+    }
+
+    [Fact]
+    public async Task Voucher_without_a_value_or_with_a_used_number_is_refused()
+    {
+        var client = await api.SignedInClientAsync();
+        var (number, customer, treasury) = await VoucherPreloadAsync(client, Receive);
+        object Voucher(decimal value) => new
+        {
+            Number = number, Type = Receive, Date = Books.Now, Value = value, Paid = value, TargetAccountId = customer, PaymentAccountId = treasury
+        };
+
+        Assert.Equal("قيمة السند يجب أن تكون أكبر من صفر", await Books.RefusedAsync(client.PostAsJsonAsync("api/Voucher", Voucher(0m))));
+        await client.PostOkAsync("api/Voucher", Voucher(10m));
+        Assert.Equal("رقم السند موجود مسبقاً", await Books.RefusedAsync(client.PostAsJsonAsync("api/Voucher", Voucher(10m))));
+    }
+
+    [Fact]
+    public async Task Transfer_voucher_pays_an_account_from_the_treasury()
+    {
+        var client = await api.SignedInClientAsync();
+        var electricity = await client.OpenAccountAsync("401", "فواتير الكهرباء");
+        var preload = await client.GetOkAsync($"api/TransferVoucher/preload?type={Exchange}");
+        var treasury = Books.IdOf(preload["paymentAccounts"]!, Books.Treasury);
+        var treasuryBefore = await client.BalanceAsync(treasury);
+
+        await client.PostOkAsync("api/TransferVoucher", new
+        {
+            Number = (int)preload["maxNumber"]!, Type = Exchange, Date = Books.Now, Value = 100m, Paid = 100m, Note = "فاتورة شهر",
+            TargetAccountId = electricity, PaymentAccountId = treasury
+        });
+
+        Assert.Equal(100m, await client.BalanceAsync(electricity));
+        Assert.Equal(treasuryBefore - 100m, await client.BalanceAsync(treasury));
+        Assert.Contains((await client.GetOkAsync($"api/TransferVoucher?type={Exchange}&StartDate={Books.Today}&EndDate={Books.Today}")).AsArray(),
+            v => (string)v!["targetAccountName"]! == "فواتير الكهرباء" && (decimal)v["value"]! == 100m);
+
+        // The filter lists a node's accounts that carry a balance; an account with entries is not disabled.
+        var node = (string)(await client.GetOkAsync($"api/Account/{electricity}"))["number"]!;
+        var filtered = await client.GetOkAsync($"api/Account/filter?AccountTreeId={await client.TreeNodeAsync(node[..^5])}");
+        Assert.Equal((electricity, 100m), ((string)filtered["data"]![0]!["id"]!, (decimal)filtered["data"]![0]!["balance"]!));
+        Assert.Equal(Messages.HasAccountDetails, await Books.RefusedAsync(client.DeleteAsync($"api/Account/{electricity}")));
+    }
+
+    [Fact]
+    public async Task Account_transfer_moves_its_value_and_is_updated_and_cancelled()
+    {
+        var client = await api.SignedInClientAsync();
+        var debit = await client.OpenAccountAsync("201", "أمانات الموظفين");
+        var credit = await client.OpenAccountAsync("202", "جاري الشريك");
+        var user = new JwtSecurityTokenHandler().ReadJwtToken(client.DefaultRequestHeaders.Authorization!.Parameter)
+            .Claims.First(c => c.Type.EndsWith("nameidentifier")).Value;
+        object Transfer(decimal value) => new
+        {
+            Number = 1, Date = Books.Now, Value = value, Note = "تسوية", DebitAccountId = debit, CreditAccountId = credit, UserId = user
+        };
+
+        var transfer = await client.PostOkAsync("api/AccountTransfer", Transfer(70m));
+        var id = (string)transfer["id"]!;
+        Assert.Equal((70m, -70m), (await client.BalanceAsync(debit), await client.BalanceAsync(credit)));
+        Assert.Contains((await client.GetOkAsync($"api/AccountTransfer?StartDate={Books.Today}&EndDate={Books.Today}")).AsArray(),
+            t => (string)t!["id"]! == id && (string)t["debitAccountName"]! == "أمانات الموظفين");
+
+        await Books.OkAsync(client.PutAsJsonAsync($"api/AccountTransfer/{id}", Transfer(40m)));
+        Assert.Equal((40m, -40m), (await client.BalanceAsync(debit), await client.BalanceAsync(credit)));
+
+        await Books.OkAsync(client.PostAsync($"api/AccountTransfer/{id}/cancel", null));
+        Assert.Equal((0m, 0m), (await client.BalanceAsync(debit), await client.BalanceAsync(credit)));
+        Assert.Equal(Messages.CannotCancelvoucher, await Books.RefusedAsync(client.PostAsync($"api/AccountTransfer/{id}/cancel", null)));
+        Assert.Equal("لا يمكن التحويل من حساب إلى نفسه — اختر حسابين مختلفين", await Books.RefusedAsync(client.PostAsJsonAsync("api/AccountTransfer",
+            new { Number = 2, Date = Books.Now, Value = 5m, DebitAccountId = debit, CreditAccountId = debit, UserId = user })));
+    }
+
+    [Fact]
+    public async Task Inter_branch_transfer_moves_cash_to_the_other_branch_through_the_inter_branch_accounts()
+    {
+        var client = await api.SignedInClientAsync();
+        var branch = (string)(await client.PostOkAsync("api/Department", new { Name = "فرع بنغازي", IsMain = false, ParentNumber = "01" }))["id"]!;
+        var preload = await client.GetOkAsync("api/InterBranchTransfer/preload");
+        Assert.Contains(preload["availableTargetDepartments"]!.AsArray(), d => (string)d!["key"]! == branch);
+        var treasury = Books.IdOf(preload["sourceAccounts"]!, Books.Treasury);
+        var target = (string)(await client.GetOkAsync($"api/InterBranchTransfer/target-accounts/{branch}")).AsArray().Single()!["key"]!;
+        var (treasuryBefore, before) = (await client.BalanceAsync(treasury), await client.TrialBalanceAsync());
+
+        var id = await client.PostOkAsync("api/InterBranchTransfer", new
+        {
+            Number = (int)preload["maxNumber"]!, Date = Books.Now, Value = 50m, Note = "تمويل الفرع",
+            TargetDepartmentId = branch, SourceAccountId = treasury, TargetAccountId = target
+        });
+        Assert.NotEqual(Guid.Empty, (Guid)id);
+
+        Assert.Equal(treasuryBefore - 50m, await client.BalanceAsync(treasury));
+        Assert.Equal(before.GetValueOrDefault("10401") + 50m, (await client.TrialBalanceAsync())["10401"]);
+        var inBranch = await client.TrialBalanceAsync($"?departmentId={branch}&crossBranches=true");
+        Assert.Equal((50m, -50m), (inBranch["10202"], inBranch["10401"]));
+    }
+}
+
+/// <summary>
+/// The date rules every money job passes first: an open fiscal year, no future date, the back-dating window.
+/// </summary>
+public class FiscalYearRuleTests(ApiFactory api) : IClassFixture<ApiFactory>
+{
+    [Fact]
+    public async Task Voucher_dated_outside_an_open_fiscal_year_or_past_the_back_dating_window_is_refused()
+    {
+        var client = await api.SignedInClientAsync();
+        var today = DateTime.Today;
+        var closed = await client.PostOkAsync("api/FiscalYear", new
+        {
+            Code = "FY" + (today.Year - 3), StartDate = new DateTime(today.Year - 3, 1, 1), EndDate = new DateTime(today.Year - 3, 12, 31)
+        });
+        await Books.OkAsync(client.PostAsync($"api/FiscalYear/{closed["key"]}/close", null));
+        // The window reaches back 7 days, which may cross into last year.
+        await client.PostOkAsync("api/FiscalYear", new
+        {
+            Code = "FY" + (today.Year - 1), StartDate = new DateTime(today.Year - 1, 1, 1), EndDate = new DateTime(today.Year - 1, 12, 31)
+        });
+        var preload = await client.GetOkAsync("api/Voucher/preload?type=2");
+        var number = (int)preload["maxNumber"]!;
+        Task<HttpResponseMessage> Post(DateTime date) => client.PostAsJsonAsync("api/Voucher", new
+        {
+            Number = number, Type = 2, Date = date.ToString("s"), Value = 10m, Paid = 10m,
+            TargetAccountId = Books.IdOf(preload["targetAccounts"]!, Books.CashCustomer),
+            PaymentAccountId = Books.IdOf(preload["paymentAccounts"]!, Books.Treasury)
+        });
+
+        Assert.Equal(Messages.FutureDateNotAllowed, await Books.RefusedAsync(Post(today.AddDays(1))));
+        var unopened = new DateTime(today.Year - 5, 6, 1);
+        Assert.Equal(string.Format(Messages.DateNotInAnyFiscalYear, unopened.ToString("dd/MM/yyyy")), await Books.RefusedAsync(Post(unopened)));
+        var inClosed = new DateTime(today.Year - 3, 6, 1);
+        Assert.Equal(string.Format(Messages.DateInClosedFiscalYear, inClosed.ToString("dd/MM/yyyy")), await Books.RefusedAsync(Post(inClosed)));
+        Assert.Equal(string.Format(Messages.DateBeyondBackdateWindow, 7), await Books.RefusedAsync(Post(today.AddDays(-8))));
+
+        await Books.OkAsync(Post(today.AddDays(-7)));
+    }
+}
