@@ -69,6 +69,31 @@ internal static class Books
     }
 
     /// <summary>
+    /// A new item of one unit (a piece, priced 10) with an opening stock of the given quantity bought at
+    /// 3 into the default inventory.
+    /// </summary>
+    public static async Task<(string Item, string Unit, string Inventory)> StockedItemAsync(this HttpClient client, string name, decimal quantity)
+    {
+        var preload = await client.GetOkAsync("api/Item/preload");
+        var unit = (string)preload["meagureUnits"]!.AsArray().First(u => (string)u!["value"]! == "قطعة")!["key"]!;
+        var item = (string)(await client.PostOkAsync("api/Item", new
+        {
+            Name = name, ItemNumber = (int)preload["lastItemNumber"]! + 1, CategoryId = (string)preload["categoryIn"]!["thirdCategory"]!["key"]!,
+            ItemMeasureUnits = new[] { new { MeasureUnitId = unit, Quantity = 1, Price = 10m } }
+        }))["id"]!;
+        var opening = await client.GetOkAsync("api/client/v1/PurchaseFirstProductos/preload");
+        var inventory = (string)opening["inventorys"]![0]!["key"]!;
+        await client.PostOkAsync("api/client/v1/PurchaseFirstProductos", new
+        {
+            AccountId = (string)opening["accounts"]!["key"]!, CurrencyId = (string)opening["currencies"]![0]!["id"]!,
+            PaymentMethodId = IdOf(opening["paymentMethods"]!, Treasury), InventoryId = inventory, Number = (int)opening["lastInvoiceNumber"]!,
+            TotelNet = quantity * 3m, Date = Now, Type = 2, Classification = 2,
+            PurchaseInvoicedetails = new[] { new { ItemId = item, MeasureUnitId = unit, Quantity = quantity, Price = 3m, Net = quantity * 3m, PiceSalePrice = 10m } }
+        });
+        return (item, unit, inventory);
+    }
+
+    /// <summary>
     /// The balance of each trial balance row, by number.
     /// </summary>
     public static async Task<Dictionary<string, decimal>> TrialBalanceAsync(this HttpClient client, string query = "")

@@ -138,6 +138,45 @@ public class MoneyTests(ApiFactory api) : IClassFixture<ApiFactory>
     }
 
     [Fact]
+    public async Task Commission_on_a_sales_reps_sale_is_listed_and_paid_from_the_treasury()
+    {
+        var client = await api.SignedInClientAsync();
+        var (item, unit, inventory) = await client.StockedItemAsync("قلم أزرق", 20m);
+        var street = (string)(await client.GetOkAsync("api/Place?type=4")).AsArray()[0]!["id"]!;
+        var city = (string)(await client.GetOkAsync("api/Marketer/preload"))["cities"]![0]!["key"]!;
+        await client.PostOkAsync("api/Marketer", new
+        {
+            Name = "مندوب أحمد", Number = 1, PhoneNumber = "0922222222", IsActive = true, StartDate = Books.Today,
+            StreetId = street, MarketingAreaId = city, Classification = 1
+        });
+        var rep = (string)(await client.GetOkAsync("api/Account?SearchTerm=" + Uri.EscapeDataString("مندوب أحمد"))).AsArray().Single()!["key"]!;
+        var sales = await client.GetOkAsync("api/SalesInvoice/preload");
+        var treasury = Books.IdOf(sales["paymentAccounts"]!, Books.Treasury);
+        await client.PostOkAsync("api/SalesInvoice", new
+        {
+            Type = 1, TotalValue = 50m, NetValue = 50m, PaidValue = 50m, Date = Books.Now, InventoryId = inventory, PaymentAccountId = treasury,
+            InvoiceDetails = new[] { new { ItemId = item, MeasureUnitId = unit, Quantity = 5m, Price = 10m, TotalPrice = 50m, NetValue = 50m } },
+            TargetAccount = sales["cashCustomer"], MarketerAccount = new { AccountId = rep, Name = "مندوب أحمد", Type = 2 }, OrdersCommission = 10m
+        });
+
+        var commission = (await client.GetOkAsync("api/CustomerCommission"))["commissions"]!.AsArray().Single(c => (string)c!["account"]!["key"]! == rep)!;
+        Assert.Equal(5m, (decimal)commission["commissionValue"]!);
+        var (treasuryBefore, before) = (await client.BalanceAsync(treasury), await client.TrialBalanceAsync());
+
+        await Books.OkAsync(client.PostAsJsonAsync("api/CustomerCommission/exchange", new
+        {
+            PaymentAccountId = treasury, Note = "عمولة المندوب",
+            Commissions = new Dictionary<string, int> { [(string)commission["id"]!] = (int)commission["salesInvoiceNumber"]! }
+        }));
+
+        Assert.Equal(treasuryBefore - 5m, await client.BalanceAsync(treasury));
+        Assert.Equal(before.GetValueOrDefault("405") + 5m, (await client.TrialBalanceAsync())["405"]);
+        Assert.DoesNotContain((await client.GetOkAsync("api/CustomerCommission"))["commissions"]!.AsArray(), c => (string)c!["account"]!["key"]! == rep);
+        Assert.Contains((await client.GetOkAsync($"api/Voucher?type={Exchange}&StartDate={Books.Today}&EndDate={Books.Today}")).AsArray(),
+            v => (string)v!["note"]! == "عمولة المندوب" && (decimal)v["value"]! == 5m);
+    }
+
+    [Fact]
     public async Task Inter_branch_transfer_moves_cash_to_the_other_branch_through_the_inter_branch_accounts()
     {
         var client = await api.SignedInClientAsync();

@@ -22,8 +22,8 @@ public class ReportApiFactory : ApiFactory
 
     /// <summary>
     /// Posted once: a receipt voucher of 500 from the cash customer (450 paid, 50 allowed discount), 100
-    /// paid to a new expense account, and a payment voucher of 60 to a new supplier (55 paid, 5 earned
-    /// discount).
+    /// paid to a new expense account, a payment voucher of 60 to a new supplier (55 paid, 5 earned
+    /// discount), and an item's opening stock of 12.
     /// </summary>
     public Task<(string Treasury, string Supplier)> BooksAsync()
     {
@@ -58,6 +58,7 @@ public class ReportApiFactory : ApiFactory
             Number = 1, Type = 1, Date = Books.Now, Value = 60m, Paid = 55m, Discount = 5m,
             TargetAccountId = (string)supplierAccount, PaymentAccountId = treasury
         });
+        await client.StockedItemAsync("دفتر", 12m);
         return (treasury, supplier);
     }
 
@@ -169,7 +170,10 @@ public class ReportTests(ReportApiFactory api) : IClassFixture<ReportApiFactory>
         var range = $"DateFrom={Books.Today}&DateTo={Books.Today}T23:59:59";
         var movements = (await client.GetOkAsync($"api/ItemMovement?{range}&PageSize=1000"))["data"]!.AsArray();
 
+        Assert.Equal((12m, -36m), ((decimal)movements.Single()!["quantity"]!, (decimal)movements.Single()!["value"]!));
+
         var table = await PdfAsync(client, $"api/Reports/items/movement?{range}", "ItemMovementReport");
-        Assert.Equal(movements.Select(m => (decimal)m!["quantity"]!), table.Rows.Cast<DataRow>().Select(r => (decimal)r["Quantity"]));
+        Assert.Equal(movements.Select(m => ((string)m!["itemName"]!, (decimal)m["quantity"]!, (decimal)m["value"]!)),
+            table.Rows.Cast<DataRow>().Select(r => ((string)r["ItemName"], (decimal)r["Quantity"], Money(r["Value"]))));
     }
 }
