@@ -82,7 +82,7 @@ public class MoneyTests(ApiFactory api) : IClassFixture<ApiFactory>
     }
 
     [Fact]
-    public async Task Transfer_voucher_pays_an_account_from_the_treasury()
+    public async Task Transfer_vouchers_pay_an_account_from_the_treasury_and_receive_from_it()
     {
         var client = await api.SignedInClientAsync();
         var electricity = await client.OpenAccountAsync("401", "فواتير الكهرباء");
@@ -106,6 +106,14 @@ public class MoneyTests(ApiFactory api) : IClassFixture<ApiFactory>
         var filtered = await client.GetOkAsync($"api/Account/filter?AccountTreeId={await client.TreeNodeAsync(node[..^5])}");
         Assert.Equal((electricity, 100m), ((string)filtered["data"]![0]!["id"]!, (decimal)filtered["data"]![0]!["balance"]!));
         Assert.Equal(Messages.HasAccountDetails, await Books.RefusedAsync(client.DeleteAsync($"api/Account/{electricity}")));
+
+        // A receipt transfer voucher moves the other way.
+        await client.PostOkAsync("api/TransferVoucher", new
+        {
+            Number = (int)(await client.GetOkAsync($"api/TransferVoucher/preload?type={Receive}"))["maxNumber"]!, Type = Receive, Date = Books.Now,
+            Value = 30m, Paid = 30m, TargetAccountId = electricity, PaymentAccountId = treasury
+        });
+        Assert.Equal((70m, treasuryBefore - 70m), (await client.BalanceAsync(electricity), await client.BalanceAsync(treasury)));
     }
 
     [Fact]
