@@ -1,49 +1,20 @@
 using System.IdentityModel.Tokens.Jwt;
-using System.Net;
 using System.Net.Http.Json;
 using System.Text.Json.Nodes;
 using Microsoft.Extensions.DependencyInjection;
 using IxdaLor.ERP.Application.Contracts;
 using IxdaLor.ERP.Core.Domains.Settings;
 using IxdaLor.ERP.Core.Resources;
-using IxdaLor.ERP.Core.Shared;
 
 namespace IxdaLor.ERP.Api.Tests;
 
 /// <summary>
-/// Reading the Api's replies: the Response envelope of a job that ran or was refused, and the 400 the
-/// validators answer with.
+/// Reading the lists the administration and reference jobs answer with (key/value pairs) and the
+/// permissions a token grants.
 /// </summary>
-internal static class Jobs
+internal static class AdminCalls
 {
-    /// <summary>The reply's Response after checking the job succeeded.</summary>
-    public static async Task<JsonNode> DoneAsync(Task<HttpResponseMessage> call)
-    {
-        var body = await ApiFactory.ReadAsync(await call);
-        Assert.True((bool)body["isValid"]!, body.ToJsonString());
-        return body;
-    }
-
-    public static async Task<JsonNode> ModelAsync(Task<HttpResponseMessage> call) => (await DoneAsync(call))["model"]!;
-
-    public static async Task<JsonArray> ListAsync(Task<HttpResponseMessage> call) => (await ModelAsync(call)).AsArray();
-
-    /// <summary>A job the program refused: the Response's state and message.</summary>
-    public static async Task<(ResponseState State, string Message)> RefusedAsync(Task<HttpResponseMessage> call)
-    {
-        var body = await ApiFactory.ReadAsync(await call);
-        Assert.False((bool)body["isValid"]!, body.ToJsonString());
-        return ((ResponseState)(int)body["state"]!, (string)body["message"]!);
-    }
-
-    /// <summary>A request the validators refused: 400 with the messages of the fields.</summary>
-    public static async Task<string[]> InvalidAsync(Task<HttpResponseMessage> call)
-    {
-        var reply = await call;
-        var body = JsonNode.Parse(await reply.Content.ReadAsStringAsync())!;
-        Assert.True(reply.StatusCode == HttpStatusCode.BadRequest, body.ToJsonString());
-        return body["details"]!.AsArray().Select(detail => (string)detail!["message"]!).ToArray();
-    }
+    public static async Task<JsonArray> ListAsync(Task<HttpResponseMessage> call) => (await Books.OkAsync(call)).AsArray();
 
     public static string[] Values(JsonArray pairs) => pairs.Select(pair => (string)pair!["value"]!).ToArray();
 
@@ -61,70 +32,70 @@ public class AdministrationTests(ApiFactory api) : IClassFixture<ApiFactory>
     private async Task<(HttpClient Client, string MainBranch)> AdminAsync()
     {
         var client = await api.SignedInClientAsync();
-        var branches = await Jobs.ListAsync(client.GetAsync("api/Department"));
-        return (client, Jobs.KeyOf(branches, "01 - الادارة الرئيسية"));
+        var branches = await AdminCalls.ListAsync(client.GetAsync("api/Department"));
+        return (client, AdminCalls.KeyOf(branches, "01 - الادارة الرئيسية"));
     }
 
     [Fact]
     public async Task User_is_created_with_its_group_and_branch_then_read_updated_and_deleted()
     {
         var (client, branch) = await AdminAsync();
-        var group = await Jobs.ModelAsync(client.PostAsJsonAsync("api/Group", new { Name = "أمناء الصندوق", PermissionNames = new[] { "ViewUser" } }));
-        var number = (int)(await Jobs.ModelAsync(client.GetAsync("api/User/preload")))["maxNumber"]!;
+        var group = await Books.OkAsync(client.PostAsJsonAsync("api/Group", new { Name = "أمناء الصندوق", PermissionNames = new[] { "ViewUser" } }));
+        var number = (int)(await Books.OkAsync(client.GetAsync("api/User/preload")))["maxNumber"]!;
 
-        var created = await Jobs.ModelAsync(client.PostAsJsonAsync("api/User",
+        var created = await Books.OkAsync(client.PostAsJsonAsync("api/User",
             new { Name = "سالم", Number = number, Password = "Salem-123", GroupId = group["id"], DepartmentId = branch }));
         var id = (string)created["id"]!;
         Assert.Equal("أمناء الصندوق", (string)created["groupName"]!);
         Assert.Equal("الادارة الرئيسية", (string)created["departmentName"]!);
 
-        var preload = await Jobs.ModelAsync(client.GetAsync("api/User/preload"));
+        var preload = await Books.OkAsync(client.GetAsync("api/User/preload"));
         Assert.Equal(number + 1, (int)preload["maxNumber"]!);
-        Assert.Contains("أمناء الصندوق", Jobs.Values(preload["groups"]!.AsArray()));
+        Assert.Contains("أمناء الصندوق", AdminCalls.Values(preload["groups"]!.AsArray()));
         Assert.Contains(preload["users"]!.AsArray(), user => (string)user!["id"]! == id);
 
-        await Jobs.ModelAsync(client.PutAsJsonAsync($"api/User/{id}",
+        await Books.OkAsync(client.PutAsJsonAsync($"api/User/{id}",
             new { Name = "سالم علي", Number = number + 5, Password = "", GroupId = group["id"], DepartmentId = branch }));
-        var read = await Jobs.ModelAsync(client.GetAsync($"api/User/{id}"));
+        var read = await Books.OkAsync(client.GetAsync($"api/User/{id}"));
         Assert.Equal(("سالم علي", number + 5), ((string)read["name"]!, (int)read["number"]!));
-        Assert.Contains("سالم علي", Jobs.Values(await Jobs.ListAsync(client.GetAsync("api/User"))));
+        Assert.Contains("سالم علي", AdminCalls.Values(await AdminCalls.ListAsync(client.GetAsync("api/User"))));
 
-        await Jobs.DoneAsync(client.DeleteAsync($"api/User/{id}"));
-        Assert.DoesNotContain("سالم علي", Jobs.Values(await Jobs.ListAsync(client.GetAsync("api/User"))));
-        Assert.Equal((ResponseState.NotFound, Messages.UserNotFound), await Jobs.RefusedAsync(client.GetAsync($"api/User/{id}")));
+        await Books.OkAsync(client.DeleteAsync($"api/User/{id}"));
+        Assert.DoesNotContain("سالم علي", AdminCalls.Values(await AdminCalls.ListAsync(client.GetAsync("api/User"))));
+        Assert.Equal(Messages.UserNotFound, await Books.RefusedAsync(client.GetAsync($"api/User/{id}")));
     }
 
     [Fact]
     public async Task User_and_group_mistakes_are_refused_with_the_programs_messages()
     {
         var (client, branch) = await AdminAsync();
-        var groups = await Jobs.ListAsync(client.GetAsync("api/Group"));
-        var systemGroup = Jobs.KeyOf(groups, "مجموعة النظام");
-        var systemUser = Jobs.KeyOf(await Jobs.ListAsync(client.GetAsync("api/User")), ApiFactory.UserName);
+        var groups = await AdminCalls.ListAsync(client.GetAsync("api/Group"));
+        var systemGroup = AdminCalls.KeyOf(groups, "مجموعة النظام");
+        var systemUser = AdminCalls.KeyOf(await AdminCalls.ListAsync(client.GetAsync("api/User")), ApiFactory.UserName);
 
-        Assert.Contains("اسم المستخدم موجود مسبقاً", await Jobs.InvalidAsync(client.PostAsJsonAsync("api/User",
+        Assert.Equal("اسم المستخدم موجود مسبقاً", await Books.RefusedAsync(client.PostAsJsonAsync("api/User",
             new { Name = ApiFactory.UserName, Number = 90, Password = "Pass-999", GroupId = systemGroup, DepartmentId = branch })));
-        Assert.Equal((ResponseState.BadRequest, Messages.GroupNotFound), await Jobs.RefusedAsync(client.PostAsJsonAsync("api/User",
+        Assert.Equal(Messages.GroupNotFound, await Books.RefusedAsync(client.PostAsJsonAsync("api/User",
             new { Name = "خالد", Number = 91, Password = "Pass-999", GroupId = Guid.NewGuid(), DepartmentId = branch })));
-        Assert.Equal((ResponseState.Unacceptable, Messages.CannotRemoveSystemUser), await Jobs.RefusedAsync(client.DeleteAsync($"api/User/{systemUser}")));
+        Assert.Equal(Messages.CannotRemoveSystemUser, await Books.RefusedAsync(client.DeleteAsync($"api/User/{systemUser}")));
 
-        Assert.Contains("اسم المجموعة موجود مسبقاً", await Jobs.InvalidAsync(client.PostAsJsonAsync("api/Group", new { Name = "مجموعة النظام", PermissionNames = Array.Empty<string>() })));
-        Assert.Equal((ResponseState.BadRequest, Messages.CannotMakeProccessOnSystemGroup), await Jobs.RefusedAsync(
+        Assert.Equal("اسم المجموعة موجود مسبقاً", await Books.RefusedAsync(client.PostAsJsonAsync("api/Group", new { Name = "مجموعة النظام", PermissionNames = Array.Empty<string>() })));
+        Assert.Equal(Messages.CannotMakeProccessOnSystemGroup, await Books.RefusedAsync(
             client.PutAsJsonAsync($"api/Group/{systemGroup}", new { Name = "مجموعة أخرى", PermissionNames = Array.Empty<string>() })));
-        Assert.Equal((ResponseState.BadRequest, Messages.CannotMakeProccessOnSystemGroup), await Jobs.RefusedAsync(client.DeleteAsync($"api/Group/{systemGroup}")));
-        var group = await Jobs.ModelAsync(client.PostAsJsonAsync("api/Group", new { Name = "المندوبون", PermissionNames = Array.Empty<string>() }));
-        await Jobs.ModelAsync(client.PostAsJsonAsync("api/User", new { Name = "مندوب", Number = 92, Password = "Pass-999", GroupId = group["id"], DepartmentId = branch }));
-        Assert.Equal((ResponseState.BadRequest, Messages.GroupHasUsers), await Jobs.RefusedAsync(client.DeleteAsync($"api/Group/{group["id"]}")));
+        Assert.Equal(Messages.CannotMakeProccessOnSystemGroup, await Books.RefusedAsync(client.DeleteAsync($"api/Group/{systemGroup}")));
+        var group = await Books.OkAsync(client.PostAsJsonAsync("api/Group", new { Name = "المندوبون", PermissionNames = Array.Empty<string>() }));
+        await Books.OkAsync(client.PostAsJsonAsync("api/User", new { Name = "مندوب", Number = 92, Password = "Pass-999", GroupId = group["id"], DepartmentId = branch }));
+        Assert.Equal(Messages.GroupHasUsers, await Books.RefusedAsync(client.DeleteAsync($"api/Group/{group["id"]}")));
     }
 
     [Fact]
     public async Task Group_permissions_are_stored_and_granted_at_the_next_login_and_a_missing_one_is_refused()
     {
         var (client, branch) = await AdminAsync();
-        var group = await Jobs.ModelAsync(client.PostAsJsonAsync("api/Group", new { Name = "المراجعون", PermissionNames = new[] { "ViewUser", "NoSuchPermission" } }));
+        var group = await Books.OkAsync(client.PostAsJsonAsync("api/Group", new { Name = "المراجعون", PermissionNames = new[] { "ViewUser", "NoSuchPermission" } }));
         var groupId = (string)group["id"]!;
         Assert.Equal(new[] { "ViewUser" }, group["permissionNames"]!.AsArray().Select(p => (string)p!));
-        await Jobs.ModelAsync(client.PostAsJsonAsync("api/User",
+        await Books.OkAsync(client.PostAsJsonAsync("api/User",
             new { Name = "مراجع", Number = 70, Password = "Review-123", GroupId = groupId, DepartmentId = branch }));
 
         var reviewer = api.CreateClient();
@@ -132,69 +103,69 @@ public class AdministrationTests(ApiFactory api) : IClassFixture<ApiFactory>
         Assert.True((bool)login["mustChangePassword"]!);
         ApiFactory.Authorize(reviewer, (string)login["token"]!);
         var token = (string)(await ApiFactory.ChangePasswordAsync(reviewer, "Review-123", "Review-456"))["model"]!;
-        Assert.Equal(new[] { "ViewUser" }, Jobs.Permissions(token));
+        Assert.Equal(new[] { "ViewUser" }, AdminCalls.Permissions(token));
         ApiFactory.Authorize(reviewer, token);
-        await Jobs.ListAsync(reviewer.GetAsync("api/User"));
-        Assert.Equal((ResponseState.Forbidden, Messages.DontHavePermission), await Jobs.RefusedAsync(
+        await AdminCalls.ListAsync(reviewer.GetAsync("api/User"));
+        Assert.Equal(Messages.DontHavePermission, await Books.RefusedAsync(
             reviewer.PostAsJsonAsync("api/Group", new { Name = "مجموعة المراجع", PermissionNames = Array.Empty<string>() })));
 
-        await Jobs.ModelAsync(client.PutAsJsonAsync($"api/Group/{groupId}", new { Name = "المراجعون", PermissionNames = new[] { "ViewUser", "AddGroup" } }));
-        Assert.Equal(new[] { "AddGroup", "ViewUser" }, (await Jobs.ModelAsync(client.GetAsync($"api/Group/{groupId}")))["permissionNames"]!.AsArray().Select(p => (string)p!).Order());
-        Assert.Equal(new[] { "ViewUser" }, Jobs.Permissions(token));
+        await Books.OkAsync(client.PutAsJsonAsync($"api/Group/{groupId}", new { Name = "المراجعون", PermissionNames = new[] { "ViewUser", "AddGroup" } }));
+        Assert.Equal(new[] { "AddGroup", "ViewUser" }, (await Books.OkAsync(client.GetAsync($"api/Group/{groupId}")))["permissionNames"]!.AsArray().Select(p => (string)p!).Order());
+        Assert.Equal(new[] { "ViewUser" }, AdminCalls.Permissions(token));
 
         token = (string)(await ApiFactory.LoginAsync(reviewer, "مراجع", "Review-456"))["model"]!["token"]!;
-        Assert.Equal(new[] { "AddGroup", "ViewUser" }, Jobs.Permissions(token));
+        Assert.Equal(new[] { "AddGroup", "ViewUser" }, AdminCalls.Permissions(token));
         ApiFactory.Authorize(reviewer, token);
-        var made = await Jobs.ModelAsync(reviewer.PostAsJsonAsync("api/Group", new { Name = "مجموعة المراجع", PermissionNames = Array.Empty<string>() }));
+        var made = await Books.OkAsync(reviewer.PostAsJsonAsync("api/Group", new { Name = "مجموعة المراجع", PermissionNames = Array.Empty<string>() }));
 
-        await Jobs.DoneAsync(client.DeleteAsync($"api/Group/{made["id"]}"));
-        Assert.DoesNotContain("مجموعة المراجع", Jobs.Values(await Jobs.ListAsync(client.GetAsync("api/Group"))));
-        Assert.Equal((ResponseState.BadRequest, Messages.GroupNotFound), await Jobs.RefusedAsync(client.GetAsync($"api/Group/{made["id"]}")));
+        await Books.OkAsync(client.DeleteAsync($"api/Group/{made["id"]}"));
+        Assert.DoesNotContain("مجموعة المراجع", AdminCalls.Values(await AdminCalls.ListAsync(client.GetAsync("api/Group"))));
+        Assert.Equal(Messages.GroupNotFound, await Books.RefusedAsync(client.GetAsync($"api/Group/{made["id"]}")));
     }
 
     [Fact]
     public async Task New_branch_gets_its_inventory_treasury_and_cash_customer_and_is_renamed()
     {
         var (client, _) = await AdminAsync();
-        var branch = await Jobs.ModelAsync(client.PostAsJsonAsync("api/Department", new
+        var branch = await Books.OkAsync(client.PostAsJsonAsync("api/Department", new
         {
             Name = "فرع بنغازي", IsMain = false, ParentNumber = "01", CreateInventory = true, CreateTreasury = true, CreateCashCustomer = true
         }));
         var id = (string)branch["id"]!;
         Assert.Equal(("0101", 2), ((string)branch["number"]!, (int)branch["level"]!));
 
-        var inBranch = ApiFactory.Authorize(api.CreateClient(), (string)(await Jobs.ModelAsync(
+        var inBranch = ApiFactory.Authorize(api.CreateClient(), (string)(await Books.OkAsync(
             client.PostAsJsonAsync("api/Auth/switch-branch", new { BranchId = id })))["token"]!);
-        Assert.Equal(new[] { Titles.DefaultInventory + " - 0101" }, (await Jobs.ListAsync(inBranch.GetAsync("api/Inventory"))).Select(i => (string)i!["name"]!));
-        Assert.Equal(new[] { Titles.MainTreasury }, (await Jobs.ListAsync(inBranch.GetAsync("api/Treasury"))).Select(t => (string)t!["name"]!));
-        var customers = (await Jobs.ModelAsync(inBranch.GetAsync("api/Customer?isCompletedData=false")))["customers"]!.AsArray();
+        Assert.Equal(new[] { Titles.DefaultInventory + " - 0101" }, (await AdminCalls.ListAsync(inBranch.GetAsync("api/Inventory"))).Select(i => (string)i!["name"]!));
+        Assert.Equal(new[] { Titles.MainTreasury }, (await AdminCalls.ListAsync(inBranch.GetAsync("api/Treasury"))).Select(t => (string)t!["name"]!));
+        var customers = (await Books.OkAsync(inBranch.GetAsync("api/Customer?isCompletedData=false")))["customers"]!.AsArray();
         Assert.Equal(new[] { (Titles.CashCustomer, 1) }, customers.Select(c => ((string)c!["name"]!, (int)c["number"]!)));
 
-        await Jobs.ModelAsync(client.PutAsJsonAsync($"api/Department/{id}", new { Name = "فرع بنغازي الجديد", IsMain = false, ParentNumber = "01" }));
-        Assert.Equal("فرع بنغازي الجديد", (string)(await Jobs.ModelAsync(client.GetAsync($"api/Department/{id}")))["name"]!);
-        Assert.Contains("0101 - فرع بنغازي الجديد", Jobs.Values(await Jobs.ListAsync(client.GetAsync("api/Department"))));
+        await Books.OkAsync(client.PutAsJsonAsync($"api/Department/{id}", new { Name = "فرع بنغازي الجديد", IsMain = false, ParentNumber = "01" }));
+        Assert.Equal("فرع بنغازي الجديد", (string)(await Books.OkAsync(client.GetAsync($"api/Department/{id}")))["name"]!);
+        Assert.Contains("0101 - فرع بنغازي الجديد", AdminCalls.Values(await AdminCalls.ListAsync(client.GetAsync("api/Department"))));
     }
 
     [Fact]
     public async Task Branch_without_defaults_gets_none_and_branch_mistakes_are_refused()
     {
         var (client, _) = await AdminAsync();
-        var bare = await Jobs.ModelAsync(client.PostAsJsonAsync("api/Department", new { Name = "فرع سبها", IsMain = false, ParentNumber = "01", NumberSuffix = "07" }));
+        var bare = await Books.OkAsync(client.PostAsJsonAsync("api/Department", new { Name = "فرع سبها", IsMain = false, ParentNumber = "01", NumberSuffix = "07" }));
         Assert.Equal("0107", (string)bare["number"]!);
-        var inBranch = ApiFactory.Authorize(api.CreateClient(), (string)(await Jobs.ModelAsync(
+        var inBranch = ApiFactory.Authorize(api.CreateClient(), (string)(await Books.OkAsync(
             client.PostAsJsonAsync("api/Auth/switch-branch", new { BranchId = bare["id"] })))["token"]!);
-        Assert.Empty(await Jobs.ListAsync(inBranch.GetAsync("api/Inventory")));
-        Assert.Empty(await Jobs.ListAsync(inBranch.GetAsync("api/Treasury")));
+        Assert.Empty(await AdminCalls.ListAsync(inBranch.GetAsync("api/Inventory")));
+        Assert.Empty(await AdminCalls.ListAsync(inBranch.GetAsync("api/Treasury")));
 
-        Assert.Equal((ResponseState.Conflict, Messages.DepartmentNameAlreadyExists), await Jobs.RefusedAsync(
+        Assert.Equal(Messages.DepartmentNameAlreadyExists, await Books.RefusedAsync(
             client.PostAsJsonAsync("api/Department", new { Name = "فرع سبها", IsMain = false, ParentNumber = "01" })));
-        Assert.Equal((ResponseState.Conflict, Messages.MainDepartmentAlreadyExists), await Jobs.RefusedAsync(
+        Assert.Equal(Messages.MainDepartmentAlreadyExists, await Books.RefusedAsync(
             client.PostAsJsonAsync("api/Department", new { Name = "إدارة ثانية", IsMain = true, ParentNumber = "" })));
-        Assert.Equal((ResponseState.NotFound, Messages.DepartmentNotFound), await Jobs.RefusedAsync(
+        Assert.Equal(Messages.DepartmentNotFound, await Books.RefusedAsync(
             client.PostAsJsonAsync("api/Department", new { Name = "فرع مصراتة", IsMain = false, ParentNumber = "99" })));
-        Assert.Contains("اسم الفرع مطلوب", await Jobs.InvalidAsync(client.PostAsJsonAsync("api/Department", new { Name = "", IsMain = false, ParentNumber = "01" })));
+        Assert.Equal("اسم الفرع مطلوب", await Books.RefusedAsync(client.PostAsJsonAsync("api/Department", new { Name = "", IsMain = false, ParentNumber = "01" })));
         // Every branch gets the default payment method's account, so none is ever empty of accounts.
-        Assert.Equal((ResponseState.Unacceptable, Messages.DepartmentHasItem), await Jobs.RefusedAsync(client.DeleteAsync($"api/Department/{bare["id"]}")));
+        Assert.Equal(Messages.DepartmentHasItem, await Books.RefusedAsync(client.DeleteAsync($"api/Department/{bare["id"]}")));
     }
 
     [Fact]
@@ -204,18 +175,18 @@ public class AdministrationTests(ApiFactory api) : IClassFixture<ApiFactory>
         var settings = api.Services.GetRequiredService<ISettingsService>();
         Assert.Equal(7, settings.Get("DateGuard.BackdateWindowDays", 7));
 
-        await Jobs.DoneAsync(client.PutAsJsonAsync("api/Setting", new { Key = "DateGuard.BackdateWindowDays", Value = "30", Scope = 0 }));
-        await Jobs.DoneAsync(client.PutAsJsonAsync("api/Setting", new { Key = "DateGuard.BackdateWindowDays", Value = "3", Scope = 1, ScopeId = branch }));
-        Assert.Equal("30", (string)(await Jobs.ModelAsync(client.GetAsync("api/Setting?scope=0")))["DateGuard.BackdateWindowDays"]!);
-        Assert.Equal("""{"DateGuard.BackdateWindowDays":"3"}""", (await Jobs.ModelAsync(client.GetAsync($"api/Setting?scope=1&scopeId={branch}"))).ToJsonString());
+        await Books.OkAsync(client.PutAsJsonAsync("api/Setting", new { Key = "DateGuard.BackdateWindowDays", Value = "30", Scope = 0 }));
+        await Books.OkAsync(client.PutAsJsonAsync("api/Setting", new { Key = "DateGuard.BackdateWindowDays", Value = "3", Scope = 1, ScopeId = branch }));
+        Assert.Equal("30", (string)(await Books.OkAsync(client.GetAsync("api/Setting?scope=0")))["DateGuard.BackdateWindowDays"]!);
+        Assert.Equal("""{"DateGuard.BackdateWindowDays":"3"}""", (await Books.OkAsync(client.GetAsync($"api/Setting?scope=1&scopeId={branch}"))).ToJsonString());
         Assert.Equal(30, settings.Get("DateGuard.BackdateWindowDays", 7));
 
-        await Jobs.DoneAsync(client.DeleteAsync("api/Setting?key=DateGuard.BackdateWindowDays&scope=0"));
-        Assert.Null((await Jobs.ModelAsync(client.GetAsync("api/Setting?scope=0")))["DateGuard.BackdateWindowDays"]);
+        await Books.OkAsync(client.DeleteAsync("api/Setting?key=DateGuard.BackdateWindowDays&scope=0"));
+        Assert.Null((await Books.OkAsync(client.GetAsync("api/Setting?scope=0")))["DateGuard.BackdateWindowDays"]);
         Assert.Equal(7, settings.Get("DateGuard.BackdateWindowDays", 7));
         Assert.Equal(3, settings.Get("DateGuard.BackdateWindowDays", 7, SettingScope.Department, Guid.Parse(branch)));
 
-        Assert.Equal((ResponseState.BadRequest, "مفتاح الإعداد مطلوب"), await Jobs.RefusedAsync(
+        Assert.Equal("مفتاح الإعداد مطلوب", await Books.RefusedAsync(
             client.PutAsJsonAsync("api/Setting", new { Key = " ", Value = "1", Scope = 0 })));
     }
 
@@ -225,9 +196,9 @@ public class AdministrationTests(ApiFactory api) : IClassFixture<ApiFactory>
         var (client, _) = await AdminAsync();
         const string key = "Email.SmtpPassword.Protected";
 
-        await Jobs.DoneAsync(client.PutAsJsonAsync("api/Setting", new { Key = key, Value = "smtp-secret", Scope = 0 }));
-        Assert.Equal(Setting.ProtectedMask, (string)(await Jobs.ModelAsync(client.GetAsync("api/Setting?scope=0")))[key]!);
-        await Jobs.DoneAsync(client.PutAsJsonAsync("api/Setting", new { Key = key, Value = Setting.ProtectedMask, Scope = 0 }));
+        await Books.OkAsync(client.PutAsJsonAsync("api/Setting", new { Key = key, Value = "smtp-secret", Scope = 0 }));
+        Assert.Equal(Setting.ProtectedMask, (string)(await Books.OkAsync(client.GetAsync("api/Setting?scope=0")))[key]!);
+        await Books.OkAsync(client.PutAsJsonAsync("api/Setting", new { Key = key, Value = Setting.ProtectedMask, Scope = 0 }));
 
         var stored = (await api.Services.GetRequiredService<ISettingsService>().GetAllAsync())[key];
         Assert.NotEqual("smtp-secret", stored);
@@ -240,9 +211,9 @@ public class AdministrationTests(ApiFactory api) : IClassFixture<ApiFactory>
         var (client, _) = await AdminAsync();
         var info = new { Name = "شركة الأمل", CompanyNote = "تجارة عامة", Phone = "0912345678", Email = "info@amal.ly", Image = "", Address = "طرابلس" };
 
-        await Jobs.ModelAsync(client.PostAsJsonAsync("api/client/v1/CompanyInfo/Save", info));
+        await Books.OkAsync(client.PostAsJsonAsync("api/client/v1/CompanyInfo/Save", info));
 
-        var loaded = await Jobs.ModelAsync(client.GetAsync("api/client/v1/CompanyInfo/Load"));
+        var loaded = await Books.OkAsync(client.GetAsync("api/client/v1/CompanyInfo/Load"));
         Assert.Equal((info.Name, info.CompanyNote, info.Phone, info.Email, info.Address),
             ((string)loaded["name"]!, (string)loaded["companyNote"]!, (string)loaded["phone"]!, (string)loaded["email"]!, (string)loaded["address"]!));
     }
@@ -258,21 +229,21 @@ public class FiscalYearTests(ApiFactory api) : IClassFixture<ApiFactory>
     {
         var client = await api.SignedInClientAsync();
         var code = $"FY{DateTime.Now.Year - 3}";
-        var created = await Jobs.ModelAsync(client.PostAsJsonAsync("api/FiscalYear",
+        var created = await Books.OkAsync(client.PostAsJsonAsync("api/FiscalYear",
             new { Code = code, StartDate = new DateTime(DateTime.Now.Year - 3, 1, 1), EndDate = new DateTime(DateTime.Now.Year - 3, 12, 31) }));
         var id = (string)created["key"]!;
         Assert.Equal(code, (string)created["value"]!);
-        Assert.Contains(await Jobs.ListAsync(client.GetAsync("api/FiscalYear")), year => (string)year!["code"]! == code);
-        var read = await Jobs.ModelAsync(client.GetAsync($"api/FiscalYear/{id}"));
+        Assert.Contains(await AdminCalls.ListAsync(client.GetAsync("api/FiscalYear")), year => (string)year!["code"]! == code);
+        var read = await Books.OkAsync(client.GetAsync($"api/FiscalYear/{id}"));
         Assert.Equal((1, null), ((int)read["status"]!, (DateTime?)read["closedAt"]));
 
-        await Jobs.DoneAsync(client.PostAsync($"api/FiscalYear/{id}/close", null));
-        read = await Jobs.ModelAsync(client.GetAsync($"api/FiscalYear/{id}"));
+        await Books.OkAsync(client.PostAsync($"api/FiscalYear/{id}/close", null));
+        read = await Books.OkAsync(client.GetAsync($"api/FiscalYear/{id}"));
         Assert.Equal(2, (int)read["status"]!);
         Assert.NotNull((DateTime?)read["closedAt"]);
 
-        Assert.Equal(ResponseState.Conflict, (await Jobs.RefusedAsync(client.PostAsync($"api/FiscalYear/{id}/close", null))).State);
-        Assert.Contains("رمز السنة المالية موجود مسبقاً", await Jobs.InvalidAsync(client.PostAsJsonAsync("api/FiscalYear",
+        Assert.Equal("FiscalYear already closed.", await Books.RefusedAsync(client.PostAsync($"api/FiscalYear/{id}/close", null)));
+        Assert.Equal("رمز السنة المالية موجود مسبقاً", await Books.RefusedAsync(client.PostAsJsonAsync("api/FiscalYear",
             new { Code = code, StartDate = new DateTime(2001, 1, 1), EndDate = new DateTime(2001, 12, 31) })));
     }
 
@@ -280,22 +251,22 @@ public class FiscalYearTests(ApiFactory api) : IClassFixture<ApiFactory>
     public async Task Closing_the_year_zeroes_revenues_and_expenses_into_profit_then_capital_and_refuses_later_entries()
     {
         var client = await api.SignedInClientAsync();
-        await Jobs.ModelAsync(client.PostAsJsonAsync("api/Expense", new { Name = "كهرباء", Classification = 1 }));
-        var accounts = await Jobs.ListAsync(client.GetAsync("api/Account"));
-        string Account(string name) => Jobs.KeyOf(accounts, name);
-        var user = (string)(await Jobs.ListAsync(client.GetAsync("api/User")))[0]!["key"]!;
-        var branch = Jobs.KeyOf(await Jobs.ListAsync(client.GetAsync("api/Department")), "01 - الادارة الرئيسية");
+        await Books.OkAsync(client.PostAsJsonAsync("api/Expense", new { Name = "كهرباء", Classification = 1 }));
+        var accounts = await AdminCalls.ListAsync(client.GetAsync("api/Account"));
+        string Account(string name) => AdminCalls.KeyOf(accounts, name);
+        var user = (string)(await AdminCalls.ListAsync(client.GetAsync("api/User")))[0]!["key"]!;
+        var branch = AdminCalls.KeyOf(await AdminCalls.ListAsync(client.GetAsync("api/Department")), "01 - الادارة الرئيسية");
         Task<HttpResponseMessage> Transfer(int number, decimal value, string debit, string credit) => client.PostAsJsonAsync("api/AccountTransfer",
             new { Number = number, Date = DateTime.Now, Value = value, Note = "", DebitAccountId = Account(debit), CreditAccountId = Account(credit), UserId = user });
-        await Jobs.ModelAsync(Transfer(1, 150m, "كهرباء", "الخزينة الرئيسية"));
-        await Jobs.ModelAsync(Transfer(2, 400m, "الخزينة الرئيسية", "مبيعات"));
+        await Books.OkAsync(Transfer(1, 150m, "كهرباء", "الخزينة الرئيسية"));
+        await Books.OkAsync(Transfer(2, 400m, "الخزينة الرئيسية", "مبيعات"));
 
-        var year = (await Jobs.ListAsync(client.GetAsync("api/FiscalYear"))).Single(y => (int)y!["status"]! == 1)!;
-        await Jobs.DoneAsync(client.PostAsync($"api/FiscalYear/{year["id"]}/close", null));
+        var year = (await AdminCalls.ListAsync(client.GetAsync("api/FiscalYear"))).Single(y => (int)y!["status"]! == 1)!;
+        await Books.OkAsync(client.PostAsync($"api/FiscalYear/{year["id"]}/close", null));
 
         async Task<(decimal Debit, decimal Credit)> Closing(string name)
         {
-            var ledger = await Jobs.ModelAsync(client.GetAsync(
+            var ledger = await Books.OkAsync(client.GetAsync(
                 $"api/Account/{Account(name)}/ledger?startDate={year["startDate"]}&endDate={year["endDate"]}&departmentId={branch}"));
             var lines = ledger["entries"]!.AsArray().Where(e => (string)e!["note"]! != "سند تحويل بين حسابين").ToArray();
             return (lines.Sum(e => (decimal)e!["debtor"]!), lines.Sum(e => (decimal)e!["creditor"]!));
@@ -306,7 +277,6 @@ public class FiscalYearTests(ApiFactory api) : IClassFixture<ApiFactory>
         Assert.Equal((0m, 250m), await Closing("راسمال"));
         Assert.Equal((0m, 0m), await Closing("الخزينة الرئيسية"));
 
-        Assert.Equal((ResponseState.Unacceptable, string.Format(Messages.DateInClosedFiscalYear, DateTime.Now.ToString("dd/MM/yyyy"))),
-            await Jobs.RefusedAsync(Transfer(3, 10m, "كهرباء", "الخزينة الرئيسية")));
+        Assert.Equal(string.Format(Messages.DateInClosedFiscalYear, DateTime.Now.ToString("dd/MM/yyyy")), await Books.RefusedAsync(Transfer(3, 10m, "كهرباء", "الخزينة الرئيسية")));
     }
 }

@@ -31,16 +31,16 @@ public class EventStoreTests(OutboxKeptApiFactory api) : IClassFixture<OutboxKep
     private async Task<HttpClient> ClientAsync()
     {
         var client = await api.SignedInClientAsync();
-        await Jobs.DoneAsync(client.PutAsJsonAsync("api/Setting", new { Key = "EventSourcing.Enabled", Value = "true", Scope = 0 }));
+        await Books.OkAsync(client.PutAsJsonAsync("api/Setting", new { Key = "EventSourcing.Enabled", Value = "true", Scope = 0 }));
         return client;
     }
 
     private static async Task<string> GroupWithHistoryAsync(HttpClient client, string name, bool delete)
     {
-        var id = (string)(await Jobs.ModelAsync(client.PostAsJsonAsync("api/Group", new { Name = name, PermissionNames = new[] { "ViewUser" } })))["id"]!;
-        await Jobs.ModelAsync(client.PutAsJsonAsync($"api/Group/{id}", new { Name = name + " 2", PermissionNames = new[] { "ViewUser" } }));
+        var id = (string)(await Books.OkAsync(client.PostAsJsonAsync("api/Group", new { Name = name, PermissionNames = new[] { "ViewUser" } })))["id"]!;
+        await Books.OkAsync(client.PutAsJsonAsync($"api/Group/{id}", new { Name = name + " 2", PermissionNames = new[] { "ViewUser" } }));
         if (delete)
-            await Jobs.DoneAsync(client.DeleteAsync($"api/Group/{id}"));
+            await Books.OkAsync(client.DeleteAsync($"api/Group/{id}"));
         return id;
     }
 
@@ -50,7 +50,7 @@ public class EventStoreTests(OutboxKeptApiFactory api) : IClassFixture<OutboxKep
         var client = await ClientAsync();
         var group = await GroupWithHistoryAsync(client, "مجموعة الأرشيف", delete: true);
 
-        var browsed = await Jobs.ModelAsync(client.GetAsync($"api/EventStore/browse?page=1&pageSize=25&search={group}"));
+        var browsed = await Books.OkAsync(client.GetAsync($"api/EventStore/browse?page=1&pageSize=25&search={group}"));
         var items = browsed["items"]!.AsArray();
         Assert.Equal(3, (int)browsed["total"]!);
         Assert.Equal(new[] { ("Deleted", 3L), ("Updated", 2L), ("Created", 1L) }, items.Select(e => ((string)e!["eventType"]!, (long)e["sequenceNumber"]!)));
@@ -58,17 +58,17 @@ public class EventStoreTests(OutboxKeptApiFactory api) : IClassFixture<OutboxKep
         var updated = JsonNode.Parse((string)items[1]!["payload"]!)!["data"]!;
         Assert.Equal(("مجموعة الأرشيف 2", "مجموعة الأرشيف"), ((string)updated["name"]!, (string)updated["oldName"]!));
 
-        var page = await Jobs.ModelAsync(client.GetAsync($"api/EventStore/browse?page=2&pageSize=2&search={group}"));
+        var page = await Books.OkAsync(client.GetAsync($"api/EventStore/browse?page=2&pageSize=2&search={group}"));
         Assert.Equal((3, 1L), ((int)page["total"]!, (long)page["items"]![0]!["sequenceNumber"]!));
-        var deleted = await Jobs.ModelAsync(client.GetAsync("api/EventStore/browse?aggregateType=Group&eventType=Deleted"));
+        var deleted = await Books.OkAsync(client.GetAsync("api/EventStore/browse?aggregateType=Group&eventType=Deleted"));
         Assert.Equal(group, (string)deleted["items"]!.AsArray().Single()!["aggregateId"]!);
         var later = Uri.EscapeDataString(DateTime.Now.AddDays(1).ToString("o"));
-        Assert.Equal(0, (int)(await Jobs.ModelAsync(client.GetAsync($"api/EventStore/browse?from={later}")))["total"]!);
+        Assert.Equal(0, (int)(await Books.OkAsync(client.GetAsync($"api/EventStore/browse?from={later}")))["total"]!);
 
-        var stats = await Jobs.ModelAsync(client.GetAsync("api/EventStore/stats"));
-        var all = await Jobs.ModelAsync(client.GetAsync("api/EventStore/browse"));
+        var stats = await Books.OkAsync(client.GetAsync("api/EventStore/stats"));
+        var all = await Books.OkAsync(client.GetAsync("api/EventStore/browse"));
         Assert.Equal((int)all["total"]!, (int)stats["total"]!);
-        var groups = await Jobs.ModelAsync(client.GetAsync("api/EventStore/browse?aggregateType=Group"));
+        var groups = await Books.OkAsync(client.GetAsync("api/EventStore/browse?aggregateType=Group"));
         Assert.Equal((int)groups["total"]!, (int)stats["aggregateTypes"]!.AsArray().Single(t => (string)t!["aggregateType"]! == "Group")!["count"]!);
         Assert.Superset(new HashSet<string> { "Created", "Updated", "Deleted" }, stats["eventTypes"]!.AsArray().Select(t => (string)t!).ToHashSet());
         Assert.True((DateTime)stats["firstAt"]! <= (DateTime)stats["lastAt"]!);
@@ -97,7 +97,7 @@ public class EventStoreTests(OutboxKeptApiFactory api) : IClassFixture<OutboxKep
     public async Task Retry_puts_a_failed_outbox_message_back_in_the_queue()
     {
         var client = await ClientAsync();
-        await Jobs.ModelAsync(client.PostAsJsonAsync("api/Bank", new { Name = "مصرف الصحارى" }));
+        await Books.OkAsync(client.PostAsJsonAsync("api/Bank", new { Name = "مصرف الصحارى" }));
         using var scope = api.Services.CreateScope();
         var outbox = scope.ServiceProvider.GetRequiredService<IOutboxMessageRepository>();
         var message = (await outbox.GetPendingAsync()).Single(m => m.TopicName == "default.bank.created");
