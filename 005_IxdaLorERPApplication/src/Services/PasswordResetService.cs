@@ -225,7 +225,7 @@ public class PasswordResetService(
 		await _unitOfWork.CompleteAsync();
 
 		// The temporary password is returned in plain text once; only its hash is stored.
-		return Response.Success(temporaryPassword);
+		return Response.Success<string>(temporaryPassword);
 	}
 
 	/// <summary>
