@@ -10,7 +10,8 @@
 // Run: dotnet run --project stubs/SqlServerStandIn (it runs in the Api's folder and reads the Api's
 // appsettings.json). The file is SqlServerStandIn:DataSource, by default IxdaLorERP.db beside this
 // program; a missing file starts a fresh database. The Api's tests apply the same IHostingStartup to
-// their WebApplicationFactory<Program>.
+// their WebApplicationFactory<Program>. Run this way, the Api also reaches the card gateway's stand-in
+// (stubs/MoamalatBilling).
 //
 // What still cannot run on it (also in the README, "Stand-ins"):
 // - T-SQL with no SQLite form: table variables (DECLARE @Batch TABLE), TOP inside a subquery, TRY_CAST,
@@ -39,8 +40,10 @@ public sealed class StandIn : IHostingStartup
 
     public static void Main(string[] args)
     {
-        // The Api's builder runs this assembly's IHostingStartup before the program's registrations.
-        Environment.SetEnvironmentVariable("ASPNETCORE_HOSTINGSTARTUPASSEMBLIES", typeof(StandIn).Assembly.GetName().Name);
+        // The Api's builder runs this assembly's IHostingStartup, and the card gateway's billing stand-in's,
+        // before the program's registrations.
+        Environment.SetEnvironmentVariable("ASPNETCORE_HOSTINGSTARTUPASSEMBLIES",
+            $"{typeof(StandIn).Assembly.GetName().Name};{typeof(MoamalatBilling.BillingService).Assembly.GetName().Name}");
         typeof(Program).Assembly.EntryPoint!.Invoke(null, [args]);
     }
 
