@@ -14,10 +14,9 @@
 // (stubs/MoamalatBilling).
 //
 // What still cannot run on it (also in the README, "Stand-ins"):
-// - T-SQL with no SQLite form: table variables (DECLARE @Batch TABLE), TOP inside a subquery, TRY_CAST,
-//   UPDATE <alias> ... FROM. The Seeder uses them in its InventoryDetails item-name backfill, its
-//   renumbering of clashing rows without a department and its stored-event department backfill; each
-//   runs only when old rows need it, never on a fresh database.
+// - T-SQL forms TSqlDialect does not rewrite (named in its header): TOP in a UNION, TOP PERCENT/WITH
+//   TIES, UPDATE ... FROM whose target is not the first table, scalar variables, TRY_CAST to other
+//   types than UNIQUEIDENTIFIER.
 // - rowversion columns are not stamped, so there is no optimistic concurrency check.
 // - SQLite's = and ORDER BY are case-sensitive where SQL Server's default collation is not; a [ in
 //   searched text reads as a LIKE class, as EF Core's SQLite provider does not escape it.

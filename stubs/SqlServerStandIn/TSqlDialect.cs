@@ -1,9 +1,13 @@
 // Part of the SQL Server stand-in (see StandIn.cs): the T-SQL that the program's statements and column
 // defaults use, on SQLite. Each connection gets the T-SQL functions, doing their work: GETDATE, NEWID,
-// JSON_VALUE, DATEPART, and LIKE with T-SQL's patterns ([a-z], [^0-9], case-insensitive). Each command
-// has the T-SQL forms SQLite cannot parse put in SQLite's: N'text' literals, (max) sizes of column
-// types, ISNULL( (a keyword in SQLite) as IFNULL(, DATEPART's bare date part, and a leading SELECT TOP n
-// as LIMIT n.
+// JSON_VALUE, DATEPART, TRY_CAST to UNIQUEIDENTIFIER, and LIKE with T-SQL's patterns ([a-z], [^0-9],
+// case-insensitive). Each command has the T-SQL forms SQLite cannot parse put in SQLite's: N'text'
+// literals, (max) sizes of column types, ISNULL( (a keyword in SQLite) as IFNULL(, DATEPART's bare date
+// part, TRY_CAST(x AS type) as TRY_CAST(x, 'type'), a table variable (DECLARE @t TABLE) as a temporary
+// table, TOP (n) / TOP n of any SELECT (subqueries too) as LIMIT n, and UPDATE alias SET alias.col = ...
+// FROM table alias [INNER] JOIN ... ON ... as SQLite's UPDATE table AS alias SET col = ... FROM ...
+// WHERE join-condition. Not rewritten: TOP in a UNION, TOP PERCENT/WITH TIES, an UPDATE ... FROM whose
+// target is not the first table, scalar variables (DECLARE @x type).
 using System.Collections.Concurrent;
 using System.Data.Common;
 using System.Globalization;
@@ -18,6 +22,14 @@ namespace SqlServerStandIn;
 internal sealed class TSqlDialect : DbCommandInterceptor, IDbConnectionInterceptor
 {
     private static readonly ConcurrentDictionary<(string, string?), Regex> LikePatterns = new();
+
+    private static readonly Regex TopPattern = new(@"(?<=\bSELECT\s+(?:DISTINCT\s+)?)TOP\s*(?:\(\s*(\d+)\s*\)|(\d+)(?=\s))\s*", RegexOptions.IgnoreCase);
+
+    // UPDATE alias SET alias.col = ... FROM table alias [[INNER] JOIN source ON condition [joins]] [WHERE w]: SQLite's
+    // UPDATE table AS alias SET col = ... [FROM source joins] WHERE condition AND (w).
+    private static readonly Regex UpdateFromPattern = new(@"\bUPDATE\s+(?<alias>\w+)\s+SET\s+(?<set>[^;]+?)\s+FROM\s+(?<table>[\w\[\].]+)\s+(?:AS\s+)?\k<alias>\b"
+        + @"(?:\s+(?:INNER\s+)?JOIN\s+(?<source>[^;]+?)\s+ON\s+(?<on>[^;]+?)(?<joins>\s+(?:(?:INNER|LEFT|CROSS)\s+)?JOIN\s[^;]*?)?)?"
+        + @"(?:\s+WHERE\s+(?<where>[^;]+?))?(?=\s*;|\s*$)", RegexOptions.IgnoreCase);
 
     public void ConnectionOpened(DbConnection connection, ConnectionEndEventData eventData) => AddFunctions((SqliteConnection)connection);
 
@@ -40,10 +52,35 @@ internal sealed class TSqlDialect : DbCommandInterceptor, IDbConnectionIntercept
         // ISNULL is a keyword in SQLite (x ISNULL); its IFNULL does the same work.
         sql = Regex.Replace(sql, @"\bISNULL\s*\(", "IFNULL(", RegexOptions.IgnoreCase);
         sql = Regex.Replace(sql, @"\bDATEPART\(\s*(\w+)\s*,", "DATEPART('$1',", RegexOptions.IgnoreCase);
-        var top = Regex.Match(sql, @"^(\s*SELECT\s+)TOP\s*\(?\s*(\d+)\s*\)?\s", RegexOptions.IgnoreCase);
-        if (top.Success)
-            sql = top.Groups[1].Value + sql[top.Length..].TrimEnd().TrimEnd(';') + " LIMIT " + top.Groups[2].Value;
-        return sql;
+        sql = Regex.Replace(sql, @"\bTRY_CAST\((.+?)\s+AS\s+(\w+)\s*\)", "TRY_CAST($1, '$2')", RegexOptions.IgnoreCase);
+        // A table variable is a temporary table of the connection, made afresh by the command declaring it.
+        foreach (Match variable in Regex.Matches(sql, @"\bDECLARE\s+@(\w+)\s+TABLE\b", RegexOptions.IgnoreCase))
+            sql = Regex.Replace(sql, $@"(?<![\w""])@{variable.Groups[1].Value}\b", $"\"@{variable.Groups[1].Value}\"");
+        sql = Regex.Replace(sql, @"\bDECLARE\s+(""@\w+"")\s+TABLE\b", "DROP TABLE IF EXISTS temp.$1; CREATE TEMP TABLE $1", RegexOptions.IgnoreCase);
+        // TOP of any SELECT, a subquery's too, as LIMIT at the end of that SELECT: before the parenthesis
+        // closing it or the end of its statement.
+        for (var top = TopPattern.Match(sql); top.Success; top = TopPattern.Match(sql))
+        {
+            var end = top.Index + top.Length;
+            for (var depth = 0; end < sql.Length && (depth > 0 || sql[end] is not (')' or ';')); end++)
+                if (sql[end] == '\'')
+                    end = sql.IndexOf('\'', end + 1) is var close and >= 0 ? close : sql.Length - 1;
+                else
+                    depth += sql[end] == '(' ? 1 : sql[end] == ')' ? -1 : 0;
+            var last = sql[..end].TrimEnd().Length;
+            sql = sql[..top.Index] + sql[(top.Index + top.Length)..last] + " LIMIT " + top.Groups[1].Value + top.Groups[2].Value + sql[last..];
+        }
+        return UpdateFromPattern.Replace(sql, update =>
+        {
+            var alias = update.Groups["alias"].Value;
+            var set = Regex.Replace(update.Groups["set"].Value, $@"(^|,\s*){alias}\.(?=\[?\w+\]?\s*=)", "$1");
+            var where = update.Groups["on"].Success
+                ? update.Groups["on"].Value + (update.Groups["where"].Success ? $" AND ({update.Groups["where"].Value})" : "")
+                : update.Groups["where"].Value;
+            return $"UPDATE {update.Groups["table"].Value} AS {alias} SET {set}"
+                   + (update.Groups["source"].Success ? $" FROM {update.Groups["source"].Value}{update.Groups["joins"].Value}" : "")
+                   + (where.Length > 0 ? " WHERE " + where : "");
+        });
     }
 
     private static void AddFunctions(SqliteConnection connection)
@@ -54,6 +91,10 @@ internal sealed class TSqlDialect : DbCommandInterceptor, IDbConnectionIntercept
         connection.CreateFunction("NEWID", () => Guid.NewGuid().ToString().ToUpperInvariant());
         connection.CreateFunction("JSON_VALUE", (string? json, string? path) => JsonValue(json, path));
         connection.CreateFunction("DATEPART", (string part, string? date) => date is null ? (int?)null : DatePart(part, date));
+        // TRY_CAST(x AS UNIQUEIDENTIFIER), written TRY_CAST(x, 'UNIQUEIDENTIFIER'): the Guid as EF Core stores it, or null.
+        connection.CreateFunction("TRY_CAST", (string? value, string type) => type.Equals("uniqueidentifier", StringComparison.OrdinalIgnoreCase)
+            ? Guid.TryParse(value, out var guid) ? guid.ToString().ToUpperInvariant() : null
+            : throw new NotSupportedException("TRY_CAST AS " + type));
         connection.CreateFunction("like", (string? pattern, string? value) => Like(pattern, value, null));
         connection.CreateFunction("like", (string? pattern, string? value, string? escape) => Like(pattern, value, escape));
     }

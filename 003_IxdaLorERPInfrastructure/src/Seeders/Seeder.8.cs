@@ -143,32 +143,8 @@ INNER JOIN renumbered r ON r.[Id] = t.[Id];
             WITH picked AS (
                 SELECT
                     d.Id AS DetailId,
-                    (SELECT TOP 1 i2.Name FROM Barcodes b2
-                     INNER JOIN Items i2 ON i2.Id = b2.ItemId
-                     WHERE b2.ItemId = d.ItemId
-                     ORDER BY b2.CreatedAt DESC) AS NewName
-                FROM InventoryDetails d
-                INNER JOIN @Batch b ON b.Id = d.Id
-            )
-            UPDATE d
-            SET d.ItemName = p.NewName
-            FROM InventoryDetails d
-            INNER JOIN picked p ON p.DetailId = d.Id
-            WHERE p.NewName IS NOT NULL AND p.NewName <> N'';";
-
-        // Runs after the item pass and picks only rows still without a name, so a row already
-        // named by ItemId is not overwritten through its barcode.
-        const string batchedBarcodeBackfill = @"
-            DECLARE @Batch TABLE (Id UNIQUEIDENTIFIER NOT NULL);
-            DELETE FROM @Batch;
-            INSERT INTO @Batch SELECT TOP (10000) Id FROM InventoryDetails WHERE BarcodeId IS NOT NULL AND (ItemName IS NULL OR ItemName = N'');
-
-            WITH picked AS (
-                SELECT
-                    d.Id AS DetailId,
-                    (SELECT TOP 1 i.Name FROM Barcodes b
-                     INNER JOIN Items i ON i.Id = b.ItemId
-                     WHERE b.Id = d.BarcodeId) AS NewName
+                    (SELECT TOP 1 i2.Name FROM Items i2
+                     WHERE i2.Id = d.ItemId) AS NewName
                 FROM InventoryDetails d
                 INNER JOIN @Batch b ON b.Id = d.Id
             )
@@ -179,7 +155,6 @@ INNER JOIN renumbered r ON r.[Id] = t.[Id];
             WHERE p.NewName IS NOT NULL AND p.NewName <> N'';";
 
         await context.Database.ExecuteSqlRawAsync(batchedItemBackfill);
-        await context.Database.ExecuteSqlRawAsync(batchedBarcodeBackfill);
     }
 
     public static async Task BackfillStoredEventDepartmentsAsync(ERPDbContext context)
