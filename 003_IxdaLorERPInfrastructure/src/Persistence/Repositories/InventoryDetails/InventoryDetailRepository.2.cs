@@ -199,22 +199,16 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.InventoryDetails
 
         public async Task ResyncItemNamesAsync(Guid? itemId = null)
         {
-            // Only rows whose Name, NameLower or IsKit differ from the item, or are null, get
-            // updated. Rows whose Name starts with cache_miss_ are never touched. A null itemId
-            // updates all items. IsKit is set to 1 whenever the item's IsKit is not null.
+            // Only rows whose ItemName (the sort key) differs from the item's name, or is null, get
+            // updated. A null itemId updates all items.
             await _context.Database.ExecuteSqlInterpolatedAsync(
             $@"
 UPDATE id
-SET    id.Name       = i.Name,
-       id.NameLower  = i.NameLower,
-       id.IsKit      = CAST(CASE WHEN i.IsKit IS NULL THEN 0 ELSE 1 END AS bit)
-FROM   [IxdaLor.ERP].[InventoryDetails] id
-JOIN   [IxdaLor.ERP].[Items]           i  ON i.Id  = id.ItemId
+SET    id.ItemName   = i.Name
+FROM   [InventoryDetails] id
+JOIN   [Items]           i  ON i.Id  = id.ItemId
 WHERE  ({itemId} IS NULL OR id.ItemId = {itemId})
-  AND  ISNULL(id.Name, N'') NOT LIKE  N'cache_miss_%'
-  AND  (id.Name   IS NULL OR ISNULL(id.Name,N'')               <> i.Name
-       OR id.NameLower IS NULL OR ISNULL(id.NameLower,N'')     <> i.NameLower
-       OR id.IsKit    <> CAST(CASE WHEN i.IsKit IS NULL THEN 0 ELSE 1 END AS bit))"
+  AND  (id.ItemName IS NULL OR ISNULL(id.ItemName,N'')         <> i.Name)"
             );
         }
     }
