@@ -246,7 +246,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                         targetAccount.Name.ToString(),
                         ItemMovementType.PurchaseBill,
                         invoiceNumber,
-                        (purchasePrice * currencePrice + newInvoicedetail.TotalExpenses / quantity) * newInvoicedetail.Quantity * -1,
+                        (purchasePrice * currencePrice + newInvoicedetail.TotalExpenses / quantity) * quantity * -1,
                         (Guid)CurrentUser.CurrentBranchId!
                     );
 

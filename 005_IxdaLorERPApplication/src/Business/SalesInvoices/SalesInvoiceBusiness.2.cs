@@ -102,7 +102,7 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
             invoiceNumber, model.Type,
             model.TotalValue, totalReduction, model.NetValue,
             model.PaidValue, model.Date, model.Note,
-            targetAccount, paymentAccount, marketerAccount, inventory, user, salesInvoiceDetails);
+            targetAccount, paymentAccount, marketerAccount, inventory, user, salesInvoiceDetails, isCertified: false);
         salesInvoice.SetClientRequestId(model.ClientRequestId);
         salesInvoice.SetDepartmentId(CurrentUser.CurrentBranchId!.Value);
         var fx = await ApplyForeignAndShipAsync(salesInvoice, model);

@@ -22,6 +22,6 @@ namespace IxdaLor.ERP.Application.Dtos.Send.SalesInvoices.V1
         /// <summary>
         /// Built from the number carried in the payload, so no lookup is needed after deletion.
         /// </summary>
-        public string BuildAuditDescription() => string.Format(Messages.DeleteMessageNumber, "فاتورة مبيعات", Number);
+        public string BuildAuditDescription() => string.Format(Messages.DeleteMessageNumber, "فاتورة مبيعات", Number, Number);
     }
 }

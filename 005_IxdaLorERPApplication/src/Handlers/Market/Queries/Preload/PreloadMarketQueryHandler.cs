@@ -42,7 +42,7 @@ public class PreloadMarketQueryHandler : IQueryHandler<PreloadMarketQuery, PreLo
         }
 
         // جلب آخر رقم وسيط - Get last market number
-        int number = await _unitOfWork.Customers.GetMaxNumberAsync(CustomerType.Marketer);
+        int number = await _unitOfWork.Customers.GetMaxNumberAsync(CustomerType.Market);
 
         // جلب قائمة المدن - Get cities list
         var cities = await _unitOfWork.Places.GetAllAsync<Core.Shared.KeyValuePair>(PlaceType.City, AsPlace.KeyValuePair);

@@ -39,9 +39,8 @@ namespace IxdaLor.ERP.Application.Handlers.Supplier.Queries.GetSupplier
             if (!_currentUser.HasPermission(EnumPermission.ViewSupplier))
                 return Response.Fail<OutputModel>(ResponseState.Unauthorized, Messages.DontHavePermission);
 
-            // No ignoreDeleted argument is passed here, so deleted suppliers are treated by the
-            // repository's default.
-            var supplier = await _unitOfWork.Suppliers.FindAsync(request.Id);
+            // The account and the place chain are loaded with it, as ToModel reads them.
+            var supplier = await _unitOfWork.Suppliers.FindAsync(request.Id, true);
 
             if (supplier is null)
                 return Response.Fail<OutputModel>(ResponseState.NotFound, Messages.SupplierNotFound);
