@@ -36,7 +36,8 @@ public class InterBranchAccountResolver : IInterBranchAccountResolver
     private async Task<Account> EnsureAccountAsync(Guid ownerDepartmentId, Guid partnerDepartmentId, CancellationToken cancellationToken)
     {
         // Both branches' rows are read, whatever branch the context is filtered to.
-        var existing = await _context.Accounts.IgnoreQueryFilters()
+        var existing = _context.Accounts.Local.FirstOrDefault(a => a.DepartmentId == ownerDepartmentId && a.PartnerDepartmentId == partnerDepartmentId)
+            ?? await _context.Accounts.IgnoreQueryFilters()
             .FirstOrDefaultAsync(a => a.DepartmentId == ownerDepartmentId && a.PartnerDepartmentId == partnerDepartmentId, cancellationToken);
         if (existing != null)
             return existing;
