@@ -106,7 +106,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
             return _validation.Response;
 
         // The entity is loaded with tracking even though this path only reads it.
-        var manufacturing = await UnitOfWork.Manufacturings.FindAsync(id);
+        var manufacturing = await UnitOfWork.Manufacturings.FindAsync(id, true);
         if (manufacturing == null)
             return Response.Fail(ResponseState.NotFound, "عملية التصنيع غير موجودة");
 
@@ -293,7 +293,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
         // حساب الكمية المنتجة من المنتجات التامة لتوزيع تكلفة المصاريف
         foreach (var detailModel in model.ProcessDetails.Where(d => d.DetailType == DetailType.FinishedProduct))
         {
-            var finishedItemMeasureUnit = await UnitOfWork.ItemMeasureUnit.FindAsync(detailModel.ItemMeasureUnitId);
+            var finishedItemMeasureUnit = await UnitOfWork.ItemMeasureUnit.GetItemMeasureUnitByMeasureUnitIdItemId(detailModel.ItemMeasureUnitId, detailModel.ItemId);
             if (finishedItemMeasureUnit != null)
             {
                 totalFinishedQuantity += detailModel.Quantity * (decimal)finishedItemMeasureUnit.Quantity;
@@ -636,7 +636,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
         if (!WriteGuard.CanPerformFinancialOperation(out var guardBlocked))
             return guardBlocked;
 
-        var process = await UnitOfWork.Manufacturings.FindAsync(id);
+        var process = await UnitOfWork.Manufacturings.FindAsync(id, true);
         if (process == null)
             return Response.Fail(ResponseState.NotFound, "عملية التصنيع غير موجودة");
         // Ownership is checked on both the stored process's inventory and the new inventory from
@@ -1061,7 +1061,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
         decimal totalFinishedQuantity = 0;
         foreach (var detailModel in model.ProcessDetails.Where(d => d.DetailType == DetailType.FinishedProduct))
         {
-            var finishedItemMeasureUnit = await UnitOfWork.ItemMeasureUnit.FindAsync(detailModel.ItemMeasureUnitId);
+            var finishedItemMeasureUnit = await UnitOfWork.ItemMeasureUnit.GetItemMeasureUnitByMeasureUnitIdItemId(detailModel.ItemMeasureUnitId, detailModel.ItemId);
             if (finishedItemMeasureUnit != null)
             {
                 totalFinishedQuantity += detailModel.Quantity * (decimal)finishedItemMeasureUnit.Quantity;
@@ -1408,7 +1408,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
         if (!WriteGuard.CanPerformFinancialOperation(out var guardBlocked))
             return guardBlocked;
 
-        var process = await UnitOfWork.Manufacturings.FindAsync(id);
+        var process = await UnitOfWork.Manufacturings.FindAsync(id, true);
         if (process == null)
             return Response.Fail(ResponseState.NotFound, "عملية التصنيع غير موجودة");
         if (!WriteGuard.CheckOwnership(process.Inventory?.DepartmentId, out var processOwnershipBlocked))
