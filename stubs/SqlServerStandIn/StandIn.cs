@@ -17,6 +17,8 @@
 //   UPDATE <alias> ... FROM. The Seeder uses them in its InventoryDetails item-name backfill, its
 //   renumbering of clashing rows without a department and its stored-event department backfill; each
 //   runs only when old rows need it, never on a fresh database.
+// - A projection that needs SQL Server's APPLY: the catalogue sync's page and items by ids (api/CatalogSync
+//   and its items route) take an item's first unit as an object; EF Core's SQLite provider refuses them.
 // - rowversion columns are not stamped, so there is no optimistic concurrency check.
 // - SQLite's = and ORDER BY are case-sensitive where SQL Server's default collation is not; a [ in
 //   searched text reads as a LIKE class, as EF Core's SQLite provider does not escape it.
