@@ -1,0 +1,138 @@
+using System.IdentityModel.Tokens.Jwt;
+using System.Net;
+using System.Net.Http.Json;
+using System.Text.Json.Nodes;
+using IxdaLor.ERP.Core.Resources;
+
+namespace IxdaLor.ERP.Api.Tests;
+
+/// <summary>
+/// Calls the stock, purchasing and sales tests share: an item sold by the piece and by the box,
+/// a supplier, a purchase, an item's quantity in an inventory and the signed-in user's id.
+/// </summary>
+internal static class Trade
+{
+    /// <summary>
+    /// A new item sold by the piece at 10 (barcode + "1") and by the box of 12 at 110 (barcode + "12").
+    /// </summary>
+    public static async Task<(string Item, string Piece, string Box)> BoxedItemAsync(this HttpClient client, string name, string barcode)
+    {
+        var preload = await client.GetOkAsync("api/Item/preload");
+        string Unit(string unit) => (string)preload["meagureUnits"]!.AsArray().First(u => (string)u!["value"]! == unit)!["key"]!;
+        var (piece, box) = (Unit("قطعة"), Unit("صندوق"));
+        var item = await client.PostOkAsync("api/Item", new
+        {
+            Name = name, ItemNumber = (int)preload["lastItemNumber"]! + 1, CategoryId = (string)preload["categoryIn"]!["thirdCategory"]!["key"]!,
+            ItemMeasureUnits = new[]
+            {
+                new { MeasureUnitId = piece, Quantity = 1, Price = 10m, Barcode = barcode + "1" },
+                new { MeasureUnitId = box, Quantity = 12, Price = 110m, Barcode = barcode + "12" }
+            }
+        });
+        return ((string)item["id"]!, piece, box);
+    }
+
+    public static async Task<decimal> QuantityAsync(this HttpClient client, string inventory, string item)
+        => (decimal)(await client.GetOkAsync($"api/SalesInvoice/item-quantity?inventoryId={inventory}&itemId={item}"))["availableQuantity"]!;
+
+    /// <summary>
+    /// A new supplier and its account.
+    /// </summary>
+    public static async Task<(string Supplier, string Account)> SupplierAsync(this HttpClient client, string name)
+    {
+        var supplier = await client.PostOkAsync("api/Supplier", new
+        {
+            Name = name, Number = (int)(await client.GetOkAsync("api/Supplier/preload"))["maxNumber"]!, PhoneNumber = "0911111111",
+            Classification = 1, StartDate = Books.Today, IsActive = true, StreetId = (string)(await client.GetOkAsync("api/Place?type=4")).AsArray()[0]!["id"]!
+        });
+        var account = (await client.GetOkAsync("api/Account?SearchTerm=" + Uri.EscapeDataString(name))).AsArray().Single()!["key"]!;
+        return ((string)supplier["id"]!, (string)account);
+    }
+
+    /// <summary>
+    /// A certified, received purchase of one line on credit, part paid from the treasury, into the
+    /// default inventory; returns that inventory.
+    /// </summary>
+    public static async Task<string> PurchaseAsync(this HttpClient client, string account, string item, string unit, decimal quantity, decimal price, decimal paid)
+    {
+        var preload = await client.GetOkAsync("api/PurchaseInvoice/preload");
+        var inventory = (string)preload["inventorys"]![0]!["key"]!;
+        var total = quantity * price;
+        await client.PostOkAsync("api/PurchaseInvoice", new
+        {
+            AccountId = account, CurrencyId = (string)preload["currencies"]![0]!["id"]!, PaymentMethodId = Books.IdOf(preload["paymentMethods"]!, Books.Treasury),
+            InventoryId = inventory, Number = (int)preload["lastInvoiceNumber"]!, Date = Books.Now, Type = 2, Classification = 2, NewExchangeRate = 1m,
+            TotalPrice = total, TotalPurchaseLiby = total, TotelNet = total, PaidValue = paid, SupplierInvoiceNumber = "S-77", SupplierInvoiceDate = Books.Today,
+            PurchaseInvoicedetails = new[] { new { ItemId = item, MeasureUnitId = unit, Quantity = quantity, Price = price, LibyPrice = price, Net = total } }
+        });
+        return inventory;
+    }
+
+    public static string UserId(this HttpClient client)
+        => new JwtSecurityTokenHandler().ReadJwtToken(client.DefaultRequestHeaders.Authorization!.Parameter)
+            .Claims.First(c => c.Type.EndsWith("nameidentifier")).Value;
+}
+
+/// <summary>
+/// Purchase invoices and opening stock: each raises the stock and posts its value.
+/// </summary>
+public class PurchasingTests(ApiFactory api) : IClassFixture<ApiFactory>
+{
+    [Fact]
+    public async Task Purchase_invoice_raises_the_stock_credits_the_supplier_and_pays_from_the_treasury()
+    {
+        var client = await api.SignedInClientAsync();
+        var (supplier, account) = await client.SupplierAsync("مورد الحبوب");
+        var (item, _, box) = await client.BoxedItemAsync("أرز بسمتي", "600");
+        var (before, number) = (await client.TrialBalanceAsync(), (int)(await client.GetOkAsync("api/PurchaseInvoice/preload"))["lastInvoiceNumber"]!);
+
+        var inventory = await client.PurchaseAsync(account, item, box, 10m, 100m, 400m);
+
+        Assert.Equal(120m, await client.QuantityAsync(inventory, item));
+        var after = await client.TrialBalanceAsync();
+        Assert.Equal((before.GetValueOrDefault("20101") - 600m, before.GetValueOrDefault("10201") - 400m, before.GetValueOrDefault("404") + 1000m),
+            (after["20101"], after["10201"], after["404"]));
+        var ledger = (await client.GetOkAsync($"api/Supplier/{supplier}/ledger?startDate={Books.Today}&endDate={Books.Today}"))["entries"]!.AsArray();
+        Assert.Equal((600m, 600m, number), ((decimal)ledger.Single()!["creditor"]!, (decimal)ledger.Single()!["balance"]!, (int)ledger.Single()!["operationNumber"]!));
+        Assert.Equal(number + 1, (int)(await client.GetOkAsync("api/PurchaseInvoice/preload"))["lastInvoiceNumber"]!);
+
+        var invoice = (await client.GetOkAsync($"api/PurchaseInvoice/filter?DateFrom={Books.Today}&DateTo={Books.Today}")).AsArray().Single(i => (int)i!["number"]! == number)!;
+        Assert.Equal((1000m, 400m, "مورد الحبوب"), ((decimal)invoice["totel"]!, (decimal)invoice["paidValue"]!, (string)invoice["targetAccountName"]!));
+        var line = (await client.GetOkAsync($"api/PurchaseInvoice/{invoice["id"]}"))["purchaseInvoicedetails"]!.AsArray().Single()!;
+        Assert.Equal(("أرز بسمتي", 10m, 100m), ((string)line["itemName"]!, (decimal)line["quantity"]!, (decimal)line["price"]!));
+        var movement = (await client.GetOkAsync($"api/ItemMovement?DateFrom={Books.Today}&DateTo={Books.Today}T23:59:59&PageSize=100"))["data"]!.AsArray()
+            .Single(m => (string)m!["itemId"]! == item)!;
+        Assert.Equal((10m, "صندوق", -1000m, 120m), ((decimal)movement["quantity"]!, (string)movement["measureUnitName"]!, (decimal)movement["value"]!, (decimal)movement["quantityAfter"]!));
+        Assert.Empty((await client.GetOkAsync($"api/RecoveredPurchase?DateFrom={Books.Today}&DateTo={Books.Today}")).AsArray());
+    }
+
+    [Fact]
+    public async Task Opening_stock_enters_the_inventory_at_its_value_and_posts_it_against_capital()
+    {
+        var client = await api.SignedInClientAsync();
+        var (item, piece, _) = await client.BoxedItemAsync("ملح", "700");
+        var opening = await client.GetOkAsync("api/client/v1/PurchaseFirstProductos/preload");
+        var inventory = (string)opening["inventorys"]![0]!["key"]!;
+        var before = await client.TrialBalanceAsync();
+
+        // The Web sends the total as PaidValue; the value posted is PaidValue.
+        await client.PostOkAsync("api/client/v1/PurchaseFirstProductos", new
+        {
+            AccountId = (string)opening["accounts"]!["key"]!, CurrencyId = (string)opening["currencies"]![0]!["id"]!,
+            PaymentMethodId = Books.IdOf(opening["paymentMethods"]!, Books.Treasury), InventoryId = inventory, Number = (int)opening["lastInvoiceNumber"]!,
+            Type = 1, Classification = 2, Date = Books.Now, PaidValue = 100m, TotelNet = 100m,
+            PurchaseInvoicedetails = new[] { new { ItemId = item, MeasureUnitId = piece, Quantity = 50m, Price = 2m, Net = 100m } }
+        });
+
+        Assert.Equal(50m, await client.QuantityAsync(inventory, item));
+        var after = await client.TrialBalanceAsync();
+        Assert.Equal((before.GetValueOrDefault("501") + 100m, before.GetValueOrDefault("202") - 100m), (after["501"], after["202"]));
+        var batch = (await client.GetOkAsync($"api/Inventory/details?SearchInventoryId={inventory}")).AsArray().Single(d => (string)d!["item"]!["key"]! == item)!;
+        Assert.Equal((50m, 2m), ((decimal)batch["quantity"]!, (decimal)batch["purchasePrice"]!));
+
+        var found = await ApiFactory.ReadAsync(await client.GetAsync("api/client/v1/PurchaseFirstProductos/FilterItemByBarcode?filterModel=7001"));
+        Assert.Equal(item, (string)found["item"]!["key"]!);
+        var missing = await client.GetAsync("api/client/v1/PurchaseFirstProductos/FilterItemByBarcode?filterModel=9999");
+        Assert.Equal((HttpStatusCode.BadRequest, Messages.ItemNotFound), (missing.StatusCode, await missing.Content.ReadAsStringAsync()));
+    }
+}
