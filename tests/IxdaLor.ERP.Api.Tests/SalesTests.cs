@@ -1,0 +1,122 @@
+using System.Net.Http.Json;
+using System.Text.Json.Nodes;
+using IxdaLor.ERP.Core.Resources;
+
+namespace IxdaLor.ERP.Api.Tests;
+
+/// <summary>
+/// Sales invoices, certified at once or kept as drafts, and the tajir cart: each lowers the stock
+/// and posts its value when certified.
+/// </summary>
+public class SalesTests(ApiFactory api) : IClassFixture<ApiFactory>
+{
+    /// <summary>
+    /// A customer allowed 1000 on credit, and a boxed item with 10 boxes (120 pieces) in stock.
+    /// </summary>
+    private static async Task<(JsonNode Customer, string Item, string Piece, string Box, string Inventory, string Treasury)> ShopAsync(HttpClient client, string customer, string item)
+    {
+        await client.PostOkAsync("api/Customer", new
+        {
+            Name = customer, AllowedValue = 1000m, MaximumPaymentPeriod = 30, Number = (int)(await client.GetOkAsync("api/Customer"))["maxNumber"]!,
+            PhoneNumber = "0912345678", IsActive = true, IsCompletedData = true, StartDate = Books.Today
+        });
+        var account = (await client.GetOkAsync("api/SalesInvoice/search-accounts?name=" + Uri.EscapeDataString(customer))).AsArray().Single()!;
+        var (id, piece, box) = await client.BoxedItemAsync(item, item.Length.ToString() + "55");
+        var (_, supplier) = await client.SupplierAsync("مورد " + item);
+        var inventory = await client.PurchaseAsync(supplier, id, box, 10m, 100m, 0m);
+        var treasury = Books.IdOf((await client.GetOkAsync("api/SalesInvoice/preload"))["paymentAccounts"]!, Books.Treasury);
+        return (account, id, piece, box, inventory, treasury);
+    }
+
+    private static object Invoice(JsonNode customer, string item, string unit, decimal quantity, decimal price, decimal paid, string inventory, string treasury, string? user = null)
+        => new
+        {
+            UserId = user ?? Guid.Empty.ToString(), Type = paid == 0m ? 2 : 1, TotalValue = quantity * price, NetValue = quantity * price, PaidValue = paid, Date = Books.Now,
+            InventoryId = inventory, PaymentAccountId = treasury, TargetAccount = customer,
+            InvoiceDetails = new[] { new { ItemId = item, MeasureUnitId = unit, Quantity = quantity, Price = price, TotalPrice = quantity * price, NetValue = quantity * price } }
+        };
+
+    [Fact]
+    public async Task Certified_sale_lowers_the_stock_takes_the_payment_and_charges_the_customer_the_rest()
+    {
+        var client = await api.SignedInClientAsync();
+        var (customer, item, piece, box, inventory, treasury) = await ShopAsync(client, "زبون سالم", "أرز");
+        var before = await client.TrialBalanceAsync();
+        var sale = (await client.GetOkAsync("api/SalesInvoice/preload"))["inventories"]!.AsArray();
+        Assert.Contains(sale, i => (string)i!["id"]! == inventory);
+
+        await client.PostOkAsync("api/SalesInvoice", new
+        {
+            Type = 2, TotalValue = 175m, NetValue = 175m, PaidValue = 100m, Date = Books.Now, InventoryId = inventory, PaymentAccountId = treasury, TargetAccount = customer,
+            InvoiceDetails = new[]
+            {
+                new { ItemId = item, MeasureUnitId = box, Quantity = 1m, Price = 120m, TotalPrice = 120m, NetValue = 120m },
+                new { ItemId = item, MeasureUnitId = piece, Quantity = 5m, Price = 11m, TotalPrice = 55m, NetValue = 55m }
+            }
+        });
+
+        var quantity = await client.GetOkAsync($"api/SalesInvoice/item-quantity?inventoryId={inventory}&itemId={item}");
+        Assert.Equal((103m, 8, 7m), ((decimal)quantity["availableQuantity"]!, (int)quantity["boxQuantity"]!, (decimal)quantity["piceQuantity"]!));
+        var after = await client.TrialBalanceAsync();
+        Assert.Equal((before.GetValueOrDefault("10201") + 100m, before.GetValueOrDefault("10301") + 75m, before.GetValueOrDefault("302") - 175m), (after["10201"], after["10301"], after["302"]));
+        Assert.Equal(75m, await client.BalanceAsync((string)customer["accountId"]!));
+
+        var listed = (await client.GetOkAsync($"api/SalesInvoice/filter?StartDate={Books.Today}&EndDate={Books.Today}")).AsArray()
+            .Single(i => (string)i!["targetAccountName"]! == "زبون سالم")!;
+        Assert.Equal((175m, 100m, true), ((decimal)listed["netValue"]!, (decimal)listed["paidValue"]!, (bool)listed["isCertified"]!));
+        var read = await client.GetOkAsync($"api/SalesInvoice/{listed["id"]}");
+        Assert.Equal(new[] { 1m, 5m }, read["invoiceDetails"]!.AsArray().Select(d => (decimal)d!["quantity"]!).Order());
+        Assert.Equal(Messages.ItemQuantityNotAvailable,
+            await Books.RefusedAsync(client.PostAsJsonAsync("api/SalesInvoice", Invoice(customer, item, box, 50m, 110m, 0m, inventory, treasury))));
+        Assert.Empty((await client.GetOkAsync($"api/RecoveredSale?StartDate={Books.Today}&EndDate={Books.Today}")).AsArray());
+    }
+
+    [Fact]
+    public async Task Draft_is_kept_out_of_stock_and_books_until_it_is_certified_and_can_be_edited_or_deleted_before()
+    {
+        var client = await api.SignedInClientAsync();
+        var (customer, item, piece, _, inventory, treasury) = await ShopAsync(client, "زبون جمال", "دقيق");
+        var user = client.UserId();
+        var draft = await client.PostOkAsync("api/SalesInvoice/draft", Invoice(customer, item, piece, 3m, 10m, 0m, inventory, treasury, user));
+        var id = (string)draft["value"]!;
+        var read = await client.GetOkAsync($"api/SalesInvoice/{id}");
+        Assert.Equal((false, 120m), ((bool)read["isCertified"]!, await client.QuantityAsync(inventory, item)));
+
+        var edit = System.Text.Json.JsonSerializer.SerializeToNode(Invoice(customer, item, piece, 4m, 10m, 0m, inventory, treasury, user))!;
+        edit["Id"] = id;
+        edit["InvoiceDetails"]![0]!["Id"] = (string)read["invoiceDetails"]![0]!["id"]!;
+        await Books.OkAsync(client.PutAsJsonAsync("api/SalesInvoice/draft", edit));
+        Assert.Equal(40m, (decimal)(await client.GetOkAsync($"api/SalesInvoice/{id}"))["netValue"]!);
+
+        var before = await client.TrialBalanceAsync();
+        await client.PostOkAsync($"api/SalesInvoice/{id}/certify", Invoice(customer, item, piece, 4m, 10m, 0m, inventory, treasury, user));
+        Assert.Equal(116m, await client.QuantityAsync(inventory, item));
+        var after = await client.TrialBalanceAsync();
+        Assert.Equal((before.GetValueOrDefault("10301") + 40m, before.GetValueOrDefault("302") - 40m), (after["10301"], after["302"]));
+        Assert.Equal("الفاتورة معتمدة بالفعل.", await Books.RefusedAsync(client.PostAsJsonAsync($"api/SalesInvoice/{id}/certify", Invoice(customer, item, piece, 4m, 10m, 0m, inventory, treasury, user))));
+        Assert.Equal("حذف المسودات فقط — للفواتير المعتمدة استخدم الإلغاء (Reverse).", await Books.RefusedAsync(client.DeleteAsync($"api/SalesInvoice/draft/{id}")));
+
+        var other = (string)(await client.PostOkAsync("api/SalesInvoice/draft", Invoice(customer, item, piece, 2m, 10m, 0m, inventory, treasury, user)))["value"]!;
+        await Books.OkAsync(client.DeleteAsync($"api/SalesInvoice/draft/{other}"));
+        Assert.Equal(Messages.SaleInvoiceNotFound, await Books.RefusedAsync(client.GetAsync($"api/SalesInvoice/{other}")));
+        Assert.Equal(Messages.CurrentUserNotFound, await Books.RefusedAsync(client.PostAsJsonAsync("api/SalesInvoice/draft", Invoice(customer, item, piece, 1m, 10m, 0m, inventory, treasury))));
+    }
+
+    [Fact]
+    public async Task Cart_becomes_a_cash_customer_draft_at_the_items_prices_once_per_client_request()
+    {
+        var client = await api.SignedInClientAsync();
+        var (_, item, _, box, inventory, _) = await ShopAsync(client, "زبون التاجر", "شعير");
+        object Cart(int lines) => new { Lines = Enumerable.Repeat(new { ItemId = item, MeasureUnitId = box, Quantity = 2m }, lines), ClientRequestId = "tajir-1" };
+
+        var cart = await client.PostOkAsync("api/SalesInvoice/cart", Cart(1));
+        Assert.Equal((220m, false, 110m), ((decimal)cart["total"]!, (bool)cart["duplicate"]!, (decimal)cart["lines"]![0]!["price"]!));
+        var again = await client.PostOkAsync("api/SalesInvoice/cart", Cart(1));
+        Assert.Equal(((string)cart["id"]!, true), ((string)again["id"]!, (bool)again["duplicate"]!));
+
+        var status = await client.GetOkAsync($"api/SalesInvoice/cart/{cart["id"]}");
+        Assert.Equal(((int)cart["number"]!, false, 220m), ((int)status["number"]!, (bool)status["isCertified"]!, (decimal)status["total"]!));
+        Assert.Equal(120m, await client.QuantityAsync(inventory, item));
+        Assert.Equal("السلة فارغة", await Books.RefusedAsync(client.PostAsJsonAsync("api/SalesInvoice/cart", Cart(0))));
+    }
+}
