@@ -21,7 +21,7 @@ public class ItemsTests(ApiFactory api) : IClassFixture<ApiFactory>
 
         var read = await client.GetOkAsync($"api/Item/{item}");
         Assert.Equal(new[] { ("قطعة", 1, 10m, "6001"), ("صندوق", 12, 110m, "60012") },
-            read["itemMeasureUnits"]!.AsArray().Select(u => ((string)u!["measureUnitName"]!, (int)u["quantity"]!, (decimal)u["price"]!, (string)u["barcode"]!)));
+            read["itemMeasureUnits"]!.AsArray().Select(u => ((string)u!["measureUnitName"]!, (int)u["quantity"]!, (decimal)u["price"]!, (string)u["barcode"]!)).OrderBy(u => u.Item2));
         Assert.Equal(new[] { "أرز بسمتي" }, await NamesAsync(client, "Barcode=60012"));
         Assert.Equal(new[] { "سكر أبيض" }, await NamesAsync(client, "Name=" + Uri.EscapeDataString("سكر")));
         Assert.Equal(new[] { "أرز بسمتي" }, await NamesAsync(client, $"ItemNumber={read["itemNumber"]}"));
@@ -33,19 +33,19 @@ public class ItemsTests(ApiFactory api) : IClassFixture<ApiFactory>
             Name = "سكر أبيض", ItemNumber = 99, CategoryId = (string)read["categoryId"]!, ItemMeasureUnits = new[] { new { MeasureUnitId = piece, Quantity = 1, Price = 5m } }
         })));
 
-        var units = read["itemMeasureUnits"]!.AsArray();
+        string Unit(int quantity) => (string)read["itemMeasureUnits"]!.AsArray().Single(u => (int)u!["quantity"]! == quantity)!["id"]!;
         await Books.OkAsync(client.PutAsJsonAsync($"api/Item/{item}", new
         {
             ItemId = item, Name = "أرز بسمتي هندي", ItemNumber = (int)read["itemNumber"]!, CategoryId = (string)read["categoryId"]!, MinimumQuantity = 6,
             ItemMeasureUnits = new[]
             {
-                new { Id = (string)units[0]!["id"]!, MeasureUnitId = piece, Quantity = 1, Price = 11m, Barcode = "6001" },
-                new { Id = (string)units[1]!["id"]!, MeasureUnitId = box, Quantity = 12, Price = 120m, Barcode = "60012" }
+                new { Id = Unit(1), MeasureUnitId = piece, Quantity = 1, Price = 11m, Barcode = "6001" },
+                new { Id = Unit(12), MeasureUnitId = box, Quantity = 12, Price = 120m, Barcode = "60012" }
             }
         }));
         var updated = await client.GetOkAsync($"api/Item/{item}");
         Assert.Equal(("أرز بسمتي هندي", 6), ((string)updated["name"]!, (int)updated["minimumQuantity"]!));
-        Assert.Equal(new[] { 11m, 120m }, updated["itemMeasureUnits"]!.AsArray().Select(u => (decimal)u!["price"]!));
+        Assert.Equal(new[] { 11m, 120m }, updated["itemMeasureUnits"]!.AsArray().Select(u => (decimal)u!["price"]!).Order());
 
         await Books.OkAsync(client.DeleteAsync($"api/Item/{other}"));
         Assert.Equal(Messages.ItemNotFound, await Books.RefusedAsync(client.GetAsync($"api/Item/{other}")));

@@ -56,7 +56,7 @@ internal static class Trade
     public static async Task<string> PurchaseAsync(this HttpClient client, string account, string item, string unit, decimal quantity, decimal price, decimal paid)
     {
         var preload = await client.GetOkAsync("api/PurchaseInvoice/preload");
-        var inventory = (string)preload["inventorys"]![0]!["key"]!;
+        var inventory = (string)preload["inventorys"]!.AsArray().First(i => (string)i!["value"]! == "مخزن الافتراضي")!["key"]!;
         var total = quantity * price;
         await client.PostOkAsync("api/PurchaseInvoice", new
         {

@@ -27,7 +27,7 @@ public class StockTests(ApiFactory api) : IClassFixture<ApiFactory>
     public async Task Warehouse_is_created_read_updated_listed_and_deleted_unless_it_holds_stock()
     {
         var client = await api.SignedInClientAsync();
-        var branch = (string)(await client.GetOkAsync("api/Inventory/preload"))["departments"]![0]!["key"]!;
+        var branch = (string)(await client.GetOkAsync("api/Inventory/preload"))["departments"]!.AsArray().First(d => (string)d!["value"]! == "الادارة الرئيسية")!["key"]!;
         object Warehouse(string name, decimal rent) => new { Name = name, PlaseId = "", Area = 120f, RentValue = rent, StartDate = Books.Today, DepartmentId = branch };
         var id = (string)(await client.PostOkAsync("api/Inventory", Warehouse("مخزن الميناء", 500m)))["id"]!;
         Assert.Equal("اسم المخزن موجود مسبقاً", await Books.RefusedAsync(client.PostAsJsonAsync("api/Inventory", Warehouse("مخزن الميناء", 1m))));
