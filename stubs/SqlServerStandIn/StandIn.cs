@@ -17,6 +17,8 @@
 // - T-SQL forms TSqlDialect does not rewrite (named in its header): TOP in a UNION, TOP PERCENT/WITH
 //   TIES, UPDATE ... FROM whose target is not the first table, scalar variables, TRY_CAST to other
 //   types than UNIQUEIDENTIFIER.
+// - A projection that needs SQL Server's APPLY: the catalogue sync's page and items by ids (api/CatalogSync
+//   and its items route) take an item's first unit as an object; EF Core's SQLite provider refuses them.
 // - rowversion columns are not stamped, so there is no optimistic concurrency check.
 // - SQLite's = and ORDER BY are case-sensitive where SQL Server's default collation is not; a [ in
 //   searched text reads as a LIKE class, as EF Core's SQLite provider does not escape it.
