@@ -158,7 +158,7 @@ public partial class PurchaseInvoiceBusiness
 					itemMeasureUnit, detail.Quantity,
 					targetAccount.Name.ToString(), ItemMovementType.PurchaseBill,
 					model.Number,
-					(mainUnitPrice * currencePrice + detail.TotalExpenses / pShare) * detail.Quantity * -1,
+					(mainUnitPrice * currencePrice + detail.TotalExpenses / pShare) * pShare * -1,
 					CurrentUser.CurrentBranchId!.Value);
 
 				await StampPurchaseMovementAsync(purchaseItemMovement, detail);

@@ -168,11 +168,11 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                     }
 
                     // The movement value is negated, so a purchase is recorded as a negative
-                    // amount. It is the per-unit cost, including expenses, times the purchased
-                    // quantity.
+                    // amount. It is the per-unit cost, including expenses, times the purchased pieces
+                    // (smallest units).
                     var purchaseItemMovement = new ItemMovement(itemMeasureUnit, newDetail.Quantity,
                         targetAccount.Name.ToString(), ItemMovementType.PurchaseBill, model.Number,
-                        ((purchasePrice * currencePrice) + (newDetail.TotalExpenses / smallItemMeasureUnitQuantity)) * newDetail.Quantity * decimal.MinusOne,
+                        ((purchasePrice * currencePrice) + (newDetail.TotalExpenses / smallItemMeasureUnitQuantity)) * smallItemMeasureUnitQuantity * decimal.MinusOne,
                         CurrentUser.CurrentBranchId!.Value);
                     await StampPurchaseMovementAsync(purchaseItemMovement, newDetail);
                     itemMovements.Add(purchaseItemMovement);
