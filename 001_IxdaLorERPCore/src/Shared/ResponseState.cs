@@ -14,6 +14,11 @@ namespace IxdaLor.ERP.Core.Shared
         Unavailable,    //خدمة غير متوفرة
         Unacceptable,   //دخول غير مقبول
         Conflict,       //هناك تعارض بين البيانات
-        NoState         //لا حالة: نتيجة لم تحمل حالة
+        NoState,        //لا حالة: نتيجة لم تحمل حالة
+        RequestConflict,
+        MustBeDifferent,
+        Failed,
+        Invalid,
+        ValidationError,
     }
 }

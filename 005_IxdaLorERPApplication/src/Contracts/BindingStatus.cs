@@ -8,6 +8,10 @@ namespace IxdaLor.ERP.Application.Contracts
         Ok = 0,
         BoundNow = 1,
         BoundToOtherMachine = 2,
-        TreasuryNotFound = 3
+        TreasuryNotFound = 3,
+        AlreadyBoundHere,
+        AvailableToBind,
+        NotFoundInDatabase,
+        BoundToAnotherMachine,
     }
 }

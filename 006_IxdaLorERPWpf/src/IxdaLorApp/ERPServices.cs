@@ -70,9 +70,17 @@ namespace IxdaLor.ERP.Wpf.IxdaLorApp
             });
             logger = factory.CreateLogger<Loading>();
         }
-        public async Task<ERPApp> InitializeAsync(bool login = false)
+        // The other flags the screens pass name options of the business layer this class does not
+        // have; only login and tracking change what is built here.
+        public async Task<ERPApp> InitializeAsync(bool login = false, bool enableTracking = true, bool disableTracking = false,
+            bool isLogin = false, bool hasTransaction = true, bool reportMessages = true, bool withFullMessage = true,
+            bool updateToken = true, bool isDisplayModal = true, bool read = true, bool silent = true,
+            bool doBaseChecks = true, bool autoSave = true)
         {
+            login |= isLogin;
             _context = NewDbContext();
+            if (!enableTracking || disableTracking)
+                _context.ChangeTracker.QueryTrackingBehavior = QueryTrackingBehavior.NoTracking;
             var currentUser = login
                 ? IxdaLor.ERP.Application.Contracts.AnonymousCurrentUser.Instance as
                     IxdaLor.ERP.Application.Contracts.ICurrentUser
@@ -85,7 +93,7 @@ namespace IxdaLor.ERP.Wpf.IxdaLorApp
             var mediator = ServiceProviderHelper.ServiceProvider?.GetService<IMediator>();
             var settingsAccessor = ServiceProviderHelper.ServiceProvider?.GetService<IxdaLor.ERP.Application.Contracts.ISettingsService>();
 
-            return new ERPApp(new ApplicationParameters(_unitOfWork, currentUser, mediator, SettingsAccessor: settingsAccessor));
+            return new ERPApp(new ApplicationParameters(_unitOfWork, currentUser, mediator, settings: settingsAccessor));
         }
         private ERPDbContext NewDbContext()
         {

@@ -1,6 +1,6 @@
 using System;
 using System.ComponentModel;
-using IxdaLor.ERP.Wpf.Annotations;
+using JetBrains.Annotations;
 using IxdaLor.ERP.Wpf.Commands;
 using Microsoft.Win32;
 using System.Runtime.CompilerServices;

@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
-using IxdaLor.ERP.Wpf.Annotations;
+using JetBrains.Annotations;
 using IxdaLor.ERP.Wpf.Commands;
 using Microsoft.Win32;
 

@@ -1,7 +1,7 @@
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows;
-using IxdaLor.ERP.Wpf.Annotations;
+using JetBrains.Annotations;
 using IxdaLor.ERP.Wpf.Localization;
 using IxdaLor.ERP.Wpf.View.MeasureUnit;
 using IxdaLor.ERP.Wpf.View.Treasury;

@@ -23,5 +23,11 @@ public enum ActivityDomain
     /// ShipChandling is 5, so 4 is unassigned. Stored integers must keep these numbers fixed.
     /// </summary>
     [Title("ActivityDomainShipChandling")]
-    ShipChandling = 5
+    ShipChandling = 5,
+    [Title("Everything")] Everything,
+    [Title("Showroom")] Showroom,
+    [Title("Mazaden")] Mazaden,
+    [Title("Ship")] Ship,
+    [Title("ClinicManagement")] ClinicManagement,
+    [Title("DXBAirport")] DXBAirport,
 }

@@ -12,6 +12,11 @@ namespace IxdaLor.ERP.Core.Models.Enum
         [Description("الفئة التانية")]
         SecondLevel = 2,
         [Description("الفئة التالتة")]
-        Thirdlevel = 3
+        Thirdlevel = 3,
+        First,
+        Second,
+        Third,
+        ThirdLevel,
+        ThirdCategory,
     }
 }

@@ -12,6 +12,7 @@ namespace IxdaLor.ERP.Core.Models.Enum
         [Title("HelpVideoCategoryEdit")]
         Edit,
         [Title("HelpVideoCategoryDelete")]
-        Delete
+        Delete,
+        [Title("GettingStarted")] GettingStarted,
     }
 }

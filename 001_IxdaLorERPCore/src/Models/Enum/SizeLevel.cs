@@ -8,5 +8,13 @@ public enum SizeLevel
     [Title("First")]
     Onelevel = 1,
     [Title("Second")]
-    Towlevel = 2
+    Towlevel = 2,
+    [Title("None")] None,
+    [Title("Box")] Box,
+    [Title("Pice")] Pice,
+    [Title("OneLevel")] OneLevel,
+    [Title("Two")] Two,
+    [Title("One")] One,
+    [Title("Big")] Big,
+    [Title("Small")] Small,
 }

@@ -11,5 +11,6 @@ public enum SortType
     [Description("تصاعدي")]
     Ascending,
     [Description("تنازلي")]
-    Descending
+    Descending,
+    None,
 }

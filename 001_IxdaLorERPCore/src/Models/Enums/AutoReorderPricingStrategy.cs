@@ -18,5 +18,6 @@ public enum AutoReorderPricingStrategy : byte
     LastPurchasePrice = 1,
 
     [Title("AutoReorderPricingAverage")]
-    AveragePurchasePrice = 2
+    AveragePurchasePrice = 2,
+    [Title("LastPurchase")] LastPurchase,
 }

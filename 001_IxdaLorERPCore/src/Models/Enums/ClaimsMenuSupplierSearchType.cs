@@ -10,5 +10,6 @@ public enum ClaimsMenuSupplierSearchType : byte
     [Title("BySupplierNumber")]
     BySupplierNumber = 0,
     [Title("ByInvoiceNumber")]
-    ByInvoiceNumber = 1
+    ByInvoiceNumber = 1,
+    [Title("Number")] Number,
 }

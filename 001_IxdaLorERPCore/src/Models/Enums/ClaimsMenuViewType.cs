@@ -11,5 +11,6 @@ public enum ClaimsMenuViewType
     [Title("ClaimsMenuView")]
     ClaimsMenuView = 0,
     [Title("ClaimsMenuOutOfDataView")]
-    ClaimsMenuOutOfDataView = 1
+    ClaimsMenuOutOfDataView = 1,
+    [Title("Main")] Main,
 }

@@ -16,5 +16,7 @@ public enum InventoryDisplayType : byte
     ByGroupWithDate = 1,
 
     [Title("ByGroupWithoutDate")]
-    ByGroupWithoutDate = 2
+    ByGroupWithoutDate = 2,
+    [Title("ByInvoice")] ByInvoice,
+    [Title("ByGroup")] ByGroup,
 }

@@ -14,5 +14,9 @@ public enum ItemViewType : byte
     [Title("BigSizeItemView")]
     BigSizeItemView = 1,
     [Title("ClothesBoxForm")]
-    ClothesBoxForm = 2
+    ClothesBoxForm = 2,
+    [Title("Clothes")] Clothes,
+    [Title("Box")] Box,
+    [Title("Cointainer")] Cointainer,
+    [Title("MainClaimsMenus")] MainClaimsMenus,
 }

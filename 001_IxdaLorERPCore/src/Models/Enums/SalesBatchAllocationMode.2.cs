@@ -17,7 +17,8 @@ public enum SalesBatchAllocationMode : byte
     AlwaysPrompt = 2,
 
     [Title("SalesBatchAllocationAutoFefo")]
-    AutoFefo = 3
+    AutoFefo = 3,
+    [Title("ForceSameBatchReference")] ForceSameBatchReference,
 }
 
 /// <summary>

@@ -1,6 +1,6 @@
 using IxdaLor.ERP.Core.Models.PurchaseInvoicedetails;
 using IxdaLor.ERP.Core.Shared;
-using IxdaLor.ERP.Wpf.Helpers.TrimDecimalsHelper;
+using IxdaLor.ERP.Core.Extension;
 using IxdaLor.ERP.Wpf.UserControls;
 using IxdaLor.ERP.Wpf.ViewModel.PaymentMehtod;
 using IxdaLor.ERP.Wpf.ViewModel.PurchaseFirstProductos;

@@ -4,7 +4,7 @@ using IxdaLor.ERP.Core.Models.ItemComponent.Item;
 using IxdaLor.ERP.Core.Models.ProfitReports;
 using IxdaLor.ERP.Core.Models.SalesInvoiceDetail;
 using IxdaLor.ERP.Wpf.Extentions.Excels;
-using IxdaLor.ERP.Wpf.Helpers.TrimDecimalsHelper;
+using IxdaLor.ERP.Core.Extension;
 using IxdaLor.ERP.Wpf.Localization;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
 using IxdaLor.ERP.Wpf.ViewModel.Inventory;

@@ -1,5 +1,5 @@
 using IxdaLor.ERP.Core.Shared;
-using IxdaLor.ERP.Wpf.Helpers.TrimDecimalsHelper;
+using IxdaLor.ERP.Core.Extension;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
 using System.Collections.ObjectModel;
 

@@ -1,5 +1,5 @@
 using System;
-using IxdaLor.ERP.Wpf.Helpers.TrimDecimalsHelper;
+using IxdaLor.ERP.Core.Extension;
 using TalroNex.MVVM.ViewModel;
 
 namespace IxdaLor.ERP.Wpf.ViewModel.BatchSelection

@@ -2,7 +2,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows.Input;
 using IxdaLor.ERP.Core.Models.SalesInvoice;
-using IxdaLor.ERP.Wpf.Helpers.TrimDecimalsHelper;
+using IxdaLor.ERP.Core.Extension;
 using TalroNex.MVVM.ViewModel;
 
 namespace IxdaLor.ERP.Wpf.ViewModel.BatchSelection

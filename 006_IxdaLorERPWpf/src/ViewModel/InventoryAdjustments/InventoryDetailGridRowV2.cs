@@ -2,7 +2,7 @@ using IxdaLor.ERP.Core.Models;
 using IxdaLor.ERP.Core.Models.ItemComponent.ItemMeasureUnit;
 using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Core.Validator.Result;
-using IxdaLor.ERP.Wpf.Helpers.TrimDecimalsHelper;
+using IxdaLor.ERP.Core.Extension;
 using IxdaLor.ERP.Wpf.Localization;
 using System;
 using System.Collections;

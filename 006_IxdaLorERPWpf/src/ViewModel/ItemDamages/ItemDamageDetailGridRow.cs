@@ -1,6 +1,6 @@
 using IxdaLor.ERP.Core.Models.ItemComponent.ItemMeasureUnit;
 using IxdaLor.ERP.Core.Shared;
-using IxdaLor.ERP.Wpf.Helpers.TrimDecimalsHelper;
+using IxdaLor.ERP.Core.Extension;
 using System;
 using System.Collections.Generic;
 using TalroNex.MVVM.ViewModel;

@@ -15,7 +15,7 @@ using IxdaLor.ERP.Core.Models.Enum;
 using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Models.Enums.ItemDamages;
-using IxdaLor.ERP.Wpf.Helpers.TrimDecimalsHelper;
+using IxdaLor.ERP.Core.Extension;
 using KeyValuePair = IxdaLor.ERP.Core.Shared.KeyValuePair;
 namespace IxdaLor.ERP.Wpf.ViewModel.ItemGroups
 {

@@ -2,7 +2,7 @@ using System;
 
 using ToggleSwitch;
 using IxdaLor.ERP.Core.Models.Enum;
-using IxdaLor.ERP.Wpf.Helpers.TrimDecimalsHelper;
+using IxdaLor.ERP.Core.Extension;
 using IxdaLor.ERP.Wpf.Helpers.HelperEnum;
 using TalroNex.MVVM.ViewModel;
 

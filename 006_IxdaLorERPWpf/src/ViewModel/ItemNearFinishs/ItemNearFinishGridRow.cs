@@ -1,7 +1,7 @@
 using System;
 using IxdaLor.ERP.Core.Shared;
 using ToggleSwitch;
-using IxdaLor.ERP.Wpf.Helpers.TrimDecimalsHelper;
+using IxdaLor.ERP.Core.Extension;
 
 using IxdaLor.ERP.Wpf.Localization;
 using TalroNex.MVVM.ViewModel;

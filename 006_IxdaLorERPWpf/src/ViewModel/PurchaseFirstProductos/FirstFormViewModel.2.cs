@@ -3,13 +3,13 @@ using IxdaLor.ERP.Core.Models.Currencies;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
 using IxdaLor.ERP.Core.Models.ItemComponent.MeasureUnit;
 using IxdaLor.ERP.Core.Shared;
-using IxdaLor.ERP.Wpf.Helpers.TrimDecimalsHelper;
+using IxdaLor.ERP.Core.Extension;
 using IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices;
 using System;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using TalroNex.MVVM.ViewModel;
-using static IxdaLor.ERP.Wpf.Helpers.TrimDecimalsHelper.TrimDecimalExtensions;
+using static IxdaLor.ERP.Core.Extension.TrimDecimalExtensions;
 
 namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseFirstProductos
 {

@@ -11,7 +11,7 @@ using IxdaLor.ERP.Wpf.Abstract.PurchaseInvoices;
 using IxdaLor.ERP.Wpf.Extentions.PurchaseInvoices;
 using IxdaLor.ERP.Wpf.Extentions.PurchaseInvoiceDetails;
 using IxdaLor.ERP.Wpf.Extentions.PurchaseExpenses;
-using IxdaLor.ERP.Wpf.Helpers.TrimDecimalsHelper;
+using IxdaLor.ERP.Core.Extension;
 using IxdaLor.ERP.Wpf.Report;
 using IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices;
 using IxdaLor.ERP.Wpf.ViewModel.PurchaseFirstProductos;

@@ -34,7 +34,7 @@ using IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices;
 using IxdaLor.ERP.Wpf.Service;
 using IxdaLor.ERP.Wpf.Localization;
 using TalroNex.MVVM.ViewModel;
-using static IxdaLor.ERP.Wpf.Helpers.TrimDecimalsHelper.TrimDecimalExtensions;
+using static IxdaLor.ERP.Core.Extension.TrimDecimalExtensions;
 using IWindow = IxdaLor.ERP.Wpf.IxdaLorApp.IWindow;
 using OutputModel = IxdaLor.ERP.Core.Models.Currencies.OutputModel;
 using InputModel = IxdaLor.ERP.Core.Models.PurchaseFirstProductos.InputModel;

@@ -23,7 +23,7 @@ using IxdaLor.ERP.Wpf.Extentions.Items;
 using IxdaLor.ERP.Wpf.Extentions.PurchaseExpenses;
 using IxdaLor.ERP.Wpf.Extentions.PurchaseInvoices;
 using IxdaLor.ERP.Wpf.Extentions.PurchaseInvoiceDetails;
-using IxdaLor.ERP.Wpf.Helpers.TrimDecimalsHelper;
+using IxdaLor.ERP.Core.Extension;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
 using IxdaLor.ERP.Wpf.View.PurchaseInvoices;
 using IxdaLor.ERP.Wpf.View.ItemNearFinishs;

@@ -1,6 +1,6 @@
 using IxdaLor.ERP.Core.Models.Enum;
 using IxdaLor.ERP.Wpf.Helpers.HelperEnum;
-using IxdaLor.ERP.Wpf.Helpers.TrimDecimalsHelper;
+using IxdaLor.ERP.Core.Extension;
 using System;
 using System.Windows.Media.Imaging;
 using TalroNex.MVVM.ViewModel;

@@ -25,7 +25,7 @@ using IxdaLor.ERP.Wpf.Helpers.HelperEnum;
 using IxdaLor.ERP.Wpf.Helpers.Paths;
 using IxdaLor.ERP.Wpf.Helpers.Date;
 using IxdaLor.ERP.Wpf.Helpers.SoundHelper;
-using IxdaLor.ERP.Wpf.Helpers.TrimDecimalsHelper;
+using IxdaLor.ERP.Core.Extension;
 using IxdaLor.ERP.Wpf.Localization;
 using IxdaLor.ERP.Wpf.Service;
 using IxdaLor.ERP.Wpf.IxdaLorApp;

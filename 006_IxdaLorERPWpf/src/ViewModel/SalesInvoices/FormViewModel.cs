@@ -22,7 +22,7 @@ using System.Threading.Tasks;
 using System.IO;
 using Microsoft.Extensions.DependencyInjection;
 using IxdaLor.ERP.Wpf.Helpers;
-using IxdaLor.ERP.Wpf.Helpers.TrimDecimalsHelper;
+using IxdaLor.ERP.Core.Extension;
 using IxdaLor.ERP.Wpf.Helpers.WhatsApp;
 using IxdaLor.ERP.Wpf.Extentions;
 using IxdaLor.ERP.Wpf.Service;

@@ -43,7 +43,7 @@ using IxdaLor.ERP.Wpf.Enums;
 using IxdaLor.ERP.Wpf.Helpers;
 using IxdaLor.ERP.Wpf.Helpers.ComboBoxHelpers;
 using IxdaLor.ERP.Wpf.Helpers.MessageBoxHelper;
-using IxdaLor.ERP.Wpf.Helpers.TrimDecimalsHelper;
+using IxdaLor.ERP.Core.Extension;
 using IxdaLor.ERP.Wpf.Helpers.ZplHelper;
 using IxdaLor.ERP.Wpf.Helpers.ZplHelper.ExportableObject;
 using IxdaLor.ERP.Wpf.Service;

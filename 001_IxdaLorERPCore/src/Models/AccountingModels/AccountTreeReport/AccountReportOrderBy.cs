@@ -11,6 +11,7 @@ namespace IxdaLor.ERP.Core.Models.AccountingModels.AccountTreeReport
 
         LastPayment = 2,
 
-        LastInvoice = 3
+        LastInvoice = 3,
+        Number,
     }
 }

@@ -26,7 +26,10 @@ public enum ExcelRowState
 
     InvalidData = 3,
 
-    InvalidColumnsOrder = 4
+    InvalidColumnsOrder = 4,
+    Warning,
+    Error,
+    Valid,
 }
 
 public enum ImporPurchaceListState
@@ -46,5 +49,15 @@ public enum ImporPurchaceListState
 
     Valid = 6,
 
-    Empty = 7
+    Empty = 7,
+    Id_Barcode_Name_Correct,
+    Not_Similar_And_Price_Risk_Or_Box_In_Piece,
+    Id_Barcode_Name_Correct_But_No_Price_For_Box,
+    Id_Barcode_Name_Correct_But_Price_Risk,
+    Warning,
+    Error,
+    Duplicate,
+    FoundDiscount,
+    CouldNotFoundItem,
+    CouldNotFoundMeasure,
 }

@@ -51,5 +51,18 @@ public enum ItemMovementType
     ManualRecoveredSale = 12,
 
     [Title("ManualRecoveredPurchase")]
-    ManualRecoveredPurchase = 13
+    ManualRecoveredPurchase = 13,
+    [Title("None")] None,
+    [Title("FirstPeriod")] FirstPeriod,
+    [Title("Purchase")] Purchase,
+    [Title("Sale")] Sale,
+    [Title("RecoveredSales")] RecoveredSales,
+    [Title("Damages")] Damages,
+    [Title("ManualRecoveryPurchase")] ManualRecoveryPurchase,
+    [Title("ManualRecoverySale")] ManualRecoverySale,
+    [Title("ExchangeRecovery")] ExchangeRecovery,
+    [Title("Transfer")] Transfer,
+    [Title("PeriodicInventory")] PeriodicInventory,
+    [Title("InternalBranchSale")] InternalBranchSale,
+    [Title("InternalBranchPurchase")] InternalBranchPurchase,
 }

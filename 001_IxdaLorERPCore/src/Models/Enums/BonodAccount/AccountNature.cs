@@ -11,5 +11,6 @@ public enum AccountNature
     Debtor = 1,
 
     [Title("Creditor")]
-    Creditor = 2
+    Creditor = 2,
+    [Title("Credit")] Credit,
 }

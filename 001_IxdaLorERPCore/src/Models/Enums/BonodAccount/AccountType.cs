@@ -34,5 +34,12 @@ public enum AccountType : byte
     Liabilities = 13,
 
     [Title("InterBranch")]
-    InterBranch = 14
+    InterBranch = 14,
+    [Title("Agent")] Agent,
+    [Title("QuadPartite")] QuadPartite,
+    [Title("Distributor")] Distributor,
+    [Title("Cash")] Cash,
+    [Title("Provider")] Provider,
+    [Title("Target")] Target,
+    [Title("Bank")] Bank,
 }

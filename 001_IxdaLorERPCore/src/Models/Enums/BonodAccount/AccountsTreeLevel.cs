@@ -23,5 +23,12 @@ public enum AccountsTreeLevel
     FifthLevel = 5,
 
     [Title("SixthLevel")]
-    SixthLevel = 6
+    SixthLevel = 6,
+    [Title("ClassNumber")] ClassNumber,
+    [Title("HeadNumber")] HeadNumber,
+    [Title("SubHeadNumber")] SubHeadNumber,
+    [Title("DetailNumber")] DetailNumber,
+    [Title("PurposeNumber")] PurposeNumber,
+    [Title("SubPurpose")] SubPurpose,
+    [Title("None")] None,
 }

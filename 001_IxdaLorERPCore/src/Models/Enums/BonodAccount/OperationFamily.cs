@@ -41,4 +41,5 @@ public enum OperationFamily
 
     /// <summary>Manual recovered purchase.</summary>
     ManualRecoveredPurchase = 11,
+    ManualRecoveredSales,
 }

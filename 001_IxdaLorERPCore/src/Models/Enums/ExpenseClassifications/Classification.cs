@@ -14,6 +14,8 @@ namespace IxdaLor.ERP.Core.Models.Enums.ExpenseClassifications
 
         [Title("ShippingExpenses")]
         //الشحن المصاريف 
-        ShippingExpenses = 2
+        ShippingExpenses = 2,
+        [Title("Expense")] Expense,
+        [Title("ShippingCost")] ShippingCost,
     }
 }

@@ -14,6 +14,7 @@ namespace IxdaLor.ERP.Core.Models.Enums.InventoryDetails
         LastPrice,
 
         [Title("RealPrice")]
-		RealPrice
+		RealPrice,
+		[Title("ByLastInventory")] ByLastInventory,
     }
 }

@@ -14,6 +14,7 @@ namespace IxdaLor.ERP.Core.Models.Enums.ItemDamages
         [Title("Adjustment")]
         //تسوية
         Adjustment = 2,
+        [Title("Fixed")] Fixed,
 
     }
 }

@@ -14,6 +14,7 @@ namespace IxdaLor.ERP.Core.Models.Enums.Market
         Jumla = 2,
 
         [Title("Sectoral")]
-        Sectoral = 3
+        Sectoral = 3,
+        [Title("T")] T,
     }
 }

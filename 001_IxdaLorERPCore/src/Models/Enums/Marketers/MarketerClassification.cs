@@ -11,6 +11,7 @@ namespace IxdaLor.ERP.Core.Models.Enums.Marketers
         Orders = 1,
 
         [Title("DirectSale")]
-        DirectSale = 2
+        DirectSale = 2,
+        [Title("VIP")] VIP,
     }
 }

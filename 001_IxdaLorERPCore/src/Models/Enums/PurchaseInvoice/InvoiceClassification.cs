@@ -10,6 +10,16 @@ namespace IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice
         Initial = 1,
 
         [Title("Actual")]
-        Actual = 2
+        Actual = 2,
+        [Title("DataEntry")] DataEntry,
+        [Title("Local")] Local,
+        [Title("Purchase")] Purchase,
+        [Title("PurchaseInvoice")] PurchaseInvoice,
+        [Title("Movable")] Movable,
+        [Title("Cash")] Cash,
+        [Title("Credit")] Credit,
+        [Title("ConsumptionInvoice")] ConsumptionInvoice,
+        [Title("Favorite")] Favorite,
+        [Title("Factura")] Factura,
     }
 }

@@ -11,6 +11,13 @@ namespace IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice
         cash = 1,
 
         [Title("Delayed")]
-        Delayed = 2
+        Delayed = 2,
+        [Title("Deferred")] Deferred,
+        [Title("Cheques")] Cheques,
+        [Title("Credit")] Credit,
+        [Title("Pay_Later")] Pay_Later,
+        [Title("Deposit")] Deposit,
+        [Title("Deleayed")] Deleayed,
+        [Title("Debit")] Debit,
     }
 }

@@ -11,6 +11,7 @@ namespace IxdaLor.ERP.Core.Models.Enums.Supplier
         Sweetened = 1,
 
         [Title("Foreigner")]
-        Foreigner = 2
+        Foreigner = 2,
+        [Title("Manual")] Manual,
     }
 }

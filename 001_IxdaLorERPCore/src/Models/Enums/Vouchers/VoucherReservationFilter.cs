@@ -14,6 +14,8 @@ namespace IxdaLor.ERP.Core.Models.Enums.Vouchers
         Reserved = 1,
 
         [Title("NotReserved")]         //ليس محجوز
-        NotReserved = 2
+        NotReserved = 2,
+        [Title("HeldOnly")] HeldOnly,
+        [Title("FreeOnly")] FreeOnly,
     }
 }

@@ -14,6 +14,22 @@ namespace IxdaLor.ERP.Core.Models.Enums.Vouchers
         Receive = 2,
 
         [Title("ShipSales")]
-        ShipSales = 3
+        ShipSales = 3,
+        [Title("Debit")] Debit,
+        [Title("Credit")] Credit,
+        [Title("ReceiptVoucher")] ReceiptVoucher,
+        [Title("ExchangeVoucher")] ExchangeVoucher,
+        [Title("Receipt")] Receipt,
+        [Title("ReceiveVoucher")] ReceiveVoucher,
+        [Title("Bord")] Bord,
+        [Title("PaymentVoucher")] PaymentVoucher,
+        [Title("Payments")] Payments,
+        [Title("Receipts")] Receipts,
+        [Title("RECIEPT")] RECIEPT,
+        [Title("PAYMENT")] PAYMENT,
+        [Title("Payment")] Payment,
+        [Title("CashPaymentVoucher")] CashPaymentVoucher,
+        [Title("CashReceiptVoucher")] CashReceiptVoucher,
+        [Title("Claim")] Claim,
     }
 }

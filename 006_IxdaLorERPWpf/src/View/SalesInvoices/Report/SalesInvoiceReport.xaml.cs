@@ -7,7 +7,7 @@ using System.Drawing.Imaging;
 using System.Threading.Tasks;
 using Microsoft.Reporting.WinForms;
 using MahApps.Metro.Controls;
-using IxdaLor.ERP.Wpf.Helpers.TrimDecimalsHelper;
+using IxdaLor.ERP.Core.Extension;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
 using IxdaLor.ERP.Wpf.Helpers.HelperEnum;
 using IxdaLor.ERP.Wpf.Localization;

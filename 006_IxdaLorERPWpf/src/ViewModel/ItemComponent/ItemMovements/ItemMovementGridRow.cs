@@ -3,7 +3,7 @@ using IxdaLor.ERP.Core.Models.Enum.Invoice;
 using IxdaLor.ERP.Core.Models.Enum.ItemMovements;
 using IxdaLor.ERP.Wpf.Helpers;
 using IxdaLor.ERP.Wpf.Helpers.HelperEnum;
-using IxdaLor.ERP.Wpf.Helpers.TrimDecimalsHelper;
+using IxdaLor.ERP.Core.Extension;
 using System;
 
 namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.ItemMovements

@@ -22,7 +22,7 @@ using IxdaLor.ERP.Wpf.Helpers.AlertHelper;
 using IxdaLor.ERP.Wpf.Helpers.Date;
 using IxdaLor.ERP.Wpf.Helpers.ExcelHeaders;
 using IxdaLor.ERP.Wpf.Helpers.Handler;
-using IxdaLor.ERP.Wpf.Helpers.TrimDecimalsHelper;
+using IxdaLor.ERP.Core.Extension;
 using IxdaLor.ERP.Wpf.Localization;
 using IxdaLor.ERP.Wpf.Service;
 using IxdaLor.ERP.Wpf.IxdaLorApp;

@@ -1,4 +1,4 @@
-using IxdaLor.ERP.Wpf.Helpers.TrimDecimalsHelper;
+using IxdaLor.ERP.Core.Extension;
 using TalroNex.MVVM.ViewModel;
 
 namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.PrepareOrders

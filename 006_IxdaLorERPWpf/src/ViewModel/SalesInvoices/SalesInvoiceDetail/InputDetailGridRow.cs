@@ -2,7 +2,7 @@ using IxdaLor.ERP.Core.DTOs.ItemDTOs;
 using IxdaLor.ERP.Core.Models.ItemComponent.Items;
 using IxdaLor.ERP.Core.Models.SalesInvoice;
 using IxdaLor.ERP.Core.Models.WarehousesModel;
-using IxdaLor.ERP.Wpf.Helpers.TrimDecimalsHelper;
+using IxdaLor.ERP.Core.Extension;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
 using TalroNex.MVVM.ViewModel;
 using KeyValuePair = IxdaLor.ERP.Core.Shared.KeyValuePair;
