@@ -767,6 +767,52 @@ public class PurchaseFirstProductosBusiness(
         return Response.SuccessCreate(importNorroTixPurshaseInvoices);
     }
 
+    /// <summary>
+    /// AlShel rows, as the NorroTix ones: a row whose name is already an item takes that item,
+    /// the others create an item with a piece unit and, when the row has one, a box unit.
+    /// </summary>
+    public async Task<Response<List<ImportAlShelPurshaseInvoice>>> CreateItemAsync(List<ImportAlShelPurshaseInvoice> importAlShelPurshaseInvoices)
+    {
+        var measureUnitBox = await UnitOfWork.MeasureUnit.FindAsync(Guid.Parse("0dc0841c-66f4-218e-956c-08d14ef29855"));
+        var measureUnitPice = await UnitOfWork.MeasureUnit.FindAsync(Guid.Parse("0dc5541c-96f4-488e-996c-08d89ef29810"));
+        var category = await UnitOfWork.Category.FindAsync(Guid.Parse("0dc0841c-21f4-488e-956c-08d86ef29889"));
+        var itemNumber = await UnitOfWork.Item.GetNextItemNumberAsync();
+        List<Item> items = [];
+        foreach (var item in importAlShelPurshaseInvoices)
+        {
+            var itemFind = await UnitOfWork.Item.GetItemBySameNameAsync<ImportModel>(item.ItemName, AsItem.AlsahlImportModel);
+            item.ItemMeasureUnit = measureUnitPice.ToKeyValuePair();
+            if (itemFind is not null)
+            {
+                item.Id = itemFind.Id;
+                item.IsExsist = true;
+                continue;
+            }
+
+            var sizelevel = SizeLevel.Onelevel;
+            List<ItemMeasureUnit> itemMeasureUnits = [];
+            if (item.QuantityOfBox > 1)
+            {
+                itemMeasureUnits.Add(new ItemMeasureUnit(item.QuantityOfBox, item.SalesBoxPrice, 0, 0, measureUnitBox, "", true, 0));
+                sizelevel = SizeLevel.Towlevel;
+            }
+
+            itemMeasureUnits.Add(new ItemMeasureUnit(1, item.SalesPicePrice, 0, 0, measureUnitPice, item.Barcode, true, 0));
+            items.Add(new Item(item.ItemName, category, itemNumber, sizelevel, itemMeasureUnits));
+            item.IsExsist = false;
+            itemNumber++;
+        }
+
+        await UnitOfWork.Item.AddRangeAsync(items);
+        await UnitOfWork.CompleteAsync();
+        foreach (var item in items)
+        {
+            importAlShelPurshaseInvoices.Where(i => i.ItemName.Trim() == item.Name.Trim()).FirstOrDefault()!.Id = item.Id;
+        }
+
+        return Response.SuccessCreate(importAlShelPurshaseInvoices);
+    }
+
     public async Task<Response> CreateJalnolixItemAsync(List<ItemWithUnitsJalnolixImportModel> importJalnolixPurshaseInvoices)
     {
         var itemNumber = await UnitOfWork.Item.GetNextItemNumberAsync();

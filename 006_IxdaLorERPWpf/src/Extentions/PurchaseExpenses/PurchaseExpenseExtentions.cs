@@ -1,6 +1,5 @@
 using IxdaLor.ERP.Core.Models.PurchaseExpenses;
 using IxdaLor.ERP.Core.Shared;
-using IxdaLor.ERP.Wpf.UserControls;
 using IxdaLor.ERP.Wpf.ViewModel.PaymentMehtod;
 using IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices;
 using System;

@@ -1,7 +1,6 @@
 using IxdaLor.ERP.Core.Models.PurchaseInvoicedetails;
 using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Core.Extension;
-using IxdaLor.ERP.Wpf.UserControls;
 using IxdaLor.ERP.Wpf.ViewModel.PaymentMehtod;
 using IxdaLor.ERP.Wpf.ViewModel.PurchaseFirstProductos;
 using IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices;

@@ -1,14 +1,13 @@
 using System.ComponentModel.Design;
 
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
-using IxdaLor.ERP.Core.Models.ItemComponent.Itemtariff;
 using IxdaLor.ERP.Core.Models.PurchaseInvoicedetails;
 using IxdaLor.ERP.Wpf.Helpers.HelperEnum;
-using IxdaLor.ERP.Wpf.Resources.Localize;
 using IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices;
 
 using System.Collections.ObjectModel;
 using System.Linq.Expressions;
+using InputModel = IxdaLor.ERP.Core.Models.PurchaseInvoicedetails.InputModel;
 
 namespace IxdaLor.ERP.Wpf.Extentions.PurchaseInvoices;
 

@@ -1,9 +1,10 @@
-using IxdaLor.ERP.Wpf.Resources.Localize;
 using IxdaLor.ERP.Wpf.ViewModel.RecoveredPurchases;
 using System.Collections.ObjectModel;
 using System.Linq.Expressions;
 using IxdaLor.ERP.Core.Models.RecoveredPurchaseDetails;
 using IxdaLor.ERP.Core.Models.ItemComponent.ItemMeasureUnit;
+using InputModel = IxdaLor.ERP.Core.Models.RecoveredPurchaseDetails.InputModel;
+using OutputModel = IxdaLor.ERP.Core.Models.RecoveredPurchaseDetails.OutputModel;
 
 namespace IxdaLor.ERP.Wpf.Extentions.RecoveredPurchaseDetails;
 

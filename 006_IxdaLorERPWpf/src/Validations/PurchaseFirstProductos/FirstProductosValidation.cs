@@ -4,7 +4,6 @@ using IxdaLor.ERP.Core.Models.RecoveredPurchaseDetails;
 using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Wpf.Helpers;
 using IxdaLor.ERP.Wpf.Localization;
-using IxdaLor.ERP.Wpf.Model;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
 using IxdaLor.ERP.Wpf.ViewModel.PurchaseFirstProductos;
 using OfficeOpenXml;
@@ -216,6 +215,40 @@ namespace IxdaLor.ERP.Wpf.Validations.PurchaseFirstProductos
             }
         }
 
+
+        /// <summary>
+        /// Reads an AlShel sheet row in the order of the row model's fields: 1 item number, 2 name,
+        /// 3 barcode, 4 piece quantity, 5 box quantity, 6 quantity of box, 7 piece purchase price,
+        /// 8 box purchase price, 9 piece sales price, 10 box sales price, 11 expiry. Index keeps the
+        /// sheet row; any exception yields null.
+        /// </summary>
+        public async Task<ImportAlShelPurshaseInvoice> CreateImportAlShelModel(ExcelWorksheet excelWorksheet, int i)
+        {
+            try
+            {
+                var currentItem = new ImportAlShelPurshaseInvoice
+                {
+                    ItemNumber = ReplaceIntOrEmpty(excelWorksheet.Cells[i, 1].Value),
+                    ItemName = ReplaceStringEmpty(excelWorksheet.Cells[i, 2].Value).Trim(),
+                    Barcode = ReplaceStringEmpty(excelWorksheet.Cells[i, 3].Value),
+                    PiceQuantity = ReplaceDecimalOrEmpty(excelWorksheet.Cells[i, 4].Value),
+                    BoxQuantity = ReplaceDecimalOrEmpty(excelWorksheet.Cells[i, 5].Value),
+                    QuantityOfBox = ReplaceIntOrEmpty(excelWorksheet.Cells[i, 6].Value),
+                    PurshasePicePrice = ReplaceDecimalOrEmpty(excelWorksheet.Cells[i, 7].Value),
+                    PurshaseBoxPrice = ReplaceDecimalOrEmpty(excelWorksheet.Cells[i, 8].Value),
+                    SalesPicePrice = ReplaceDecimalOrEmpty(excelWorksheet.Cells[i, 9].Value),
+                    SalesBoxPrice = ReplaceDecimalOrEmpty(excelWorksheet.Cells[i, 10].Value),
+                    ExpiryDate = ReplaceDateOrEmpty(excelWorksheet.Cells[i, 11].Value),
+                    Index = i
+                };
+                await Task.CompletedTask;
+                return currentItem;
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
 
         /// <summary>
         /// Treats the cell text as an OLE Automation serial and drops the time; zero and
@@ -543,6 +576,21 @@ namespace IxdaLor.ERP.Wpf.Validations.PurchaseFirstProductos
         /// required here.
         /// </summary>
         internal async Task<bool> IsJalnolixEmptyRow(ImportJalnolixPurshaseInvoice inputModel)
+        {
+            await Task.CompletedTask;
+
+            if ((inputModel.PiceQuantity == 0) ||
+                string.IsNullOrWhiteSpace(inputModel.ItemName))
+            {
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Returns true only when piece quantity and name are both present, as for Jalnolix rows.
+        /// </summary>
+        internal async Task<bool> IsAlShelEmptyRow(ImportAlShelPurshaseInvoice inputModel)
         {
             await Task.CompletedTask;
 

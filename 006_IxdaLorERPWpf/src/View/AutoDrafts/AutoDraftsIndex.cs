@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using IxdaLor.ERP.Wpf.Enums;
 using IxdaLor.ERP.Wpf.Extentions;
 using IxdaLor.ERP.Wpf.Helpers.OpenViews;
 using IxdaLor.ERP.Wpf.IxdaLorApp;

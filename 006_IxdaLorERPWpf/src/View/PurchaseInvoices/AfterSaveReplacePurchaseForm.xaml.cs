@@ -1,4 +1,3 @@
-using IxdaLor.ERP.Wpf.Helpers.DialogMessages;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
 using IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices;
 using System.ComponentModel;

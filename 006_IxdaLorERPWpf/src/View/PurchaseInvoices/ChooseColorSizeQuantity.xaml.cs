@@ -1,6 +1,4 @@
 using MediatR;
-using IxdaLor.ERP.Application.Commands;
-using IxdaLor.ERP.Application.Queries;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
 using IxdaLor.ERP.Core.Models.ItemComponent.Products;
 using IxdaLor.ERP.Core.Shared;
@@ -20,8 +18,6 @@ using Window = System.Windows.Window;
 using IxdaLor.ERP.Wpf.ViewModel.PurchaseFirstProductos;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Wpf.Extentions;
-using IxdaLor.ERP.Wpf.View.Products;
-using static IxdaLor.ERP.Wpf.View.Clients.CoutryAndCitiesControl;
 
 namespace IxdaLor.ERP.Wpf.View.PurchaseInvoices;
 

@@ -1,5 +1,4 @@
 using IxdaLor.ERP.Wpf.Controls;
-using IxdaLor.ERP.Wpf.Rules;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
 using IxdaLor.ERP.Wpf.ViewModel;
 using System.Windows;

@@ -1,6 +1,4 @@
 using MediatR;
-using IxdaLor.ERP.Application.Commands;
-using IxdaLor.ERP.Application.Queries;
 using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Win32;

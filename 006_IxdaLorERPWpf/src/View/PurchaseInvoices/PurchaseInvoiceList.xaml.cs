@@ -40,23 +40,23 @@ public partial class PurchaseInvoiceList : System.Windows.Controls.UserControl, 
     {
         if (_viewModel.PurchaseInvoiceSelectedRow != null)
         {
-            // Each shipping status opens its own dialog; Complete and any other value open
+            // Each status opens the dialog of its next stage; Received and any other value open
             // nothing.
             switch (_viewModel.InvoiceStatus)
             {
-                case InvoiceStatus.Shipping:
+                case InvoiceStatus.Initial:
                     ShippedInvoiceForm shippedInvoiceForm = new(_viewModel);
                     shippedInvoiceForm.ShowDialog();
                     break;
-                case InvoiceStatus.Port_Procedure:
+                case InvoiceStatus.Shipped:
                     PortProcedureInvoiceForm portProcedureInvoiceForm = new(_viewModel);
                     portProcedureInvoiceForm.ShowDialog();
                     break;
-                case InvoiceStatus.Received:
+                case InvoiceStatus.PortProcedure:
                     ReceivedInvoiceForm receivedInvoiceForm = new(_viewModel);
                     receivedInvoiceForm.ShowDialog();
                     break;
-                case InvoiceStatus.Complete:
+                case InvoiceStatus.Received:
                     break;
                 default:
                     break;

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using IxdaLor.ERP.Wpf.ViewModel.DeliverNotes;
 using IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices;
 
 namespace IxdaLor.ERP.Wpf.View.PurchaseInvoices

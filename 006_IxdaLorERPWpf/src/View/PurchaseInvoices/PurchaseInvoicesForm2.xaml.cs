@@ -1,7 +1,4 @@
 using IxdaLor.ERP.Application;
-using IxdaLor.ERP.Application.MessageBox;
-using IxdaLor.ERP.Wpf.UI.MessageBox;
-using IxdaLor.ERP.Wpf.ViewModel.Accounts;
 using IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices;
 using IxdaLor.ERP.Wpf.ViewModel.SalesInvoices;
 using System.Windows;

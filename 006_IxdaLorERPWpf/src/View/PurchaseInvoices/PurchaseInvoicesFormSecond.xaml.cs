@@ -2,11 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using IxdaLor.ERP.Wpf.View.Main.AccountsAndDetermination;
-using IxdaLor.ERP.Wpf.View.PurchaseInvoices.ItemCostDescriptions;
-using IxdaLor.ERP.Wpf.View.StoreInvoices;
-using IxdaLor.ERP.Wpf.View.Wares;
-using IxdaLor.ERP.Wpf.ViewModel.FastItemDefinitions;
 using IxdaLor.ERP.Wpf.ViewModel.ItemNearFinishs;
 using IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices;
 

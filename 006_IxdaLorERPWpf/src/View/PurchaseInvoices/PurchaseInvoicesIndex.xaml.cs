@@ -1,4 +1,3 @@
-using IxdaLor.ERP.Core.DataAccess.Repositories;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
 using IxdaLor.ERP.Wpf.View.Item.Reports;
 using IxdaLor.ERP.Wpf.View.PurchaseInvoices.Report;

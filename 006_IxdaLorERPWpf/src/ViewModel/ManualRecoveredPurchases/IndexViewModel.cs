@@ -1,10 +1,8 @@
 using Microsoft.Win32;
 using IxdaLor.ERP.Application.Contracts;
-using IxdaLor.ERP.Core.EventModels.ManualRecoveredPurchases;
 using IxdaLor.ERP.Core.Extensions.GeneralExtentions;
 using IxdaLor.ERP.Core.Models.ManualRecoveredPurchases;
 using IxdaLor.ERP.Core.Shared;
-using IxdaLor.ERP.Core.Shared.Events;
 using IxdaLor.ERP.Wpf.Helpers.Date;
 using IxdaLor.ERP.Wpf.Service;
 using IxdaLor.ERP.Wpf.IxdaLorApp;

@@ -10,6 +10,7 @@ using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using TalroNex.MVVM.ViewModel;
 using static IxdaLor.ERP.Core.Extension.TrimDecimalExtensions;
+using OutputModel = IxdaLor.ERP.Core.Models.Currencies.OutputModel;
 
 namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseFirstProductos
 {

@@ -1,32 +1,8 @@
 using IxdaLor.ERP.Core.Extensions.GeneralExtentions;
-using IxdaLor.ERP.Core.Models.Barcode;
 using IxdaLor.ERP.Core.Models.Currencies;
-using IxdaLor.ERP.Core.Models.ElectronicCard;
-using IxdaLor.ERP.Core.Models.FormSetting;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
 using IxdaLor.ERP.Core.Models.ItemComponent.ItemMeasureUnit;
-using IxdaLor.ERP.Core.Models.ItemComponent.ItemMeasureUnitElectronicCard;
 using IxdaLor.ERP.Core.Models.ItemComponent.MeasureUnit;
-using IxdaLor.ERP.Core.Models.MasterDatabase.Company;
-using IxdaLor.ERP.Core.Models.PriceListComponent.ItemFormulaPriceList;
-using IxdaLor.ERP.Core.Models.PriceListComponent.ItemUserPriceList;
-using IxdaLor.ERP.Core.Models.PriceListComponent.PriceList;
-using IxdaLor.ERP.Core.Models.Projects;
-using IxdaLor.ERP.Core.Models.PurchaseInvoiceComponent.LastItemPrices;
-using IxdaLor.ERP.Core.Models.PurchaseInvoiceComponent.PurchaseExpenses;
-using IxdaLor.ERP.Core.Models.PurchaseInvoiceComponent.PurchaseInvoice;
-using IxdaLor.ERP.Core.Models.PurchaseInvoiceComponent.PurchaseInvoiceDetails;
-using IxdaLor.ERP.Core.Models.PurchaseInvoiceComponent.PurchaseInvoiceExpenses;
-using IxdaLor.ERP.Core.Models.PurchaseInvoiceComponent.PurchaseInvoiceSerialNumber;
-using IxdaLor.ERP.Core.Models.PurchaseInvoiceComponent.PurchaseInvoiceSerialNumberProductionDate;
-using IxdaLor.ERP.Core.Models.PurchaseInvoiceComponent.UncertifiedPurchaseInvoice;
-using IxdaLor.ERP.Core.Models.PurchaseInvoiceComponent.UncertifiedPurchaseInvoiceDetails;
-using IxdaLor.ERP.Core.Models.PurchaseInvoiceComponent.UncertifiedPurchaseInvoiceExpenses;
-using IxdaLor.ERP.Core.Models.PurchaseInvoiceComponent.UncertifiedPurchaseInvoiceSerialNumber;
-using IxdaLor.ERP.Core.Models.PurchaseInvoiceComponent.UncertifiedPurchaseInvoiceSerialNumberProductionDate;
-using IxdaLor.ERP.Core.Models.Terminal;
-using IxdaLor.ERP.Core.Models.TerminalSetting;
-using IxdaLor.ERP.Core.Models.Users;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Wpf.Extentions;
@@ -34,7 +10,6 @@ using IxdaLor.ERP.Wpf.IxdaLorApp;
 using IxdaLor.ERP.Wpf.Validations.PurchaseInvoice;
 using IxdaLor.ERP.Wpf.View.PurchaseInvoices;
 using IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices;
-using IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices.Qr;
 using TalroNex.MVVM.ViewModel;
 
 namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseFirstProductos;
@@ -43,7 +18,6 @@ public partial class FirstFormViewModel : NotifyPropertyChanged
 {
     #region Properties
 
-    public bool MeasureUnit { get; set; }
 
     #endregion Properties
 

@@ -1,11 +1,7 @@
 using IxdaLor.ERP.Core.Extensions.GeneralExtentions;
-using IxdaLor.ERP.Core.Models.Chart.BarcodeProduct;
-using IxdaLor.ERP.Core.Models.ItemComponent.BarcodeProduct;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
 using IxdaLor.ERP.Core.Models.ItemComponent.MeasureUnit;
-using IxdaLor.ERP.Core.Models.ItemComponent.ProductDiscount;
 using IxdaLor.ERP.Core.Models.ItemComponent.Products;
-using IxdaLor.ERP.Core.Models.PurchaseInvoiceComponent.PurchaseInvoiceDetail;
 using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Wpf.Extentions;
 using IxdaLor.ERP.Wpf.IxdaLorApp;

@@ -1,18 +1,13 @@
 using IxdaLor.ERP.Core.Extensions.GeneralExtentions;
 using IxdaLor.ERP.Core.Models.Currencies;
-using IxdaLor.ERP.Core.Models.ExpenseSettingType;
-using IxdaLor.ERP.Core.Models.PurchaseExpense;
-using IxdaLor.ERP.Core.Models.PurchaseExpenseDetails;
 using IxdaLor.ERP.Core.Models.PurchaseInvoicedetails;
 using IxdaLor.ERP.Core.Models.PurchaseInvoices;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
-using IxdaLor.ERP.Wpf.Abstract.PurchaseInvoices;
 using IxdaLor.ERP.Wpf.Extentions.PurchaseInvoices;
 using IxdaLor.ERP.Wpf.Extentions.PurchaseInvoiceDetails;
 using IxdaLor.ERP.Wpf.Extentions.PurchaseExpenses;
 using IxdaLor.ERP.Core.Extension;
-using IxdaLor.ERP.Wpf.Report;
 using IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices;
 using IxdaLor.ERP.Wpf.ViewModel.PurchaseFirstProductos;
 using System;
@@ -22,13 +17,9 @@ using System.Threading.Tasks;
 using System.Windows;
 using OfficeOpenXml;
 using IxdaLor.ERP.Wpf.Helpers;
-using IxdaLor.ERP.Core.Models.Account;
-using IxdaLor.ERP.Wpf.Abstract.Account;
 using IxdaLor.ERP.Wpf.Extentions.Account;
 using IxdaLor.ERP.Wpf.ViewModel.Account;
-using IxdaLor.ERP.Core.Models.ItemComponent.ItemQuantitie;
 using IxdaLor.ERP.Core.Models.ItemComponent.ItemMeasureUnit;
-using IxdaLor.ERP.Core.Models.PurchaseInvoiceTypes;
 
 namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseFirstProductos
 {

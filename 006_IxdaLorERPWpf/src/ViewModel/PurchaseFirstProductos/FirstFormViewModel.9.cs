@@ -3,27 +3,20 @@ using System.Linq;
 using System.Threading.Tasks;
 using MahApps.Metro.Controls.Dialogs;
 using IxdaLor.ERP.Core.Extensions.GeneralExtentions;
-using IxdaLor.ERP.Core.Extensions.Models.ItemComponent.ItemMeasureUnit;
-using IxdaLor.ERP.Core.Models.Account;
 using IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice;
 using IxdaLor.ERP.Core.Models.ItemComponent.ItemMeasureUnit;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
 using IxdaLor.ERP.Core.Models.ItemComponent.MeasureUnit;
-using IxdaLor.ERP.Core.Models.OutSourcing;
 using IxdaLor.ERP.Core.Models.PurchaseInvoices;
 using IxdaLor.ERP.Core.Models.PurchaseInvoicedetails;
 using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Wpf.Extentions.Account;
 using IxdaLor.ERP.Wpf.Extentions.ItemComponent.Item;
 using IxdaLor.ERP.Wpf.Extentions.PurchaseInvoiceDetails;
-using IxdaLor.ERP.Wpf.View.UserControl.FirstProductPurchase;
 using IxdaLor.ERP.Wpf.ViewModel.Account;
 using IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices;
 using System.Windows;
-using TalroNex.MVVM.RelayCommand;
 using TalroNex.MVVM.ViewModel;
-using IxdaLor.ERP.Core.Extensions.Models.PurchaseInvoices;
-using IxdaLor.ERP.Core.Models.Account.CustomerGroup;
 
 namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseFirstProductos
 {

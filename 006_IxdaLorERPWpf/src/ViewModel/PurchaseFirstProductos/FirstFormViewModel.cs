@@ -14,6 +14,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using OutputModel = IxdaLor.ERP.Core.Models.Currencies.OutputModel;
 namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseFirstProductos
 {
     public partial class FirstFormViewModel : NotifyPropertyChanged

@@ -1,13 +1,10 @@
 using System.Collections.ObjectModel;
 using System.Windows;
 using OfficeOpenXml;
-using Zen.Barcode;
 using IxdaLor.ERP.Application.Contracts;
 using IxdaLor.ERP.Core;
-using IxdaLor.ERP.Core.EntityModels.Items;
 using IxdaLor.ERP.Core.Extensions.GeneralExtentions;
 using IxdaLor.ERP.Core.Models;
-using IxdaLor.ERP.Core.Models.Accounts;
 using IxdaLor.ERP.Core.Models.Currencies;
 using IxdaLor.ERP.Core.Models.Enums.ItemDamages;
 using IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice;

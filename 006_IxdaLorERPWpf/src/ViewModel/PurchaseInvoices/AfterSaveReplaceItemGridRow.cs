@@ -8,7 +8,6 @@ using IxdaLor.ERP.Core.Extension;
 using System;
 using System.Collections.Generic;
 using TalroNex.MVVM.ViewModel;
-using Zen.Barcode;
 
 namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
 {

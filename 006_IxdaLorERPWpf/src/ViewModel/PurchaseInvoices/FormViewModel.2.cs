@@ -1,28 +1,17 @@
 using MahApps.Metro.Controls.Dialogs;
 using IxdaLor.ERP.Core.Extensions.GeneralExtentions;
-using IxdaLor.ERP.Core.Models.Core.AnaliticalCenter;
 using IxdaLor.ERP.Core.Models.Currencies;
 using IxdaLor.ERP.Core.Models.Enums;
-using IxdaLor.ERP.Core.Models.Enums.InventoryAcountant;
 using IxdaLor.ERP.Core.Models.Enums.ItemDamages;
-using IxdaLor.ERP.Core.Models.Enums.ItemEnums;
 using IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice;
-using IxdaLor.ERP.Core.Models.Enums.SysNumber;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
-using IxdaLor.ERP.Core.Models.ItemComponent.ItemCategory;
 using IxdaLor.ERP.Core.Models.ItemComponent.MeasureUnit;
-using IxdaLor.ERP.Core.Models.MasterFiles.Item;
-using IxdaLor.ERP.Core.Models.PurchaseInvoices.PurchaseInvoice;
 using IxdaLor.ERP.Core.Shared;
-using IxdaLor.ERP.Core.Shared.PurchaseExpenses;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
-using IxdaLor.ERP.Wpf.View.AssistDialogScreen.CashOperation;
-using IxdaLor.ERP.Wpf.View.PurchaseProsses.PurchaseInvoice.FourDView;
-using IxdaLor.ERP.Wpf.View.PurchaseProsses.PurchaseInvoice.OneDView;
 using IxdaLor.ERP.Wpf.ViewModel.Account;
 using System.Collections.ObjectModel;
-using TalroNex.MVVM.Command;
 using TalroNex.MVVM.ViewModel;
+using OutputModel = IxdaLor.ERP.Core.Models.Currencies.OutputModel;
 
 namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
 {

@@ -1,11 +1,6 @@
-using IxdaLor.ERP.Core.Extensions.ContacsExtention;
 using IxdaLor.ERP.Core.Extensions.GeneralExtentions;
-using IxdaLor.ERP.Core.Models.ContactComponent;
-using IxdaLor.ERP.Core.Models.CorporationComponent.PurchaseInvoiceComponent;
-using IxdaLor.ERP.Core.Models.ItemComponent.GeneralModel.ItemCostWNetPrice;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
 using IxdaLor.ERP.Core.Models.ItemComponent.ItemMeasureUnit;
-using IxdaLor.ERP.Wpf.Property;
 using System.Collections.ObjectModel;
 using IxdaLor.ERP.Core.Models.ItemComponent.MeasureUnit;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
@@ -15,32 +10,14 @@ using System.Windows;
 using IxdaLor.ERP.Core.Shared;
 using Microsoft.Extensions.DependencyInjection;
 using Application = System.Windows.Application;
-using IxdaLor.ERP.Application.Repositories.PurchaseInvoiceRepo.Queries;
 using IxdaLor.ERP.Wpf.Extentions;
 using MediatR;
-using IxdaLor.ERP.Application.Repositories.PurchaseInvoiceRepo.Commands.Update;
-using IxdaLor.ERP.Core.Models.ItemComponent.CorporationAgentComponent.PurchaseInvoice;
 using System.Windows.Controls;
 using IxdaLor.ERP.Core.Models.ItemComponent.MeasureUnit;
-using IxdaLor.ERP.Core.Models.TeamInfoConfigurationComponent.SettingComponent;
-using IxdaLor.ERP.Core.Shared.ValidiationConstants;
-using static IxdaLor.ERP.Core.Shared.ValidiationConstants.ItemConstants;
-using IxdaLor.ERP.Wpf.Widget;
-using TalroNex.Core.Wpf.CustomDialog;
-using IxdaLor.ERP.Core.Extensions.ItemSlasesPriceExtention;
-using IxdaLor.ERP.Core.Models.ItemComponent.CorporationAgentComponent;
-using IxdaLor.ERP.Wpf.AppResources.ToastrNotify;
-using static IxdaLor.ERP.Core.Shared.ValidiationConstants.NumberingSystemConstants;
 using System.Windows.Threading;
 using IxdaLor.ERP.Core.Extensions;
 
-using IxdaLor.ERP.Application.Repositories.PurchaseInvoiceRepo;
-using IxdaLor.ERP.Wpf.Extentions.MemoryExtentions;
-using static IxdaLor.ERP.Wpf.AppResources.StaticValues.ItemMetaDataValues;
 
-using IxdaLor.ERP.Wpf.AppResources.StaticValues;
-using TalroNex.Core.Wpf.CustomToast;
-using IxdaLor.ERP.Core.Models.TeamOtherInfoConfigurationComponent;
 
 namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
 {

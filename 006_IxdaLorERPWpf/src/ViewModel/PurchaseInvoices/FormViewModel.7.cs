@@ -1,17 +1,11 @@
 using MediatR;
 using OfficeOpenXml;
-using Domain = IxdaLor.ERP.Core.DomainModels;
-using IxdaLor.ERP.Core.Extensions.General.Strings;
-using IxdaLor.ERP.Core.Extensions.GeneralExtentions.LinqExtensions;
-using IxdaLor.ERP.Core.Models.Account.Commands;
-using IxdaLor.ERP.Core.Models.Accounts;
 using IxdaLor.ERP.Core.Models.Currencies;
 using IxdaLor.ERP.Core.Models.Enums;
 using IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
 using IxdaLor.ERP.Core.Models.ItemComponent.ItemMeasureUnit;
 using IxdaLor.ERP.Core.Models.ItemComponent.MeasureUnit;
-using IxdaLor.ERP.Core.Models.Items;
 using IxdaLor.ERP.Core.Models.PurchaseInvoicedetails;
 using IxdaLor.ERP.Core.Models.PurchaseInvoices;
 using IxdaLor.ERP.Core.Models.RecoveredPurchaseDetails;
@@ -19,20 +13,14 @@ using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Infrastructure.Services;
 using IxdaLor.ERP.Wpf.Extentions.Account;
-using IxdaLor.ERP.Wpf.Extentions.Items;
 using IxdaLor.ERP.Wpf.Extentions.PurchaseExpenses;
 using IxdaLor.ERP.Wpf.Extentions.PurchaseInvoices;
 using IxdaLor.ERP.Wpf.Extentions.PurchaseInvoiceDetails;
 using IxdaLor.ERP.Core.Extension;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
 using IxdaLor.ERP.Wpf.View.PurchaseInvoices;
-using IxdaLor.ERP.Wpf.View.ItemNearFinishs;
-using IxdaLor.ERP.Wpf.View.SaleInvoice;
 using IxdaLor.ERP.Wpf.ViewModel.Account;
 using IxdaLor.ERP.Wpf.ViewModel.ItemNearFinishs;
-using IxdaLor.ERP.Wpf.ViewModel.Items;
-using TalroNex.MVVM.Mediators;
-using TalroNex.MVVM.Validations;
 using TalroNex.MVVM.ViewModel;
 using System;
 using System.Collections.Generic;
@@ -42,7 +30,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
-using IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices.Validations;
 
 namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
 {

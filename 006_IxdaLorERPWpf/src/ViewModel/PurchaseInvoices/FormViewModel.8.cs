@@ -1,10 +1,7 @@
 using IxdaLor.ERP.Application.Contracts;
-using IxdaLor.ERP.Application.UseCases.AccountsUseCase.Queries;
 using IxdaLor.ERP.Core;
-using IxdaLor.ERP.Core.Abstracts;
 using IxdaLor.ERP.Core.Extensions.GeneralExtentions;
 using IxdaLor.ERP.Core.Models;
-using IxdaLor.ERP.Core.Models.Account;
 using IxdaLor.ERP.Core.Models.Currencies;
 using IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
@@ -201,7 +198,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
 
                 using (ERPApp app = await cxs.InitializeAsync())
                 {
-                    Response response = await app.PurchaseInvoice.EditAsync(Id, model);
+                    Response response = await app.PurchaseInvoice.Update(Id, model);
                     cxs.DisplayMessage(response);
                     if (!response.IsValid)
                         return;

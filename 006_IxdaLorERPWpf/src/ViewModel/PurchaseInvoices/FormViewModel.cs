@@ -17,6 +17,7 @@ using System.Collections.ObjectModel;
 using System.Threading;
 using System.Threading.Tasks;
 using TalroNex.MVVM.ViewModel;
+using OutputModel = IxdaLor.ERP.Core.Models.Currencies.OutputModel;
 
 namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
 {

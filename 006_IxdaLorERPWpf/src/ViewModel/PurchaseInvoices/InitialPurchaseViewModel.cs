@@ -50,14 +50,14 @@ public class InitialPurchaseViewModel : NotifyPropertyChanged
     private ERPServices _services;
     private readonly ICurrentUser _currentUser = WpfCurrentUser.Shared;
     private PurchaseInvoiceValidation _validation;
-    private ObservableCollection<Shared.KeyValuePair> _expenseClassificationRows = new();
-    private ObservableCollection<Shared.KeyValuePair> _expenseRows = new();
+    private ObservableCollection<KeyValuePair> _expenseClassificationRows = new();
+    private ObservableCollection<KeyValuePair> _expenseRows = new();
     private ObservableCollection<OutputModel> _expenseCurrencieRows = new();
     private OutputModel _expenseCurrencieSelectedRow;
     private decimal _totelExchangeExpenses;
     private ObservableCollection<PurchaseExpenseGridRow> _purchaseExpenseGridRows = new();
     private PurchaseExpenseGridRow _purchaseExpenseSelectedRow;
-    private Shared.KeyValuePair _expenseSelectedRow;
+    private KeyValuePair _expenseSelectedRow;
     private decimal _value;
     private OutputModel _currencieSelectedRow;
     private ExtendOutputModel _purchaseInvoice;
@@ -65,8 +65,8 @@ public class InitialPurchaseViewModel : NotifyPropertyChanged
     private bool _isPaidValue;
     private ObservableCollection<AccountCustomRow> _paymentMethodRows = new();
     private AccountCustomRow _paymentMethodSelectedRow;
-    private ObservableCollection<Shared.KeyValuePair> _inventoryRows = new();
-    private Shared.KeyValuePair _inventorySelectedRow;
+    private ObservableCollection<KeyValuePair> _inventoryRows = new();
+    private KeyValuePair _inventorySelectedRow;
 
     public InitialPurchaseViewModel(IWindow window)
     {
@@ -272,7 +272,7 @@ public class InitialPurchaseViewModel : NotifyPropertyChanged
         }
     }
 
-    public Shared.KeyValuePair ExpenseSelectedRow
+    public KeyValuePair ExpenseSelectedRow
     {
         get { return _expenseSelectedRow; }
         set
@@ -313,7 +313,7 @@ public class InitialPurchaseViewModel : NotifyPropertyChanged
             Recalculition();
         }
     }
-    public ObservableCollection<Shared.KeyValuePair> ExpenseRows
+    public ObservableCollection<KeyValuePair> ExpenseRows
     {
         get { return _expenseRows; }
         set
@@ -377,7 +377,7 @@ public class InitialPurchaseViewModel : NotifyPropertyChanged
             OnPropertyChange(this, nameof(PaymentMethodsRows));
         }
     }
-    public ObservableCollection<Shared.KeyValuePair> InventoryRows
+    public ObservableCollection<KeyValuePair> InventoryRows
     {
         get { return _inventoryRows; }
         set
@@ -395,7 +395,7 @@ public class InitialPurchaseViewModel : NotifyPropertyChanged
             OnPropertyChange(this, nameof(PaymentMethodSelectedRow));
         }
     }
-    public Shared.KeyValuePair InventorySelectedRow
+    public KeyValuePair InventorySelectedRow
     {
         get { return _inventorySelectedRow; }
         set
@@ -656,7 +656,7 @@ public class InitialPurchaseViewModel : NotifyPropertyChanged
         {
             using (var app = await _services.InitializeAsync())
             {
-                var result = await app.PurchaseInvoice.ModifyInvoiceToReceived(model, PurchaseInvoiceSelectedRow.Id);
+                var result = await app.PurchaseInvoice.UpdateAsync(PurchaseInvoiceSelectedRow.Id, model);
                 _services.DisplayMessage(result);
 
                 if (!result.IsValid)

@@ -1,6 +1,5 @@
 using IxdaLor.ERP.Application.Contracts;
 using IxdaLor.ERP.Core;
-using IxdaLor.ERP.Core.Extensions.GeneralExtentions.LinqExtensions;
 using IxdaLor.ERP.Core.Models.RecoveredPurchases;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;

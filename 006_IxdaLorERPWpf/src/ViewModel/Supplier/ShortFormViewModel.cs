@@ -1,7 +1,6 @@
 using IxdaLor.ERP.Application.Contracts;
 using IxdaLor.ERP.Core.Extensions.GeneralExtentions;
 using IxdaLor.ERP.Core.Models.Enums;
-using IxdaLor.ERP.Core.Models.Filters;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
