@@ -46,7 +46,6 @@ namespace IxdaLor.ERP.Wpf.Helpers.Excel
                 using (MemoryStream stream = new MemoryStream(data))
                 {
                     var package = new ExcelPackage(stream);
-                    ExcelPackage.LicenseContext = LicenseContext.NonCommercial;
                     // Only the first worksheet is read; a workbook with no sheets throws and ends
                     // in the catch.
                     ExcelWorksheet worksheet = package.Workbook.Worksheets.FirstOrDefault();
@@ -84,7 +83,6 @@ namespace IxdaLor.ERP.Wpf.Helpers.Excel
             {
                 throw new FileNotFoundException("Excel file not found.", filePath);
             }
-            ExcelPackage.LicenseContext = LicenseContext.Commercial;
             // The package is disposed on return, so the worksheet handed back belongs to a
             // disposed package.
             using (var package = new ExcelPackage(new FileInfo(filePath)))
@@ -106,7 +104,6 @@ namespace IxdaLor.ERP.Wpf.Helpers.Excel
         {
             try
             {
-                ExcelPackage.LicenseContext = LicenseContext.Commercial;
                 var fileInfo = new FileInfo(path);
                 if (fileInfo.Exists)
                 {
@@ -171,7 +168,6 @@ namespace IxdaLor.ERP.Wpf.Helpers.Excel
         {
             try
             {
-                ExcelPackage.LicenseContext = LicenseContext.Commercial;
                 using (var package = new ExcelPackage(new FileInfo(path)))
                 {
                     var worksheet = package.Workbook.Worksheets.Add("فاتورة ");
@@ -221,7 +217,6 @@ ObservableCollection<InventoryDetailsGridRow> expirationAlertGridRows,
         {
             try
             {
-                ExcelPackage.LicenseContext = LicenseContext.Commercial;
                 using (var package = new ExcelPackage(new FileInfo(path)))
                 {
                     var worksheet = package.Workbook.Worksheets.Add("فاتورة ");
@@ -266,7 +261,6 @@ ObservableCollection<InventoryDetailsGridRow> expirationAlertGridRows,
             try
             {
 
-                ExcelPackage.LicenseContext = LicenseContext.Commercial;
                 using (var package = new ExcelPackage(new FileInfo(path)))
                 {
                     var worksheet = package.Workbook.Worksheets.Add("فاتورة ");
@@ -343,7 +337,6 @@ ObservableCollection<InventoryDetailsGridRow> expirationAlertGridRows,
         {
             try
             {
-                ExcelPackage.LicenseContext = LicenseContext.Commercial;
                 using (var package = new ExcelPackage(new FileInfo(path)))
                 {
                     var worksheet = package.Workbook.Worksheets.Add("فاتورة اول المدة");
@@ -386,7 +379,6 @@ ObservableCollection<InventoryDetailsGridRow> expirationAlertGridRows,
         {
             try
             {
-                ExcelPackage.LicenseContext = LicenseContext.Commercial;
                 if (inventoryDetailsGridRows == null)
                 {
                     throw new ArgumentNullException(nameof(inventoryDetailsGridRows));
@@ -704,7 +696,6 @@ ObservableCollection<InventoryDetailsGridRow> expirationAlertGridRows,
         {
             try
             {
-                ExcelPackage.LicenseContext = LicenseContext.Commercial;
                 using (var package = new ExcelPackage(new FileInfo(path)))
                 {
                     var worksheet = package.Workbook.Worksheets.Add("فاتورة مشتريات من مبيعات");
@@ -806,7 +797,6 @@ ObservableCollection<InventoryDetailsGridRow> expirationAlertGridRows,
             decimal totalReduction,
             decimal netValue)
         {
-            ExcelPackage.LicenseContext = LicenseContext.Commercial;
 
             // Timestamp to the second in the temp file name keeps repeated exports of the same
             // invoice apart; the caller gets the path back.
@@ -901,7 +891,6 @@ ObservableCollection<InventoryDetailsGridRow> expirationAlertGridRows,
             DateTime endDate,
             string path)
         {
-            ExcelPackage.LicenseContext = LicenseContext.Commercial;
             var fileInfo = new FileInfo(path);
             if (fileInfo.Exists)
                 fileInfo.Delete();

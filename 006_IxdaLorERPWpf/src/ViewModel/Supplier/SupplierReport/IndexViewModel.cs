@@ -875,9 +875,6 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Supplier.SupplierReport
                 Directory.CreateDirectory(directory);
             }
 
-            // EPPlus needs its license context set before an ExcelPackage is created.
-            OfficeOpenXml.ExcelPackage.LicenseContext = OfficeOpenXml.LicenseContext.Commercial;
-
             // The package targets the path, and Save writes the file there when the block ends.
             using (var excel = new OfficeOpenXml.ExcelPackage(new FileInfo(path)))
             {
