@@ -1,5 +1,6 @@
 // Stand-in for Microsoft.Reporting.WinForms' drawing (not the real report engine): paints the boxes
-// PlainReportLayout lays out with GDI+, in points, on the viewer or into an EMF page for printing.
+// PlainReportLayout lays out (text, and the images of byte[] cells) with GDI+, in points, on the viewer
+// or into an EMF page for printing.
 using System.Drawing;
 using System.Drawing.Imaging;
 
@@ -39,9 +40,30 @@ internal static class GdiReportPainter
                 graphics.FillRectangle(Brushes.LightGray, rect);
             if (box.Framed)
                 graphics.DrawRectangle(pen, rect.X, rect.Y, rect.Width, rect.Height);
+            if (box.Image != null)
+            {
+                DrawImage(graphics, box.Image, RectangleF.Inflate(rect, -(float)ReportBox.Padding, -(float)ReportBox.Padding));
+                continue;
+            }
             using var font = Font(box.FontSize, box.Bold);
             graphics.DrawString(box.Text, font, Brushes.Black,
                 RectangleF.Inflate(rect, -(float)ReportBox.Padding, 0), format);
+        }
+    }
+
+    /// <summary>Draws an image's bytes fitted into the box, keeping its proportions; bytes that are
+    /// no image are left out.</summary>
+    private static void DrawImage(Graphics graphics, byte[] bytes, RectangleF box)
+    {
+        try
+        {
+            using var stream = new MemoryStream(bytes);
+            using var image = Image.FromStream(stream);
+            float scale = Math.Min(box.Width / image.Width, box.Height / image.Height);
+            graphics.DrawImage(image, box.X, box.Y, image.Width * scale, image.Height * scale);
+        }
+        catch (ArgumentException)
+        {
         }
     }
 

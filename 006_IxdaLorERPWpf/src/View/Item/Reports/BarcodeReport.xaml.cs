@@ -105,7 +105,7 @@ namespace IxdaLor.ERP.Wpf.View.Item.Reports
                 IsPrice = _viewModel.IsPrice,
                 IsMarketName = _viewModel.IsMarketName
             };
-            var barcode = Barcode.Barcode.Code128V2(item);
+            var barcode = Barcode.Code128V2(item);
             var dataSEt = new ItemDataSet();
             items = new DataTable();
             items.Columns.Add("c1", Type.GetType("System.Byte[]"));
@@ -183,7 +183,7 @@ namespace IxdaLor.ERP.Wpf.View.Item.Reports
                 IsPrice = _viewModel.IsPrice,
                 IsMarketName = _viewModel.IsMarketName
             };
-            var barcode = Barcode.Barcode.Code128VLable(item);
+            var barcode = Barcode.Code128VLable(item);
             var dataSEt = new ItemDataSet();
             items = new DataTable();
             items.Columns.Add("c1", Type.GetType("System.Byte[]"));
@@ -228,7 +228,7 @@ namespace IxdaLor.ERP.Wpf.View.Item.Reports
             foreach (var item in barcodes)
             {
                 i = i + 1;
-                var barcode = Barcode.Barcode.Code128V2(item);
+                var barcode = Barcode.Code128V2(item);
                 var image = ImageToByteArray(barcode);
 
                 dr[j] = image;
@@ -277,7 +277,7 @@ namespace IxdaLor.ERP.Wpf.View.Item.Reports
 
                     DataRow dr = items.NewRow();
                     
-                        var barcode = Barcode.Barcode.Code128VLable(barcodeReportModelTemp);
+                        var barcode = Barcode.Code128VLable(barcodeReportModelTemp);
 
                         var image = ImageToByteArray(barcode);
                         for (int i = 0; i < item.Quantity; i++)
