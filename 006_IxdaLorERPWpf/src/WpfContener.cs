@@ -25,7 +25,7 @@ namespace IxdaLor.ERP.Wpf
             services.AddSingleton<IxdaLor.ERP.Wpf.Service.IDesktopAuthenticator, IxdaLor.ERP.Wpf.Service.DesktopAuthenticator>();
             // IAuthenticator resolves to the same singleton as IDesktopAuthenticator, so both
             // interfaces share one instance and one login state.
-            services.AddSingleton<IxdaLor.ERP.Application.Contracts.IAuthenticator>(
+            services.AddSingleton<IxdaLor.ERP.Application.Service.IAuthenticator>(
                 sp => sp.GetRequiredService<IxdaLor.ERP.Wpf.Service.IDesktopAuthenticator>());
 
             // Register View Models

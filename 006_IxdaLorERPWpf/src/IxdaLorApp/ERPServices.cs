@@ -21,7 +21,6 @@ using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Infrastructure;
 using IxdaLor.ERP.Infrastructure.Persistence.Interceptors;
 using IxdaLor.ERP.Wpf.Helpers;
-using IxdaLor.ERP.Wpf.Keyboard;
 using IxdaLor.ERP.Wpf.Localization;
 using IxdaLor.ERP.Wpf.View;
 using IxdaLor.ERP.Wpf.ViewModel.Sessions;
@@ -969,7 +968,7 @@ namespace IxdaLor.ERP.Wpf.IxdaLorApp
             // الطريقة الأولى: نافذة WPF مُخصّصة.
             try
             {
-                var kb = new IxdaLor.ERP.Wpf.Keyboard.TouchScreenKeyboard
+                var kb = new IxdaLor.ERP.Wpf.Controls.TouchScreenKeyboard
                 {
                     WindowStartupLocation = WindowStartupLocation.CenterScreen,
                     Topmost = true,

@@ -2,6 +2,8 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using IxdaLor.ERP.Application.Contracts;
+using IxdaLor.ERP.Application.Requests.Login;
+using MediatR;
 using IxdaLor.ERP.Application.IRepositories;
 using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Abstractions;
@@ -13,11 +15,12 @@ using IxdaLor.ERP.Wpf.IxdaLorApp;
 
 namespace IxdaLor.ERP.Wpf.Service
 {
-    public class DesktopAuthenticator : IDesktopAuthenticator
+    public class DesktopAuthenticator : IxdaLor.ERP.Application.Service.Authenticator, IDesktopAuthenticator
     {
         private readonly IUnitOfWork _unitOfWork;
 
-        public DesktopAuthenticator(IUnitOfWork unitOfWork)
+        public DesktopAuthenticator(IMediator mediator, IUnitOfWork unitOfWork, Core.Application.UserLogin userLogin, ISessionStore sessionStore)
+            : base(mediator, unitOfWork, userLogin, sessionStore)
         {
             _unitOfWork = unitOfWork;
         }

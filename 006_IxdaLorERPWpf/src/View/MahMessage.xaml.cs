@@ -8,8 +8,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Windows;
-using TalroNex.MVVM.Constans;
-using TalroNex.MVVM.View;
 using TalroNex.MVVM.ViewModel;
 
 namespace IxdaLor.ERP.Wpf.View

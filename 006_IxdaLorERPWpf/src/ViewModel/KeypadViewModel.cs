@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
 using JetBrains.Annotations;
+using TalroNex.MVVM.ViewModel;
 using IxdaLor.ERP.Wpf.Commands;
 
 namespace IxdaLor.ERP.Wpf.ViewModel;
