@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Extensions.DependencyInjection;
 using IxdaLor.ERP.Wpf.Helpers;
-using IxdaLor.ERP.Wpf.Service.BackupRestore;
 using IxdaLor.ERP.Wpf.ViewModel.BackupRestore;
 
 namespace IxdaLor.ERP.Wpf.View.Settings

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using IxdaLor.ERP.Core.Entities;
-using IxdaLor.ERP.Core.Interfaces;
 using IxdaLor.ERP.Core.Models.Enums;
 using IxdaLor.ERP.Core.Models.User;
 using IxdaLor.ERP.Wpf.IxdaLorApp;

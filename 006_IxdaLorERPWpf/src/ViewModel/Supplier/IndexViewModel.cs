@@ -435,7 +435,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Supplier
                 }
 
                 _services.DisplayMessage(TranslationSource.Instance["SupplierFetchingFromJalnolix"]);
-                var suppliers = await _jalnolixConnect.GetAllCustomersSimpleAsync(connectionString);
+                var suppliers = await _jalnolixConnect.GetAllCustomersSimpleAsync(connectionString, isCustomer: false);
 
                 if (suppliers == null || !suppliers.Any())
                 {
@@ -650,7 +650,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Supplier
                 }
 
                 _services.DisplayMessage(TranslationSource.Instance["SupplierFetchingFromShwehdiSoft"]);
-                var suppliers = await _jalnolixConnect.GetAllCustomersFromShwehdiSoftAsync(connectionString);
+                var suppliers = await _jalnolixConnect.GetAllCustomersFromShwehdiSoftAsync(connectionString, isCustomer: false);
 
                 if (suppliers == null || !suppliers.Any())
                 {

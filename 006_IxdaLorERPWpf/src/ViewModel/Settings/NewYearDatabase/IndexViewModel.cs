@@ -9,7 +9,6 @@ using IxdaLor.ERP.Wpf.IxdaLorApp;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Media;
-using TalroNex.MVVM.Service;
 using TalroNex.MVVM.ViewModel;
 
 namespace IxdaLor.ERP.Wpf.ViewModel.Settings.NewYearDatabase
