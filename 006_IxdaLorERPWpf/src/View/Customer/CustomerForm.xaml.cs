@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using IxdaLor.ERP.Infrastructure.Data;
 using IxdaLor.ERP.Wpf.Helpers.Background;
 using IxdaLor.ERP.Wpf.Helpers.Tabs;
 using IxdaLor.ERP.Wpf.IxdaLorApp;

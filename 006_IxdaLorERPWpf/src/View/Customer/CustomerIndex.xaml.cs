@@ -8,7 +8,6 @@ using Microsoft.Extensions.DependencyInjection;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Wpf.Helpers;
 using IxdaLor.ERP.Wpf.Helpers.ImportJalnolix;
-using IxdaLor.ERP.Wpf.Helpers.RolePremissions;
 using IxdaLor.ERP.Wpf.Helpers.Tabs;
 using IxdaLor.ERP.Wpf.Localization;
 using IxdaLor.ERP.Wpf.IxdaLorApp;

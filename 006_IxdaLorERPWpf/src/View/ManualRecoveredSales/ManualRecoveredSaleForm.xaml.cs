@@ -3,7 +3,6 @@ using MahApps.Metro.Controls.Dialogs;
 using IxdaLor.ERP.Core.Models.ItemComponent.MeasureUnit;
 using IxdaLor.ERP.Wpf.Controls;
 using IxdaLor.ERP.Wpf.Helpers;
-using IxdaLor.ERP.Wpf.Interfaces;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
 using IxdaLor.ERP.Wpf.ViewModel;
 using IxdaLor.ERP.Wpf.ViewModel.ManualRecoveredSales;

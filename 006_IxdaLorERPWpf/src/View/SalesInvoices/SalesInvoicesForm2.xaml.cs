@@ -8,6 +8,8 @@ using IxdaLor.ERP.Wpf.View.SalesInvoices.Report;
 using IxdaLor.ERP.Wpf.ViewModel.Customer;
 using IxdaLor.ERP.Wpf.ViewModel.SalesInvoices;
 using IxdaLor.ERP.Wpf.ViewModel.SalesInvoices.SalesInvoiceDetail;
+using FormViewModel = IxdaLor.ERP.Wpf.ViewModel.SalesInvoices.FormViewModel;
+using IndexViewModel = IxdaLor.ERP.Wpf.ViewModel.SalesInvoices.IndexViewModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,8 +1,6 @@
 using IxdaLor.ERP.Core.Models.Enum;
 using IxdaLor.ERP.Core.Resources;
-using IxdaLor.ERP.Core.Utility;
 using IxdaLor.ERP.Wpf.Helpers.Background;
-using IxdaLor.ERP.Wpf.Helpers.Grid;
 using IxdaLor.ERP.Wpf.Helpers.OpenViews;
 using IxdaLor.ERP.Wpf.Helpers.Reports;
 using IxdaLor.ERP.Wpf.Helpers.Tabs;
@@ -10,8 +8,6 @@ using IxdaLor.ERP.Wpf.Localization;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
 using IxdaLor.ERP.Wpf.View.SalesInvoices.Report;
 using IxdaLor.ERP.Wpf.ViewModel;
-using IxdaLor.ERP.Wpf.ViewModel.ClinicManagement;
-using IxdaLor.ERP.Wpf.ViewModel.Products;
 using IxdaLor.ERP.Wpf.ViewModel.SalesInvoices;
 using System;
 using System.Linq;

@@ -23,7 +23,6 @@ using IxdaLor.ERP.Wpf.View.SalesInvoices.Report;
 using IxdaLor.ERP.Wpf.View.Shortcomings;
 using IxdaLor.ERP.Wpf.ViewModel.SalesInvoices;
 using IxdaLor.ERP.Wpf.ViewModel.SalesInvoices.SalesInvoiceDetail;
-using IxdaLor.ERP.Wpf.ViewModel.Item;
 using IxdaLor.ERP.Wpf.ViewModel.Shortcomings;
 using IxdaLor.ERP.Wpf.ViewModel.Workspace;
 using IxdaLor.ERP.Wpf.Localization;

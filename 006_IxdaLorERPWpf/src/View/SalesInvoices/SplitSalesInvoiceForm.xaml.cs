@@ -1,9 +1,7 @@
 using IxdaLor.ERP.Core.Models;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
-using IxdaLor.ERP.Core.Models.SalesInvoiceComponent.SalesInvoice;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
-using IxdaLor.ERP.Core.Shared.KeyValuePair.DAL.Implements;
 using IxdaLor.ERP.Wpf.Controls;
 using IxdaLor.ERP.Wpf.Helpers;
 using IxdaLor.ERP.Wpf.Helpers.Background;

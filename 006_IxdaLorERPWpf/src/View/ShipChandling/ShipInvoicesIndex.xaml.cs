@@ -1,4 +1,3 @@
-using DotNetKit.Wpf.AutoCompleteComboBox.Extensions;
 using IxdaLor.ERP.Core.Models.Enum;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Wpf.Extentions;

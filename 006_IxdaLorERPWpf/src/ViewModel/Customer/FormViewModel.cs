@@ -1,11 +1,9 @@
 using Microsoft.Extensions.Hosting;
 using IxdaLor.ERP.Application.Contracts;
-using IxdaLor.ERP.Application.Contracts.Mobile;
 using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Models.Customer;
 using IxdaLor.ERP.Wpf.Service;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
-using IxdaLor.ERP.Wpf.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Drawing.Imaging;

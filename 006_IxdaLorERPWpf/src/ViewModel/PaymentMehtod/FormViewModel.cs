@@ -8,13 +8,10 @@ using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Wpf.Extentions.PaymentMethod;
 using IxdaLor.ERP.Wpf.Service;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
-using IxdaLor.ERP.Wpf.ViewModel.Quote.UserControl;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
 using TalroNex.MVVM.ViewModel;
-using Window = IxdaLor.ERP.Wpf.IxdaLorApp.Window;
-using KeyValuePair = IxdaLor.ERP.Core.Shared.KeyValuePair;
 
 namespace IxdaLor.ERP.Wpf.ViewModel.PaymentMehtod
 {

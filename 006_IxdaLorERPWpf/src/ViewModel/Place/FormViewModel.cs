@@ -1,3 +1,12 @@
+using System.Collections.ObjectModel;
+using IxdaLor.ERP.Application.Contracts;
+using IxdaLor.ERP.Core;
+using IxdaLor.ERP.Core.Resources;
+using IxdaLor.ERP.Core.Shared;
+using IxdaLor.ERP.Wpf.IxdaLorApp;
+using IxdaLor.ERP.Wpf.Service;
+using TalroNex.MVVM.ViewModel;
+
 namespace IxdaLor.ERP.Wpf.ViewModel.Place;
 
 /// <summary>

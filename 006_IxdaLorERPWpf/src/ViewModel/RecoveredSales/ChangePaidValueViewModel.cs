@@ -1,4 +1,3 @@
-using IxdaLor.ERP.Core.Models.ItemComponent.Items;
 using IxdaLor.ERP.Wpf.Helpers.NumericScreenHelper;
 using TalroNex.MVVM.ViewModel;
 

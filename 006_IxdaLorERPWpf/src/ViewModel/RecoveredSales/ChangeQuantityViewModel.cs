@@ -1,7 +1,5 @@
-using IxdaLor.ERP.Wpf.Extensions;
 using IxdaLor.ERP.Wpf.Helpers.NumericScreenHelper;
 using TalroNex.MVVM.ViewModel;
-using static IxdaLor.ERP.Wpf.IxdaLorApp.ERPCommand;
 
 namespace IxdaLor.ERP.Wpf.ViewModel.RecoveredSales
 {

@@ -9,7 +9,6 @@ using IxdaLor.ERP.Core.Models.SalesInvoice;
 using IxdaLor.ERP.Core.Models.SalesInvoiceDetail;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
-using IxdaLor.ERP.Core.Statics.Constants;
 using IxdaLor.ERP.Wpf.Extentions.RecoveredSales;
 using IxdaLor.ERP.Wpf.Extentions.SalesInvoices;
 using IxdaLor.ERP.Wpf.Helpers.Numeric;

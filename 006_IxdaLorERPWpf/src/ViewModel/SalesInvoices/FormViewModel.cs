@@ -12,10 +12,10 @@ using System.Collections.Generic;
 using TalroNex.MVVM.ViewModel;
 using IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice;
 using IxdaLor.ERP.Core.Models.SalesInvoice;
+using InputModel = IxdaLor.ERP.Core.Models.SalesInvoice.InputModel;
 using IxdaLor.ERP.Core.Models.AccountingModels.AccountModels;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
 using IxdaLor.ERP.Core.Models;
-using IxdaLor.ERP.Wpf.Helpers.WarrantySerialHelper;
 using IxdaLor.ERP.Core.Models.Enums.ItemDamages;
 using System.Threading;
 using System.Threading.Tasks;
@@ -31,9 +31,6 @@ using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Extensions.GeneralExtentions;
 using IxdaLor.ERP.Core.Models.Enums;
 using IxdaLor.ERP.Core.Models.Enums.BonodAccount;
-using IxdaLor.ERP.Core.EntityModels.Enums;
-using IxdaLor.ERP.Wpf.ViewModel.Barcode;
-using IxdaLor.ERP.Wpf.View.Barcode;
 using IxdaLor.ERP.Application.Contracts;
 
 namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices

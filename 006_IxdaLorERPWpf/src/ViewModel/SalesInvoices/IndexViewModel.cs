@@ -32,8 +32,8 @@ namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices
         private int _number;
         private DateTime _startDate = DateTime.Now;
         private DateTime _endDate = DateTime.Now;
-        private ObservableCollection<SalesInvoiceDetail.OutputModel> _salesDetailRows = new ObservableCollection<SalesInvoiceDetail.OutputModel>();
-        private SalesInvoiceDetail.OutputModel _selectedSalesDetail;
+        private ObservableCollection<Core.Models.SalesInvoiceDetail.OutputModel> _salesDetailRows = new ObservableCollection<Core.Models.SalesInvoiceDetail.OutputModel>();
+        private Core.Models.SalesInvoiceDetail.OutputModel _selectedSalesDetail;
         private CertifiedFilterMode _certifiedFilter = CertifiedFilterMode.All;
         private decimal _totalSalesInvoice;
         private decimal _totalCertifiedSalesInvoice;
@@ -181,7 +181,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices
             }
         }
 
-        public ObservableCollection<SalesInvoiceDetail.OutputModel> SalesDetailRows
+        public ObservableCollection<Core.Models.SalesInvoiceDetail.OutputModel> SalesDetailRows
         {
             get => _salesDetailRows;
             set
@@ -191,7 +191,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices
             }
         }
 
-        public SalesInvoiceDetail.OutputModel SelectedSalesDetail
+        public Core.Models.SalesInvoiceDetail.OutputModel SelectedSalesDetail
         {
             get => _selectedSalesDetail;
             set
@@ -365,7 +365,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices
         {
             try
             {
-                Response<IEnumerable<SalesInvoiceDetail.OutputModel>> res;
+                Response<IEnumerable<Core.Models.SalesInvoiceDetail.OutputModel>> res;
                 using (var erpApp = await _services.InitializeAsync(false))
                 {
                     res = await erpApp.SalesInvoices.GetDetailsByInvoiceIdAsync(SelectedSalesInvoice.Id);

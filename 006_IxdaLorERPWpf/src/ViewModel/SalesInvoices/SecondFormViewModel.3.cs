@@ -1,34 +1,19 @@
 using MediatR;
 using Microsoft.EntityFrameworkCore;
 using IxdaLor.ERP.Core.Extensions.GeneralExtentions;
-using IxdaLor.ERP.Core.Folders;
 using IxdaLor.ERP.Core.Models.AccountingModels.AccountModels;
-using IxdaLor.ERP.Core.Models.AccountingModels.CashierModels;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
-using IxdaLor.ERP.Core.Models.ItemComponent.MeasureUnitModels;
-using IxdaLor.ERP.Core.Models.November;
-using IxdaLor.ERP.Core.Models.Offer;
-using IxdaLor.ERP.Core.Models.OperationPricingModels;
 using IxdaLor.ERP.Core.Models.SalesInvoice;
-using IxdaLor.ERP.Core.Models.SalesInvoiceDraft;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
-using IxdaLor.ERP.Core.Utilies;
-using IxdaLor.ERP.Infrastructure.Data;
-using IxdaLor.ERP.Wpf.Common;
 using IxdaLor.ERP.Wpf.Extentions;
 using IxdaLor.ERP.Wpf.Helpers;
 using IxdaLor.ERP.Wpf.Helpers.Reports;
-using IxdaLor.ERP.Wpf.Listners;
 using IxdaLor.ERP.Wpf.Properties;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
-using IxdaLor.ERP.Wpf.View.ItemUnits;
 using IxdaLor.ERP.Wpf.View.SalesInvoices;
 using IxdaLor.ERP.Wpf.View.SalesInvoices.Report;
-using IxdaLor.ERP.Wpf.ViewModel.AccountViewModels;
-using IxdaLor.ERP.Wpf.ViewModel.Global;
 using IxdaLor.ERP.Wpf.ViewModel.SalesInvoices.SalesInvoiceDetail;
-using IxdaLor.ERP.Wpf.ViewModel.Statornment;
 using System.Collections.ObjectModel;
 using System.Data;
 using System.Windows;
@@ -37,7 +22,6 @@ using System.Windows.Input;
 using TalroNex.MVVM.ViewModel;
 using IxdaLor.ERP.Wpf.ViewModel.BatchSelection;
 
-using static IxdaLor.ERP.Wpf.ViewModel.AccountViewModels.MainAccountViewModel;
 
 namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices;
 

@@ -1,12 +1,7 @@
-using IxdaLor.ERP.Core.Models.Customer.CustomerComponent;
 using IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
-using IxdaLor.ERP.Core.Models.ItemComponent.ItemGroup;
-using IxdaLor.ERP.Core.Models.Store.Inventory;
 using IxdaLor.ERP.Core.Resources;
-using IxdaLor.ERP.Wpf.Command;
 using IxdaLor.ERP.Wpf.Extentions.SalesInvoices;
-using IxdaLor.ERP.Wpf.Services.Search;
 using IxdaLor.ERP.Wpf.ViewModel.BatchSelection;
 using IxdaLor.ERP.Wpf.ViewModel.SalesInvoices.SalesInvoiceDetail;
 using System;

@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using IxdaLor.ERP.Application.Contracts;
-using IxdaLor.ERP.Application.Extentions;
 using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Models.Activity;
 using IxdaLor.ERP.Core.Models.Enums;

@@ -1,13 +1,7 @@
-using IxdaLor.ERP.Core.Models.AccountType;
-using IxdaLor.ERP.Core.Models.Addresses;
-using IxdaLor.ERP.Core.Models.RepresentativeNote;
 using IxdaLor.ERP.Core.Models.SalesInvoice;
-using IxdaLor.ERP.Core.Models.UsersPermissions;
-using IxdaLor.ERP.Wpf.Extensions;
 using IxdaLor.ERP.Wpf.Extentions.SalesInvoices;
 using IxdaLor.ERP.Wpf.Helpers.NumericScreenHelper;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
-using IxdaLor.ERP.Wpf.UsersControl.RepresentativeNotes;
 using IxdaLor.ERP.Wpf.ViewModel.SalesInvoices.SalesInvoiceDetail;
 using TalroNex.MVVM.ViewModel;
 using Microsoft.Extensions.Logging;

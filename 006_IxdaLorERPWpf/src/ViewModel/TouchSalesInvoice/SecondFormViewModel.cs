@@ -11,6 +11,7 @@ using IxdaLor.ERP.Core.Models.FastMenus;
 using IxdaLor.ERP.Core.Models.Inventorys;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
 using IxdaLor.ERP.Core.Models.SalesInvoice;
+using InputModel = IxdaLor.ERP.Core.Models.SalesInvoice.InputModel;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Wpf.Extentions;

@@ -9,7 +9,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using TalroNex.MVVM.ViewModel;
-using IxdaLor.ERP.Wpf.View.SalesInvoices.SalesInvoiceDetail;
 using IxdaLor.ERP.Wpf.ViewModel.SalesInvoices.SalesInvoiceDetail;
 using IxdaLor.ERP.Wpf.Localization;
 

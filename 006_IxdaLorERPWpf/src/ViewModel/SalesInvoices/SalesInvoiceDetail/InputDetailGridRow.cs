@@ -1,11 +1,7 @@
-using IxdaLor.ERP.Core.DTOs.ItemDTOs;
-using IxdaLor.ERP.Core.Models.ItemComponent.Items;
 using IxdaLor.ERP.Core.Models.SalesInvoice;
-using IxdaLor.ERP.Core.Models.WarehousesModel;
 using IxdaLor.ERP.Core.Extension;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
 using TalroNex.MVVM.ViewModel;
-using KeyValuePair = IxdaLor.ERP.Core.Shared.KeyValuePair;
 
 namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices.SalesInvoiceDetail;
 

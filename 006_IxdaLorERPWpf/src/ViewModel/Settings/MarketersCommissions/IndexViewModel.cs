@@ -3,7 +3,6 @@ using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Wpf.Service;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
-using TalroNex.MVVM.Service;
 using TalroNex.MVVM.ViewModel;
 namespace IxdaLor.ERP.Wpf.ViewModel.Settings.MarketersCommissions
 {
