@@ -7,10 +7,6 @@ using IxdaLor.ERP.Wpf.View.Account.Report;
 using IxdaLor.ERP.Wpf.View.DisplayAccounts;
 using IxdaLor.ERP.Wpf.View.Voucher;
 using IxdaLor.ERP.Wpf.ViewModel.AccountTreeReport;
-using IxdaLor.ERP.Wpf.ViewModel.ItemComponent.BarcodeCore;
-using IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Codepricing;
-using IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Items;
-using IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Pages;
 
 namespace IxdaLor.ERP.Wpf.View.Account;
 

@@ -1,14 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
-using IxdaLor.ERP.Wpf.Enums;
 using IxdaLor.ERP.Wpf.Extentions;
-using IxdaLor.ERP.Wpf.Memory;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
 using IxdaLor.ERP.Wpf.ViewModel.Account;
-using IxdaLor.ERP.Wpf.ViewModel.ItemComponent.BarcodeCore;
-using IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Codepricing;
-using IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Items;
-using IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Pages;
 
 namespace IxdaLor.ERP.Wpf.View.Bank;
 

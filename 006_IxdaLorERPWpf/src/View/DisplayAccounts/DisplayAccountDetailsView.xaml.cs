@@ -2,7 +2,6 @@ using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
 using IxdaLor.ERP.Wpf.View.AccountDetail.Report;
-using IxdaLor.ERP.Wpf.ViewModel.Account;
 using IxdaLor.ERP.Wpf.ViewModel.DisplayAccountDetails;
 using System.Linq;
 using System.Windows;

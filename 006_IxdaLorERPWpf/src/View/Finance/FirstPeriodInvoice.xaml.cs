@@ -1,15 +1,10 @@
 using DotNetKit.Windows.Controls;
 using Microsoft.Extensions.DependencyInjection;
-using IxdaLor.ERP.Core.Models.Client;
-using IxdaLor.ERP.Core.Models.GeneralSettingsComponent.GeneralSettings;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
-using IxdaLor.ERP.Core.Models.PurchaseInvoice;
-using IxdaLor.ERP.Core.Models.PurchaseInvoice.Report;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Wpf.Helpers;
 using IxdaLor.ERP.Wpf.Helpers.Excel;
-using IxdaLor.ERP.Wpf.Helpers.GeneralSettings;
 using IxdaLor.ERP.Wpf.Helpers.ImportJalnolix;
 using IxdaLor.ERP.Wpf.Localization;
 using IxdaLor.ERP.Wpf.IxdaLorApp;

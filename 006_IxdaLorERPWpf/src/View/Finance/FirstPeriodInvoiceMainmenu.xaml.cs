@@ -1,6 +1,5 @@
 using IxdaLor.ERP.Wpf.Extentions;
 using IxdaLor.ERP.Wpf.Helpers;
-using IxdaLor.ERP.Wpf.Helpers.GeneralSettings;
 using IxdaLor.ERP.Wpf.Localization;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
 using IxdaLor.ERP.Wpf.View.PurchaseInvoices.Report;

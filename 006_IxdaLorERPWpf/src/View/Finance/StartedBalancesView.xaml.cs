@@ -1,6 +1,5 @@
 using DotNetKit.Windows.Controls;
 using IxdaLor.ERP.Core.Resources;
-using IxdaLor.ERP.EntityFramework;
 using IxdaLor.ERP.Wpf.Controls;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
 using IxdaLor.ERP.Wpf.ViewModel.Customer;

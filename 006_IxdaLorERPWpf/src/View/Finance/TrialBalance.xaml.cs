@@ -1,5 +1,4 @@
 using IxdaLor.ERP.Core.Resources;
-using IxdaLor.ERP.EntityFramework;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
 using IxdaLor.ERP.Wpf.ViewModel.AccountingReports;
 using System.Windows;

@@ -1,5 +1,4 @@
 using DotNetKit.Windows.Controls;
-using IxdaLor.ERP.Core.DataAccess.Repositories;
 using IxdaLor.ERP.Wpf.Helpers.OpenViews;
 using IxdaLor.ERP.Wpf.Helpers.Tabs;
 using IxdaLor.ERP.Wpf.Localization;
@@ -8,7 +7,6 @@ using IxdaLor.ERP.Wpf.View.Item.Reports;
 using IxdaLor.ERP.Wpf.View.PurchaseExpenses;
 using IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item;
 using IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices;
-using IxdaLor.ERP.Wpf.ViewModel.PurchaseReturnInvoices;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,4 @@
 using IxdaLor.ERP.Core.Resources;
-using IxdaLor.ERP.Wpf.Enums;
 using IxdaLor.ERP.Wpf.Helpers.Background;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
 using IxdaLor.ERP.Wpf.View.TransferVoucher.Report;

@@ -17,7 +17,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using KeyValuePair = IxdaLor.ERP.Core.Shared.KeyValuePair;
 
 namespace IxdaLor.ERP.Wpf.View.Voucher
 {

@@ -1,5 +1,5 @@
 using IxdaLor.ERP.Wpf.Helpers.HelperEnum;
-using static IxdaLor.ERP.Core.Models.Enums.BonodAccount;
+using IxdaLor.ERP.Core.Models.Enums.BonodAccount;
 
 namespace IxdaLor.ERP.Wpf.ViewModel.Account
 {

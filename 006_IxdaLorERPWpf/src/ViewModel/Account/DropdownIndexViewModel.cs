@@ -1,5 +1,5 @@
 using IxdaLor.ERP.Core;
-using IxdaLor.ERP.Core.Extensions.GeneralExtentions.LinqExtensions;
+using static IxdaLor.ERP.Core.Extensions.GeneralExtentions.LinqExtensions;
 using IxdaLor.ERP.Core.Models.AccountingModels.AccountModels;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;

@@ -2,6 +2,7 @@ using IxdaLor.ERP.Application.Contracts;
 using IxdaLor.ERP.Core.Extensions.GeneralExtentions;
 using IxdaLor.ERP.Core.Models.AccountingModels.AccountModels;
 using IxdaLor.ERP.Core.Models.AccountTransfer;
+using InputModel = IxdaLor.ERP.Core.Models.AccountTransfer.InputModel;
 using IxdaLor.ERP.Wpf.Localization;
 using IxdaLor.ERP.Wpf.Service;
 using IxdaLor.ERP.Wpf.IxdaLorApp;

@@ -1,5 +1,4 @@
 using IxdaLor.ERP.Application;
-using IxdaLor.ERP.Application.AccountingApp.AccountTreeReport;
 using IxdaLor.ERP.Application.Contracts;
 using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Extensions.GeneralExtentions;
@@ -10,9 +9,7 @@ using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Wpf.Controls.Pagination;
 using IxdaLor.ERP.Wpf.Extentions.AccountTreeReport;
 using IxdaLor.ERP.Wpf.Localization;
-using IxdaLor.ERP.Wpf.Services;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
-using IxdaLor.ERP.Wpf.WindowServiceHelpers;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;

@@ -3,6 +3,7 @@ using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Extensions.GeneralExtentions;
 using IxdaLor.ERP.Core.Models.Enums;
 using IxdaLor.ERP.Core.Models.Expenses;
+using ExpenseClassifications = IxdaLor.ERP.Core.Models.Enums.ExpenseClassifications;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Wpf.Extentions.Expenses;
 using IxdaLor.ERP.Wpf.Service;

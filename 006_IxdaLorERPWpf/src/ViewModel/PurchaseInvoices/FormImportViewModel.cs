@@ -15,7 +15,7 @@ using IxdaLor.ERP.Wpf.Validations.PurchaseInvoice;
 using System.Collections.ObjectModel;
 using System.Windows;
 using TalroNex.MVVM.ViewModel;
-using KeyValuePair = IxdaLor.ERP.Core.Shared.KeyValuePair;
+using OutputModel = IxdaLor.ERP.Core.Models.ItemComponent.Item.OutputModel;
 
 namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices;
 public class FormImportViewModel : FormViewModel

@@ -5,6 +5,7 @@ using IxdaLor.ERP.Core.Models.AccountingModels.AccountModels;
 using IxdaLor.ERP.Core.Models.Enums.BonodAccount;
 using IxdaLor.ERP.Core.Models.Enums.Vouchers;
 using IxdaLor.ERP.Core.Models.Voucher;
+using InputModel = IxdaLor.ERP.Core.Models.Voucher.InputModel;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Wpf.Extentions.Account;
@@ -20,7 +21,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using TalroNex.MVVM.ViewModel;
-using TalroNex.WPF.Syncfusion.Validation.Model;
 
 namespace IxdaLor.ERP.Wpf.ViewModel.Vouchers
 {

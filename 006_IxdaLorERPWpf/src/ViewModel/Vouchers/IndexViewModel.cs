@@ -6,7 +6,6 @@ using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Wpf.Extentions.Vouchers;
 using IxdaLor.ERP.Wpf.Helpers.Date;
-using IxdaLor.ERP.Wpf.Icons;
 using IxdaLor.ERP.Wpf.Localization;
 using IxdaLor.ERP.Wpf.Service;
 using IxdaLor.ERP.Wpf.IxdaLorApp;

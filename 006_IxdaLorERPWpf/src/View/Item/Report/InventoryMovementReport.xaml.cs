@@ -1,5 +1,4 @@
 using Microsoft.Reporting.WinForms;
-using IxdaLor.ERP.Wpf.Helpers.Extensions;
 using IxdaLor.ERP.Wpf.Helpers.Reports;
 using IxdaLor.ERP.Wpf.ReportDatasets;
 using IxdaLor.ERP.Wpf.IxdaLorApp;

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using MahApps.Metro.Controls;
 using Microsoft.Reporting.WinForms;
-using IxdaLor.ERP.Core.Enums;
 using IxdaLor.ERP.Core.Models;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Wpf.Helpers;
@@ -13,7 +12,6 @@ using IxdaLor.ERP.Wpf.Helpers.HelperEnum;
 using IxdaLor.ERP.Wpf.Helpers.Reports;
 using IxdaLor.ERP.Wpf.ReportDatasets;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
-using IxdaLor.ERP.Wpf.ViewModel.MenuItems;
 
 namespace IxdaLor.ERP.Wpf.View.Sessions.Report
 {
