@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using OfficeOpenXml;
 using IxdaLor.ERP.Core.Models;
+using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
 using IxdaLor.ERP.Core.Models.RecoveredPurchaseDetails;
 using IxdaLor.ERP.Wpf.Localization;
@@ -154,8 +155,8 @@ namespace IxdaLor.ERP.Wpf.Validations.PurchaseInvoice
 
             // Both selection errors are stored under the key of Key, not under Item or
             // MeasureUnit.
-            await Validator.IsSelected(model.Item.Key, nameof(model.Key), Core.Resources.Titles.ItemName);
-            await Validator.IsSelected(model.MeasureUnit.Key, nameof(model.Key),
+            await Validator.IsSelected(model.Item.Key, nameof(model.Item.Key), Core.Resources.Titles.ItemName);
+            await Validator.IsSelected(model.MeasureUnit.Key, nameof(model.MeasureUnit.Key),
                 Core.Resources.Titles.ItemMeasureUnits);
             await Validator.ZeroOrMore(model.Expenses, nameof(model.Expenses), Core.Resources.Titles.Expenses);
 

@@ -112,7 +112,7 @@ public class IndexViewModel : NotifyPropertyChanged
     {
         try
         {
-            Response<IEnumerable<OutputModel>>? result = null;
+            Response<IEnumerable<OutputModel>> result = default;
             using (var app = await _services.InitializeAsync())
             {
                 result = await app.ManualRecoveredPurchases.IndexAsync();
@@ -161,7 +161,7 @@ public class IndexViewModel : NotifyPropertyChanged
         try
         {
            
-            Response<IEnumerable<OutputModel>>? result = null;
+            Response<IEnumerable<OutputModel>> result = default;
             using (var app = await _services.InitializeAsync())
             {
                
@@ -198,7 +198,7 @@ public class IndexViewModel : NotifyPropertyChanged
         try
         {
            
-            Response<IEnumerable<DetailOutputModel>>? result =null;
+            Response<IEnumerable<DetailOutputModel>> result = default;
             using (var app = await _services.InitializeAsync())
             {
                 
