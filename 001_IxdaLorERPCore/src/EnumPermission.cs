@@ -574,4 +574,7 @@ public enum EnumPermission
     COMPANY_PROFILES,
     CONNECTION_SETTING,
     SalesInvoice_SubTotalPurchasePriceColumn,
+    profit_reports_set_resources,
+    settingsview,
+    settingsEdit,
 }

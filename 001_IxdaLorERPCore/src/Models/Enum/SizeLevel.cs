@@ -17,4 +17,6 @@ public enum SizeLevel
     [Title("One")] One,
     [Title("Big")] Big,
     [Title("Small")] Small,
+    [Title("small_size")] small_size,
+    [Title("large_size")] large_size,
 }

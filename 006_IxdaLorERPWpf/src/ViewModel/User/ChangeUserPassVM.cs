@@ -1,5 +1,6 @@
 using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Models.Enums;
+using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Wpf.Helpers;
 using IxdaLor.ERP.Wpf.Service;

@@ -21,5 +21,6 @@ namespace IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice
         [Title("ConsumptionInvoice")] ConsumptionInvoice,
         [Title("Favorite")] Favorite,
         [Title("Factura")] Factura,
+        [Title("service")] service,
     }
 }

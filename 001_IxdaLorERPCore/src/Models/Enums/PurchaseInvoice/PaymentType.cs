@@ -19,5 +19,6 @@ namespace IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice
         [Title("Deposit")] Deposit,
         [Title("Deleayed")] Deleayed,
         [Title("Debit")] Debit,
+        [Title("debit")] debit,
     }
 }

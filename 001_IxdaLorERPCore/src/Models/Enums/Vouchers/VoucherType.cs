@@ -31,5 +31,7 @@ namespace IxdaLor.ERP.Core.Models.Enums.Vouchers
         [Title("CashPaymentVoucher")] CashPaymentVoucher,
         [Title("CashReceiptVoucher")] CashReceiptVoucher,
         [Title("Claim")] Claim,
+        [Title("capture")] capture,
+        [Title("payment")] payment,
     }
 }

@@ -234,7 +234,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Settings.HelpVideo
             // An empty or whitespace query shows every screen.
             var filtered = string.IsNullOrWhiteSpace(query)
                 ? _allScreens
-                : _allScreens.Where(s => (s.Title + " " + s.Key).Matches(query)).ToList();
+                : _allScreens.Where(s => ArabicSearch.Matches(s.Title + " " + s.Key, query)).ToList();
 
             Screens.Clear();
             foreach (var screen in filtered) Screens.Add(screen);

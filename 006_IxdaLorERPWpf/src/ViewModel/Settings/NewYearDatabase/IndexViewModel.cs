@@ -302,8 +302,8 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Settings.NewYearDatabase
             StatusBrush = error
                 ? new SolidColorBrush(Color.FromRgb(220, 38, 38))
                 : success
-                    ? (Brush)Application.Current.FindResource("BrandGreen")
-                    : (Brush)Application.Current.FindResource("TextMuted");
+                    ? (Brush)System.Windows.Application.Current.FindResource("BrandGreen")
+                    : (Brush)System.Windows.Application.Current.FindResource("TextMuted");
         }
 
         /// <summary>

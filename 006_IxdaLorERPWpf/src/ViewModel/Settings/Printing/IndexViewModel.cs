@@ -35,7 +35,7 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Win32;
 using Microsoft.EntityFrameworkCore.Storage;
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 using System.Collections.ObjectModel;
 using IxdaLor.ERP.Application.Helpers;
 using IxdaLor.ERP.Infrastructure;
@@ -1459,7 +1459,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Settings.Printing
                 // Sort by level to import parents before children
                 var sortedAccounts = accountsToCheck.OrderBy(a => a.Level).ToList();
 
-                var accountsToAdd = new List<AccountsTree>();
+                var accountsToAdd = new List<Core.Entities.AccountingComponent.BonodAccount.AccountsTree>();
 
                 foreach (var oldAccount in sortedAccounts)
                 {
