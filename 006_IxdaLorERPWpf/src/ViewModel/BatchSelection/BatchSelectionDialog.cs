@@ -38,7 +38,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.BatchSelection
 
             BatchSelectionViewModel vm = new(itemName, measureUnitName, requestedQuantity, availableBatches);
             BatchSelectionForm window = new(vm);
-            Window? parent = owner ?? Application.Current?.MainWindow;
+            Window? parent = owner ?? System.Windows.Application.Current?.MainWindow;
             // An owner is set only when it has a real window handle and is not the dialog itself;
             // otherwise the dialog is centred on screen instead.
             if (parent != null && parent != window && new WindowInteropHelper(parent).Handle != System.IntPtr.Zero)

@@ -24,7 +24,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Customer
             new SaleTypeOption
             {
                 Title = TranslationSource.Instance["SaleTypeCashOption"],
-                Value = PaymentType.Cash
+                Value = PaymentType.cash
             },
             new SaleTypeOption
             {

@@ -274,7 +274,7 @@ public class IndexViewModel: NotifyPropertyChanged
     /// </summary>
     public async Task LoadAsync()
     {
-        Response<List<OutputModel>>? response = default;
+        Response<List<OutputModel>> response = default;
         try
         {
             using var app = await _services.InitializeAsync();

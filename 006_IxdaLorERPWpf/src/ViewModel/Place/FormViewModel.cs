@@ -1,8 +1,10 @@
 using System.Collections.ObjectModel;
 using IxdaLor.ERP.Application.Contracts;
 using IxdaLor.ERP.Core;
+using IxdaLor.ERP.Core.Extensions.GeneralExtentions;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
+using IxdaLor.ERP.Wpf.Extentions.Place;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
 using IxdaLor.ERP.Wpf.Service;
 using TalroNex.MVVM.ViewModel;

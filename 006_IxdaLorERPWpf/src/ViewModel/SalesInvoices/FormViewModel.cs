@@ -411,7 +411,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices
                 OnPropertyChange(this, nameof(NetValue));
                 // For cash sales the paid amount follows the net total. It also follows when the
                 // net is 0, so an emptied invoice never keeps a stale paid amount.
-                if (SelectedType == PaymentType.Cash || NetValue == 0)
+                if (SelectedType == PaymentType.cash || NetValue == 0)
                     PaidValue = NetValue;
             }
         }

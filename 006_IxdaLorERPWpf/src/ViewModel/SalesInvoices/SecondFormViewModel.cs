@@ -178,7 +178,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices
             // A fresh id for every form instance, so a repeated save from this screen can be told
             // apart from a separate invoice.
             IdempotentId = Guid.NewGuid();
-            SelectedType = PaymentType.Cash;
+            SelectedType = PaymentType.cash;
             HandelPaidValue();
         }
         /// <summary>
@@ -415,7 +415,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices
                 // In cash mode, and whenever the net value is zero, the paid value is forced to
                 // equal the net value. In credit mode with a non-zero net value, a paid value the
                 // user typed is kept.
-                if(SelectedType == PaymentType.Cash || NetValue == decimal.Zero)
+                if(SelectedType == PaymentType.cash || NetValue == decimal.Zero)
                 {
                     PaidValue = NetValue;
                 }
@@ -550,7 +550,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices
                         else
                         {
                             if (value.Name.Contains("زبون نقدي"))
-                                SelectedType = PaymentType.Cash;
+                                SelectedType = PaymentType.cash;
                             else
                                 SelectedType = PaymentType.Credit;
                         }

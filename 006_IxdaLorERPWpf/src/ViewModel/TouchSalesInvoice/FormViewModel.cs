@@ -57,7 +57,7 @@ public class FormViewModel : NotifyPropertyChanged, IMultiPaymentSource
 
 
     #region Bindings properties
-    PaymentType _selectedType = PaymentType.Cash;
+    PaymentType _selectedType = PaymentType.cash;
     DateTime _date = DateTime.Now;
     string _note;
 
@@ -2709,10 +2709,10 @@ public class FormViewModel : NotifyPropertyChanged, IMultiPaymentSource
     //helper methodes
     private async Task ChangeInvoicePaymentType()
     {
-        if (SelectedType == PaymentType.Cash)
+        if (SelectedType == PaymentType.cash)
             SelectedType = PaymentType.Debit;
         else
-            SelectedType = PaymentType.Cash;
+            SelectedType = PaymentType.cash;
 
         OnPropertyChange(nameof(InvoicePaymenType));
         OnSelectAndFoucsItemCmb();
@@ -2805,7 +2805,7 @@ public class FormViewModel : NotifyPropertyChanged, IMultiPaymentSource
     private async Task ClearAsync()
     {
         IdempotentId = Guid.NewGuid();
-        SelectedType = PaymentType.Cash;
+        SelectedType = PaymentType.cash;
         Date = DateTime.Now;
         Note = string.Empty;
         InvoiceReduction = 0.0m;

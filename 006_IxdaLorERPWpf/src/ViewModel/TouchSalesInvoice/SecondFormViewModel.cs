@@ -52,7 +52,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.TouchSalesInvoice
         public event Action RemoveSalesDetailRowComplete = delegate { };
         public event Action CreateInvoiceComplete = delegate { };
         public event Action SelectAndFoucsItemCmb = delegate { };
-        private PaymentType _selectedType = PaymentType.Cash;
+        private PaymentType _selectedType = PaymentType.cash;
         private DateTime _date = DateTime.Now;
         private decimal _totalValue;
         private decimal _totalReduction;
@@ -2391,13 +2391,13 @@ namespace IxdaLor.ERP.Wpf.ViewModel.TouchSalesInvoice
 
         private async Task ChangeInvoicePaymentType()
         {
-            if (SelectedType == PaymentType.Cash)
+            if (SelectedType == PaymentType.cash)
             {
                 SelectedType = PaymentType.Deferred;
             }
             else
             {
-                SelectedType = PaymentType.Cash;
+                SelectedType = PaymentType.cash;
             }
             OnPropertyChange(this, nameof(InvoicePaymenType));
             OnSelectAndFoucsItemCmb();
@@ -2501,7 +2501,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.TouchSalesInvoice
             // A new idempotency id lets the next save go through, while re-runs of the finished
             // command are ignored.
             IdempotentId = Guid.NewGuid();
-            SelectedType = PaymentType.Cash;
+            SelectedType = PaymentType.cash;
             Date = DateTime.Now;
             Note = string.Empty;
             // The reduction is cleared before the rows so that its recalculation runs on the old
