@@ -1,6 +1,7 @@
 using IxdaLor.ERP.Core.Models;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
 using IxdaLor.ERP.Core.Models.ItemComponent.Products;
+using OutputModel = IxdaLor.ERP.Core.Models.ItemComponent.Item.OutputModel;
 using IxdaLor.ERP.Wpf.ReportDatasets;
 using IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item;
 using IxdaLor.ERP.Wpf.ViewModel.ItemComponent.PrepareOrders;

@@ -1,10 +1,7 @@
 using IxdaLor.ERP.Core.Models;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
-using IxdaLor.ERP.Core.Models.SalesModel;
 using IxdaLor.ERP.Core.Shared;
-using IxdaLor.ERP.Wpf.ViewModel.Item;
 using System.Collections.ObjectModel;
-using KeyValuePair = IxdaLor.ERP.Core.Shared.KeyValuePair;
 
 namespace IxdaLor.ERP.Wpf.Extentions;
 /// <summary>

@@ -1,5 +1,4 @@
 using IxdaLor.ERP.Core.Models.InventoryDetails;
-using IxdaLor.ERP.Core.Models.InventoryDetails.RepackingModel;
 using IxdaLor.ERP.Wpf.Localization;
 using IxdaLor.ERP.Wpf.ReportDatasets;
 using IxdaLor.ERP.Wpf.ViewModel.Inventory;

@@ -2,6 +2,7 @@ using System.Collections.ObjectModel;
 using System.Linq.Expressions;
 using IxdaLor.ERP.Core.Models.InventoryDetails;
 using IxdaLor.ERP.Core.Models.InventoryMovementDetails;
+using OutputModel = IxdaLor.ERP.Core.Models.InventoryMovementDetails.OutputModel;
 using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Wpf.ViewModel.InventoryMovements;
 

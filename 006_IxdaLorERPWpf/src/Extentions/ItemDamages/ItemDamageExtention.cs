@@ -1,6 +1,7 @@
 using IxdaLor.ERP.Core.Models.InventoryDetails;
 using IxdaLor.ERP.Core.Models.ItemComponent.ItemMeasureUnit;
 using IxdaLor.ERP.Core.Models.ItemDamages;
+using OutputModel = IxdaLor.ERP.Core.Models.ItemDamages.OutputModel;
 using IxdaLor.ERP.Wpf.ViewModel.InventoryAdjustments;
 using IxdaLor.ERP.Wpf.ViewModel.ItemDamages;
 using System.Linq;

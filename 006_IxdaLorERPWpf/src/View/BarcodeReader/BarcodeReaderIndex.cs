@@ -1,6 +1,5 @@
 using System.Windows.Controls;
 using System.Windows.Input;
-using IxdaLor.ERP.Wpf.Enums;
 using IxdaLor.ERP.Wpf.ViewModel.BarcodeReader;
 
 namespace IxdaLor.ERP.Wpf.View.BarcodeReader;

@@ -1,9 +1,9 @@
 using MahApps.Metro.Controls;
-using IxdaLor.ERP.Core.Models.Inventory;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
 using IxdaLor.ERP.Wpf.ViewModel.Inventory;
 using IxdaLor.ERP.Wpf.ViewModel.InventoryAdjustments;
+using IndexViewModel = IxdaLor.ERP.Wpf.ViewModel.Inventory.IndexViewModel;
 using System;
 using System.Collections.Generic;
 using System.Windows;

@@ -1,6 +1,5 @@
 using DotNetKit.Windows.Controls;
 using MahApps.Metro.Controls;
-using IxdaLor.ERP.Core.Models.ItemComponent.PurchaseInvoice;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
 using IxdaLor.ERP.Wpf.ViewModel.ItemGroups;

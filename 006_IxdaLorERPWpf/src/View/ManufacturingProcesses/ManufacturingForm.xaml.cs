@@ -5,7 +5,6 @@ using System.Windows.Input;
 using System.Windows.Controls;
 
 using Microsoft.Extensions.DependencyInjection;
-using IxdaLor.ERP.Application.Common.Interfaces.Position;
 using IxdaLor.ERP.Core.Entities;
 
 using IxdaLor.ERP.Infrastructure.Persistence;
@@ -18,7 +17,6 @@ using IxdaLor.ERP.Wpf.ViewModel;
 using IxdaLor.ERP.Wpf.Helpers.Background;
 using IxdaLor.ERP.Wpf.Localization;
 using IxdaLor.ERP.Infrastructure.Services;
-using IxdaLor.ERP.Wpf.Wpf.Data;
 
 namespace IxdaLor.ERP.Wpf.View.ManufacturingProcesses;
 

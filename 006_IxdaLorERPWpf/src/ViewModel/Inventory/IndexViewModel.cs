@@ -1,13 +1,11 @@
 using IxdaLor.ERP.Application.Contracts;
 using IxdaLor.ERP.Core;
-using IxdaLor.ERP.Core.EntityModel;
 using IxdaLor.ERP.Core.Extensions.GeneralExtentions;
 using IxdaLor.ERP.Core.Models.Enums;
 using IxdaLor.ERP.Core.Models.Enums.ItemDamages;
 using IxdaLor.ERP.Core.Models.InventoryDetails;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
 using IxdaLor.ERP.Core.Models.RecoveredPurchases;
-using IxdaLor.ERP.Core.Models.SalesInvoices.SalesInvoiceDetail;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Wpf.Extentions.Converter;

@@ -5,7 +5,6 @@ using IxdaLor.ERP.Core.Models.ItemComponent.ItemMeasureUnit;
 using IxdaLor.ERP.Core.Models.ItemDamages;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
-using IxdaLor.ERP.Core.Shared.DB;
 using IxdaLor.ERP.Wpf.Extentions.ItemDamages;
 using IxdaLor.ERP.Wpf.Extentions.ItemDamageDetails;
 using IxdaLor.ERP.Wpf.Localization;

@@ -1,13 +1,9 @@
 using IxdaLor.ERP.Application.Contracts;
 using IxdaLor.ERP.Core.Extensions.GeneralExtentions;
 using IxdaLor.ERP.Core.Models.InventoryDetails;
-using IxdaLor.ERP.Core.Models.ItemComponent.Update;
 using IxdaLor.ERP.Core.Models.ItemDamageDetils;
 using IxdaLor.ERP.Core.Models.ItemDamages;
-using IxdaLor.ERP.Core.Models.ItemDamages.Report;
-using IxdaLor.ERP.Core.Models.ItemDamages.Report.V2;
 using IxdaLor.ERP.Core.Shared;
-using IxdaLor.ERP.Core.Shared.Report;
 using IxdaLor.ERP.Wpf.Extentions.InventoryDetails;
 using IxdaLor.ERP.Wpf.Extentions.ItemDamages;
 using IxdaLor.ERP.Wpf.Service;

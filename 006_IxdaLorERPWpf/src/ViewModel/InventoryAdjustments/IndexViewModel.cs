@@ -1,17 +1,10 @@
 using IxdaLor.ERP.Application.Contracts;
 using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Extensions.GeneralExtentions;
-using IxdaLor.ERP.Core.Models.Filters;
-using IxdaLor.ERP.Core.Models.InventoryAdjustments;
 using IxdaLor.ERP.Core.Models.ItemDamageDetils;
 using IxdaLor.ERP.Core.Models.ItemDamages;
-using IxdaLor.ERP.Core.Models.ItemDamages.Filters;
-using IxdaLor.ERP.Core.Models.Items;
-using IxdaLor.ERP.Core.Models.Warehouses;
 using IxdaLor.ERP.Core.Resources;
-using IxdaLor.ERP.Core.Resources.DocumentResourses;
 using IxdaLor.ERP.Core.Shared;
-using IxdaLor.ERP.Core.Validator.Result;
 using IxdaLor.ERP.Wpf.Extentions;
 using IxdaLor.ERP.Wpf.Extentions.ItemDamageDetails;
 using IxdaLor.ERP.Wpf.Extentions.ItemDamages;

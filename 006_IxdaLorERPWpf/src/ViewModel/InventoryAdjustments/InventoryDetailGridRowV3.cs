@@ -1,7 +1,6 @@
 using IxdaLor.ERP.Core.Models;
 using IxdaLor.ERP.Core.Models.ItemComponent.ItemMeasureUnit;
 using IxdaLor.ERP.Core.Shared;
-using IxdaLor.ERP.Core.Validator.Result;
 using IxdaLor.ERP.Core.Extension;
 using IxdaLor.ERP.Wpf.Localization;
 using System;

@@ -1,8 +1,6 @@
 using MahApps.Metro.Controls;
 using IxdaLor.ERP.Application.Contracts;
 using IxdaLor.ERP.Core;
-using IxdaLor.ERP.Core.Contracts;
-using IxdaLor.ERP.Core.Circulation.Arguments;
 using IxdaLor.ERP.Core.Extensions;
 using IxdaLor.ERP.Core.Models.InventoryDetails;
 using IxdaLor.ERP.Core.Models.InventoryMovements;

@@ -63,9 +63,7 @@ public class InventoryMovementGridRow : NotifyPropertyChanged
         set
         {
             _userName = value;
-            // Notifies the name "User", not UserName, so a binding on UserName is not refreshed by
-            // this setter.
-            OnPropertyChange("User");
+            OnPropertyChange(nameof(UserName));
         }
     }
 

@@ -7,7 +7,6 @@ using IxdaLor.ERP.Application.Contracts;
 using System.Threading.Tasks;
 using System;
 using System.Collections.Generic;
-using IxdaLor.ERP.Core.Extensions.GeneralExtentions.LinqExtensions;
 using IxdaLor.ERP.Wpf.Extentions.ItemGroups;
 using IxdaLor.ERP.Core.Models.ItemGroups;
 using System.Linq;
@@ -16,7 +15,6 @@ using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Models.Enums.ItemDamages;
 using IxdaLor.ERP.Core.Extension;
-using KeyValuePair = IxdaLor.ERP.Core.Shared.KeyValuePair;
 namespace IxdaLor.ERP.Wpf.ViewModel.ItemGroups
 {
     /// <summary>

@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using IxdaLor.ERP.Application.Contracts;
-using IxdaLor.ERP.Core.EventModels.ItemNearFinishs;
 using static IxdaLor.ERP.Core.Resources.Messages;
 using IxdaLor.ERP.Wpf.Service;
 using IxdaLor.ERP.Wpf.IxdaLorApp;

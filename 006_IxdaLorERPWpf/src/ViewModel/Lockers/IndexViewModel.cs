@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using IxdaLor.ERP.Application.Contracts;
-using IxdaLor.ERP.Core.EventModels.Lockers;
 using IxdaLor.ERP.Core.Extensions.GeneralExtentions;
 using IxdaLor.ERP.Core.Models.Lockers;
 using IxdaLor.ERP.Wpf.Extentions.Lockers;
@@ -8,7 +7,6 @@ using IxdaLor.ERP.Wpf.Service;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
 using IxdaLor.ERP.Wpf.ViewModel.Shared;
 using IxdaLor.ERP.Core.Shared;
-using IxdaLor.ERP.Core.Shared.Events;
 using TalroNex.MVVM.ViewModel;
 using static IxdaLor.ERP.Core.Resources.Messages;
 

@@ -15,7 +15,6 @@ using IxdaLor.ERP.Core.Extensions.GeneralExtentions;
 using IxdaLor.ERP.Core.Models.ManufacturingProcesses;
 using IxdaLor.ERP.Core.Models.Enums.ManufacturingProcess;
 using IxdaLor.ERP.Core.Shared;
-using IxdaLor.ERP.Wpf.Extensions;
 using IxdaLor.ERP.Wpf.Service;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
 using IxdaLor.ERP.Wpf.View.ManufacturingExpenses;

@@ -2,15 +2,14 @@ using IxdaLor.ERP.Application.Contracts;
 using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Extensions.GeneralExtentions;
 using IxdaLor.ERP.Core.Models.Enums;
+using ManufacturingProcess = IxdaLor.ERP.Core.Models.Enums.ManufacturingProcess;
 using IxdaLor.ERP.Core.Models.ManufacturingProcesses;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Wpf.Helpers;
-using IxdaLor.ERP.Wpf.Models;
 using IxdaLor.ERP.Wpf.Service;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
 using System.Collections.ObjectModel;
 using TalroNex.MVVM.ViewModel;
-using KeyValuePair = IxdaLor.ERP.Core.Shared.KeyValuePair;
 using Response = IxdaLor.ERP.Core.Shared.Response;
 
 namespace IxdaLor.ERP.Wpf.ViewModel.ManufacturingProcesses

@@ -1,6 +1,6 @@
 using IxdaLor.ERP.Core.Models.Enums;
+using ManufacturingProcess = IxdaLor.ERP.Core.Models.Enums.ManufacturingProcess;
 using TalroNex.MVVM.ViewModel;
-using KeyValuePair = IxdaLor.ERP.Core.Shared.KeyValuePair;
 
 namespace IxdaLor.ERP.Wpf.ViewModel.ManufacturingProcesses
 {

@@ -1,7 +1,7 @@
 using IxdaLor.ERP.Core.Models.Enums;
+using PurchaseInvoice = IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice;
 using IxdaLor.ERP.Wpf.Helpers.HelperEnum;
 using TalroNex.MVVM.ViewModel;
-using KeyValuePair = IxdaLor.ERP.Core.Shared.KeyValuePair;
 
 namespace IxdaLor.ERP.Wpf.ViewModel.ManufacturingProcesses
 {

@@ -1,4 +1,5 @@
 using IxdaLor.ERP.Core.Models.Enums;
+using ManufacturingProcess = IxdaLor.ERP.Core.Models.Enums.ManufacturingProcess;
 using TalroNex.MVVM.ViewModel;
 
 namespace IxdaLor.ERP.Wpf.ViewModel.ManufacturingProcesses

@@ -8,7 +8,6 @@ using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Wpf.Extentions.OrigenNumbers;
 using IxdaLor.ERP.Wpf.Service;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
-using KeyValuePair = IxdaLor.ERP.Core.Shared.KeyValuePair;
 using IxdaLor.ERP.Core;
 namespace IxdaLor.ERP.Wpf.ViewModel.OrigenNumbers
 {

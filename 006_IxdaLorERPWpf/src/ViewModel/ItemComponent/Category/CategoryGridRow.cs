@@ -1,6 +1,4 @@
 using TalroNex.MVVM.ViewModel;
-using IxdaLor.ERP.Core.Models.Enum.CheckIns;
-using IxdaLor.ERP.Core.Models.Enum.Invoice;
 using IxdaLor.ERP.Core.Models.Enum.ItemMovements;
 using IxdaLor.ERP.Wpf.Helpers;
 using System;

@@ -22,7 +22,6 @@ using IxdaLor.ERP.Wpf.Helpers.Excel;
 using IxdaLor.ERP.Wpf.Helpers.ImportJalnolix;
 using IxdaLor.ERP.Wpf.ReportDatasets;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
-using TalroNex.MVVM.ErrorsManager;
 using TalroNex.MVVM.ViewModel;
 using IxdaLor.ERP.Wpf.Service;
 using IxdaLor.ERP.Wpf.Validations.PurchaseInvoice;

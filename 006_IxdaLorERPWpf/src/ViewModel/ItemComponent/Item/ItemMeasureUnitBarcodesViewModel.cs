@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;
-using TalroNex.MVVM.Utility.CheckChanges;
 using TalroNex.MVVM.ViewModel;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
 using IxdaLor.ERP.Wpf.Localization;

@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using System.Windows.Input;
-using TalroNex.MVVM.Utility.CheckChanges;
 using TalroNex.MVVM.ViewModel;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
 using IxdaLor.ERP.Core.Models.ItemComponent.ItemMeasureUnit;

@@ -1,5 +1,3 @@
-using IxdaLor.ERP.Core.Models.Enum.CheckIns;
-using IxdaLor.ERP.Core.Models.Enum.Invoice;
 using IxdaLor.ERP.Core.Models.Enum.ItemMovements;
 using IxdaLor.ERP.Wpf.Helpers;
 using IxdaLor.ERP.Wpf.Helpers.HelperEnum;

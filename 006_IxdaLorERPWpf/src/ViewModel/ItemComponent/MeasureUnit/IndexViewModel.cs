@@ -35,9 +35,9 @@ public class IndexViewModel : NotifyPropertyChanged
     #region fields
 
     private ERPServices _services;
-    private ObservableCollection<Shared.KeyValuePair> _gridRows = [];
+    private ObservableCollection<KeyValuePair> _gridRows = [];
     private string _name;
-    private Shared.KeyValuePair _selectedRow;
+    private KeyValuePair _selectedRow;
 
     #endregion
 
@@ -64,7 +64,7 @@ public class IndexViewModel : NotifyPropertyChanged
         }
     }
 
-    public ObservableCollection<Shared.KeyValuePair> GridRows
+    public ObservableCollection<KeyValuePair> GridRows
     {
         get => _gridRows;
         set
@@ -73,7 +73,7 @@ public class IndexViewModel : NotifyPropertyChanged
             OnPropertyChange();
         }
     }
-    public Shared.KeyValuePair SelectedRow
+    public KeyValuePair SelectedRow
     {
         get => _selectedRow;
         set
@@ -94,7 +94,7 @@ public class IndexViewModel : NotifyPropertyChanged
     {
         // Declared before the try so the catch block can log whatever response arrived before the
         // failure.
-        Response<List<Shared.KeyValuePair>> response = default!;
+        Response<List<KeyValuePair>> response = default!;
         try
         {
             using ERPApp app = await _services.InitializeAsync();
@@ -166,7 +166,7 @@ public class IndexViewModel : NotifyPropertyChanged
         {
             using ERPApp app = await _services.InitializeAsync();
 
-            Response<Shared.KeyValuePair> response = await app.MeasureUnit.EditAsync(SelectedRow.Key, model);
+            Response<KeyValuePair> response = await app.MeasureUnit.EditAsync(SelectedRow.Key, model);
 
             _services.DisplayMessage(response);
 
