@@ -18,6 +18,7 @@ using Window = System.Windows.Window;
 using IxdaLor.ERP.Wpf.ViewModel.PurchaseFirstProductos;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Wpf.Extentions;
+using static IxdaLor.ERP.Core.Models.Enum.EnumDisplayExtensions;
 
 namespace IxdaLor.ERP.Wpf.View.PurchaseInvoices;
 

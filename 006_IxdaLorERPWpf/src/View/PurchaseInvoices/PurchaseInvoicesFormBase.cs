@@ -1,5 +1,6 @@
 using MahApps.Metro.Controls;
 using System;
+using Microsoft.Extensions.DependencyInjection;
 using System.Linq;
 using System.Collections.ObjectModel;
 using System.Windows;
@@ -71,7 +72,7 @@ namespace IxdaLor.ERP.Wpf.View.PurchaseInvoices
         protected void InitializeNewInvoice()
         {
             _services = new ERPServices();
-            _itemIndexViewModel = new ViewModel.ItemComponent.Item.IndexViewModel(this);
+            _itemIndexViewModel = new ViewModel.ItemComponent.Item.IndexViewModel(this, Helpers.ServiceProviderHelper.ServiceProvider.GetRequiredService<Helpers.ImportJalnolix.Connect>());
             _exportImportExecl = new ExportImportExecl();
 
             // A new invoice loads after Loaded fires, so the view model's LoadAsync runs once the
@@ -97,7 +98,7 @@ namespace IxdaLor.ERP.Wpf.View.PurchaseInvoices
             _services = new ERPServices();
 
             _exportImportExecl = new ExportImportExecl();
-            _itemIndexViewModel = new ViewModel.ItemComponent.Item.IndexViewModel(this);
+            _itemIndexViewModel = new ViewModel.ItemComponent.Item.IndexViewModel(this, Helpers.ServiceProviderHelper.ServiceProvider.GetRequiredService<Helpers.ImportJalnolix.Connect>());
             // Initialize fresh view model
             _viewModel = CreateViewModel(indexViewModel, true, true);
             // Set up data context

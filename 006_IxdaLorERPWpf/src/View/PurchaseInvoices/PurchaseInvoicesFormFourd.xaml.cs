@@ -23,7 +23,7 @@ namespace IxdaLor.ERP.Wpf.View.PurchaseInvoices
         /// Opens an existing invoice by id; the list view model is passed on so the index can be
         /// refreshed from this form.
         /// </summary>
-        public PurchaseInvoicesFormFourd(Guid id, bool isCreate, IndexViewModel indexViewModel)
+        public PurchaseInvoicesFormFourd(Guid id, bool isCreate, ViewModel.PurchaseInvoices.IndexViewModel indexViewModel)
         {
             InitializeComponent();
             InitializeEdit(id, isCreate, indexViewModel);

@@ -19,7 +19,7 @@ namespace IxdaLor.ERP.Wpf.View.PurchaseInvoices
         /// Same order as the other constructors: the XAML controls must exist before the base reads
         /// them through the overrides.
         /// </summary>
-        public PurchaseInvoicesFormSecond(Guid id, bool isCreate, IndexViewModel indexViewModel)
+        public PurchaseInvoicesFormSecond(Guid id, bool isCreate, ViewModel.PurchaseInvoices.IndexViewModel indexViewModel)
         {
             InitializeComponent();
             InitializeEdit(id, isCreate, indexViewModel);

@@ -11,6 +11,8 @@ using IxdaLor.ERP.Wpf.Service;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
 using IxdaLor.ERP.Wpf.View.ManualRecoveredPurchases.Report;
 using TalroNex.MVVM.ViewModel;
+using PreloadModel = IxdaLor.ERP.Core.Models.ManualRecoveredPurchases.PreloadModel;
+using InputModel = IxdaLor.ERP.Core.Models.ManualRecoveredPurchases.InputModel;
 
 namespace IxdaLor.ERP.Wpf.ViewModel.ManualRecoveredPurchases;
 

@@ -27,7 +27,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseFirstProductos
         private PurchaseInvoiceValidation _validation;
         private readonly ExportImportExecl _exportImportExecl;
         private InvoiceClassification _classification = InvoiceClassification.Credit;
-        private PaymentType _type = PaymentType.Cash;
+        private PaymentType _type = PaymentType.cash;
         private DateTime _date = DateTime.Now;
         private DateTime _supplierInvoiceDate = DateTime.Now;
         private DateTime? _expiryDate = DateTime.Now;
@@ -639,7 +639,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseFirstProductos
                     IsPaidValue = false;
                     PaidValue = decimal.Round(TotalPurchaseNetLiby - TotelPurchaseExpenses, 3);
                 }
-                else if (Type == PaymentType.Cash)
+                else if (Type == PaymentType.cash)
                 {
                     IsPaidValue = true;
                     PaidValue = new decimal(0, 0, 0, false, 1);

@@ -1830,7 +1830,7 @@ public class FormViewModel : NotifyPropertyChanged
             model.PaymentMethodId = PaymentMethodSelectedRow.Id;
             model.Number = Number;
             model.Classification = InvoiceClassification.Favorite;
-            model.Type = PaymentType.Cash;
+            model.Type = PaymentType.cash;
             model.Date = Date;
             model.Note = Note;
             model.TotalPrice = TotelPurchasePrice;

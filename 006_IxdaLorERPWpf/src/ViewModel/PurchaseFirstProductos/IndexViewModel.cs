@@ -166,7 +166,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseFirstProductos
             }
             catch (Exception ex)
             {
-                _services.LogError("PurchaseFirstProductos / IndexViewModel / LoadAsync ", ex: ex);
+                _services.LogError("PurchaseFirstProductos / IndexViewModel / LoadAsync ", null, ex);
             }
         }
         private async Task GetPurchaseDetailsById()
@@ -267,7 +267,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseFirstProductos
             }
             catch (Exception ex)
             {
-                _services.LogError("PurchaseFirstProductos / IndexViewModel / SearchAsync ", model: searchModel, ex: ex);
+                _services.LogError("PurchaseFirstProductos / IndexViewModel / SearchAsync ", searchModel, ex);
             }
 
         }

@@ -9,6 +9,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
     using IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice;
     using IxdaLor.ERP.Core.Models.PurchaseInvoices;
     using IxdaLor.ERP.Core.Shared;
+    using Resources = IxdaLor.ERP.Core.Resources;
     using IxdaLor.ERP.Wpf.Extentions.PurchaseInvoiceDetails;
     using TalroNex.MVVM.ViewModel;
 

@@ -30,6 +30,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
+using IxdaLor.ERP.Core.Extensions.GeneralExtentions;
 
 namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
 {

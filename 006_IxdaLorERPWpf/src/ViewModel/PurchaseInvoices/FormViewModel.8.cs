@@ -24,6 +24,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
+using EditModel = IxdaLor.ERP.Core.Models.PurchaseInvoices.EditModel;
+using OutputModel = IxdaLor.ERP.Core.Models.Currencies.OutputModel;
 
 namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
 {

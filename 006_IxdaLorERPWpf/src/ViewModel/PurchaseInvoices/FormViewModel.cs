@@ -167,7 +167,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
         /// </summary>
         private Task _priceLoadInFlight = Task.CompletedTask;
         private InvoiceClassification _classification = InvoiceClassification.Local;
-        private PaymentType _type = PaymentType.Cash;
+        private PaymentType _type = PaymentType.cash;
         private DateTime _date = DateTime.Now;
         private DateTime _supplierInvoiceDate = DateTime.Now;
         private DateTime? _expiryDate = DateTime.Now;

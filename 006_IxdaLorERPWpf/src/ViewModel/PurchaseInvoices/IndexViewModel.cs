@@ -17,6 +17,8 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using TalroNex.MVVM.ViewModel;
+using EditModel = IxdaLor.ERP.Core.Models.PurchaseInvoices.EditModel;
+using OutputModel = IxdaLor.ERP.Core.Models.PurchaseInvoices.OutputModel;
 
 namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
 {

@@ -24,6 +24,7 @@ using TalroNex.MVVM.ViewModel;
 using IxdaLor.ERP.Core;
 using Shared = IxdaLor.ERP.Core.Shared;
 using OutputModel = IxdaLor.ERP.Core.Models.Currencies.OutputModel;
+using FilterModel = IxdaLor.ERP.Core.Models.PurchaseInvoices.FilterModel;
 
 namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices;
 
@@ -61,7 +62,7 @@ public class InitialPurchaseViewModel : NotifyPropertyChanged
     private decimal _value;
     private OutputModel _currencieSelectedRow;
     private ExtendOutputModel _purchaseInvoice;
-    private PaymentType _type = PaymentType.Cash;
+    private PaymentType _type = PaymentType.cash;
     private bool _isPaidValue;
     private ObservableCollection<AccountCustomRow> _paymentMethodRows = new();
     private AccountCustomRow _paymentMethodSelectedRow;
@@ -196,7 +197,7 @@ public class InitialPurchaseViewModel : NotifyPropertyChanged
 
             // Cash payment always pays the full invoice, so the paid value is locked to the total.
             // Credit unlocks it so a partial amount can be entered.
-            if (Type == PaymentType.Cash)
+            if (Type == PaymentType.cash)
             {
                 IsPaidValue = false;
                 PaidValue = TotelPurchaseInvoice;
@@ -442,7 +443,7 @@ public class InitialPurchaseViewModel : NotifyPropertyChanged
         }
         catch (Exception ex)
         {
-            _services.LogError("InitialPurchaseViewModel / LoadAsync ", exception: ex);
+            _services.LogError("InitialPurchaseViewModel / LoadAsync ", null, ex);
         }
     }
     public async Task ExpenseLoadAsync()
@@ -470,7 +471,7 @@ public class InitialPurchaseViewModel : NotifyPropertyChanged
         }
         catch (Exception ex)
         {
-            _services.LogError("InitialPurchaseViewModel / ExpenseLoadAsync ", exception: ex);
+            _services.LogError("InitialPurchaseViewModel / ExpenseLoadAsync ", null, ex);
         }
     }
 
@@ -492,7 +493,7 @@ public class InitialPurchaseViewModel : NotifyPropertyChanged
         }
         catch (Exception ex)
         {
-            _services.LogError("InitialPurchaseViewModel / GetExpensesByClassification ", exception: ex);
+            _services.LogError("InitialPurchaseViewModel / GetExpensesByClassification ", null, ex);
         }
     }
     private void ConvertTotelExchangeExpenses()
@@ -701,7 +702,7 @@ public class InitialPurchaseViewModel : NotifyPropertyChanged
         }
         catch (Exception ex)
         {
-            _services.LogError("InitialPurchaseViewModel / GetInvoiceStatusAsync ", exception: ex);
+            _services.LogError("InitialPurchaseViewModel / GetInvoiceStatusAsync ", null, ex);
         }
     }
     private async Task GetPurchaseDetailsById()
@@ -725,7 +726,7 @@ public class InitialPurchaseViewModel : NotifyPropertyChanged
         }
         catch (Exception ex)
         {
-            _services.LogError("InitialPurchaseViewModel / GetPurchaseDetailsById ", exception: ex);
+            _services.LogError("InitialPurchaseViewModel / GetPurchaseDetailsById ", null, ex);
         }
     }
     public async Task SearchAsync()

@@ -17,6 +17,7 @@ using System.Security.Principal;
 using System.Windows;
 using System.Windows.Threading;
 using TalroNex.MVVM.ViewModel;
+using IxdaLor.ERP.Core.Extensions.GeneralExtentions;
 
 namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
 {

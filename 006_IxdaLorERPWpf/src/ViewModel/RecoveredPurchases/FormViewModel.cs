@@ -17,6 +17,7 @@ using System.Windows;
 using TalroNex.MVVM.ViewModel;
 using CustomOutputModel = IxdaLor.ERP.Core.Models.PurchaseInvoicedetails.CustomOutputModel;
 using DetailInputModel = IxdaLor.ERP.Core.Models.RecoveredPurchaseDetails.InputModel;
+using IxdaLor.ERP.Core.Extensions.GeneralExtentions;
 
 namespace IxdaLor.ERP.Wpf.ViewModel.RecoveredPurchases
 {
