@@ -12,7 +12,6 @@ using IxdaLor.ERP.Core.Application;
 using IxdaLor.ERP.Core.Domains.Licensing;
 using IxdaLor.ERP.Core.Helpers;
 using IxdaLor.ERP.Core.Models.Enum;
-using IxdaLor.ERP.Core.Options;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Infrastructure;
 using IxdaLor.ERP.Infrastructure.Licensing;

@@ -1,7 +1,4 @@
 using Microsoft.Extensions.DependencyInjection;
-using IxdaLor.ERP.Application.Services.Sessions;
-using IxdaLor.ERP.Core.SQL;
-using IxdaLor.ERP.Wpf.Cache;
 using IxdaLor.ERP.Wpf.Helpers;
 using IxdaLor.ERP.Wpf.Localization;
 using IxdaLor.ERP.Wpf.Service;
