@@ -4,11 +4,9 @@ using IxdaLor.ERP.Wpf.Helpers.Background;
 using IxdaLor.ERP.Wpf.Helpers.Tabs;
 using IxdaLor.ERP.Wpf.Localization;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
-using IxdaLor.ERP.Wpf.View.ItemNearFinish;
 using IxdaLor.ERP.Wpf.View.ManualRecoveredPurchases;
 using IxdaLor.ERP.Wpf.View.ManualRecoveredSales;
 using IxdaLor.ERP.Wpf.View.PurchaseInvoices;
-using IxdaLor.ERP.Wpf.View.PurchaseOrder;
 using IxdaLor.ERP.Wpf.View.RecoveredPurchases;
 using IxdaLor.ERP.Wpf.View.RecoveredSales;
 using IxdaLor.ERP.Wpf.View.SalesInvoices;
@@ -23,7 +21,6 @@ using System.Windows;
 namespace IxdaLor.ERP.Wpf.Helpers.OpenViews
 {
     using IxdaLor.ERP.Core.Models.Enum;
-    using IxdaLor.ERP.Wpf.Navigation;
     using IxdaLor.ERP.Wpf.View.Item;
     using IxdaLor.ERP.Wpf.ViewModel.ItemNearFinishs;
     using IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices;
