@@ -309,7 +309,7 @@ namespace IxdaLor.ERP.Wpf
                 // These optional dependencies are passed as null explicitly. Only the password
                 // policy is looked up, and it is null when it is not registered.
                 return new ApplicationParameters(unitOfWork, currentUser, mediator,
-                    departmentWriteGuard: null,
+                    writeGuard:           null,
                     dateGuard:            null,
                     settings:             null,
                     passwordHasher:       null,

@@ -120,7 +120,7 @@ namespace IxdaLor.ERP.Wpf.Helpers.Tabs
             if (view is FrameworkElement fe)
             {
                 var window = Window.GetWindow(fe);
-                if (window != null && !ReferenceEquals(window, Application.Current?.MainWindow) && !(window is Dashboard))
+                if (window != null && !ReferenceEquals(window, System.Windows.Application.Current?.MainWindow) && !(window is Dashboard))
                     window.Close();
             }
         }

@@ -198,6 +198,6 @@ public partial class Login : Window, IWindow
         }
 
         // Without this, closing the login would leave the app running with no visible window.
-        Application.Current.Shutdown();
+        System.Windows.Application.Current.Shutdown();
     }
 }

@@ -106,7 +106,7 @@ public partial class SwitchDatabaseWindow : Window
             return;
         }
 
-        ((App)Application.Current).RestartApplication();
+        ((App)System.Windows.Application.Current).RestartApplication();
     }
 
     private void Close_Click(object sender, RoutedEventArgs e) => Close();
