@@ -21,6 +21,7 @@ namespace IxdaLor.ERP.Wpf
             // ── WPF implementations of application contracts ───────────────────────
             services.AddSingleton<IxdaLor.ERP.Application.Contracts.ICurrentUser, WpfCurrentUser>();
             services.AddScoped<ISalesBatchAllocationModeProvider, WpfBatchAllocationModeProvider>();
+            services.AddSingleton<IxdaLor.ERP.Application.Contracts.ISessionStore, WpfSessionStore>();
             services.AddScoped<Connect>();
             services.AddSingleton<IxdaLor.ERP.Wpf.Service.IDesktopAuthenticator, IxdaLor.ERP.Wpf.Service.DesktopAuthenticator>();
             // IAuthenticator resolves to the same singleton as IDesktopAuthenticator, so both
