@@ -274,18 +274,18 @@ public class ViewModelBase : INotifyPropertyChanged
                     Content = new AccountTransferForm()
                 };
             // The same form class opens in different modes depending on the VoucherType passed:
-            // capture here, payment for VoucherForm_Cash.
+            // Receive here, Exchange for VoucherForm_Cash.
             case "VoucherForm":
                 return new ActionTabItem
                 {
                     Header = "VoucherForm",
-                    Content = new VoucherForm(Core.Models.Enums.Vouchers.VoucherType.capture)
+                    Content = new VoucherForm(Core.Models.Enums.Vouchers.VoucherType.Receive)
                 };
             case "VoucherForm_Cash":
                 return new ActionTabItem
                 {
                     Header = "VoucherForm_Cash",
-                    Content = new VoucherForm_Cash(Core.Models.Enums.Vouchers.VoucherType.payment)
+                    Content = new VoucherForm_Cash(Core.Models.Enums.Vouchers.VoucherType.Exchange)
                 };
             case "SalesInvoicesIndex":
                 return new ActionTabItem
@@ -586,13 +586,13 @@ public class ViewModelBase : INotifyPropertyChanged
                 return new ActionTabItem
                 {
                     Header = "TransferVoucherForm",
-                    Content = new TransferVoucherForm(Core.Models.Enums.Vouchers.VoucherType.capture)
+                    Content = new TransferVoucherForm(Core.Models.Enums.Vouchers.VoucherType.Receive)
                 };
             case "TransferVoucherForm_Cash":
                 return new ActionTabItem
                 {
                     Header = "TransferVoucherForm_Cash",
-                    Content = new TransferVoucherForm(Core.Models.Enums.Vouchers.VoucherType.payment)
+                    Content = new TransferVoucherForm(Core.Models.Enums.Vouchers.VoucherType.Exchange)
                 };
             case "CashTransferForm":
                 return new ActionTabItem

@@ -31,7 +31,5 @@ namespace IxdaLor.ERP.Core.Models.Enums.Vouchers
         [Title("CashPaymentVoucher")] CashPaymentVoucher,
         [Title("CashReceiptVoucher")] CashReceiptVoucher,
         [Title("Claim")] Claim,
-        [Title("capture")] capture,
-        [Title("payment")] payment,
     }
 }
