@@ -581,7 +581,7 @@ public class ViewModelBase : INotifyPropertyChanged
                     Content = new TransferVoucherIndex()
                 };
             // The two TransferVoucherForm keys build the same class and differ only in
-            // VoucherType: capture here, payment in the _Cash case.
+            // VoucherType: Receive here, Exchange in the _Cash case.
             case "TransferVoucherForm":
                 return new ActionTabItem
                 {
