@@ -653,17 +653,17 @@ namespace IxdaLor.ERP.Wpf
 
                 switch (result.Status)
                 {
-                    case BindingStatus.AlreadyBoundHere:
-                    case BindingStatus.AvailableToBind:
+                    case BindingStatus.Ok:
+                    case BindingStatus.BoundNow:
                         return;
 
-                    case BindingStatus.NotFoundInDatabase:
+                    case BindingStatus.TreasuryNotFound:
                         MessageBox.Show(
                             IxdaLor.ERP.Wpf.Localization.TranslationSource.Instance["BoundTreasuryNotFoundMessage"],
                             IxdaLor.ERP.Wpf.Localization.TranslationSource.Instance["AlertTitle"], MessageBoxButton.OK, MessageBoxImage.Warning);
                         return;
 
-                    case BindingStatus.BoundToAnotherMachine:
+                    case BindingStatus.BoundToOtherMachine:
                         var prompt = IxdaLor.ERP.Wpf.Localization.TranslationSource.Instance["TreasuryBoundToAnotherMachineHeader"] + "\n\n" +
                                      string.Format(IxdaLor.ERP.Wpf.Localization.TranslationSource.Instance["MachineNameLabelFormat"], result.OtherMachineName) + "\n" +
                                      string.Format(IxdaLor.ERP.Wpf.Localization.TranslationSource.Instance["BindingDateLabelFormat"], result.OtherBoundAt) + "\n\n" +

@@ -8,10 +8,6 @@ namespace IxdaLor.ERP.Application.Contracts
         Ok = 0,
         BoundNow = 1,
         BoundToOtherMachine = 2,
-        TreasuryNotFound = 3,
-        AlreadyBoundHere,
-        AvailableToBind,
-        NotFoundInDatabase,
-        BoundToAnotherMachine,
+        TreasuryNotFound = 3
     }
 }
