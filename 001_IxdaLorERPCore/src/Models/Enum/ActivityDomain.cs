@@ -27,7 +27,6 @@ public enum ActivityDomain
     [Title("Everything")] Everything,
     [Title("Showroom")] Showroom,
     [Title("Mazaden")] Mazaden,
-    [Title("Ship")] Ship,
     [Title("ClinicManagement")] ClinicManagement,
     [Title("DXBAirport")] DXBAirport,
 }

@@ -44,7 +44,7 @@ namespace IxdaLor.ERP.Wpf.Helpers.OpenViews
         public static void OpenAppropriateSalesInvoiceView(List<InputDetailGridRow> items = null)
         {
             // Ship activity uses the unified form directly
-            if (IxdaLorApp.Activity.Profile.Domain == ActivityDomain.Ship)
+            if (IxdaLorApp.Activity.Profile.Domain == ActivityDomain.ShipChandling)
             {
                 // This check runs before the SalesInvoiceType switch, so the ship form wins
                 // whatever layout is configured.
@@ -195,7 +195,7 @@ namespace IxdaLor.ERP.Wpf.Helpers.OpenViews
         public static ActionTabItem OpenAppropriateSalesInvoiceViewForUpdate(Guid saleInvoiceId, bool isEditProcess)
         {
             // Ship activity uses the unified form directly
-            if (IxdaLorApp.Activity.Profile.Domain == ActivityDomain.Ship)
+            if (IxdaLorApp.Activity.Profile.Domain == ActivityDomain.ShipChandling)
             {
                 return new ActionTabItem
                 {

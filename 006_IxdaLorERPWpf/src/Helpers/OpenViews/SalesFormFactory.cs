@@ -18,7 +18,7 @@ namespace IxdaLor.ERP.Wpf.Helpers.OpenViews
         /// <summary>
         /// Returns true if the current activity is Ship.
         /// </summary>
-        private static bool IsShipActivity => IxdaLorApp.Activity.Profile.Domain == ActivityDomain.Ship;
+        private static bool IsShipActivity => IxdaLorApp.Activity.Profile.Domain == ActivityDomain.ShipChandling;
 
         /// <summary>
         /// Returns true if SplitView content type is active.

@@ -66,7 +66,7 @@ namespace IxdaLor.ERP.Wpf.View.Settings
             Keep(TabEventSourcing, printOk
                 && IxdaLorApp.Activity.Allows(Core.Models.Activity.Capability.EventSourcing));
             Keep(TabCompanyProfiles, _currentUser.HasPermission(EnumPermission.COMPANY_PROFILES)
-                && IxdaLorApp.Activity.Profile.Domain == Core.Models.Enum.ActivityDomain.Ship);
+                && IxdaLorApp.Activity.Profile.Domain == Core.Models.Enum.ActivityDomain.ShipChandling);
             Keep(TabNewYearDb, _currentUser.HasPermission(EnumPermission.CONNECTION_SETTING)
                 && _currentUser.IsMainDepartment);
             Keep(TabAbout, printOk);
