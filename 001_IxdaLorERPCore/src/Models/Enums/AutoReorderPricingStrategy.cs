@@ -19,5 +19,4 @@ public enum AutoReorderPricingStrategy : byte
 
     [Title("AutoReorderPricingAverage")]
     AveragePurchasePrice = 2,
-    [Title("LastPurchase")] LastPurchase,
 }

@@ -184,7 +184,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Settings.AutoReorder
 
             var pricingStrategy = _settings.Get<AutoReorderPricingStrategy>(
                 "AutoReorder.PricingStrategy",
-                AutoReorderPricingStrategy.LastPurchase);
+                AutoReorderPricingStrategy.LastPurchasePrice);
             SelectedPricingStrategy = pricingStrategy;
 
             var currencyId = _settings.Get<Guid?>(
