@@ -10,6 +10,9 @@ using IxdaLor.ERP.Core.Models.FastMenus;
 using IxdaLor.ERP.Core.Models.Inventorys;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
 using IxdaLor.ERP.Core.Models.SalesInvoice;
+using InputModel = IxdaLor.ERP.Core.Models.SalesInvoice.InputModel;
+using ExtendOutputModel = IxdaLor.ERP.Core.Models.SalesInvoice.ExtendOutputModel;
+using OutputModel = IxdaLor.ERP.Core.Models.FastMenus.OutputModel;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Wpf.Extentions;
@@ -21,7 +24,6 @@ using IxdaLor.ERP.Wpf.IxdaLorApp;
 using IxdaLor.ERP.Wpf.View.SalesInvoices.Report;
 using IxdaLor.ERP.Wpf.ViewModel.SalesInvoices;
 using IxdaLor.ERP.Wpf.ViewModel.SalesInvoices.SalesInvoiceDetail;
-using IxdaLor.ERP.Wpf.ViewModel.SalesInvoices.SalesInvoiceImportExport;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -31,9 +33,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using TalroNex.MVVM.ViewModel;
 using IxdaLor.ERP.Wpf.Helpers.HelperEnum;
-using IxdaLor.ERP.Core.Models.Commissions;
-using IxdaLor.ERP.Wpf.ViewModel.SmartUnitSuggestion;
-using IxdaLor.ERP.Core.Enums;
 using IxdaLor.ERP.Wpf.ViewModel.BatchSelection;
 using IxdaLor.ERP.Core.Models.ItemComponent;
 
@@ -58,7 +57,7 @@ public class FormViewModel : NotifyPropertyChanged, IMultiPaymentSource
 
 
     #region Bindings properties
-    PaymentType _selectedType = PaymentType.Cash;
+    PaymentType _selectedType = PaymentType.cash;
     DateTime _date = DateTime.Now;
     string _note;
 
@@ -2710,10 +2709,10 @@ public class FormViewModel : NotifyPropertyChanged, IMultiPaymentSource
     //helper methodes
     private async Task ChangeInvoicePaymentType()
     {
-        if (SelectedType == PaymentType.Cash)
+        if (SelectedType == PaymentType.cash)
             SelectedType = PaymentType.Debit;
         else
-            SelectedType = PaymentType.Cash;
+            SelectedType = PaymentType.cash;
 
         OnPropertyChange(nameof(InvoicePaymenType));
         OnSelectAndFoucsItemCmb();
@@ -2806,7 +2805,7 @@ public class FormViewModel : NotifyPropertyChanged, IMultiPaymentSource
     private async Task ClearAsync()
     {
         IdempotentId = Guid.NewGuid();
-        SelectedType = PaymentType.Cash;
+        SelectedType = PaymentType.cash;
         Date = DateTime.Now;
         Note = string.Empty;
         InvoiceReduction = 0.0m;
