@@ -12,7 +12,6 @@ using IxdaLor.ERP.Core.Application;
 using IxdaLor.ERP.Core.Domains.Licensing;
 using IxdaLor.ERP.Core.Helpers;
 using IxdaLor.ERP.Core.Models.Enum;
-using IxdaLor.ERP.Core.Options;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Infrastructure;
 using IxdaLor.ERP.Infrastructure.Licensing;
@@ -310,7 +309,7 @@ namespace IxdaLor.ERP.Wpf
                 // These optional dependencies are passed as null explicitly. Only the password
                 // policy is looked up, and it is null when it is not registered.
                 return new ApplicationParameters(unitOfWork, currentUser, mediator,
-                    departmentWriteGuard: null,
+                    writeGuard:           null,
                     dateGuard:            null,
                     settings:             null,
                     passwordHasher:       null,
@@ -654,17 +653,17 @@ namespace IxdaLor.ERP.Wpf
 
                 switch (result.Status)
                 {
-                    case BindingStatus.AlreadyBoundHere:
-                    case BindingStatus.AvailableToBind:
+                    case BindingStatus.Ok:
+                    case BindingStatus.BoundNow:
                         return;
 
-                    case BindingStatus.NotFoundInDatabase:
+                    case BindingStatus.TreasuryNotFound:
                         MessageBox.Show(
                             IxdaLor.ERP.Wpf.Localization.TranslationSource.Instance["BoundTreasuryNotFoundMessage"],
                             IxdaLor.ERP.Wpf.Localization.TranslationSource.Instance["AlertTitle"], MessageBoxButton.OK, MessageBoxImage.Warning);
                         return;
 
-                    case BindingStatus.BoundToAnotherMachine:
+                    case BindingStatus.BoundToOtherMachine:
                         var prompt = IxdaLor.ERP.Wpf.Localization.TranslationSource.Instance["TreasuryBoundToAnotherMachineHeader"] + "\n\n" +
                                      string.Format(IxdaLor.ERP.Wpf.Localization.TranslationSource.Instance["MachineNameLabelFormat"], result.OtherMachineName) + "\n" +
                                      string.Format(IxdaLor.ERP.Wpf.Localization.TranslationSource.Instance["BindingDateLabelFormat"], result.OtherBoundAt) + "\n\n" +
