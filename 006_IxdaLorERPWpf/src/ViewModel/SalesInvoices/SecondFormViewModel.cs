@@ -3,60 +3,29 @@ using MahApps.Metro.Controls.Dialogs;
 using MediatR;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
-using IxdaLor.ERP.Application.AccessControl.Commands;
-using IxdaLor.ERP.Application.AccessControl.DTOs;
-using IxdaLor.ERP.Application.AccessControl.Queries;
-using IxdaLor.ERP.Application.Accounting.Commands.JournalCommands;
-using IxdaLor.ERP.Application.Accounting.Commands.SupplierCommands;
-using IxdaLor.ERP.Application.Accounting.Queries;
-using IxdaLor.ERP.Application.Accounting.Queries.AccountingTreeQueries;
-using IxdaLor.ERP.Application.Accounting.Queries.SupplierQueries;
-using IxdaLor.ERP.Application.Accounting.Queries.SupplierQueries.AgentQueries;
-using IxdaLor.ERP.Application.Inventory.Queries;
-using IxdaLor.ERP.Application.Item.Queries;
-using IxdaLor.ERP.Application.PurchaseInvoice.Command;
-using IxdaLor.ERP.Application.PurchaseInvoice.Query;
-using IxdaLor.ERP.Application.SalesInvoices.Commands;
-using IxdaLor.ERP.Application.SalesInvoices.Commands.Journals;
-using IxdaLor.ERP.Application.SalesInvoices.Queries;
-using IxdaLor.ERP.Application.Security;
-using IxdaLor.ERP.Core.Models.AccessControlModels;
 using IxdaLor.ERP.Core.Models.AccountingModels.AccountModels;
-using IxdaLor.ERP.Core.Models.AccountingModels.SupplierModels;
-using IxdaLor.ERP.Core.Models.AccountingModels.SupplierModels.LookupModels;
 using IxdaLor.ERP.Core.Models.Enums;
-using IxdaLor.ERP.Core.Models.Enums.AccessControl;
 using IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice;
 using IxdaLor.ERP.Core.Models.Enums.SalesInvoice;
-using IxdaLor.ERP.Core.Models.FileModels;
 using IxdaLor.ERP.Core.Models.Inventorys;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
 using IxdaLor.ERP.Core.Models.PurchaseInvoices;
 using IxdaLor.ERP.Core.Models.SalesInvoice;
+using ExtendOutputModel = IxdaLor.ERP.Core.Models.SalesInvoice.ExtendOutputModel;
+using EditModel = IxdaLor.ERP.Core.Models.SalesInvoiceDetail.EditModel;
 using IxdaLor.ERP.Core.Models.SalesInvoiceDetail;
-using IxdaLor.ERP.Core.Models.TreasuryModels;
 using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Wpf.Controls;
-using IxdaLor.ERP.Wpf.Controls.LookupControls;
-using IxdaLor.ERP.Wpf.Converters;
-using IxdaLor.ERP.Wpf.Enums;
 using IxdaLor.ERP.Wpf.Helpers;
-using IxdaLor.ERP.Wpf.Helpers.ComboBoxHelpers;
-using IxdaLor.ERP.Wpf.Helpers.MessageBoxHelper;
 using IxdaLor.ERP.Core.Extension;
-using IxdaLor.ERP.Wpf.Helpers.ZplHelper;
-using IxdaLor.ERP.Wpf.Helpers.ZplHelper.ExportableObject;
 using IxdaLor.ERP.Wpf.Service;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
-using IxdaLor.ERP.Wpf.View.Items;
-using IxdaLor.ERP.Wpf.View.PurchaseInvoices.BonodAccount;
 using IxdaLor.ERP.Wpf.View.SalesInvoices;
 using IxdaLor.ERP.Wpf.ViewModel.SalesInvoices.SalesInvoiceDetail;
 using System.Collections.Concurrent;
 using System.Collections.ObjectModel;
 using System.Printing;
 using System.Windows;
-using static IxdaLor.ERP.Core.EntityExtensions.ShiftExtensions;
 using static IxdaLor.ERP.Wpf.IxdaLorApp.ERPSettingProperty;
 
 
@@ -209,7 +178,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices
             // A fresh id for every form instance, so a repeated save from this screen can be told
             // apart from a separate invoice.
             IdempotentId = Guid.NewGuid();
-            SelectedType = PaymentType.Cash;
+            SelectedType = PaymentType.cash;
             HandelPaidValue();
         }
         /// <summary>
@@ -446,7 +415,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices
                 // In cash mode, and whenever the net value is zero, the paid value is forced to
                 // equal the net value. In credit mode with a non-zero net value, a paid value the
                 // user typed is kept.
-                if(SelectedType == PaymentType.Cash || NetValue == decimal.Zero)
+                if(SelectedType == PaymentType.cash || NetValue == decimal.Zero)
                 {
                     PaidValue = NetValue;
                 }
@@ -581,7 +550,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices
                         else
                         {
                             if (value.Name.Contains("زبون نقدي"))
-                                SelectedType = PaymentType.Cash;
+                                SelectedType = PaymentType.cash;
                             else
                                 SelectedType = PaymentType.Credit;
                         }
