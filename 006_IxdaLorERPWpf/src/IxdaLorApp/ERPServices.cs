@@ -21,7 +21,6 @@ using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Infrastructure;
 using IxdaLor.ERP.Infrastructure.Persistence.Interceptors;
 using IxdaLor.ERP.Wpf.Helpers;
-using IxdaLor.ERP.Wpf.Keyboard;
 using IxdaLor.ERP.Wpf.Localization;
 using IxdaLor.ERP.Wpf.View;
 using IxdaLor.ERP.Wpf.ViewModel.Sessions;
@@ -70,9 +69,17 @@ namespace IxdaLor.ERP.Wpf.IxdaLorApp
             });
             logger = factory.CreateLogger<Loading>();
         }
-        public async Task<ERPApp> InitializeAsync(bool login = false)
+        // The other flags the screens pass name options of the business layer this class does not
+        // have; only login and tracking change what is built here.
+        public async Task<ERPApp> InitializeAsync(bool login = false, bool enableTracking = true, bool disableTracking = false,
+            bool isLogin = false, bool hasTransaction = true, bool reportMessages = true, bool withFullMessage = true,
+            bool updateToken = true, bool isDisplayModal = true, bool read = true, bool silent = true,
+            bool doBaseChecks = true, bool autoSave = true)
         {
+            login |= isLogin;
             _context = NewDbContext();
+            if (!enableTracking || disableTracking)
+                _context.ChangeTracker.QueryTrackingBehavior = QueryTrackingBehavior.NoTracking;
             var currentUser = login
                 ? IxdaLor.ERP.Application.Contracts.AnonymousCurrentUser.Instance as
                     IxdaLor.ERP.Application.Contracts.ICurrentUser
@@ -85,7 +92,7 @@ namespace IxdaLor.ERP.Wpf.IxdaLorApp
             var mediator = ServiceProviderHelper.ServiceProvider?.GetService<IMediator>();
             var settingsAccessor = ServiceProviderHelper.ServiceProvider?.GetService<IxdaLor.ERP.Application.Contracts.ISettingsService>();
 
-            return new ERPApp(new ApplicationParameters(_unitOfWork, currentUser, mediator, SettingsAccessor: settingsAccessor));
+            return new ERPApp(new ApplicationParameters(_unitOfWork, currentUser, mediator, settings: settingsAccessor));
         }
         private ERPDbContext NewDbContext()
         {
@@ -961,7 +968,7 @@ namespace IxdaLor.ERP.Wpf.IxdaLorApp
             // الطريقة الأولى: نافذة WPF مُخصّصة.
             try
             {
-                var kb = new IxdaLor.ERP.Wpf.Keyboard.TouchScreenKeyboard
+                var kb = new IxdaLor.ERP.Wpf.Controls.TouchScreenKeyboard
                 {
                     WindowStartupLocation = WindowStartupLocation.CenterScreen,
                     Topmost = true,

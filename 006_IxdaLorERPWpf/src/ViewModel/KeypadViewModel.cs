@@ -2,7 +2,8 @@ using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
-using IxdaLor.ERP.Wpf.Annotations;
+using JetBrains.Annotations;
+using TalroNex.MVVM.ViewModel;
 using IxdaLor.ERP.Wpf.Commands;
 
 namespace IxdaLor.ERP.Wpf.ViewModel;

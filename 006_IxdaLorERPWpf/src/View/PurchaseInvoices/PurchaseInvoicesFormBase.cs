@@ -1,5 +1,6 @@
 using MahApps.Metro.Controls;
 using System;
+using Microsoft.Extensions.DependencyInjection;
 using System.Linq;
 using System.Collections.ObjectModel;
 using System.Windows;
@@ -10,7 +11,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Wpf.View.SalesInvoices;
-using IxdaLor.ERP.Wpf.Helpers.Lookup;
 using System.Threading.Tasks;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Wpf.Localization;
@@ -21,14 +21,10 @@ using IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item;
 using IxdaLor.ERP.Wpf.ViewModel;
 using IxdaLor.ERP.Wpf.Helpers.OpenViews;
 using IxdaLor.ERP.Wpf.Helpers.Tabs;
-using IxdaLor.ERP.Wpf.Helpers.ImportExportExcel;
 using IxdaLor.ERP.Wpf.View.Item;
-using IxdaLor.ERP.Core.Models.SalesInvoices;
 using IxdaLor.ERP.Wpf.View.PurchaseExpenses;
 using IxdaLor.ERP.Wpf.View.Supplier;
-using IxdaLor.ERP.Core.Models.CustomerComponent.Customer;
 using IxdaLor.ERP.Core.Models.PurchaseInvoices;
-using IxdaLor.ERP.Core.Models.ItemPriceComponent.ItemPrice;
 using IxdaLor.ERP.Wpf.View.ItemsSameBarcod;
 using IxdaLor.ERP.Wpf.ViewModel.ItemNearFinishs;
 using System.Collections.Generic;
@@ -76,7 +72,7 @@ namespace IxdaLor.ERP.Wpf.View.PurchaseInvoices
         protected void InitializeNewInvoice()
         {
             _services = new ERPServices();
-            _itemIndexViewModel = new ViewModel.ItemComponent.Item.IndexViewModel(this);
+            _itemIndexViewModel = new ViewModel.ItemComponent.Item.IndexViewModel(this, Helpers.ServiceProviderHelper.ServiceProvider.GetRequiredService<Helpers.ImportJalnolix.Connect>());
             _exportImportExecl = new ExportImportExecl();
 
             // A new invoice loads after Loaded fires, so the view model's LoadAsync runs once the
@@ -102,7 +98,7 @@ namespace IxdaLor.ERP.Wpf.View.PurchaseInvoices
             _services = new ERPServices();
 
             _exportImportExecl = new ExportImportExecl();
-            _itemIndexViewModel = new ViewModel.ItemComponent.Item.IndexViewModel(this);
+            _itemIndexViewModel = new ViewModel.ItemComponent.Item.IndexViewModel(this, Helpers.ServiceProviderHelper.ServiceProvider.GetRequiredService<Helpers.ImportJalnolix.Connect>());
             // Initialize fresh view model
             _viewModel = CreateViewModel(indexViewModel, true, true);
             // Set up data context

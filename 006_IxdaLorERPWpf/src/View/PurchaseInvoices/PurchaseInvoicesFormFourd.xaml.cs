@@ -2,12 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using IxdaLor.ERP.Wpf.View.Main.AccountsAndDetermination;
-using IxdaLor.ERP.Wpf.View.PurchaseInvoices.ItemCostDescriptions;
-using IxdaLor.ERP.Wpf.View.StoreInvoices;
-using IxdaLor.ERP.Wpf.View.UserControls.Windows;
-using IxdaLor.ERP.Wpf.View.Wares;
-using IxdaLor.ERP.Wpf.ViewModel.FastItemDefinitions;
 using IxdaLor.ERP.Wpf.ViewModel.ItemNearFinishs;
 using IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices;
 
@@ -29,7 +23,7 @@ namespace IxdaLor.ERP.Wpf.View.PurchaseInvoices
         /// Opens an existing invoice by id; the list view model is passed on so the index can be
         /// refreshed from this form.
         /// </summary>
-        public PurchaseInvoicesFormFourd(Guid id, bool isCreate, IndexViewModel indexViewModel)
+        public PurchaseInvoicesFormFourd(Guid id, bool isCreate, ViewModel.PurchaseInvoices.IndexViewModel indexViewModel)
         {
             InitializeComponent();
             InitializeEdit(id, isCreate, indexViewModel);

@@ -2,11 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using IxdaLor.ERP.Wpf.View.Main.AccountsAndDetermination;
-using IxdaLor.ERP.Wpf.View.PurchaseInvoices.ItemCostDescriptions;
-using IxdaLor.ERP.Wpf.View.StoreInvoices;
-using IxdaLor.ERP.Wpf.View.Wares;
-using IxdaLor.ERP.Wpf.ViewModel.FastItemDefinitions;
 using IxdaLor.ERP.Wpf.ViewModel.ItemNearFinishs;
 using IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices;
 
@@ -24,7 +19,7 @@ namespace IxdaLor.ERP.Wpf.View.PurchaseInvoices
         /// Same order as the other constructors: the XAML controls must exist before the base reads
         /// them through the overrides.
         /// </summary>
-        public PurchaseInvoicesFormSecond(Guid id, bool isCreate, IndexViewModel indexViewModel)
+        public PurchaseInvoicesFormSecond(Guid id, bool isCreate, ViewModel.PurchaseInvoices.IndexViewModel indexViewModel)
         {
             InitializeComponent();
             InitializeEdit(id, isCreate, indexViewModel);

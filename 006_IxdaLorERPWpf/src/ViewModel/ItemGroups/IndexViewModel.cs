@@ -7,7 +7,6 @@ using IxdaLor.ERP.Application.Contracts;
 using System.Threading.Tasks;
 using System;
 using System.Collections.Generic;
-using IxdaLor.ERP.Core.Extensions.GeneralExtentions.LinqExtensions;
 using IxdaLor.ERP.Wpf.Extentions.ItemGroups;
 using IxdaLor.ERP.Core.Models.ItemGroups;
 using System.Linq;
@@ -15,8 +14,7 @@ using IxdaLor.ERP.Core.Models.Enum;
 using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Models.Enums.ItemDamages;
-using IxdaLor.ERP.Wpf.Helpers.TrimDecimalsHelper;
-using KeyValuePair = IxdaLor.ERP.Core.Shared.KeyValuePair;
+using IxdaLor.ERP.Core.Extension;
 namespace IxdaLor.ERP.Wpf.ViewModel.ItemGroups
 {
     /// <summary>

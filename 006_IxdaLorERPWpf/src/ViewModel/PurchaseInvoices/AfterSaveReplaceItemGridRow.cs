@@ -4,11 +4,10 @@ using IxdaLor.ERP.Core.Models.ItemComponent.ItemMeasureUnit;
 using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Wpf.Helpers;
 using IxdaLor.ERP.Wpf.Helpers.HelperEnum;
-using IxdaLor.ERP.Wpf.Helpers.TrimDecimalsHelper;
+using IxdaLor.ERP.Core.Extension;
 using System;
 using System.Collections.Generic;
 using TalroNex.MVVM.ViewModel;
-using Zen.Barcode;
 
 namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
 {

@@ -8,14 +8,14 @@ using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Wpf.Extentions.PurchaseInvoices;
 using IxdaLor.ERP.Wpf.Helpers.Excel;
-using IxdaLor.ERP.Wpf.Helpers.TrimDecimalsHelper;
+using IxdaLor.ERP.Core.Extension;
 using IxdaLor.ERP.Wpf.Localization;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
 using IxdaLor.ERP.Wpf.Validations.PurchaseInvoice;
 using System.Collections.ObjectModel;
 using System.Windows;
 using TalroNex.MVVM.ViewModel;
-using KeyValuePair = IxdaLor.ERP.Core.Shared.KeyValuePair;
+using OutputModel = IxdaLor.ERP.Core.Models.ItemComponent.Item.OutputModel;
 
 namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices;
 public class FormImportViewModel : FormViewModel

@@ -17,6 +17,7 @@ using System.Collections.ObjectModel;
 using System.Threading;
 using System.Threading.Tasks;
 using TalroNex.MVVM.ViewModel;
+using OutputModel = IxdaLor.ERP.Core.Models.Currencies.OutputModel;
 
 namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
 {
@@ -166,7 +167,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
         /// </summary>
         private Task _priceLoadInFlight = Task.CompletedTask;
         private InvoiceClassification _classification = InvoiceClassification.Local;
-        private PaymentType _type = PaymentType.Cash;
+        private PaymentType _type = PaymentType.cash;
         private DateTime _date = DateTime.Now;
         private DateTime _supplierInvoiceDate = DateTime.Now;
         private DateTime? _expiryDate = DateTime.Now;

@@ -24,6 +24,7 @@ using TalroNex.MVVM.ViewModel;
 using IxdaLor.ERP.Core;
 using Shared = IxdaLor.ERP.Core.Shared;
 using OutputModel = IxdaLor.ERP.Core.Models.Currencies.OutputModel;
+using FilterModel = IxdaLor.ERP.Core.Models.PurchaseInvoices.FilterModel;
 
 namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices;
 
@@ -50,23 +51,23 @@ public class InitialPurchaseViewModel : NotifyPropertyChanged
     private ERPServices _services;
     private readonly ICurrentUser _currentUser = WpfCurrentUser.Shared;
     private PurchaseInvoiceValidation _validation;
-    private ObservableCollection<Shared.KeyValuePair> _expenseClassificationRows = new();
-    private ObservableCollection<Shared.KeyValuePair> _expenseRows = new();
+    private ObservableCollection<KeyValuePair> _expenseClassificationRows = new();
+    private ObservableCollection<KeyValuePair> _expenseRows = new();
     private ObservableCollection<OutputModel> _expenseCurrencieRows = new();
     private OutputModel _expenseCurrencieSelectedRow;
     private decimal _totelExchangeExpenses;
     private ObservableCollection<PurchaseExpenseGridRow> _purchaseExpenseGridRows = new();
     private PurchaseExpenseGridRow _purchaseExpenseSelectedRow;
-    private Shared.KeyValuePair _expenseSelectedRow;
+    private KeyValuePair _expenseSelectedRow;
     private decimal _value;
     private OutputModel _currencieSelectedRow;
     private ExtendOutputModel _purchaseInvoice;
-    private PaymentType _type = PaymentType.Cash;
+    private PaymentType _type = PaymentType.cash;
     private bool _isPaidValue;
     private ObservableCollection<AccountCustomRow> _paymentMethodRows = new();
     private AccountCustomRow _paymentMethodSelectedRow;
-    private ObservableCollection<Shared.KeyValuePair> _inventoryRows = new();
-    private Shared.KeyValuePair _inventorySelectedRow;
+    private ObservableCollection<KeyValuePair> _inventoryRows = new();
+    private KeyValuePair _inventorySelectedRow;
 
     public InitialPurchaseViewModel(IWindow window)
     {
@@ -196,7 +197,7 @@ public class InitialPurchaseViewModel : NotifyPropertyChanged
 
             // Cash payment always pays the full invoice, so the paid value is locked to the total.
             // Credit unlocks it so a partial amount can be entered.
-            if (Type == PaymentType.Cash)
+            if (Type == PaymentType.cash)
             {
                 IsPaidValue = false;
                 PaidValue = TotelPurchaseInvoice;
@@ -272,7 +273,7 @@ public class InitialPurchaseViewModel : NotifyPropertyChanged
         }
     }
 
-    public Shared.KeyValuePair ExpenseSelectedRow
+    public KeyValuePair ExpenseSelectedRow
     {
         get { return _expenseSelectedRow; }
         set
@@ -313,7 +314,7 @@ public class InitialPurchaseViewModel : NotifyPropertyChanged
             Recalculition();
         }
     }
-    public ObservableCollection<Shared.KeyValuePair> ExpenseRows
+    public ObservableCollection<KeyValuePair> ExpenseRows
     {
         get { return _expenseRows; }
         set
@@ -377,7 +378,7 @@ public class InitialPurchaseViewModel : NotifyPropertyChanged
             OnPropertyChange(this, nameof(PaymentMethodsRows));
         }
     }
-    public ObservableCollection<Shared.KeyValuePair> InventoryRows
+    public ObservableCollection<KeyValuePair> InventoryRows
     {
         get { return _inventoryRows; }
         set
@@ -395,7 +396,7 @@ public class InitialPurchaseViewModel : NotifyPropertyChanged
             OnPropertyChange(this, nameof(PaymentMethodSelectedRow));
         }
     }
-    public Shared.KeyValuePair InventorySelectedRow
+    public KeyValuePair InventorySelectedRow
     {
         get { return _inventorySelectedRow; }
         set
@@ -442,7 +443,7 @@ public class InitialPurchaseViewModel : NotifyPropertyChanged
         }
         catch (Exception ex)
         {
-            _services.LogError("InitialPurchaseViewModel / LoadAsync ", exception: ex);
+            _services.LogError("InitialPurchaseViewModel / LoadAsync ", null, ex);
         }
     }
     public async Task ExpenseLoadAsync()
@@ -470,7 +471,7 @@ public class InitialPurchaseViewModel : NotifyPropertyChanged
         }
         catch (Exception ex)
         {
-            _services.LogError("InitialPurchaseViewModel / ExpenseLoadAsync ", exception: ex);
+            _services.LogError("InitialPurchaseViewModel / ExpenseLoadAsync ", null, ex);
         }
     }
 
@@ -492,7 +493,7 @@ public class InitialPurchaseViewModel : NotifyPropertyChanged
         }
         catch (Exception ex)
         {
-            _services.LogError("InitialPurchaseViewModel / GetExpensesByClassification ", exception: ex);
+            _services.LogError("InitialPurchaseViewModel / GetExpensesByClassification ", null, ex);
         }
     }
     private void ConvertTotelExchangeExpenses()
@@ -656,7 +657,7 @@ public class InitialPurchaseViewModel : NotifyPropertyChanged
         {
             using (var app = await _services.InitializeAsync())
             {
-                var result = await app.PurchaseInvoice.ModifyInvoiceToReceived(model, PurchaseInvoiceSelectedRow.Id);
+                var result = await app.PurchaseInvoice.UpdateAsync(PurchaseInvoiceSelectedRow.Id, model);
                 _services.DisplayMessage(result);
 
                 if (!result.IsValid)
@@ -701,7 +702,7 @@ public class InitialPurchaseViewModel : NotifyPropertyChanged
         }
         catch (Exception ex)
         {
-            _services.LogError("InitialPurchaseViewModel / GetInvoiceStatusAsync ", exception: ex);
+            _services.LogError("InitialPurchaseViewModel / GetInvoiceStatusAsync ", null, ex);
         }
     }
     private async Task GetPurchaseDetailsById()
@@ -725,7 +726,7 @@ public class InitialPurchaseViewModel : NotifyPropertyChanged
         }
         catch (Exception ex)
         {
-            _services.LogError("InitialPurchaseViewModel / GetPurchaseDetailsById ", exception: ex);
+            _services.LogError("InitialPurchaseViewModel / GetPurchaseDetailsById ", null, ex);
         }
     }
     public async Task SearchAsync()

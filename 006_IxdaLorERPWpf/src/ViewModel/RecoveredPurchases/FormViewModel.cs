@@ -1,6 +1,5 @@
 using IxdaLor.ERP.Application.Contracts;
 using IxdaLor.ERP.Core;
-using IxdaLor.ERP.Core.Extensions.GeneralExtentions.LinqExtensions;
 using IxdaLor.ERP.Core.Models.RecoveredPurchases;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
@@ -18,6 +17,7 @@ using System.Windows;
 using TalroNex.MVVM.ViewModel;
 using CustomOutputModel = IxdaLor.ERP.Core.Models.PurchaseInvoicedetails.CustomOutputModel;
 using DetailInputModel = IxdaLor.ERP.Core.Models.RecoveredPurchaseDetails.InputModel;
+using IxdaLor.ERP.Core.Extensions.GeneralExtentions;
 
 namespace IxdaLor.ERP.Wpf.ViewModel.RecoveredPurchases
 {
