@@ -112,7 +112,7 @@ public partial class RecoveredSalesEditForm : UserControl, IWindow
 
     private void FocusCmb()
     {
-        if (_viewModel.SelectedProductSearch is not null)
+        if ((object)_viewModel.SelectedProductSearch is not null)
         {
         }
     }

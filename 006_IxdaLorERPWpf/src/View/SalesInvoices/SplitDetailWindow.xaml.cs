@@ -1,6 +1,7 @@
 using IxdaLor.ERP.Wpf.Controls;
 using IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices;
 using IxdaLor.ERP.Wpf.ViewModel.SalesInvoices;
+using FormViewModel = IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices.FormViewModel;
 using System;
 using System.Windows;
 using System.Windows.Input;

@@ -6,6 +6,8 @@ using IxdaLor.ERP.Core.Models.AccountingModels.AccountModels;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
 using IxdaLor.ERP.Core.Models.ItemComponent.MeasureUnit;
 using IxdaLor.ERP.Core.Models.ManualRecoveredSales;
+using InputModel = IxdaLor.ERP.Core.Models.ManualRecoveredSales.InputModel;
+using PreloadModel = IxdaLor.ERP.Core.Models.ManualRecoveredSales.PreloadModel;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Wpf.Helpers.Numeric;

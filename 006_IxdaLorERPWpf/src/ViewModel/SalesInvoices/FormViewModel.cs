@@ -13,6 +13,7 @@ using TalroNex.MVVM.ViewModel;
 using IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice;
 using IxdaLor.ERP.Core.Models.SalesInvoice;
 using InputModel = IxdaLor.ERP.Core.Models.SalesInvoice.InputModel;
+using EditModel = IxdaLor.ERP.Core.Models.SalesInvoice.EditModel;
 using IxdaLor.ERP.Core.Models.AccountingModels.AccountModels;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
 using IxdaLor.ERP.Core.Models;

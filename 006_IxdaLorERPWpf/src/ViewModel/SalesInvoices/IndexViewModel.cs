@@ -256,7 +256,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices
                 _services.DisplayMessage(Messages.StartDateMustGreatherThanEndDate);
                 return;
             }
-            var model = new SalesInvoice.FilterModel
+            var model = new Core.Models.SalesInvoice.FilterModel
             {
                 TargetAccountName = TargetAccountName,
                 Number = Number,
@@ -269,7 +269,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices
 
             try
             {
-                Response<IEnumerable<SalesInvoice.OutputModel>> res;
+                Response<IEnumerable<Core.Models.SalesInvoice.OutputModel>> res;
                 using (var erpApp = await _services.InitializeAsync(false))
                 {
                     res = await erpApp.SalesInvoices.IndexAsync(model);
@@ -442,7 +442,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices
 
             try
             {
-                Response<IEnumerable<SalesInvoiceDetail.SaleDetailExportModel>> res;
+                Response<IEnumerable<Core.Models.SalesInvoiceDetail.SaleDetailExportModel>> res;
                 using (var erpApp = await _services.InitializeAsync(false))
                 {
                     res = await erpApp.SalesInvoices.GetSalesDetailsAsync(SelectedSalesInvoice.Id);

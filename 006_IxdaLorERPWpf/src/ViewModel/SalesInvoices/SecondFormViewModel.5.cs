@@ -14,6 +14,8 @@ using IxdaLor.ERP.Core.Models.Enums;
 using IxdaLor.ERP.Core.Models.Inventorys;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
 using IxdaLor.ERP.Core.Models.SalesInvoice;
+using InputModel = IxdaLor.ERP.Core.Models.SalesInvoice.InputModel;
+using EditModel = IxdaLor.ERP.Core.Models.SalesInvoice.EditModel;
 using IxdaLor.ERP.Core.Models.SalesInvoiceDetail;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;

@@ -15,7 +15,7 @@ public partial class SecondFormViewModel : NotifyPropertyChanged, IMultiPaymentS
     /// Sends the edited header, lines, removals, commission rates and optional split payments of an
     /// uncertified invoice to the service in one request.
     /// </summary>
-    private async Task UncertifyInvoice()
+    private async Task EditUncertifiedAsync()
     {
         // Any missing required piece, or a discount larger than the total, ends the call silently
         // with nothing sent and no message shown.

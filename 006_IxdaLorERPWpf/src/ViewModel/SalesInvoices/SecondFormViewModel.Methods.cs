@@ -1,6 +1,7 @@
 using System.Globalization;
 using System.Windows;
 using IxdaLor.ERP.Core.Models.ItemComponent;
+using IxdaLor.ERP.Core.Models.ItemComponent.Item;
 using IxdaLor.ERP.Core.Models;
 using IxdaLor.ERP.Core.Models.Inventorys;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
@@ -486,7 +487,7 @@ public partial class SecondFormViewModel : NotifyPropertyChanged, IMultiPaymentS
                         salesDetailRow.Quantity = requiredQuantity;
                         // Assign matching batch before adding to grid.
                         await BatchSelectionDialog.TryAttachBatchPicksAsync(
-                            _services, SelectedInventory.Id, salesDetailRow, salesDetailRow.Quantity, preferredBatchId: null);
+                            _services, SelectedInventory.Id, salesDetailRow, salesDetailRow.Quantity);
                         SalesDetailRows.Add(salesDetailRow);
                         // Order matters: the invoice total must exist before the discount is
                         // distributed, and row and invoice net values depend on that distribution.
@@ -554,7 +555,7 @@ public partial class SecondFormViewModel : NotifyPropertyChanged, IMultiPaymentS
                         salesDetailRow.Quantity = NewQuantity;
                         // Assign matching batch before adding to grid.
                         await BatchSelectionDialog.TryAttachBatchPicksAsync(
-                            _services, SelectedInventory.Id, salesDetailRow, salesDetailRow.Quantity, preferredBatchId: null);
+                            _services, SelectedInventory.Id, salesDetailRow, salesDetailRow.Quantity);
                         SalesDetailRows.Add(salesDetailRow);
                         CalculateRowTotalPrice(salesDetailRow);
                         CalculateInvoiceTotalValue();

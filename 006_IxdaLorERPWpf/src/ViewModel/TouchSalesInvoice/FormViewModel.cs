@@ -11,6 +11,7 @@ using IxdaLor.ERP.Core.Models.Inventorys;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
 using IxdaLor.ERP.Core.Models.SalesInvoice;
 using InputModel = IxdaLor.ERP.Core.Models.SalesInvoice.InputModel;
+using EditModel = IxdaLor.ERP.Core.Models.SalesInvoice.EditModel;
 using ExtendOutputModel = IxdaLor.ERP.Core.Models.SalesInvoice.ExtendOutputModel;
 using OutputModel = IxdaLor.ERP.Core.Models.FastMenus.OutputModel;
 using IxdaLor.ERP.Core.Resources;
@@ -805,8 +806,8 @@ public class FormViewModel : NotifyPropertyChanged, IMultiPaymentSource
         }
     }
 
-    public bool IsFastMenuBuiltIn => ERPSettingProperty.SelectedFastMenuType == FastMenueType.ViewInvoice;
-    public bool IsFastMenuSeparate => ERPSettingProperty.SelectedFastMenuType == FastMenueType.TabControl;
+    public bool IsFastMenuBuiltIn => ERPSettingProperty.SelectedFastMenuType == (int)FastMenuDisplayType.BuiltIn;
+    public bool IsFastMenuSeparate => ERPSettingProperty.SelectedFastMenuType == (int)FastMenuDisplayType.Separate;
 
 
 

@@ -12,6 +12,7 @@ using IxdaLor.ERP.Core.Models.Inventorys;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
 using IxdaLor.ERP.Core.Models.SalesInvoice;
 using InputModel = IxdaLor.ERP.Core.Models.SalesInvoice.InputModel;
+using EditModel = IxdaLor.ERP.Core.Models.SalesInvoice.EditModel;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Wpf.Extentions;
@@ -808,9 +809,9 @@ namespace IxdaLor.ERP.Wpf.ViewModel.TouchSalesInvoice
             }
         }
 
-        public bool IsFastMenuBuiltIn => ERPSettingProperty.SelectedFastMenuType == (int)FastMenuType.BuildIn;
+        public bool IsFastMenuBuiltIn => ERPSettingProperty.SelectedFastMenuType == (int)FastMenuDisplayType.BuiltIn;
 
-        public bool IsFastMenuSeparate => ERPSettingProperty.SelectedFastMenuType == (int)FastMenuType.Separate;
+        public bool IsFastMenuSeparate => ERPSettingProperty.SelectedFastMenuType == (int)FastMenuDisplayType.Separate;
 
         #endregion
 
@@ -2480,7 +2481,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.TouchSalesInvoice
 
         private async Task KeyBoardHandel(string input)
         {
-            StrNewQuentity = NumericScreenHelper.NumericScreenHelper.AddNewInput(StrNewQuentity, input, true);
+            StrNewQuentity = Helpers.NumericScreenHelper.NumericScreenHelper.AddNewInput(StrNewQuentity, input, true);
             OnSelectAndFoucsItemCmb();
             await Task.CompletedTask;
         }
