@@ -1,10 +1,8 @@
 using Microsoft.Win32;
 using IxdaLor.ERP.Application.Contracts;
-using IxdaLor.ERP.Core.EventModels.ManualRecoveredPurchases;
 using IxdaLor.ERP.Core.Extensions.GeneralExtentions;
 using IxdaLor.ERP.Core.Models.ManualRecoveredPurchases;
 using IxdaLor.ERP.Core.Shared;
-using IxdaLor.ERP.Core.Shared.Events;
 using IxdaLor.ERP.Wpf.Helpers.Date;
 using IxdaLor.ERP.Wpf.Service;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
@@ -114,7 +112,7 @@ public class IndexViewModel : NotifyPropertyChanged
     {
         try
         {
-            Response<IEnumerable<OutputModel>>? result = null;
+            Response<IEnumerable<OutputModel>> result = default;
             using (var app = await _services.InitializeAsync())
             {
                 result = await app.ManualRecoveredPurchases.IndexAsync();
@@ -163,7 +161,7 @@ public class IndexViewModel : NotifyPropertyChanged
         try
         {
            
-            Response<IEnumerable<OutputModel>>? result = null;
+            Response<IEnumerable<OutputModel>> result = default;
             using (var app = await _services.InitializeAsync())
             {
                
@@ -200,7 +198,7 @@ public class IndexViewModel : NotifyPropertyChanged
         try
         {
            
-            Response<IEnumerable<DetailOutputModel>>? result =null;
+            Response<IEnumerable<DetailOutputModel>> result = default;
             using (var app = await _services.InitializeAsync())
             {
                 
