@@ -246,7 +246,7 @@ public partial class SecondFormViewModel
     {
         // The weighed-item barcode carries both the item barcode and the quantity; an invalid code
         // shows the error and refocuses the item box without any database call.
-        var (isValidEan, barcode, quantity, error) = BarcodeReader.ReadWeightItemBarcode(SearchItemName);
+        var (isValidEan, barcode, quantity, error) = Helpers.BarcodeReader.ReadWeightItemBarcode(SearchItemName);
         if (!isValidEan)
         {
             _services.DisplayMessage(error);

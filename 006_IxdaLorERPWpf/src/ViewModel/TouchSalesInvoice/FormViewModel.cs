@@ -1601,7 +1601,7 @@ public class FormViewModel : NotifyPropertyChanged, IMultiPaymentSource
     /// </summary>
     private async Task<bool> HandelWeightItemAsync()
     {
-        (bool isValid, string barcode, decimal quantity, string message) = BarcodeReader.ReadWeightItemBarcode(ItemBarcode);
+        (bool isValid, string barcode, decimal quantity, string message) = Helpers.BarcodeReader.ReadWeightItemBarcode(ItemBarcode);
 
         if (!isValid)
         {

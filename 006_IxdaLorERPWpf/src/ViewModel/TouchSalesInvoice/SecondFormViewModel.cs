@@ -1672,7 +1672,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.TouchSalesInvoice
         private async Task<bool> HandelWeightItemAsync()
         {
             // The reader splits the scanned code into the item barcode and the weighed quantity.
-            var (success, barcode, quantity, error) = BarcodeReader.ReadWeightItemBarcode(SearchItemName);
+            var (success, barcode, quantity, error) = Helpers.BarcodeReader.ReadWeightItemBarcode(SearchItemName);
             if (!success)
             {
                 _services.DisplayMessage(error);
