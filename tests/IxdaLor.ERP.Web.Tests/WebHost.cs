@@ -1,0 +1,129 @@
+using System.Net.Http.Json;
+using System.Text.Encodings.Web;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using IxdaLor.ERP.Api.Tests;
+using IxdaLor.ERP.Web.Infrastructure.Auth;
+using IxdaLor.ERP.Web.Infrastructure.Http;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Components.Authorization;
+using Microsoft.AspNetCore.Components.Server.ProtectedBrowserStorage;
+using Microsoft.AspNetCore.DataProtection;
+using Microsoft.Extensions.DependencyInjection;
+using MudBlazor;
+using MudBlazor.Services;
+
+namespace IxdaLor.ERP.Web.Tests;
+
+/// <summary>
+/// The Api's host shared by the page tests of a collection, with the seeded user's password changed
+/// and one session (token and refresh token) taken for the pages.
+/// </summary>
+public sealed class ApiHost : ApiFactory
+{
+    public JsonNode Session { get; private set; } = null!;
+
+    public async Task<JsonNode> SessionAsync()
+    {
+        if (Session is null)
+        {
+            await SignedInClientAsync();
+            Session = (await LoginAsync(CreateClient(), UserName, Password))["model"]!;
+        }
+        return Session;
+    }
+
+    /// <summary>A client carrying the session's token, to check what the pages sent.</summary>
+    public HttpClient Client() => Authorize(CreateClient(), (string)Session["token"]!);
+
+    public async Task<JsonNode> GetAsync(string url) => (await ReadAsync(await Client().GetAsync(url)))["model"]!;
+
+    /// <summary>The reply's model as JSON text, unescaped, to look for what a page sent.</summary>
+    public async Task<string> TextAsync(string url)
+        => (await GetAsync(url)).ToJsonString(new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping });
+
+    public async Task<JsonNode> PostAsync(string url, object body)
+        => (await ReadAsync(await Client().PostAsJsonAsync(url, body)))["model"]!;
+}
+
+[CollectionDefinition(Name)]
+public sealed class ApiCollection : ICollectionFixture<ApiHost>
+{
+    public const string Name = "api";
+}
+
+/// <summary>
+/// A bunit context with the Web's own registrations (Program.cs): its token store, session and
+/// authentication state, the permission policies, MudBlazor, and every typed Api client, whose
+/// HttpClient reaches the in-process Api host.
+/// </summary>
+public abstract class PageTest : BunitContext, IAsyncLifetime
+{
+    protected readonly ApiHost Api;
+
+    protected PageTest(ApiHost api)
+    {
+        Api = api;
+        JSInterop.Mode = JSRuntimeMode.Loose;
+        Services.AddSingleton<IDataProtectionProvider>(new EphemeralDataProtectionProvider());
+        Services.AddMudServices();
+        Services.AddScoped<ProtectedLocalStorage>();
+        Services.AddScoped<TokenStore>();
+        Services.AddScoped<AuthSession>();
+        Services.AddScoped<JwtAuthStateProvider>();
+        Services.AddScoped<AuthenticationStateProvider>(sp => sp.GetRequiredService<JwtAuthStateProvider>());
+        Services.AddSingleton<IAuthorizationPolicyProvider, PermissionPolicyProvider>();
+        Services.AddAuthorizationCore();
+        Services.AddTransient<IAuthorizationService, DefaultAuthorizationService>();
+        Services.AddCascadingAuthenticationState();
+        Services.AddTransient(_ => new HttpClient(api.Server.CreateHandler()) { BaseAddress = new Uri("http://localhost/") });
+        foreach (var client in typeof(ApiClientBase).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(ApiClientBase)) && !t.IsAbstract))
+            foreach (var contract in client.GetInterfaces())
+                Services.AddScoped(contract, client);
+    }
+
+    protected virtual bool SignedIn => true;
+
+    public async Task InitializeAsync()
+    {
+        var session = await Api.SessionAsync();
+        if (SignedIn)
+            await Services.GetRequiredService<TokenStore>().SetAsync((string)session["token"]!, (string)session["refreshToken"]!);
+    }
+
+    async Task IAsyncLifetime.DisposeAsync() => await base.DisposeAsync();
+
+    /// <summary>Renders the dialog host, then the page; dialogs the page opens show in the host.</summary>
+    protected (IRenderedComponent<MudDialogProvider> Dialogs, IRenderedComponent<T> Page) RenderPage<T>(Action<ComponentParameterCollectionBuilder<T>>? parameters = null)
+        where T : Microsoft.AspNetCore.Components.IComponent
+    {
+        var dialogs = Render<MudDialogProvider>();
+        Render<MudPopoverProvider>();
+        return (dialogs, Render(parameters ?? (_ => { })));
+    }
+}
+
+/// <summary>What a person does on a page: type into a labelled field, press a button, read the page.</summary>
+public static class Person
+{
+    public static void Type<T>(this IRenderedComponent<T> cut, string label, string value) where T : Microsoft.AspNetCore.Components.IComponent
+        => cut.InvokeAsync(() =>
+        {
+            static string Text(AngleSharp.Dom.IElement e) => e.TextContent.Trim().TrimEnd('*').Trim();
+            var input = cut.FindAll(".form-field").FirstOrDefault(f => Text(f.Children[0]) == label)?.QuerySelector("input,textarea")
+                        ?? cut.Find("#" + cut.FindAll("label").First(l => Text(l) == label).GetAttribute("for"));
+            if (input.HasAttribute("blazor:oninput"))
+                input.Input(value);
+            else
+                input.Change(value);
+        });
+
+    public static void Press<T>(this IRenderedComponent<T> cut, string text) where T : Microsoft.AspNetCore.Components.IComponent
+    {
+        cut.WaitForAssertion(() => Assert.Contains(cut.FindAll("button"), b => b.TextContent.Trim() == text), TimeSpan.FromSeconds(10));
+        cut.InvokeAsync(() => cut.FindAll("button").Last(b => b.TextContent.Trim() == text).Click());
+    }
+
+    public static void Shows<T>(this IRenderedComponent<T> cut, string text) where T : Microsoft.AspNetCore.Components.IComponent
+        => cut.WaitForAssertion(() => Assert.Contains(text, cut.Markup), TimeSpan.FromSeconds(10));
+}
