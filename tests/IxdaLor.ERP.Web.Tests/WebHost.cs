@@ -94,12 +94,16 @@ public abstract class PageTest : BunitContext, IAsyncLifetime
     async Task IAsyncLifetime.DisposeAsync() => await base.DisposeAsync();
 
     /// <summary>Renders the dialog host, then the page; dialogs the page opens show in the host.</summary>
-    protected (IRenderedComponent<MudDialogProvider> Dialogs, IRenderedComponent<T> Page) RenderPage<T>(Action<ComponentParameterCollectionBuilder<T>>? parameters = null)
+    protected IRenderedComponent<MudDialogProvider> Dialogs = null!;
+    protected IRenderedComponent<MudPopoverProvider> Popovers = null!;
+
+    /// <summary>Renders the dialog and popover hosts, then the page; dialogs the page opens show in the host.</summary>
+    protected IRenderedComponent<T> Page<T>(Action<ComponentParameterCollectionBuilder<T>>? parameters = null)
         where T : Microsoft.AspNetCore.Components.IComponent
     {
-        var dialogs = Render<MudDialogProvider>();
-        Render<MudPopoverProvider>();
-        return (dialogs, Render(parameters ?? (_ => { })));
+        Dialogs = Render<MudDialogProvider>();
+        Popovers = Render<MudPopoverProvider>();
+        return Render(parameters ?? (_ => { }));
     }
 }
 
@@ -122,6 +126,20 @@ public static class Person
     {
         cut.WaitForAssertion(() => Assert.Contains(cut.FindAll("button"), b => b.TextContent.Trim() == text), TimeSpan.FromSeconds(10));
         cut.InvokeAsync(() => cut.FindAll("button").Last(b => b.TextContent.Trim() == text).Click());
+    }
+
+    /// <summary>Opens the select under the labelled field and picks the item with the given text.</summary>
+    public static void Pick<T>(this IRenderedComponent<T> cut, IRenderedComponent<MudBlazor.MudPopoverProvider> popovers, string label, string item)
+        where T : Microsoft.AspNetCore.Components.IComponent
+    {
+        cut.InvokeAsync(() =>
+        {
+            var select = cut.FindAll(".form-field").First(f => f.Children[0].TextContent.Trim().TrimEnd('*').Trim() == label)
+                .QuerySelector(".mud-select [blazor\\:onmousedown], .mud-select [blazor\\:onclick]")!;
+            if (select.HasAttribute("blazor:onmousedown")) select.MouseDown(); else select.Click();
+        });
+        popovers.WaitForAssertion(() => Assert.Contains(popovers.FindAll(".mud-list-item"), i => i.TextContent.Trim() == item), TimeSpan.FromSeconds(10));
+        popovers.InvokeAsync(() => popovers.FindAll(".mud-list-item").First(i => i.TextContent.Trim() == item).Click());
     }
 
     public static void Shows<T>(this IRenderedComponent<T> cut, string text) where T : Microsoft.AspNetCore.Components.IComponent

@@ -21,12 +21,12 @@ public partial class DepartmentFormDialog : ComponentBase
     private MudForm _form = default!;
     private bool _saving;
 
-    protected override void OnInitialized()
+    protected override async Task OnInitializedAsync()
     {
         if (IsEdit)
         {
             _model.Name = InitialName;
-            _model.IsMain = true;
+            _model.IsMain = (await Api.GetAsync(Id!.Value)).Value?.IsMain ?? false;
         }
     }
 

@@ -234,10 +234,10 @@ namespace IxdaLor.ERP.Web.Components.Admin
                 _departments = preload.Value.Departments;
                 if (!IsEdit)
                 {
-                    // The next free number is suggested only for a new user. For example, if
-                    // MaxNumber is 41, the field starts at 42. The user can still change it, and
-                    // the field's Min allows values down to 0.
-                    _model.Number = preload.Value.MaxNumber + 1;
+                    // The next free number is suggested only for a new user: the Api's MaxNumber
+                    // is already the highest number + 1, so if the highest is 41, the field starts
+                    // at 42. The user can still change it, and the field's Min allows values down to 0.
+                    _model.Number = preload.Value.MaxNumber;
                 }
             }
             else

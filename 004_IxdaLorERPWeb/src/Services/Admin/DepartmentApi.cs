@@ -14,11 +14,16 @@ public sealed class DepartmentApi(HttpClient http, TokenStore ts)
     : ApiClientBase(http, ts), IDepartmentApi
 {
     /// <summary>
-    /// Departments come back only as key/value options, so there is no single-record fetch here.
+    /// Departments come back only as key/value options; the single fetch reads one department's
+    /// name and main flag into a form.
     /// </summary>
     public Task<ApiResult<List<KeyValueOption>>> ListAsync(CancellationToken ct = default) =>
         SendAsync<List<KeyValueOption>>(
             new HttpRequestMessage(HttpMethod.Get, "api/Department"), ct, auth: true);
+
+    public Task<ApiResult<DepartmentForm>> GetAsync(Guid id, CancellationToken ct = default) =>
+        SendAsync<DepartmentForm>(
+            new HttpRequestMessage(HttpMethod.Get, $"api/Department/{id}"), ct, auth: true);
 
     public Task<ApiResult<object>> CreateAsync(DepartmentForm form, CancellationToken ct = default) =>
         SendAsync<object>(

@@ -10,6 +10,7 @@ namespace IxdaLor.ERP.Web.Services.Admin;
 public interface IDepartmentApi
 {
     Task<ApiResult<List<KeyValueOption>>> ListAsync(CancellationToken ct = default);
+    Task<ApiResult<DepartmentForm>> GetAsync(Guid id, CancellationToken ct = default);
     Task<ApiResult<object>> CreateAsync(DepartmentForm form, CancellationToken ct = default);
     Task<ApiResult<object>> UpdateAsync(Guid id, DepartmentForm form, CancellationToken ct = default);
     Task<ApiResult<object>> DeleteAsync(Guid id, CancellationToken ct = default);

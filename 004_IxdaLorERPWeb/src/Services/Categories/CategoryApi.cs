@@ -20,14 +20,14 @@ public sealed class CategoryApi : ApiClientBase, ICategoryApi
     // Create يستدعي POST /api/Category.
     public Task<ApiResult<object>> CreateAsync(string name, Guid? parentId, int level, CancellationToken ct = default)
         => SendAsync<object>(new HttpRequestMessage(HttpMethod.Post, "api/Category")
-        { Content = JsonBody(new { Name = name, ParentId = parentId, Level = level }) }, ct);
+        { Content = JsonBody(new { Name = name, ParentId = parentId, CategoryLevel = level }) }, ct);
 
     /// <summary>
     /// Unlike create, update repeats the Id in the body as well as in the route.
     /// </summary>
     public Task<ApiResult<object>> UpdateAsync(Guid id, string name, Guid? parentId, int level, CancellationToken ct = default)
         => SendAsync<object>(new HttpRequestMessage(HttpMethod.Put, $"api/Category/{id}")
-        { Content = JsonBody(new { Id = id, Name = name, ParentId = parentId, Level = level }) }, ct);
+        { Content = JsonBody(new { Id = id, Name = name, ParentId = parentId, CategoryLevel = level }) }, ct);
 
     /// <summary>
     /// Delete sends only the id in the route, with no body.
