@@ -86,9 +86,11 @@ public abstract class PageTest : BunitContext, IAsyncLifetime
 
     public async Task InitializeAsync()
     {
-        var session = await Api.SessionAsync();
         if (SignedIn)
+        {
+            var session = await Api.SessionAsync();
             await Services.GetRequiredService<TokenStore>().SetAsync((string)session["token"]!, (string)session["refreshToken"]!);
+        }
     }
 
     async Task IAsyncLifetime.DisposeAsync() => await base.DisposeAsync();
