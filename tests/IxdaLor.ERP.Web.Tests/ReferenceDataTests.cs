@@ -28,3 +28,56 @@ public class ReferenceDataTests(ApiHost api) : PageTest(api)
         Assert.Contains(name, await Api.TextAsync($"api/{route}"));
     }
 }
+
+[Collection(ApiCollection.Name)]
+public class ReferenceFormTests(ApiHost api) : PageTest(api)
+{
+    private static string Name(string what) => $"{what} {Guid.NewGuid():N}"[..(what.Length + 9)];
+
+    [Fact]
+    public Task CurrenciesPage_AddsACurrency()
+    {
+        var name = Name("عملة");
+        return AddThroughDialogAsync<CurrenciesPage>("إضافة عملة", "اسم العملة مطلوب", "api/Currency/preload", name, null,
+            ("الاسم", name), ("الرمز", "XQ"), ("سعر الصرف", "4.5"));
+    }
+
+    [Fact]
+    public Task ExpensesPage_AddsAnExpense()
+    {
+        var name = Name("مصروف");
+        return AddThroughDialogAsync<ExpensesPage>("إضافة مصروف", "الاسم مطلوب", "api/Expense/preload", name, null, ("اسم المصروف", name));
+    }
+
+    [Fact]
+    public Task ItemGroupsPage_AddsAnItemGroup()
+    {
+        var name = Name("مجموعة");
+        return AddThroughDialogAsync<ItemGroupsPage>("إضافة مجموعة", "الاسم مطلوب", "api/ItemGroup", name, null, ("الاسم", name));
+    }
+
+    [Fact]
+    public Task TreasuriesPage_AddsATreasury()
+    {
+        var name = Name("خزينة");
+        return AddThroughDialogAsync<TreasuriesPage>("إضافة خزينة", "الاسم مطلوب", "api/Treasury", name, null, ("الاسم", name));
+    }
+
+    [Fact]
+    public async Task WarehousesPage_AddsAWarehouseInABranch()
+    {
+        var name = Name("مخزن");
+        var branch = (string)(await Api.GetAsync("api/Department"))[0]!["value"]!;
+        await AddThroughDialogAsync<WarehousesPage>("إضافة مخزن", "الاسم مطلوب", "api/Inventory", name,
+            () => Dialogs.Pick(Popovers, "الفرع", branch), ("اسم المخزن", name));
+    }
+
+    [Fact]
+    public async Task CustomersPage_AddsACustomer()
+    {
+        var name = Name("عميل");
+        var number = (string)(await Api.GetAsync("api/Customer"))["maxNumber"]!.ToString();
+        await AddThroughDialogAsync<CustomersPage>("إضافة عميل", "الاسم مطلوب", "api/Customer", name, null,
+            ("اسم العميل", name), ("الرقم", number), ("الهاتف", "0911111111"));
+    }
+}

@@ -96,8 +96,29 @@ public abstract class PageTest : BunitContext, IAsyncLifetime
     async Task IAsyncLifetime.DisposeAsync() => await base.DisposeAsync();
 
     /// <summary>Renders the dialog host, then the page; dialogs the page opens show in the host.</summary>
+    /// <summary>
+    /// A person adds a record through the page's dialog: saving it empty is refused with the
+    /// required field's message, then the filled form is saved and the page and the Api list it.
+    /// </summary>
+    protected async Task<IRenderedComponent<TPage>> AddThroughDialogAsync<TPage>(string add, string refusal, string url, string name,
+        Action? fill = null, params (string Label, string Value)[] fields) where TPage : Microsoft.AspNetCore.Components.IComponent
+    {
+        var cut = Page<TPage>();
+        cut.Press(add);
+        Dialogs.Press("حفظ");
+        Dialogs.Shows(refusal);
+        foreach (var (label, value) in fields)
+            Dialogs.Type(label, value);
+        fill?.Invoke();
+        Dialogs.Press("حفظ");
+        cut.WaitForAssertion(() => Assert.True(cut.Markup.Contains(name), Snacks.Markup), TimeSpan.FromSeconds(10));
+        Assert.Contains(name, await Api.TextAsync(url));
+        return cut;
+    }
+
     protected IRenderedComponent<MudDialogProvider> Dialogs = null!;
     protected IRenderedComponent<MudPopoverProvider> Popovers = null!;
+    protected IRenderedComponent<MudSnackbarProvider> Snacks = null!;
 
     /// <summary>Renders the dialog and popover hosts, then the page; dialogs the page opens show in the host.</summary>
     protected IRenderedComponent<T> Page<T>(Action<ComponentParameterCollectionBuilder<T>>? parameters = null)
@@ -105,6 +126,7 @@ public abstract class PageTest : BunitContext, IAsyncLifetime
     {
         Dialogs = Render<MudDialogProvider>();
         Popovers = Render<MudPopoverProvider>();
+        Snacks = Render<MudSnackbarProvider>();
         return Render(parameters ?? (_ => { }));
     }
 }
