@@ -80,4 +80,18 @@ public class ReferenceFormTests(ApiHost api) : PageTest(api)
         await AddThroughDialogAsync<CustomersPage>("إضافة عميل", "الاسم مطلوب", "api/Customer", name, null,
             ("اسم العميل", name), ("الرقم", number), ("الهاتف", "0911111111"));
     }
+
+    [Fact]
+    public Task MarketsPage_AddsAMarket()
+    {
+        var name = Name("سوق");
+        return AddThroughDialogAsync<MarketsPage>("إضافة سوق", "الاسم مطلوب", "api/Market", name, () => Dialogs.Shows("الرئيسي"), ("اسم السوق", name), ("الرقم", "7"));
+    }
+
+    [Fact]
+    public Task MarketersPage_AddsAMarketer()
+    {
+        var name = Name("مسوق");
+        return AddThroughDialogAsync<MarketersPage>("إضافة مسوّق", "الاسم مطلوب", "api/Marketer", name, () => Dialogs.Shows("الرئيسي"), ("اسم المسوّق", name), ("الرقم", "8"));
+    }
 }

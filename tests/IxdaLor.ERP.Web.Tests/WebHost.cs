@@ -107,9 +107,9 @@ public abstract class PageTest : BunitContext, IAsyncLifetime
         cut.Press(add);
         Dialogs.Press("حفظ");
         Dialogs.Shows(refusal);
+        fill?.Invoke();
         foreach (var (label, value) in fields)
             Dialogs.Type(label, value);
-        fill?.Invoke();
         Dialogs.Press("حفظ");
         cut.WaitForAssertion(() => Assert.True(cut.Markup.Contains(name), Snacks.Markup), TimeSpan.FromSeconds(10));
         Assert.Contains(name, await Api.TextAsync(url));
@@ -135,16 +135,21 @@ public abstract class PageTest : BunitContext, IAsyncLifetime
 public static class Person
 {
     public static void Type<T>(this IRenderedComponent<T> cut, string label, string value) where T : Microsoft.AspNetCore.Components.IComponent
-        => cut.InvokeAsync(() =>
+    {
+        static string Text(AngleSharp.Dom.IElement e) => e.TextContent.Trim().TrimEnd('*').Trim();
+        string? id = null;
+        cut.WaitForAssertion(() => id = (cut.FindAll(".form-field").FirstOrDefault(f => Text(f.Children[0]) == label)?.QuerySelector("input,textarea")
+                  ?? cut.Find("#" + cut.FindAll("label").First(l => Text(l) == label).GetAttribute("for"))).Id, TimeSpan.FromSeconds(10));
+        cut.InvokeAsync(() =>
         {
-            static string Text(AngleSharp.Dom.IElement e) => e.TextContent.Trim().TrimEnd('*').Trim();
-            var input = cut.FindAll(".form-field").FirstOrDefault(f => Text(f.Children[0]) == label)?.QuerySelector("input,textarea")
-                        ?? cut.Find("#" + cut.FindAll("label").First(l => Text(l) == label).GetAttribute("for"));
+            var input = cut.Find($"#{id}");
             if (input.HasAttribute("blazor:oninput"))
                 input.Input(value);
             else
                 input.Change(value);
         });
+        cut.WaitForAssertion(() => Assert.Equal(value, cut.Find($"#{id}").GetAttribute("value")), TimeSpan.FromSeconds(5));
+    }
 
     public static void Press<T>(this IRenderedComponent<T> cut, string text) where T : Microsoft.AspNetCore.Components.IComponent
     {

@@ -32,6 +32,8 @@ public class MarketForm
     public string? OwnerName { get; set; }
     public decimal AllowedValue { get; set; }
     public DateTime StartDate { get; set; } = DateTime.Now;
+    // New records from this form count as complete, so they appear in the filtered list.
+    public bool IsCompletedData { get; set; } = true;
     public bool IsActive { get; set; } = true;
     /// <summary>
     /// Classification defaults to 2 here, while MarketerForm defaults to 1.

@@ -23,6 +23,8 @@ public class MarketerForm
     public string? Name { get; set; }
     public decimal AllowedValue { get; set; }
     public DateTime StartDate { get; set; } = DateTime.Now;
+    // New records from this form count as complete, so they appear in the filtered list.
+    public bool IsCompletedData { get; set; } = true;
     public bool IsActive { get; set; } = true;
     /// <summary>
     /// Classification defaults to 1, unlike 2 for markets.

@@ -32,7 +32,7 @@ public  class CreateMarketCommandHandler(IUnitOfWork _unitOfWork,ICurrentUser _c
         // The branch is required because customer and shop are given it below.
         if (_currentUser.CurrentBranchId is null) return Response.Fail<ExtendOutputModel>(ResponseState.BadRequest, "لا فرع تشغيل محدَّد");
 
-        var street= await _unitOfWork.Places.FindAsync(request.Input.StreetId,false);
+        var street= await _unitOfWork.Places.FindByTypeAsync(request.Input.StreetId, Core.Models.Enums.Place.PlaceType.Street);
         if(street is null)return Response.Fail<ExtendOutputModel>(ResponseState.NotFound,Messages.StreetNotFound);
 
         var accountTreeMarket = await _unitOfWork.AccountsTrees.GetByNumberAsync("10301");

@@ -22,7 +22,7 @@ public  class UpdateMarketCommandHandler(IUnitOfWork _unitOfWork,ICurrentUser _c
         if(!_currentUser.HasPermission(EnumPermission.EditShip))return Response.Fail<ExtendOutputModel>(ResponseState.Unacceptable);
         var market=await _unitOfWork.Markets.FindAsync(request.Id,true);
         if(market is null||market.IsDeleted)return Response.Fail<ExtendOutputModel>(ResponseState.NotFound, Messages.MarketNotFound);
-        var street=await _unitOfWork.Places.FindAsync(request.Input.StreetId,false);
+        var street=await _unitOfWork.Places.FindByTypeAsync(request.Input.StreetId, Core.Models.Enums.Place.PlaceType.Street);
         if(street is null)return Response.Fail<ExtendOutputModel>(ResponseState.NotFound,Messages.StreetNotFound);
         // Captured before Modify so every updated event can carry the name the shop had before
         // this edit.
