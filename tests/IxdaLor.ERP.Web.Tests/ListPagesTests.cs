@@ -1,0 +1,33 @@
+using IxdaLor.ERP.Web.Components.Pages;
+
+namespace IxdaLor.ERP.Web.Tests;
+
+[Collection(ApiCollection.Name)]
+public class ListPagesTests(ApiHost api) : PageTest(api)
+{
+    /// <summary>A page that lists what the Api holds loads it without an error toast.</summary>
+    [Theory]
+    [InlineData(typeof(AccountsTreePage))]
+    [InlineData(typeof(VouchersPage))]
+    [InlineData(typeof(TransferVouchersPage))]
+    [InlineData(typeof(AccountTransfersPage))]
+    [InlineData(typeof(InterBranchTransferPage))]
+    [InlineData(typeof(FiscalYearsPage))]
+    [InlineData(typeof(SupplierLedgerPage))]
+    [InlineData(typeof(RecoveredSalesPage))]
+    [InlineData(typeof(RecoveredPurchasesPage))]
+    [InlineData(typeof(InventoryAdjustmentsPage))]
+    [InlineData(typeof(FirstPeriodPage))]
+    [InlineData(typeof(FirstPeriodCreatePage))]
+    [InlineData(typeof(ManufacturingPage))]
+    [InlineData(typeof(ManufacturingCreatePage))]
+    [InlineData(typeof(ItemsIndex))]
+    public async Task LoadsFromTheApi(Type page)
+    {
+        Page<Microsoft.AspNetCore.Components.Web.PageTitle>();
+        var cut = Render(b => { b.OpenComponent(0, page); b.CloseComponent(); });
+        await Task.Delay(2000);
+        Assert.DoesNotContain("mud-alert-filled-error", Snacks.Markup);
+        Assert.DoesNotContain("ليست لديك صلاحية", cut.Markup);
+    }
+}
