@@ -153,22 +153,29 @@ public static class Person
 
     public static void Press<T>(this IRenderedComponent<T> cut, string text) where T : Microsoft.AspNetCore.Components.IComponent
     {
-        cut.WaitForAssertion(() => Assert.Contains(cut.FindAll("button"), b => b.TextContent.Trim() == text), TimeSpan.FromSeconds(10));
-        cut.InvokeAsync(() => cut.FindAll("button").Last(b => b.TextContent.Trim() == text).Click());
+        cut.WaitForAssertion(() => Assert.Contains(cut.FindAll("button"), b => b.TextContent.Trim() == text && !b.HasAttribute("disabled")), TimeSpan.FromSeconds(10));
+        cut.InvokeAsync(() => cut.FindAll("button").Last(b => b.TextContent.Trim() == text).Click()).GetAwaiter().GetResult();
     }
 
     /// <summary>Opens the select under the labelled field and picks the item with the given text.</summary>
     public static void Pick<T>(this IRenderedComponent<T> cut, IRenderedComponent<MudBlazor.MudPopoverProvider> popovers, string label, string item)
         where T : Microsoft.AspNetCore.Components.IComponent
     {
+        AngleSharp.Dom.IElement Field() => cut.FindAll(".form-field").First(f => f.Children[0].TextContent.Trim().TrimEnd('*').Trim() == label);
+        cut.WaitForAssertion(() => Assert.Null(Field().QuerySelector(".mud-disabled, [disabled]")), TimeSpan.FromSeconds(10));
         cut.InvokeAsync(() =>
         {
-            var select = cut.FindAll(".form-field").First(f => f.Children[0].TextContent.Trim().TrimEnd('*').Trim() == label)
-                .QuerySelector(".mud-select [blazor\\:onmousedown], .mud-select [blazor\\:onclick]")!;
+            var select = Field().QuerySelector(".mud-select [blazor\\:onmousedown], .mud-select [blazor\\:onclick]")!;
             if (select.HasAttribute("blazor:onmousedown")) select.MouseDown(); else select.Click();
         });
+        popovers.Choose(item);
+    }
+
+    /// <summary>Clicks the item with the given text in an open list (a select's or an autocomplete's).</summary>
+    public static void Choose(this IRenderedComponent<MudBlazor.MudPopoverProvider> popovers, string item)
+    {
         popovers.WaitForAssertion(() => Assert.Contains(popovers.FindAll(".mud-list-item"), i => i.TextContent.Trim() == item), TimeSpan.FromSeconds(10));
-        popovers.InvokeAsync(() => popovers.FindAll(".mud-list-item").First(i => i.TextContent.Trim() == item).Click());
+        popovers.InvokeAsync(() => popovers.FindAll(".mud-list-item").First(i => i.TextContent.Trim() == item).Click()).GetAwaiter().GetResult();
     }
 
     public static void Shows<T>(this IRenderedComponent<T> cut, string text) where T : Microsoft.AspNetCore.Components.IComponent
