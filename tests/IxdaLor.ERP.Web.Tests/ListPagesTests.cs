@@ -30,4 +30,14 @@ public class ListPagesTests(ApiHost api) : PageTest(api)
         Assert.DoesNotContain("mud-alert-filled-error", Snacks.Markup);
         Assert.DoesNotContain("ليست لديك صلاحية", cut.Markup);
     }
+
+    [Theory]
+    [InlineData(typeof(AccountsTreePage), "api/AccountsTree", "name")]
+    [InlineData(typeof(FiscalYearsPage), "api/FiscalYear", "code")]
+    public async Task ShowsTheApisRows(Type page, string url, string field)
+    {
+        var first = (string)(await Api.GetAsync(url))[0]![field]!;
+        Page<Microsoft.AspNetCore.Components.Web.PageTitle>();
+        Render(b => { b.OpenComponent(0, page); b.CloseComponent(); }).Shows(first);
+    }
 }
