@@ -40,4 +40,19 @@ public class ListPagesTests(ApiHost api) : PageTest(api)
         Page<Microsoft.AspNetCore.Components.Web.PageTitle>();
         Render(b => { b.OpenComponent(0, page); b.CloseComponent(); }).Shows(first);
     }
+
+    /// <summary>An entry page saved empty shows the check's warning and posts nothing.</summary>
+    [Theory]
+    [InlineData(typeof(FirstPeriodCreatePage), "حفظ", "أضف صنفاً واحداً على الأقل")]
+    [InlineData(typeof(ManufacturingCreatePage), "حفظ العملية", "أضف مادة خام أو منتجاً واحداً على الأقل")]
+    [InlineData(typeof(InterBranchTransferPage), "تنفيذ التحويل", "اختر")]
+    public async Task EntryPagesRefuseAnEmptySave(Type page, string save, string warning)
+    {
+        Page<Microsoft.AspNetCore.Components.Web.PageTitle>();
+        var cut = Render(b => { b.OpenComponent(0, page); b.CloseComponent(); });
+        await Task.Delay(1500);
+        cut.Press(save);
+        Snacks.Shows(warning);
+        Assert.DoesNotContain("mud-alert-filled-success", Snacks.Markup);
+    }
 }
