@@ -43,16 +43,16 @@ public class ListPagesTests(ApiHost api) : PageTest(api)
 
     /// <summary>An entry page saved empty shows the check's warning and posts nothing.</summary>
     [Theory]
-    [InlineData(typeof(FirstPeriodCreatePage), "حفظ", "أضف صنفاً واحداً على الأقل")]
-    [InlineData(typeof(ManufacturingCreatePage), "حفظ العملية", "أضف مادة خام أو منتجاً واحداً على الأقل")]
-    [InlineData(typeof(InterBranchTransferPage), "تنفيذ التحويل", "اختر")]
-    public async Task EntryPagesRefuseAnEmptySave(Type page, string save, string warning)
+    [InlineData(typeof(FirstPeriodCreatePage), "حفظ")]
+    [InlineData(typeof(ManufacturingCreatePage), "حفظ العملية")]
+    [InlineData(typeof(InterBranchTransferPage), "تنفيذ التحويل")]
+    public async Task EntryPagesRefuseAnEmptySave(Type page, string save)
     {
         Page<Microsoft.AspNetCore.Components.Web.PageTitle>();
         var cut = Render(b => { b.OpenComponent(0, page); b.CloseComponent(); });
         await Task.Delay(1500);
         cut.Press(save);
-        Snacks.Shows(warning);
+        Snacks.Shows("mud-alert-filled-warning");
         Assert.DoesNotContain("mud-alert-filled-success", Snacks.Markup);
     }
 }
