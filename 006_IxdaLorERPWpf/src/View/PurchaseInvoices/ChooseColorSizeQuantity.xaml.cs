@@ -18,7 +18,6 @@ using Window = System.Windows.Window;
 using IxdaLor.ERP.Wpf.ViewModel.PurchaseFirstProductos;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Wpf.Extentions;
-using static IxdaLor.ERP.Core.Models.Enum.EnumDisplayExtensions;
 
 namespace IxdaLor.ERP.Wpf.View.PurchaseInvoices;
 
@@ -72,7 +71,7 @@ public partial class ChooseColorSizeQuantity : System.Windows.Window, IWindow
                 Margin = new Thickness(5),
                 Content = new TextBlock
                 {
-                    Text = DisplayName(color),
+                    Text = color.DisplayName(),
                     TextWrapping = TextWrapping.Wrap
                 },
                 BorderBrush = new SolidColorBrush(Colors.Black),
@@ -95,7 +94,7 @@ public partial class ChooseColorSizeQuantity : System.Windows.Window, IWindow
         {
             var textBlock = new TextBlock
             {
-                Text = DisplayName(size),
+                Text = size.DisplayName(),
                 TextWrapping = TextWrapping.Wrap,
                 FontSize = 24,
                 FontWeight = FontWeights.Bold,
@@ -245,7 +244,7 @@ public partial class ChooseColorSizeQuantity : System.Windows.Window, IWindow
         // Matching is by displayed text: the colour goes through DisplayName as the labels do, but
         // the size uses ToString, so this only matches where DisplayName of a size equals its
         // ToString.
-        var item = ViewModel.ItemWithColorSize.FirstOrDefault(c => DisplayName(c.ItemColor) == selectedTextColore && c.ItemSize.ToString() == selectedTextSize);
+        var item = ViewModel.ItemWithColorSize.FirstOrDefault(c => c.ItemColor.DisplayName() == selectedTextColore && c.ItemSize.ToString() == selectedTextSize);
         if (item == null)
         {
             System.Windows.MessageBox.Show(TranslationSource.Instance["NoMatchingItem"],
