@@ -263,7 +263,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.RecoveredPurchases
         /// Re-evaluated by the commands, so a change in the user's rights can enable or disable
         /// both buttons.
         /// </summary>
-        private bool CanView() => _currentUser.HasPermission(CorePermission.RecoveredPurchase_View);
+        private bool CanView() => _currentUser.HasPermission(CorePermission.ViewRecoveredPurchase);
 
     }
 }
