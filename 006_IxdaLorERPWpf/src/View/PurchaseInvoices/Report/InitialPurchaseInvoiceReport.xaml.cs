@@ -5,7 +5,6 @@ using IxdaLor.ERP.Wpf.Helpers.HelperEnum;
 using IxdaLor.ERP.Wpf.Localization;
 using IxdaLor.ERP.Wpf.Helpers.Reports;
 using IxdaLor.ERP.Wpf.ReportDatasets;
-using IxdaLor.ERP.Wpf.ReportViewModels;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
 using System;
 using System.ComponentModel;
