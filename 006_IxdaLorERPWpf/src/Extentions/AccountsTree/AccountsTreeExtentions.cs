@@ -17,7 +17,7 @@ namespace IxdaLor.ERP.Wpf.Extentions.AccountsTree
         /// so concurrent calls would interfere with each other.
         /// </summary>
         static List<AccountsTreeNode> _accountsTrees = new List<AccountsTreeNode>();
-        public static async Task<IEnumerable<AccountsTreeNode>> ToTreeViewAsync(ICollection<OutputModel> accountsTrees, Guid? parentId = null)
+        public static async Task<IEnumerable<AccountsTreeNode>> ToTreeViewAsync(this ICollection<OutputModel> accountsTrees, Guid? parentId = null)
         {
             // Clearing first keeps roots from an earlier build from being returned again. The
             // parentId argument is not passed on, so building always starts from the top.

@@ -3,6 +3,7 @@ using IxdaLor.ERP.Core.Extensions.GeneralExtentions;
 using IxdaLor.ERP.Core.Models.AccountingModels.AccountModels;
 using IxdaLor.ERP.Core.Models.AccountTransfer;
 using InputModel = IxdaLor.ERP.Core.Models.AccountTransfer.InputModel;
+using OutputModel = IxdaLor.ERP.Core.Models.AccountTransfer.OutputModel;
 using IxdaLor.ERP.Wpf.Localization;
 using IxdaLor.ERP.Wpf.Service;
 using IxdaLor.ERP.Wpf.IxdaLorApp;

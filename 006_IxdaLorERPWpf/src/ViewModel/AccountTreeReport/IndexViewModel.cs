@@ -4,6 +4,7 @@ using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Extensions.GeneralExtentions;
 using IxdaLor.ERP.Core.Models.AccountingModels.AccountsTreeModels;
 using IxdaLor.ERP.Core.Models.AccountingModels.AccountTreeReport;
+using OutputModel = IxdaLor.ERP.Core.Models.AccountingModels.AccountTreeReport.OutputModel;
 using IxdaLor.ERP.Core.Models.Pagination;
 using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Wpf.Controls.Pagination;

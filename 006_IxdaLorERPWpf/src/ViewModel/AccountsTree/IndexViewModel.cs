@@ -156,7 +156,7 @@ public class IndexViewModel : NotifyPropertyChanged
         catch (Exception ex)
         {
 
-            _services.LogError("AccountsTree / LoadAsync ", error: ex);
+            _services.LogError("AccountsTree / LoadAsync ", null, ex);
         }
     }
     private bool _canExcute = true;
@@ -267,7 +267,7 @@ public class IndexViewModel : NotifyPropertyChanged
         {
             // The input model is logged so a failed create can be traced to the name that was
             // sent.
-            _services.LogError("AccountsTree / CreateAsync ", error: ex, input: model);
+            _services.LogError("AccountsTree / CreateAsync ", model, ex);
         }
         finally { CanExcute = true; }
     }
@@ -302,7 +302,7 @@ public class IndexViewModel : NotifyPropertyChanged
         catch (Exception ex)
         {
 
-            _services.LogError("AccountsTree / EditAsync ", error: ex, input: model);
+            _services.LogError("AccountsTree / EditAsync ", model, ex);
         }
     }
     private async Task DeleteAsync()
@@ -405,7 +405,7 @@ public class IndexViewModel : NotifyPropertyChanged
         catch (Exception ex)
         {
             // The selected node, not just its Id, is logged as input for diagnosis.
-            _services.LogError("AccountsTree / DeleteAsync ", error: ex, input: SelectedAccountTree);
+            _services.LogError("AccountsTree / DeleteAsync ", SelectedAccountTree, ex);
             
         }
     }
@@ -446,7 +446,7 @@ public class IndexViewModel : NotifyPropertyChanged
         catch (Exception ex)
         {
 
-            _services.LogError("AccountsTree / OnSelectedChange ", error: ex, input:SelectedAccountTree.Id);
+            _services.LogError("AccountsTree / OnSelectedChange ", SelectedAccountTree.Id, ex);
         }
     }
     /// <summary>

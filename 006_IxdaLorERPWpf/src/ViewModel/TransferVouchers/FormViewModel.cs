@@ -4,6 +4,7 @@ using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Extensions.GeneralExtentions;
 using IxdaLor.ERP.Core.Models.Enums.BonodAccount;
 using IxdaLor.ERP.Core.Models.Enums.Vouchers;
+using IxdaLor.ERP.Core.Entities.TransferVouchers;
 using IxdaLor.ERP.Core.Models.TransferVouchers;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;

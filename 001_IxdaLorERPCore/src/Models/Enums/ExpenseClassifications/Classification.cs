@@ -17,5 +17,6 @@ namespace IxdaLor.ERP.Core.Models.Enums.ExpenseClassifications
         ShippingExpenses = 2,
         [Title("Expense")] Expense,
         [Title("ShippingCost")] ShippingCost,
+        [Title("Selling")] Selling,
     }
 }
