@@ -2,6 +2,7 @@ using IxdaLor.ERP.Core.Models;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
 using IxdaLor.ERP.Core.Models.ItemComponent.Products;
 using OutputModel = IxdaLor.ERP.Core.Models.ItemComponent.Item.OutputModel;
+using InputModel = IxdaLor.ERP.Core.Models.ItemComponent.Item.InputModel;
 using IxdaLor.ERP.Wpf.ReportDatasets;
 using IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item;
 using IxdaLor.ERP.Wpf.ViewModel.ItemComponent.PrepareOrders;

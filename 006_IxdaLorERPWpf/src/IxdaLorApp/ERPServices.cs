@@ -295,7 +295,7 @@ namespace IxdaLor.ERP.Wpf.IxdaLorApp
             }
         }
 
-        public void LogError(string invoker, object model, Exception exception)
+        public void LogError(string invoker, object model = null, Exception exception = null)
         {
             WriteErrorLog(invoker, model, exception);
             DisplayErrorMessage(exception);

@@ -1,4 +1,5 @@
 using IxdaLor.ERP.Core;
+using Item = IxdaLor.ERP.Core.Entities.ItemComponent.Item;
 using IxdaLor.ERP.Core.Extensions.GeneralExtentions;
 using IxdaLor.ERP.Core.Models.InventoryDetails;
 using IxdaLor.ERP.Core.Models.ItemComponent.ItemMeasureUnit;
@@ -313,7 +314,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.InventoryAdjustments
             }
             catch (Exception ex)
             {
-                _services.LogError($"{nameof(InventoryAdjustment)} / {nameof(GetInventoryDetailsById)} ", InventorySelectRow, ex);
+                _services.LogError($"{nameof(InventoryAdjustments)} / {nameof(GetInventoryDetailsById)} ", InventorySelectRow, ex);
             }
         }
 
@@ -381,7 +382,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.InventoryAdjustments
             }
             catch (Exception ex)
             {
-                _services.LogError($"{nameof(InventoryAdjustment)} / CreatAsync ", model, ex);
+                _services.LogError($"{nameof(InventoryAdjustments)} / CreatAsync ", model, ex);
             }
             finally
             {
@@ -544,7 +545,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.InventoryAdjustments
             }
             catch (Exception ex)
             {
-                _services.LogError($"{nameof(InventoryAdjustment)} / {nameof(GetLastItemDamageNumberAsync)} ", null, ex);
+                _services.LogError($"{nameof(InventoryAdjustments)} / {nameof(GetLastItemDamageNumberAsync)} ", null, ex);
             }
         }
         /// <summary>

@@ -1,4 +1,5 @@
 using IxdaLor.ERP.Application.Contracts;
+using InputModel = IxdaLor.ERP.Core.Models.ItemDamageDetils.InputModel;
 using IxdaLor.ERP.Core.Extensions.GeneralExtentions;
 using IxdaLor.ERP.Core.Models.InventoryDetails;
 using IxdaLor.ERP.Core.Models.ItemDamageDetils;

@@ -1,6 +1,7 @@
 #region
 
 using MediatR;
+using InputModel = IxdaLor.ERP.Core.Models.ItemDamageDetils.InputModel;
 using IxdaLor.ERP.Application.Contracts;
 using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Extensions.GeneralExtentions;

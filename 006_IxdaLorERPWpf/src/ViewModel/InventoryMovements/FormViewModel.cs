@@ -1,4 +1,7 @@
 using MahApps.Metro.Controls;
+using PreloadModel = IxdaLor.ERP.Core.Models.InventoryMovements.PreloadModel;
+using OutputModel = IxdaLor.ERP.Core.Models.InventoryMovements.OutputModel;
+using IxdaLor.ERP.Core.Extensions.GeneralExtentions;
 using IxdaLor.ERP.Application.Contracts;
 using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Extensions;

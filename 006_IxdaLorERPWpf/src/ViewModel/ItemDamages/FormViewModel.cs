@@ -1,4 +1,5 @@
 using MediatR;
+using InputModel = IxdaLor.ERP.Core.Models.ItemDamages.InputModel;
 using Microsoft.Extensions.DependencyInjection;
 using IxdaLor.ERP.Application.Contracts;
 using IxdaLor.ERP.Core;

@@ -1,4 +1,5 @@
 using IxdaLor.ERP.Application.Contracts;
+using IxdaLor.ERP.Wpf.Service;
 using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Extensions.GeneralExtentions;
 using IxdaLor.ERP.Core.Models.Enums.ItemDamages;

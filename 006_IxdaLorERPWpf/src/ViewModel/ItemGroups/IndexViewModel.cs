@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using IxdaLor.ERP.Core.Extensions.GeneralExtentions;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
 using TalroNex.MVVM.ViewModel;
 using IxdaLor.ERP.Core.Shared;
@@ -288,7 +289,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemGroups
         /// </summary>
         public async Task LoadAsync()
         {
-            Response<List<OutputModel>> response = null;
+            Response<List<OutputModel>> response = default;
             try
             {
                 using ERPApp app = await _services.InitializeAsync(false);

@@ -75,7 +75,7 @@ public class IndexViewModel : NotifyPropertyChanged
  
     public async Task LoadAsync()
     {
-        Response<List<KeyValuePair>>? response = null;
+        Response<List<KeyValuePair>> response = default;
         try
         {
             using var app = await _services.InitializeAsync();

@@ -1,4 +1,5 @@
 using MediatR;
+using IxdaLor.ERP.Core.Extensions.GeneralExtentions;
 using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
 using IxdaLor.ERP.Core.Models.ItemComponent.ItemMovement;
@@ -95,7 +96,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.PrepareOrders
 		{
 			// An invalid range is rejected before the search button is disabled, so search stays
 			// enabled after the message.
-			if (SearchDateFrom.CompareDate(SearchDateTo))
+			if (DateTimeHelper.CompareDate(SearchDateFrom, SearchDateTo))
 			{
 				_services.DisplayMessage(Messages.StartDateMustGreatherThanEndDate);
 				return;
