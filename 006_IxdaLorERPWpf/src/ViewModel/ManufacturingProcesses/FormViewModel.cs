@@ -56,7 +56,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ManufacturingProcesses
         private KeyValuePair _expenseSelectedRow;
         private decimal _value = 0;
         private decimal _totelManufacturingExpenses = 0;
-        private PaymentType _paymentType = PaymentType.Cash;
+        private PaymentType _paymentType = PaymentType.cash;
         private ObservableCollection<KeyValuePair> _paymentMethodRows = new ObservableCollection<KeyValuePair>();
         private KeyValuePair _paymentMethodSelectedRow;
         private decimal _paidValue = 0;
@@ -373,7 +373,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ManufacturingProcesses
                 _value = value;
                 OnPropertyChange(nameof(Value));
 
-                if (PaymentType == PaymentType.Cash)
+                if (PaymentType == PaymentType.cash)
                 {
                     PaidValue = value;
                 }
@@ -402,7 +402,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ManufacturingProcesses
 
                 // Switching to cash re-syncs PaidValue to Value. Switching to deferred keeps the
                 // current PaidValue, and the user can then edit it.
-                if (value == PaymentType.Cash)
+                if (value == PaymentType.cash)
                 {
                     PaidValue = Value;
                 }
@@ -1053,7 +1053,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ManufacturingProcesses
             }
 
             // التعامل مع نوع الدفع فقط
-            if (PaymentType == PaymentType.Cash)
+            if (PaymentType == PaymentType.cash)
             {
                 // في حالة الدفع النقدي: المبلغ المدفوع = قيمة المصروف
                 PaidValue = Value;
@@ -1145,7 +1145,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ManufacturingProcesses
             ExpenseSelectedRow = null;
             // Setting PaymentType back to Cash copies Value, which is already 0 at this point,
             // into PaidValue. PaidValue is then set explicitly as well.
-            PaymentType = PaymentType.Cash;
+            PaymentType = PaymentType.cash;
             PaymentMethodSelectedRow = null;
             PaidValue = 0.00m;
             TargetAccountSelectedRow = null;

@@ -23,12 +23,12 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ManufacturingProcesses
                 OnPropertyChange();
                 // In cash payment the paid amount follows the value. Example: a value of 250 in
                 // cash sets PaidValue to 250, overwriting any edit.
-                if (PaymentType == PurchaseInvoice.PaymentType.Cash)
+                if (PaymentType == PurchaseInvoice.PaymentType.cash)
                     PaidValue = value;
             }
         }
 
-        private PurchaseInvoice.PaymentType _paymentType = PurchaseInvoice.PaymentType.Cash;
+        private PurchaseInvoice.PaymentType _paymentType = PurchaseInvoice.PaymentType.cash;
         public PurchaseInvoice.PaymentType PaymentType
         {
             get => _paymentType;
@@ -39,7 +39,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ManufacturingProcesses
                 OnPropertyChange(nameof(IsTargetAccountRequired));
                 // Switching to cash copies the current value into PaidValue. Switching away keeps
                 // the last paid amount.
-                if (value == PurchaseInvoice.PaymentType.Cash)
+                if (value == PurchaseInvoice.PaymentType.cash)
                     PaidValue = Value;
             }
         }

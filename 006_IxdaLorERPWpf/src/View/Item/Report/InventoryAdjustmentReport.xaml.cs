@@ -77,7 +77,7 @@ namespace IxdaLor.ERP.Wpf.View.Item.Report
         /// </summary>
         public async Task GetGridListAsync()
         {
-            ItemDamageReport reportSource = new ItemDamageReport();
+            ReportDatasets.ItemDamageReport reportSource = new ReportDatasets.ItemDamageReport();
             // Replaced rather than cleared, so a second call never appends to rows from an earlier
             // call.
             InventoryAdjustmentDetal = new DataTable();
@@ -147,7 +147,7 @@ namespace IxdaLor.ERP.Wpf.View.Item.Report
         /// </summary>
         public async Task GetGridListV2Async()
         {
-            ItemDamageReport reportSource = new ItemDamageReport();
+            ReportDatasets.ItemDamageReport reportSource = new ReportDatasets.ItemDamageReport();
             InventoryAdjustmentDetal = new DataTable();
 
             InventoryAdjustmentDetal.Columns.Add("ItemName", Type.GetType("System.String"));
@@ -201,7 +201,7 @@ namespace IxdaLor.ERP.Wpf.View.Item.Report
         /// </summary>
         public async Task GetGridListV3Async()
         {
-            ItemDamageReport reportSource = new ItemDamageReport();
+            ReportDatasets.ItemDamageReport reportSource = new ReportDatasets.ItemDamageReport();
             InventoryAdjustmentDetal = new DataTable();
 
             InventoryAdjustmentDetal.Columns.Add("ItemName", Type.GetType("System.String"));
