@@ -110,7 +110,7 @@ public partial class ManualRecoveredPurchaseReport : MetroWindow
         {
             // Failures are logged rather than rethrown, so the window still opens, showing an
             // empty viewer.
-            _service.LogError("ManualRecoveredPurchaseReport / LoadReport", ex: ex);
+            _service.LogError("ManualRecoveredPurchaseReport / LoadReport", null, ex);
         }
     }
 }
