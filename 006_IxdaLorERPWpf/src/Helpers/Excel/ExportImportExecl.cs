@@ -114,9 +114,9 @@ namespace IxdaLor.ERP.Wpf.Helpers.Excel
                 {
                     var worksheet = package.Workbook.Worksheets.Add("الأصناف المُهملة");
                     worksheet.View.RightToLeft = true;
-                    worksheet.Columns[2].Width = 35;
-                    worksheet.Columns[3].Width = 25;
-                    worksheet.Columns[8].Width = 50;
+                    worksheet.Column(2).Width = 35;
+                    worksheet.Column(3).Width = 25;
+                    worksheet.Column(8).Width = 50;
 
                     worksheet.Cells[1, 1].ToNewStyle(TranslationSource.Instance["ExcelHeaderRowNumber"], Color.White);
                     worksheet.Cells[1, 2].ToNewStyle(TranslationSource.Instance["ExcelHeaderItemName"], Color.White);
@@ -174,7 +174,7 @@ namespace IxdaLor.ERP.Wpf.Helpers.Excel
 
                     //column width
 
-                    worksheet.Columns[1].Width = 30;
+                    worksheet.Column(1).Width = 30;
 
                     //horizontal headers
 
@@ -222,7 +222,7 @@ ObservableCollection<InventoryDetailsGridRow> expirationAlertGridRows,
                     var worksheet = package.Workbook.Worksheets.Add("فاتورة ");
 
                     //column width
-                    worksheet.Columns[1].Width = 30;
+                    worksheet.Column(1).Width = 30;
                     //horizontal headers
                     worksheet.Cells[1, 1].ToNewStyle(TranslationSource.Instance["ExcelHeaderItemName"], Color.White);
                     worksheet.Cells[1, 2].ToNewStyle(TranslationSource.Instance["ExcelHeaderBoxBarcode"], Color.White);
@@ -266,7 +266,7 @@ ObservableCollection<InventoryDetailsGridRow> expirationAlertGridRows,
                     var worksheet = package.Workbook.Worksheets.Add("فاتورة ");
 
                     //column width
-                    worksheet.Columns[1].Width = 40;
+                    worksheet.Column(1).Width = 40;
                     //horizontal headers
                     worksheet.Cells[1, 1].ToNewStyle(TranslationSource.Instance["ExcelHeaderItemName"], Color.White);
                     worksheet.Cells[1, 2].ToNewStyle(TranslationSource.Instance["ExcelHeaderCountryOfOrigin"], Color.White);
@@ -342,7 +342,7 @@ ObservableCollection<InventoryDetailsGridRow> expirationAlertGridRows,
                     var worksheet = package.Workbook.Worksheets.Add("فاتورة اول المدة");
 
                     //column width
-                    worksheet.Columns[1].Width = 40;
+                    worksheet.Column(1).Width = 40;
                     //horizontal headers
                     worksheet.Cells[1, 1].ToNewStyle(TranslationSource.Instance["ExcelHeaderItemIndicator"], Color.DarkRed);
                     worksheet.Cells[1, 2].ToNewStyle(TranslationSource.Instance["ExcelHeaderItemName"], Color.LightBlue);
@@ -701,7 +701,7 @@ ObservableCollection<InventoryDetailsGridRow> expirationAlertGridRows,
                     var worksheet = package.Workbook.Worksheets.Add("فاتورة مشتريات من مبيعات");
 
                     //column width
-                    worksheet.Columns[1].Width = 40;
+                    worksheet.Column(1).Width = 40;
 
                     //horizontal headers
                     int headerRow = 1;
@@ -808,13 +808,13 @@ ObservableCollection<InventoryDetailsGridRow> expirationAlertGridRows,
                 var worksheet = package.Workbook.Worksheets.Add("فاتورة البيع");
 
                 // Set column widths
-                worksheet.Columns[1].Width = 5;    // #
-                worksheet.Columns[2].Width = 35;   // Item Name
-                worksheet.Columns[3].Width = 15;   // Measure Unit
-                worksheet.Columns[4].Width = 12;   // Quantity
-                worksheet.Columns[5].Width = 12;   // Price
-                worksheet.Columns[6].Width = 12;   // Discount
-                worksheet.Columns[7].Width = 12;   // Net Value
+                worksheet.Column(1).Width = 5;    // #
+                worksheet.Column(2).Width = 35;   // Item Name
+                worksheet.Column(3).Width = 15;   // Measure Unit
+                worksheet.Column(4).Width = 12;   // Quantity
+                worksheet.Column(5).Width = 12;   // Price
+                worksheet.Column(6).Width = 12;   // Discount
+                worksheet.Column(7).Width = 12;   // Net Value
 
                 // Invoice header
                 worksheet.Cells[1, 1].ToNewStyle(
@@ -957,9 +957,9 @@ ObservableCollection<InventoryDetailsGridRow> expirationAlertGridRows,
                 worksheet.Cells[7, 2].ToNewStyle(paymentExceptCardTotal.TrimDecimal().ToString(), Color.White);
                 worksheet.Cells[7, 3].ToNewStyle(paymentExceptCardProfit.TrimDecimal().ToString(), Color.White);
 
-                worksheet.Columns[1].Width = 30;
-                worksheet.Columns[2].Width = 18;
-                worksheet.Columns[3].Width = 18;
+                worksheet.Column(1).Width = 30;
+                worksheet.Column(2).Width = 18;
+                worksheet.Column(3).Width = 18;
 
                 package.Save();
             }

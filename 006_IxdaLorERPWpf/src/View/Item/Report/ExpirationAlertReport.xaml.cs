@@ -71,7 +71,7 @@ namespace IxdaLor.ERP.Wpf.View.Item.Report
             {
                 // Failures are logged and not rethrown, so the window stays open with an empty
                 // viewer.
-                _service.LogError("ExpirationAlertReport / LoadReport", message: null, exception: ex);
+                _service.LogError("ExpirationAlertReport / LoadReport", model: null, exception: ex);
             }
         }
     }
