@@ -96,7 +96,7 @@ namespace IxdaLor.ERP.Wpf.View.PurchaseInvoices.Report
             // Every detail line gets its own row, but only the first row holds the invoice header
             // fields; the report is expected to read the header values from that row. With no
             // details the table stays empty and the header is not printed.
-            foreach (OutputModel d in _purchaseInvoice.PurchaseInvoicedetails)
+            foreach (IxdaLor.ERP.Core.Models.PurchaseInvoicedetails.OutputModel d in _purchaseInvoice.PurchaseInvoicedetails)
             {
                 if (isFirst == true)
                 {

@@ -1,0 +1,29 @@
+using System.Windows;
+using IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices;
+
+namespace IxdaLor.ERP.Wpf.View.ShippedInvoice
+{
+    /// <summary>
+    /// Dialog of the pending purchase list that moves the selected invoice to port procedure (expected exit date).
+    /// </summary>
+    public partial class PortProcedureInvoiceForm : Window
+    {
+        private readonly InitialPurchaseViewModel _viewModel;
+
+        public PortProcedureInvoiceForm(InitialPurchaseViewModel viewModel)
+        {
+            InitializeComponent();
+            _viewModel = viewModel;
+            DataContext = _viewModel;
+            // The view model raises CloseFrom after a valid change; the handler is dropped when the
+            // window closes because the view model outlives it.
+            _viewModel.CloseFrom += ViewModel_CloseFrom;
+            Closed += (s, e) => _viewModel.CloseFrom -= ViewModel_CloseFrom;
+        }
+
+        private void ViewModel_CloseFrom(object? sender, System.EventArgs e)
+        {
+            Close();
+        }
+    }
+}
