@@ -5,7 +5,6 @@ using IxdaLor.ERP.Wpf.Helpers.HelperEnum;
 using IxdaLor.ERP.Wpf.Localization;
 using IxdaLor.ERP.Wpf.Helpers.Reports;
 using IxdaLor.ERP.Wpf.ReportDatasets;
-using IxdaLor.ERP.Wpf.ReportViewModels;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
 using System;
 using System.ComponentModel;
@@ -97,7 +96,7 @@ namespace IxdaLor.ERP.Wpf.View.PurchaseInvoices.Report
             // Every detail line gets its own row, but only the first row holds the invoice header
             // fields; the report is expected to read the header values from that row. With no
             // details the table stays empty and the header is not printed.
-            foreach (OutputModel d in _purchaseInvoice.PurchaseInvoicedetails)
+            foreach (IxdaLor.ERP.Core.Models.PurchaseInvoicedetails.OutputModel d in _purchaseInvoice.PurchaseInvoicedetails)
             {
                 if (isFirst == true)
                 {
