@@ -13,10 +13,5 @@ namespace IxdaLor.ERP.Core.Models.Enum
         SecondLevel = 2,
         [Description("الفئة التالتة")]
         Thirdlevel = 3,
-        First,
-        Second,
-        Third,
-        ThirdLevel,
-        ThirdCategory,
     }
 }

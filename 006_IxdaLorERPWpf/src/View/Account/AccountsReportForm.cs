@@ -67,7 +67,7 @@ public partial class AccountsReportForm : UserControl
             var wind = new Window
             {
                 Title = Localization.TranslationSource.Instance["ExchangeVoucherWindowTitle"],
-                Content = new VoucherForm(Core.Models.Enums.Vouchers.VoucherType.Payment, selectedAccount, _viewModel.OtherCreditorSelectedRow.Type),
+                Content = new VoucherForm(Core.Models.Enums.Vouchers.VoucherType.Exchange, selectedAccount, _viewModel.OtherCreditorSelectedRow.Type),
                 Background = BackgroundHelper.GetImageBrush(),
                 WindowStartupLocation = WindowStartupLocation.CenterScreen
             };
@@ -94,7 +94,7 @@ public partial class AccountsReportForm : UserControl
             var wind = new Window
             {
                 Title = Localization.TranslationSource.Instance["ReceiptVoucherWindowTitle"],
-                Content = new VoucherForm(Core.Models.Enums.Vouchers.VoucherType.Receipt, selectedAccount, _viewModel.OtherCreditorSelectedRow.Type),
+                Content = new VoucherForm(Core.Models.Enums.Vouchers.VoucherType.Receive, selectedAccount, _viewModel.OtherCreditorSelectedRow.Type),
                 Background = BackgroundHelper.GetImageBrush(),
                 WindowStartupLocation = WindowStartupLocation.CenterScreen
             };

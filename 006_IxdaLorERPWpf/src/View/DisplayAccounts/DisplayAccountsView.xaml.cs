@@ -75,7 +75,7 @@ namespace IxdaLor.ERP.Wpf.View.DisplayAccounts
                 var parentWindow = new Window
                 {
                     Title = TranslationSource.Instance["ExchangeVoucherWindowTitle"],
-                    Content = new VoucherForm(VoucherType.CashPaymentVoucher, currentAccount,_viewModel.SelectedAccount.Type),
+                    Content = new VoucherForm(VoucherType.Exchange, currentAccount,_viewModel.SelectedAccount.Type),
                     Background = (Brush)BackgroundHelper.GetImageBrush(),
                     WindowStartupLocation = WindowStartupLocation.CenterScreen
                 };
@@ -102,7 +102,7 @@ namespace IxdaLor.ERP.Wpf.View.DisplayAccounts
                 var parentWindow = new Window
                 {
                     Title = TranslationSource.Instance["ReceiptVoucherWindowTitle"],
-                    Content = new VoucherForm(VoucherType.CashReceiptVoucher, currentAccount, _viewModel.SelectedAccount.Type),
+                    Content = new VoucherForm(VoucherType.Receive, currentAccount, _viewModel.SelectedAccount.Type),
                     Background = (Brush)BackgroundHelper.GetImageBrush(),
                     WindowStartupLocation = WindowStartupLocation.CenterScreen
                 };

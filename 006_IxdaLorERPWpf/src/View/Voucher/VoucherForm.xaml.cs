@@ -150,7 +150,7 @@ namespace IxdaLor.ERP.Wpf.View.Voucher
             _voucherType = type;
             // The button names the opposite voucher list: a payment form offers receipt vouchers
             // and vice versa.
-            BtnVoucherIndex.Content = type == VoucherType.Payment ? TranslationSource.Instance["ShowReceiptVouchersButton"] : TranslationSource.Instance["ShowPaymentVouchersButton"];
+            BtnVoucherIndex.Content = type == VoucherType.Exchange ? TranslationSource.Instance["ShowReceiptVouchersButton"] : TranslationSource.Instance["ShowPaymentVouchersButton"];
         }
 
         private void BtnVoucherIndex_Click(object sender, RoutedEventArgs e)

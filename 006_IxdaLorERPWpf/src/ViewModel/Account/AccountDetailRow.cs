@@ -30,9 +30,9 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Account
         /// </summary>
         public string RowColor => OperationType switch
         {
-            OperationType.Purchase => "#FF8B008B",
+            OperationType.PurchaseBill => "#FF8B008B",
             OperationType.InventoryInitialization => "#FF4B0082",
-            OperationType.Sell => "#FF00FF7F",
+            OperationType.SaleBill => "#FF00FF7F",
             OperationType.Expenses => "#FFF0E68C",
             OperationType.Other => "#FF20B2AA",
             _ => "#FFC0C0C0",

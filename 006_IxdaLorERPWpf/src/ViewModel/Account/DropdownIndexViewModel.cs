@@ -425,8 +425,8 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Account
                 {
                     "10301" => await TryShortCreateCustomerAsync(),
                     "20101" => await TryShortCreateSupplierAsync(),
-                    "401" => await TryCreateExpenseAsync(Core.Models.Enums.ExpenseClassifications.Classification.Expense),
-                    "402" => await TryCreateExpenseAsync(Core.Models.Enums.ExpenseClassifications.Classification.ShippingCost),
+                    "401" => await TryCreateExpenseAsync(Core.Models.Enums.ExpenseClassifications.Classification.GeneralExpenses),
+                    "402" => await TryCreateExpenseAsync(Core.Models.Enums.ExpenseClassifications.Classification.ShippingExpenses),
                     _ => await TryCreateAccountAsync()
                 };
                 // The name is kept after a failed creation so the user can correct it and retry.

@@ -559,7 +559,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Account
                     // model is skipped without a message.
                     switch (SelectedAccountDetail.OperationType)
                     {
-                        case OperationType.SALESIINVOICE:
+                        case OperationType.SaleBill:
                         case OperationType.SALESRETURNIINVOICE:
                             var soResponse = await app.AccountTreeReport.GetSalesInvoiceAsync(number);
                             if (soResponse.Model == null) 
@@ -567,7 +567,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Account
 
                             new SalesInvoiceReport(soResponse.Model).Show();
                             break;
-                        case OperationType.PURCHASEINVOICE:
+                        case OperationType.PurchaseBill:
                             var piResponse = await app.AccountTreeReport.GetPurchaseWithDetailsByNumber(number);
                             if (piResponse.Model == null)
                                 break;
@@ -575,7 +575,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Account
                             new PurchasInvoiceReport(piResponse.Model).Show();
                             break;
 
-                        case OperationType.RECOVEREDPURCHASE:
+                        case OperationType.RecoveredPurchase:
                             var rpiResponse = await app.AccountTreeReport.GetRecoveredPurchaseWithDetailsByNumber(number);
                             if (rpiResponse.Model == null)
                                 break;
@@ -583,7 +583,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Account
                             new RecoveredPurchaseReport(rpiResponse.Model).Show();
                             break;
 
-                        case OperationType.RECOVEREDSALESINVOICE:
+                        case OperationType.RecoveredSale:
                             var rsiResponse = await app.AccountTreeReport.GetRecoveredSalesInvoiceAsync(number);
                             if (rsiResponse.Model == null)
                                 break;
@@ -591,18 +591,18 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Account
                             new RecoveredSaleReport(rsiResponse.Model).Show();
                             break;
 
-                        case OperationType.RECEIPTVOUCHER:
+                        case OperationType.ReceiptVoucher:
                             // Receipt and payment vouchers use the same lookup and the same report
                             // window; only the voucher type passed differs.
-                            var rvResponse = await app.AccountTreeReport.GetVoucherAsync(VoucherType.RECIEPT, number);
+                            var rvResponse = await app.AccountTreeReport.GetVoucherAsync(VoucherType.Receive, number);
                             if (rvResponse.Model == null)
                                 break;
 
                             new VoucherReport(rvResponse.Model).Show();
                             break;
 
-                        case OperationType.PAYMENTVOUCHER:
-                            var pvResponse = await app.AccountTreeReport.GetVoucherAsync(VoucherType.PAYMENT, number);
+                        case OperationType.ExchangeVoucher:
+                            var pvResponse = await app.AccountTreeReport.GetVoucherAsync(VoucherType.Exchange, number);
                             if (pvResponse.Model == null)
                                 break;
 

@@ -29,7 +29,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Customer
             new SaleTypeOption
             {
                 Title = TranslationSource.Instance["SaleTypeCreditOption"],
-                Value = PaymentType.Credit
+                Value = PaymentType.Delayed
             }
         ];
 

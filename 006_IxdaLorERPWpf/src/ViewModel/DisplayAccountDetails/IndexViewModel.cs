@@ -185,13 +185,13 @@ namespace IxdaLor.ERP.Wpf.ViewModel.DisplayAccountDetails
                     // here do nothing, and a null model opens no window.
                     switch (SelectedAccountDetail.OperationType)
                     {
-                        case Core.Models.Enums.BonodAccount.OperationType.Sale:
+                        case Core.Models.Enums.BonodAccount.OperationType.SaleBill:
                             var s1 = await app.AccountTreeReport.GetSalesInvoiceAsync(operationNumber);
                             if (s1.Model != null)
                                 new SalesInvoiceReport(s1.Model).Show();
                             break;
 
-                        case Core.Models.Enums.BonodAccount.OperationType.Purchase:
+                        case Core.Models.Enums.BonodAccount.OperationType.PurchaseBill:
                             var s2 = await app.AccountTreeReport.GetPurchaseWithDetailsByNumber(operationNumber);
                             if (s2.Model != null)
                                 new PurchasInvoiceReport(s2.Model).Show();
@@ -200,13 +200,13 @@ namespace IxdaLor.ERP.Wpf.ViewModel.DisplayAccountDetails
                         case Core.Models.Enums.BonodAccount.OperationType.ReceiptVoucher:
                             // Receipt and payment vouchers share one lookup and report and differ
                             // only in the voucher type passed.
-                            var s3 = await app.AccountTreeReport.GetVoucherAsync(Core.Models.Enums.Vouchers.VoucherType.ReceiptVoucher, operationNumber);
+                            var s3 = await app.AccountTreeReport.GetVoucherAsync(Core.Models.Enums.Vouchers.VoucherType.Receive, operationNumber);
                             if (s3.Model != null)
                                 new VoucherReport(s3.Model).Show();
                             break;
 
-                        case Core.Models.Enums.BonodAccount.OperationType.PaymentVoucher:
-                            var s4 = await app.AccountTreeReport.GetVoucherAsync(Core.Models.Enums.Vouchers.VoucherType.PaymentVoucher, operationNumber);
+                        case Core.Models.Enums.BonodAccount.OperationType.ExchangeVoucher:
+                            var s4 = await app.AccountTreeReport.GetVoucherAsync(Core.Models.Enums.Vouchers.VoucherType.Exchange, operationNumber);
                             if (s4.Model != null)
                                 new VoucherReport(s4.Model).Show();
                             break;
@@ -217,7 +217,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.DisplayAccountDetails
                                 new RecoveredPurchaseReport(s5.Model).Show();
                             break;
 
-                        case Core.Models.Enums.BonodAccount.OperationType.RecoveredSales:
+                        case Core.Models.Enums.BonodAccount.OperationType.RecoveredSale:
                             var s6 = await app.AccountTreeReport.GetRecoveredSalesInvoiceAsync(operationNumber);
                             if (s6.Model != null)
                                 new RecoveredSaleReport(s6.Model).Show();

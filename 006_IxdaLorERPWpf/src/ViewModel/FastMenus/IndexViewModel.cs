@@ -27,7 +27,7 @@ public class IndexViewModel: NotifyPropertyChanged
     private bool _isSearchEnabled = true;
     private string? _itemSeacrchValue;
     private string? _itemBarcode;
-    private ProductSearch _selectedProductSearch = ProductSearch.Barcode;
+    private ProductSearch _selectedProductSearch = ProductSearch.ByBarcode;
     private bool _cmbBarcodeVisibility = true;
     private bool _cmbNameVisibility;
     private ObservableCollection<FastMenuItemModel> _itemRows = new();
@@ -123,7 +123,7 @@ public class IndexViewModel: NotifyPropertyChanged
             // in the other mode's box.
             ItemSeacrchValue = null;
             ItemBarcode = null;
-            if (SelectedProductSearch == ProductSearch.Barcode)
+            if (SelectedProductSearch == ProductSearch.ByBarcode)
             {
                 CmbBarcodeVisibility = true;
                 CmbNameVisibility = false;

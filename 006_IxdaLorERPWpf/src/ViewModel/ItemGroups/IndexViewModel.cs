@@ -72,7 +72,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemGroups
             }
         }
 
-        private SizeLevel _selectedSizelevel = SizeLevel.OneLevel;
+        private SizeLevel _selectedSizelevel = SizeLevel.Onelevel;
 
         public SizeLevel SelectedSizelevel
         {
@@ -83,7 +83,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemGroups
                 OnPropertyChange();
                 // IsOneLevel is true when the level is not OneLevel, so it works as "quantity is
                 // editable"; OneLevel forces the quantity back to 1.
-                if (SelectedSizelevel == SizeLevel.OneLevel)
+                if (SelectedSizelevel == SizeLevel.Onelevel)
                 {
                     Quantity = 1;
                     IsOneLevel = false;
@@ -155,7 +155,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemGroups
                 OnPropertyChange();
             }
         }
-        private ProductSearch _selectedProductSearch = ProductSearch.Barcode;
+        private ProductSearch _selectedProductSearch = ProductSearch.ByBarcode;
 
         public ProductSearch SelectedProductSearch
         {
@@ -167,7 +167,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemGroups
                 // mode is not used.
                 ItemSeacrchValue = null; ItemBarcode = null;
 
-                if (SelectedProductSearch == ProductSearch.Barcode)
+                if (SelectedProductSearch == ProductSearch.ByBarcode)
                 {
                     this.CmbBarcodeVisibility = true;
                     this.CmbNameVisibility = false;
@@ -327,7 +327,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemGroups
             }
 
             // A multi-level group needs a quantity above 1, e.g. 1 is refused and 2 accepted.
-            if (SelectedSizelevel != SizeLevel.OneLevel)
+            if (SelectedSizelevel != SizeLevel.Onelevel)
 
             {
                 if (Quantity <= 1)
@@ -509,7 +509,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemGroups
                 Quantity = response.Model.Quantity;
                 // Overrides the value just set by SelectedSizelevel: quantity stays locked also
                 // when the group is not editable.
-                IsOneLevel = response.Model.Sizelevel != SizeLevel.OneLevel && response.Model.IsEditable;
+                IsOneLevel = response.Model.Sizelevel != SizeLevel.Onelevel && response.Model.IsEditable;
             }
             catch (Exception ex)
             {

@@ -462,9 +462,9 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ManufacturingProcesses
         /// <summary>
         /// The target account and an editable paid amount apply only to deferred payments.
         /// </summary>
-        public bool IsTargetAccountRequired => PaymentType == PaymentType.Deferred;
+        public bool IsTargetAccountRequired => PaymentType == PaymentType.Delayed;
 
-        public bool IsPaidValueEnabled => PaymentType == PaymentType.Deferred;
+        public bool IsPaidValueEnabled => PaymentType == PaymentType.Delayed;
         #endregion
 
         protected virtual void OnCreateComplete()
@@ -1058,7 +1058,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ManufacturingProcesses
                 // في حالة الدفع النقدي: المبلغ المدفوع = قيمة المصروف
                 PaidValue = Value;
             }
-            else if (PaymentType == PaymentType.Deferred)
+            else if (PaymentType == PaymentType.Delayed)
             {
                 // في حالة الدفع المؤجل: المستخدم يحدد المبلغ المدفوع
                 if (TargetAccountSelectedRow == null)
@@ -1082,7 +1082,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ManufacturingProcesses
                 PaymentType = PaymentType,
                 PaymentMethod = PaymentMethodSelectedRow,
                 PaidValue = PaidValue,
-                TargetAccount = PaymentType == PaymentType.Deferred ? TargetAccountSelectedRow : null
+                TargetAccount = PaymentType == PaymentType.Delayed ? TargetAccountSelectedRow : null
             };
 
             // البحث عن مصروف مكرر في القائمة

@@ -57,7 +57,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ManufacturingProcesses
         /// A target account is needed only for debit payment; the view is notified when the payment
         /// type changes.
         /// </summary>
-        public bool IsTargetAccountRequired => PaymentType == PurchaseInvoice.PaymentType.Debit;
+        public bool IsTargetAccountRequired => PaymentType == PurchaseInvoice.PaymentType.Delayed;
 
         /// <summary>
         /// This is not notified when PaymentType changes, so a bound view keeps the old text.

@@ -432,13 +432,13 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseFirstProductos
                 Price = decimal.Zero;
                 switch (SelectedProductSearch)
                 {
-                    case Core.Models.Enums.ItemDamages.ProductSearch.Barcode:
+                    case Core.Models.Enums.ItemDamages.ProductSearch.ByBarcode:
                         CmbBarcodeVisibility = true;
                         CmbNameVisibility = false;
                         CmbOrigenNumberVisibility = false;
 
                         break;
-                    case Core.Models.Enums.ItemDamages.ProductSearch.Name:
+                    case Core.Models.Enums.ItemDamages.ProductSearch.ByName:
                         CmbNameVisibility = true;
                         CmbBarcodeVisibility = false;
                         CmbOrigenNumberVisibility = false;

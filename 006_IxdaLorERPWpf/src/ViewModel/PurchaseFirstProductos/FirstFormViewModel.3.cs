@@ -206,7 +206,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseFirstProductos
             // For a new cash invoice that is not deferred, the paid amount follows the local net,
             // rounded to 3 places. When an invoice is loaded for editing, the stored PaidValue is
             // kept.
-            if (!erditLoded && Classification == InvoiceClassification.Cash && Type != PaymentType.Deferred)
+            if (!erditLoded && Classification == InvoiceClassification.Cash && Type != PaymentType.Delayed)
                 PaidValue = decimal.Round(PurchaseInvoiceDetailsRows.Sum(i => i.TotallItemPriceLiby) - TotelPurchaseExpenses, 3);
             TotelPurchaseNet = TotelPurchasePrice - TotelPurchaseReduction;
 
@@ -362,7 +362,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseFirstProductos
 
                 // A deferred invoice that is fully paid is rejected, because the payment type and
                 // the amount would contradict each other.
-                if (PaidValue == TotalPurchaseNetLiby && Type == PaymentType.Deferred)
+                if (PaidValue == TotalPurchaseNetLiby && Type == PaymentType.Delayed)
                 {
                     _services.DisplayMessage(Messages.PaidvalueEqualTotelPriceAndClassificationDeleaed);
                     return;

@@ -72,7 +72,7 @@ public partial class FirstFormViewModel : NotifyPropertyChanged
 
             // An invoice that is fully paid cannot be classed as delayed payment, because nothing
             // would remain owed.
-            if (PaidValue == TotalPurchaseNetLiby && Type == Core.Models.Enums.PurchaseInvoice.PaymentType.Deleayed)
+            if (PaidValue == TotalPurchaseNetLiby && Type == Core.Models.Enums.PurchaseInvoice.PaymentType.Delayed)
                 { _services.DisplayMessage(Messages.PaidvalueEqualTotelPriceAndClassificationDeleaed); return;
             }
 

@@ -326,7 +326,7 @@ public partial class FirstFormViewModel : NotifyPropertyChanged
 
             // A cash invoice is rejected when it is paid in full, because the message tells the
             // user to change the classification.
-            if (PaidValue == TotalPurchaseNetLiby && Type == IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice.PaymentType.Cash)
+            if (PaidValue == TotalPurchaseNetLiby && Type == IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice.PaymentType.cash)
             {
 
                 _services.DisplayMessage(IxdaLor.ERP.Core.Resources.Messages.PaidvalueEqualTotelPriceAndClassificationDeleaed);
@@ -540,7 +540,7 @@ public partial class FirstFormViewModel : NotifyPropertyChanged
                 return;
             }
 
-            if (PaidValue == (TotalPurchaseNetLiby) && Type == IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice.PaymentType.Cash)
+            if (PaidValue == (TotalPurchaseNetLiby) && Type == IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice.PaymentType.cash)
             {
 
                 _services.DisplayMessage(IxdaLor.ERP.Core.Resources.Messages.PaidvalueEqualTotelPriceAndClassificationDeleaed);
@@ -736,7 +736,7 @@ public partial class FirstFormViewModel : NotifyPropertyChanged
                 return;
             }
 
-            if (PaidValue == TotalPurchaseNetLiby && Type == IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice.PaymentType.Cash)
+            if (PaidValue == TotalPurchaseNetLiby && Type == IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice.PaymentType.cash)
             {
 
                 _services.DisplayMessage(IxdaLor.ERP.Core.Resources.Messages.PaidvalueEqualTotelPriceAndClassificationDeleaed);

@@ -93,7 +93,7 @@ public class FormViewModel : NotifyPropertyChanged
     private int _day;
     private int _month;
     private int _year;
-    private ProductSearch _selectedProductSearch = ProductSearch.Barcode;
+    private ProductSearch _selectedProductSearch = ProductSearch.ByBarcode;
     private bool _expiryDateVisibility = false;
     private bool _isTwoMeasureUnitVisbilty = false;
     private bool _isNotTwoMeasureUnitVisbilty = false;
@@ -642,7 +642,7 @@ public class FormViewModel : NotifyPropertyChanged
             // mode is not applied.
             ItemSeacrchValue = default!;
             ItemBarcode = default!;
-            if (SelectedProductSearch == ProductSearch.Barcode)
+            if (SelectedProductSearch == ProductSearch.ByBarcode)
             {
                 CmbBarcodeVisibility = true;
                 CmbNameVisibility = false;

@@ -154,7 +154,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
                     IsPaidValue = false;
                     PaidValue = decimal.Round(TotalPurchaseNetLiby - TotelPurchaseExpenses, 3);
                 }
-                else if (Type == PaymentType.debit)
+                else if (Type == PaymentType.Delayed)
                 {
                     IsPaidValue = true;
                     PaidValue = 0.0m;

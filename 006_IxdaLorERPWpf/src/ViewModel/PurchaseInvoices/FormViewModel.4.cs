@@ -255,7 +255,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
             {
                 using var app = await cxs.InitializeAsync(false);
 
-                var response = await app.PurchaseInvoice.GetNextAccountBalanceAsync(AcountSelectedRow.Key, reminder, AccountNature.Credit);
+                var response = await app.PurchaseInvoice.GetNextAccountBalanceAsync(AcountSelectedRow.Key, reminder, AccountNature.Creditor);
 
                 if (!response.IsValid)
                 {

@@ -338,7 +338,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
                 }
                 // A deferred invoice that is fully paid is refused; the paid value must be below
                 // the net total for that payment type.
-                if (PaidValue > decimal.Zero && PaidValue == TotalPurchaseNetLiby && Type == PaymentType.Deferred)
+                if (PaidValue > decimal.Zero && PaidValue == TotalPurchaseNetLiby && Type == PaymentType.Delayed)
                 {
                     cxs.DisplayMessage(Messages.PaidvalueEqualTotelPriceAndClassificationDeleaed);
                     return;

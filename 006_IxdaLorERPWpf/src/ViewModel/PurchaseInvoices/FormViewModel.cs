@@ -178,7 +178,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
         private bool _isPaidValue = true;
         private bool _isPrint = ERPSettingProperty.PrintPurchaseInvoices;
         private bool _canAddExpenses = true;
-        private ProductSearch _selectedProductSearch = ProductSearch.Name;
+        private ProductSearch _selectedProductSearch = ProductSearch.ByName;
         private bool _cmbNameVisibility = true;
         private bool _canExcute = true;
         private bool _isNotFromNearFinash = true;

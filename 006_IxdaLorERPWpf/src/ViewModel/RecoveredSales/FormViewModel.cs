@@ -346,7 +346,7 @@ public class FormViewModel : NotifyPropertyChanged
         {
             _selectedProductSearch = value;
 
-            if (SelectedProductSearch == ProductSearch.Barcode)
+            if (SelectedProductSearch == ProductSearch.ByBarcode)
             {
                 CmbBarcodeVisibility = true;
                 CmbNameVisibility = false;
@@ -887,7 +887,7 @@ public class FormViewModel : NotifyPropertyChanged
             AccountId = SelectedTargetAccount is not null ? SelectedTargetAccount.AccountId : Guid.Empty,
             ProductName = itemName,
             ItemBarcode = barcode,
-            SearchBy = ProductSearch.Name,
+            SearchBy = ProductSearch.ByName,
             StartDate = StartDate,
             EndDate = EndDate,
         };
@@ -1332,7 +1332,7 @@ public class FormViewModel : NotifyPropertyChanged
 
     private void TryAddSearchedItemToRecoveredDetails()
     {
-        if (SelectedProductSearch == ProductSearch.Barcode && !string.IsNullOrWhiteSpace(ItemBarcode))
+        if (SelectedProductSearch == ProductSearch.ByBarcode && !string.IsNullOrWhiteSpace(ItemBarcode))
         {
             var foundItem = _localSalesDetailRows
                 .FirstOrDefault(s => s.MeasureUnites.Any(m => m.Barcodes.Any(v => v == ItemBarcode)));
@@ -1590,7 +1590,7 @@ public class FormViewModel : NotifyPropertyChanged
     private ObservableCollection<SalesModel> _itemRows = new ObservableCollection<SalesModel>();
     private string _searchNameOrBarcode;
     private SalesModel _selectedItem;
-    private ProductSearch _selectedProductSearch = ProductSearch.Barcode;
+    private ProductSearch _selectedProductSearch = ProductSearch.ByBarcode;
     private decimal _paidValue;
     private bool _cmbBarcodeVisibility = true;
     private bool _cmbNameVisibility;

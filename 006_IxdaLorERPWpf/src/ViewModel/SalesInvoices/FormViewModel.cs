@@ -264,7 +264,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices
         ObservableCollection<SalesModel> _itemRows = new();
         ObservableCollection<InputDetailGridRow> _salesDetailRows = new();
         ObservableCollection<InvSalesModel> _inventories = new();
-        private ProductSearch _selectedProductSearch = ProductSearch.Barcode;
+        private ProductSearch _selectedProductSearch = ProductSearch.ByBarcode;
         private bool _cmbBarcodeVisibility = true;
         private bool _isDecimalAllowed;
 
@@ -666,7 +666,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices
             set
             {
                 _selectedProductSearch = value;
-                if (SelectedProductSearch == ProductSearch.Barcode)
+                if (SelectedProductSearch == ProductSearch.ByBarcode)
                 {
                     CmbBarcodeVisibility = true;
                     CmbNameVisibility = false;
@@ -2671,7 +2671,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices
         {
             // Pay-later starts at 0 paid and lets the user type a partial amount. Other types pay
             // the full net and lock the field.
-            if (SelectedType == PaymentType.Pay_Later)
+            if (SelectedType == PaymentType.Delayed)
             {
                 IsPaidValueEnable = true;
                 PaidValue = 0;

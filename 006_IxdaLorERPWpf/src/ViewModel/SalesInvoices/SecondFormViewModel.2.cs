@@ -91,7 +91,7 @@ public partial class SecondFormViewModel : NotifyPropertyChanged, IMultiPaymentS
             _selectedProductSearch = value;
             // Both modes show one search box and hide the other, then raise the completion event
             // so the view can refocus.
-            if (SelectedProductSearch == ProductSearch.Barcode)
+            if (SelectedProductSearch == ProductSearch.ByBarcode)
             {
                 CmbBarcodeVisibility = true;
                 CmbNameVisibility = false;

@@ -601,7 +601,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices
         {
             // For credit sales the paid value is entered by hand, starting at 0. Any other type
             // pays the full NetValue.
-            if (SelectedType == PaymentType.Credit)
+            if (SelectedType == PaymentType.Delayed)
             {
                 IsPaidValueEnable = true;
                 PaidValue = 0;

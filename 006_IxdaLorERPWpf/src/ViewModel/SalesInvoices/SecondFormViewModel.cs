@@ -96,7 +96,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices
         private decimal _piceAvailableQuantity;
         private int _boxAvailableQuantity;
         private bool _isInventorySelected;
-        private IxdaLor.ERP.Core.Models.Enums.ItemDamages.ProductSearch _selectedProductSearch = IxdaLor.ERP.Core.Models.Enums.ItemDamages.ProductSearch.Name;
+        private IxdaLor.ERP.Core.Models.Enums.ItemDamages.ProductSearch _selectedProductSearch = IxdaLor.ERP.Core.Models.Enums.ItemDamages.ProductSearch.ByName;
         private ItemUnitsModel _selectedItemUnit;
         private bool _cmbBarcodeVisibility = true;
         private bool _isDecimalAllowed;
@@ -552,7 +552,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices
                             if (value.Name.Contains("زبون نقدي"))
                                 SelectedType = PaymentType.cash;
                             else
-                                SelectedType = PaymentType.Credit;
+                                SelectedType = PaymentType.Delayed;
                         }
                     }
                     // Runs without being awaited, so the balance arrives after the setter returns.

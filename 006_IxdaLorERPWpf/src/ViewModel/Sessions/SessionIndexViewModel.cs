@@ -164,7 +164,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Sessions
 
                     switch (SessionDetailSelectedRow.OperationType)
                     {
-                        case OperationType.SalesInvoice:
+                        case OperationType.SaleBill:
                         case OperationType.SaleInvoiceRetur:
                             var salesInvoice = await app.AccountTreeReport.GetSalesInvoiceAsync(operationNo);
                             if (salesInvoice.Model != null)
@@ -173,7 +173,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Sessions
                                 salesInvoiceReportWindow.Show();
                             }
                             break;
-                        case OperationType.PurchaseInvoice:
+                        case OperationType.PurchaseBill:
                             var purchaseInvoice = await app.AccountTreeReport.GetPurchaseWithDetailsByNumber(operationNo);
                             if (purchaseInvoice.Model != null)
                             {
@@ -185,7 +185,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Sessions
                         case OperationType.OutPut:
                             // An output operation is looked up as a payment voucher and an input
                             // operation as a receipt voucher. Both use the same report window.
-                            var outPut = await app.AccountTreeReport.GetVoucherAsync(VoucherType.Payments, operationNo);
+                            var outPut = await app.AccountTreeReport.GetVoucherAsync(VoucherType.Exchange, operationNo);
                             if (outPut.Model != null)
                             {
                                 var outPutVocherReportWindow = new VoucherReport(outPut.Model);
@@ -194,7 +194,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Sessions
                             break;
 
                         case OperationType.InPut:
-                            var inPut = await app.AccountTreeReport.GetVoucherAsync(VoucherType.Receipts, operationNo);
+                            var inPut = await app.AccountTreeReport.GetVoucherAsync(VoucherType.Receive, operationNo);
                             if (inPut.Model != null)
                             {
                                 var inPutVocherReportWindow = new VoucherReport(inPut.Model);
@@ -211,7 +211,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Sessions
                             }
                             break;
 
-                        case OperationType.RecoveredSaleInvoice:
+                        case OperationType.RecoveredSale:
                             var recoveredSale = await app.AccountTreeReport.GetRecoveredSalesInvoiceAsync(operationNo);
                             if (recoveredSale.Model != null)
                             {

@@ -585,7 +585,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Sessions
                 // Rows of type CashingBondVoucher go to the grid named ExchangeVoucher. The same
                 // pairing is used when a row is opened, where that type asks for a
                 // VoucherType.Exchange voucher.
-                List<SessionDetailGridRow> ExchangeVoucherRow = Rows.Where(o => o.OperationType == OperationType.CashingBondVoucher).ToList<SessionDetailGridRow>();
+                List<SessionDetailGridRow> ExchangeVoucherRow = Rows.Where(o => o.OperationType == OperationType.ExchangeVoucher).ToList<SessionDetailGridRow>();
                 List<SessionDetailGridRow> ReceiptVoucherRow = Rows.Where(o => o.OperationType == OperationType.ReceiptVoucher).ToList<SessionDetailGridRow>();
                 List<SessionDetailGridRow> UpdateSaleBillRow = Rows.Where(o => o.OperationType == OperationType.UpdateSaleBill).ToList<SessionDetailGridRow>();
                 List<SessionDetailGridRow> UpdatePurchaseBillRow = Rows.Where(o => o.OperationType == OperationType.UpdatePurchaseBill).ToList<SessionDetailGridRow>();
@@ -692,7 +692,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Sessions
                             var screen = new PurchasInvoiceReport(response.Model);
                             screen.Show(); break;
                         }
-                    case OperationType.CashingBondVoucher:
+                    case OperationType.ExchangeVoucher:
                         {
                             // Exchange and receipt vouchers share one report window; only the
                             // VoucherType passed to the fetch differs.
@@ -705,7 +705,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Sessions
                     case OperationType.ReceiptVoucher:
                         {
 
-                            var response = await app.AccountTreeReport.GetVoucherAsync(VoucherType.Receipt, operationNumber);
+                            var response = await app.AccountTreeReport.GetVoucherAsync(VoucherType.Receive, operationNumber);
                             if (response.Model == null)
                                 break;
                             var screen = new VoucherReport(response.Model);

@@ -488,14 +488,14 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Sessions
                 // Each detail row goes into at most one list, chosen by its operation type. A row
                 // whose type matches none of these ten values appears in no list, but it still
                 // counts toward allDetails for the empty-result check below.
-                SessionDetailReportSaleBillRows = new ObservableCollection<SessionDetailGridRow>(allDetails.Where(o => o.OperationType == OperationType.Sale));
-                SessionDetailReportRecoveredSaleRows = new ObservableCollection<SessionDetailGridRow>(allDetails.Where(o => o.OperationType == OperationType.ReturnOfSale));
-                SessionDetailReportPurchaseBillRows = new ObservableCollection<SessionDetailGridRow>(allDetails.Where(o => o.OperationType == OperationType.Purchase));
-                SessionDetailReportRecoveredPurchaseRows = new ObservableCollection<SessionDetailGridRow>(allDetails.Where(o => o.OperationType == OperationType.ReturnOfPurchase));
-                SessionDetailReportExchangeVoucherRows = new ObservableCollection<SessionDetailGridRow>(allDetails.Where(o => o.OperationType == OperationType.PaymentVoucher));
+                SessionDetailReportSaleBillRows = new ObservableCollection<SessionDetailGridRow>(allDetails.Where(o => o.OperationType == OperationType.SaleBill));
+                SessionDetailReportRecoveredSaleRows = new ObservableCollection<SessionDetailGridRow>(allDetails.Where(o => o.OperationType == OperationType.RecoveredSale));
+                SessionDetailReportPurchaseBillRows = new ObservableCollection<SessionDetailGridRow>(allDetails.Where(o => o.OperationType == OperationType.PurchaseBill));
+                SessionDetailReportRecoveredPurchaseRows = new ObservableCollection<SessionDetailGridRow>(allDetails.Where(o => o.OperationType == OperationType.RecoveredPurchase));
+                SessionDetailReportExchangeVoucherRows = new ObservableCollection<SessionDetailGridRow>(allDetails.Where(o => o.OperationType == OperationType.ExchangeVoucher));
                 SessionDetailReportReceiptVoucherRows = new ObservableCollection<SessionDetailGridRow>(allDetails.Where(o => o.OperationType == OperationType.ReceiptVoucher));
-                SessionDetailReportUpdateSaleBillRows = new ObservableCollection<SessionDetailGridRow>(allDetails.Where(o => o.OperationType == OperationType.UpdateSale));
-                SessionDetailReportUpdatePurchaseBillRows = new ObservableCollection<SessionDetailGridRow>(allDetails.Where(o => o.OperationType == OperationType.UpdatePurchase));
+                SessionDetailReportUpdateSaleBillRows = new ObservableCollection<SessionDetailGridRow>(allDetails.Where(o => o.OperationType == OperationType.UpdateSaleBill));
+                SessionDetailReportUpdatePurchaseBillRows = new ObservableCollection<SessionDetailGridRow>(allDetails.Where(o => o.OperationType == OperationType.UpdatePurchaseBill));
                 SessionDetailReportCancelReceiptVoucherRows = new ObservableCollection<SessionDetailGridRow>(allDetails.Where(o => o.OperationType == OperationType.CancelReceiptVoucher));
                 SessionDetailReportCancelExchangeVoucherRows = new ObservableCollection<SessionDetailGridRow>(allDetails.Where(o => o.OperationType == OperationType.CancelExchangeVoucher));
 

@@ -43,7 +43,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Shortcomings
 
         private bool _isSearchEnabled = true;
         private ShortcomingGridRow? _selectedRow;
-        private ProductSearch _selectedProductSearch = ProductSearch.ByBarCode;
+        private ProductSearch _selectedProductSearch = ProductSearch.ByBarcode;
         private string? _itemSeacrchValue;
         private string? _itemBarcode;
         private bool _cmbBarcodeVisibility = true;
@@ -171,7 +171,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Shortcomings
                 // the reverse.
                 ItemSeacrchValue = null;
                 ItemBarcode = null;
-                if (SelectedProductSearch == ProductSearch.ByBarCode)
+                if (SelectedProductSearch == ProductSearch.ByBarcode)
                 {
                     CmbBarcodeVisibility = true;
                     CmbNameVisibility = false;

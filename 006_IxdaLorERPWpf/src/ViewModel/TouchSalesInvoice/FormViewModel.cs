@@ -86,7 +86,7 @@ public class FormViewModel : NotifyPropertyChanged, IMultiPaymentSource
     bool _isPaidValueEnable;
     decimal _invoiceReductionPercentage;
 
-    ProductSearch _selectedProductSearch = ProductSearch.Barcode;
+    ProductSearch _selectedProductSearch = ProductSearch.ByBarcode;
     bool _cmbNameVisibility, _cmbBarcodeVisibility = true;
     string _itemBarcode;
 
@@ -269,7 +269,7 @@ public class FormViewModel : NotifyPropertyChanged, IMultiPaymentSource
             _selectedType = value;
             OnPropertyChange(nameof(SelectedType));
 
-            if (SelectedType == PaymentType.Debit)
+            if (SelectedType == PaymentType.Delayed)
             {
                 IsPaidValueEnable = true;
                 PaidValue = 0;
@@ -691,7 +691,7 @@ public class FormViewModel : NotifyPropertyChanged, IMultiPaymentSource
         set
         {
             _selectedProductSearch = value;
-            if (SelectedProductSearch == ProductSearch.Barcode)
+            if (SelectedProductSearch == ProductSearch.ByBarcode)
             {
                 CmbBarcodeVisibility = true;
                 CmbNameVisibility = false;
@@ -2711,7 +2711,7 @@ public class FormViewModel : NotifyPropertyChanged, IMultiPaymentSource
     private async Task ChangeInvoicePaymentType()
     {
         if (SelectedType == PaymentType.cash)
-            SelectedType = PaymentType.Debit;
+            SelectedType = PaymentType.Delayed;
         else
             SelectedType = PaymentType.cash;
 

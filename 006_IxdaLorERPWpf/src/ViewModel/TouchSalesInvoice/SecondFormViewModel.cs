@@ -81,7 +81,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.TouchSalesInvoice
         private ObservableCollection<SalesModel> _itemRows = new ObservableCollection<SalesModel>();
         private bool _isPrint = ERPSettingProperty.PrintSalesInvoices;
         private SalesModel _selectedItem;
-        private ProductSearch _selectedProductSearch = ProductSearch.Barcode;
+        private ProductSearch _selectedProductSearch = ProductSearch.ByBarcode;
         private bool _cmbBarcodeVisibility = true;
         private bool _isListBoxVisible;
         private InputDetailGridRow _selectedSalesDetail;
@@ -262,7 +262,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.TouchSalesInvoice
                 OnPropertyChange(this, "SelectedType");
                 // Deferred payment clears the paid amount and lets the user edit it. Every other
                 // payment type locks the paid amount to the net value.
-                if (SelectedType == PaymentType.Deferred)
+                if (SelectedType == PaymentType.Delayed)
                 {
                     IsPaidValueEnable = true;
                     PaidValue = 0;
@@ -687,7 +687,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.TouchSalesInvoice
             set
             {
                 _selectedProductSearch = value;
-                if (SelectedProductSearch == ProductSearch.Barcode)
+                if (SelectedProductSearch == ProductSearch.ByBarcode)
                 {
                     CmbBarcodeVisibility = true;
                     CmbNameVisibility = false;
@@ -2394,7 +2394,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.TouchSalesInvoice
         {
             if (SelectedType == PaymentType.cash)
             {
-                SelectedType = PaymentType.Deferred;
+                SelectedType = PaymentType.Delayed;
             }
             else
             {

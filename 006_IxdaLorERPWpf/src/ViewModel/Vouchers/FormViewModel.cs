@@ -263,7 +263,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Vouchers
         /// <summary>
         /// Reservation is offered only when creating a new receive voucher, never when editing.
         /// </summary>
-        public bool IsReserveVisible => Type == VoucherType.ReceiveVoucher && Id == Guid.Empty;
+        public bool IsReserveVisible => Type == VoucherType.Receive && Id == Guid.Empty;
         public string? SearchTargetAccount
         {
             get => _searchTargetAccount;
@@ -503,7 +503,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Vouchers
                     IsReserved = IsReserved
                 };
                 // Any type other than ExchangeVoucher is saved as a receive voucher.
-                if (Type == VoucherType.ExchangeVoucher)
+                if (Type == VoucherType.Exchange)
                 {
                     await CreateExchangeAsync(model);
                 }
@@ -569,7 +569,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Vouchers
                     SessionId = ERPSettingProperty.ActiveSessionId,
                     TransfaredSessionId = _sessionOrClaimId
                 };
-                if (Type == VoucherType.ExchangeVoucher)
+                if (Type == VoucherType.Exchange)
                 {
                     await EditExchangeAsync(model);
                 }
@@ -608,7 +608,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Vouchers
                 {
                     // Item1 of the response identifies the saved voucher for the report window.
                     // The report opens only when printing for this voucher type is enabled.
-                    var windows = new VoucherReport(this, VoucherType.ExchangeVoucher, response.Model.Item1);
+                    var windows = new VoucherReport(this, VoucherType.Exchange, response.Model.Item1);
                     windows.Show();
                 }
                 // The form is reset before the success event fires, so a listener sees an empty
@@ -649,7 +649,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Vouchers
                 }
                 if (IsPrintExchange)
                 {
-                    var windows = new VoucherReport(this, VoucherType.ExchangeVoucher, response.Model.Item1);
+                    var windows = new VoucherReport(this, VoucherType.Exchange, response.Model.Item1);
                     windows.Show();
                 }
                 await ClearAsync();
@@ -683,7 +683,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Vouchers
                 }
                 if (IsPrintReceive)
                 {
-                    var windows = new VoucherReport(this,VoucherType.ReceiveVoucher, response.Model.Item1);
+                    var windows = new VoucherReport(this,VoucherType.Receive, response.Model.Item1);
                     windows.Show();
                 }
 
@@ -719,7 +719,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Vouchers
                 }
                 if (IsPrintReceive)
                 {
-                    var windows = new VoucherReport(this, VoucherType.ReceiveVoucher, response.Model.Item1);
+                    var windows = new VoucherReport(this, VoucherType.Receive, response.Model.Item1);
                     windows.Show();
                 }
 

@@ -118,7 +118,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Vouchers
         /// Reservation filter is only meaningful for Receipts.
         /// فلتر الحجز معني بالقبض فقط.
         /// </summary>
-        public bool IsReservationFilterVisible => SelectedType == VoucherType.Receipt;
+        public bool IsReservationFilterVisible => SelectedType == VoucherType.Receive;
         /// <summary>
         /// {en} Id of selected voucher
         /// {ar} Id السند المحدد
@@ -143,7 +143,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Vouchers
                 EndDate = this.EndDate,
                 DepartmentId = DepartmentFilter.GetEffectiveDepartmentId(),
                 IncludeSubDepartments = DepartmentFilter.IncludeSubDepartments,
-                IsReserved = SelectedType == VoucherType.Receipt ? ToReservedFilter(SelectedReservationFilter) : null
+                IsReserved = SelectedType == VoucherType.Receive ? ToReservedFilter(SelectedReservationFilter) : null
             };
             try
             {

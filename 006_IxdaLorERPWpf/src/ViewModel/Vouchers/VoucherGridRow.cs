@@ -185,6 +185,6 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Vouchers
         /// A voucher's reservation can be toggled when it is a receipt, not released and not cancelled.
         /// يمكن تبديل حجز السند عندما يكون سند قبض وغير مُفرج وغير ملغى.
         /// </summary>
-        public bool CanChangeReservation => Type == VoucherType.Receipt && !IsReleased && !IsCancel;
+        public bool CanChangeReservation => Type == VoucherType.Receive && !IsReleased && !IsCancel;
     }
 }

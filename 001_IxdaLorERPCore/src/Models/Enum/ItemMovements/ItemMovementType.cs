@@ -53,13 +53,6 @@ public enum ItemMovementType
     [Title("ManualRecoveredPurchase")]
     ManualRecoveredPurchase = 13,
     [Title("None")] None,
-    [Title("FirstPeriod")] FirstPeriod,
-    [Title("Purchase")] Purchase,
-    [Title("Sale")] Sale,
-    [Title("RecoveredSales")] RecoveredSales,
-    [Title("Damages")] Damages,
-    [Title("ManualRecoveryPurchase")] ManualRecoveryPurchase,
-    [Title("ManualRecoverySale")] ManualRecoverySale,
     [Title("ExchangeRecovery")] ExchangeRecovery,
     [Title("Transfer")] Transfer,
     [Title("PeriodicInventory")] PeriodicInventory,

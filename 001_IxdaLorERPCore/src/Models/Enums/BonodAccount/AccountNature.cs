@@ -12,5 +12,4 @@ public enum AccountNature
 
     [Title("Creditor")]
     Creditor = 2,
-    [Title("Credit")] Credit,
 }

@@ -41,5 +41,4 @@ public enum OperationFamily
 
     /// <summary>Manual recovered purchase.</summary>
     ManualRecoveredPurchase = 11,
-    ManualRecoveredSales,
 }

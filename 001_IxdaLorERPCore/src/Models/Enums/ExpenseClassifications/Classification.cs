@@ -15,8 +15,6 @@ namespace IxdaLor.ERP.Core.Models.Enums.ExpenseClassifications
         [Title("ShippingExpenses")]
         //الشحن المصاريف 
         ShippingExpenses = 2,
-        [Title("Expense")] Expense,
-        [Title("ShippingCost")] ShippingCost,
         [Title("Selling")] Selling,
     }
 }

@@ -15,9 +15,6 @@ namespace IxdaLor.ERP.Core.Models.Enums.ItemDamages
 
         [Title("ByOrigenNumber")]
         OrigenNumber = 3,
-        [Title("Name")] Name,
-        [Title("Barcode")] Barcode,
-        [Title("ByBarCode")] ByBarCode,
         [Title("ByCode")] ByCode,
     }
 }

@@ -18,8 +18,5 @@ namespace IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice
 
         [Title("Received")]
         Received = 4,
-        [Title("Shipping")] Shipping,
-        [Title("Port_Procedure")] Port_Procedure,
-        [Title("Complete")] Complete,
     }
 }

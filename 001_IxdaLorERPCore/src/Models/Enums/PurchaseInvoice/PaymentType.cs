@@ -12,13 +12,7 @@ namespace IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice
 
         [Title("Delayed")]
         Delayed = 2,
-        [Title("Deferred")] Deferred,
         [Title("Cheques")] Cheques,
-        [Title("Credit")] Credit,
-        [Title("Pay_Later")] Pay_Later,
         [Title("Deposit")] Deposit,
-        [Title("Deleayed")] Deleayed,
-        [Title("Debit")] Debit,
-        [Title("debit")] debit,
     }
 }

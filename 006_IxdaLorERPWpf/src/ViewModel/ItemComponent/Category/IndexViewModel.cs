@@ -366,7 +366,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Category
             {
                 Name = FirstName,
                 ParentId = FirstCategorySelected.Key,
-                CategoryLevel = CategoryLevel.First,
+                CategoryLevel = CategoryLevel.levelOne,
             };
 
             try
@@ -410,7 +410,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Category
             {
                 Name = SecondName,
                 ParentId = FirstCategorySelected.Key,
-                CategoryLevel = CategoryLevel.Second,
+                CategoryLevel = CategoryLevel.SecondLevel,
             };
             try
             {
@@ -455,7 +455,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Category
             {
                 Name = ThirdName,
                 ParentId = ThirdCategorySelected?.Key ?? default,
-                CategoryLevel = CategoryLevel.Third,
+                CategoryLevel = CategoryLevel.Thirdlevel,
             };
 
             try
@@ -495,7 +495,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Category
                 Id = this.CategoryId,
                 Name = FirstName,
                 ParentId = ParentId,
-                CategoryLevel = CategoryLevel.First,
+                CategoryLevel = CategoryLevel.levelOne,
 
             };
 
@@ -544,7 +544,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Category
                 Id = this.CategoryId,
                 Name = SecondName,
                 ParentId = FirstCategorySelected?.Key ?? default,
-                CategoryLevel = CategoryLevel.Second,
+                CategoryLevel = CategoryLevel.SecondLevel,
             };
 
             try
@@ -596,7 +596,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Category
                 Name = ThirdName,
                 ParentId = ThirdCategorySelected?.Key ?? default,
                 GrindParentId = FirstCategorySelected?.Key ?? default,
-                CategoryLevel = CategoryLevel.Third,
+                CategoryLevel = CategoryLevel.Thirdlevel,
             };
 
             try

@@ -1635,11 +1635,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
                 OnPropertyChange(this, nameof(IsSize38));
                 if (value)
                 {
-                    SelectedSizes.Add(ItemSize.S38);
+                    SelectedSizes.Add(ItemSize.Size38);
                 }
                 else
                 {
-                    SelectedSizes.Remove(ItemSize.S38);
+                    SelectedSizes.Remove(ItemSize.Size38);
                 }
             }
         }
@@ -1652,11 +1652,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
                 OnPropertyChange(this, nameof(IsSize40));
                 if (value)
                 {
-                    SelectedSizes.Add(ItemSize.S40);
+                    SelectedSizes.Add(ItemSize.Size40);
                 }
                 else
                 {
-                    SelectedSizes.Remove(ItemSize.S40);
+                    SelectedSizes.Remove(ItemSize.Size40);
                 }
             }
         }
@@ -1669,11 +1669,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
                 OnPropertyChange(this, nameof(IsSize42));
                 if (value)
                 {
-                    SelectedSizes.Add(ItemSize.S42);
+                    SelectedSizes.Add(ItemSize.Size42);
                 }
                 else
                 {
-                    SelectedSizes.Remove(ItemSize.S42);
+                    SelectedSizes.Remove(ItemSize.Size42);
                 }
             }
         }
@@ -1686,11 +1686,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
                 OnPropertyChange(this, nameof(IsSize44));
                 if (value)
                 {
-                    SelectedSizes.Add(ItemSize.S44);
+                    SelectedSizes.Add(ItemSize.Size44);
                 }
                 else
                 {
-                    SelectedSizes.Remove(ItemSize.S44);
+                    SelectedSizes.Remove(ItemSize.Size44);
                 }
             }
         }
@@ -1703,11 +1703,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
                 OnPropertyChange(this, nameof(IsSize46));
                 if (value)
                 {
-                    SelectedSizes.Add(ItemSize.S46);
+                    SelectedSizes.Add(ItemSize.Size46);
                 }
                 else
                 {
-                    SelectedSizes.Remove(ItemSize.S46);
+                    SelectedSizes.Remove(ItemSize.Size46);
                 }
             }
         }
@@ -1720,11 +1720,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
                 OnPropertyChange(this, nameof(IsSize48));
                 if (value)
                 {
-                    SelectedSizes.Add(ItemSize.S48);
+                    SelectedSizes.Add(ItemSize.Size48);
                 }
                 else
                 {
-                    SelectedSizes.Remove(ItemSize.S48);
+                    SelectedSizes.Remove(ItemSize.Size48);
                 }
             }
         }
@@ -1737,11 +1737,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
                 OnPropertyChange(this, nameof(IsSize50));
                 if (value)
                 {
-                    SelectedSizes.Add(ItemSize.S50);
+                    SelectedSizes.Add(ItemSize.Size50);
                 }
                 else
                 {
-                    SelectedSizes.Remove(ItemSize.S50);
+                    SelectedSizes.Remove(ItemSize.Size50);
                 }
             }
         }
@@ -1754,11 +1754,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
                 OnPropertyChange(this, nameof(IsSize52));
                 if (value)
                 {
-                    SelectedSizes.Add(ItemSize.S52);
+                    SelectedSizes.Add(ItemSize.Size52);
                 }
                 else
                 {
-                    SelectedSizes.Remove(ItemSize.S52);
+                    SelectedSizes.Remove(ItemSize.Size52);
                 }
             }
         }
@@ -1771,11 +1771,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
                 OnPropertyChange(this, nameof(IsSize54));
                 if (value)
                 {
-                    SelectedSizes.Add(ItemSize.S54);
+                    SelectedSizes.Add(ItemSize.Size54);
                 }
                 else
                 {
-                    SelectedSizes.Remove(ItemSize.S54);
+                    SelectedSizes.Remove(ItemSize.Size54);
                 }
             }
         }
@@ -1788,11 +1788,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
                 OnPropertyChange(this, nameof(IsSize56));
                 if (value)
                 {
-                    SelectedSizes.Add(ItemSize.S56);
+                    SelectedSizes.Add(ItemSize.Size56);
                 }
                 else
                 {
-                    SelectedSizes.Remove(ItemSize.S56);
+                    SelectedSizes.Remove(ItemSize.Size56);
                 }
             }
         }
@@ -1805,11 +1805,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
                 OnPropertyChange(this, nameof(IsSize58));
                 if (value)
                 {
-                    SelectedSizes.Add(ItemSize.S58);
+                    SelectedSizes.Add(ItemSize.Size58);
                 }
                 else
                 {
-                    SelectedSizes.Remove(ItemSize.S58);
+                    SelectedSizes.Remove(ItemSize.Size58);
                 }
             }
         }
@@ -1822,11 +1822,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
                 OnPropertyChange(this, nameof(IsSize60));
                 if (value)
                 {
-                    SelectedSizes.Add(ItemSize.S60);
+                    SelectedSizes.Add(ItemSize.Size60);
                 }
                 else
                 {
-                    SelectedSizes.Remove(ItemSize.S60);
+                    SelectedSizes.Remove(ItemSize.Size60);
                 }
             }
         }
@@ -1839,11 +1839,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
                 OnPropertyChange(this, nameof(IsSize14));
                 if (value)
                 {
-                    SelectedSizes.Add(ItemSize.S14);
+                    SelectedSizes.Add(ItemSize.Size14);
                 }
                 else
                 {
-                    SelectedSizes.Remove(ItemSize.S14);
+                    SelectedSizes.Remove(ItemSize.Size14);
                 }
             }
         }
@@ -1856,11 +1856,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
                 OnPropertyChange(this, nameof(IsSize145));
                 if (value)
                 {
-                    SelectedSizes.Add(ItemSize.S145);
+                    SelectedSizes.Add(ItemSize.Size145);
                 }
                 else
                 {
-                    SelectedSizes.Remove(ItemSize.S145);
+                    SelectedSizes.Remove(ItemSize.Size145);
                 }
             }
         }
@@ -1873,11 +1873,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
                 OnPropertyChange(this, nameof(IsSize15));
                 if (value)
                 {
-                    SelectedSizes.Add(ItemSize.S15);
+                    SelectedSizes.Add(ItemSize.Size15);
                 }
                 else
                 {
-                    SelectedSizes.Remove(ItemSize.S15);
+                    SelectedSizes.Remove(ItemSize.Size15);
                 }
             }
         }
@@ -1890,11 +1890,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
                 OnPropertyChange(this, nameof(IsSize155));
                 if (value)
                 {
-                    SelectedSizes.Add(ItemSize.S155);
+                    SelectedSizes.Add(ItemSize.Size155);
                 }
                 else
                 {
-                    SelectedSizes.Remove(ItemSize.S155);
+                    SelectedSizes.Remove(ItemSize.Size155);
                 }
             }
         }
@@ -1907,11 +1907,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
                 OnPropertyChange(this, nameof(IsSize16));
                 if (value)
                 {
-                    SelectedSizes.Add(ItemSize.S16);
+                    SelectedSizes.Add(ItemSize.Size16);
                 }
                 else
                 {
-                    SelectedSizes.Remove(ItemSize.S16);
+                    SelectedSizes.Remove(ItemSize.Size16);
                 }
             }
         }
@@ -1924,11 +1924,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
                 OnPropertyChange(this, nameof(IsSize165));
                 if (value)
                 {
-                    SelectedSizes.Add(ItemSize.S165);
+                    SelectedSizes.Add(ItemSize.Size165);
                 }
                 else
                 {
-                    SelectedSizes.Remove(ItemSize.S165);
+                    SelectedSizes.Remove(ItemSize.Size165);
                 }
             }
         }
@@ -1941,11 +1941,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
                 OnPropertyChange(this, nameof(IsSize17));
                 if (value)
                 {
-                    SelectedSizes.Add(ItemSize.S17);
+                    SelectedSizes.Add(ItemSize.Size17);
                 }
                 else
                 {
-                    SelectedSizes.Remove(ItemSize.S17);
+                    SelectedSizes.Remove(ItemSize.Size17);
                 }
             }
         }
@@ -1958,11 +1958,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
                 OnPropertyChange(this, nameof(IsSize175));
                 if (value)
                 {
-                    SelectedSizes.Add(ItemSize.S175);
+                    SelectedSizes.Add(ItemSize.Size175);
                 }
                 else
                 {
-                    SelectedSizes.Remove(ItemSize.S175);
+                    SelectedSizes.Remove(ItemSize.Size175);
                 }
             }
         }
@@ -1975,11 +1975,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
                 OnPropertyChange(this, nameof(IsSize18));
                 if (value)
                 {
-                    SelectedSizes.Add(ItemSize.S18);
+                    SelectedSizes.Add(ItemSize.Size18);
                 }
                 else
                 {
-                    SelectedSizes.Remove(ItemSize.S18);
+                    SelectedSizes.Remove(ItemSize.Size18);
                 }
             }
         }
@@ -2925,7 +2925,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
                 {
                     Name = dialog.EnteredName,
                     ParentId = SecondCategorySelectedRow.Key,
-                    CategoryLevel = Core.Models.Enum.CategoryLevel.ThirdCategory
+                    CategoryLevel = Core.Models.Enum.CategoryLevel.Thirdlevel
                 });
                 _services.DisplayMessage(response);
                 if (!response.IsValid) return;

@@ -337,7 +337,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
             {
                 _selectedSizelevel = value;
                 // Only size level Two shows the box-barcode field. Levels One and None hide it.
-                if (SelectedSizelevel == SizeLevel.Two)
+                if (SelectedSizelevel == SizeLevel.Towlevel)
                 {
                     VisibleNewBoxBarcode = true;
                 }
@@ -363,7 +363,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
         /// <summary>
         /// Any level other than One, including None, shows the size-level-two text.
         /// </summary>
-        public string SizelevelToString { get { return SelectedSizelevel == SizeLevel.One ? TranslationSource.Instance["SizeLevelOne"] : TranslationSource.Instance["SizeLevelTwo"]; } }
+        public string SizelevelToString { get { return SelectedSizelevel == SizeLevel.Onelevel ? TranslationSource.Instance["SizeLevelOne"] : TranslationSource.Instance["SizeLevelTwo"]; } }
 
 
 

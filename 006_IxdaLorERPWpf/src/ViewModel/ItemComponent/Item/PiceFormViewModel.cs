@@ -1756,11 +1756,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
                 OnPropertyChange(nameof(IsSize38));
                 if (value)
                 {
-                    SelectedSizes.Add(ItemSize.Unit38);
+                    SelectedSizes.Add(ItemSize.Size38);
                 }
                 else
                 {
-                    SelectedSizes.Remove(ItemSize.Unit38);
+                    SelectedSizes.Remove(ItemSize.Size38);
                 }
             }
         }
@@ -1775,11 +1775,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
                 OnPropertyChange(nameof(IsSize40));
                 if (value)
                 {
-                    SelectedSizes.Add(ItemSize.Unit40);
+                    SelectedSizes.Add(ItemSize.Size40);
                 }
                 else
                 {
-                    SelectedSizes.Remove(ItemSize.Unit40);
+                    SelectedSizes.Remove(ItemSize.Size40);
                 }
             }
         }
@@ -1794,11 +1794,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
                 OnPropertyChange(nameof(IsSize42));
                 if (value)
                 {
-                    SelectedSizes.Add(ItemSize.Unit42);
+                    SelectedSizes.Add(ItemSize.Size42);
                 }
                 else
                 {
-                    SelectedSizes.Remove(ItemSize.Unit42);
+                    SelectedSizes.Remove(ItemSize.Size42);
                 }
             }
         }
@@ -1813,11 +1813,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
                 OnPropertyChange(nameof(IsSize44));
                 if (value)
                 {
-                    SelectedSizes.Add(ItemSize.Unit44);
+                    SelectedSizes.Add(ItemSize.Size44);
                 }
                 else
                 {
-                    SelectedSizes.Remove(ItemSize.Unit44);
+                    SelectedSizes.Remove(ItemSize.Size44);
                 }
             }
         }
@@ -1832,11 +1832,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
                 OnPropertyChange(nameof(IsSize46));
                 if (value)
                 {
-                    SelectedSizes.Add(ItemSize.Unit46);
+                    SelectedSizes.Add(ItemSize.Size46);
                 }
                 else
                 {
-                    SelectedSizes.Remove(ItemSize.Unit46);
+                    SelectedSizes.Remove(ItemSize.Size46);
                 }
             }
         }
@@ -1851,11 +1851,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
                 OnPropertyChange(nameof(IsSize48));
                 if (value)
                 {
-                    SelectedSizes.Add(ItemSize.Unit48);
+                    SelectedSizes.Add(ItemSize.Size48);
                 }
                 else
                 {
-                    SelectedSizes.Remove(ItemSize.Unit48);
+                    SelectedSizes.Remove(ItemSize.Size48);
                 }
             }
         }
@@ -1870,11 +1870,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
                 OnPropertyChange(nameof(IsSize50));
                 if (value)
                 {
-                    SelectedSizes.Add(ItemSize.Unit50);
+                    SelectedSizes.Add(ItemSize.Size50);
                 }
                 else
                 {
-                    SelectedSizes.Remove(ItemSize.Unit50);
+                    SelectedSizes.Remove(ItemSize.Size50);
                 }
             }
         }
@@ -1889,11 +1889,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
                 OnPropertyChange(nameof(IsSize52));
                 if (value)
                 {
-                    SelectedSizes.Add(ItemSize.Unit52);
+                    SelectedSizes.Add(ItemSize.Size52);
                 }
                 else
                 {
-                    SelectedSizes.Remove(ItemSize.Unit52);
+                    SelectedSizes.Remove(ItemSize.Size52);
                 }
             }
         }
@@ -1908,11 +1908,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
                 OnPropertyChange(nameof(IsSize54));
                 if (value)
                 {
-                    SelectedSizes.Add(ItemSize.Unit54);
+                    SelectedSizes.Add(ItemSize.Size54);
                 }
                 else
                 {
-                    SelectedSizes.Remove(ItemSize.Unit54);
+                    SelectedSizes.Remove(ItemSize.Size54);
                 }
             }
         }
@@ -1927,11 +1927,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
                 OnPropertyChange(nameof(IsSize56));
                 if (value)
                 {
-                    SelectedSizes.Add(ItemSize.Unit56);
+                    SelectedSizes.Add(ItemSize.Size56);
                 }
                 else
                 {
-                    SelectedSizes.Remove(ItemSize.Unit56);
+                    SelectedSizes.Remove(ItemSize.Size56);
                 }
             }
         }
@@ -1946,11 +1946,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
                 OnPropertyChange(nameof(IsSize58));
                 if (value)
                 {
-                    SelectedSizes.Add(ItemSize.Unit58);
+                    SelectedSizes.Add(ItemSize.Size58);
                 }
                 else
                 {
-                    SelectedSizes.Remove(ItemSize.Unit58);
+                    SelectedSizes.Remove(ItemSize.Size58);
                 }
             }
         }
@@ -1965,11 +1965,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
                 OnPropertyChange(nameof(IsSize60));
                 if (value)
                 {
-                    SelectedSizes.Add(ItemSize.Unit60);
+                    SelectedSizes.Add(ItemSize.Size60);
                 }
                 else
                 {
-                    SelectedSizes.Remove(ItemSize.Unit60);
+                    SelectedSizes.Remove(ItemSize.Size60);
                 }
             }
         }
@@ -1984,11 +1984,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
                 OnPropertyChange(nameof(IsSize14));
                 if (value)
                 {
-                    SelectedSizes.Add(ItemSize.Unit14);
+                    SelectedSizes.Add(ItemSize.Size14);
                 }
                 else
                 {
-                    SelectedSizes.Remove(ItemSize.Unit14);
+                    SelectedSizes.Remove(ItemSize.Size14);
                 }
             }
         }
@@ -2003,11 +2003,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
                 OnPropertyChange(nameof(IsSize145));
                 if (value)
                 {
-                    SelectedSizes.Add(ItemSize.Unit145);
+                    SelectedSizes.Add(ItemSize.Size145);
                 }
                 else
                 {
-                    SelectedSizes.Remove(ItemSize.Unit145);
+                    SelectedSizes.Remove(ItemSize.Size145);
                 }
             }
         }
@@ -2022,11 +2022,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
                 OnPropertyChange(nameof(IsSize15));
                 if (value)
                 {
-                    SelectedSizes.Add(ItemSize.Unit15);
+                    SelectedSizes.Add(ItemSize.Size15);
                 }
                 else
                 {
-                    SelectedSizes.Remove(ItemSize.Unit15);
+                    SelectedSizes.Remove(ItemSize.Size15);
                 }
             }
         }
@@ -2041,11 +2041,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
                 OnPropertyChange(nameof(IsSize155));
                 if (value)
                 {
-                    SelectedSizes.Add(ItemSize.Unit155);
+                    SelectedSizes.Add(ItemSize.Size155);
                 }
                 else
                 {
-                    SelectedSizes.Remove(ItemSize.Unit155);
+                    SelectedSizes.Remove(ItemSize.Size155);
                 }
             }
         }
@@ -2060,11 +2060,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
                 OnPropertyChange(nameof(IsSize16));
                 if (value)
                 {
-                    SelectedSizes.Add(ItemSize.Unit16);
+                    SelectedSizes.Add(ItemSize.Size16);
                 }
                 else
                 {
-                    SelectedSizes.Remove(ItemSize.Unit16);
+                    SelectedSizes.Remove(ItemSize.Size16);
                 }
             }
         }
@@ -2079,11 +2079,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
                 OnPropertyChange(nameof(IsSize165));
                 if (value)
                 {
-                    SelectedSizes.Add(ItemSize.Unit165);
+                    SelectedSizes.Add(ItemSize.Size165);
                 }
                 else
                 {
-                    SelectedSizes.Remove(ItemSize.Unit165);
+                    SelectedSizes.Remove(ItemSize.Size165);
                 }
             }
         }
@@ -2098,11 +2098,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
                 OnPropertyChange(nameof(IsSize17));
                 if (value)
                 {
-                    SelectedSizes.Add(ItemSize.Unit17);
+                    SelectedSizes.Add(ItemSize.Size17);
                 }
                 else
                 {
-                    SelectedSizes.Remove(ItemSize.Unit17);
+                    SelectedSizes.Remove(ItemSize.Size17);
                 }
             }
         }
@@ -2117,11 +2117,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
                 OnPropertyChange(nameof(IsSize175));
                 if (value)
                 {
-                    SelectedSizes.Add(ItemSize.Unit175);
+                    SelectedSizes.Add(ItemSize.Size175);
                 }
                 else
                 {
-                    SelectedSizes.Remove(ItemSize.Unit175);
+                    SelectedSizes.Remove(ItemSize.Size175);
                 }
             }
         }
@@ -2136,11 +2136,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
                 OnPropertyChange(nameof(IsSize18));
                 if (value)
                 {
-                    SelectedSizes.Add(ItemSize.Unit18);
+                    SelectedSizes.Add(ItemSize.Size18);
                 }
                 else
                 {
-                    SelectedSizes.Remove(ItemSize.Unit18);
+                    SelectedSizes.Remove(ItemSize.Size18);
                 }
             }
         }
@@ -3231,7 +3231,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
             {
                 Name = dialog.EnteredName,
                 ParentId = SecondCategorySelectedRow.Key,
-                CategoryLevel = Core.Models.Enum.CategoryLevel.ThirdLevel
+                CategoryLevel = Core.Models.Enum.CategoryLevel.Thirdlevel
             });
 
             _services.DisplayMessage(response);

@@ -248,7 +248,7 @@ public class IndexViewModel : TalroNex.MVVM.ViewModel.NotifyPropertyChanged
     }
     private Guid? _selectedBarcodeItemId; // حدد العنصر من نتيجة البحث عن الباركود المكرر
     
-    private ProductSearch _selectedProductSearch = ProductSearch.Barcode;
+    private ProductSearch _selectedProductSearch = ProductSearch.ByBarcode;
     public ProductSearch SelectedProductSearch
     {
         get => _selectedProductSearch;
@@ -262,7 +262,7 @@ public class IndexViewModel : TalroNex.MVVM.ViewModel.NotifyPropertyChanged
             ItemSeacrchValue = null;
             ItemBarcode = null;
             
-            if (SelectedProductSearch == ProductSearch.Barcode)
+            if (SelectedProductSearch == ProductSearch.ByBarcode)
             {
                 CmbBarcodeVisibility = true;
                 CmbNameVisibility = false;
@@ -367,7 +367,7 @@ public class IndexViewModel : TalroNex.MVVM.ViewModel.NotifyPropertyChanged
         // The duplicate check runs only in barcode mode, with a barcode typed and no item already
         // picked for it. Once SetSelectedBarcodeItemAsync stores an id, later searches skip the
         // picker and filter by that id.
-        bool openManySameBarcodeItems = SelectedProductSearch == ProductSearch.Barcode
+        bool openManySameBarcodeItems = SelectedProductSearch == ProductSearch.ByBarcode
                                 && _selectedBarcodeItemId == null
                                 && !string.IsNullOrWhiteSpace(ItemBarcode);
         
@@ -560,8 +560,8 @@ public class IndexViewModel : TalroNex.MVVM.ViewModel.NotifyPropertyChanged
             {
                 // Opening-balance movements are looked up as purchases and use the purchase
                 // report.
-                case ItemMovementType.FirstPeriod:
-                case ItemMovementType.Purchase:
+                case ItemMovementType.FirstPeriodProductos:
+                case ItemMovementType.PurchaseBill:
                 {
                     var response = await app.ItemMovement.GetPurchaseWithDetailsByNumber(ItemMovementSelectedRow.OperationNumber);
                     if (response.Model is not null)
@@ -581,7 +581,7 @@ public class IndexViewModel : TalroNex.MVVM.ViewModel.NotifyPropertyChanged
                     }
                     break;
                 }
-                case ItemMovementType.Sale:
+                case ItemMovementType.SaleBill:
                 {
                     var response = await app.ItemMovement.GetSalesInvoiceAsync(ItemMovementSelectedRow.OperationNumber);
                     if (response.Model is not null)
@@ -591,7 +591,7 @@ public class IndexViewModel : TalroNex.MVVM.ViewModel.NotifyPropertyChanged
                     }
                     break;
                 }
-                case ItemMovementType.RecoveredSales:
+                case ItemMovementType.RecoveredSale:
                 {
                     var response =
                         await app.ItemMovement.GetRecoveredSalesInvoiceAsync(ItemMovementSelectedRow
@@ -603,7 +603,7 @@ public class IndexViewModel : TalroNex.MVVM.ViewModel.NotifyPropertyChanged
                     }
                     break;
                 }
-                case ItemMovementType.Damages:
+                case ItemMovementType.Damage:
                 {
                     var response = await app.ItemMovement.GetDamageAsync(ItemMovementSelectedRow.OperationNumber);
                     if (response.Model is not null)
@@ -613,7 +613,7 @@ public class IndexViewModel : TalroNex.MVVM.ViewModel.NotifyPropertyChanged
                     }
                     break;
                 }
-                case ItemMovementType.ManualRecoveryPurchase:
+                case ItemMovementType.ManualRecoveredPurchase:
                 {
                     var selectedManualPurchase =
                         await FindManualRecoveredPurchaseAsync(app, ItemMovementSelectedRow.OperationNumber);
@@ -635,7 +635,7 @@ public class IndexViewModel : TalroNex.MVVM.ViewModel.NotifyPropertyChanged
                     new ManualRecoveredPurchaseReport(manualPurchaseViewModel).Show();
                     return;
                 }
-                case ItemMovementType.ManualRecoverySale:
+                case ItemMovementType.ManualRecoveredSale:
                 {
                     var selectedManualSale = await FindManualRecoveredSaleAsync(app, ItemMovementSelectedRow.OperationNumber);
 
@@ -710,7 +710,7 @@ public class IndexViewModel : TalroNex.MVVM.ViewModel.NotifyPropertyChanged
         {
             switch (ItemMovementSelectedRow.ItemMovementType)
             {
-                case ItemMovementType.Purchase:
+                case ItemMovementType.PurchaseBill:
                 {
                     Guid purchaseInvoiceId;
                     using (var app = await _services.InitializeAsync())
@@ -736,7 +736,7 @@ public class IndexViewModel : TalroNex.MVVM.ViewModel.NotifyPropertyChanged
                         h => form.CloseRequested += h, true);
                     break;
                 }
-                case ItemMovementType.Sale:
+                case ItemMovementType.SaleBill:
                 {
                     Guid salesInvoiceId;
                     using (var app = await _services.InitializeAsync())
@@ -759,7 +759,7 @@ public class IndexViewModel : TalroNex.MVVM.ViewModel.NotifyPropertyChanged
                     TabHost.Open(key, tab.Content, TranslationSource.Instance["EditSalesInvoiceTabTitle"], true);
                     break;
                 }
-                case ItemMovementType.RecoveredSales:
+                case ItemMovementType.RecoveredSale:
                 {
                     Guid recoveredSaleId;
                     using (var app = await _services.InitializeAsync())
@@ -805,7 +805,7 @@ public class IndexViewModel : TalroNex.MVVM.ViewModel.NotifyPropertyChanged
                         TranslationSource.Instance["EditRecoveredPurchaseTabTitle"], true);
                     break;
                 }
-                case ItemMovementType.ManualRecoverySale:
+                case ItemMovementType.ManualRecoveredSale:
                 {
                     IxdaLor.ERP.Core.Models.ManualRecoveredSales.OutputModel? manualSale;
                     using (var app = await _services.InitializeAsync())
@@ -828,7 +828,7 @@ public class IndexViewModel : TalroNex.MVVM.ViewModel.NotifyPropertyChanged
                         h => manualSaleForm.CloseRequested += h, true);
                     break;
                 }
-                case ItemMovementType.ManualRecoveryPurchase:
+                case ItemMovementType.ManualRecoveredPurchase:
                 {
                     IxdaLor.ERP.Core.Models.ManualRecoveredPurchases.OutputModel? manualPurchase;
                     using (var app = await _services.InitializeAsync())
@@ -857,10 +857,10 @@ public class IndexViewModel : TalroNex.MVVM.ViewModel.NotifyPropertyChanged
                 case ItemMovementType.Transfer:
                     _services.DisplayMessage(TranslationSource.Instance["MovementEditedFromInventoryTransferScreen"]);
                     return;
-                case ItemMovementType.FirstPeriod:
+                case ItemMovementType.FirstPeriodProductos:
                     _services.DisplayMessage(TranslationSource.Instance["MovementEditedFromFirstPeriodScreen"]);
                     return;
-                case ItemMovementType.Damages:
+                case ItemMovementType.Damage:
                     _services.DisplayMessage(TranslationSource.Instance["MovementEditedFromItemDamageScreen"]);
                     return;
                 case ItemMovementType.PeriodicInventory:

@@ -300,11 +300,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Supplier.SupplierReport
                 // the same figures adds -600.
                 switch (item.OperationType)
                 {
-                    case OperationType.PurchaseInvoice:
+                    case OperationType.PurchaseBill:
                         creditor = item.Value;
                         debtor = item.Paid;
                         break;
-                    case OperationType.SalesInvoice:
+                    case OperationType.SaleBill:
                         creditor = item.Paid;
                         debtor = item.Value;
                         break;
@@ -434,7 +434,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Supplier.SupplierReport
                 {
                     switch (SelectedTransaction.OperationType)
                     {
-                        case OperationType.SalesInvoice:
+                        case OperationType.SaleBill:
                             {
                                 var response = await app.AccountTreeReport.GetSalesInvoiceAsync(operationNumber);
                                 if (response.Model is not null)
@@ -444,7 +444,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Supplier.SupplierReport
                                 }
                                 break;
                             }
-                        case OperationType.PurchaseInvoice:
+                        case OperationType.PurchaseBill:
                             {
                                 var response2 = await app.AccountTreeReport.GetPurchaseWithDetailsByNumber(operationNumber);
                                 if (response2.Model is not null)
@@ -613,7 +613,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Supplier.SupplierReport
                                 true);
                             break;
                         }
-                    case OperationType.SalesInvoice:
+                    case OperationType.SaleBill:
                         {
                             string saleKey = $"SalesInvoiceEdit:{guid}";
                             var saleTab = TabPanelViewModel.Current?.WorkspaceTabs?.FirstOrDefault(t => t.Key == saleKey);
@@ -628,7 +628,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Supplier.SupplierReport
                                 true);
                             break;
                         }
-                    case OperationType.PurchaseInvoice:
+                    case OperationType.PurchaseBill:
                         {
                             string purchaseKey = $"PurchaseInvoiceEdit:{guid}";
                             var purchaseTab = TabPanelViewModel.Current?.WorkspaceTabs?.FirstOrDefault(t => t.Key == purchaseKey);
@@ -763,10 +763,10 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Supplier.SupplierReport
                             // invoices are deleted by Id alone.
                             response = await erpApp.Vouchers.CancelVoucherAsync(id, ERPSettingProperty.ActiveSessionId, _currentUser.Id);
                             break;
-                        case OperationType.SalesInvoice:
+                        case OperationType.SaleBill:
                             response = await erpApp.RecoveredSales.CancelSalesInvoiceAsync(id, ERPSettingProperty.ActiveSessionId);
                             break;
-                        case OperationType.PurchaseInvoice:
+                        case OperationType.PurchaseBill:
                             response = await erpApp.PurchaseInvoice.DeleteAsync(id);
                             break;
                         default:

@@ -298,13 +298,13 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Supplier.SupplierReport.V2
                         break;
 
                     case OperationFamily.ReceiptVoucher:
-                        var receipt = await app.AccountTreeReport.GetVoucherAsync(VoucherType.ReceiptVoucher, SelectedEntry.OperationNumber);
+                        var receipt = await app.AccountTreeReport.GetVoucherAsync(VoucherType.Receive, SelectedEntry.OperationNumber);
                         if (receipt.Model != null)
                             new VoucherReport(receipt.Model).Show();
                         break;
 
                     case OperationFamily.ExchangeVoucher:
-                        var exchange = await app.AccountTreeReport.GetVoucherAsync(VoucherType.ExchangeVoucher, SelectedEntry.OperationNumber);
+                        var exchange = await app.AccountTreeReport.GetVoucherAsync(VoucherType.Exchange, SelectedEntry.OperationNumber);
                         if (exchange.Model != null)
                             new VoucherReport(exchange.Model).Show();
                         break;
@@ -321,7 +321,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Supplier.SupplierReport.V2
                             new RecoveredSaleReport(recoveredSale.Model).Show();
                         break;
 
-                    case OperationFamily.ManualRecoveredSales:
+                    case OperationFamily.ManualRecoveredSale:
                         // Manual returns are looked up by number through the index query, and the
                         // first match is used.
                         var reponseSales = await app.ManualRecoveredSales.IndexAsync(new Core.Models.ManualRecoveredSales.FilterModel() { Number = SelectedEntry.OperationNumber });
@@ -457,7 +457,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Supplier.SupplierReport.V2
                     OperationFamily.ExchangeVoucher => TranslationSource.Instance["ExchangeVoucherTitle"],
                     OperationFamily.RecoveredSale => TranslationSource.Instance["RecoveredSaleTitle"],
                     OperationFamily.RecoveredPurchase => TranslationSource.Instance["RecoveredPurchaseTitle"],
-                    OperationFamily.ManualRecoveredSales => Titles.ManualRecoveredSale,
+                    OperationFamily.ManualRecoveredSale => Titles.ManualRecoveredSale,
                     OperationFamily.ManualRecoveredPurchase => Titles.ManualRecoveredPurchase,
                     OperationFamily.StartedBalance => TranslationSource.Instance["StartedBalanceTitle"],
                     OperationFamily.InterBranchTransfer => TranslationSource.Instance["InterBranchTransferTitle"],
