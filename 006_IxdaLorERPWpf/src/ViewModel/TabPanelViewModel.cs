@@ -1188,7 +1188,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel
         {
             get
             {
-                if (!IxdaLorApp.Activity.Allows(Core.Models.Activity.Capability.SalesCommissions))
+                if (!IxdaLorApp.Activity.Allows(Core.Models.Activity.Capability.Commissions))
                     return false;
                 Permissions.AddRange(new List<EnumPermission> { EnumPermission.ViewMarketer, EnumPermission.AddMarketer, EnumPermission.EditMarketer, EnumPermission.DeleteMarketer });
                 return HasPermission(Permissions);
@@ -1198,7 +1198,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel
         {
             get
             {
-                if (!IxdaLorApp.Activity.Allows(Core.Models.Activity.Capability.SalesCommissions))
+                if (!IxdaLorApp.Activity.Allows(Core.Models.Activity.Capability.Commissions))
                     return false;
                 Permissions.AddRange(new List<EnumPermission> { EnumPermission.ViewMarket, EnumPermission.AddMarket, EnumPermission.EditMarket, EnumPermission.DeleteMarket });
                 return HasPermission(Permissions);
@@ -1364,7 +1364,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel
         {
             get
             {
-                if (!IxdaLorApp.Activity.Allows(Core.Models.Activity.Capability.SalesCommissions))
+                if (!IxdaLorApp.Activity.Allows(Core.Models.Activity.Capability.Commissions))
                     return false;
                 Permissions.AddRange(new List<EnumPermission> { EnumPermission.AddGeneralSetting, EnumPermission.DeleteGeneralSetting });
                 return HasPermission(Permissions);

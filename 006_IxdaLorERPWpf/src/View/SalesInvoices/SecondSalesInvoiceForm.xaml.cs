@@ -146,7 +146,7 @@ namespace IxdaLor.ERP.Wpf.View.SalesInvoices
         private void ApplyActivityColumns()
         {
             var hidden = new List<string>();
-            if (!Activity.Allows(Capability.Packaging))
+            if (!Activity.Allows(Capability.PackagingUnits))
                 hidden.AddRange(PackagingColumnNames);
             if (!Activity.Allows(Capability.Inventory))
                 hidden.AddRange(InventoryColumnNames);

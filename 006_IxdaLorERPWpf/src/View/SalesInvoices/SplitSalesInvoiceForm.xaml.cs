@@ -180,7 +180,7 @@ namespace IxdaLor.ERP.Wpf.View.SalesInvoices
         private void ApplyActivityColumns()
         {
             var hidden = new List<string>();
-            if (!Activity.Allows(IxdaLor.ERP.Core.Models.Activity.Capability.Packaging))
+            if (!Activity.Allows(IxdaLor.ERP.Core.Models.Activity.Capability.PackagingUnits))
                 hidden.AddRange(PackagingColumnNames);
             if (!Activity.Allows(IxdaLor.ERP.Core.Models.Activity.Capability.InventoryTracking))
                 hidden.AddRange(InventoryColumnNames);

@@ -61,7 +61,7 @@ namespace IxdaLor.ERP.Wpf.View.Settings
             Keep(TabAutoReorder, _currentUser.HasPermission(EnumPermission.AUTO_REORDER_USER_CONFIG)
                 && IxdaLorApp.Activity.Allows(Core.Models.Activity.Capability.AutoReorder));
             Keep(TabHelpVideo, _currentUser.HasPermission(EnumPermission.HELP_VIDEO_SETTINGS)
-                && IxdaLorApp.Activity.Allows(Core.Models.Activity.Capability.HelpVideo));
+                && IxdaLorApp.Activity.Allows(Core.Models.Activity.Capability.HelpVideos));
             Keep(TabDatePolicy, printOk);
             Keep(TabEventSourcing, printOk
                 && IxdaLorApp.Activity.Allows(Core.Models.Activity.Capability.EventSourcing));

@@ -98,7 +98,7 @@ namespace IxdaLor.ERP.Wpf.View.ShipChandling
             // Packaging and cost names overlap (the average box price and both box-size purchase
             // prices), so a column may be gone already after the permission pass; it then simply
             // fails to match here.
-            if (!Activity.Allows(Capability.Packaging)) hidden.AddRange(PackagingColumnNames);
+            if (!Activity.Allows(Capability.PackagingUnits)) hidden.AddRange(PackagingColumnNames);
             if (!Activity.Allows(Capability.Inventory)) hidden.AddRange(InventoryColumnNames);
             // With both capabilities allowed there is nothing to match, so the grid is left as it
             // is.

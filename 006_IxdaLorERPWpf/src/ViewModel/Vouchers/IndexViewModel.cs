@@ -366,13 +366,13 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Vouchers
         }
 
         /// <summary>
-        /// AnyValue or an unlisted value maps to null, meaning no filter; HeldOnly is true and
-        /// FreeOnly is false.
+        /// AnyValue or an unlisted value maps to null, meaning no filter; Reserved is true and
+        /// NotReserved is false.
         /// </summary>
         private static bool? ToReservedFilter(VoucherReservationFilter filter) => filter switch
         {
-            VoucherReservationFilter.HeldOnly => true,
-            VoucherReservationFilter.FreeOnly => false,
+            VoucherReservationFilter.Reserved => true,
+            VoucherReservationFilter.NotReserved => false,
             _ => null
         };
 

@@ -15,7 +15,5 @@ namespace IxdaLor.ERP.Core.Models.Enums.Vouchers
 
         [Title("NotReserved")]         //ليس محجوز
         NotReserved = 2,
-        [Title("HeldOnly")] HeldOnly,
-        [Title("FreeOnly")] FreeOnly,
     }
 }

@@ -1081,7 +1081,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
 
         private ObservableCollection<ItemSize> _selectedSizes = new ObservableCollection<ItemSize>();
 
-        private bool showBarcodeInItem = IxdaLorApp.ERPSettingProperty.ShowBarcodeInItem && IxdaLorApp.Activity.Allows(Core.Models.Activity.Capability.Barcodes);
+        private bool showBarcodeInItem = IxdaLorApp.ERPSettingProperty.ShowBarcodeInItem && IxdaLorApp.Activity.Allows(Core.Models.Activity.Capability.Barcode);
         private bool showQuantityOfBoxInItem = IxdaLorApp.ERPSettingProperty.ShowQuantityOfBoxInItem && IxdaLorApp.Activity.Allows(Core.Models.Activity.Capability.ShowQuantityOfBox);
         private bool showExpiryDateInItem = IxdaLorApp.ERPSettingProperty.ShowExpiryDateInItem && IxdaLorApp.Activity.Allows(Core.Models.Activity.Capability.ShowExpireDatesAndTrackStock);
         private bool showSecondItemPrice = IxdaLorApp.ERPSettingProperty.ShowSecondItemPrice && IxdaLorApp.Activity.Allows(Core.Models.Activity.Capability.ShowSecondItemPrice);
