@@ -4,6 +4,7 @@ using IxdaLor.ERP.Wpf.Controls;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
 using IxdaLor.ERP.Wpf.ViewModel.Customer;
 using IxdaLor.ERP.Wpf.ViewModel.StartedBalances;
+using IndexViewModel = IxdaLor.ERP.Wpf.ViewModel.StartedBalances.IndexViewModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -75,7 +76,7 @@ namespace IxdaLor.ERP.Wpf.View.Finance
         {
             // Same rule for the nature box: Enter reaches the balance field only after a nature is
             // selected.
-            if (e.Key == Key.Enter && _viewModel.SelectedNature is not null)
+            if (e.Key == Key.Enter && _viewModel.SelectedNature > 0)
                 this.Balance.Focus();
         }
         private void BtnAddCustomer_Click(object sender, RoutedEventArgs e)

@@ -1,6 +1,8 @@
 using IxdaLor.ERP.Wpf.IxdaLorApp;
 using IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item;
 using IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices;
+using IndexViewModel = IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item.IndexViewModel;
+using FormViewModel = IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices.FormViewModel;
 using System.Windows.Controls;
 using System.Windows.Input;
 

@@ -9,6 +9,8 @@ using IxdaLor.ERP.Wpf.IxdaLorApp;
 using IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item;
 using IxdaLor.ERP.Wpf.ViewModel.PurchaseFirstProductos;
 using IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices;
+using IndexViewModel = IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item.IndexViewModel;
+using FormViewModel = IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices.FormViewModel;
 using IxdaLor.ERP.Wpf.ViewModel.SalesInvoices;
 
 namespace IxdaLor.ERP.Wpf.View.Item
