@@ -41,6 +41,7 @@ using System.Windows.Media.Imaging;
 using IxdaLor.ERP.Wpf.ViewModel.Sessions;
 using System.Windows.Threading;
 using System.Threading.Tasks;
+using TalroNex.MVVM.ViewModel;
 
 namespace IxdaLor.ERP.Wpf.ViewModel
 {
