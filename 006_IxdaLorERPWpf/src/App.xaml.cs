@@ -380,7 +380,7 @@ namespace IxdaLor.ERP.Wpf
                 _startWindow?.BeginCrawlTo(
                     20,
                     TranslationSource.Instance["StartupInitializingDatabase"],
-                    estimatedDurationSeconds: 8);
+                    estimatedSeconds: 8);
 
                 // Database:RunMigrations config key (default true).
                 var runMigrations = _host.Services.GetRequiredService<IConfiguration>()
@@ -394,7 +394,7 @@ namespace IxdaLor.ERP.Wpf
                 _startWindow?.BeginCrawlTo(
                     75,
                     TranslationSource.Instance["StartupSeedingInitialDataSeeder"],
-                    estimatedDurationSeconds: 25);
+                    estimatedSeconds: 25);
 
                 // Seed while the current user is forced to anonymous; the flag is
                 // cleared again once seeding is done.

@@ -43,7 +43,7 @@ namespace IxdaLor.ERP.Wpf
             // Several view models share a simple name across namespaces. Full names keep each
             // registration pointing at the intended type.
             services.AddTransient<IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item.IndexViewModel>();
-            services.AddTransient<BoxFormViewModel>();
+            services.AddTransient<IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item.BoxFormViewModel>();
             services.AddTransient<IxdaLor.ERP.Wpf.ViewModel.Login.FormViewModel>();
             services.AddTransient<SecondFormViewModel>();
             services.AddTransient<IxdaLor.ERP.Wpf.ViewModel.TouchSalesInvoice.FormViewModel>();

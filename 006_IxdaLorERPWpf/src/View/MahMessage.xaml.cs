@@ -75,13 +75,8 @@ namespace IxdaLor.ERP.Wpf.View
 
         public async void StopProgressDialog()
         {
-            // The progress dialog is closed before the result message is shown, and only then is
-            // the window closed.
+            // The progress dialog is closed, and only then is the window closed.
             await controller.CloseAsync();
-            if (controller.IsCanceled)
-                await this.ShowMessageAsync("No cupcakes!", "You stopped baking!");
-            else
-                await this.ShowMessageAsync("Cupcakes!", "Your cupcakes are finished! Enjoy!");
             Close();
         }
 

@@ -24,5 +24,8 @@ public enum PurchaseInvoiceViewType : byte
     FourdPurchaseInvoiceView = 4,
 
     [Title("SplitPurchaseInvoiceView")]
-    SplitPurchaseInvoiceView = 5
+    SplitPurchaseInvoiceView = 5,
+
+    [Title("AdditionalPurchaseInvoiceView")]
+    Additional = 6
 }

@@ -74,10 +74,10 @@ namespace IxdaLor.ERP.Wpf.Extentions.Converter
 
 
         /// <summary>
-        /// True for both small-only and mixed settings, so mixed setups take the per-piece path.
+        /// True for the small-size layouts, standard and touch (the setting holds a SalesInvoiceViewType), so they take the per-piece path.
         /// </summary>
         public static bool IsSelectSmallInvoice()
-            => IxdaLorApp.ERPSettingProperty.SalesInvoiceType == (int)SalesInvoiceType.SmallPrice ||
-               IxdaLorApp.ERPSettingProperty.SalesInvoiceType == (int)SalesInvoiceType.BothSmallAndLarge;
+            => IxdaLorApp.ERPSettingProperty.SalesInvoiceType == (int)Core.Models.Enums.SalesInvoiceViewType.SmallSizeInvoice ||
+               IxdaLorApp.ERPSettingProperty.SalesInvoiceType == (int)Core.Models.Enums.SalesInvoiceViewType.SmallSizeTouchInvoice;
     }
 }

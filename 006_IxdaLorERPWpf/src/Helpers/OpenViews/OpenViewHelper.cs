@@ -361,7 +361,7 @@ namespace IxdaLor.ERP.Wpf.Helpers.OpenViews
         /// Opens an item form linked to a purchase invoice form view model. ClothesBoxForm is built
         /// without isOregienOrNot.
         /// </summary>
-        public static ActionTabItem GetAppropriateItemViewFromOtherWindow(Guid Id, ViewModel.ItemComponent.Item.IndexViewModel indexView, ViewModel.PurchaseInvoices.FormViewModel formViewModel, bool isBarcodeNotName, bool isOregienOrNot)
+        public static ActionTabItem GetAppropriateItemViewFromOtherWindow(Guid Id, ViewModel.ItemComponent.Item.IndexViewModel indexView, ViewModel.PurchaseInvoices.FormViewModel formViewModel, bool isBarcodeNotName = false, bool isOregienOrNot = false)
         {
             return IxdaLorApp.ERPSettingProperty.ItemViewType switch
             {
@@ -391,7 +391,7 @@ namespace IxdaLor.ERP.Wpf.Helpers.OpenViews
         /// <summary>
         /// Same mapping as the overload above, for the first-product purchase view model.
         /// </summary>
-        public static ActionTabItem GetAppropriateItemViewFromOtherWindow(Guid Id, ViewModel.ItemComponent.Item.IndexViewModel indexView, ViewModel.PurchaseFirstProductos.FirstFormViewModel formViewModel, bool isBarcodeNotName, bool isOregienOrNot)
+        public static ActionTabItem GetAppropriateItemViewFromOtherWindow(Guid Id, ViewModel.ItemComponent.Item.IndexViewModel indexView, ViewModel.PurchaseFirstProductos.FirstFormViewModel formViewModel, bool isBarcodeNotName, bool isOregienOrNot = false)
         {
             return IxdaLorApp.ERPSettingProperty.ItemViewType switch
             {

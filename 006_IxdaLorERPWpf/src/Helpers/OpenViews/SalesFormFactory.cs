@@ -28,7 +28,7 @@ namespace IxdaLor.ERP.Wpf.Helpers.OpenViews
         /// <summary>
         /// Builds the form for a new invoice, pre-filled with items, which may be null.
         /// </summary>
-        public static UserControl CreateNew(List<InputDetailGridRow> items)
+        public static UserControl CreateNew(List<InputDetailGridRow> items = null)
         {
             // Ship activity always uses the unified form directly
             if (IsShipActivity)

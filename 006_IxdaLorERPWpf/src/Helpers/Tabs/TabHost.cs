@@ -17,7 +17,7 @@ namespace IxdaLor.ERP.Wpf.Helpers.Tabs
         /// <summary>
         /// إضافة شاشة كـ Tab وعرضها. إن لم تكن الشاشة الرئيسية جاهزة، تُفتح كشاشة منبثقة.
         /// </summary>
-        public static WorkspaceTab Open(string key, UserControl content, string title, bool hideSideMenu = false)
+        public static WorkspaceTab Open(string key, UserControl content, string title, bool hideSideMenu = false, bool replace = false)
         {
             // A null content opens nothing, neither a tab nor a window, and returns null.
             if (content == null) return null;
@@ -25,6 +25,7 @@ namespace IxdaLor.ERP.Wpf.Helpers.Tabs
             var panel = TabPanelViewModel.Current;
             if (panel != null)
             {
+                CloseSameKey(panel, key, replace);
                 // Any duplicate handling for the key is done by AddContentTab. This returns
                 // whatever that method gives back.
                 return panel.AddContentTab(key, content, title, hideSideMenu);
@@ -39,7 +40,7 @@ namespace IxdaLor.ERP.Wpf.Helpers.Tabs
         /// <summary>
         /// فتح Tab واستدعاء callback عند إغلاقه (حفظ، Back، أو غيره) — بديل عن ShowDialog()
         /// </summary>
-        public static WorkspaceTab OpenThen(string key, UserControl content, string title, System.Action onClosed, bool hideSideMenu = false)
+        public static WorkspaceTab OpenThen(string key, UserControl content, string title, System.Action onClosed, bool hideSideMenu = false, bool replace = false)
         {
             if (content == null) return null;
 
@@ -53,6 +54,7 @@ namespace IxdaLor.ERP.Wpf.Helpers.Tabs
                 return null;
             }
 
+            CloseSameKey(panel, key, replace);
             var tab = panel.AddContentTab(key, content, title, hideSideMenu);
             // If AddContentTab returns null, onClosed is never called.
             if (tab != null && onClosed != null)
@@ -123,6 +125,14 @@ namespace IxdaLor.ERP.Wpf.Helpers.Tabs
                 if (window != null && !ReferenceEquals(window, System.Windows.Application.Current?.MainWindow) && !(window is Dashboard))
                     window.Close();
             }
+        }
+
+        /// <summary>With replace, the tabs already open under the key close first, so the new content takes their place.</summary>
+        private static void CloseSameKey(TabPanelViewModel panel, string key, bool replace)
+        {
+            if (replace)
+                foreach (var open in panel.WorkspaceTabs.Where(t => t.Key == key).ToList())
+                    panel.CloseWorkspaceTab(open);
         }
 
         private static void OpenAsWindow(UserControl content, string title)

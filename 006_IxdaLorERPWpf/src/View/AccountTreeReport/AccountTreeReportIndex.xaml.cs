@@ -83,12 +83,12 @@ namespace IxdaLor.ERP.Wpf.View.AccountTreeReport
 		{
 			// Each report tab is opened under a fixed key; the view model's account code picks
 			// which accounts are listed.
-			TabHost.Open("CustomersReport", new AccountsReportForm(new IndexViewModel("10301")), TranslationSource.Instance["CustomersReportTabTitle"], isSelected: true);
+			TabHost.Open("CustomersReport", new AccountsReportForm(new IndexViewModel("10301")), TranslationSource.Instance["CustomersReportTabTitle"]);
 		}
 
 		private void SupplierPanelClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
 		{
-			TabHost.Open("SuppliersReport", new AccountsReportForm(new IndexViewModel("20101")), TranslationSource.Instance["SuppliersReportTabTitle"], isSelected: true);
+			TabHost.Open("SuppliersReport", new AccountsReportForm(new IndexViewModel("20101")), TranslationSource.Instance["SuppliersReportTabTitle"]);
 		}
 
 		private void StackPanel_MouseLeftButtonDown_1(object sender, System.Windows.Input.MouseButtonEventArgs e)
@@ -108,7 +108,7 @@ namespace IxdaLor.ERP.Wpf.View.AccountTreeReport
 
 		private void Grid_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
 		{
-			TabHost.Open("InventoryDetailsIndex", new InventoryDetailsIndex(), TranslationSource.Instance["InventoryTabTitle"], isSelected: true);
+			TabHost.Open("InventoryDetailsIndex", new InventoryDetailsIndex(), TranslationSource.Instance["InventoryTabTitle"]);
 		}
 
 		private static ImageBrush GetImageBrush()
@@ -131,22 +131,22 @@ namespace IxdaLor.ERP.Wpf.View.AccountTreeReport
 
 		private void StackPanel_MouseLeftButtonDown_3(object sender, System.Windows.Input.MouseButtonEventArgs e)
 		{
-			TabHost.Open("InventoryDetailsIndex", new InventoryDetailsIndex(), TranslationSource.Instance["InventoryTabTitle"], isSelected: true);
+			TabHost.Open("InventoryDetailsIndex", new InventoryDetailsIndex(), TranslationSource.Instance["InventoryTabTitle"]);
 		}
 
 		private void StackPanel_MouseLeftButtonDown_4(object sender, System.Windows.Input.MouseButtonEventArgs e)
 		{
-			TabHost.Open("OtherCreditorsReport", new AccountsReportForm(new IndexViewModel("201")), TranslationSource.Instance["OtherCreditorsReportTabTitle"], isSelected: true);
+			TabHost.Open("OtherCreditorsReport", new AccountsReportForm(new IndexViewModel("201")), TranslationSource.Instance["OtherCreditorsReportTabTitle"]);
 		}
 
 		private void StackPanel_MouseLeftButtonDown_5(object sender, System.Windows.Input.MouseButtonEventArgs e)
 		{
-			TabHost.Open("DebtorsReport", new AccountsReportForm(new IndexViewModel("103")), TranslationSource.Instance["OtherDebtorsReportTabTitle"], isSelected: true);
+			TabHost.Open("DebtorsReport", new AccountsReportForm(new IndexViewModel("103")), TranslationSource.Instance["OtherDebtorsReportTabTitle"]);
 		}
 
 		private void FixedAssetsPanelClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
 		{
-			TabHost.Open("FixedAssetsReport", new AccountsReportForm(new IndexViewModel("101")), TranslationSource.Instance["FixedAssetsReportTabTitle"], isSelected: true);
+			TabHost.Open("FixedAssetsReport", new AccountsReportForm(new IndexViewModel("101")), TranslationSource.Instance["FixedAssetsReportTabTitle"]);
 		}
 
 		private void ToggleDesign_Click(object sender, System.Windows.RoutedEventArgs e)

@@ -74,10 +74,10 @@ namespace IxdaLor.ERP.Wpf.View.Customer
         {
             // When the tab host runs the action, the list search is run again so the grid reflects
             // the change.
-            TabHost.OpenThen(key, form, title, action: delegate
+            TabHost.OpenThen(key, form, title, onClosed: delegate
             {
                 _viewModel.SearchCommand.ExecuteAsync();
-            }, persist: true);
+            });
         }
 
         private void BtnView_Click(object sender, RoutedEventArgs e)

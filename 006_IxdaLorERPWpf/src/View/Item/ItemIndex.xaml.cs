@@ -42,7 +42,7 @@ namespace IxdaLor.ERP.Wpf.View.Item
         {
             ActionTabItem action = OpenViewHelper.GetAppropriateItemView();
             // Opens the add form as a closable tab whose title comes from the current translation.
-            TabHost.Open(nameof(ItemForm), action.Content, TranslationSource.Instance["AddItemTabTitle"], closable: true);
+            TabHost.Open("ItemForm", action.Content, TranslationSource.Instance["AddItemTabTitle"]);
         }
 
         /// <summary>

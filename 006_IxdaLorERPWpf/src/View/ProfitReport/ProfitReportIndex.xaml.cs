@@ -110,7 +110,7 @@ namespace IxdaLor.ERP.Wpf.View.ProfitReport
         private void OpenDrillDown(ProfitDrillKind kind)
         {
             var view = new ProfitDrillDownForm(_viewModel, kind);
-            TabHost.Open("ProfitDrillDown", view, view.ScreenTitle, reuse: true);
+            TabHost.Open("ProfitDrillDown", view, view.ScreenTitle, replace: true);
         }
 
         private void EarnedDiscountCard_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)

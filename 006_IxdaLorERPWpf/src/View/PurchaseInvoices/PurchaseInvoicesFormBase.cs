@@ -344,7 +344,7 @@ namespace IxdaLor.ERP.Wpf.View.PurchaseInvoices
                                                "ItemForm",
                                                uc,
                                                TranslationSource.Instance["AddItemTabTitle"],
-                                               action: async () =>
+                                               onClosed: async () =>
                                                {
 
                                                    TxtPicePriceControl.Focus();
@@ -357,7 +357,7 @@ namespace IxdaLor.ERP.Wpf.View.PurchaseInvoices
                                                        await _viewModel.AddItemToList.ExecuteAsync();
                                                    }
                                                },
-                                               replaceHeaderIfExists: true
+                                               replace: true
                     );
                 }
                 catch (Exception)
@@ -408,7 +408,7 @@ namespace IxdaLor.ERP.Wpf.View.PurchaseInvoices
                                                          "ItemForm",
                                                          uc,
                                                          TranslationSource.Instance["AddItemTabTitle"],
-                                                         action: async () =>
+                                                         onClosed: async () =>
                                                          {
                                                              TxtPicePriceControl.Focus();
                                                              Keyboard.Focus(BtnAddItemControl);
@@ -417,7 +417,7 @@ namespace IxdaLor.ERP.Wpf.View.PurchaseInvoices
                                                                  await _viewModel.AddProductToList();
                                                              }
                                                          },
-                                                         replaceHeaderIfExists: true
+                                                         replace: true
                               );
                 }
                 catch (Exception)
@@ -514,14 +514,14 @@ namespace IxdaLor.ERP.Wpf.View.PurchaseInvoices
                         "ItemForm",
                         uc,
                         TranslationSource.Instance["AddItemTabTitle"],
-                        action: () =>
+                        onClosed: () =>
                         {
                             flag = false;
                             TxtPicePriceControl.Focus();
                             Keyboard.Focus(BtnAddItemControl);
                             _viewModel.CanSearch = false;
                         },
-                        replaceHeaderIfExists: true
+                        replace: true
                     );
 
                 }
@@ -585,13 +585,13 @@ namespace IxdaLor.ERP.Wpf.View.PurchaseInvoices
                     "ItemForm",
                     uc,
                     TranslationSource.Instance["AddItemTabTitle"],
-                    action: () =>
+                    onClosed: () =>
                     {
 
                         TxtPicePriceControl.Focus();
                         Keyboard.Focus(BtnAddItemControl);
                     },
-                    replaceHeaderIfExists: true
+                    replace: true
                 );
             }
             await Task.CompletedTask;
@@ -616,7 +616,7 @@ namespace IxdaLor.ERP.Wpf.View.PurchaseInvoices
                "PurchaseInvoicesIndex",
                uc,
                TranslationSource.Instance["PurchaseInvoicesListTabTitle"],
-               replaceHeaderIfExists: true
+               replace: true
             );
 
 

@@ -139,10 +139,9 @@ public partial class PurchaseInvoicesImportForm : UserControl, IWindow
     /// </summary>
     private async void Product_KeyDown(bool focesCreate)
     {
-        if (!await _viewModel.GetItemByBarCodeAsync())
+        if (!await _viewModel.GetItemByBarCodeAsync(false))
         {
-            // The focesCreate argument is ignored here; this path always passes true.
-            var itemView = OpenViewHelper.GetAppropriateItemViewFromOtherWindow(Guid.Empty, _itemIndexViewModel, _viewModel, focesCreate: true);
+            var itemView = OpenViewHelper.GetAppropriateItemViewFromOtherWindow(Guid.Empty, _itemIndexViewModel, _viewModel, isBarcodeNotName: true);
             TabHost.OpenThen("ItemForm", itemView.Content, TranslationSource.Instance["AddItemTitle"], RefocusBarcode);
         }
         else
@@ -263,7 +262,7 @@ public partial class PurchaseInvoicesImportForm : UserControl, IWindow
         {
             if (!await _viewModel.FilterItemAsync())
             {
-                var itemView = OpenViewHelper.GetAppropriateItemViewFromOtherWindow(Guid.Empty, _itemIndexViewModel, _viewModel, focesCreate: false);
+                var itemView = OpenViewHelper.GetAppropriateItemViewFromOtherWindow(Guid.Empty, _itemIndexViewModel, _viewModel, isBarcodeNotName: false);
                 TabHost.OpenThen("ItemForm", itemView.Content, TranslationSource.Instance["AddItemTitle"], RefocusBarcode);
                 return;
             }

@@ -40,7 +40,7 @@ namespace IxdaLor.ERP.Wpf.View.SalesInvoices
             if (_viewModel.SelectedSalesInvoice != null)
                 new SalesInvoiceReport(_viewModel, ShipDocumentKind.Invoice);
             else
-                _ = _service.DisplayMessage(Messages.SelectSalesInvoice);
+                _service.DisplayMessage(Messages.SelectSalesInvoice);
         }
 
         private void OpenSalesInvoice_Click(object sender, RoutedEventArgs e)
@@ -49,7 +49,7 @@ namespace IxdaLor.ERP.Wpf.View.SalesInvoices
             // sees the permission message even when no invoice is selected.
             if (!_viewModel.CanReissueInvoice)
             {
-                _ = _service.DisplayMessage(TranslationSource.Instance["NoPermissionMessage"]);
+                _service.DisplayMessage(TranslationSource.Instance["NoPermissionMessage"]);
                 return;
             }
 
@@ -78,9 +78,9 @@ namespace IxdaLor.ERP.Wpf.View.SalesInvoices
                     // reissue, whereas EditSalesInvoice_Click passes true.
                     TabHost.OpenThen(
                         key: key,
-                        view: SalesFormFactory.CreateForEdit(_viewModel.SelectedSalesInvoice.Id, false),
-                        header: TranslationSource.Instance["InsertInvoiceWindowTitle"],
-                        onClose: () => _ = _viewModel.LoadAsync());
+                        content: SalesFormFactory.CreateForEdit(_viewModel.SelectedSalesInvoice.Id, false),
+                        title: TranslationSource.Instance["InsertInvoiceWindowTitle"],
+                        onClosed: () => _ = _viewModel.LoadAsync());
                 }
                 else
                 {
@@ -98,7 +98,7 @@ namespace IxdaLor.ERP.Wpf.View.SalesInvoices
             }
             else
             {
-                _ = _service.DisplayMessage(Messages.SelectSalesInvoice);
+                _service.DisplayMessage(Messages.SelectSalesInvoice);
             }
         }
 
@@ -118,7 +118,7 @@ namespace IxdaLor.ERP.Wpf.View.SalesInvoices
         {
             if (!_viewModel.CanEditeInvoice)
             {
-                _ = _service.DisplayMessage(TranslationSource.Instance["NoPermissionToEditSalesInvoice"]);
+                _service.DisplayMessage(TranslationSource.Instance["NoPermissionToEditSalesInvoice"]);
                 return;
             }
 
@@ -139,13 +139,13 @@ namespace IxdaLor.ERP.Wpf.View.SalesInvoices
                 var view = SalesFormFactory.CreateForEdit(_viewModel.SelectedSalesInvoice.Id, true);
                 TabHost.OpenThen(
                     key: key,
-                    view: view,
-                    header: TranslationSource.Instance["SalesTabTitleSpaced"],
-                    onClose: () => _ = _viewModel.LoadAsync());
+                    content: view,
+                    title: TranslationSource.Instance["SalesTabTitleSpaced"],
+                    onClosed: () => _ = _viewModel.LoadAsync());
             }
             else
             {
-                _ = _service.DisplayMessage(Messages.SelectSalesInvoice);
+                _service.DisplayMessage(Messages.SelectSalesInvoice);
             }
         }
 
@@ -153,7 +153,7 @@ namespace IxdaLor.ERP.Wpf.View.SalesInvoices
         {
             if (_viewModel.SelectedSalesInvoice == null)
             {
-                _ = _service.DisplayMessage(Messages.SelectSalesInvoice);
+                _service.DisplayMessage(Messages.SelectSalesInvoice);
                 return;
             }
 
@@ -170,9 +170,9 @@ namespace IxdaLor.ERP.Wpf.View.SalesInvoices
             var tab = new SplitSalesInvoiceForm(_viewModel.SelectedSalesInvoice.Id, true);
             TabHost.OpenThen(
                 key: key,
-                view: tab,
-                header: TranslationSource.Instance["SplitInvoiceTabTitle"],
-                onClose: () => _ = _viewModel.LoadAsync());
+                content: tab,
+                title: TranslationSource.Instance["SplitInvoiceTabTitle"],
+                onClosed: () => _ = _viewModel.LoadAsync());
         }
 
         private static ImageBrush? GetImageBrush()

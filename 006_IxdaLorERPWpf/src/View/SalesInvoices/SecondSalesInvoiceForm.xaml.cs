@@ -709,7 +709,7 @@ namespace IxdaLor.ERP.Wpf.View.SalesInvoices
 
         private void Button_ItemNearFinishIndex(object sender, RoutedEventArgs e)
         {
-            var window = new ShortcomingForm(new IndexViewModel(this));
+            var window = new ShortcomingForm(new IxdaLor.ERP.Wpf.ViewModel.Shortcomings.IndexViewModel(this));
             window.ShowDialog();
         }
         private void TxtInsertQuantity_TextChanged(object sender, TextChangedEventArgs e)

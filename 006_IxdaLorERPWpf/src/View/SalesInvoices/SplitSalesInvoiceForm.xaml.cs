@@ -150,7 +150,7 @@ namespace IxdaLor.ERP.Wpf.View.SalesInvoices
 
             // The matching columns are copied with ToList first, because removing from Columns
             // while enumerating it would throw.
-            foreach (var column in ItemGrid.Columns.Where(c => CostColumnNames.Contains(c.GetName())).ToList())
+            foreach (var column in ItemGrid.Columns.Where(c => CostColumnNames.Contains(DataGridUtil.GetName(c))).ToList())
             {
                 ItemGrid.Columns.Remove(column);
             }
@@ -186,7 +186,7 @@ namespace IxdaLor.ERP.Wpf.View.SalesInvoices
                 hidden.AddRange(InventoryColumnNames);
             // Neither capability is missing, so all columns stay.
             if (hidden.Count == 0) return;
-            foreach (var column in ItemGrid.Columns.Where(c => hidden.Contains(c.GetName())).ToList())
+            foreach (var column in ItemGrid.Columns.Where(c => hidden.Contains(DataGridUtil.GetName(c))).ToList())
                 ItemGrid.Columns.Remove(column);
         }
 
@@ -746,7 +746,7 @@ namespace IxdaLor.ERP.Wpf.View.SalesInvoices
 
         private void Button_ItemNearFinishIndex(object sender, RoutedEventArgs e)
         {
-            ShortcomingForm shortcomingForm = new ShortcomingForm(new IndexViewModel(this));
+            ShortcomingForm shortcomingForm = new ShortcomingForm(new IxdaLor.ERP.Wpf.ViewModel.Shortcomings.IndexViewModel(this));
             shortcomingForm.ShowDialog();
 
         }

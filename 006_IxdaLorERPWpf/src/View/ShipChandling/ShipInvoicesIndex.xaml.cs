@@ -84,10 +84,10 @@ namespace IxdaLor.ERP.Wpf.View.ShipChandling
                 // onClosed, not right after this call.
                 TabHost.OpenThen(
      key: reissueKey,
-     view: SalesFormFactory.CreateForEdit(_viewModel.SelectedSalesInvoice.Id, false),
-     header: TranslationSource.Instance["InsertInvoiceWindowTitle"],
+     content: SalesFormFactory.CreateForEdit(_viewModel.SelectedSalesInvoice.Id, false),
+     title: TranslationSource.Instance["InsertInvoiceWindowTitle"],
      onClosed: async () => await _viewModel.LoadAsync(),
-     reuse: true
+     replace: true
  );
                 return;
             }
@@ -137,10 +137,10 @@ namespace IxdaLor.ERP.Wpf.View.ShipChandling
             // factory as edit, passing true.
             TabHost.OpenThen(
                 key: key,
-                view: SalesFormFactory.CreateForEdit(_viewModel.SelectedSalesInvoice.Id, true),
-                header: TranslationSource.Instance["SplitInvoiceTabTitle"],
+                content: SalesFormFactory.CreateForEdit(_viewModel.SelectedSalesInvoice.Id, true),
+                title: TranslationSource.Instance["SplitInvoiceTabTitle"],
                 onClosed: () => { _ = _viewModel.LoadAsync(); },
-                reuse: true
+                replace: true
             );
         }
         private async void EditSalesInvoice_Click(object sender, RoutedEventArgs e)
@@ -169,10 +169,10 @@ namespace IxdaLor.ERP.Wpf.View.ShipChandling
 
                 TabHost.OpenThen(
     key: editKey,
-    view: SalesFormFactory.CreateForEdit(_viewModel.SelectedSalesInvoice.Id, true),
-    header: TranslationSource.Instance["SalesTabTitleSpaced"],
+    content: SalesFormFactory.CreateForEdit(_viewModel.SelectedSalesInvoice.Id, true),
+    title: TranslationSource.Instance["SalesTabTitleSpaced"],
     onClosed: async () => await _viewModel.LoadAsync(),
-    reuse: true
+    replace: true
 );
                 return;
             }

@@ -80,7 +80,7 @@ namespace IxdaLor.ERP.Wpf.View.ShipChandling
             // Users holding the cost-column permission keep every column; otherwise the matching
             // columns are removed from the grid outright, not collapsed, so nothing later in this
             // form can show them again.
-            if (Service.WpfCurrentUser.Shared.HasPermission((int)EnumPermission.SalesInvoice_SubTotalPurchasePriceColumn))
+            if (Service.WpfCurrentUser.Shared.HasPermission(EnumPermission.SalesInvoice_SubTotalPurchasePriceColumn))
                 return;
 
             // ToList takes a snapshot first because removing from ItemGrid.Columns while the Where
@@ -796,7 +796,7 @@ namespace IxdaLor.ERP.Wpf.View.ShipChandling
         }
         private void Button_ItemNearFinishIndex(object sender, RoutedEventArgs e)
         {
-            var wnd = new ShortcomingForm(new IndexViewModel(this));
+            var wnd = new ShortcomingForm(new IxdaLor.ERP.Wpf.ViewModel.Shortcomings.IndexViewModel(this));
             wnd.ShowDialog();
         }
         #endregion

@@ -450,8 +450,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Customer
                     var balanceResponse = await appForBalance.StartedBalances.AddOpeningBalanceFromImportedCustomersAsync(
                         customers,
                         userId,
-                        createdByName,
-                        requireOpenActivePeriod: true);
+                        createdByName);
 
                     if (!balanceResponse.IsValid)
                     {
@@ -565,8 +564,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Customer
                     var balanceResponse = await appForBalance.StartedBalances.AddOpeningBalanceFromImportedCustomersAsync(
                         customers,
                         userId,
-                        createdByName,
-                        requireOpenActivePeriod: true);
+                        createdByName);
 
                     if (!balanceResponse.IsValid)
                     {
@@ -700,8 +698,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Customer
                         balanceResponse = await appForBalance.StartedBalances.AddOpeningBalanceFromImportedCustomersAsync(
                             balanceImports,
                             _currentUser.Id,
-                            createdByName,
-                            requireOpenActivePeriod: true);
+                            createdByName);
                     }
 
                     // The indicator is closed before the result message appears. The finally block

@@ -6,6 +6,7 @@ using IxdaLor.ERP.Core.Models.Enums.ItemDamages;
 using IxdaLor.ERP.Core.Models.InventoryDetails;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
 using IxdaLor.ERP.Core.Models.RecoveredPurchases;
+using FilterModel = IxdaLor.ERP.Core.Models.InventoryDetails.FilterModel;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Wpf.Extentions.Converter;

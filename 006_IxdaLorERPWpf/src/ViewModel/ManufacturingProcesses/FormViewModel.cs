@@ -20,6 +20,8 @@ using IxdaLor.ERP.Wpf.IxdaLorApp;
 using IxdaLor.ERP.Wpf.View.ManufacturingExpenses;
 using IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
+using InputModel = IxdaLor.ERP.Core.Models.ManufacturingProcesses.InputModel;
+using OutputModel = IxdaLor.ERP.Core.Models.ManufacturingProcesses.OutputModel;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Wpf.Localization;
 

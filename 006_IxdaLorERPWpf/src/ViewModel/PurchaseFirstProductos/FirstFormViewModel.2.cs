@@ -542,7 +542,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseFirstProductos
                 if (ItemSelectedRow != null && ItemRows.Count > 0)
                 {
                     // Starts without awaiting. The unit list fills in later.
-                    GetItemMeasureUnitAsync(ItemSelectedRow.Item.Key).GetAwaiter();
+                    OnSelectedItemChange().GetAwaiter();
                     ItemSeacrchValue = ItemSelectedRow.Item.Value;
                     CurrentItem = ItemSelectedRow.Item.Value;
                 }

@@ -449,12 +449,12 @@ public partial class FirstFormViewModel : NotifyPropertyChanged
             // The save is tied to the active session.
             model.SessionId = ERPSettingProperty.ActiveSessionId;
 
-            var DateNow = DateTime.Now;
+            var DateNow = System.DateTime.Now;
             var Time = new TimeSpan(DateNow.Hour, DateNow.Minute, DateNow.Second);
             // The date the user picked is kept, and its time of day is replaced with the current
             // clock time to the second. For example, a date of 3 May with a save at 14:05:09 gives
             // 3 May 14:05:09. This overwrites the Date assigned earlier.
-            var DateTime = new DateTime(Date.Year, Date.Month, Date.Day, DateNow.Hour, DateNow.Minute, DateNow.Second);
+            var DateTime = new System.DateTime(Date.Year, Date.Month, Date.Day, DateNow.Hour, DateNow.Minute, DateNow.Second);
 
             model.Date = DateTime;
 
@@ -654,9 +654,9 @@ public partial class FirstFormViewModel : NotifyPropertyChanged
 
             model.SessionId = ERPSettingProperty.ActiveSessionId;
 
-            var DateNow = DateTime.Now;
+            var DateNow = System.DateTime.Now;
             var Time = new TimeSpan(DateNow.Hour, DateNow.Minute, DateNow.Second);
-            var DateTime = new DateTime(Date.Year, Date.Month, Date.Day, DateNow.Hour, DateNow.Minute, DateNow.Second);
+            var DateTime = new System.DateTime(Date.Year, Date.Month, Date.Day, DateNow.Hour, DateNow.Minute, DateNow.Second);
 
             model.Date = DateTime;
 
@@ -851,9 +851,9 @@ public partial class FirstFormViewModel : NotifyPropertyChanged
 
             model.SessionId = ERPSettingProperty.ActiveSessionId;
 
-            var DateNow = DateTime.Now;
+            var DateNow = System.DateTime.Now;
             var Time = new TimeSpan(DateNow.Hour, DateNow.Minute, DateNow.Second);
-            var DateTime = new DateTime(Date.Year, Date.Month, Date.Day, DateNow.Hour, DateNow.Minute, DateNow.Second);
+            var DateTime = new System.DateTime(Date.Year, Date.Month, Date.Day, DateNow.Hour, DateNow.Minute, DateNow.Second);
 
             model.Date = DateTime;
 

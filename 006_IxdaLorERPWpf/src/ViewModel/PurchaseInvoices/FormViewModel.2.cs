@@ -657,7 +657,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
                     // into the search box and the current item.
                     if (ItemSelectedRow != null && ItemRows.Count > 0)
                     {
-                        GetItemMeasureUnitAsync(ItemSelectedRow.Item.Key).GetAwaiter();
+                        LoadSelectedItemMeasureUnitsAsync().GetAwaiter();
                         ItemSeacrchValue = ItemSelectedRow.Item.Value;
                         CurrentItem=ItemSelectedRow.Item.Value;
                     }

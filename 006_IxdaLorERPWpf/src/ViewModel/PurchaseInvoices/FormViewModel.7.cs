@@ -68,7 +68,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
 
                     // Only the Additional view type uses a locker. Every other view clears the
                     // locker fields to null instead of leaving a previous item's locker shown.
-                    if (ERPSettingProperty.PurchaseInvoiceViewType == viewType.Additional)
+                    if (ERPSettingProperty.PurchaseInvoiceViewType == (byte)PurchaseInvoiceViewType.Additional)
                     {
                         if (response.Model.LockerId.HasValue)
                         {

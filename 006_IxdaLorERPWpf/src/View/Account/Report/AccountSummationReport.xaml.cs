@@ -4,6 +4,7 @@ using IxdaLor.ERP.Wpf.Helpers.Reports;
 using IxdaLor.ERP.Wpf.Localization;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
 using IxdaLor.ERP.Wpf.ViewModel.AccountTreeReport;
+using IxdaLor.ERP.Wpf.View.AccountDetail.Report;
 using System.Windows;
 
 namespace IxdaLor.ERP.Wpf.View.Account.Report

@@ -256,7 +256,7 @@ namespace IxdaLor.ERP.Wpf.View.Item.Report
         /// </summary>
         public async Task GetInventoryAdjustmentDetailAsync()
         {
-            ItemMovementReport reportSource = new ItemMovementReport();
+            ReportDatasets.ItemMovementReport reportSource = new ReportDatasets.ItemMovementReport();
 
             InventoryAdjustmentDetal = new DataTable();
 

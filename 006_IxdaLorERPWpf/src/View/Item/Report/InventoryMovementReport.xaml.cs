@@ -51,7 +51,7 @@ namespace IxdaLor.ERP.Wpf.View.Item.Report
         /// </summary>
         public async Task GetGridListAsync()
         {
-            ItemMovementReport reportSource = new ItemMovementReport();
+            ReportDatasets.ItemMovementReport reportSource = new ReportDatasets.ItemMovementReport();
             inventoryMovementDetal = new DataTable();
 
             // Names, types and index order must match the "InventoryMovementReport" dataset in the
@@ -110,7 +110,7 @@ namespace IxdaLor.ERP.Wpf.View.Item.Report
         /// </summary>
         public async Task GetInventoryMovementDetailAsync()
         {
-            ItemMovementReport reportSource = new ItemMovementReport();
+            ReportDatasets.ItemMovementReport reportSource = new ReportDatasets.ItemMovementReport();
 
             inventoryMovementDetal = new DataTable();
 

@@ -54,7 +54,7 @@ namespace IxdaLor.ERP.Wpf.View.PurchaseInvoices.Report
 
             _purchaseInvoice = _viewModel.PurchaseInvoice;
 
-            var _dssale = new PurchasInvoiceReport();
+            var _dssale = new ReportDatasets.PurchasInvoiceReport();
              PurchaseInvoicedetail = new DataTable();
             PurchaseInvoicedetail.Columns.Add("ExpiryDate", System.Type.GetType("System.String"));
             PurchaseInvoicedetail.Columns.Add("Quantity", System.Type.GetType("System.Decimal"));

@@ -486,8 +486,7 @@ namespace IxdaLor.ERP.Wpf.View.TouchSalesInvoice.SecondTouchSalesInvoice
                 {
                     // If no parent window or SecoundTouch, create a new tab directly
                     TabHost.Open($"SalesInvoicesForm", new SecondTabView()
-                        , TranslationSource.Instance["SalesInvoiceTitle"]
-                        , allowDuplicate: true);
+                        , TranslationSource.Instance["SalesInvoiceTitle"]);
                 }
             }
             catch (Exception ex)
@@ -763,7 +762,7 @@ namespace IxdaLor.ERP.Wpf.View.TouchSalesInvoice.SecondTouchSalesInvoice
         private void Button_Click_10(object sender, RoutedEventArgs e)
         {
             var recoveredSaleInfo = OpenViewHelper.GetAppropriateRecoveredSaleView();
-            var win = new Window { Title = recoveredSaleInfo.WindowTitle };
+            var win = new Window { Title = recoveredSaleInfo.Title };
             win.Content = recoveredSaleInfo.View;
             win.Icon = ImageExtentsion.GetImageSource("logo_1.png");
             win.Background = _services.GetImageBrush();

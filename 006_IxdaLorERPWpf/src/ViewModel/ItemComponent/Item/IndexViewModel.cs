@@ -113,6 +113,10 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
             _services = new IxdaLorApp.ERPServices();
             Pagination = new PaginationState(ReloadAsync);
         }
+        public IndexViewModel(IWindow window)
+            : this(window, ServiceProviderHelper.ServiceProvider.GetRequiredService<IxdaLor.ERP.Wpf.Helpers.ImportJalnolix.Connect>())
+        {
+        }
         public IndexViewModel(IWindow window, IxdaLor.ERP.Wpf.Helpers.ImportJalnolix.Connect jalnolixConnect)
         {
             var _mediator = ServiceProviderHelper.ServiceProvider.GetRequiredService<IMediator>();

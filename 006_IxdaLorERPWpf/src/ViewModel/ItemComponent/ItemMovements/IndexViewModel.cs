@@ -5,6 +5,7 @@ using IxdaLor.ERP.Core.Models.Enum.ItemMovements;
 using IxdaLor.ERP.Core.Models.Enums.ItemDamages;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
 using IxdaLor.ERP.Core.Models.ItemComponent.ItemMovement;
+using OutputModel = IxdaLor.ERP.Core.Models.ItemComponent.ItemMovement.OutputModel;
 using IxdaLor.ERP.Core.Models.Pagination;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;

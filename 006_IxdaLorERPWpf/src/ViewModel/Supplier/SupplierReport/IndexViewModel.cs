@@ -623,7 +623,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Supplier.SupplierReport
                                 return;
                             }
                             TabHost.Open(saleKey,
-                                SalesFormFactory.CreateForEdit(guid, isSimplified: true),
+                                SalesFormFactory.CreateForEdit(guid),
                                 TranslationSource.Instance["SalesTabTitleSpaced"],
                                 true);
                             break;
@@ -637,7 +637,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Supplier.SupplierReport
                                 TabPanelViewModel.Current!.SelectedWorkspaceTab = purchaseTab;
                                 return;
                             }
-                            var purchaseForm = OpenViewHelper.CreatePurchaseInvoiceView(forEdit: guid, _viewModel: new PurchaseInvoices.IndexViewModel(null));
+                            var purchaseForm = OpenViewHelper.CreatePurchaseInvoiceView(guid, false, new PurchaseInvoices.IndexViewModel(null));
                             TabHost.Open(purchaseKey,
                                 purchaseForm,
                                 TranslationSource.Instance["EditPurchaseInvoiceTabTitle"],
@@ -880,12 +880,12 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Supplier.SupplierReport
             {
                 var sheet = excel.Workbook.Worksheets.Add(TranslationSource.Instance["SupplierReportSheetName"]);
 
-                sheet.Columns[1].Width = 20;
-                sheet.Columns[2].Width = 15;
-                sheet.Columns[3].Width = 15;
-                sheet.Columns[4].Width = 15;
-                sheet.Columns[5].Width = 15;
-                sheet.Columns[6].Width = 15;
+                sheet.Column(1).Width = 20;
+                sheet.Column(2).Width = 15;
+                sheet.Column(3).Width = 15;
+                sheet.Column(4).Width = 15;
+                sheet.Column(5).Width = 15;
+                sheet.Column(6).Width = 15;
 
                 // Rows 1 and 2 hold the supplier name and period, and row 3 holds the column
                 // headers. The period comes from the current StartDate and EndDate properties, not
