@@ -3,7 +3,10 @@ using Microsoft.AspNetCore.Mvc;
 using IxdaLor.ERP.Application.Handlers.AccountTransfer.Commands.Cancel;
 using IxdaLor.ERP.Application.Handlers.AccountTransfer.Commands.Create;
 using IxdaLor.ERP.Application.Handlers.AccountTransfer.Commands.Update;
+using IxdaLor.ERP.Application.Handlers.AccountTransfer.Queries.Filter;
 using IxdaLor.ERP.Application.Handlers.AccountTransfer.Queries.GetAccountTransfers;
+using IxdaLor.ERP.Application.Handlers.AccountTransfer.Queries.GetForEdit;
+using IxdaLor.ERP.Application.Handlers.AccountTransfer.Queries.Preload;
 using IxdaLor.ERP.Core.Models.AccountTransfer;
 using IxdaLor.ERP.Core.Shared;
 
@@ -28,6 +31,27 @@ public class AccountTransferController : ApiController
         [FromQuery] FilterModel filter)
     {
         var result = await _mediator.Send(new GetAccountTransfersQuery(filter));
+        return Ok(result);
+    }
+
+    [HttpGet("filter")]
+    public async Task<ActionResult<Response<IEnumerable<OutputModel>>>> Filter([FromQuery] FilterModel filter)
+    {
+        var result = await _mediator.Send(new FilterAccountTransfersQuery(filter));
+        return Ok(result);
+    }
+
+    [HttpGet("preload")]
+    public async Task<ActionResult<Response<PreLoadModel>>> Preload()
+    {
+        var result = await _mediator.Send(new PreloadAccountTransferQuery());
+        return Ok(result);
+    }
+
+    [HttpGet("{id:guid}")]
+    public async Task<ActionResult<Response<OutputModel>>> GetForEdit(Guid id)
+    {
+        var result = await _mediator.Send(new GetAccountTransferForEditQuery(id));
         return Ok(result);
     }
 
