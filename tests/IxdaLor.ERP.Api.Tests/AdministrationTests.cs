@@ -206,6 +206,28 @@ public class AdministrationTests(ApiFactory api) : IClassFixture<ApiFactory>
     }
 
     [Fact]
+    public async Task Help_videos_are_filtered_and_shown_by_screen_for_the_companys_activity_domain()
+    {
+        var (client, _) = await AdminAsync();
+        async Task<string> Video(string screen, string title, int category, int domain) => (string)(await Books.OkAsync(client.PostAsJsonAsync("api/HelpVideo",
+            new { ScreenKey = screen, Title = title, FileName = title + ".mp4", Category = category, Domain = domain })))["id"]!;
+        var (add, pharmacy, cleaning) = (await Video("Vouchers", "إضافة سند", 1, 0), await Video("Vouchers", "عرض الأدوية", 0, 1), await Video("Vouchers", "عرض المنظفات", 0, 2));
+        await Video("Items", "إضافة صنف", 1, 0);
+        Assert.Equal(3, (await AdminCalls.ListAsync(client.GetAsync("api/HelpVideo/filter?ScreenKey=Vouchers"))).Count);
+
+        await Books.OkAsync(client.PutAsJsonAsync("api/Setting", new { Key = "ActivityDomain", Value = "1", Scope = 0 }));
+        Assert.Equal(new[] { pharmacy, add }, (await AdminCalls.ListAsync(client.GetAsync("api/HelpVideo/screen/Vouchers"))).Select(v => (string)v!["id"]!));
+
+        await Books.OkAsync(client.PutAsJsonAsync($"api/HelpVideo/{add}", new { ScreenKey = "Items", Title = "إضافة سند قبض", FileName = "add.mp4", Category = 1 }));
+        Assert.Equal("إضافة سند قبض", (string)(await Books.OkAsync(client.GetAsync($"api/HelpVideo/{add}")))["title"]!);
+        await Books.OkAsync(client.DeleteAsync($"api/HelpVideo/{pharmacy}"));
+        Assert.Empty(await AdminCalls.ListAsync(client.GetAsync("api/HelpVideo/screen/Vouchers")));
+        Assert.Equal(Messages.HelpVideoNotFound, await Books.RefusedAsync(client.GetAsync($"api/HelpVideo/{pharmacy}")));
+        await Books.OkAsync(client.PutAsJsonAsync("api/Setting", new { Key = "ActivityDomain", Value = "0", Scope = 0 }));
+        Assert.Equal(new[] { cleaning }, (await AdminCalls.ListAsync(client.GetAsync("api/HelpVideo/screen/Vouchers"))).Select(v => (string)v!["id"]!));
+    }
+
+    [Fact]
     public async Task Company_info_is_saved_and_loaded_back()
     {
         var (client, _) = await AdminAsync();

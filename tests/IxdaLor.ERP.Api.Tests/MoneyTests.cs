@@ -82,6 +82,35 @@ public class MoneyTests(ApiFactory api) : IClassFixture<ApiFactory>
     }
 
     [Fact]
+    public async Task Voucher_is_found_for_edit_edited_with_its_ledger_and_cancelled_once()
+    {
+        var client = await api.SignedInClientAsync();
+        var (number, customer, treasury) = await VoucherPreloadAsync(client, Receive);
+        var (customerBefore, treasuryBefore) = (await client.BalanceAsync(customer), await client.BalanceAsync(treasury));
+        object Voucher(decimal value) => new
+        {
+            Number = number, Type = Receive, Date = Books.Now, Value = value, Paid = value, Note = "دفعة", TargetAccountId = customer, PaymentAccountId = treasury
+        };
+        await client.PostOkAsync("api/Voucher", Voucher(500m));
+        var filter = $"api/Voucher/filter?type={Receive}&StartDate={Books.Today}&EndDate={Books.Today}";
+        var id = (string)(await client.GetOkAsync(filter)).AsArray().Single(v => (int)v!["number"]! == number)!["id"]!;
+        var read = await client.GetOkAsync($"api/Voucher/{id}");
+        Assert.Equal((500m, customer), ((decimal)read["value"]!, (string)read["targetAccountId"]!));
+
+        var edited = await Books.OkAsync(client.PutAsJsonAsync($"api/Voucher/{id}", Voucher(300m)));
+
+        Assert.Equal(customerBefore - 300m, (decimal)edited["item1"]!);
+        Assert.Equal((customerBefore - 300m, treasuryBefore + 300m), (await client.BalanceAsync(customer), await client.BalanceAsync(treasury)));
+        var ledger = (await client.GetOkAsync($"api/Account/{treasury}/ledger?startDate={Books.Today}&endDate={Books.Today}"))["entries"]!.AsArray();
+        Assert.Equal((200m, treasuryBefore + 300m), ((decimal)ledger.Last()!["creditor"]!, (decimal)ledger.Last()!["balance"]!));
+
+        await Books.OkAsync(client.PostAsync($"api/Voucher/{id}/cancel", null));
+        Assert.Equal((customerBefore, treasuryBefore), (await client.BalanceAsync(customer), await client.BalanceAsync(treasury)));
+        Assert.True((bool)(await client.GetOkAsync(filter)).AsArray().Single(v => (string)v!["id"]! == id)!["isCancel"]!);
+        Assert.Equal(Messages.CannotCancelvoucher, await Books.RefusedAsync(client.PostAsync($"api/Voucher/{id}/cancel", null)));
+    }
+
+    [Fact]
     public async Task Transfer_vouchers_pay_an_account_from_the_treasury_and_receive_from_it()
     {
         var client = await api.SignedInClientAsync();
@@ -117,16 +146,38 @@ public class MoneyTests(ApiFactory api) : IClassFixture<ApiFactory>
     }
 
     [Fact]
-    public async Task Account_transfer_moves_its_value_and_is_updated_and_cancelled()
+    public async Task Transfer_voucher_is_cancelled_and_its_value_returns()
+    {
+        var client = await api.SignedInClientAsync();
+        var water = await client.OpenAccountAsync("401", "فواتير المياه");
+        var preload = await client.GetOkAsync($"api/TransferVoucher/preload?type={Exchange}");
+        var treasury = Books.IdOf(preload["paymentAccounts"]!, Books.Treasury);
+        var treasuryBefore = await client.BalanceAsync(treasury);
+        await client.PostOkAsync("api/TransferVoucher", new
+        {
+            Number = (int)preload["maxNumber"]!, Type = Exchange, Date = Books.Now, Value = 60m, Paid = 60m, TargetAccountId = water, PaymentAccountId = treasury
+        });
+        var list = $"api/TransferVoucher?type={Exchange}&StartDate={Books.Today}&EndDate={Books.Today}";
+        var id = (string)(await client.GetOkAsync(list)).AsArray().Single(v => (string)v!["targetAccountName"]! == "فواتير المياه")!["id"]!;
+
+        await Books.OkAsync(client.PostAsync($"api/TransferVoucher/{id}/cancel", null));
+
+        Assert.Equal((0m, treasuryBefore), (await client.BalanceAsync(water), await client.BalanceAsync(treasury)));
+        Assert.True((bool)(await client.GetOkAsync(list)).AsArray().Single(v => (string)v!["id"]! == id)!["isCancel"]!);
+    }
+
+    [Fact]
+    public async Task Account_transfer_takes_the_preloaded_number_moves_its_value_is_found_updated_and_cancelled()
     {
         var client = await api.SignedInClientAsync();
         var debit = await client.OpenAccountAsync("201", "أمانات الموظفين");
         var credit = await client.OpenAccountAsync("202", "جاري الشريك");
         var user = new JwtSecurityTokenHandler().ReadJwtToken(client.DefaultRequestHeaders.Authorization!.Parameter)
             .Claims.First(c => c.Type.EndsWith("nameidentifier")).Value;
+        var number = (int)(await client.GetOkAsync("api/AccountTransfer/preload"))["maxNumber"]!;
         object Transfer(decimal value) => new
         {
-            Number = 1, Date = Books.Now, Value = value, Note = "تسوية", DebitAccountId = debit, CreditAccountId = credit, UserId = user
+            Number = number, Date = Books.Now, Value = value, Note = "تسوية", DebitAccountId = debit, CreditAccountId = credit, UserId = user
         };
 
         var transfer = await client.PostOkAsync("api/AccountTransfer", Transfer(70m));
@@ -134,6 +185,11 @@ public class MoneyTests(ApiFactory api) : IClassFixture<ApiFactory>
         Assert.Equal((70m, -70m), (await client.BalanceAsync(debit), await client.BalanceAsync(credit)));
         Assert.Contains((await client.GetOkAsync($"api/AccountTransfer?StartDate={Books.Today}&EndDate={Books.Today}")).AsArray(),
             t => (string)t!["id"]! == id && (string)t["debitAccountName"]! == "أمانات الموظفين");
+        Assert.Equal(number + 1, (int)(await client.GetOkAsync("api/AccountTransfer/preload"))["maxNumber"]!);
+        Assert.Contains((await client.GetOkAsync($"api/AccountTransfer/filter?StartDate={Books.Today}&EndDate={Books.Today}")).AsArray(),
+            t => (string)t!["id"]! == id && (int)t["number"]! == number);
+        var read = await client.GetOkAsync($"api/AccountTransfer/{id}");
+        Assert.Equal((70m, debit, "جاري الشريك"), ((decimal)read["value"]!, (string)read["debitAccountId"]!, (string)read["creditAccountName"]!));
 
         await Books.OkAsync(client.PutAsJsonAsync($"api/AccountTransfer/{id}", Transfer(40m)));
         Assert.Equal((40m, -40m), (await client.BalanceAsync(debit), await client.BalanceAsync(credit)));
@@ -142,7 +198,7 @@ public class MoneyTests(ApiFactory api) : IClassFixture<ApiFactory>
         Assert.Equal((0m, 0m), (await client.BalanceAsync(debit), await client.BalanceAsync(credit)));
         Assert.Equal(Messages.CannotCancelvoucher, await Books.RefusedAsync(client.PostAsync($"api/AccountTransfer/{id}/cancel", null)));
         Assert.Equal("لا يمكن التحويل من حساب إلى نفسه — اختر حسابين مختلفين", await Books.RefusedAsync(client.PostAsJsonAsync("api/AccountTransfer",
-            new { Number = 2, Date = Books.Now, Value = 5m, DebitAccountId = debit, CreditAccountId = debit, UserId = user })));
+            new { Number = number + 1, Date = Books.Now, Value = 5m, DebitAccountId = debit, CreditAccountId = debit, UserId = user })));
     }
 
     [Fact]

@@ -68,7 +68,7 @@ public class PartiesTests(ApiFactory api) : IClassFixture<ApiFactory>
     }
 
     [Fact]
-    public async Task Market_opens_its_account_and_customer_is_numbered_read_updated_and_deleted()
+    public async Task Market_opens_its_account_and_customer_is_numbered_filtered_read_updated_and_deleted()
     {
         var client = await api.SignedInClientAsync();
         var street = await StreetAsync(client);
@@ -88,6 +88,7 @@ public class PartiesTests(ApiFactory api) : IClassFixture<ApiFactory>
 
         var page = await client.GetOkAsync("api/Market?CurrentPage=1&PageSize=10&Name=" + Uri.EscapeDataString("الثلاثاء"));
         Assert.Equal(new[] { id }, page["data"]!.AsArray().Select(m => Id(m!)));
+        Assert.Equal(new[] { id }, (await client.GetOkAsync("api/Market/filter?Name=" + Uri.EscapeDataString("الثلاثاء")))["data"]!.AsArray().Select(m => Id(m!)));
         await Books.OkAsync(client.PutAsJsonAsync($"api/Market/{id}", Market("سوق الثلاثاء الكبير", 1)));
         var read = await client.GetOkAsync($"api/Market/{id}");
         Assert.Equal(("سوق الثلاثاء الكبير", 1), ((string)read["name"]!, (int)read["classification"]!));
@@ -98,7 +99,7 @@ public class PartiesTests(ApiFactory api) : IClassFixture<ApiFactory>
     }
 
     [Fact]
-    public async Task Marketer_is_paged_read_updated_and_deleted()
+    public async Task Marketer_is_paged_filtered_read_updated_and_deleted()
     {
         var client = await api.SignedInClientAsync();
         var street = await StreetAsync(client);
@@ -115,6 +116,7 @@ public class PartiesTests(ApiFactory api) : IClassFixture<ApiFactory>
 
         var page = await client.GetOkAsync("api/Marketer?CurrentPage=2&PageSize=1");
         Assert.Equal((2, 1), ((int)page["total"]!, page["data"]!.AsArray().Count));
+        Assert.Equal(new[] { id }, (await client.GetOkAsync("api/Marketer/filter?Name=" + Uri.EscapeDataString("سعيد")))["data"]!.AsArray().Select(m => Id(m!)));
         await Books.OkAsync(client.PutAsJsonAsync($"api/Marketer/{id}", Marketer("مندوب سعيد علي", number, 2)));
         var read = await client.GetOkAsync($"api/Marketer/{id}");
         Assert.Equal(("مندوب سعيد علي", 2, city), ((string)read["name"]!, (int)read["classification"]!, (string)read["marketingArea"]!["key"]!));

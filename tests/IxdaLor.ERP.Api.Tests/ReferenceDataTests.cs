@@ -187,4 +187,41 @@ public class ReferenceDataTests(ApiFactory api) : IClassFixture<ApiFactory>
         Assert.Empty(await AdminCalls.ListAsync(client.GetAsync("api/ItemGroup")));
         Assert.Equal(Messages.itemGroupnotfound, await Books.RefusedAsync(client.GetAsync($"api/ItemGroup/{id}")));
     }
+
+    [Fact]
+    public async Task Fast_menu_is_created_listed_renamed_and_deleted()
+    {
+        var client = await api.SignedInClientAsync();
+        var id = Id(await Books.OkAsync(client.PostAsJsonAsync("api/FastMenu", new { Name = "مشروبات" })));
+        Assert.Equal(new[] { "مشروبات" }, (await AdminCalls.ListAsync(client.GetAsync("api/FastMenu"))).Select(m => (string)m!["name"]!));
+
+        await Books.OkAsync(client.PutAsJsonAsync($"api/FastMenu/{id}", new { Name = "مشروبات باردة" }));
+        Assert.Equal("مشروبات باردة", (string)(await Books.OkAsync(client.GetAsync($"api/FastMenu/{id}")))["name"]!);
+        Assert.Equal(new[] { id }, (await Books.OkAsync(client.GetAsync("api/FastMenu/preload")))["fastMenus"]!.AsArray().Select(m => Id(m!)));
+
+        await Books.OkAsync(client.DeleteAsync($"api/FastMenu/{id}"));
+        Assert.Equal(Messages.FastMenunotfound, await Books.RefusedAsync(client.GetAsync($"api/FastMenu/{id}")));
+        Assert.Empty(await AdminCalls.ListAsync(client.GetAsync("api/FastMenu")));
+    }
+
+    [Fact]
+    public async Task Payment_method_opens_its_account_under_its_bank_is_renamed_moved_and_deleted()
+    {
+        var client = await api.SignedInClientAsync();
+        var bank = Id(await Books.OkAsync(client.PostAsJsonAsync("api/Bank", new { Name = "بنك الأمان" })));
+        var defaultBank = AdminCalls.KeyOf((await Books.OkAsync(client.GetAsync("api/PaymentMethod")))["banks"]!.AsArray(), Titles.DefaultBank);
+        var id = Id(await Books.OkAsync(client.PostAsJsonAsync($"api/PaymentMethod?bankId={bank}", new { Name = "بطاقة الأمان", BankAccountNumber = "7001", DiscountPercentage = 2m })));
+        var account = AdminCalls.KeyOf(await AdminCalls.ListAsync(client.GetAsync("api/Account")), "بطاقة الأمان");
+        Assert.StartsWith("10202", (string)(await Books.OkAsync(client.GetAsync($"api/Account/{account}")))["number"]!);
+        Assert.Contains((await Books.OkAsync(client.GetAsync("api/PaymentMethod")))["paymentMethods"]!.AsArray(), m => Id(m!) == id && (string)m!["bank"]!["key"]! == bank);
+
+        await Books.OkAsync(client.PutAsJsonAsync($"api/PaymentMethod/{id}?bankId={defaultBank}", new { Name = "بطاقة الأمان الذهبية", BankAccountNumber = "7002", DiscountPercentage = 3m }));
+        var read = await Books.OkAsync(client.GetAsync($"api/PaymentMethod/{id}"));
+        Assert.Equal(("7002", 3m, defaultBank), ((string)read["bankAccountNumber"]!, (decimal)read["discountPercentage"]!, (string)read["bank"]!["key"]!));
+        Assert.Equal("بطاقة الأمان الذهبية", (string)(await Books.OkAsync(client.GetAsync($"api/Account/{account}")))["name"]!);
+
+        await Books.OkAsync(client.DeleteAsync($"api/PaymentMethod/{id}"));
+        Assert.Equal(Messages.PaymentMethodNotFound, await Books.RefusedAsync(client.GetAsync($"api/PaymentMethod/{id}")));
+        Assert.DoesNotContain(await AdminCalls.ListAsync(client.GetAsync("api/Account")), a => (string)a!["key"]! == account);
+    }
 }

@@ -83,6 +83,57 @@ public class StockTests(ApiFactory api) : IClassFixture<ApiFactory>
     }
 
     [Fact]
+    public async Task Item_damage_takes_the_damaged_pieces_out_of_their_batch_at_its_purchase_price()
+    {
+        var client = await api.SignedInClientAsync();
+        var (item, _, _, inventory) = await BoughtAsync(client, "سكر", "600");
+        var preload = await client.GetOkAsync("api/ItemDamage/preload");
+        Assert.Contains(preload["inventorys"]!.AsArray(), i => (string)i!["key"]! == inventory);
+        var number = (int)preload["namber"]!;
+
+        var total = await client.PostOkAsync("api/ItemDamage", new
+        {
+            UserId = client.UserId(), Note = "تلف بالرطوبة", Date = Books.Now, Number = number, ItemDamageDetils = new[]
+            {
+                new { ItemId = item, InventoryId = inventory, InventoryDetailId = (string)(await BatchAsync(client, inventory, item))["id"]!, SizingBoxQuantity = 1, SizingPieceQuantity = 6 }
+            }
+        });
+
+        Assert.Equal(150m, (decimal)total, 10);
+        Assert.Equal(102m, await client.QuantityAsync(inventory, item));
+        var damage = (await client.GetOkAsync("api/ItemDamage/filter?DamageState=1")).AsArray().Single(d => (int)d!["number"]! == number)!;
+        Assert.Equal("تلف بالرطوبة", (string)damage["note"]!);
+        Assert.Equal(150m, (decimal)damage["totalPrice"]!, 10);
+        Assert.Equal(number + 1, (int)(await client.GetOkAsync("api/ItemDamage/preload"))["namber"]!);
+    }
+
+    [Fact]
+    public async Task Inventory_movement_moves_a_batch_to_another_warehouse_at_its_purchase_price()
+    {
+        var client = await api.SignedInClientAsync();
+        var (item, _, _, inventory) = await BoughtAsync(client, "ملح", "700");
+        var branch = (string)(await client.GetOkAsync("api/Inventory/preload"))["departments"]!.AsArray().First(d => (string)d!["value"]! == "الادارة الرئيسية")!["key"]!;
+        var target = (string)(await client.PostOkAsync("api/Inventory", new { Name = "مخزن الصالة", StartDate = Books.Today, DepartmentId = branch }))["id"]!;
+        var preload = await client.GetOkAsync("api/InventoryMovement/preload");
+        Assert.Contains(preload["inventorys"]!.AsArray(), i => (string)i!["key"]! == target);
+        var number = (int)preload["namber"]!;
+
+        await Books.OkAsync(client.PostAsJsonAsync("api/InventoryMovement", new
+        {
+            UserId = client.UserId(), FromInventoryId = inventory, ToInventoryId = target, Note = "نقل للصالة", Date = Books.Now, Number = number,
+            InventoryMovementDetails = new[]
+            {
+                new { ItemId = item, InvoiceDetailId = (string)(await BatchAsync(client, inventory, item))["id"]!, SizingBoxQuantity = 2, SizingBoxMeasureUnitQuantity = 12, SizingPieceQuantity = 3 }
+            }
+        }));
+
+        Assert.Equal((93m, 27m), (await client.QuantityAsync(inventory, item), await client.QuantityAsync(target, item)));
+        Assert.Equal(100m / 12, (decimal)(await BatchAsync(client, target, item))["purchasePrice"]!, 10);
+        var moved = (await client.GetOkAsync($"api/InventoryMovement/filter?Number={number}")).AsArray().Single()!;
+        Assert.Equal(("مخزن الافتراضي", "مخزن الصالة"), ((string)moved["fromInventoryName"]!, (string)moved["toInventoryName"]!));
+    }
+
+    [Fact]
     public async Task Internal_sale_moves_stock_to_the_other_branch_through_the_inter_branch_accounts()
     {
         var client = await api.SignedInClientAsync();

@@ -3,6 +3,7 @@ using Microsoft.AspNetCore.Mvc;
 using IxdaLor.ERP.Application.Handlers.Market.Commands.Create;
 using IxdaLor.ERP.Application.Handlers.Market.Commands.Delete;
 using IxdaLor.ERP.Application.Handlers.Market.Commands.Update;
+using IxdaLor.ERP.Application.Handlers.Market.Queries.Filter;
 using IxdaLor.ERP.Application.Handlers.Market.Queries.GetMarket;
 using IxdaLor.ERP.Application.Handlers.Market.Queries.GetMarkets;
 using IxdaLor.ERP.Application.Handlers.Market.Queries.Preload;
@@ -27,6 +28,12 @@ namespace IxdaLor.ERP.Api.Controllers.Market
         public async Task<ActionResult<Response<PaginationModel<OutputModel>>>> GetAll([FromQuery] FilterModel filter)
         {
             return Ok(await mediator.Send(new GetMarketsQuery(filter)));
+        }
+
+        [HttpGet("filter")]
+        public async Task<ActionResult<Response<PaginationModel<OutputModel>>>> Filter([FromQuery] FilterModel filter)
+        {
+            return Ok(await mediator.Send(new FilterMarketQuery(filter)));
         }
 
         [HttpGet("{id:guid}")]

@@ -3,6 +3,7 @@ using Microsoft.AspNetCore.Mvc;
 using IxdaLor.ERP.Application.Handlers.Marketer.Commands.Create;
 using IxdaLor.ERP.Application.Handlers.Marketer.Commands.Delete;
 using IxdaLor.ERP.Application.Handlers.Marketer.Commands.Update;
+using IxdaLor.ERP.Application.Handlers.Marketer.Queries.Filter;
 using IxdaLor.ERP.Application.Handlers.Marketer.Queries.GetMarketer;
 using IxdaLor.ERP.Application.Handlers.Marketer.Queries.GetMarketers;
 using IxdaLor.ERP.Application.Handlers.Marketer.Queries.Preload;
@@ -26,6 +27,12 @@ namespace IxdaLor.ERP.Api.Controllers.Marketer
         public async Task<ActionResult<Response<PaginationModel<OutputModel>>>> GetAll([FromQuery] FilterModel filter)
         {
             return Ok(await mediator.Send(new GetMarketersQuery(filter)));
+        }
+
+        [HttpGet("filter")]
+        public async Task<ActionResult<Response<PaginationModel<OutputModel>>>> Filter([FromQuery] FilterModel filter)
+        {
+            return Ok(await mediator.Send(new FilterMarketerQuery(filter)));
         }
 
         /// <summary>

@@ -1,5 +1,7 @@
 using MediatR;
 using Microsoft.AspNetCore.Mvc;
+using IxdaLor.ERP.Application.Contracts;
+using IxdaLor.ERP.Application.Handlers.TransferVoucher.Commands.Cancel;
 using IxdaLor.ERP.Application.Handlers.TransferVoucher.Commands.Create;
 using IxdaLor.ERP.Application.Handlers.TransferVoucher.Queries.Filter;
 using IxdaLor.ERP.Application.Handlers.TransferVoucher.Queries.Preload;
@@ -48,4 +50,14 @@ public class TransferVoucherController(IMediator mediator) : ApiController
             : Core.Shared.Response.Fail(response.State, response.Message ?? string.Empty));
     }
 
+    /// <summary>
+    /// The cash session the cancellation is recorded in comes from the query (none: a session of its own
+    /// is opened); the user is the signed-in one. The model is that session's id.
+    /// </summary>
+    [HttpPost("{id:guid}/cancel")]
+    public async Task<ActionResult<Response<Guid>>> Cancel(Guid id, [FromQuery] Guid sessionId, [FromServices] ICurrentUser currentUser)
+    {
+        var response = await _mediator.Send(new CancelTransferVoucherCommand(id, sessionId, currentUser.Id));
+        return Ok(response);
+    }
 }
