@@ -13,6 +13,7 @@ using IxdaLor.ERP.Wpf.Extentions.Account;
 using IxdaLor.ERP.Wpf.Extentions.AccountDetail;
 using IxdaLor.ERP.Wpf.Extentions.AccountsTree;
 using IxdaLor.ERP.Wpf.Helpers.Date;
+using IxdaLor.ERP.Wpf.Localization;
 using IxdaLor.ERP.Wpf.Service;
 using IxdaLor.ERP.Wpf.IxdaLorApp;
 using IxdaLor.ERP.Wpf.ViewModel.AccountsTree;
@@ -58,6 +59,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Account
         private decimal _totalDebtor;
         private AccountDetailRow _selectedAccountDetail;
         private decimal _totalCreditor;
+        private string _strAccountBalance;
         private bool _canExcute = true;
         #endregion
 
@@ -86,6 +88,16 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Account
             set
             {
                 _totalCreditor = value;
+                OnPropertyChange();
+            }
+        }
+
+        public string StrAccountBalance
+        {
+            get => _strAccountBalance;
+            set
+            {
+                _strAccountBalance = value;
                 OnPropertyChange();
             }
         }
@@ -491,6 +503,9 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Account
                 // gives 0 for both.
                 TotalDebtor = AccountDetailRows.Sum(x => x.Debtor);
                 TotalCreditor = AccountDetailRows.Sum(x => x.Creditor);
+                // The rows come oldest first, so the last row's running balance is the balance at
+                // the end of the range.
+                StrAccountBalance = $"{TranslationSource.Instance["Balance"]}: {(AccountDetailRows.LastOrDefault()?.Balance ?? 0):N2}";
             }
             catch (Exception exc)
             {

@@ -62,6 +62,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.InventoryAdjustments
             NewCommand = new RelayCommand(async () => await ClearAsync(), () => true);
             CreateCommand = new RelayCommand(async () => await SafeCreateAsync(), CanCreate);
             GetInventoryDetails = new RelayCommand(async () => await GetInventoryDetailsById(), CanCreate);
+            RemoveItemCommand = new RelayCommand(async () => await RemoveItemFromList(), CanCreate);
             SearchCommand = new RelayCommand(async () => await SearchInGrid(), CanCreate);
             ClearSearchCommand = new RelayCommand(async () => await ClearSearch(), () => true);
             IdempotentId = Guid.NewGuid();
@@ -301,6 +302,19 @@ namespace IxdaLor.ERP.Wpf.ViewModel.InventoryAdjustments
             // search can show them again.
             InventoryDetailGridRows.Clear();
 
+            await Task.CompletedTask;
+        }
+
+        private async Task RemoveItemFromList()
+        {
+            if (InventoryAdjustmentDetailSelectedRow != null)
+            {
+                InventoryAdjustmentDetailGridRows.Remove(InventoryAdjustmentDetailSelectedRow);
+            }
+            else
+            {
+                _services.DisplayMessage(Core.Resources.Messages.SelectItem);
+            }
             await Task.CompletedTask;
         }
 

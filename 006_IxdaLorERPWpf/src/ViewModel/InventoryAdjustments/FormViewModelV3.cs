@@ -44,6 +44,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.InventoryAdjustments
             NewCommand = new RelayCommand(ClearAsync, () => true);
             CreateCommand = new RelayCommand(SafeCreateAsync, CanCreate);
             GetInventoryDetails = new RelayCommand(() => Search.RunNowAsync(), CanCreate);
+            RemoveItemCommand = new RelayCommand(RemoveItemFromList, CanCreate);
             SearchCommand = new RelayCommand(() => Search.RunNowAsync(), CanCreate);
             ClearSearchCommand = new RelayCommand(ClearSearch, () => true);
             ToggleDisplayModeCommand = new RelayCommand(ToggleDisplayModeAsync, CanToggleDisplayMode);
@@ -717,6 +718,19 @@ namespace IxdaLor.ERP.Wpf.ViewModel.InventoryAdjustments
             InventoryDetailGridRows.Clear();
             // The method is async only to match the command signature. All of its work is
             // synchronous.
+            await Task.CompletedTask;
+        }
+
+        private async Task RemoveItemFromList()
+        {
+            if (InventoryAdjustmentDetailSelectedRow != null)
+            {
+                InventoryAdjustmentDetailGridRows.Remove(InventoryAdjustmentDetailSelectedRow);
+            }
+            else
+            {
+                _services.DisplayMessage(Messages.SelectItem);
+            }
             await Task.CompletedTask;
         }
 

@@ -268,6 +268,7 @@ public class FormViewModel : NotifyPropertyChanged, IMultiPaymentSource
         {
             _selectedType = value;
             OnPropertyChange(nameof(SelectedType));
+            OnPropertyChange(nameof(CheckedCustomer));
 
             if (SelectedType == PaymentType.Delayed)
             {
@@ -283,6 +284,16 @@ public class FormViewModel : NotifyPropertyChanged, IMultiPaymentSource
     }
 
     public string InvoicePaymenType => SelectedType.DisplayName();
+
+    /// <summary>
+    /// The "designated account" box: checked means the sale goes on the customer's account
+    /// (deferred), unchecked means cash.
+    /// </summary>
+    public bool CheckedCustomer
+    {
+        get => SelectedType == PaymentType.Delayed;
+        set => SelectedType = value ? PaymentType.Delayed : PaymentType.cash;
+    }
 
     public decimal TotalValue
     {
@@ -327,8 +338,21 @@ public class FormViewModel : NotifyPropertyChanged, IMultiPaymentSource
         {
             _paidValue = decimal.Round(value, 4);
             OnPropertyChange(nameof(PaidValue));
+            OnPropertyChange(nameof(Return));
         }
     }
+
+    /// <summary>
+    /// What is left of the net value after the paid value. Setting NetValue also sets PaidValue,
+    /// so the notification above covers both.
+    /// </summary>
+    public decimal Return => NetValue - PaidValue;
+
+    /// <summary>
+    /// The currency name of the invoice being edited, shown beside Return; empty for a new
+    /// invoice.
+    /// </summary>
+    public string? ReturnCurrencyToString => _invoice?.CurrencyName;
 
     public bool IsPaidValueEnable
     {
@@ -540,6 +564,7 @@ public class FormViewModel : NotifyPropertyChanged, IMultiPaymentSource
             _selectedSalesDetail = value;
             OnPropertyChange(nameof(SelectedSalesDetail));
             OnPropertyChange(nameof(IsDecimalQuantityEnabled));
+            OnPropertyChange(nameof(ChangeMeasureUniteBtnEnabled));
 
             // Edit fields are filled from the row. Stock is then fetched asynchronously, or the
             // quantity figures are cleared when nothing is selected.
@@ -777,6 +802,10 @@ public class FormViewModel : NotifyPropertyChanged, IMultiPaymentSource
     /// </summary>
     public bool IsDecimalQuantityEnabled => SelectedSalesDetail is not null
         && SelectedSalesDetail.MeasureUnites.First(m => m.Id == SelectedSalesDetail.MeasureUnit.Key).PiceQuantity == 1;
+    /// <summary>
+    /// The change-package button acts only on a line whose item has more than one unit.
+    /// </summary>
+    public bool ChangeMeasureUniteBtnEnabled => SelectedSalesDetail?.MeasureUnites?.Count() > 1;
 
     public ObservableCollection<OutputModel> FastMenus
     {
@@ -913,6 +942,7 @@ public class FormViewModel : NotifyPropertyChanged, IMultiPaymentSource
             }
 
             _invoice = salesInvoiceResponse.Model;
+            OnPropertyChange(nameof(ReturnCurrencyToString));
             var invoice = salesInvoiceResponse.Model;
             Certified = invoice.IsCertified;
             Inventories = new ObservableCollection<InvSalesModel>(response.Model.Inventories);
