@@ -103,7 +103,78 @@ public class PurchasingTests(ApiFactory api) : IClassFixture<ApiFactory>
         var movement = (await client.GetOkAsync($"api/ItemMovement?DateFrom={Books.Today}&DateTo={Books.Today}T23:59:59&PageSize=100"))["data"]!.AsArray()
             .Single(m => (string)m!["itemId"]! == item)!;
         Assert.Equal((10m, "صندوق", -1000m, 120m), ((decimal)movement["quantity"]!, (string)movement["measureUnitName"]!, (decimal)movement["value"]!, (decimal)movement["quantityAfter"]!));
-        Assert.Empty((await client.GetOkAsync($"api/RecoveredPurchase?DateFrom={Books.Today}&DateTo={Books.Today}")).AsArray());
+    }
+
+    [Fact]
+    public async Task Purchase_invoice_lines_are_added_changed_and_removed_and_deleting_it_takes_back_its_stock_and_entries()
+    {
+        var client = await api.SignedInClientAsync();
+        var (_, account) = await client.SupplierAsync("مورد العسل");
+        var (item, piece, box) = await client.BoxedItemAsync("عسل", "500");
+        var before = await client.TrialBalanceAsync();
+        var inventory = await client.PurchaseAsync(account, item, box, 10m, 100m, 400m);
+        var id = (string)(await client.GetOkAsync($"api/PurchaseInvoice/filter?DateFrom={Books.Today}&DateTo={Books.Today}")).AsArray().Single(i => (string)i!["targetAccountName"]! == "مورد العسل")!["id"]!;
+        async Task<(string, decimal, decimal)[]> Lines() => (await client.GetOkAsync($"api/PurchaseInvoice/{id}"))["purchaseInvoicedetails"]!.AsArray()
+            .Select(l => ((string)l!["measureUnitName"]!, (decimal)l["quantity"]!, (decimal)l["price"]!)).OrderBy(l => l.Item2).ToArray();
+        object Line(decimal quantity, decimal price) => new { ItemId = item, MeasureUnitId = piece, Quantity = quantity, Price = price, LibyPrice = price };
+
+        var line = (string)(await client.PostOkAsync($"api/PurchaseInvoice/{id}/details", Line(5m, 9m)))!;
+        await Books.OkAsync(client.PutAsJsonAsync($"api/PurchaseInvoice/{id}/details/{line}", Line(7m, 8m)));
+        Assert.Equal(new[] { ("قطعة", 7m, 8m), ("صندوق", 10m, 100m) }, await Lines());
+        await Books.OkAsync(client.DeleteAsync($"api/PurchaseInvoice/{id}/details/{line}"));
+        await client.PostOkAsync($"api/PurchaseInvoice/{id}/complete", new { });
+        Assert.Equal(new[] { ("صندوق", 10m, 100m) }, await Lines());
+        Assert.Equal(4, (int)(await client.GetOkAsync($"api/PurchaseInvoice/{id}"))["invoiceStatus"]!);
+
+        await Books.OkAsync(client.DeleteAsync($"api/PurchaseInvoice/{id}"));
+        Assert.Equal(0m, await client.QuantityAsync(inventory, item));
+        var after = await client.TrialBalanceAsync();
+        Assert.Equal((before.GetValueOrDefault("20101"), before.GetValueOrDefault("10201"), before.GetValueOrDefault("404")),
+            (after.GetValueOrDefault("20101"), after.GetValueOrDefault("10201"), after.GetValueOrDefault("404")));
+        Assert.DoesNotContain((await client.GetOkAsync($"api/PurchaseInvoice/filter?DateFrom={Books.Today}&DateTo={Books.Today}")).AsArray(), i => (string)i!["id"]! == id);
+    }
+
+    [Fact]
+    public async Task Purchase_return_takes_the_goods_out_of_their_batch_and_debits_the_supplier()
+    {
+        var client = await api.SignedInClientAsync();
+        var (_, account) = await client.SupplierAsync("مورد الزيت");
+        var (item, _, box) = await client.BoxedItemAsync("زيت", "800");
+        var inventory = await client.PurchaseAsync(account, item, box, 10m, 100m, 0m);
+        var line = (string)(await client.GetOkAsync($"api/Inventory/details?SearchInventoryId={inventory}")).AsArray().Single(d => (string)d!["item"]!["key"]! == item)!["purchaseInvoiceDetailId"]!;
+        var invoice = (string)(await client.GetOkAsync($"api/PurchaseInvoice/filter?DateFrom={Books.Today}&DateTo={Books.Today}")).AsArray().Single(i => (string)i!["targetAccountName"]! == "مورد الزيت")!["id"]!;
+        var preload = await client.GetOkAsync("api/RecoveredPurchase/preload");
+
+        await client.PostOkAsync("api/RecoveredPurchase", new
+        {
+            PurchaseInvoiceId = invoice, Number = (int)preload["lastInvoiceNumber"]!, Date = Books.Now, TotelPrice = 200m, UserId = client.UserId(), PaymentAccountId = (string)preload["paymentAccounts"]![0]!["key"]!,
+            RecoveredPurchaseDetails = new[] { new { PurchaseInvoiceDetailId = line, ItemId = item, ItemName = "زيت", MeasureUnitId = box, Quantity = 2m, Price = 100m } }
+        });
+
+        Assert.Equal((96m, -800m), (await client.QuantityAsync(inventory, item), await client.BalanceAsync(account)));
+        var listed = (await client.GetOkAsync($"api/RecoveredPurchase?DateFrom={Books.Today}&DateTo={Books.Today}")).AsArray().Single(r => (string)r!["supplierName"]! == "مورد الزيت")!;
+        Assert.Equal(200m, (decimal)listed["totelPrice"]!);
+    }
+
+    [Fact]
+    public async Task Manual_purchase_return_takes_the_goods_out_of_stock_and_debits_the_supplier()
+    {
+        var client = await api.SignedInClientAsync();
+        var (_, account) = await client.SupplierAsync("مورد البن");
+        var (item, _, box) = await client.BoxedItemAsync("بن", "900");
+        var inventory = await client.PurchaseAsync(account, item, box, 10m, 100m, 0m);
+        var unit = (string)(await client.GetOkAsync($"api/Item/{item}"))["itemMeasureUnits"]!.AsArray().Single(u => (int)u!["quantity"]! == 12)!["id"]!;
+        await Books.OkAsync(client.PutAsJsonAsync("api/Setting", new { Key = "ManualRecoveredPurchase.Enabled", Value = "true" }));
+        await client.PostOkAsync("api/ManualRecoveredPurchase", new
+        {
+            Number = 1, Date = Books.Now, Total = 300m, TargetAccountId = account, InventoryId = inventory, UserId = client.UserId(),
+            Details = new[] { new { ItemMeasureUnitId = unit, Quantity = 3m, Price = 100m } }
+        });
+        await Books.OkAsync(client.DeleteAsync("api/Setting?key=ManualRecoveredPurchase.Enabled"));
+
+        Assert.Equal((84m, -700m), (await client.QuantityAsync(inventory, item), await client.BalanceAsync(account)));
+        var listed = (await client.GetOkAsync($"api/ManualRecoveredPurchase/filter?StartDate={Books.Today}&EndDate={Books.Today}")).AsArray().Single()!;
+        Assert.Equal((300m, "مورد البن"), ((decimal)listed["total"]!, (string)listed["targetAccountName"]!));
     }
 
     [Fact]

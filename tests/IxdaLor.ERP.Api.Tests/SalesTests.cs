@@ -68,7 +68,6 @@ public class SalesTests(ApiFactory api) : IClassFixture<ApiFactory>
         Assert.Equal(new[] { 1m, 5m }, read["invoiceDetails"]!.AsArray().Select(d => (decimal)d!["quantity"]!).Order());
         Assert.Equal(Messages.ItemQuantityNotAvailable,
             await Books.RefusedAsync(client.PostAsJsonAsync("api/SalesInvoice", Invoice(customer, item, box, 50m, 110m, 0m, inventory, treasury))));
-        Assert.Empty((await client.GetOkAsync($"api/RecoveredSale?StartDate={Books.Today}&EndDate={Books.Today}")).AsArray());
     }
 
     [Fact]
@@ -100,6 +99,64 @@ public class SalesTests(ApiFactory api) : IClassFixture<ApiFactory>
         await Books.OkAsync(client.DeleteAsync($"api/SalesInvoice/draft/{other}"));
         Assert.Equal(Messages.SaleInvoiceNotFound, await Books.RefusedAsync(client.GetAsync($"api/SalesInvoice/{other}")));
         Assert.Equal(Messages.CurrentUserNotFound, await Books.RefusedAsync(client.PostAsJsonAsync("api/SalesInvoice/draft", Invoice(customer, item, piece, 1m, 10m, 0m, inventory, treasury))));
+    }
+
+    [Fact]
+    public async Task Return_of_a_certified_sale_puts_the_stock_back_credits_the_customer_and_is_listed()
+    {
+        var client = await api.SignedInClientAsync();
+        var (customer, item, _, box, inventory, treasury) = await ShopAsync(client, "زبون راجع", "زيتون");
+        await client.PostOkAsync("api/SalesInvoice", Invoice(customer, item, box, 2m, 110m, 0m, inventory, treasury));
+        var sale = (await client.GetOkAsync($"api/SalesInvoice/filter?StartDate={Books.Today}&EndDate={Books.Today}")).AsArray().Single(i => (string)i!["targetAccountName"]! == "زبون راجع")!;
+        var line = (string)(await client.GetOkAsync($"api/SalesInvoice/{sale["id"]}"))["invoiceDetails"]![0]!["id"]!;
+        var number = (int)(await client.GetOkAsync("api/RecoveredSale/preload"))["maxNumber"]!;
+
+        await client.PostOkAsync("api/RecoveredSale", new
+        {
+            SalesInvoiceId = (string)sale["id"]!, Number = number, Date = Books.Now, Total = 110m, PaymentAccountId = treasury,
+            RecoveredDetails = new[] { new { SalesDetailId = line, Item = new { Key = item, Value = "زيتون" }, MeasureUnit = new { Key = box, Value = "صندوق" }, Quantity = 1m, Price = 110m, TotalPrice = 110m } }
+        });
+
+        Assert.Equal((108m, 110m), (await client.QuantityAsync(inventory, item), await client.BalanceAsync((string)customer["accountId"]!)));
+        var listed = (await client.GetOkAsync($"api/RecoveredSale?StartDate={Books.Today}&EndDate={Books.Today}")).AsArray().Single(r => (int)r!["salesInvoiceNumber"]! == (int)sale["number"]!)!;
+        Assert.Equal((number, 110m), ((int)listed["number"]!, (decimal)listed["total"]!));
+    }
+
+    [Fact]
+    public async Task Manual_return_enters_the_goods_as_a_new_batch_and_credits_the_customer()
+    {
+        var client = await api.SignedInClientAsync();
+        var (customer, item, _, _, inventory, _) = await ShopAsync(client, "زبون بلا فاتورة", "برتقال");
+        var box = (string)(await client.GetOkAsync($"api/Item/{item}"))["itemMeasureUnits"]!.AsArray().Single(u => (int)u!["quantity"]! == 12)!["id"]!;
+        await Books.OkAsync(client.PutAsJsonAsync("api/Setting", new { Key = "ManualRecoveredSale.Enabled", Value = "true" }));
+        var created = await client.PostOkAsync("api/ManualRecoveredSale", new
+        {
+            Number = 1, Date = Books.Now, Total = 220m, TargetAccountId = (string)customer["accountId"]!, InventoryId = inventory, UserId = client.UserId(),
+            Details = new[] { new { ItemMeasureUnitId = box, Quantity = 2m, Price = 110m } }
+        });
+        await Books.OkAsync(client.DeleteAsync("api/Setting?key=ManualRecoveredSale.Enabled"));
+
+        Assert.Equal((144m, -220m), (await client.QuantityAsync(inventory, item), await client.BalanceAsync((string)customer["accountId"]!)));
+        var line = (await client.GetOkAsync($"api/ManualRecoveredSale/{created["id"]}/details")).AsArray().Single()!;
+        Assert.Equal(("برتقال", 2m, 220m), ((string)line["item"]!, (decimal)line["quantity"]!, (decimal)line["totalPrice"]!));
+    }
+
+    [Fact]
+    public async Task Reversed_sale_puts_its_stock_back_and_undoes_its_entries_once()
+    {
+        var client = await api.SignedInClientAsync();
+        var (customer, item, _, box, inventory, treasury) = await ShopAsync(client, "زبون ملغاة فاتورته", "بن");
+        var before = await client.TrialBalanceAsync();
+        await client.PostOkAsync("api/SalesInvoice", Invoice(customer, item, box, 3m, 110m, 100m, inventory, treasury));
+        var number = (int)(await client.GetOkAsync($"api/SalesInvoice/filter?StartDate={Books.Today}&EndDate={Books.Today}")).AsArray()
+            .Single(i => (string)i!["targetAccountName"]! == "زبون ملغاة فاتورته")!["number"]!;
+
+        await client.PostOkAsync($"api/SalesInvoice/{number}/reverse", new { });
+
+        Assert.Equal(120m, await client.QuantityAsync(inventory, item));
+        var after = await client.TrialBalanceAsync();
+        Assert.Equal((before.GetValueOrDefault("10201"), before.GetValueOrDefault("10301"), before.GetValueOrDefault("302")), (after.GetValueOrDefault("10201"), after.GetValueOrDefault("10301"), after.GetValueOrDefault("302")));
+        Assert.Equal($"فاتورة المبيعات رقم {number} تم إلغاؤها مسبقاً", await Books.RefusedAsync(client.PostAsync($"api/SalesInvoice/{number}/reverse", null)));
     }
 
     [Fact]

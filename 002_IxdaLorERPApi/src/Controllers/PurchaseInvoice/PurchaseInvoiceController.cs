@@ -1,11 +1,17 @@
 using MediatR;
 using Microsoft.AspNetCore.Mvc;
 using IxdaLor.ERP.Application.Handlers.PurchaseInvoice.Queries.Filter;
+using IxdaLor.ERP.Application.Handlers.PurchaseInvoice.Commands.AddDetail;
+using IxdaLor.ERP.Application.Handlers.PurchaseInvoice.Commands.Complete;
 using IxdaLor.ERP.Application.Handlers.PurchaseInvoice.Commands.Create;
+using IxdaLor.ERP.Application.Handlers.PurchaseInvoice.Commands.Delete;
+using IxdaLor.ERP.Application.Handlers.PurchaseInvoice.Commands.RemoveDetail;
+using IxdaLor.ERP.Application.Handlers.PurchaseInvoice.Commands.UpdateDetail;
 using IxdaLor.ERP.Application.Handlers.PurchaseInvoice.Queries.GetPurchaseInvoice;
 using IxdaLor.ERP.Application.Handlers.PurchaseInvoice.Queries.Preload;
 using IxdaLor.ERP.Core.Models.PurchaseInvoices;
 using IxdaLor.ERP.Core.Shared;
+using DetailInputModel = IxdaLor.ERP.Core.Models.PurchaseInvoicedetails.InputModel;
 
 namespace IxdaLor.ERP.Api.Controllers.PurchaseInvoice;
 
@@ -68,4 +74,47 @@ public class PurchaseInvoiceController(IMediator mediator) : ApiController
         return Ok(response);
     }
     #endregion Preload
+
+    [HttpDelete("{id:guid}")]
+    public async Task<ActionResult<Response>> Delete(Guid id)
+    {
+        var response = await _mediator.Send(new DeletePurchaseInvoiceCommand(id));
+
+        return Ok(response);
+    }
+
+    [HttpPost("{id:guid}/complete")]
+    public async Task<ActionResult<Response>> Complete(Guid id)
+    {
+        var response = await _mediator.Send(new CompletePurchaseInvoiceCommand(id));
+
+        return Ok(response);
+    }
+
+    /// <summary>
+    /// Answers the new line's id in the Response's model.
+    /// </summary>
+    [HttpPost("{id:guid}/details")]
+    public async Task<ActionResult<Response<Guid>>> AddDetail(Guid id, [FromBody] DetailInputModel detail)
+    {
+        var response = await _mediator.Send(new AddPurchaseInvoiceDetailCommand(id, detail));
+
+        return Ok(response);
+    }
+
+    [HttpPut("{id:guid}/details/{detailId:guid}")]
+    public async Task<ActionResult<Response>> UpdateDetail(Guid id, Guid detailId, [FromBody] DetailInputModel detail)
+    {
+        var response = await _mediator.Send(new UpdatePurchaseInvoiceDetailCommand(id, detailId, detail));
+
+        return Ok(response);
+    }
+
+    [HttpDelete("{id:guid}/details/{detailId:guid}")]
+    public async Task<ActionResult<Response>> RemoveDetail(Guid id, Guid detailId)
+    {
+        var response = await _mediator.Send(new RemovePurchaseInvoiceDetailCommand(id, detailId));
+
+        return Ok(response);
+    }
 }

@@ -7,6 +7,7 @@ using IxdaLor.ERP.Application.Handlers.Sales.Commands.CreateDraft;
 using IxdaLor.ERP.Application.Handlers.Sales.Commands.CreateCartDraft;
 using IxdaLor.ERP.Application.Handlers.Sales.Commands.DeleteDraft;
 using IxdaLor.ERP.Application.Handlers.Sales.Commands.EditDraft;
+using IxdaLor.ERP.Application.Handlers.Sales.Commands.Reverse;
 using IxdaLor.ERP.Application.Handlers.Sales.Commands.SetCertified;
 using IxdaLor.ERP.Application.Handlers.Sales.Queries.Filter;
 using IxdaLor.ERP.Application.Handlers.Sales.Queries.GetSalesInvoice;
@@ -160,6 +161,16 @@ namespace IxdaLor.ERP.Api.Controllers.SalesInvoice
             // Only the route id is sent; a non-GUID segment fails the route constraint before
             // reaching the handler.
             var response = await _mediator.Send(new DeleteDraftSalesInvoiceCommand(id));
+            return Ok(response);
+        }
+
+        /// <summary>
+        /// Reverses a certified sales invoice, found by its number as the command takes it. POST /api/SalesInvoice/{number}/reverse
+        /// </summary>
+        [HttpPost("{number:int}/reverse")]
+        public async Task<ActionResult<Response>> Reverse(int number)
+        {
+            var response = await _mediator.Send(new ReverseSalesInvoiceCommand(number));
             return Ok(response);
         }
     }

@@ -154,7 +154,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
         foreach (var recoverdDetail in model.RecoveredDetails)
         {
             // الباقي القيمه المبيعات قبل الاسترداد يجب ان تفهم التعديل على البيعه التفصيل المرتبطه بها 
-            var saleDetail = await UnitOfWork.SalesDetails.FindAsync(recoverdDetail.SalesDetailId);
+            var saleDetail = await UnitOfWork.SalesDetails.FindAsync(recoverdDetail.SalesDetailId, true);
             if (saleDetail == null)
                 return Response.Fail(ResponseState.NotFound, Messages.SalesDetailNotFound);
 
@@ -441,7 +441,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
         foreach (var salesDetail in salesInvoice.SalesInvoiceDetails)
         {
             // الباقي القيمه المبيعات قبل الاسترداد يجب ان تفهم التعديل على البيعه التفصيل المرتبطه بها 
-            var itemDetail = await UnitOfWork.SalesDetails.FindAsync(salesDetail.Id);
+            var itemDetail = await UnitOfWork.SalesDetails.FindAsync(salesDetail.Id, true);
 
             var itemMeasureUnit = itemDetail.ItemMeasureUnit;
             var recoveredQuantity = itemDetail.SalesDetailLocations.Sum(sl => sl.Quantity - sl.RecoveredQuantity);
@@ -788,7 +788,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
                 var removedDetail = invoice.RecoveredSaleDetails.FirstOrDefault(rd => rd.Id == removedRow.Id);
                 if (removedDetail != null)
                 {
-                    var itemDetail = await UnitOfWork.SalesDetails.FindAsync(removedRow.SalesDetailId);
+                    var itemDetail = await UnitOfWork.SalesDetails.FindAsync(removedRow.SalesDetailId, true);
                     if (itemDetail == null)
                         return Response.Fail(ResponseState.NotFound, Messages.SalesDetailNotFound);
 
@@ -821,7 +821,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
                 return Response.Fail(ResponseState.NotFound, Messages.ItemMeasureunitnotfound + editedRow.Item.Value);
 
             // Adjust Location quantities based on new vs old measure unit
-            var saleDetail = await UnitOfWork.SalesDetails.FindAsync(editedRow.SalesDetailId);
+            var saleDetail = await UnitOfWork.SalesDetails.FindAsync(editedRow.SalesDetailId, true);
             if (saleDetail == null)
                 return Response.Fail(ResponseState.NotFound, Messages.SalesDetailNotFound);
 
@@ -982,7 +982,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
     {
         foreach (var newRow in newRows)
         {
-            var saleDetail = await UnitOfWork.SalesDetails.FindAsync(newRow.SalesDetailId);
+            var saleDetail = await UnitOfWork.SalesDetails.FindAsync(newRow.SalesDetailId, true);
             if (saleDetail == null)
                 return Response.Fail(ResponseState.NotFound, Messages.SalesDetailNotFound);
 
