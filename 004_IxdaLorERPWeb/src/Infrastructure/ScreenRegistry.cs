@@ -56,6 +56,9 @@ public static class ScreenRegistry
         new("عمليات التصنيع", "/manufacturing", Icons.Material.Filled.Factory, "ViewManufacturing", Stock),
         new("عملية تصنيع جديدة", "/manufacturing/new", Icons.Material.Filled.Add, "AddManufacturing", Stock, InNav: false),
 
+        new("فواتير المشتريات", "/purchase-invoices", Icons.Material.Filled.ShoppingBag, "ViewPurchaseInvoice", Trade),
+        new("فواتير المبيعات", "/sales-invoices", Icons.Material.Filled.PointOfSale, "ViewSalesInvoice", Trade),
+        new("بيع داخلي لفرع", "/internal-sale", Icons.Material.Filled.LocalShipping, "AddInternalBranchSale", Trade),
         new("مستردات المبيعات", "/recovered-sales", Icons.Material.Filled.AssignmentReturn, "ViewRecoveredSales", Trade),
         new("مستردات المشتريات", "/recovered-purchases", Icons.Material.Filled.AssignmentReturned, "ViewRecoveredPurchase", Trade),
         new("كشف حساب مورد", "/supplier-ledger", Icons.Material.Filled.ReceiptLong, "ViewSupplier", Trade),
