@@ -45,7 +45,7 @@ public class SalesTests(ApiFactory api) : IClassFixture<ApiFactory>
         var sale = (await client.GetOkAsync("api/SalesInvoice/preload"))["inventories"]!.AsArray();
         Assert.Contains(sale, i => (string)i!["id"]! == inventory);
 
-        await client.PostOkAsync("api/SalesInvoice", new
+        var answer = await client.PostOkAsync("api/SalesInvoice", new
         {
             Type = 2, TotalValue = 175m, NetValue = 175m, PaidValue = 100m, Date = Books.Now, InventoryId = inventory, PaymentAccountId = treasury, TargetAccount = customer,
             InvoiceDetails = new[]
@@ -63,7 +63,7 @@ public class SalesTests(ApiFactory api) : IClassFixture<ApiFactory>
 
         var listed = (await client.GetOkAsync($"api/SalesInvoice/filter?StartDate={Books.Today}&EndDate={Books.Today}")).AsArray()
             .Single(i => (string)i!["targetAccountName"]! == "زبون سالم")!;
-        Assert.Equal((175m, 100m, true), ((decimal)listed["netValue"]!, (decimal)listed["paidValue"]!, (bool)listed["isCertified"]!));
+        Assert.Equal((175m, 100m, true, (int)answer["key"]!), ((decimal)listed["netValue"]!, (decimal)listed["paidValue"]!, (bool)listed["isCertified"]!, (int)listed["number"]!));
         var read = await client.GetOkAsync($"api/SalesInvoice/{listed["id"]}");
         Assert.Equal(new[] { 1m, 5m }, read["invoiceDetails"]!.AsArray().Select(d => (decimal)d!["quantity"]!).Order());
         Assert.Equal(Messages.ItemQuantityNotAvailable,

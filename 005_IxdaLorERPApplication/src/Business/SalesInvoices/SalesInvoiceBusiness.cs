@@ -481,7 +481,6 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
             if (_autoReorder != null)
                 await _autoReorder.CheckAndCreateDraftsForSaleAsync(salesInvoice.Id);
 
-            int newInvoiceNumber = await UnitOfWork.SalesInvoices.GetMaxNumber();
             string paymentDisplayName;
             if (resolvedPayments.Count <= 1)
             {
@@ -501,7 +500,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                         : p.Account.Name));
             }
 
-            var dto = new KeyValuePair<int, string>(newInvoiceNumber, paymentDisplayName);
+            var dto = new KeyValuePair<int, string>(invoiceNumber, paymentDisplayName);
 
             return Response.SuccessCreate(dto);
         }
