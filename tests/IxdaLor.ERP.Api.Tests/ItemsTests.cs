@@ -1,11 +1,14 @@
 using System.Net.Http.Json;
 using System.Text.Json.Nodes;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
 using IxdaLor.ERP.Core.Resources;
+using IxdaLor.ERP.Infrastructure;
 
 namespace IxdaLor.ERP.Api.Tests;
 
 /// <summary>
-/// Items with their units, prices and barcodes, and the stock delta the catalogue sync serves.
+/// Items with their units, prices and barcodes, and the catalogue and stock delta the catalogue sync serves.
 /// </summary>
 public class ItemsTests(ApiFactory api) : IClassFixture<ApiFactory>
 {
@@ -67,5 +70,58 @@ public class ItemsTests(ApiFactory api) : IClassFixture<ApiFactory>
         var delta = await client.GetOkAsync("api/CatalogSync/stock-delta?Cursor=" + Uri.EscapeDataString(DateTime.Now.AddHours(-1).ToString("O")));
         Assert.False((bool)delta["baselineRequired"]!);
         Assert.DoesNotContain(delta["items"]!.AsArray(), i => (string)i!["item"]!["key"]! == item);
+    }
+
+    [Fact]
+    public async Task Stock_delta_pages_of_one_reach_each_item_changed_in_the_same_second_once()
+    {
+        var client = await api.SignedInClientAsync();
+        var (_, account) = await client.SupplierAsync("مورد المكسرات");
+        var items = new List<Guid>();
+        foreach (var (name, barcode) in new[] { ("لوز", "910"), ("جوز", "920"), ("فستق", "930") })
+        {
+            var (item, piece, _) = await client.BoxedItemAsync(name, barcode);
+            await client.PurchaseAsync(account, item, piece, 5m, 4m, 0m);
+            items.Add(Guid.Parse(item));
+        }
+        var changedAt = DateTime.Now.AddMinutes(-5);
+        using (var scope = api.Services.CreateScope())
+            await scope.ServiceProvider.GetRequiredService<ERPDbContext>().ItemMovements.Where(m => items.Contains(m.ItemMeasureUnit.ItemId))
+                .ExecuteUpdateAsync(s => s.SetProperty(m => m.CreatedAt, changedAt));
+
+        var (cursor, reached) = (changedAt.AddMinutes(-1).ToString("O"), new List<Guid>());
+        for (var page = await client.GetOkAsync("api/CatalogSync/stock-delta?MaxItems=1&Cursor=" + Uri.EscapeDataString(cursor));
+             page["items"]!.AsArray().Count > 0 && reached.Count <= items.Count;
+             page = await client.GetOkAsync("api/CatalogSync/stock-delta?MaxItems=1&Cursor=" + Uri.EscapeDataString((string)page["cursor"]!)))
+            reached.Add((Guid)page["items"]![0]!["item"]!["key"]!);
+
+        Assert.Equal(items.Order(), reached.Order());
+    }
+
+    [Fact]
+    public async Task Catalogue_page_and_items_by_ids_give_each_item_its_second_packaging_unit()
+    {
+        var client = await api.SignedInClientAsync();
+        var (boxed, _, _) = await client.BoxedItemAsync("عسل", "950");
+        var preload = await client.GetOkAsync("api/Item/preload");
+        object Unit(string name, int quantity, decimal price, string barcode) => new
+        {
+            MeasureUnitId = (string)preload["meagureUnits"]!.AsArray().First(u => (string)u!["value"]! == name)!["key"]!, Quantity = quantity, Price = price, Barcode = barcode
+        };
+        var item = (string)(await client.PostOkAsync("api/Item", new
+        {
+            Name = "تمر", ItemNumber = (int)preload["lastItemNumber"]! + 1, CategoryId = (string)preload["categoryIn"]!["thirdCategory"]!["key"]!,
+            ItemMeasureUnits = new[] { Unit("قطعة", 1, 10m, "9601"), Unit("صندوق", 12, 110m, "96012"), Unit("شريط", 24, 200m, "96024") }
+        }))["id"]!;
+
+        var byIds = (await client.GetOkAsync($"api/CatalogSync/items?ids={item}&ids={boxed}")).AsArray();
+        var page = (await client.GetOkAsync("api/CatalogSync?PageSize=200"))["data"]!.AsArray();
+        foreach (var rows in new[] { byIds, page })
+        {
+            var row = rows.Single(r => (string)r!["item"]!["key"]! == item)!;
+            Assert.Equal(("صندوق", "شريط", 24, "96024"), ((string)row["firstPackagingUnit"]!["value"]!, (string)row["secondPackagingUnit"]!["value"]!,
+                (int)row["secondPackagingQuantity"]!, (string)row["secondPackagingBarcode"]!));
+            Assert.Null(rows.Single(r => (string)r!["item"]!["key"]! == boxed)!["secondPackagingUnit"]);
+        }
     }
 }

@@ -81,16 +81,16 @@ public class MailApiFactory : ApiFactory
 
 /// <summary>
 /// Password recovery by a code mailed over SMTP, and an administrator's reset of another user's password.
-/// The "auth" rate limit (10 a minute) counts the sign-ins and the forgot and reset calls of both tests.
+/// The "auth" rate limit (10 a minute) counts the sign-ins and the forgot and reset calls of all its tests.
 /// </summary>
 public class PasswordResetTests(MailApiFactory api) : IClassFixture<MailApiFactory>
 {
-    private async Task<(HttpClient Admin, string User)> UserAsync(string name, int number)
+    private async Task<(HttpClient Admin, string User)> UserAsync(string name, int number, string? email = null)
     {
         var admin = await api.SignedInClientAsync();
         var branch = AdminCalls.KeyOf(await AdminCalls.ListAsync(admin.GetAsync("api/Department")), "01 - الادارة الرئيسية");
         var group = await admin.PostOkAsync("api/Group", new { Name = "مجموعة " + name, PermissionNames = new[] { "ViewUser" } });
-        var user = await admin.PostOkAsync("api/User", new { Name = name, Number = number, Password = "First-123", GroupId = group["id"], DepartmentId = branch });
+        var user = await admin.PostOkAsync("api/User", new { Name = name, Number = number, Password = "First-123", GroupId = group["id"], DepartmentId = branch, Email = email });
         return (admin, (string)user["id"]!);
     }
 
@@ -138,6 +138,21 @@ public class PasswordResetTests(MailApiFactory api) : IClassFixture<MailApiFacto
             await scope.ServiceProvider.GetRequiredService<ERPDbContext>().PasswordResetTokens
                 .ExecuteUpdateAsync(s => s.SetProperty(t => t.ExpiresAt, DateTime.Now.AddMinutes(-1)));
         Assert.Equal(Messages.PasswordResetCodeInvalid, await RefusedAsync(Reset(code, "Nadia-789"), HttpStatusCode.BadRequest));
+    }
+
+    [Fact]
+    public async Task Email_given_to_a_user_when_created_or_edited_is_kept_and_receives_the_reset_code()
+    {
+        var (admin, user) = await UserAsync("سمير", 42, "samir@localhost.test");
+        var read = await admin.GetOkAsync($"api/User/{user}");
+        Assert.Equal("samir@localhost.test", (string)read["email"]!);
+
+        read["email"] = "samir.new@localhost.test";
+        await Books.OkAsync(admin.PutAsJsonAsync($"api/User/{user}", read));
+
+        Assert.Equal("samir.new@localhost.test", (string)(await admin.GetOkAsync($"api/User/{user}"))["email"]!);
+        await ApiFactory.ReadAsync(await api.CreateClient().PostAsJsonAsync("api/Auth/forgot-password", new { Username = "سمير" }));
+        Assert.Equal("samir.new@localhost.test", (await api.NextCodeAsync()).To);
     }
 
     [Fact]

@@ -1,6 +1,9 @@
 using System.Net.Http.Json;
 using System.Text.Json.Nodes;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
 using IxdaLor.ERP.Core.Resources;
+using IxdaLor.ERP.Infrastructure;
 
 namespace IxdaLor.ERP.Api.Tests;
 
@@ -100,6 +103,24 @@ public class SalesTests(ApiFactory api) : IClassFixture<ApiFactory>
         await Books.OkAsync(client.DeleteAsync($"api/SalesInvoice/draft/{other}"));
         Assert.Equal(Messages.SaleInvoiceNotFound, await Books.RefusedAsync(client.GetAsync($"api/SalesInvoice/{other}")));
         Assert.Equal(Messages.CurrentUserNotFound, await Books.RefusedAsync(client.PostAsJsonAsync("api/SalesInvoice/draft", Invoice(customer, item, piece, 1m, 10m, 0m, inventory, treasury))));
+    }
+
+    [Fact]
+    public async Task Draft_certified_with_a_payment_posts_it_to_the_treasury_and_the_cashiers_open_session()
+    {
+        var client = await api.SignedInClientAsync();
+        var (customer, item, piece, _, inventory, treasury) = await ShopAsync(client, "زبون سعيد", "برتقال");
+        var user = client.UserId();
+        var id = (string)(await client.PostOkAsync("api/SalesInvoice/draft", Invoice(customer, item, piece, 3m, 10m, 0m, inventory, treasury, user)))["value"]!;
+        var before = await client.TrialBalanceAsync();
+
+        var number = (int)(await client.PostOkAsync($"api/SalesInvoice/{id}/certify", Invoice(customer, item, piece, 3m, 10m, 20m, inventory, treasury, user)))["key"]!;
+
+        Assert.Equal((117m, 10m), (await client.QuantityAsync(inventory, item), await client.BalanceAsync((string)customer["accountId"]!)));
+        Assert.Equal(before.GetValueOrDefault("10201") + 20m, (await client.TrialBalanceAsync())["10201"]);
+        using var scope = api.Services.CreateScope();
+        Assert.Equal(20m, await scope.ServiceProvider.GetRequiredService<ERPDbContext>().SessionDetails
+            .Where(d => d.OperationNumber == number && d.Session.UserId == Guid.Parse(user) && d.Session.EndDate == null).Select(d => d.Value).SingleAsync());
     }
 
     [Fact]

@@ -236,19 +236,25 @@ public partial class ItemRepository : Repository<Item>, IItemRepository
         return predicate;
     }
 
-    private static string FormatCursor(DateTime value) => value.ToString("O");
+    /// <summary>
+    /// A full batch's cursor also names its last item after the time ("time_itemId").
+    /// </summary>
+    private static string FormatCursor(DateTime value, Guid? afterItemId = null) => afterItemId is null ? value.ToString("O") : $"{value:O}_{afterItemId}";
 
     /// <summary>
     /// Returns false for unparseable text and for the default DateTime, so a row whose CreatedAt
     /// fell back to MinValue cannot serve as a cursor.
     /// </summary>
-    private static bool TryParseCursor(string cursor, out DateTime value)
+    private static bool TryParseCursor(string cursor, out DateTime value, out Guid? afterItemId)
     {
+        var parts = cursor.Split('_');
+        afterItemId = parts.Length == 2 && Guid.TryParse(parts[1], out var itemId) ? itemId : null;
         // RoundtripKind keeps the offset or UTC marker written by the "O" format; a cursor that
         // parses to DateTime.MinValue counts as no cursor.
-        if (DateTime.TryParse(cursor, null, System.Globalization.DateTimeStyles.RoundtripKind, out value))
+        if ((parts.Length == 1 || afterItemId != null) && DateTime.TryParse(parts[0], null, System.Globalization.DateTimeStyles.RoundtripKind, out value))
             return value != default(DateTime);
 
+        value = default;
         return false;
     }
 
@@ -261,16 +267,16 @@ public partial class ItemRepository : Repository<Item>, IItemRepository
     {
         var upperBound = DateTime.Now.AddSeconds(-StockDeltaOverlapSeconds);
 
-        if (string.IsNullOrWhiteSpace(filter.Cursor) || !TryParseCursor(filter.Cursor, out var since))
+        if (string.IsNullOrWhiteSpace(filter.Cursor) || !TryParseCursor(filter.Cursor, out var since, out var afterItemId))
             return new StockDeltaResultModel { Cursor = FormatCursor(upperBound), BaselineRequired = true };
 
         // Many movements of one item collapse to one row carrying its latest movement time, so
-        // the cursor advances monotonically.
+        // the cursor advances monotonically; rows of the cursor's time come after its item.
         var changed = await _context.ItemMovements.AsNoTracking()
-            .Where(m => m.CreatedAt != null && m.CreatedAt > since && m.CreatedAt <= upperBound)
+            .Where(m => m.CreatedAt != null && (m.CreatedAt > since || afterItemId != null && m.CreatedAt == since && m.ItemMeasureUnit.ItemId.CompareTo(afterItemId.Value) > 0) && m.CreatedAt <= upperBound)
             .GroupBy(m => m.ItemMeasureUnit.ItemId)
             .Select(g => new { ItemId = g.Key, LastMovedAt = g.Max(m => m.CreatedAt!.Value) })
-            .OrderBy(x => x.LastMovedAt)
+            .OrderBy(x => x.LastMovedAt).ThenBy(x => x.ItemId)
             .Take(filter.MaxItems + 1)
             .ToListAsync(cancellationToken);
 
@@ -279,9 +285,8 @@ public partial class ItemRepository : Repository<Item>, IItemRepository
         if (hasMore)
             changed = changed.Take(filter.MaxItems).ToList();
 
-        // A full batch resumes one second before its newest time, so items of that second cut
-        // off by MaxItems come again; clients apply rows as idempotent upserts.
-        var nextCursor = hasMore && changed.Count > 0 ? changed[^1].LastMovedAt.AddSeconds(-1) : upperBound;
+        // A full batch resumes after its last row, so each changed item is reached once.
+        var nextCursor = hasMore && changed.Count > 0 ? FormatCursor(changed[^1].LastMovedAt, changed[^1].ItemId) : FormatCursor(upperBound);
 
         var ids = changed.Select(x => x.ItemId).ToList();
         var sellable = SellableForSync();
@@ -296,7 +301,7 @@ public partial class ItemRepository : Repository<Item>, IItemRepository
             })
             .ToListAsync(cancellationToken);
 
-        return new StockDeltaResultModel { Items = rows, Cursor = FormatCursor(nextCursor), HasMore = hasMore };
+        return new StockDeltaResultModel { Items = rows, Cursor = nextCursor, HasMore = hasMore };
     }
 
 }

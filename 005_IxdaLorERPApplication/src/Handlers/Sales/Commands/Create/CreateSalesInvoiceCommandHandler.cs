@@ -24,14 +24,24 @@ public class CreateSalesInvoiceCommandHandler(
         if (request.Input.UserId == Guid.Empty)
             request.Input.UserId = currentUser.Id;
 
+        await AttachOpenSessionAsync(request.Input, unitOfWork, currentUser);
+
+        return await business.CreateAsync(request.Input);
+    }
+
+    /// <summary>
+    /// Also used when a draft is certified (SetCertifiedSalesInvoiceCommandHandler).
+    /// </summary>
+    internal static async Task AttachOpenSessionAsync(Core.Models.SalesInvoice.InputModel input, IUnitOfWork unitOfWork, ICurrentUser currentUser)
+    {
         // Auto-attach to the cashier's open POS session when the client didn't
         // specify one and the sale is paid in cash.
-        bool isCashSale = request.Input.PaidValue > 0
-            || (request.Input.Payments?.Any(p => p.Value > 0) == true);
+        bool isCashSale = input.PaidValue > 0
+            || (input.Payments?.Any(p => p.Value > 0) == true);
 
         // A client-supplied SessionId is kept as is. Credit-only sales, where nothing is paid, are
         // never linked to a session.
-        if (request.Input.SessionId == Guid.Empty && isCashSale)
+        if (input.SessionId == Guid.Empty && isCashSale)
         {
             // Only the current user's open session qualifies, not one opened by another cashier on
             // the branch.
@@ -51,9 +61,7 @@ public class CreateSalesInvoiceCommandHandler(
             }
             // The value is non-null here, because either an open session was found or one was just
             // created.
-            request.Input.SessionId = sessionId.Value;
+            input.SessionId = sessionId.Value;
         }
-
-        return await business.CreateAsync(request.Input);
     }
 }

@@ -46,6 +46,8 @@ public class CreateUserCommandHandler(
         // A newly created user always starts with the given password marked as temporary.
         user.ResetPasswordToTemporary(password);
 
+        user.SetEmail(input.Email);
+
         await unitOfWork.Users.AddAsync(user);
 
         // The created event is always sequence 1. SetSequence(1) records that, so later

@@ -64,6 +64,8 @@ public class UpdateUserCommandHandler(
 
         foundUser.Modify(input.Name, input.Number, newPasswordHash, foundGroup, foundDepartment);
 
+        foundUser.SetEmail(input.Email);
+
         // The event takes the user's next sequence number, keeping this user's events in order
         // after earlier ones.
         await eventPublisher.PublishAsync(foundUser.ToUpdatedDto(oldName), foundUser.Id, foundUser.NextSequence(), cancellationToken);
