@@ -24,4 +24,24 @@ public class AccountingTests(ApiHost api) : PageTest(api)
         var today = DateTime.Today.ToString("yyyy-MM-dd");
         Assert.Contains("125", await Api.TextAsync($"api/Voucher?type=2&StartDate={today}&EndDate={today}"));
     }
+
+    [Fact]
+    public async Task AccountTransfersPage_SavesATransferUnderTheNextNumber()
+    {
+        var next = (int)(await Api.GetAsync("api/AccountTransfer/preload"))["maxNumber"]!;
+        var accounts = await Api.GetAsync("api/Account");
+        var (debit, credit) = ((string)accounts[0]!["value"]!, (string)accounts[1]!["value"]!);
+        var cut = Page<AccountTransfersPage>();
+        cut.Press("إضافة تحويل");
+        Dialogs.Type("من حساب (مدين)", debit);
+        Popovers.Choose(debit);
+        Dialogs.Type("إلى حساب (دائن)", credit);
+        Popovers.Choose(credit);
+        Dialogs.Type("القيمة", "40");
+        Dialogs.Press("حفظ");
+        Snacks.Shows("تم إنشاء التحويل");
+        cut.Shows(credit);
+        var today = DateTime.Today.ToString("yyyy-MM-dd");
+        Assert.Contains((await Api.GetAsync($"api/AccountTransfer?StartDate={today}&EndDate={today}")).AsArray(), t => (int)t!["number"]! == next);
+    }
 }

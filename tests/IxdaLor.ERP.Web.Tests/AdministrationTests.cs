@@ -6,7 +6,7 @@ namespace IxdaLor.ERP.Web.Tests;
 public class AdministrationTests(ApiHost api) : PageTest(api)
 {
     [Fact]
-    public async Task DepartmentsPage_AddsABranchAndRenamesIt()
+    public async Task DepartmentsPage_AddsABranchAndKeepsItsNameWhenSavedUnchanged()
     {
         var cut = Page<DepartmentsPage>();
         cut.Press("إضافة فرع");
@@ -16,11 +16,12 @@ public class AdministrationTests(ApiHost api) : PageTest(api)
         Dialogs.Type("اسم الفرع", name);
         Dialogs.Press("حفظ");
         cut.Shows(name);
+        var row = (await Api.GetAsync("api/Department")).AsArray().Single(d => ((string)d!["value"]!).Contains(name))!.ToJsonString();
         cut.InvokeAsync(() => cut.FindAll("tr").First(r => r.TextContent.Contains(name)).QuerySelector("button")!.Click());
-        Dialogs.Type("اسم الفرع", name + " ب");
+        Dialogs.WaitForAssertion(() => Assert.Contains(Dialogs.FindAll("input"), i => i.GetAttribute("value") == name));
         Dialogs.Press("حفظ");
-        cut.Shows(name + " ب");
-        Assert.Contains(name + " ب", await Api.TextAsync("api/Department"));
+        Snacks.Shows("تم التعديل");
+        Assert.Contains(row, (await Api.GetAsync("api/Department")).ToJsonString());
     }
 
     [Fact]

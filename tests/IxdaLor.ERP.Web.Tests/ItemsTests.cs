@@ -1,6 +1,9 @@
 using IxdaLor.ERP.Web.Components.Pages;
+using IxdaLor.ERP.Web.Contracts.Items;
 using IxdaLor.ERP.Web.Contracts.Reference;
 using IxdaLor.ERP.Web.Services.Categories;
+using IxdaLor.ERP.Web.Services.Items;
+using IxdaLor.ERP.Web.Services.MeasureUnits;
 using IxdaLor.ERP.Web.Services.Reference;
 using Microsoft.Extensions.DependencyInjection;
 
@@ -36,5 +39,22 @@ public class ItemsTests(ApiHost api) : PageTest(api)
         var item = await Api.TextAsync($"api/Item/{id}");
         Assert.Contains(barcode, item);
         Assert.Contains("12.5", item);
+    }
+
+    [Fact]
+    public async Task ItemsPage_OpensAnItemOfATopLevelCategoryForEdit()
+    {
+        var name = $"صنف {Guid.NewGuid():N}"[..10];
+        var categories = Services.GetRequiredService<ICategoryApi>();
+        Assert.True((await categories.CreateAsync(name, null, 1)).IsSuccess);
+        var category = (await categories.GetChildrenAsync(null)).Value!.Single(c => c.Value == name).Key;
+        var unit = (await Services.GetRequiredService<IMeasureUnitApi>().GetAllAsync()).Value![0].Key;
+        var items = Services.GetRequiredService<IItemApi>();
+        Assert.True((await items.CreateAsync(new ItemForm { Name = name, ItemNumber = (await items.PreloadAsync()).Value!.LastItemNumber + 1,
+            CategoryId = category, ItemMeasureUnits = [new() { MeasureUnitId = unit, Quantity = 1, Price = 3 }] })).IsSuccess);
+        var cut = Page<ItemsIndex>();
+        cut.Shows(name);
+        cut.InvokeAsync(() => cut.FindAll("tr").First(r => r.TextContent.Contains(name)).QuerySelector("button")!.Click());
+        Dialogs.WaitForAssertion(() => Assert.Contains(Dialogs.FindAll("input"), i => i.GetAttribute("value") == name), TimeSpan.FromSeconds(10));
     }
 }

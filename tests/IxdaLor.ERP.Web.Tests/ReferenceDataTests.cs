@@ -73,12 +73,19 @@ public class ReferenceFormTests(ApiHost api) : PageTest(api)
     }
 
     [Fact]
-    public async Task CustomersPage_AddsACustomer()
+    public async Task CustomersPage_AddsACustomerUnderTheProposedNumber()
     {
         var name = Name("عميل");
-        var number = (string)(await Api.GetAsync("api/Customer"))["maxNumber"]!.ToString();
-        await AddThroughDialogAsync<CustomersPage>("إضافة عميل", "الاسم مطلوب", "api/Customer", name, null,
-            ("اسم العميل", name), ("الرقم", number), ("الهاتف", "0911111111"));
+        var number = (int)(await Api.GetAsync("api/Customer"))["maxNumber"]!;
+        var cut = Page<CustomersPage>();
+        cut.WaitForAssertion(() => Assert.DoesNotContain("mud-table-loading", cut.Markup), TimeSpan.FromSeconds(10));
+        cut.Press("إضافة عميل");
+        Dialogs.Press("حفظ");
+        Dialogs.Shows("الاسم مطلوب");
+        Dialogs.Type("اسم العميل", name);
+        Dialogs.Press("حفظ");
+        cut.Shows(name);
+        Assert.Contains((await Api.GetAsync("api/Customer"))["customers"]!.AsArray(), c => (string)c!["name"]! == name && (int)c["number"]! == number);
     }
 
     [Fact]

@@ -28,7 +28,7 @@ namespace IxdaLor.ERP.Core.Extensions
                 // the navigation. Units with Quantity 1 go to FirstMeasureUnits and units above 1
                 // go to SecondMeasureUnits, so a unit with Quantity 0 or below appears in neither
                 // list. The category path reads Category, Parent and Parent.Parent, giving three
-                // levels.
+                // levels; a missing parent yields an empty KeyValuePair.
                 return u => new ExtendOutputModel()
                 {
                     Id = u.Id,
@@ -65,8 +65,8 @@ namespace IxdaLor.ERP.Core.Extensions
                     SecondMeasureUnits = u.ItemMeasureUnits.Where(i => i.Quantity > 1).Select(m => m.MeasureUnit).ToListKeyPair(),
                     Categories = AsCategory.OutputModel(u.Category).Categories.ToList(),
                     FirstCategorys = AsCategory.ListKeyPair(u.Category),
-                    SecondCategorys = AsCategory.ToKeyValuePair(u.Category.Parent),
-                    ThirdCategorys = AsCategory.ToKeyValuePair(u.Category.Parent.Parent),
+                    SecondCategorys = u.Category.Parent == null ? new() : AsCategory.ToKeyValuePair(u.Category.Parent),
+                    ThirdCategorys = u.Category.Parent == null || u.Category.Parent.Parent == null ? new() : AsCategory.ToKeyValuePair(u.Category.Parent.Parent),
                 };
             }
         }

@@ -12,8 +12,6 @@ public partial class DepartmentFormDialog : ComponentBase
     [Parameter] public Guid? Id { get; set; }
     /// <summary>Editing an existing row when its id is given, adding otherwise.</summary>
     private bool IsEdit => Id.HasValue;
-    /// <summary>اسم الفرع عند التعديل.</summary>
-    [Parameter] public string? InitialName { get; set; }
     [Inject] private ISnackbar Snackbar { get; set; } = default!;
     [Inject] private IDepartmentApi Api { get; set; } = default!;
 
@@ -25,8 +23,9 @@ public partial class DepartmentFormDialog : ComponentBase
     {
         if (IsEdit)
         {
-            _model.Name = InitialName;
-            _model.IsMain = (await Api.GetAsync(Id!.Value)).Value?.IsMain ?? false;
+            var department = (await Api.GetAsync(Id!.Value)).Value;
+            _model.Name = department?.Name;
+            _model.IsMain = department?.IsMain ?? false;
         }
     }
 

@@ -204,8 +204,13 @@ public class AccountTransferFormDialog : ComponentBase
         var idText = principal.FindFirst(ClaimTypes.NameIdentifier)?.Value;
         if (Guid.TryParse(idText, out var id)) _model.UserId = id;
 
-        // Set only after both awaits finish, so the form, and its _form reference, does not render
-        // until accounts and the user id are ready.
+        // The next transfer number comes from the preload's MaxNumber, as the Api requires one above 0.
+        var preload = await Api.PreloadAsync();
+        if (preload.IsSuccess && preload.Value is not null) _model.Number = preload.Value.MaxNumber;
+        else Snackbar.Add(preload.Error ?? "تعذّر تحميل بيانات النموذج", Severity.Error);
+
+        // Set only after the awaits finish, so the form, and its _form reference, does not render
+        // until accounts, the user id and the number are ready.
         _loading = false;
     }
 

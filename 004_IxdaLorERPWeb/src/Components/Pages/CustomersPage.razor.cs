@@ -31,6 +31,7 @@ public class CustomersPage : ComponentBase
     private MudTable<CustomerRow> _table = default!;
     private string? _search;
     private bool _loading;
+    private int _maxNumber;
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
@@ -280,10 +281,12 @@ public class CustomersPage : ComponentBase
             return new TableData<CustomerRow> { Items = Array.Empty<CustomerRow>(), TotalItems = 0 };
         }
 
+        _maxNumber = result.Value.MaxNumber;
         return new TableData<CustomerRow> { Items = result.Value.Customers, TotalItems = result.Value.Total };
     }
 
-    private Task CreateAsync() => OpenAsync(null, null);
+    /// <summary>A new customer starts from the list's MaxNumber, the next customer number.</summary>
+    private Task CreateAsync() => OpenAsync(null, new CustomerForm { Number = _maxNumber });
 
     /// <summary>
     /// Edit starts from the row data already loaded in the table, not from a new fetch, so the

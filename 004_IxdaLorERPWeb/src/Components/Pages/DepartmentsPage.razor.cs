@@ -190,16 +190,16 @@ public class DepartmentsPage : ComponentBase
 
     /// <summary>
     /// A null id tells the dialog it is creating a new entry; EditAsync passes the row's Key as the
-    /// id and its Value as the starting name.
+    /// id, and the dialog loads the branch by it.
     /// </summary>
-    private Task CreateAsync() => OpenAsync(null, null);
-    private Task EditAsync(KeyValueOption row) => OpenAsync(row.Key, row.Value);
+    private Task CreateAsync() => OpenAsync(null);
+    private Task EditAsync(KeyValueOption row) => OpenAsync(row.Key);
 
-    private async Task OpenAsync(Guid? id, string? name)
+    private async Task OpenAsync(Guid? id)
     {
         var parameters = new MudBlazor.DialogParameters<DepartmentFormDialog>
         {
-            { x => x.Id, id }, { x => x.InitialName, name }
+            { x => x.Id, id }
         };
         var dialog = await DialogService.ShowAsync<DepartmentFormDialog>(
             id is null ? "إضافة فرع" : "تعديل فرع", parameters, DialogPresets.Small);

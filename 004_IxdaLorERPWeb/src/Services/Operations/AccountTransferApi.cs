@@ -32,6 +32,11 @@ public sealed class AccountTransferForm
     public Guid UserId { get; set; }
 }
 
+public sealed class AccountTransferPreload
+{
+    public int MaxNumber { get; set; }
+}
+
 public sealed class AccountTransferApi : ApiClientBase, IAccountTransferApi
 {
     public AccountTransferApi(HttpClient http, TokenStore ts) : base(http, ts) { }
@@ -43,6 +48,10 @@ public sealed class AccountTransferApi : ApiClientBase, IAccountTransferApi
     public Task<ApiResult<List<AccountTransferRow>>> ListAsync(DateTime start, DateTime end, CancellationToken ct = default)
         => SendAsync<List<AccountTransferRow>>(
             new HttpRequestMessage(HttpMethod.Get, $"api/AccountTransfer?StartDate={start:yyyy-MM-dd}&EndDate={end:yyyy-MM-dd}"), ct, auth: true);
+
+    public Task<ApiResult<AccountTransferPreload>> PreloadAsync(CancellationToken ct = default)
+        => SendAsync<AccountTransferPreload>(
+            new HttpRequestMessage(HttpMethod.Get, "api/AccountTransfer/preload"), ct, auth: true);
 
     public Task<ApiResult<object>> CreateAsync(AccountTransferForm form, CancellationToken ct = default)
         => SendAsync<object>(

@@ -8,6 +8,7 @@ public interface IAccountTransferApi
     /// Lists transfers between the start and end dates.
     /// </summary>
     Task<ApiResult<List<AccountTransferRow>>> ListAsync(DateTime start, DateTime end, CancellationToken ct = default);
+    Task<ApiResult<AccountTransferPreload>> PreloadAsync(CancellationToken ct = default);
     /// <summary>
     /// Transfers are cancelled rather than edited or deleted.
     /// </summary>
