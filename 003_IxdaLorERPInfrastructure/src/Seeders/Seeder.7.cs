@@ -232,6 +232,12 @@ namespace IxdaLor.ERP.Infrastructure.Seeders
                 new Permission("EditSetting"),
                 new Permission("ViewSetting"),
             });
+            // Listed so the system group holds them: the Web's event log and the Wpf's event-sourcing settings ask for them.
+            permissions.AddRange(new List<Permission>
+            {
+                new Permission("ViewEventSourcingSetting"),
+                new Permission("EditEventSourcingSetting"),
+            });
             permissions.AddRange(new List<Permission>
             {
                 new Permission("ViewCustomerCommission"),

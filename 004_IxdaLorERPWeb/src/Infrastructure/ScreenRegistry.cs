@@ -34,6 +34,8 @@ public static class ScreenRegistry
         new("المجموعات", "/groups", Icons.Material.Filled.Groups, "ViewGroup", Admin),
         new("الفروع", "/departments", Icons.Material.Filled.Store, "ViewDepartment", Admin),
         new("معلومات المنشأة", "/company-info", Icons.Material.Filled.Business, "ViewSetting", Admin),
+        new("الإعدادات", "/settings", Icons.Material.Filled.Settings, "ViewSetting", Admin),
+        new("سجل الأحداث", "/event-log", Icons.Material.Filled.History, "ViewEventSourcingSetting", Admin),
 
         new("البنوك", "/banks", Icons.Material.Filled.AccountBalance, "ViewBank", Reference),
         new("الخزائن", "/lockers", Icons.Material.Filled.Warehouse, "ViewLocker", Reference),
@@ -66,5 +68,7 @@ public static class ScreenRegistry
         new("التحويلات بين الحسابات", "/account-transfers", Icons.Material.Filled.SwapHoriz, "ViewAccountTransfer", Accounts),
         new("تحويل نقدي بين الفروع", "/inter-branch-transfer", Icons.Material.Filled.CompareArrows, "InterBranchTransfer", Accounts),
         new("السنوات المالية", "/fiscal-years", Icons.Material.Filled.CalendarMonth, "ViewClosethefincialyear", Accounts),
+        new("عمولات المسوّقين", "/commissions", Icons.Material.Filled.Paid, "ViewCustomerCommission", Accounts),
+        new("التقارير المحاسبية", "/accounting-reports", Icons.Material.Filled.Assessment, "ViewAccountingReport", Accounts),
     ];
 }
