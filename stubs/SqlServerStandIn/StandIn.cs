@@ -5,8 +5,10 @@
 // SQLite provider put in. With no migrations loaded, InitializeDatabaseAsync creates the schema from the
 // model (EnsureCreated). TSqlDialect gives the connection the T-SQL functions the program's statements
 // and column defaults call; SqlServerTranslations translates the LINQ that SQL Server's provider takes
-// and SQLite's refuses, and SkippedObjectSubqueries rewrites the one projection that needs SQL Server's
-// APPLY (the catalogue sync's second packaging unit) as single-value subqueries before EF translates it.
+// and SQLite's refuses; before EF translates a query, SkippedObjectSubqueries rewrites the catalogue
+// sync's second packaging unit as single-value subqueries, and OuterRowsInCollections a collection's
+// projection that reads its outer row (the sales return opened for edit) to reach that row from each
+// element through the navigation back: both shapes need SQL Server's APPLY.
 //
 // Run: dotnet run --project stubs/SqlServerStandIn (it runs in the Api's folder and reads the Api's
 // appsettings.json). The file is SqlServerStandIn:DataSource, by default IxdaLorERP.db beside this
@@ -18,8 +20,8 @@
 // - T-SQL forms TSqlDialect does not rewrite (named in its header): TOP in a UNION, TOP PERCENT/WITH
 //   TIES, UPDATE ... FROM whose target is not the first table, scalar variables, TRY_CAST to other
 //   types than UNIQUEIDENTIFIER.
-// - A projection that needs SQL Server's APPLY in another shape than the one SkippedObjectSubqueries
-//   rewrites; EF Core's SQLite provider refuses it.
+// - A projection that needs SQL Server's APPLY in another shape than the two SkippedObjectSubqueries
+//   and OuterRowsInCollections rewrite; EF Core's SQLite provider refuses it.
 // - rowversion columns are not stamped, so there is no optimistic concurrency check.
 // - SQLite's = and ORDER BY are case-sensitive where SQL Server's default collation is not; a [ in
 //   searched text reads as a LIKE class, as EF Core's SQLite provider does not escape it.
@@ -72,7 +74,7 @@ public sealed class StandIn : IHostingStartup
                          ?? Path.Combine(AppContext.BaseDirectory, "IxdaLorERP.db");
         return new DbContextOptionsBuilder<ERPDbContext>(new DbContextOptions<ERPDbContext>(kept))
             .UseSqlite("Data Source=" + dataSource)
-            .AddInterceptors(new TSqlDialect(), SkippedObjectSubqueries.Instance)
+            .AddInterceptors(new TSqlDialect(), SkippedObjectSubqueries.Instance, OuterRowsInCollections.Instance)
             .Options;
     }
 }

@@ -197,4 +197,34 @@ public class SalesTests(ApiFactory api) : IClassFixture<ApiFactory>
         Assert.Equal(120m, await client.QuantityAsync(inventory, item));
         Assert.Equal("السلة فارغة", await Books.RefusedAsync(client.PostAsJsonAsync("api/SalesInvoice/cart", Cart(0))));
     }
+
+    [Fact]
+    public async Task Return_opened_for_edit_gives_each_line_its_invoice_line_and_units_beside_the_invoices_returnable_lines()
+    {
+        var client = await api.SignedInClientAsync();
+        var (customer, item, piece, box, inventory, treasury) = await ShopAsync(client, "زبون معدل", "عدس");
+        await client.PostOkAsync("api/SalesInvoice", new
+        {
+            Type = 2, TotalValue = 170m, NetValue = 170m, PaidValue = 0m, Date = Books.Now, InventoryId = inventory, PaymentAccountId = treasury, TargetAccount = customer,
+            InvoiceDetails = new[]
+            {
+                new { ItemId = item, MeasureUnitId = box, Quantity = 1m, Price = 120m, TotalPrice = 120m, NetValue = 120m },
+                new { ItemId = item, MeasureUnitId = piece, Quantity = 5m, Price = 10m, TotalPrice = 50m, NetValue = 50m }
+            }
+        });
+        var sale = (string)(await client.GetOkAsync($"api/SalesInvoice/filter?StartDate={Books.Today}&EndDate={Books.Today}")).AsArray().Single(i => (string)i!["targetAccountName"]! == "زبون معدل")!["id"]!;
+        var lines = (await client.GetOkAsync($"api/SalesInvoice/{sale}"))["invoiceDetails"]!.AsArray().ToDictionary(d => (decimal)d!["quantity"]!, d => (string)d!["id"]!);
+        await client.PostOkAsync("api/RecoveredSale", new
+        {
+            SalesInvoiceId = sale, Number = (int)(await client.GetOkAsync("api/RecoveredSale/preload"))["maxNumber"]!, Date = Books.Now, Total = 120m, PaymentAccountId = treasury,
+            RecoveredDetails = new[] { new { SalesDetailId = lines[1m], Item = new { Key = item, Value = "عدس" }, MeasureUnit = new { Key = box, Value = "صندوق" }, Quantity = 1m, Price = 120m, TotalPrice = 120m } }
+        });
+        var id = (await client.GetOkAsync($"api/RecoveredSale?StartDate={Books.Today}&EndDate={Books.Today}")).AsArray().Single(r => (string)r!["targetAccount"]! == "زبون معدل")!["id"]!;
+
+        var read = await client.GetOkAsync($"api/RecoveredSale/{id}");
+        var line = read["recoveredSalesDetails"]!.AsArray().Single()!;
+        Assert.Equal((sale, lines[1m], box, 1m), ((string)line["salesInvoiceId"]!, (string)line["salesDetailId"]!, (string)line["measureUnit"]!["key"]!, (decimal)line["quantity"]!));
+        Assert.Equal(new[] { box, piece }.Order(), line["measureUnites"]!.AsArray().Select(u => (string)u!["id"]!).Order());
+        Assert.Equal(new[] { (lines[1m], 1m), (lines[5m], 5m) }.Order(), read["salesDetails"]!.AsArray().Select(d => ((string)d!["salesDetailId"]!, (decimal)d["quantity"]!)).Order());
+    }
 }
