@@ -52,6 +52,18 @@ internal static class Books
         return (decimal)account["debtor"]! - (decimal)account["creditor"]!;
     }
 
+    /// <summary>
+    /// The running balance the account's last ledger entry of today carries.
+    /// </summary>
+    public static async Task<decimal> RunningBalanceAsync(this HttpClient client, string accountId)
+        => (decimal)(await client.GetOkAsync($"api/Account/{accountId}/ledger?startDate={Today}&endDate={Today}"))["entries"]!.AsArray().Last()!["balance"]!;
+
+    /// <summary>
+    /// The id of the active account of exactly that name, such as a seeded one.
+    /// </summary>
+    public static async Task<string> AccountNamedAsync(this HttpClient client, string name)
+        => (string)(await client.GetOkAsync("api/Account?SearchTerm=" + Uri.EscapeDataString(name))).AsArray().First(a => (string)a!["value"]! == name)!["key"]!;
+
     public static string IdOf(JsonNode list, string number)
         => (string)list.AsArray().First(a => (string)a!["number"]! == number)!["id"]!;
 

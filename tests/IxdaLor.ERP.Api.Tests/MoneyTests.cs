@@ -263,6 +263,21 @@ public class MoneyTests(ApiFactory api) : IClassFixture<ApiFactory>
         var inBranch = await client.TrialBalanceAsync($"?departmentId={branch}&crossBranches=true");
         Assert.Equal((50m, -50m), (inBranch["10202"], inBranch["10401"]));
     }
+
+    [Fact]
+    public async Task Voucher_edited_only_in_its_note_keeps_its_balance()
+    {
+        var client = await api.SignedInClientAsync();
+        var (number, customer, treasury) = await VoucherPreloadAsync(client, Receive);
+        object Voucher(string note) => new { Number = number, Type = Receive, Date = Books.Now, Value = 70m, Paid = 70m, Note = note, TargetAccountId = customer, PaymentAccountId = treasury };
+        await client.PostOkAsync("api/Voucher", Voucher("دفعة"));
+        var id = (string)(await client.GetOkAsync($"api/Voucher/filter?type={Receive}&StartDate={Books.Today}&EndDate={Books.Today}")).AsArray().Single(v => (int)v!["number"]! == number)!["id"]!;
+        var balance = await client.RunningBalanceAsync(customer);
+
+        var edited = await Books.OkAsync(client.PutAsJsonAsync($"api/Voucher/{id}", Voucher("دفعة نقدية")));
+
+        Assert.Equal((balance, balance), ((decimal)edited["item1"]!, (decimal)(await client.GetOkAsync($"api/Voucher/{id}"))["balance"]!));
+    }
 }
 
 /// <summary>

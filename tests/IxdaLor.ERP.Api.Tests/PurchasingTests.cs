@@ -1,7 +1,14 @@
 using System.IdentityModel.Tokens.Jwt;
 using System.Net;
 using System.Net.Http.Json;
+using System.Security.Claims;
 using System.Text.Json.Nodes;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.DependencyInjection;
+using IxdaLor.ERP.Application.Application;
+using IxdaLor.ERP.Application.Business.PurchaseInvoices;
+using IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice;
+using IxdaLor.ERP.Core.Models.PurchaseInvoices;
 using IxdaLor.ERP.Core.Resources;
 
 namespace IxdaLor.ERP.Api.Tests;
@@ -205,5 +212,41 @@ public class PurchasingTests(ApiFactory api) : IClassFixture<ApiFactory>
         Assert.Equal(item, (string)found["item"]!["key"]!);
         var missing = await client.GetAsync("api/client/v1/PurchaseFirstProductos/FilterItemByBarcode?filterModel=9999");
         Assert.Equal((HttpStatusCode.BadRequest, Messages.ItemNotFound), (missing.StatusCode, await missing.Content.ReadAsStringAsync()));
+    }
+
+    [Fact]
+    public async Task Purchase_invoice_edited_then_deleted_keeps_the_running_balances_of_its_accounts()
+    {
+        var client = await api.SignedInClientAsync();
+        var (_, account) = await client.SupplierAsync("مورد التمر");
+        var (item, _, box) = await client.BoxedItemAsync("تمر", "400");
+        var preload = await client.GetOkAsync("api/PurchaseInvoice/preload");
+        var (number, treasury) = ((int)preload["lastInvoiceNumber"]!, Books.IdOf(preload["paymentMethods"]!, Books.Treasury));
+        var inventory = await client.PurchaseAsync(account, item, box, 2m, 100m, 50m);
+        var id = (string)(await client.GetOkAsync($"api/PurchaseInvoice/filter?DateFrom={Books.Today}&DateTo={Books.Today}")).AsArray().Single(i => (int)i!["number"]! == number)!["id"]!;
+        var line = (string)(await client.GetOkAsync($"api/Inventory/details?SearchInventoryId={inventory}")).AsArray().Single(d => (string)d!["item"]!["key"]! == item)!["purchaseInvoiceDetailId"]!;
+        var (discount, purchases) = (await client.AccountNamedAsync(Titles.EarnedDiscount), await client.AccountNamedAsync(Titles.PurchasesForSale));
+        var (treasuryBought, purchasesBought) = (await client.RunningBalanceAsync(treasury), await client.RunningBalanceAsync(purchases));
+
+        // The Wpf's invoice form edits through Update, which has no Api route: a discount of 20 lowers the supplier's due by 20.
+        using (var scope = api.Services.CreateScope())
+        {
+            var token = new JwtSecurityTokenHandler().ReadJwtToken(client.DefaultRequestHeaders.Authorization!.Parameter);
+            scope.ServiceProvider.GetRequiredService<IHttpContextAccessor>().HttpContext = new DefaultHttpContext { User = new(new ClaimsIdentity(token.Claims, "Bearer")) };
+            var edited = await new PurchaseInvoiceBusiness(scope.ServiceProvider.GetRequiredService<ApplicationParameters>()).Update(Guid.Parse(id), new EditModel
+            {
+                AccountId = Guid.Parse(account), CurrencyId = Guid.Parse((string)preload["currencies"]![0]!["id"]!), PaymentMethodId = Guid.Parse(treasury), InventoryId = Guid.Parse(inventory),
+                Number = number, Date = DateTime.Now, SupplierInvoiceDate = DateTime.Today, Type = PaymentType.Delayed, Classification = InvoiceClassification.Actual, NewExchangeRate = 1m,
+                TotalPrice = 200m, TotalPurchaseLiby = 180m, TotelNet = 180m, TotelReduction = 20m, PaidValue = 50m, SupplierInvoiceNumber = "S-77",
+                PurchaseInvoicedetails = [new() { PurchaseInvoiceDetailsId = Guid.Parse(line), ItemId = Guid.Parse(item), MeasureUnitId = Guid.Parse(box), Quantity = 2m, Price = 100m, LibyPrice = 100m, TotelReduction = 20m, Net = 180m }]
+            });
+            Assert.True(edited.IsValid, edited.Message);
+        }
+        Assert.Equal((-130m, -20m), (await client.RunningBalanceAsync(account), await client.RunningBalanceAsync(discount)));
+
+        await Books.OkAsync(client.DeleteAsync($"api/PurchaseInvoice/{id}"));
+
+        Assert.Equal((0m, 0m, treasuryBought + 50m, purchasesBought - 200m),
+            (await client.RunningBalanceAsync(account), await client.RunningBalanceAsync(discount), await client.RunningBalanceAsync(treasury), await client.RunningBalanceAsync(purchases)));
     }
 }

@@ -197,4 +197,19 @@ public class SalesTests(ApiFactory api) : IClassFixture<ApiFactory>
         Assert.Equal(120m, await client.QuantityAsync(inventory, item));
         Assert.Equal("السلة فارغة", await Books.RefusedAsync(client.PostAsJsonAsync("api/SalesInvoice/cart", Cart(0))));
     }
+
+    [Fact]
+    public async Task Reversed_sale_brings_the_running_balances_of_its_accounts_back()
+    {
+        var client = await api.SignedInClientAsync();
+        var (customer, item, _, box, inventory, treasury) = await ShopAsync(client, "زبون رصيده يعود", "هيل");
+        var (account, sales) = ((string)customer["accountId"]!, await client.AccountNamedAsync(Titles.Sales));
+        var number = (int)(await client.PostOkAsync("api/SalesInvoice", Invoice(customer, item, box, 2m, 80m, 100m, inventory, treasury)))["key"]!;
+        var (treasurySold, salesSold) = (await client.RunningBalanceAsync(treasury), await client.RunningBalanceAsync(sales));
+
+        await client.PostOkAsync($"api/SalesInvoice/{number}/reverse", new { });
+
+        Assert.Equal((0m, treasurySold - 100m, salesSold + 160m),
+            (await client.RunningBalanceAsync(account), await client.RunningBalanceAsync(treasury), await client.RunningBalanceAsync(sales)));
+    }
 }

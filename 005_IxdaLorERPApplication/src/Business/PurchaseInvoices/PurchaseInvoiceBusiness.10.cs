@@ -168,12 +168,12 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
             if (calculateBalanceValue == 0)
                 return;
 
-            // A positive amount is applied to the balance as a credit and a negative one as a
-            // debit; only the absolute value goes into the balance calculation.
+            // A positive amount is applied to the balance as a debit and a negative one as a
+            // credit; only the absolute value goes into the balance calculation.
             var accountDetail = new CalculateBalanceModel
             {
                 AccountId = targetAccount.Id,
-                ProcessType = calculateBalanceValue > 0 ? AccountNature.Creditor : AccountNature.Debtor,
+                ProcessType = calculateBalanceValue > 0 ? AccountNature.Debtor : AccountNature.Creditor,
                 Value = Math.Abs(calculateBalanceValue)
             };
 
@@ -209,14 +209,14 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
             var calculateBalanceValue = newValue;
 
             // Mirrors the creditor helper with the sides swapped. A positive amount is applied as
-            // a debit, and a negative one as a credit.
+            // a credit, and a negative one as a debit.
             if (calculateBalanceValue == 0)
                 return;
 
             var accountDetail = new CalculateBalanceModel
             {
                 AccountId = targetAccount.Id,
-                ProcessType = calculateBalanceValue > 0 ? AccountNature.Debtor : AccountNature.Creditor,
+                ProcessType = calculateBalanceValue > 0 ? AccountNature.Creditor : AccountNature.Debtor,
                 Value = Math.Abs(calculateBalanceValue)
             };
 

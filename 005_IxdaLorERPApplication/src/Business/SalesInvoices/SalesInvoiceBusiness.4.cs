@@ -176,7 +176,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                         var balanceModel = new CalculateBalanceModel
                         {
                             AccountId = targetAccount.Id,
-                            ProcessType = AccountNature.Debtor,
+                            ProcessType = AccountNature.Creditor,
                             Value = targetAccountDetail.Debtor,
                         };
                         var newBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(balanceModel);
@@ -243,7 +243,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                     var creditBalanceModel = new CalculateBalanceModel
                     {
                         AccountId = payAccount.Id,
-                        ProcessType = AccountNature.Debtor,
+                        ProcessType = AccountNature.Creditor,
                         Value = paymentAccountDetail.Debtor,
                     };
                     var newBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(creditBalanceModel);
@@ -285,7 +285,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
                         var balanceModelForDiscount = new CalculateBalanceModel
                         {
                             AccountId = allowableDiscountAccount.Id,
-                            ProcessType = AccountNature.Debtor,
+                            ProcessType = AccountNature.Creditor,
                             Value = targetAccountDetail.Debtor,
                         };
                         var newBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(balanceModelForDiscount);
@@ -322,13 +322,12 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
 
                 if (salesAccountDetail != null)
                 {
-                    // The sales account was originally credited. Here the balance is worked out on
-                    // the credit side, and the amounts are passed in the opposite order from the
-                    // debit-side reversals above.
+                    // The sales account was originally credited, so its amount is posted back in
+                    // the debit column and the balance is worked out on the debit side.
                     var balanceModelForSales = new CalculateBalanceModel
                     {
                         AccountId = salesAccount.Id,
-                        ProcessType = AccountNature.Creditor,
+                        ProcessType = AccountNature.Debtor,
                         Value = salesAccountDetail.Creditor,
                     };
                     var newBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(balanceModelForSales);

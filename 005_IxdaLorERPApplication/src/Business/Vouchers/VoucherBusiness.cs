@@ -1017,7 +1017,7 @@ public class VoucherBusiness : Business
         var oldPaymentAccount = voucher.PaymentAccount;
 
         Guid sessionId = Guid.Empty;
-        decimal newTargetNewBalance = default;
+        decimal newTargetNewBalance = voucher.Balance;
         var newTargetAccount = await UnitOfWork.Accounts.FindAsync(model.TargetAccountId);
         if (newTargetAccount == null)
             return Response.Fail(ResponseState.NotFound, Messages.AccountNotFound);
@@ -1293,7 +1293,7 @@ public class VoucherBusiness : Business
         var oldTargetAccount = voucher.TargetAccount;
         var oldPaymentAccount = voucher.PaymentAccount;
 
-        decimal newTargetNewBalance = default;
+        decimal newTargetNewBalance = voucher.Balance;
         Guid sessionId = Guid.Empty;
 
         var newTargetAccount = await UnitOfWork.Accounts.FindAsync(model.TargetAccountId);
