@@ -227,4 +227,19 @@ public class SalesTests(ApiFactory api) : IClassFixture<ApiFactory>
         Assert.Equal(new[] { box, piece }.Order(), line["measureUnites"]!.AsArray().Select(u => (string)u!["id"]!).Order());
         Assert.Equal(new[] { (lines[1m], 1m), (lines[5m], 5m) }.Order(), read["salesDetails"]!.AsArray().Select(d => ((string)d!["salesDetailId"]!, (decimal)d["quantity"]!)).Order());
     }
+
+    [Fact]
+    public async Task Reversed_sale_brings_the_running_balances_of_its_accounts_back()
+    {
+        var client = await api.SignedInClientAsync();
+        var (customer, item, _, box, inventory, treasury) = await ShopAsync(client, "زبون رصيده يعود", "هيل");
+        var (account, sales) = ((string)customer["accountId"]!, await client.AccountNamedAsync(Titles.Sales));
+        var number = (int)(await client.PostOkAsync("api/SalesInvoice", Invoice(customer, item, box, 2m, 80m, 100m, inventory, treasury)))["key"]!;
+        var (treasurySold, salesSold) = (await client.RunningBalanceAsync(treasury), await client.RunningBalanceAsync(sales));
+
+        await client.PostOkAsync($"api/SalesInvoice/{number}/reverse", new { });
+
+        Assert.Equal((0m, treasurySold - 100m, salesSold + 160m),
+            (await client.RunningBalanceAsync(account), await client.RunningBalanceAsync(treasury), await client.RunningBalanceAsync(sales)));
+    }
 }
