@@ -2,6 +2,7 @@ using System.Net.Http.Json;
 using System.Text.Json.Nodes;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
+using IxdaLor.ERP.Core.Models.Enums.BonodAccount;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Infrastructure;
 
@@ -123,6 +124,33 @@ public class SalesTests(ApiFactory api) : IClassFixture<ApiFactory>
         Assert.Equal((108m, 110m), (await client.QuantityAsync(inventory, item), await client.BalanceAsync((string)customer["accountId"]!)));
         var listed = (await client.GetOkAsync($"api/RecoveredSale?StartDate={Books.Today}&EndDate={Books.Today}")).AsArray().Single(r => (int)r!["salesInvoiceNumber"]! == (int)sale["number"]!)!;
         Assert.Equal((number, 110m), ((int)listed["number"]!, (decimal)listed["total"]!));
+    }
+
+    [Fact]
+    public async Task Cash_return_with_no_session_refunds_from_the_treasury_in_the_cashiers_session_and_is_edited()
+    {
+        var client = await api.SignedInClientAsync();
+        var (customer, item, _, box, inventory, treasury) = await ShopAsync(client, "زبون مسترد نقدا", "تمر");
+        await client.PostOkAsync("api/SalesInvoice", Invoice(customer, item, box, 2m, 110m, 0m, inventory, treasury));
+        var sale = (await client.GetOkAsync($"api/SalesInvoice/filter?StartDate={Books.Today}&EndDate={Books.Today}")).AsArray().Single(i => (string)i!["targetAccountName"]! == "زبون مسترد نقدا")!;
+        var line = (string)(await client.GetOkAsync($"api/SalesInvoice/{sale["id"]}"))["invoiceDetails"]![0]!["id"]!;
+        var number = (int)(await client.GetOkAsync("api/RecoveredSale/preload"))["maxNumber"]!;
+        var cash = await client.BalanceAsync(treasury);
+
+        await client.PostOkAsync("api/RecoveredSale", new
+        {
+            SalesInvoiceId = (string)sale["id"]!, Number = number, Date = Books.Now, Total = 110m, PaidValue = 40m, PaymentAccountId = treasury,
+            RecoveredDetails = new[] { new { SalesDetailId = line, Item = new { Key = item, Value = "تمر" }, MeasureUnit = new { Key = box, Value = "صندوق" }, Quantity = 1m, Price = 110m, TotalPrice = 110m } }
+        });
+        Assert.Equal((108m, 150m, cash - 40m), (await client.QuantityAsync(inventory, item), await client.BalanceAsync((string)customer["accountId"]!), await client.BalanceAsync(treasury)));
+
+        var id = (string)(await client.GetOkAsync($"api/RecoveredSale?StartDate={Books.Today}&EndDate={Books.Today}")).AsArray().Single(r => (int)r!["number"]! == number)!["id"]!;
+        await Books.OkAsync(client.PutAsJsonAsync("api/RecoveredSale", new { Id = id, Number = number, Date = Books.Now, Total = 110m, PaidValue = 60m, PaymentAccountId = treasury }));
+        Assert.Equal((108m, 170m, cash - 60m), (await client.QuantityAsync(inventory, item), await client.BalanceAsync((string)customer["accountId"]!), await client.BalanceAsync(treasury)));
+        using var scope = api.Services.CreateScope();
+        Assert.Equal(new[] { -40m, -20m }, await scope.ServiceProvider.GetRequiredService<ERPDbContext>().SessionDetails
+            .Where(d => d.OperationNumber == number && d.OperationType == OperationType.RecoveredSale && d.Session.UserId == Guid.Parse(client.UserId()) && d.Session.EndDate == null)
+            .Select(d => d.Value).OrderBy(v => v).ToArrayAsync());
     }
 
     [Fact]

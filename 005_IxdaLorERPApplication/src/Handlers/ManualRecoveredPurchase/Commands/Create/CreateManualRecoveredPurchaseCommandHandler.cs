@@ -1,5 +1,6 @@
 using IxdaLor.ERP.Application.Abstractions.Messaging;
 using IxdaLor.ERP.Application.Application;
+using IxdaLor.ERP.Application.Handlers.Sales.Commands.Create;
 using IxdaLor.ERP.Application.Business.ManualRecoveredPurchases;
 using IxdaLor.ERP.Core.Models.ManualRecoveredPurchases;
 using IxdaLor.ERP.Core.Shared;
@@ -15,12 +16,15 @@ public class CreateManualRecoveredPurchaseCommandHandler : ICommandHandler<Creat
         _parameters = parameters;
     }
 
-    public Task<Response<CreatedModel>> Handle(CreateManualRecoveredPurchaseCommand request,
+    public async Task<Response<CreatedModel>> Handle(CreateManualRecoveredPurchaseCommand request,
         CancellationToken cancellationToken)
     {
+        // Cash received is recorded in the caller's open POS session when the client sends none.
+        request.Input.SessionId = await CreateSalesInvoiceCommandHandler.AttachOpenSessionAsync(
+            request.Input.SessionId, request.Input.PaidValue > 0, _parameters.UnitOfWork, _parameters.CurrentUser);
         // A new business object is built per request from the injected parameters, so no state is
         // kept between calls.
         var business = new ManualRecoveredPurchaseBusiness(_parameters);
-        return business.CreateAsync(request.Input);
+        return await business.CreateAsync(request.Input);
     }
 }

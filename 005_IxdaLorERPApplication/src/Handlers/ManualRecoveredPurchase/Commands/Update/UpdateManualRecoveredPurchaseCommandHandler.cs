@@ -1,5 +1,6 @@
 using IxdaLor.ERP.Application.Abstractions.Messaging;
 using IxdaLor.ERP.Application.Application;
+using IxdaLor.ERP.Application.Handlers.Sales.Commands.Create;
 using IxdaLor.ERP.Application.Business.ManualRecoveredPurchases;
 using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Shared;
@@ -15,10 +16,14 @@ namespace IxdaLor.ERP.Application.Handlers.ManualRecoveredPurchase.Commands.Upda
         private readonly ApplicationParameters _parameters = parameters;
 
         /// <summary>
-        /// The Task is returned without awaiting it, so the business layer's response passes
-        /// straight through.
+        /// The business layer's response passes straight through.
         /// </summary>
-        public Task<Response<string>> Handle(UpdateManualRecoveredPurchaseCommand request, CancellationToken cancellationToken)
-            => new ManualRecoveredPurchaseBusiness(_parameters).EditAsync(request.Id, request.Input);
+        public async Task<Response<string>> Handle(UpdateManualRecoveredPurchaseCommand request, CancellationToken cancellationToken)
+        {
+            // The business requires a session on every edit: the caller's open one when the client sends none.
+            request.Input.SessionId = await CreateSalesInvoiceCommandHandler.AttachOpenSessionAsync(
+                request.Input.SessionId, true, _parameters.UnitOfWork, _parameters.CurrentUser);
+            return await new ManualRecoveredPurchaseBusiness(_parameters).EditAsync(request.Id, request.Input);
+        }
     }
 }

@@ -1,5 +1,6 @@
 using IxdaLor.ERP.Application.Abstractions.Messaging;
 using IxdaLor.ERP.Application.Application;
+using IxdaLor.ERP.Application.Handlers.Sales.Commands.Create;
 using IxdaLor.ERP.Application.Business.ManualRecoveredSales;
 using IxdaLor.ERP.Core.Shared;
 
@@ -17,7 +18,12 @@ namespace IxdaLor.ERP.Application.Handlers.ManualRecoveredSale.Commands.Update
         /// The business object is built for each request from the current parameters, so it only
         /// works with the caller's context. Its Response is returned unchanged.
         /// </summary>
-        public Task<Response<string>> Handle(UpdateManualRecoveredSaleCommand request, CancellationToken cancellationToken)
-            => new ManualRecoveredSaleBusiness(_parameters).EditAsync(request.Id, request.Input);
+        public async Task<Response<string>> Handle(UpdateManualRecoveredSaleCommand request, CancellationToken cancellationToken)
+        {
+            // The business requires a session on every edit: the caller's open one when the client sends none.
+            request.Input.SessionId = await CreateSalesInvoiceCommandHandler.AttachOpenSessionAsync(
+                request.Input.SessionId, true, _parameters.UnitOfWork, _parameters.CurrentUser);
+            return await new ManualRecoveredSaleBusiness(_parameters).EditAsync(request.Id, request.Input);
+        }
     }
 }

@@ -39,14 +39,23 @@ public class CreateSalesInvoiceCommandHandler(
         bool isCashSale = input.PaidValue > 0
             || (input.Payments?.Any(p => p.Value > 0) == true);
 
+        input.SessionId = await AttachOpenSessionAsync(input.SessionId, isCashSale, unitOfWork, currentUser);
+    }
+
+    /// <summary>
+    /// The session id to use: the client's, else (when one is needed) the caller's open session.
+    /// Also used by the sales and purchase return handlers.
+    /// </summary>
+    internal static async Task<Guid> AttachOpenSessionAsync(Guid sessionId, bool needsSession, IUnitOfWork unitOfWork, ICurrentUser currentUser)
+    {
         // A client-supplied SessionId is kept as is. Credit-only sales, where nothing is paid, are
         // never linked to a session.
-        if (input.SessionId == Guid.Empty && isCashSale)
+        if (sessionId == Guid.Empty && needsSession)
         {
             // Only the current user's open session qualifies, not one opened by another cashier on
             // the branch.
-            var sessionId = await unitOfWork.Sessions.GetOpenSessionIdAsync(currentUser.Id);
-            if (sessionId is null)
+            var openSessionId = await unitOfWork.Sessions.GetOpenSessionIdAsync(currentUser.Id);
+            if (openSessionId is null)
             {
                 // Auto-open a session so the first sale doesn't silently go
                 // unattributed to any session.
@@ -57,11 +66,12 @@ public class CreateSalesInvoiceCommandHandler(
                 // The session is saved before the invoice is created, so the invoice never points
                 // at an unsaved session.
                 await unitOfWork.CompleteAsync();
-                sessionId = session.Id;
+                openSessionId = session.Id;
             }
             // The value is non-null here, because either an open session was found or one was just
             // created.
-            input.SessionId = sessionId.Value;
+            return openSessionId.Value;
         }
+        return sessionId;
     }
 }
