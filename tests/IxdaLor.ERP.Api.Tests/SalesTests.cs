@@ -270,4 +270,30 @@ public class SalesTests(ApiFactory api) : IClassFixture<ApiFactory>
         Assert.Equal((0m, treasurySold - 100m, salesSold + 160m),
             (await client.RunningBalanceAsync(account), await client.RunningBalanceAsync(treasury), await client.RunningBalanceAsync(sales)));
     }
+
+    [Fact]
+    public async Task Return_in_pieces_of_a_box_line_opens_for_edit_with_that_line_and_its_edit_moves_the_stock()
+    {
+        var client = await api.SignedInClientAsync();
+        var (customer, item, piece, box, inventory, treasury) = await ShopAsync(client, "زبون بالقطعة", "فستق");
+        await client.PostOkAsync("api/SalesInvoice", Invoice(customer, item, box, 1m, 120m, 0m, inventory, treasury));
+        var sale = (string)(await client.GetOkAsync($"api/SalesInvoice/filter?StartDate={Books.Today}&EndDate={Books.Today}")).AsArray().Single(i => (string)i!["targetAccountName"]! == "زبون بالقطعة")!["id"]!;
+        var boxLine = (string)(await client.GetOkAsync($"api/SalesInvoice/{sale}"))["invoiceDetails"]![0]!["id"]!;
+        var number = (int)(await client.GetOkAsync("api/RecoveredSale/preload"))["maxNumber"]!;
+        await client.PostOkAsync("api/RecoveredSale", new
+        {
+            SalesInvoiceId = sale, Number = number, Date = Books.Now, Total = 30m, PaymentAccountId = treasury,
+            RecoveredDetails = new[] { new { SalesDetailId = boxLine, Item = new { Key = item, Value = "فستق" }, MeasureUnit = new { Key = piece, Value = "قطعة" }, Quantity = 3m, Price = 10m, TotalPrice = 30m } }
+        });
+        var id = (string)(await client.GetOkAsync($"api/RecoveredSale?StartDate={Books.Today}&EndDate={Books.Today}")).AsArray().Single(r => (int)r!["number"]! == number)!["id"]!;
+
+        var line = (await client.GetOkAsync($"api/RecoveredSale/{id}"))["recoveredSalesDetails"]!.AsArray().Single()!;
+        Assert.Equal(boxLine, (string)line["salesDetailId"]!);
+        await Books.OkAsync(client.PutAsJsonAsync("api/RecoveredSale", new
+        {
+            Id = id, SalesInvoiceId = sale, Number = number, Date = Books.Now, Total = 40m, PaymentAccountId = treasury,
+            RecoveredDetails = new[] { new { Id = (string)line["id"]!, SalesDetailId = (string)line["salesDetailId"]!, Item = line["item"], MeasureUnit = line["measureUnit"], Quantity = 4m, Price = 10m, TotalPrice = 40m } }
+        }));
+        Assert.Equal((112m, 80m), (await client.QuantityAsync(inventory, item), await client.BalanceAsync((string)customer["accountId"]!)));
+    }
 }

@@ -119,10 +119,11 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.RecoveredSales
                     {
                         Id = d.Id,
                         SalesInvoiceId = r.SalesInvoiceId,
-                        // A return line names its unit, not its invoice line: the invoice line of the
-                        // same unit is the one it returns.
+                        // A return line names its unit, not its invoice line: it returns the invoice line
+                        // of the same item, the one in the same unit first when the item has several.
                         SalesDetailId = r.SalesInvoice.SalesInvoiceDetails
-                            .Where(sd => sd.ItemMeasureUnitId == d.ItemMeasureUnitId)
+                            .Where(sd => sd.ItemMeasureUnit.ItemId == d.ItemMeasureUnit.ItemId)
+                            .OrderBy(sd => sd.ItemMeasureUnitId == d.ItemMeasureUnitId ? 0 : 1)
                             .Select(sd => sd.Id)
                             .FirstOrDefault(),
                         Item = new Core.Shared.KeyValuePair { Key = d.ItemMeasureUnit.ItemId, Value = d.ItemMeasureUnit.Item.Name },
