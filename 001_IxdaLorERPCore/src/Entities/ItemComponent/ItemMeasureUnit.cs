@@ -139,13 +139,27 @@ namespace IxdaLor.ERP.Core.Entities.ItemComponent
         /// </summary>
         public void Modify(string barcode, bool isDefault = true)
         {
-            // Always adds a new barcode, even when the value already exists. If isDefault is
-            // false, the unit ends up with no default barcode.
-            foreach (var b in BarcodesV2)
+            // Adds the barcode only when its value is not present yet. Other defaults are cleared
+            // only when this barcode becomes the default.
+            var existing = BarcodesV2.FirstOrDefault(b => b.Value == barcode);
+            if (isDefault)
             {
-                b.SetDefault(false); // Set all to non-default
+                foreach (var b in BarcodesV2)
+                {
+                    b.SetDefault(false); // Set all to non-default
+                }
             }
-            BarcodesV2.Add(new Barcode(Id, barcode, isDefault));
+            if (existing != null)
+            {
+                if (isDefault)
+                {
+                    existing.SetDefault(true);
+                }
+            }
+            else
+            {
+                BarcodesV2.Add(new Barcode(Id, barcode, isDefault));
+            }
             
         }
 
