@@ -40,7 +40,7 @@ namespace IxdaLor.ERP.Core.Extensions
         public static ImportAlShelPurshaseInvoice ImportAlShel(this Item model, ImportAlShelPurshaseInvoice im)
         {
             // The piece unit is the first one with Quantity 1 and the box unit the first with
-            // Quantity above 1; if either is missing, the dereferences below throw.
+            // Quantity above 1; if either is missing, its fields below keep their default values.
             var pice = model.ItemMeasureUnits.Where(i => i.Quantity == 1).FirstOrDefault();
             var boxx = model.ItemMeasureUnits.Where(i => i.Quantity > 1).FirstOrDefault();
 
@@ -48,10 +48,10 @@ namespace IxdaLor.ERP.Core.Extensions
             {
                 ItemName          = model.Name,
                 ItemNumber        = model.ItemNumber,
-                Barcode           = pice.BarcodesV2.Where(C => C.IsDefault).Select(C => C.Value).FirstOrDefault(),
-                SalesPicePrice    = pice.Price,
-                SalesBoxPrice     = boxx.Price,
-                QuantityOfBox     = boxx.Quantity,
+                Barcode           = pice?.BarcodesV2.Where(C => C.IsDefault).Select(C => C.Value).FirstOrDefault(),
+                SalesPicePrice    = pice?.Price ?? default,
+                SalesBoxPrice     = boxx?.Price ?? default,
+                QuantityOfBox     = boxx?.Quantity ?? default,
                 Id                = model.Id,
                 IsExsist          = false,
                 BoxQuantity       = im.BoxQuantity,
