@@ -27,7 +27,7 @@ namespace IxdaLor.ERP.Core.Extensions.GeneralExtentions
                     RentValue = i.RentValue,
                     IsDeleted = i.IsDeleted,
                     IsDefault = i.IsDefault,
-                    DepartmentName=i.Department.Name,
+                    DepartmentName=i.Department == null ? null : i.Department.Name,
                     DepartmentId=i.DepartmentId??Guid.Empty,
             };
             }
