@@ -37,7 +37,7 @@ public class PurchaseFirstProductosController : ApiController
         model.TotelExpenses = 0;
         model.SupplierInvoiceNumber = "";
         model.TotelReduction = 0;
-        if (model.UserId == Guid.Empty)
+        if (model.UserId != _currentUser.Id)
         {
             model.UserId = _currentUser.Id;
         }
