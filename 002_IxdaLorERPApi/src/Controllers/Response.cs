@@ -20,6 +20,7 @@ public sealed class Response<TValue> : IConvertToActionResult
             throw new ArgumentException("error");
 
         Value = value;
+        Data = value;
     }
 
     /// <summary>
@@ -56,7 +57,7 @@ public sealed class Response<TValue> : IConvertToActionResult
         => new Response<TValue>(result);
 
     public static implicit operator Response(Response<TValue> result)
-        => new Response(result.Result);
+        => new Response(result.Result ?? new ObjectResult(result.Value));
 
 
     IActionResult IConvertToActionResult.Convert()
