@@ -112,8 +112,8 @@ namespace IxdaLor.ERP.Api.Services.Reporting.Builders
                 row[0] = left[i].Name;
                 row[1] = left[i].Number;
                 row[2] = Money(left[i].Balance);
-                // If the left list is empty, no row receives the totals or date, and they never
-                // appear in the table.
+                // If the left list is empty, the first row appended for the right list receives
+                // the totals and date instead.
                 if (i == 0)
                 {
                     row[scalarColumns.totalLeft] = scalars.totalLeft;
@@ -132,7 +132,18 @@ namespace IxdaLor.ERP.Api.Services.Reporting.Builders
                 // has a row at index i; a shorter right list leaves columns 3-5 empty.
                 if (i >= left.Count)
                 {
-                    table.Rows.Add(table.NewRow());
+                    var extra = table.NewRow();
+                    if (i == 0)
+                    {
+                        extra[scalarColumns.totalLeft] = scalars.totalLeft;
+                        extra[scalarColumns.totalRight] = scalars.totalRight;
+                        if (scalarColumns.profit != null)
+                        {
+                            extra[scalarColumns.profit] = scalars.profit;
+                        }
+                        extra["Date"] = Today();
+                    }
+                    table.Rows.Add(extra);
                 }
                 table.Rows[i][3] = right[i].Name;
                 table.Rows[i][4] = right[i].Number;
