@@ -71,7 +71,8 @@ namespace IxdaLor.ERP.Infrastructure.BackgroundServices
                     try
                     {
                         // Process emails from queue
-                        while (_queue.TryDequeue(out var request))
+                        var pending = _queue.Count;
+                        while (pending-- > 0 && _queue.TryDequeue(out var request))
                         {
                             try
                             {
