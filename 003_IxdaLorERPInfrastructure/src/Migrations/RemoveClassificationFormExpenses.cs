@@ -60,9 +60,6 @@ namespace IxdaLor.ERP.Infrastructure.Migrations
         /// </summary>
         protected override void Down(MigrationBuilder migrationBuilder)
         {
-            migrationBuilder.DropTable(
-                name: "Markets");
-
             // Removes the per-expense code. Whatever codes were set after Up ran are lost on
             // rollback.
             migrationBuilder.DropColumn(
