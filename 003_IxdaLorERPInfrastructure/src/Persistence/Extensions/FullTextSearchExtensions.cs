@@ -17,13 +17,12 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Extensions
 
             for (int i = 0; i < searchTerms.Length; i++)
             {
-                if (i > 0)
-                    queryBuilder.Append(logicalOperator);
-
                 var term = searchTerms[i].Trim();
                 // Add wildcard for partial matching
                 if (!string.IsNullOrEmpty(term))
                 {
+                    if (queryBuilder.Length > 0)
+                        queryBuilder.Append(logicalOperator);
                     // The term goes between double quotes unchanged, so a double quote inside it
                     // ends the quoted phrase early.
                     queryBuilder.Append($"\"{term}*\"");
