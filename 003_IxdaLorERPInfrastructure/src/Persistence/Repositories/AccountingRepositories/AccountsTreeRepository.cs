@@ -153,7 +153,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.AccountingReposito
                     else
                     {
                         var parentAccount = account.Parent;
-                        if (parentAccount.Level == AccountsTreeLevel.SecondLevel)
+                        if (account.Level == AccountsTreeLevel.SecondLevel)
                         {
                             results[parentAccount].Add(account);
                         }
