@@ -138,7 +138,8 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.InventoryDetails
                     !string.IsNullOrEmpty(ic.InspectionNumber) &&
                     !EF.Functions.Like(ic.InspectionNumber, "%[^0-9]%") &&
                     ic.DateDeleted == null)
-                .OrderByDescending(ic => ic.InspectionNumber)
+                .OrderByDescending(ic => ic.InspectionNumber.Length)
+                .ThenByDescending(ic => ic.InspectionNumber)
                 .FirstOrDefaultAsync();
 
             // Filter by LockerId via AgreementDetail if provided
@@ -347,7 +348,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.InventoryDetails
             // Find the inventory count using the foreign key from inventory detail
             var inventoryCount = await Context.Set<InventoryCount>()
                 .Where(x => 
-                    x.ClientId == inventoryDetail.InventoryCountId &&
+                    x.Id == inventoryDetail.InventoryCountId &&
                     x.DateDeleted == null)
                 .FirstOrDefaultAsync();
 
