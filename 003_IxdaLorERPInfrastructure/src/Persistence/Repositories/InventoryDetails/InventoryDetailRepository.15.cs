@@ -23,8 +23,9 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.InventoryDetails
             // 1 and 6 give 1. Available quantity counts only active, positive lines that have no
             // expiry date or expire after today. Purchase prices skip the expiry check, so expired
             // stock still adds a price.
+            var searchText = (name ?? string.Empty).Trim().ToLower();
             var result = await _context.Items.AsNoTracking()
-                .Where(i => !i.IsDeleted && i.Name.Trim().ToLower().Contains(name.Trim().ToLower()))
+                .Where(i => !i.IsDeleted && i.Name.Trim().ToLower().Contains(searchText))
                 .OrderBy(i => i.Name)
                 .Include(i => i.ItemMeasureUnits)
                 .ThenInclude(i => i.MeasureUnit)
