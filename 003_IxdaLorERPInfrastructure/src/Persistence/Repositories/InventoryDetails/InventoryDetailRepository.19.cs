@@ -246,6 +246,9 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.InventoryDetails
                 .Include(i => i.Item)
                     .ThenInclude(item => item.ItemMeasureUnits)
                         .ThenInclude(itemUnit => itemUnit.MeasureUnit)
+                .Include(i => i.Item)
+                    .ThenInclude(item => item.ItemMeasureUnits)
+                        .ThenInclude(itemUnit => itemUnit.BarcodesV2)
                 .ToListAsync())
                 .GroupBy(r => new { r.Item.Id, r.InventoryId, r.ItemExpiryDate, r.PurchasePrice })
                 .Select(group => new OutputModel
