@@ -16,12 +16,13 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.InventoryDetails
         /// </summary>
         public async Task<PaginationModel<CustomDamageModelV3>> GetAllDamageByFilterV3(FilterModelV3 model)
         {
-            // These are inner joins, so an entry appears only if its user, product, product detail
-            // and reason rows all exist. Type 1 entries are damage write-offs.
+            // The user, product and reason joins are inner joins, so an entry appears only if those
+            // rows exist; the product detail join is a left join. Type 1 entries are damage write-offs.
             var query = from i in _context.InventoryDetails
                         join u in _context.Users on i.UserId equals u.Id
                         join p in _context.Products on i.ProductId equals p.Id
-                        join pd in _context.ProductDetails on i.ProductDetailId equals pd.Id
+                        join pd in _context.ProductDetails on i.ProductDetailId equals pd.Id into pdGroup
+                        from pd in pdGroup.DefaultIfEmpty()
                         join iR in _context.InventoryReasons on i.ReasonId equals iR.Id
                         where i.InventoryTypeId == 1
                         select new
