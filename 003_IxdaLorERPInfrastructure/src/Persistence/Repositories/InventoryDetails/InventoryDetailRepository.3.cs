@@ -739,8 +739,8 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.InventoryDetails
         }
 
         /// <summary>
-        /// Lists per-item quantities and unit prices. Unlike the other listings, paging is applied
-        /// to stock rows before grouping, not to the grouped items.
+        /// Lists per-item quantities and unit prices. As in the other listings, paging is applied
+        /// to the grouped items, not to stock rows.
         /// </summary>
         public async Task<List<OutputResult<InventoriesPriceModel>>> GetItemSalesPriceAsync(InputModel inputModel, int page, int pageSize)
         {
@@ -778,22 +778,13 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.InventoryDetails
                 }
 
 
-                // Ordering by CreatedDate decides which stock rows fall inside the Take below.
+                // Ordering by CreatedDate sets the order of stock rows before grouping.
                 silver = silver.OrderBy(m => m.CreatedDate);
 
 
-                // `totalRecord` here is the number of matching stock rows, not the number of items
-                // returned.
-                totalRecord = silver.Count();
-                // This keeps the first page*pageSize rows by creation date; for example, page 3
-                // with pageSize 10 keeps 30 rows. There is no Skip, so earlier pages' rows are
-                // included too.
-                silver= silver.Take(page * pageSize);
-
                 inventoryDetails = silver;
 
-                // This groups the kept rows by item and adds up AvailableQuantity. An item whose
-                // rows lie partly beyond the Take shows only the part that was kept.
+                // This groups the matching rows by item and adds up AvailableQuantity.
                 var groupedById = inventoryDetails
                         .OrderBy(m => m.Item.Name)
                         .GroupBy(m => m.Item)
@@ -828,12 +819,18 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.InventoryDetails
                         });
 
 
+                // `totalRecord` here is the number of matching items, before paging.
+                totalRecord = groupedById.Count();
+
                 // The result is sorted by the first letter of the item name, descending, with
-                // empty names last. All grouped items are returned, with no further paging.
+                // empty names last, then paged by item.
                 var paginatedGroupedById =  groupedById.OrderByDescending(x => 
                     String.IsNullOrEmpty(x.Item.Value)
                     ? 0
-                    : x.Item.Value[0]);
+                    : x.Item.Value[0])
+                    .Skip((page - 1) * pageSize)
+                    .Take(pageSize)
+                    .ToList();
 
 
 
