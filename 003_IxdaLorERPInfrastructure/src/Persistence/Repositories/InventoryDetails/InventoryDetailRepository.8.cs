@@ -61,9 +61,9 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.InventoryDetails
                         // a box of 12 gives 1 piece.
                         decimal piecesQuantity = (isBox ? availableQuantity % data.Value : availableQuantity).TrimDecimal();
 
-                        // Decimal division keeps the fraction, so 25 with a box of 12 gives about
-                        // 2.083 boxes, while 24 gives exactly 2.
-                        decimal boxQuantity = (isBox ? availableQuantity / data.Value : 0).TrimDecimal();
+                        // Only whole boxes are counted, so 25 with a box of 12 gives 2 boxes, and
+                        // 24 gives 2 as well.
+                        decimal boxQuantity = (isBox ? Math.Floor(availableQuantity / data.Value) : 0).TrimDecimal();
 
                         return new InventoriesPriceModel()
                         {
@@ -96,7 +96,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.InventoryDetails
 
                                        decimal piecesQuantity = (isBox ? availableQuantity % data.Value : availableQuantity).TrimDecimal();
 
-                                       decimal boxQuantity = (isBox ? availableQuantity / data.Value : .0M).TrimDecimal();
+                                       decimal boxQuantity = (isBox ? Math.Floor(availableQuantity / data.Value) : .0M).TrimDecimal();
 
                                        return new InventoriesPriceModel()
                                        {
