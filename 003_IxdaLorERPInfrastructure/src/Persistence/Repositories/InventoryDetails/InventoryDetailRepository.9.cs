@@ -12,7 +12,7 @@ using System.Threading.Tasks;
 
 namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.InventoryDetails
 {
-    public class InventoryDetailRepository : Repository<InventoryDetail>, IInventoryDetailRepository
+    public partial class InventoryDetailRepository : Repository<InventoryDetail>, IInventoryDetailRepository
     {
 
         public async Task<IEnumerable<InventoryDetail>> GetByItemIdAsync(Guid itemId, Guid inventoryId)
@@ -20,7 +20,8 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.InventoryDetails
             return await _context.InventoryDetails
                 .Include(id => id.Inventory)
                 .ThenInclude(i => i.ItemGroup)
-                .Include(id => id.Item.ItemMeasureUnits.Where(im => im.Quantity == 1).FirstOrDefault())
+                .Include(id => id.Item)
+                .ThenInclude(item => item.ItemMeasureUnits.Where(im => im.Quantity == 1))
                 .Where(id => id.ItemId == itemId 
                 && id.AvailableQuantity > 0 
                 && id.InventoryId == inventoryId
