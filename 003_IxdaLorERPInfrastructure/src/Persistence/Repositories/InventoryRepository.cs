@@ -70,7 +70,7 @@ public class InventoryRepository : Repository<Inventory>, IInventoryRipository
     }
     public async Task<IEnumerable<TResult>> SearchAsync<TResult>(FilterModel model, Expression<Func<Inventory, TResult>> target, Expression<Func<Inventory, bool>> predicate)
     {
-        var resulte = _context.Inventories.OrderBy(i => i.Name).AsQueryable();
+        var resulte = _context.Inventories.Where(predicate).OrderBy(i => i.Name).AsQueryable();
         if (!string.IsNullOrEmpty(model.Name))
         {
             // Lowering both sides makes the match case-insensitive whatever the database collation
