@@ -28,9 +28,10 @@ public partial class ItemRepository(ApplicationDbContext context) : Repository<I
         Expression<Func<Item, bool>> predicate = null;
 
         // Filtering by an id includes the item itself plus every id from its child tree.
+        List<Guid?> ids = null;
         if (model.Id is not null)
         {
-            var ids = new List<Guid?> { model.Id };
+            ids = new List<Guid?> { model.Id };
 
             ids.AddRange(GetChildTree(model.Id.Value));
 
@@ -42,8 +43,10 @@ public partial class ItemRepository(ApplicationDbContext context) : Repository<I
         }
 
         // The total is counted with the LINQ predicate, over the id plus its child tree. The page
-        // rows come from raw SQL filtering on Id or ParentId.
+        // rows come from raw SQL filtering on the same ids.
         var pagination = await _context.Items.Where(predicate).CountAsync();
+
+        var idFilter = ids is null ? "" : "AND [Id] IN (" + string.Join(",", ids.Select((_, i) => "{" + (i + 2) + "}")) + ")";
 
         var pages = pagination.Pages(model.Page, 20);
 
@@ -63,12 +66,14 @@ public partial class ItemRepository(ApplicationDbContext context) : Repository<I
 
 				as [sub] ON [sub].[ItemId] = [srp].[Id]
 
-				WHERE [IsDeleted] = 0 {(model.Id is not null ? "AND ([Id] = {0} or [ParentId] = {0})" : "")}    ORDER BY[Name] OFFSET {{1}} ROWS FETCH NEXT 20 ROWS ONLY";
+				WHERE [IsDeleted] = 0 {idFilter}    ORDER BY[Name] OFFSET {{1}} ROWS FETCH NEXT 20 ROWS ONLY";
 
 
-        // {0} appears in the SQL only when an Id filter is present. The first argument is still
+        // {0} is not used in the SQL; the ids of an Id filter follow from {2} on. The first argument is still
         // always passed so that {1} stays the offset, for example page 2 gives OFFSET 40.
-        var data = await _context.Database.SqlQueryRaw<ItemModel.IndexModel>(sqlQueryGrouped, model.Id ?? Guid.Empty, model.Page * 20).ToListAsync();
+        var args = new List<object> { model.Id ?? Guid.Empty, model.Page * 20 };
+        if (ids is not null) args.AddRange(ids.Cast<object>());
+        var data = await _context.Database.SqlQueryRaw<ItemModel.IndexModel>(sqlQueryGrouped, args.ToArray()).ToListAsync();
 
         return new PaginationModel<ItemModel.IndexModel>
         {
