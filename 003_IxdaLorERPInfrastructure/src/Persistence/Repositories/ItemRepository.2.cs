@@ -120,9 +120,10 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
         {
             try
             {
-                // itemName is ignored: every non-deleted item is returned with all of its units
-                // and no row limit.
-                return await _context.Items.AsNoTracking().Where(i => i.IsDeleted == false).Select(item => new MeasureUnitWQuntityModel
+                // Non-deleted items whose name contains itemName are returned with all of their
+                // units and no row limit; an empty itemName matches every item.
+                var term = string.IsNullOrWhiteSpace(itemName) ? null : itemName.ToLower();
+                return await _context.Items.AsNoTracking().Where(i => i.IsDeleted == false && (term == null || i.Name.ToLower().Contains(term))).Select(item => new MeasureUnitWQuntityModel
                 {
                     AlertInPurchase = item.AlertInPurchase,
                     Item = new KeyValuePair()
