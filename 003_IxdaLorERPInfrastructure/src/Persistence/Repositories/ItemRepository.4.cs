@@ -29,7 +29,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
                 // measure unit reports its default barcode, or null if it has none. QuantityOfBox
                 // is the quantity cast to int, so a fractional quantity is truncated; for example,
                 // 2.9 becomes 2.
-                return await _context.Items.Where(i => i.ItemMeasureUnits.Any(iu => iu.BarcodesV2.Any(b => b.Value.ToLower().Trim() == barcode.ToLower().Trim())) && !i.IsDeleted).Select(item => new ItemModels.MeasureUnitWQuntityModelCostom
+                return await _context.Items.Where(i => i.ItemMeasureUnits.Any(iu => iu.BarcodesV2.Any(b => b.Value.ToLower().Trim() == barcode.ToLower().Trim())) && !i.IsDeleted && (inventoryId != Guid.Empty ? i.InventoryDetails.Any(inv => inv.InventoryId == inventoryId) : true)).Select(item => new ItemModels.MeasureUnitWQuntityModelCostom
                 {
                     Item = new KeyValuePair { Key = item.Id, Value = item.Name },
                     AlertInPurchase = item.AlertInPurchase,
