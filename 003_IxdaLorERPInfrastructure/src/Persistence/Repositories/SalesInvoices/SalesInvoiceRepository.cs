@@ -319,13 +319,13 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.SalesInvoices
   Expression<Func<SalesInvoice, TResult>> target)
         {
             // Unlike SearchAsync, this query has no department filter and no status filter, and it
-            // compares the full date and time. An EndDate at midnight therefore leaves out
-            // invoices later on that same day.
+            // compares the full date and time against StartDate. Against EndDate only the date
+            // part of the invoice is compared, so the whole end day is kept.
             var query = _context.SalesInvoices.AsNoTracking().AsQueryable();
 
             // فلترة حسب التاريخ عند عدم تحديد رقم الفاتورة
             if (model.SalesInvoiceNumber == 0)
-                query = query.Where(s => s.Date >= model.StartDate && s.Date <= model.EndDate);
+                query = query.Where(s => s.Date >= model.StartDate && s.Date.Date <= model.EndDate);
 
             // فلترة حسب رقم الفاتورة
             if (model.SalesInvoiceNumber > 0)
