@@ -28,9 +28,9 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.Sessions
                                     .AsQueryable();
             if (!string.IsNullOrWhiteSpace(model.PaymentAccountName))
             {
-                // Only the input is lower-cased and trimmed; the stored name is trimmed only.
-                // Whether the match ignores case depends on the database collation.
-                sessionDetails = sessionDetails.Where(sd => sd.PaymentAccount.Name.Trim().StartsWith(model.PaymentAccountName.Trim().ToLower()));
+                // Both the input and the stored name are trimmed and lower-cased,
+                // so the match ignores case whatever the database collation.
+                sessionDetails = sessionDetails.Where(sd => sd.PaymentAccount.Name.Trim().ToLower().StartsWith(model.PaymentAccountName.Trim().ToLower()));
             }
 
             // Counted after the name filter and before paging, so Total is the number of matching
