@@ -48,7 +48,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.Sessions
             IQueryable<Session> query = _context.Sessions.AsNoTracking().OrderByDescending(s => s.StartDate).AsQueryable();
             // Only members of the group with this exact name see every user's sessions; everyone
             // else is limited to the sessions of filterModel.UserId.
-            if(group.Name != "مجموعة النظام") { 
+            if(group?.Name != "مجموعة النظام") { 
             query = query.Where(S => S.UserId == filterModel.UserId);
             }
             if (!string.IsNullOrWhiteSpace(filterModel.UserName))
