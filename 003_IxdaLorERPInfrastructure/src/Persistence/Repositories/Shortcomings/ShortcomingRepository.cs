@@ -36,6 +36,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.Shortcomings
             // a To of 5 March includes everything on 5 March.
             var listBalance = _context.Shortcomings.AsNoTracking()
                 .Where(i => i.Date.Date >= model.From.Date && i.Date.Date <= model.To.Date)
+                .OrderBy(i => i.Date).ThenBy(i => i.Id)
                 .Select(i =>
                     new OutputModel
                     {
