@@ -87,8 +87,8 @@ public partial class SupplierRepository : Repository<Supplier>, ISupplierReposit
         {
             // Fallback when either bound is still missing: the supplier's own financial period,
             // else today for that bound alone.
-            from = supplier.FPStart?.Date ?? DateTime.UtcNow.Date;
-            to   = supplier.FPEnd?.Date   ?? DateTime.UtcNow.Date;
+            from ??= supplier.FPStart?.Date ?? DateTime.UtcNow.Date;
+            to   ??= supplier.FPEnd?.Date   ?? DateTime.UtcNow.Date;
         }
 
         // علم النوع لرصيد اعتماد: false اعتماد، true مدين
@@ -148,7 +148,7 @@ public partial class SupplierRepository : Repository<Supplier>, ISupplierReposit
         decimal credit = jmOpen.FindAll(j => j.AccTypeName == "اعتماد").Sum(j => j.Amount);
 
         // الرصيد الافتتاحي النهائي
-        decimal openingBalance = (supplier.Amount ?? 0) + (accumIs == false ? credit : debit);
+        decimal openingBalance = (supplier.Amount ?? 0) + (debit - credit);
 
         // --------- الحركات داخل الفترة ----------
         var jmLinesQuery =
@@ -231,7 +231,8 @@ public partial class SupplierRepository : Repository<Supplier>, ISupplierReposit
             OpeningBalance = openingBalance,
             TotalDebit     = totalDebit,
             TotalCredit    = totalCredit,
-            ClosingBalance = running
+            ClosingBalance = running,
+            Lines          = all
         };
     }
 }
