@@ -221,14 +221,14 @@ public class UserRepository : Repository<User>, IUserRepository
     /// <returns>مجموعة</returns>
     public async Task<IEnumerable<KeyValuePair>> GetUsersAsync(Guid id)
     {
-        // Passing an unknown id makes group null and the next line throws.
+        // Passing an unknown id, or a user with no group, leaves group null.
         var group = await _context.Users.Where(u => u.Id == id)
                                         .Select(u => u.Group)
                                         .FirstOrDefaultAsync();
 
         // Members of the group with this exact name see every non-deleted user; anyone else sees
         // only themselves.
-        if(group.Name == "مجموعة النظام")
+        if(group?.Name == "مجموعة النظام")
         {
             // The query is returned without running it, so it runs when enumerated, while the
             // context is still alive.
