@@ -149,8 +149,8 @@ public class JalnolixConnectionService : IJalnolixConnectionService
                     {
                         ItemName = reader[0].ToString(),
                         PiceQuantity = Convert.ToDecimal(reader[1]),
-                        PurshasePicePrice = Convert.ToDecimal(reader[2]),
-                        SalesPicePrice = Convert.ToInt32(reader[3]),
+                        PurshasePicePrice = reader[2] != DBNull.Value ? Convert.ToDecimal(reader[2]) : 0,
+                        SalesPicePrice = Convert.ToDecimal(reader[3]),
                         ExpiryDate = reader[4] != DBNull.Value ? Convert.ToDateTime(reader[4]) : null
                     });
                 }
@@ -206,8 +206,8 @@ public class JalnolixConnectionService : IJalnolixConnectionService
                     {
                         ItemName = reader["ITEM_NAME"].ToString(),
                         PiceQuantity = Convert.ToDecimal(reader["QTY"]),
-                        PurshasePicePrice = Convert.ToDecimal(reader["ITEM_LAST_COST"]),
-                        SalesPicePrice = Convert.ToDecimal(reader["ITEM_PRICE"]),
+                        PurshasePicePrice = reader["ITEM_LAST_COST"] != DBNull.Value ? Convert.ToDecimal(reader["ITEM_LAST_COST"]) : 0,
+                        SalesPicePrice = reader["ITEM_PRICE"] != DBNull.Value ? Convert.ToDecimal(reader["ITEM_PRICE"]) : 0,
                         ExpiryDate = reader["ITEM_EXPIRY"] != DBNull.Value ? Convert.ToDateTime(reader["ITEM_EXPIRY"]) : null
                     });
                 }
@@ -423,7 +423,8 @@ public class JalnolixConnectionService : IJalnolixConnectionService
                         ISNULL(SUM(ISNULL(be.BL_CREDIT, 0)), 0) AS TotalCredit,
                         ISNULL(SUM(ISNULL(be.BL_DEBIT, 0) - ISNULL(be.BL_CREDIT, 0)), 0) AS Balance,
                         ISNULL(SUM(ISNULL(be.BL_DEBIT, 0) - ISNULL(be.BL_CREDIT, 0)), 0) AS BalanceEdit,
-                        ISNULL(c.CUST_UPDATE_DATE, GETDATE()) AS StartDate
+                        ISNULL(c.CUST_UPDATE_DATE, GETDATE()) AS StartDate,
+                        '' AS EnglishName, NULL AS MaximumPaymentPeriod, NULL AS IsVIP, '' AS Note
                     FROM dbo.CUSTOMERS c
                     LEFT JOIN dbo.BALANCE_EDIT be ON be.CUST_ID = c.CUST_ID
                     WHERE ISNUMERIC(c.CUST_NO) = 1
@@ -629,8 +630,7 @@ public class JalnolixConnectionService : IJalnolixConnectionService
 
     /// <summary>
     /// The search value is wrapped in % wildcards for name and phone matches. The number match
-    /// compares with "=" against that same wrapped string, so it cannot match unless the input
-    /// itself contains the % signs.
+    /// compares with "=" against the unwrapped value, and a number match is returned first.
     /// </summary>
     public async Task<ImportJalnolixCustomer> SearchCustomerAsync(string instanceName, string searchValue)
     {
@@ -663,19 +663,22 @@ public class JalnolixConnectionService : IJalnolixConnectionService
                         ISNULL(SUM(ISNULL(be.BL_CREDIT, 0)), 0) AS TotalCredit,
                         ISNULL(SUM(ISNULL(be.BL_DEBIT, 0) - ISNULL(be.BL_CREDIT, 0)), 0) AS Balance,
                         ISNULL(SUM(ISNULL(be.BL_DEBIT, 0) - ISNULL(be.BL_CREDIT, 0)), 0) AS BalanceEdit,
-                        ISNULL(c.CUST_UPDATE_DATE, GETDATE()) AS StartDate
+                        ISNULL(c.CUST_UPDATE_DATE, GETDATE()) AS StartDate,
+                        '' AS EnglishName, NULL AS MaximumPaymentPeriod, NULL AS IsVIP, '' AS Note
                     FROM dbo.CUSTOMERS c
                     LEFT JOIN dbo.BALANCE_EDIT be ON be.CUST_ID = c.CUST_ID
                     WHERE (c.CUST_NAME LIKE @SearchValue 
-                       OR (ISNUMERIC(c.CUST_NO) = 1 AND CAST(c.CUST_NO AS VARCHAR) = @SearchValue)
+                       OR (ISNUMERIC(c.CUST_NO) = 1 AND CAST(c.CUST_NO AS VARCHAR) = @NumberValue)
                        OR c.CUST_PHONE LIKE @SearchValue
                        OR c.CUST_MOBILE LIKE @SearchValue)
                        AND ISNUMERIC(c.CUST_NO) = 1
                     GROUP BY c.CUST_NO, c.CUST_NAME, c.CUST_PHONE, c.CUST_MOBILE, c.CUST_E_MAIL, 
-                             c.CUST_ADRESS, c.CUST_FAX, c.CUST_MAX_DEBIT, c.CUST_UPDATE_DATE", con);
+                             c.CUST_ADRESS, c.CUST_FAX, c.CUST_MAX_DEBIT, c.CUST_UPDATE_DATE
+                    ORDER BY CASE WHEN CAST(c.CUST_NO AS VARCHAR) = @NumberValue THEN 0 ELSE 1 END", con);
 
                 // Any % or _ in searchValue acts as a LIKE wildcard, because it is not escaped.
                 command.Parameters.AddWithValue("@SearchValue", $"%{searchValue}%");
+                command.Parameters.AddWithValue("@NumberValue", (object)searchValue ?? DBNull.Value);
 
                 using var reader = command.ExecuteReader();
                 if (reader.Read())
@@ -749,7 +752,8 @@ public class JalnolixConnectionService : IJalnolixConnectionService
                         ISNULL(SUM(ISNULL(be.BL_CREDIT, 0)), 0) AS TotalCredit,
                         ISNULL(SUM(ISNULL(be.BL_DEBIT, 0) - ISNULL(be.BL_CREDIT, 0)), 0) AS Balance,
                         ISNULL(SUM(ISNULL(be.BL_DEBIT, 0) - ISNULL(be.BL_CREDIT, 0)), 0) AS BalanceEdit,
-                        ISNULL(c.CUST_UPDATE_DATE, GETDATE()) AS StartDate
+                        ISNULL(c.CUST_UPDATE_DATE, GETDATE()) AS StartDate,
+                        '' AS EnglishName, NULL AS MaximumPaymentPeriod, NULL AS IsVIP, '' AS Note
                     FROM dbo.CUSTOMERS c
                     LEFT JOIN dbo.BALANCE_EDIT be ON be.CUST_ID = c.CUST_ID
                     WHERE ISNUMERIC(c.CUST_NO) = 1 AND CAST(c.CUST_NO AS INT) = @CustomerNumber
