@@ -343,7 +343,7 @@ public class ShwehdiSoftConnectionService : IShwehdiSoftConnectionService
                             INNER JOIN dbo.Units u1 ON u1.BelongItem = i.id AND u1.IsDefault = 1
                             INNER JOIN dbo.UnitPrices p1 ON p1.BelongUnit = u1.id AND p1.IsDefault = 1
                             CROSS APPLY (SELECT ValidQty FROM [Stocks].[TF_GetItemValidQty](i.id, u1.ConvertQty)) stock(ValidQty)
-                            LEFT JOIN dbo.Units u2 ON u2.BelongItem = i.id AND u2.IsDefault = 0 AND u2.ConvertQty > 1
+                            OUTER APPLY (SELECT TOP 1 ux.id, ux.ConvertQty, ux.Cost FROM dbo.Units ux WHERE ux.BelongItem = i.id AND ux.IsDefault = 0 AND ux.ConvertQty > 1 ORDER BY ux.ConvertQty, ux.id) u2
                             LEFT JOIN dbo.UnitPrices p2 ON p2.BelongUnit = u2.id AND p2.IsDefault = 1
                             WHERE i.IsValid = 1
                                 AND i.ItemName IS NOT NULL 
