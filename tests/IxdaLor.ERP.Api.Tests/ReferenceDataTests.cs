@@ -224,4 +224,11 @@ public class ReferenceDataTests(ApiFactory api) : IClassFixture<ApiFactory>
         Assert.Equal(Messages.PaymentMethodNotFound, await Books.RefusedAsync(client.GetAsync($"api/PaymentMethod/{id}")));
         Assert.DoesNotContain(await AdminCalls.ListAsync(client.GetAsync("api/Account")), a => (string)a!["key"]! == account);
     }
+
+    [Fact]
+    public async Task Seeded_main_treasury_is_listed_on_a_fresh_database()
+    {
+        var client = await api.SignedInClientAsync();
+        Assert.Contains(await AdminCalls.ListAsync(client.GetAsync("api/Treasury")), t => (string)t!["name"]! == Titles.MainTreasury);
+    }
 }

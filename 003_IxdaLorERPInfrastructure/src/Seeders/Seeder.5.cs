@@ -70,7 +70,6 @@ namespace IxdaLor.ERP.Infrastructure.Seeders
             // A new account is saved together with the treasury through the treasury's reference,
             // so it is not added to the context on its own.
             var treasury = new Treasury(account, Guid.Empty);
-            treasury.Remove(Guid.Empty);
             
             // Set department on treasury if found
             if (mainDepartment != null)
@@ -392,8 +391,9 @@ namespace IxdaLor.ERP.Infrastructure.Seeders
                         Guid.Empty)
                 };
 
-                // Add all measure units to context
-                await context.MeasureUnits.AddRangeAsync(measureUnits);
+                // Add the measure units not already stored to context
+                var existingIds = await context.MeasureUnits.Select(m => m.Id).ToListAsync();
+                await context.MeasureUnits.AddRangeAsync(measureUnits.Where(m => !existingIds.Contains(m.Id)));
                 
                 // Save changes to database
                 await context.SaveChangesAsync();
