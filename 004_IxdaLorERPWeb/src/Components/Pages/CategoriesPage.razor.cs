@@ -105,10 +105,10 @@ public class CategoriesPage : ComponentBase
 
                 foreach (var node in _roots)
                 {
-                    // Every root reuses sequences 38–40 and sets no key, so nodes are matched by
-                    // position; removing one root lets the following nodes take over their
-                    // neighbours' component instances.
+                    // Every root reuses sequences 38–40 and is keyed by its id, so nodes keep
+                    // their own component instances when a root is removed.
                     paper.OpenComponent<CategoryTreeNode>(38);
+                    paper.SetKey(node.Id);
                     paper.AddComponentParameter(39, "Node", node);
                     paper.AddComponentParameter(40, "OnDeleted", EventCallback.Factory.Create<Guid>(this, OnRootDeleted));
                     paper.CloseComponent();
