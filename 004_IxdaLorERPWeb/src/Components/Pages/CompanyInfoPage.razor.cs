@@ -25,6 +25,7 @@ public class CompanyInfoPage : ComponentBase
     private CompanyInfoModel _model = new();
     private bool _loading = true;
     private bool _saving;
+    private bool _loadFailed;
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
@@ -203,7 +204,7 @@ public class CompanyInfoPage : ComponentBase
         b.AddComponentParameter(4, "Color", Color.Primary);
         b.AddComponentParameter(5, "StartIcon", SaveIcon);
         b.AddComponentParameter(6, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, SaveAsync));
-        b.AddComponentParameter(7, "Disabled", _saving);
+        b.AddComponentParameter(7, "Disabled", _saving || _loadFailed);
         b.AddAttribute(8, "ChildContent", (RenderFragment)(t => t.AddContent(9, "حفظ")));
         b.CloseComponent();
         b.CloseElement();
@@ -224,11 +225,14 @@ public class CompanyInfoPage : ComponentBase
         // then renders with the empty default model.
         _loading = false;
         // The loaded model is used only when the call succeeded and returned a value. Otherwise
-        // the page keeps the blank model, and a Save from that state would submit empty fields.
+        // the page keeps the blank model, and Save stays disabled so empty fields are never submitted.
         if (res.IsSuccess && res.Value is not null)
             _model = res.Value;
         else
+        {
+            _loadFailed = true;
             Snackbar.Add(res.Error ?? "تعذّر تحميل بيانات المنشأة", Severity.Error);
+        }
     }
 
     private async Task SaveAsync()
