@@ -368,7 +368,7 @@ namespace IxdaLor.ERP.Web.Components.Pages {
             // The account list is replaced only on success; an error result is silently ignored
             // and leaves the empty list.
             var result = await Api.TargetAccountsAsync(deptId.Value);
-            if (result.IsSuccess && result.Value is not null) {
+            if (_targetDepartmentId == deptId && result.IsSuccess && result.Value is not null) {
                 _targetAccounts = result.Value;
             }
         }
