@@ -126,8 +126,9 @@ public class Login : ComponentBase
         builder.AddComponentParameter(18, "RequiredError", "كلمة المرور مطلوبة");
         builder.AddComponentParameter(19, "Adornment", Adornment.Start);
         builder.AddComponentParameter(20, "AdornmentIcon", KeyIcon);
-        // The password field has no Immediate flag, so Enter submits through OnKeyDown using
-        // whatever value has already been bound.
+        // Immediate keeps _password current on every keystroke, so Enter submits through OnKeyDown
+        // using the value just typed.
+        builder.AddComponentParameter(48, "Immediate", true);
         builder.AddComponentParameter(21, "OnKeyDown",
             EventCallback.Factory.Create<KeyboardEventArgs>(this, OnKeyDown));
         builder.AddComponentParameter(22, "Class", "mb-2");
