@@ -27,6 +27,7 @@ public sealed class TokenStore(ProtectedLocalStorage storage)
     private const string TokenKey = "erp.token.v2";
     private const string RefreshKey = "erp.refresh.v2";
     private bool _loaded;
+    private Task? _loading;
 
     public string? Token { get; private set; }
     public string? RefreshToken { get; private set; }
@@ -54,10 +55,24 @@ public sealed class TokenStore(ProtectedLocalStorage storage)
             return;
         }
 
-        // Set before any await so that a second caller arriving mid-load returns at once instead
-        // of starting a parallel read.
-        _loaded = true;
+        // A second caller arriving mid-load awaits the same in-flight read instead of starting a
+        // parallel one.
+        var loading = _loading ??= LoadAsync();
+        try
+        {
+            await loading;
+        }
+        finally
+        {
+            if (ReferenceEquals(_loading, loading))
+            {
+                _loading = null;
+            }
+        }
+    }
 
+    private async Task LoadAsync()
+    {
         // Purge any legacy plaintext tokens from earlier builds.
         foreach (var legacy in LegacyKeys)
         {
@@ -74,12 +89,14 @@ public sealed class TokenStore(ProtectedLocalStorage storage)
 
             Token = token.Success ? token.Value : null;
             RefreshToken = refresh.Success ? refresh.Value : null;
+            _loaded = true;
         }
         catch (Exception ex) when (IsUndecryptable(ex))
         {
             // Data-protection keys rotated — the old token can never be read
             // again. Purge and start signed-out (no login loop).
             undecryptable = true;
+            _loaded = true;
         }
         catch
         {
