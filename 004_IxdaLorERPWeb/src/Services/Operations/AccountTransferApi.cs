@@ -3,6 +3,7 @@ using IxdaLor.ERP.Web.Infrastructure.Auth;
 using IxdaLor.ERP.Web.Infrastructure.Http;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace IxdaLor.ERP.Web.Services.Operations;
 
@@ -47,7 +48,7 @@ public sealed class AccountTransferApi : ApiClientBase, IAccountTransferApi
     /// </summary>
     public Task<ApiResult<List<AccountTransferRow>>> ListAsync(DateTime start, DateTime end, CancellationToken ct = default)
         => SendAsync<List<AccountTransferRow>>(
-            new HttpRequestMessage(HttpMethod.Get, $"api/AccountTransfer?StartDate={start:yyyy-MM-dd}&EndDate={end:yyyy-MM-dd}"), ct, auth: true);
+            new HttpRequestMessage(HttpMethod.Get, $"api/AccountTransfer?StartDate={start.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)}&EndDate={end.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)}"), ct, auth: true);
 
     public Task<ApiResult<AccountTransferPreload>> PreloadAsync(CancellationToken ct = default)
         => SendAsync<AccountTransferPreload>(
