@@ -94,6 +94,13 @@ namespace IxdaLor.ERP.Application.Business.CustomerCommissions
                 if (_commission is null)
                     return (Response<VoucherOutputModel>)Response.Fail(ResponseState.NotFound, $"{Messages.CommissionNotFound}{commission.Value}");
 
+                // The commission carries no department of its own; its customer account does.
+                var commissionAccount = await UnitOfWork.Accounts.FindAsync(_commission.AccountId, false);
+                if (commissionAccount is null)
+                    return (Response<VoucherOutputModel>)Response.Fail(ResponseState.NotFound, $"{Messages.CommissionNotFound}{commission.Value}");
+                if (!WriteGuard.CheckOwnership(commissionAccount.DepartmentId, out var wgErrCommission))
+                    return (Response<VoucherOutputModel>)wgErrCommission;
+
                 _commission.Paid();
                 totalValue += _commission.Value;
             }
