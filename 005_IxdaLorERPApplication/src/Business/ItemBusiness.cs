@@ -125,7 +125,7 @@ namespace IxdaLor.ERP.Application.Business
                 }
 
             if (itemMeasureUnits.Count > 1)
-                if (itemMeasureUnits[0].BarcodesV2 == itemMeasureUnits[1].BarcodesV2)
+                if (itemMeasureUnits[0].BarcodesV2.Where(C => C.IsDefault).Select(C => C.Value).FirstOrDefault() == itemMeasureUnits[1].BarcodesV2.Where(C => C.IsDefault).Select(C => C.Value).FirstOrDefault())
                 {
                     if (!string.IsNullOrWhiteSpace(itemMeasureUnits[0].BarcodesV2.Where(C => C.IsDefault).Select(C => C.Value).FirstOrDefault()) ||
                         !string.IsNullOrWhiteSpace(itemMeasureUnits[1].BarcodesV2.Where(C => C.IsDefault).Select(C => C.Value).FirstOrDefault()))
@@ -183,7 +183,7 @@ namespace IxdaLor.ERP.Application.Business
                     }
 
                 if (itemMeasureUnits.Count > 1)
-                    if (itemMeasureUnits[0].BarcodesV2 == itemMeasureUnits[1].BarcodesV2)
+                    if (itemMeasureUnits[0].BarcodesV2.Where(C => C.IsDefault).Select(C => C.Value).FirstOrDefault() == itemMeasureUnits[1].BarcodesV2.Where(C => C.IsDefault).Select(C => C.Value).FirstOrDefault())
                     {
                         if (!string.IsNullOrWhiteSpace(itemMeasureUnits[0].BarcodesV2.Where(C => C.IsDefault).Select(C => C.Value).FirstOrDefault()) ||
                             !string.IsNullOrWhiteSpace(itemMeasureUnits[1].BarcodesV2.Where(C => C.IsDefault).Select(C => C.Value).FirstOrDefault()))
