@@ -195,4 +195,24 @@ public class StockTests(ApiFactory api) : IClassFixture<ApiFactory>
         Assert.Equal((120m, 0m), await Stock());
         Assert.Empty((await client.GetOkAsync(route)).AsArray());
     }
+
+    [Fact]
+    public async Task Item_damage_of_boxes_and_pieces_puts_both_in_the_item_movements()
+    {
+        var client = await api.SignedInClientAsync();
+        var (item, _, _, inventory) = await BoughtAsync(client, "دقيق", "800");
+        var number = (int)(await client.GetOkAsync("api/ItemDamage/preload"))["namber"]!;
+
+        await client.PostOkAsync("api/ItemDamage", new
+        {
+            UserId = client.UserId(), Note = "تلف", Date = Books.Now, Number = number, ItemDamageDetils = new[]
+            {
+                new { ItemId = item, InventoryId = inventory, InventoryDetailId = (string)(await BatchAsync(client, inventory, item))["id"]!, SizingBoxQuantity = 1, SizingPieceQuantity = 6 }
+            }
+        });
+
+        var movements = (await client.GetOkAsync($"api/ItemMovement?ItemId={item}&ItemMovementType=6&DateFrom={Books.Today}&DateTo={Books.Today}T23:59:59&PageSize=100"))["data"]!.AsArray()
+            .Where(m => (string)m!["itemId"]! == item && (int)m["operationNumber"]! == number);
+        Assert.Equal(new[] { (1m, "صندوق"), (6m, "قطعة") }, movements.Select(m => ((decimal)m!["quantity"]!, (string)m["measureUnitName"]!)).OrderBy(m => m.Item1));
+    }
 }

@@ -125,6 +125,7 @@ namespace IxdaLor.ERP.Application.Business.ItemDamages
                 itemDamageDetails.Add(new(inventory, item, itemDamageDetil.SizingPieceQuantity, itemDamageDetil.SizingBoxQuantity, oldQuantity));
 
                 ItemMovement? damageMovement = null;
+                ItemMovement? boxDamageMovement = null;
                 if (itemDamageDetil.SizingPieceQuantity > 0)
                 {
                     var pieceIMU = itemMeasureUnit.Where(i => i.Quantity == 1).FirstOrDefault();
@@ -137,10 +138,10 @@ namespace IxdaLor.ERP.Application.Business.ItemDamages
                         itemDamageDetil.SizingPieceQuantity * itemMeasureUnit.Where(i => i.Quantity == 1).FirstOrDefault().Price * -1,
                         CurrentUser.CurrentBranchId!.Value);
                 }
-                else if (itemDamageDetil.SizingBoxQuantity > 0)
+                if (itemDamageDetil.SizingBoxQuantity > 0)
                 {
                     var boxIMU = itemMeasureUnit.Where(i => i.Quantity > 1).FirstOrDefault();
-                    damageMovement = new ItemMovement(
+                    boxDamageMovement = new ItemMovement(
                         boxIMU,
                         itemDamageDetil.SizingBoxQuantity,
                         Messages.EmptyString,
@@ -150,14 +151,24 @@ namespace IxdaLor.ERP.Application.Business.ItemDamages
                         CurrentUser.CurrentBranchId!.Value);
                 }
 
-                if (damageMovement != null)
+                if (damageMovement != null || boxDamageMovement != null)
                 {
                     if (!runningOnHand.TryGetValue(item.Id, out var startingOnHand))
                         startingOnHand = await UnitOfWork.InventoryDetails.GetGlobalOnHandBaseQuantityAsync(item.Id);
                     var finalOnHand = startingOnHand - newQuantity;
                     runningOnHand[item.Id] = finalOnHand;
-                    damageMovement.SetBalances(startingOnHand, finalOnHand);
-                    itemMovements.Add(damageMovement);
+                    if (damageMovement != null)
+                    {
+                        var afterPieces = startingOnHand - itemDamageDetil.SizingPieceQuantity;
+                        damageMovement.SetBalances(startingOnHand, afterPieces);
+                        itemMovements.Add(damageMovement);
+                        startingOnHand = afterPieces;
+                    }
+                    if (boxDamageMovement != null)
+                    {
+                        boxDamageMovement.SetBalances(startingOnHand, finalOnHand);
+                        itemMovements.Add(boxDamageMovement);
+                    }
                 }
             }
 
