@@ -51,7 +51,7 @@ namespace IxdaLor.ERP.Application.Business
         public async Task<Response<SalesInvoiceGroupingModel>> GetProfitGroupingAsync(FilterModel model)
         {
             await ApplyDepartmentFilterAsync(model);
-            var result = Response.Success(await UnitOfWork.ProfitReports.GetProfitGroupingByItemAsync(model));
+            var result = Response.Success(await UnitOfWork.ProfitReports.GetProfitGroupingAsync(model));
             return result;
         }
 
