@@ -288,18 +288,19 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                     modele.ImportPurshaseInvoice.Name = result.Item.Value;
                     modele.ImportPurshaseInvoice.Barcode = smallBarcode!;
 
+                    var incomingUnits = modele.ImportInputModel.ItemMeagerUnit;
                     modele.ImportInputModel.ItemMeagerUnit = result.ItemMeasureUnit.ToimportInputModels();
-                    // With more than one unit, the larger unit's size is compared only when both
-                    // sides agree on the base barcode. A different pack size sets
+                    // With more than one incoming unit, the larger unit's size is compared only when
+                    // both sides agree on the base barcode. A different pack size sets
                     // IsDeffrentMeasureUnit so the caller can flag it.
-                    if (modele.ImportInputModel.ItemMeagerUnit.Count() > 1)
+                    if (incomingUnits.Count() > 1)
                     {
                         var checkSmallPiceInBackEnd=result.ItemMeasureUnit.Where(i => i.PiceQuantity == 1).FirstOrDefault()!.Barcode;
-                        var checkSmallPiceInFrontEndSand = modele.ImportInputModel.ItemMeagerUnit.Where(i => i.Quantity == 1).FirstOrDefault()!.Barcode;
+                        var checkSmallPiceInFrontEndSand = incomingUnits.Where(i => i.Quantity == 1).FirstOrDefault()!.Barcode;
                         if (checkSmallPiceInBackEnd == checkSmallPiceInFrontEndSand)
                         {
                             var BigPiceSend = result.ItemMeasureUnit.Where(i => i.PiceQuantity > 1).FirstOrDefault()!.PiceQuantity;
-                            var BigPiece = modele.ImportInputModel.ItemMeagerUnit.Where(i => i.Quantity > 1).FirstOrDefault()!.Quantity;
+                            var BigPiece = incomingUnits.Where(i => i.Quantity > 1).FirstOrDefault()!.Quantity;
                             if (BigPiceSend != BigPiece)
                             {
                                 modele.ImportInputModel.IsDeffrentMeasureUnit = true;
