@@ -323,9 +323,8 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                                     money = (model.BasicExpenseTotalUnloadingFee * sumQuantity) / registerMovement.TotalSum;
 
                                 // exp is null when model.ItemReceiveExpenses was not supplied, and
-                                // this dereference then throws. The exception reaches the catch,
-                                // which rolls the transaction back.
-                                var calc = await _itemMovement.CalculateItemMovementAverageCostAsync(registerMovement.InventoryDetails, null, warehouse!.MovementCalculateMethod, null, model.InventoryId, money, exp!.Data!.ItemReceiveExpenses!.ToList());
+                                // an empty list is passed instead.
+                                var calc = await _itemMovement.CalculateItemMovementAverageCostAsync(registerMovement.InventoryDetails, null, warehouse!.MovementCalculateMethod, null, model.InventoryId, money, exp?.Data?.ItemReceiveExpenses?.ToList() ?? new());
 
                                 // This is set after InsertAsync has already been called, so it is
                                 // only persisted if the context saves the tracked movement again
