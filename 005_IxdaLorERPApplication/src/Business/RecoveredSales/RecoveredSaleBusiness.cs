@@ -597,7 +597,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
                     sessionId: currentSessionId,
                     refundAccount.Id,
                     operationType: OperationType.RecoveredSale,
-                    value: refundValue,
+                    value: refundValue * -1,
                     operationNumber: invoiceNumber
               );
             if (newSession != null)
