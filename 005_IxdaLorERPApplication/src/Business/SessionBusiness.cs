@@ -66,6 +66,8 @@ namespace IxdaLor.ERP.Application.Business
             if (!WriteGuard.CanPerformFinancialOperation(out var guardResponse))
                 return guardResponse!;
             var session = await UnitOfWork.Sessions.FindAsync(sessionId);
+            if (session == null)
+                return Response.Fail(ResponseState.NotFound, Core.Resources.Messages.SessionNotFound);
             if (session != null && !WriteGuard.CheckOwnership(session.DepartmentId, out var departmentResponse))
                 return departmentResponse!;
             session!.CloseSession();
