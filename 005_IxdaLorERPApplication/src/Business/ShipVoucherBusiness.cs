@@ -98,6 +98,11 @@ namespace IxdaLor.ERP.Application.Business
 			}
 			else if (voucher.CurrencyId is not null && (model.ExchangeRate > 0 || model.ForeignValue is not null))
 			{
+				if (model.ExchangeRate is <= 0)
+				{
+					return Response.Fail(ResponseState.BadRequest, Messages.ExchangeRateRequired);
+				}
+
 				voucher.SetExchangeAndForeign(model.ExchangeRate ?? voucher.ExchangeRate,
 					model.ForeignValue ?? voucher.ForeignValue);
 			}
