@@ -5,8 +5,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Customers.V1
     public static class CustomerDtoExtensions
     {
         /// <summary>
-        /// Requires c.Account to be loaded, and also requires DepartmentId to have a value, because
-        /// .Value throws on null.
+        /// Requires c.Account to be loaded; DepartmentId is passed through and may be null.
         /// </summary>
         public static CustomerCreatedDto ToCreatedDto(this Customer c)
       => new()
@@ -31,7 +30,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Customers.V1
           IsDeleted = c.IsDeleted,
           CreatedBy = c.CreatedBy,
           CreatedAt = c.CreatedAt,
-          DepartmentId = c.DepartmentId.Value
+          DepartmentId = c.DepartmentId
       };
 
 
@@ -64,7 +63,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Customers.V1
           CreatedAt = c.CreatedAt,
           UpdatedBy = c.UpdatedBy,
           UpdatedAt = c.UpdatedAt,
-          DepartmentId = c.DepartmentId.Value,
+          DepartmentId = c.DepartmentId,
           OldName = oldName
       };
 
