@@ -4,8 +4,8 @@ using IxdaLor.ERP.Core.Entities.ItemDamageDetails;
 namespace IxdaLor.ERP.Application.Dtos.Send.ItemDamages.V1
 {
     /// <summary>
-    /// Maps damage entities to versioned audit payloads; every mapper reads DepartmentId with a
-    /// null-forgiving Value, so a null department throws InvalidOperationException.
+    /// Maps damage entities to versioned audit payloads; every mapper copies DepartmentId as is,
+    /// so a null department stays null in the payload.
     /// </summary>
     public static class ItemDamageDtoExtensions
     {
@@ -22,7 +22,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.ItemDamages.V1
             TotalPrice = d.TotalPrice,  
             DamageState = d.DamageState,    
             Date = d.Date,
-            DepartmentId = d.DepartmentId!.Value,
+            DepartmentId = d.DepartmentId,
             Details = [.. d.ItemDamageDetails.Select(ToDetailDto)]
         };
 
@@ -35,7 +35,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.ItemDamages.V1
             TotalPrice = d.TotalPrice,
             DamageState = d.DamageState,
             Date = d.Date,
-            DepartmentId = d.DepartmentId!.Value,
+            DepartmentId = d.DepartmentId,
             Details = [.. d.ItemDamageDetails.Select(ToDetailDto)]
         };
 
@@ -75,7 +75,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.ItemDamages.V1
             SizingPieceQuantity = line.SizingPieceQuantity,
             SizingBoxQuantity = line.SizingBoxQuantity,
             OldQuantity = line.OldQuantity,
-            DepartmentId = d.DepartmentId!.Value
+            DepartmentId = d.DepartmentId
         };
 
         public static ItemDamageDetailUpdatedDto ToDetailUpdatedDto(this ItemDamage d, ItemDamageDetail line) => new()
@@ -93,7 +93,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.ItemDamages.V1
             SizingPieceQuantity = line.SizingPieceQuantity,
             SizingBoxQuantity = line.SizingBoxQuantity,
             OldQuantity = line.OldQuantity,
-            DepartmentId = d.DepartmentId!.Value
+            DepartmentId = d.DepartmentId
         };
     }
 }
