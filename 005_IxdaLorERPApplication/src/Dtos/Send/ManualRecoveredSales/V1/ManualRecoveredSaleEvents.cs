@@ -71,13 +71,13 @@ public class ManualRecoveredSaleDetailDto
 public static class ManualRecoveredSaleDtoExtensions
 {
     /// <summary>
-    /// DepartmentId.Value throws InvalidOperationException when the entity's department is null,
-    /// even though the DTO property is nullable.
+    /// A null department on the entity is passed through as a null DepartmentId, matching the
+    /// nullable DTO property.
     /// </summary>
     public static ManualRecoveredSaleCreatedDto ToCreatedDto(this Core.Entities.ManualRecoveredSales.ManualRecoveredSale m) => new()
     {
         Id = m.Id,
-        DepartmentId = m.DepartmentId.Value,
+        DepartmentId = m.DepartmentId,
         Number = m.Number,
         Total = m.Total,
         Date = m.Date,
@@ -96,13 +96,13 @@ public static class ManualRecoveredSaleDtoExtensions
         })]
     };
     /// <summary>
-    /// Same department rule as ToCreatedDto: a null DepartmentId throws here and is never sent as
+    /// Same department rule as ToCreatedDto: a null DepartmentId is sent as
     /// null.
     /// </summary>
     public static ManualRecoveredSaleUpdatedDto ToUpdatedDto(this Core.Entities.ManualRecoveredSales.ManualRecoveredSale m) => new()
     {
         Id = m.Id,
-        DepartmentId = m.DepartmentId.Value,
+        DepartmentId = m.DepartmentId,
         Number = m.Number,
         Total = m.Total,
         Date = m.Date,
