@@ -5,13 +5,13 @@ namespace IxdaLor.ERP.Application.Dtos.Send.RecoveredSales.V1;
 public static class RecoveredSaleDtoExtensions
 {
     /// <summary>
-    /// Reads DepartmentId.Value, so a return whose DepartmentId is null throws
-    /// InvalidOperationException here instead of publishing a null department.
+    /// Passes DepartmentId through as is, so a return whose DepartmentId is null
+    /// publishes a null department.
     /// </summary>
     public static RecoveredSaleCreatedDto ToCreatedDto(this RecoveredSale rs) => new()
     {
         Id = rs.Id,
-        DepartmentId = rs.DepartmentId.Value,
+        DepartmentId = rs.DepartmentId,
         SalesInvoiceId = rs.SalesInvoiceId,
         UserId = rs.UserId,
         Number = rs.Number,
@@ -30,13 +30,13 @@ public static class RecoveredSaleDtoExtensions
     };
 
     /// <summary>
-    /// Omits SalesInvoiceId and UserId because the updated payload has no such fields. It has the
-    /// same non-null DepartmentId requirement as ToCreatedDto.
+    /// Omits SalesInvoiceId and UserId because the updated payload has no such fields. It passes
+    /// DepartmentId through as ToCreatedDto does.
     /// </summary>
     public static RecoveredSaleUpdatedDto ToUpdatedDto(this RecoveredSale rs) => new()
     {
         Id = rs.Id,
-        DepartmentId = rs.DepartmentId.Value,
+        DepartmentId = rs.DepartmentId,
         Number = rs.Number,
         Total = rs.Total,
         Date = rs.Date,
