@@ -60,14 +60,14 @@ namespace IxdaLor.ERP.Application.Dtos.Send.SalesInvoices.V1
             };
 
         /// <summary>
-        /// Same preconditions as ToCreatedDto. oldNumber is the number before the edit and is
+        /// Same collection preconditions as ToCreatedDto; DepartmentId may be null. oldNumber is the number before the edit and is
         /// serialized, unlike the old names on suppliers and ships.
         /// </summary>
         public static SalesInvoiceUpdatedDto ToUpdatedDto(this SalesInvoice si, int oldNumber) =>
             new()
             {
                 Id = si.Id,
-                DepartmentId = si.DepartmentId.Value,
+                DepartmentId = si.DepartmentId,
                 Number = si.Number,
                 OldNumber = oldNumber,
                 Type = (int)si.Type,
