@@ -9,7 +9,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Suppliers.V2
     {
         /// <summary>
         /// Requires s.Account to be loaded, because the name is read from the account rather than
-        /// the supplier. DepartmentId.Value throws InvalidOperationException when the supplier has
+        /// the supplier. DepartmentId stays null when the supplier has
         /// no department.
         /// </summary>
         public static SupplierCreatedDto ToCreatedDto(this Supplier s) =>
@@ -30,12 +30,12 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Suppliers.V2
                 IsDeleted = s.IsDeleted,
                 CreatedBy = s.CreatedBy,
                 CreatedAt = s.CreatedAt,
-                DepartmentId = s.DepartmentId.Value
+                DepartmentId = s.DepartmentId
             };
 
         /// <summary>
         /// oldName must be captured before the entity is changed, since it only feeds the audit
-        /// line and is not serialized. Needs the same loaded Account and non-null DepartmentId as
+        /// line and is not serialized. Needs the same loaded Account as
         /// ToCreatedDto.
         /// </summary>
         public static SupplierUpdatedDto ToUpdatedDto(this Supplier s, string oldName) =>
@@ -59,11 +59,11 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Suppliers.V2
                 CreatedAt = s.CreatedAt,
                 UpdatedBy = s.UpdatedBy,
                 UpdatedAt = s.UpdatedAt,
-                DepartmentId = s.DepartmentId.Value
+                DepartmentId = s.DepartmentId
             };
 
         /// <summary>
-        /// Needs Account loaded and DepartmentId set even though only DepartmentId is serialized;
+        /// Needs Account loaded even though only DepartmentId is serialized;
         /// call it before the supplier or its account is removed.
         /// </summary>
         public static SupplierDeletedDto ToDeletedDto(this Supplier s) =>
@@ -72,7 +72,7 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Suppliers.V2
                 SupplierId = s.Id,
                 AccountId = s.AccountId,    // AccountId هو الهوية الجديدة
                 Name = s.Account.Name,
-                DepartmentId = s.DepartmentId.Value
+                DepartmentId = s.DepartmentId
             };
     }
 }
