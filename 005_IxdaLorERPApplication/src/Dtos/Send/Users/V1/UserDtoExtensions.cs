@@ -13,7 +13,7 @@ public static class UserDtoExtensions
         Name = u.Name,
         Number = u.Number,
         GroupId = u.GroupId,
-        DepartmentId = u.DepartmentId.Value,
+        DepartmentId = u.DepartmentId,
     };
 
     /// <summary>
@@ -25,7 +25,7 @@ public static class UserDtoExtensions
         Name = u.Name,
         Number = u.Number,
         GroupId = u.GroupId,
-        DepartmentId = u.DepartmentId.Value,
+        DepartmentId = u.DepartmentId,
         OldName = oldName,
     };
 
