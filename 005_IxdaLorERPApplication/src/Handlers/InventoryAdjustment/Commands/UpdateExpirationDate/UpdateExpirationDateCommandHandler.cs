@@ -26,9 +26,11 @@ namespace IxdaLor.ERP.Application.Handlers.InventoryAdjustment.Commands.UpdateEx
             if (!_currentUser.HasPermission(EnumPermission.AddItemDamage))
                 return Response.Fail(ResponseState.Unauthorized, Messages.DontHavePermission);
 
-            // The row is loaded and modified directly; no not-found check happens before Modify is
+            // The row is loaded and checked for existence before Modify is
             // called.
             var inventoryDetail = await _unitOfWork.InventoryDetails.FindAsync(request.InventoryDetailId, false);
+            if (inventoryDetail == null)
+                return Response.Fail(ResponseState.NotFound, Messages.NotFound);
             // The change only reaches the database through the CompleteAsync call that follows.
             inventoryDetail.Modify(request.ExpirationDate);
 
