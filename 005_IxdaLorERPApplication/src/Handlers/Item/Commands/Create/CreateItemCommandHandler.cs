@@ -84,9 +84,9 @@ public class CreateItemCommandHandler : ICommandHandler<CreateItemCommand, Outpu
         if (itemMeasureUnits.Count > 1 && itemMeasureUnits[0].MeasureUnit == itemMeasureUnits[1].MeasureUnit)                
             return Response.Fail<OutputModel>(ResponseState.Unacceptable, Messages.ChengeMeasureunit);
 
-        // Compares the two barcode collections by reference. When they match, the request fails
+        // Compares the default barcode values of the two units. When they match, the request fails
         // only if either one has a non-blank default barcode.
-        if (itemMeasureUnits.Count > 1 && itemMeasureUnits[0].BarcodesV2 == itemMeasureUnits[1].BarcodesV2)
+        if (itemMeasureUnits.Count > 1 && itemMeasureUnits[0].BarcodesV2.Where(c => c.IsDefault).Select(c => c.Value).FirstOrDefault() == itemMeasureUnits[1].BarcodesV2.Where(c => c.IsDefault).Select(c => c.Value).FirstOrDefault())
         {
             if (!string.IsNullOrWhiteSpace(itemMeasureUnits[0].BarcodesV2.Where(c => c.IsDefault).Select(c => c.Value).FirstOrDefault())
                 || !string.IsNullOrWhiteSpace(itemMeasureUnits[1].BarcodesV2.Where(c => c.IsDefault).Select(c => c.Value).FirstOrDefault()))
