@@ -49,6 +49,7 @@ public sealed class ManualSelectionStrategy : IBatchAllocationStrategy
             decimal take = pick.Quantity > detail.AvailableQuantity
                 ? detail.AvailableQuantity
                 : pick.Quantity;
+            if (take > requiredQuantity - allocated) take = requiredQuantity - allocated;
 
             if (take <= 0) continue;
 
@@ -62,8 +63,7 @@ public sealed class ManualSelectionStrategy : IBatchAllocationStrategy
             allocated += take;
         }
 
-        // Allocation can exceed the required quantity if picks sum higher; the unallocated amount
-        // is then clamped to 0.
+        // Allocation is capped at the required quantity; the unallocated amount is clamped to 0.
         decimal unallocated = requiredQuantity - allocated;
         return new BatchAllocationResult
         {

@@ -44,4 +44,15 @@ public class BatchAllocationTests
         Assert.Equal(4m, result.UnallocatedQuantity);
         Assert.Equal(6m, result.Locations.Sum(l => l.Quantity));
     }
+
+    [Fact]
+    public void Manual_picks_above_the_sold_quantity_take_only_the_sold_quantity_from_the_batch()
+    {
+        var batch = Batch(10);
+
+        var result = new ManualSelectionStrategy([new IxdaLor.ERP.Core.Models.SalesInvoice.BatchPick(batch.Id, 10)]).Allocate([batch], 4);
+
+        Assert.Equal(4m, result.Locations.Sum(l => l.Quantity));
+        Assert.Equal(6m, batch.AvailableQuantity);
+    }
 }
