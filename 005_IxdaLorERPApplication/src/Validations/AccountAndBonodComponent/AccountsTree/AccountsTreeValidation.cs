@@ -88,8 +88,12 @@ namespace IxdaLor.ERP.Application.Validations.AccountAndBonodComponent.AccountsT
                 return await Task.FromResult(false);
             }
 
-            // Unlike the create path, this path does not run the required-name check before the
+            // Like the create path, this path runs the required-name check before the
             // uniqueness lookup.
+            if (!await ValidatePropertyAsync(model))
+            {
+                return await Task.FromResult(false);
+            }
             if (await _unitOfWork.AccountsTrees.IsExist(id,model.Name))
             {
                 Response = Response.Fail(ResponseState.Conflict, Messages.AccountsTreeExist);
