@@ -6,7 +6,7 @@ using IxdaLor.ERP.Application.Application;
 namespace IxdaLor.ERP.Application.Validations.Departments
 {
     /// <summary>
-    /// Department checks. The name is matched against the Lockers repository, and only one
+    /// Department checks. The name is matched against the Departments repository, and only one
     /// department may be marked as main.
     /// </summary>
     public class DepartmentValidation : BaseValidation
@@ -32,9 +32,9 @@ namespace IxdaLor.ERP.Application.Validations.Departments
         {
             if (!await base.IsCorrectAsync(permission, fromController: false)) return false;
             if (!await ValidatePropertyAsync(model)) return false;
-            // Name uniqueness is looked up through Lockers, not Departments, and fails with the
+            // Name uniqueness is looked up through Departments, and fails with the
             // locker message.
-            if (await _unitOfWork.Lockers.IsExistAsync(model.Name))
+            if (await _unitOfWork.Departments.IsNameTakenAsync(model.Name))
             {
                 this.Response = Response.Fail(Core.Shared.ResponseState.Unavailable, Core.Resources.Messages.LockerExist);
                 return false;
@@ -57,7 +57,7 @@ namespace IxdaLor.ERP.Application.Validations.Departments
             if (!await ValidatePropertyAsync(model)) return false;
             
             // التحقق من أن الاسم غير مستخدم بواسطة قسم آخر
-            if (await _unitOfWork.Lockers.IsExistAsync(id, model.Name))
+            if (await _unitOfWork.Departments.IsNameTakenAsync(model.Name, id))
             {
                 this.Response = Response.Fail(Core.Shared.ResponseState.Unavailable, Core.Resources.Messages.LockerExist);
                 return false;
