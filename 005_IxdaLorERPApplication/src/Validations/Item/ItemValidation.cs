@@ -134,16 +134,17 @@ namespace IxdaLor.ERP.Application.Validations.Item
 
                 // Nested sizing needs a second unit. Its quantity must exceed one, e.g. a box of
                 // 12 against a base of 1. If the list holds no other entry, secondMeasureUnit is
-                // null and reading it throws.
+                // null and the quantity rule fails.
                 if (model.Sizelevel == SizeLevel.Towlevel)
             {
                 // When there is no base unit, firstMeasureUnit is null, so this picks the first
                 // entry whatever its quantity.
                 var secondMeasureUnit = model.ItemMeasureUnits.Where(i =>i != firstMeasureUnit ).FirstOrDefault();
-                await Validator.MoreThanOne(secondMeasureUnit.Quantity, "SecondQuntity", Titles.SecondQuntity);
+                await Validator.MoreThanOne(secondMeasureUnit?.Quantity ?? 0, "SecondQuntity", Titles.SecondQuntity);
                 // The second unit's error is recorded under the same key as the first unit's.
-                await Validator.IsSelected(secondMeasureUnit.MeasureUnitId, nameof(firstMeasureUnit.MeasureUnitId),
-                      Titles.SecondMeasureUnit);
+                if (secondMeasureUnit != null)
+                    await Validator.IsSelected(secondMeasureUnit.MeasureUnitId, nameof(firstMeasureUnit.MeasureUnitId),
+                          Titles.SecondMeasureUnit);
             }
 
             // Any error from the steps above fails the whole model; the caller reads the details
@@ -184,9 +185,10 @@ namespace IxdaLor.ERP.Application.Validations.Item
             if (model.Sizelevel == SizeLevel.Towlevel)
             {
                 var secondMeasureUnit = model.ItemMeasureUnits.Where(i => i != firstMeasureUnit).FirstOrDefault();
-                await Validator.MoreThanOne(secondMeasureUnit.Quantity, "SecondQuntity", Titles.SecondQuntity);
-                await Validator.IsSelected(secondMeasureUnit.MeasureUnitId, nameof(firstMeasureUnit.MeasureUnitId),
-                      Titles.SecondMeasureUnit);
+                await Validator.MoreThanOne(secondMeasureUnit?.Quantity ?? 0, "SecondQuntity", Titles.SecondQuntity);
+                if (secondMeasureUnit != null)
+                    await Validator.IsSelected(secondMeasureUnit.MeasureUnitId, nameof(firstMeasureUnit.MeasureUnitId),
+                          Titles.SecondMeasureUnit);
             }
 
             if (Validator.Errors.Keys.Count > 0)
@@ -263,10 +265,11 @@ namespace IxdaLor.ERP.Application.Validations.Item
             if (model.Sizelevel == SizeLevel.Towlevel)
             {
                 var secondMeasureUnit = model.ItemMeasureUnits.Where(i => i != firstMeasureUnit).FirstOrDefault();
-                await Validator.MoreThanOne(secondMeasureUnit.Quantity, "SecondQuntity", Titles.SecondQuntity);
+                await Validator.MoreThanOne(secondMeasureUnit?.Quantity ?? 0, "SecondQuntity", Titles.SecondQuntity);
 
-                await Validator.IsSelected(secondMeasureUnit.MeasureUnitId, nameof(firstMeasureUnit.MeasureUnitId),
-                      Titles.SecondMeasureUnit);
+                if (secondMeasureUnit != null)
+                    await Validator.IsSelected(secondMeasureUnit.MeasureUnitId, nameof(firstMeasureUnit.MeasureUnitId),
+                          Titles.SecondMeasureUnit);
 
             }
             if (Validator.Errors.Keys.Count > 0)
