@@ -789,7 +789,7 @@ namespace IxdaLor.ERP.Wpf
             return false;
         }
 
-        protected override async void OnExit(ExitEventArgs e)
+        protected override void OnExit(ExitEventArgs e)
         {
             try
             {
@@ -798,7 +798,7 @@ namespace IxdaLor.ERP.Wpf
                 {
                     // StopAsync waits at most 5 seconds for hosted services to stop before the
                     // host is disposed.
-                    await _host.StopAsync(TimeSpan.FromSeconds(5));
+                    Task.Run(() => _host.StopAsync(TimeSpan.FromSeconds(5))).GetAwaiter().GetResult();
                     _host.Dispose();
                 }
             }
@@ -807,7 +807,7 @@ namespace IxdaLor.ERP.Wpf
                 Console.WriteLine($"خطأ في إيقاف الخدمات: {ex.Message}");
             }
 
-            // base.OnExit runs after the await, whether stopping the host succeeded or failed.
+            // base.OnExit runs after the host has stopped, whether stopping the host succeeded or failed.
             base.OnExit(e);
         }
     }
