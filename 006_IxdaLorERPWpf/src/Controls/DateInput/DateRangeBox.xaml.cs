@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using IxdaLor.ERP.Wpf.Localization;
@@ -53,9 +54,20 @@ namespace IxdaLor.ERP.Wpf.Controls.DateInput
             InitializeComponent();
             ApplyDefaultLabels();
             RefreshSummary();
-            // Re-applies default labels after a language switch; the handler is never detached and
-            // keeps this control referenced from the shared instance.
-            TranslationSource.Instance.PropertyChanged += (_, _) => ApplyDefaultLabels();
+            // Re-applies default labels after a language switch while loaded; the handler is
+            // detached on unload so the shared instance does not keep this control referenced.
+            Loaded += (_, _) =>
+            {
+                TranslationSource.Instance.PropertyChanged -= OnTranslationChanged;
+                TranslationSource.Instance.PropertyChanged += OnTranslationChanged;
+                ApplyDefaultLabels();
+            };
+            Unloaded += (_, _) => TranslationSource.Instance.PropertyChanged -= OnTranslationChanged;
+        }
+
+        private void OnTranslationChanged(object sender, PropertyChangedEventArgs e)
+        {
+            ApplyDefaultLabels();
         }
 
         private void ApplyDefaultLabels()
