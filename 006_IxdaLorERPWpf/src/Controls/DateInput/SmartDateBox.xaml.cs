@@ -299,7 +299,7 @@ public partial class SmartDateBox : UserControl
             // first matching case.
             case Key.Up when alt:
             case Key.Down when alt:
-            case Key.F4:
+            case Key.F4 when !alt:
                 TogglePopup();
                 e.Handled = true;
                 break;
