@@ -204,6 +204,7 @@ public static class SmartDateParser
             };
         }
 
+        if (parts.Any(p => !int.TryParse(p, out _))) return false;
         // Two parts are always read as day then month, in the current year.
         if (parts.Length == 2) return Build(int.Parse(parts[0]), int.Parse(parts[1]), today.Year, out result);
         return Build(int.Parse(parts[0]), int.Parse(parts[1]), int.Parse(parts[2]), out result);
