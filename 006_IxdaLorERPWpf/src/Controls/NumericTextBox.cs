@@ -399,8 +399,9 @@ public class NumericTextBox : System.Windows.Controls.TextBox
                 }
             }
         }
-        // If the current text fits neither pattern, every key is swallowed here.
-        if (!IsEditableText(Text))
+        // If the current text, apart from a trailing separator, fits neither pattern, every key is
+        // swallowed here.
+        if (!IsEditableText(Text) && !IsEditableText(Text.TrimEnd('.')))
         {
             e.Handled = true;
             return;
@@ -517,7 +518,7 @@ public class NumericTextBox : System.Windows.Controls.TextBox
                 {
                     // The first separator expands a plain number, so "12" becomes "12.000", with
                     // "000" selected so the next digits overwrite it.
-                    double.TryParse(Text, NumberStyles.AllowDecimalPoint,
+                    double.TryParse(Text, NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign,
                                                       CultureInfo.CreateSpecificCulture("en-US"),
                                                       out double num);
                     string outString = "{0:0.000}";
@@ -535,7 +536,7 @@ public class NumericTextBox : System.Windows.Controls.TextBox
             }
             else if (!string.IsNullOrWhiteSpace(Text) && _regex.IsMatch(Text))
             {
-                double.TryParse(Text, NumberStyles.AllowDecimalPoint,
+                double.TryParse(Text, NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign,
                                                   CultureInfo.CreateSpecificCulture("en-US"),
                                                   out double num);
                 double.TryParse(str, NumberStyles.AllowDecimalPoint,
