@@ -15,7 +15,7 @@ namespace IxdaLor.ERP.Wpf.Converter
         {
             value = value != null ? value.ToString().ToLower() : null;
             if((string)value == "true") return true;
-            if ((string)value == "false") return true;
+            if ((string)value == "false") return false;
             return (value != null ? value.ToString() : null) == Common.OpenedPanelName ;
         }
 
