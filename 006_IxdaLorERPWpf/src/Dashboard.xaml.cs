@@ -310,8 +310,9 @@ public partial class Dashboard : Window
             return;
         }
 
-        // Any answer other than Yes cancels the close, so the window stays open.
-        if (MessageBox.Show(Core.Resources.Messages.DoYouWantTakeBackup, TranslationSource.Instance["NoticeDialogTitle"], MessageBoxButton.YesNo, MessageBoxImage.Warning) != MessageBoxResult.Yes)
+        // Cancel keeps the window open; No closes without a backup; Yes takes a backup first.
+        var backupAnswer = MessageBox.Show(Core.Resources.Messages.DoYouWantTakeBackup, TranslationSource.Instance["NoticeDialogTitle"], MessageBoxButton.YesNoCancel, MessageBoxImage.Warning);
+        if (backupAnswer == MessageBoxResult.Cancel)
         {
             e.Cancel = true;
             return;
@@ -319,7 +320,7 @@ public partial class Dashboard : Window
 
         // A failed or impossible backup only blocks closing if the user declines to exit without
         // it.
-        if (ERPSettingProperty.AutoBackup && !TakeExitBackup())
+        if (backupAnswer == MessageBoxResult.Yes && !TakeExitBackup())
         {
             var resultMessageBox = MessageBox.Show(TranslationSource.Instance["ExitWithoutBackupQuestion"], TranslationSource.Instance["NoticeDialogTitle"],
                  MessageBoxButton.YesNo, MessageBoxImage.Warning);
