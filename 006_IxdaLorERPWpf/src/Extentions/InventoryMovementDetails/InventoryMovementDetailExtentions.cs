@@ -38,8 +38,8 @@ public static class InventoryMovementDetailExtentions
 
     public static Expression<Func<InventoryMovementDetailGridRow, InputModel>> ModelInventoryMovement
     {
-        // Saves the pack size used for the split. It is 1 when the item has at most one measure
-        // unit, and otherwise the first unit above 1, so the stored quantity can be rebuilt as
+        // Saves the pack size used for the split. It is the first measure unit above 1, or 1 when
+        // there is no such unit, so the stored quantity can be rebuilt as
         // boxes times pack plus pieces.
         get => model => new InputModel
         {
@@ -48,7 +48,7 @@ public static class InventoryMovementDetailExtentions
             SizingPieceQuantity = model.SizingPiece,
             InventoryMovementId = model.Id,
             InvoiceDetailId = model.InventoryDetailId,
-            SizingBoxMeasureUnitQuantity = model.MeasureUnits.Count() <= 1 ? 1 : model.MeasureUnits.Where(i => i.Quantity > 1).FirstOrDefault().Quantity,
+            SizingBoxMeasureUnitQuantity = model.MeasureUnits.Where(i => i.Quantity > 1).FirstOrDefault() == null ? 1 : model.MeasureUnits.Where(i => i.Quantity > 1).FirstOrDefault().Quantity,
         };
     }
 
