@@ -245,6 +245,7 @@ namespace IxdaLor.ERP.Wpf.Extentions
             var res = new ExportModel()
             {
                 BoxesBalaita = model.BoxesBalaita,
+                Country = model.Country,
                 Boxescontainer20 = model.Boxescontainer20,
                 Boxescontainer40 = model.Boxescontainer40,
                 MinimumQuantity = model.MinimumQuantity,
