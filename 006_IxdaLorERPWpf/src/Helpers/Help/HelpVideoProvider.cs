@@ -46,8 +46,8 @@ namespace IxdaLor.ERP.Wpf.Helpers.Help
         {
             List<HelpVideo> candidates;
 
-            // Database and filesystem lookups share one try, so a failure in either shows the "no
-            // video" notice instead of propagating.
+            // A database failure still tries the filesystem fallback; a failure there shows the
+            // "no video" notice instead of propagating.
             try
             {
                 candidates = await ResolveFromDatabaseAsync(viewKey);
@@ -58,7 +58,14 @@ namespace IxdaLor.ERP.Wpf.Helpers.Help
             }
             catch
             {
-                candidates = new List<HelpVideo>();
+                try
+                {
+                    candidates = Resolve(viewKey);           // offline fallback
+                }
+                catch
+                {
+                    candidates = new List<HelpVideo>();
+                }
             }
 
             if (candidates.Count == 0)
