@@ -4,6 +4,7 @@ using System.Data;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Drawing.Printing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -166,9 +167,9 @@ namespace IxdaLor.ERP.Wpf.Helpers.Reports
             XmlWriter _xmlWriter = XmlWriter.Create(_deviceInfo);
             _xmlWriter.WriteStartElement("DeviceInfo");
             _xmlWriter.WriteElementString("OutputFormat", "EMF");
-            // The number is formatted with the current culture, so a comma decimal separator is
-            // possible.
-            _xmlWriter.WriteElementString("PageHeight", string.Format("{0}in", _pageHeight));
+            // The number is formatted with the invariant culture, so the decimal separator is
+            // always a period.
+            _xmlWriter.WriteElementString("PageHeight", string.Format(CultureInfo.InvariantCulture, "{0}in", _pageHeight));
             _xmlWriter.Close();
             int currentPageIndex = 0;
             m_streams = new List<Stream>();
@@ -241,8 +242,8 @@ namespace IxdaLor.ERP.Wpf.Helpers.Reports
             // Get the PaperSize from PageSettings and convert it to inches
             string _deviceInfo = $@"<DeviceInfo>
                 <OutputFormat>EMF</OutputFormat>
-                <PageWidth>{pageSettings.PaperSize.Width / 100f}in</PageWidth>
-                <PageHeight>{pageSettings.PaperSize.Height / 100f}in</PageHeight>
+                <PageWidth>{(pageSettings.PaperSize.Width / 100f).ToString(CultureInfo.InvariantCulture)}in</PageWidth>
+                <PageHeight>{(pageSettings.PaperSize.Height / 100f).ToString(CultureInfo.InvariantCulture)}in</PageHeight>
                 <MarginTop>0.0in</MarginTop>
                 <MarginLeft>0.0in</MarginLeft>
                 <MarginRight>0.0in</MarginRight>
