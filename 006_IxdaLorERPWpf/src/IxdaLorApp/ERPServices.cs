@@ -270,6 +270,8 @@ namespace IxdaLor.ERP.Wpf.IxdaLorApp
             // The keys in response.Errors are matched against TextBox names with their first three
             // characters dropped, so txtName matches "Name". ComboBox names are matched whole. A
             // TextBox name shorter than 3 characters throws here.
+            if (_window == null)
+                return;
             List<object> lst = _window.GetControles();
             var errors = response.Errors;
             foreach (var item in lst)
@@ -582,11 +584,11 @@ namespace IxdaLor.ERP.Wpf.IxdaLorApp
             //Check for dialog closing state
             if (saveFileDialog1.ShowDialog() == true)
             {
-                // If the dialog is cancelled, the path from the previous successful dialog on this
-                // instance is returned.
                 _path = saveFileDialog1.FileName;
+                return _path;
             }
-            return _path;
+            // If the dialog is cancelled, an empty string is returned.
+            return "";
         }
         public string ShowBackupDiloge()
         {
