@@ -27,7 +27,8 @@ namespace IxdaLor.ERP.Wpf.Tools
             {
                 for (int i = 0; i < chileCount; i++)
                 {
-                    var child =  (FrameworkElement)VisualTreeHelper.GetChild(parentFrameworkElement, i);
+                    var child =  VisualTreeHelper.GetChild(parentFrameworkElement, i) as FrameworkElement;
+                    if (child == null) continue;
 
                     // Matches the exact type only, not subclasses. The search continues below a
                     // match, so nested matches are included too.
