@@ -196,9 +196,9 @@ namespace IxdaLor.ERP.Wpf.Validations.PurchaseFirstProductos
                 var currentItem = new ImportNorroTixPurshaseInvoice
                 {
 
-                    ExpiryDate = ReplaceDateOrEmpty(excelWorksheet.Cells[i, 12].Value) != default ? Convert.ToDateTime(excelWorksheet.Cells[i, 12].Value.ToString()) : ReplaceDateOrDoubel(excelWorksheet.Cells[i, 12].Value) != default ? ReplaceDateOrDoubel(excelWorksheet.Cells[i, 12].Value.ToString()) : default(DateTime),
+                    ExpiryDate = ReplaceDateOrEmpty(excelWorksheet.Cells[i, 12].Value) != default ? ReplaceDateOrEmpty(excelWorksheet.Cells[i, 12].Value) : ReplaceDateOrDoubel(excelWorksheet.Cells[i, 12].Value) != default ? ReplaceDateOrDoubel(excelWorksheet.Cells[i, 12].Value.ToString()) : default(DateTime),
                     ItemName = ReplaceStringEmpty(excelWorksheet.Cells[i, 6].Value) == null ? null : Convert.ToString(excelWorksheet.Cells[i, 6].Value.ToString().Trim()),
-                    Barcode = ReplaceStringEmpty(excelWorksheet.Cells[i, 3].Value) == null ? null : Convert.ToString(excelWorksheet.Cells[i, 3].Value.ToString()),
+                    Barcode = ReplaceStringEmpty(excelWorksheet.Cells[i, 3].Value) == "" ? null : Convert.ToString(excelWorksheet.Cells[i, 3].Value.ToString()),
                     PiceQuantity = (decimal)(ReplaceDecimalOrEmpty(excelWorksheet.Cells[i, 9].Value) == 0 ? 0 : Convert.ToInt32(excelWorksheet.Cells[i, 9].Value.ToString())),
                     PurshasePicePrice = ReplaceDecimalOrEmpty(excelWorksheet.Cells[i, 14].Value) == 0 ? 0 : Convert.ToDecimal(excelWorksheet.Cells[i, 14].Value.ToString()),
                     QuantityOfBox = ReplaceIntOrEmpty(excelWorksheet.Cells[i, 21].Value) == 0 ? 0 : Convert.ToInt32(excelWorksheet.Cells[i, 21].Value.ToString()),
