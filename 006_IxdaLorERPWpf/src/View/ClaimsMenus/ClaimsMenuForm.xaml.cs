@@ -68,16 +68,16 @@ namespace IxdaLor.ERP.Wpf.View.ClaimsMenus
 
         /// <summary>
         /// Enter adds the current entry, and once the list holds more than one claim it also saves;
-        /// neither command is awaited, so Count is read before the add may have finished.
+        /// both commands are awaited, so Count is read after the add has finished.
         /// </summary>
-        private void NumericTextBox_KeyDown_1(object sender, KeyEventArgs e)
+        private async void NumericTextBox_KeyDown_1(object sender, KeyEventArgs e)
         {
             if (e.Key == Key.Enter)
             {
-                _viewModel.AddItemToListCommand.ExecuteAsync();
+                await _viewModel.AddItemToListCommand.ExecuteAsync();
                 if (_viewModel.Claims.Count > 1)
                 {
-                    _viewModel.SaveCommand.ExecuteAsync();
+                    await _viewModel.SaveCommand.ExecuteAsync();
                 }
             }
             base.OnPreviewKeyDown(e);
