@@ -50,7 +50,9 @@ namespace IxdaLor.ERP.Wpf.View.Finance
         private void BtnItemViewBarcode_Click(object sender, RoutedEventArgs e)
         {
             // Reads InventoryDetailSelectedRow, which is a different selection from the one the Z
-            // key checks, and has no null guard here.
+            // key checks, and may be null when no row is selected.
+            if (_viewModel.InventoryDetailSelectedRow == null)
+                return;
             var form = new View.Customer.BarcodeFormView(_viewModel.InventoryDetailSelectedRow.Item.Key);
             form.ShowDialog();
         }
