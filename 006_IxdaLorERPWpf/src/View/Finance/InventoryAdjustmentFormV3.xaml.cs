@@ -49,9 +49,9 @@ namespace IxdaLor.ERP.Wpf.View.Finance
 
         protected override void OnPreviewKeyDown(KeyEventArgs e)
         {
-            // The Z key checks the adjustment detail selection, but the V3 dialog constructor
-            // reads InventoryDetailSelectedRow.
-            if (e.Key == Key.Z && _viewModel.InventoryAdjustmentDetailSelectedRow != null)
+            // The Z key checks the adjustment detail selection and InventoryDetailSelectedRow,
+            // which the V3 dialog constructor reads.
+            if (e.Key == Key.Z && _viewModel.InventoryAdjustmentDetailSelectedRow != null && _viewModel.InventoryDetailSelectedRow != null)
             {
                 e.Handled = true;
                 QuantityAdjustmentForm quantityAdjustmentForm = new QuantityAdjustmentForm(_viewModel);
@@ -64,6 +64,8 @@ namespace IxdaLor.ERP.Wpf.View.Finance
         private void BtnItemViewBarcode_Click(object sender, RoutedEventArgs e)
         {
             // In V3 the item key is also reached through Item.Item.Key.
+            if (_viewModel.InventoryDetailSelectedRow == null)
+                return;
             var form = new View.Customer.BarcodeFormView(_viewModel.InventoryDetailSelectedRow.Item.Item.Key);
             form.ShowDialog();
         }
