@@ -36,9 +36,9 @@ namespace IxdaLor.ERP.Wpf.View.Finance
 
             _viewModelV2 = viewModel;
             _services = new ERPServices();
-            this.DataContext = _viewModel;
-            _viewModel.EditSizingPiece = _viewModel.InventoryAdjustmentDetailSelectedRow.SizingPiece;
-            _viewModel.EditSizingBox = _viewModel.InventoryAdjustmentDetailSelectedRow.SizingBox;
+            this.DataContext = _viewModelV2;
+            _viewModelV2.EditSizingPiece = _viewModelV2.InventoryAdjustmentDetailSelectedRow.SizingPiece;
+            _viewModelV2.EditSizingBox = _viewModelV2.InventoryAdjustmentDetailSelectedRow.SizingBox;
         }
 
         public QuantityAdjustmentForm(FormViewModelV3 viewModel)
@@ -54,6 +54,14 @@ namespace IxdaLor.ERP.Wpf.View.Finance
             _viewModelV3.EditSizingBox = (decimal)_viewModelV3.InventoryDetailSelectedRow.SizingBox;
         }
 
+        /// <summary>
+        /// The V2 and V3 view models have no change step: the dialog's fields are bound straight
+        /// to their edit quantities, so the dialog only closes, under the same non-negative rule.
+        /// </summary>
+        private bool EditQuantitiesNotNegative() => _viewModelV2 != null
+            ? _viewModelV2.EditSizingPiece >= 0 && _viewModelV2.EditSizingBox >= 0
+            : _viewModelV3.EditSizingPiece >= 0 && _viewModelV3.EditSizingBox >= 0;
+
         public List<object> GetControles()
         {
             // TxtQuantity is the only control returned through IWindow.
@@ -62,7 +70,12 @@ namespace IxdaLor.ERP.Wpf.View.Finance
 
         protected override void OnPreviewKeyDown(KeyEventArgs e)
         {
-            if (e.Key == Key.Enter)
+            if (e.Key == Key.Enter && _viewModel == null)
+            {
+                if (EditQuantitiesNotNegative())
+                    this.Close();
+            }
+            else if (e.Key == Key.Enter)
             {
                 // Blocks the UI thread until the change completes, because key handlers are
                 // synchronous here.
@@ -80,6 +93,12 @@ namespace IxdaLor.ERP.Wpf.View.Finance
         {
             // Same rule as the Enter key: the dialog closes only on success with non-negative
             // piece and box quantities.
+            if (_viewModel == null)
+            {
+                if (EditQuantitiesNotNegative())
+                    this.Close();
+                return;
+            }
             var result = await _viewModel.ChangeItemQuantity();
             if (_viewModel.EditSizingPiece >= 0 && _viewModel.EditSizingBox >= 0)
                 if (result)
