@@ -87,6 +87,13 @@ namespace IxdaLor.ERP.Wpf.View.Finance.Report
                 // liability columns.
                 if (i >= rl)
                     Accounting.Rows.Add();
+                if (first)
+                {
+                    Accounting.Rows[i][6] = _indexViewModel.TotalAssets.ToString();
+                    Accounting.Rows[i][7] = _indexViewModel.TotalLiabilities.ToString();
+                    Accounting.Rows[i][8] = _indexViewModel.StrDate.ToString();
+                    first = false;
+                }
 
                 // This writes into rows made by the asset loop, which needs rows to be added in
                 // index order.
