@@ -82,11 +82,19 @@ namespace IxdaLor.ERP.Wpf.View.Finance.Report
                 }
 
             }
+            if (first)
+            {
+                dr[6] = _indexViewModel.TotalIncome.ToString();
+                dr[7] = _indexViewModel.TotalExpens.ToString();
+                dr[8] = _indexViewModel.Profit.ToString();
+                dr[9] = _indexViewModel.StrDate.ToString();
+                Accounting.Rows.Add(dr);
+            }
             for (int i = 0; i < sl; i++)
             {
                 // Extra expenses beyond the income count get a new empty row first, so Rows[i]
                 // exists when it is filled.
-                if (i >= rl)
+                if (i >= Accounting.Rows.Count)
                     Accounting.Rows.Add();
 
                 Accounting.Rows[i][3] = _indexViewModel.ExpenseAccount[i].Name;
