@@ -242,6 +242,17 @@ namespace IxdaLor.ERP.Wpf.View.Item
         }
         private async void _viewModel_SuccessCreateProduct(Guid itemId)
         {
+            if (_formProductViewModel != null)
+            {
+                _formProductViewModel.Quantity = _viewModel.BuyQuantity;
+                _formProductViewModel.ExpiryDate = _viewModel.dtudExpiryDate;
+                _formProductViewModel.Price = _viewModel.UnitCost;
+                _formProductViewModel.ItemId = itemId;
+
+                TabHost.CloseHost(this);
+                _formProductViewModel.SetCmbProduct_KeyDown(true);
+                return;
+            }
             _formViewModel.Quantity = _viewModel.BuyQuantity;
             _formViewModel.ExpiryDate = _viewModel.dtudExpiryDate;
             _formViewModel.Price = _viewModel.UnitCost;
