@@ -32,7 +32,18 @@ namespace IxdaLor.ERP.Wpf.View.Item.Report
             _viewModel = viewModel;
             _service = new ERPServices();
             // Wait until the Window is fully loaded
-            this.Loaded += (s, e) => GetGridListAsync().GetAwaiter().OnCompleted(() => LoadReport()); // Load the report after grid data is ready
+            this.Loaded += async (s, e) =>
+            {
+                try
+                {
+                    await GetGridListAsync();
+                    LoadReport(); // Load the report after grid data is ready
+                }
+                catch (Exception exp)
+                {
+                    _service.LogError("InventoryMovementReport / GetGridListAsync", null, exp);
+                }
+            };
         }
         public InventoryMovementReport(IndexViewModel indexViewModel)
         {
