@@ -52,11 +52,11 @@ namespace IxdaLor.ERP.Wpf.View.Item.Reports
             { 
                 // The list is built before the report loads, so the viewer binds to a filled
                 // table.
-                Loaded += (s, e) => { GetLabelListAsync().GetAwaiter().OnCompleted(() => { LoadLableReport(); }); };
+                Loaded += async (s, e) => { try { await GetLabelListAsync(); LoadLableReport(); } catch (Exception ex) { _services.LogError("BarcodeReport / GetLabelListAsync ", null, ex); } };
             }
             else
             {
-                Loaded += (s, e) => { GetListAsync().GetAwaiter().OnCompleted(() => { LoadReport(); }); };
+                Loaded += async (s, e) => { try { await GetListAsync(); LoadReport(); } catch (Exception ex) { _services.LogError("BarcodeReport / GetListAsync ", null, ex); } };
             }
         }
         public BarcodeReport(List<PurchaseInvoiceDetailsRow> prchaseDetails)
@@ -67,11 +67,11 @@ namespace IxdaLor.ERP.Wpf.View.Item.Reports
             _services = new ERPServices();
             if (ERPSettingProperty.IsLableBarcode == true)
             {
-                Loaded += (s, e) => { GetLabelListAsync(prchaseDetails).GetAwaiter().OnCompleted(() => { LoadLableReport(); }); };
+                Loaded += async (s, e) => { try { await GetLabelListAsync(prchaseDetails); LoadLableReport(); } catch (Exception ex) { _services.LogError("BarcodeReport / GetLabelListAsync ", null, ex); } };
             }
             else
             {
-                Loaded += (s, e) => { GetListAsync(prchaseDetails).GetAwaiter().OnCompleted(() => { LoadReport(); }); };
+                Loaded += async (s, e) => { try { await GetListAsync(prchaseDetails); LoadReport(); } catch (Exception ex) { _services.LogError("BarcodeReport / GetListAsync ", null, ex); } };
             }
         }
 
