@@ -58,7 +58,8 @@ public partial class MarketIndex : UserControl
     }
     private void Button_Click_1(object sender, RoutedEventArgs e)
     {
-        // Assumes a market is selected; with no selection this throws before any tab is opened.
+        // With no market selected, no tab is opened.
+        if (_viewModel.SelectedMarket == null) return;
         var key = $"MarketForm:{_viewModel.SelectedMarket!.Id}";
         var vm = TabPanelViewModel.Current;
         var existing = vm?.WorkspaceTabs.FirstOrDefault(t => t.Key == key);
