@@ -81,8 +81,8 @@ public partial class PriceInvoiceForm : System.Windows.Window, IWindow
 
     private async void Button_Click_3(object sender, RoutedEventArgs e)
     {
-        // A null _viewModel means the FirstProductos path is taken, but with the
-        // FirstFormViewModel constructor that field is null too and this branch throws.
+        // A null _viewModel means one of the FirstProductos view models is set; each is changed
+        // through its own view model.
         if (_viewModel != null)
         {
             await _viewModel.ChangeItemPrice();
@@ -94,10 +94,18 @@ public partial class PriceInvoiceForm : System.Windows.Window, IWindow
                 Close();
             }
         }
-        else
+        else if (_viewModelFirstProductos != null)
         {
             await _viewModelFirstProductos.ChangeItemPrice();
             if (_viewModelFirstProductos.EditPrice >= 0)
+            {
+                Close();
+            }
+        }
+        else
+        {
+            await _viewModelProductFirstProductos.ChangeItemPrice();
+            if (_viewModelProductFirstProductos.EditPrice >= 0)
             {
                 Close();
             }
