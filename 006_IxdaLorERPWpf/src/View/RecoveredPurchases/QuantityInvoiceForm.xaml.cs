@@ -41,13 +41,13 @@ namespace IxdaLor.ERP.Wpf.View.RecoveredPurchases
                     };
         }
 
-        protected override void OnPreviewKeyDown(KeyEventArgs e)
+        protected override async void OnPreviewKeyDown(KeyEventArgs e)
         {
             if (e.Key == Key.Enter)
             {
-                // The quantity change is not awaited here, so the check below may read
-                // EditQuantity before the change has finished.
-                _viewModel.ChangeItemQuantity().GetAwaiter();
+                // The quantity change is awaited here, so the check below reads
+                // EditQuantity after the change has finished.
+                await _viewModel.ChangeItemQuantity();
 
                 // close after change quantity
                 if (_viewModel.EditQuantity >= 1)
