@@ -62,6 +62,7 @@ namespace IxdaLor.ERP.Wpf.View.SalesInvoices
                 {
                     row.PaymentAccountName = keyValuePair.Value;
                 }
+                RefreshTotals();
             }
         }
 
@@ -74,7 +75,7 @@ namespace IxdaLor.ERP.Wpf.View.SalesInvoices
         #region Totals Logic
         /// <summary>
         /// Recomputes the sum and remaining balance and gates Confirm; called after every row add,
-        /// remove and value edit, and once after load.
+        /// remove, account change and value edit, and once after load.
         /// </summary>
         private void RefreshTotals()
         {
