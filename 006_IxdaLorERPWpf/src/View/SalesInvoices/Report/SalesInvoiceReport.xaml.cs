@@ -703,7 +703,7 @@ public partial class SalesInvoiceReport : MetroWindow
                     dtrow[4] = Math.Truncate(r.TotalPrice * 100) / 100;
                     dtrow[5] = Math.Truncate(r.Reduction * 100) / 100;
                     dtrow[6] = Math.Truncate(r.NetValueWithoutInvoiceReduction * 100) / 100;
-                    dtrow[7] = _viewModel.Number - 1;
+                    dtrow[7] = _viewModel.Number;
                     dtrow[8] = _viewModel.SelectedType.DisplayName();
                     dtrow[9] = _viewModel.Date.ToShortDateString();
                     dtrow[10] = _viewModel.Note;
@@ -755,7 +755,7 @@ public partial class SalesInvoiceReport : MetroWindow
                     dtrow[4] = Math.Truncate(r.TotalPrice * 100) / 100;
                     dtrow[5] = Math.Truncate(r.Reduction * 100) / 100;
                     dtrow[6] = Math.Truncate(r.NetValueWithoutInvoiceReduction * 100) / 100;
-                    dtrow[7] = _secondFormViewModel.Number - 1;
+                    dtrow[7] = _secondFormViewModel.Number;
                     dtrow[8] = _secondFormViewModel.SelectedType.DisplayName();
                     dtrow[9] = _secondFormViewModel.Date.ToShortDateString();
                     dtrow[10] = _secondFormViewModel.Note;
@@ -808,7 +808,7 @@ public partial class SalesInvoiceReport : MetroWindow
                     dtrow[4] = r.TotalPrice;
                     dtrow[5] = r.Reduction;
                     dtrow[6] = r.NetValueWithoutInvoiceReduction;
-                    dtrow[7] = _touchSalesViewModel.Number - 1;
+                    dtrow[7] = _touchSalesViewModel.Number;
                     dtrow[8] = _touchSalesViewModel.SelectedType.DisplayName();
                     dtrow[9] = _touchSalesViewModel.Date.ToShortDateString();
                     dtrow[10] = _touchSalesViewModel.Note;
@@ -857,7 +857,7 @@ public partial class SalesInvoiceReport : MetroWindow
                     dtrow[4] = r.TotalPrice;
                     dtrow[5] = r.Reduction;
                     dtrow[6] = r.NetValueWithoutInvoiceReduction;
-                    dtrow[7] = _secondFormViewModelBox.Number - 1;
+                    dtrow[7] = _secondFormViewModelBox.Number;
                     dtrow[8] = _secondFormViewModelBox.SelectedType.DisplayName();
                     dtrow[9] = _secondFormViewModelBox.Date.ToShortDateString();
                     dtrow[10] = _secondFormViewModelBox.Note;
