@@ -349,10 +349,14 @@ namespace IxdaLor.ERP.Wpf.View.SalesInvoices
             else if (e.Key == Key.Down)
                 _viewModel.ChangeSelectedItem(false);
             else if (e.Key == Key.Enter && _viewModel.SelectedItem != null)
+            {
+                e.Handled = true;
                 await _viewModel.OnSelectedItemChange();
-            // Arrow keys would move the caret. This puts it back at the end so typing continues
-            // after the current text.
-            TxtItemName.Select(TxtItemName.Text.Length, 0);
+            }
+            // Arrow keys would move the caret. After Up or Down this puts it back at the end so
+            // typing continues after the current text.
+            if (e.Key == Key.Up || e.Key == Key.Down)
+                TxtItemName.Select(TxtItemName.Text.Length, 0);
         }
 
 
