@@ -105,8 +105,14 @@ namespace IxdaLor.ERP.Wpf.View.SalesInvoices
 
         private void BtnView_Click(object sender, RoutedEventArgs e)
         {
-            // Unlike the other handlers, this one does not check for a selected invoice, so the
-            // detail window can receive a null invoice.
+            // Like the other handlers, this one requires a selected invoice before opening the
+            // detail window.
+            if (_viewModel.SelectedSalesInvoice == null)
+            {
+                _service.DisplayMessage(Messages.SelectSalesInvoice);
+                return;
+            }
+
             new SalesInvoiceDetail(_viewModel.SelectedSalesInvoice)
             {
                 WindowStartupLocation = WindowStartupLocation.CenterScreen,
