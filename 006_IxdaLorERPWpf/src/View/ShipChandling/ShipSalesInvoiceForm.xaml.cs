@@ -743,10 +743,14 @@ namespace IxdaLor.ERP.Wpf.View.ShipChandling
         {
             // Uses the item selected in the search grid, so a search row must be selected before
             // these buttons are clicked.
+            if (_viewModel.SelectedItem == null)
+                return;
             Helpers.OpenViews.OpenViewHelper.OpenAppropriateEditItemView(_viewModel.SelectedItem.Item.Key);
         }
         void BtnItemViewBarcode_Click(object sender, RoutedEventArgs e)
         {
+            if (_viewModel.SelectedItem == null)
+                return;
             BarcodeFormView formView = new BarcodeFormView(_viewModel.SelectedItem.Item.Key);
             formView.ShowDialog();
             FocusCmb();
