@@ -68,8 +68,13 @@ namespace IxdaLor.ERP.Wpf.View.Supplier
 
         private void btnView_Click(object sender, RoutedEventArgs e)
         {
-            // Relies on the clicked row already being SelectedSupplier; a null selection is passed
-            // through unchecked.
+            // Relies on the clicked row already being SelectedSupplier; without one a message is
+            // shown and no detail opens.
+            if (_viewModel.SelectedSupplier is null)
+            {
+                _services.DisplayMessage(Messages.SelectSuplier);
+                return;
+            }
             var view = new SupplierDetail(_viewModel.SelectedSupplier)
             {
                 WindowStartupLocation = WindowStartupLocation.CenterScreen,
