@@ -176,9 +176,14 @@ namespace IxdaLor.ERP.Wpf.View.TouchSalesInvoice.FirstTouchSalesInvoice
 
                     if (_tabs.Count > 0)
                     {
+                        if (SelectedTab != null)
+                        {
+                            SelectedTab.IsActive = false;
+                        }
+
                         SelectedTab = _tabs[tabIndex];
-                        // The old SelectedTab's IsActive is not cleared here. The window's style
-                        // pass sets it to match SelectedTab.
+                        // The old SelectedTab's IsActive is cleared above, so only the selected
+                        // tab stays active.
                         SelectedTab.IsActive = true;
                     }
                     else
