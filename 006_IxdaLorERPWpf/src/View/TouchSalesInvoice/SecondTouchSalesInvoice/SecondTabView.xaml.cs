@@ -685,7 +685,7 @@ namespace IxdaLor.ERP.Wpf.View.TouchSalesInvoice.SecondTouchSalesInvoice
 
         /// <summary>
         /// Up and Down move the selection in the result list. Nothing happens when there are no
-        /// results. The caret is then put at the end of the text.
+        /// results. After Up or Down, the caret is put at the end of the text.
         /// </summary>
         private async void TxtItemName_PreviewKeyDown(object sender, KeyEventArgs e)
         {
@@ -703,7 +703,8 @@ namespace IxdaLor.ERP.Wpf.View.TouchSalesInvoice.SecondTouchSalesInvoice
             {
                 var selectedItem = _viewModel.SelectedItem;
             }
-            TxtItemName.Select(TxtItemName.Text.Length, 0);
+            if (e.Key == Key.Down || e.Key == Key.Up)
+                TxtItemName.Select(TxtItemName.Text.Length, 0);
         }
 
         /// <summary>
