@@ -31,8 +31,7 @@ namespace IxdaLor.ERP.Wpf.View.TransferVoucher.Report
         /// </summary>
         private readonly OutputModel? _TransferVoucherModel;
         /// <summary>
-        /// The saved-record constructor never assigns this, so that path prints the enum's default
-        /// value's display name.
+        /// The saved-record constructor never assigns this; that path prints the record's own type.
         /// </summary>
         private VoucherType _type;
         /// <summary>
@@ -43,7 +42,7 @@ namespace IxdaLor.ERP.Wpf.View.TransferVoucher.Report
         private readonly ERPServices _service;
         /// <summary>
         /// Printed as the Balance column; the saved-record constructor never sets it, so that path
-        /// prints zero.
+        /// prints the record's own balance.
         /// </summary>
         private decimal _balnce;
 
@@ -187,8 +186,7 @@ namespace IxdaLor.ERP.Wpf.View.TransferVoucher.Report
             await Task.CompletedTask;
         }
         /// <summary>
-        /// Builds the row from a saved record; type and balance come from fields that this
-        /// constructor leaves at their defaults.
+        /// Builds the row from a saved record; type and balance come from the record itself.
         /// </summary>
         public async Task PrepareTransferVoucherAsync()
         {
@@ -214,9 +212,9 @@ namespace IxdaLor.ERP.Wpf.View.TransferVoucher.Report
             Row[4] = _TransferVoucherModel.Paid;
             Row[5] = _TransferVoucherModel.PaymentAccountName;
             Row[6] = _TransferVoucherModel.TargetAccountName;
-            Row[7] = _type.DisplayName();
+            Row[7] = _TransferVoucherModel.Type.DisplayName();
             Row[8] = _TransferVoucherModel.Date.ToShortDateString();
-            Row[9] = _balnce;
+            Row[9] = _TransferVoucherModel.Balance;
             Row[10] = ERPSettingProperty.CompanyName;
             _transferVoucherReport.Rows.Add(Row);
             ds.Tables.Add(_transferVoucherReport);
