@@ -59,10 +59,9 @@ public partial class VoucherReport
 		_balnce = balnce;
 		_service = new ERPServices();
 
-		// The build method completes synchronously, so LoadReport runs right after it; OnCompleted
-		// does not marshal exceptions, so a failure while building the row surfaces on the
-		// awaiter.
-		Loaded += (s, e) => GetVoucherAsync().GetAwaiter().OnCompleted(LoadReport);
+		// The build method completes synchronously, so LoadReport runs right after it; a failure
+		// while building the row is logged and the report is not loaded.
+		Loaded += (s, e) => LoadReportAfter(GetVoucherAsync());
 	}
 
 	/// <summary>
@@ -74,7 +73,7 @@ public partial class VoucherReport
 		_indexViewModel = indexViewModel;
 		_service = new ERPServices();
 
-		Loaded += (s, e) => GetVoucherIndexAsync().GetAwaiter().OnCompleted(LoadReport);
+		Loaded += (s, e) => LoadReportAfter(GetVoucherIndexAsync());
 	}
 	/// <summary>
 	/// Type and balance are taken from the model, so a null model throws here, before Loaded is
@@ -88,7 +87,7 @@ public partial class VoucherReport
 		_type = _voucherModel!.Type;
 		_balnce = model!.Balance;
 
-		Loaded += (s, e) => PrepareVoucherAsync().GetAwaiter().OnCompleted(LoadReport);
+		Loaded += (s, e) => LoadReportAfter(PrepareVoucherAsync());
 	}
 
 	#endregion
@@ -121,6 +120,20 @@ public partial class VoucherReport
 	private string ReportNameFor(string arabicReportName)
 	{
 		return PrintInEnglish ? arabicReportName + "En" : arabicReportName;
+	}
+
+	/// <summary>
+	/// Loads the report once the build task completes; a failed build is logged instead.
+	/// </summary>
+	private void LoadReportAfter(Task buildTask)
+	{
+		buildTask.GetAwaiter().OnCompleted(() =>
+		{
+			if (buildTask.IsFaulted)
+				_service.LogError("VoucherReport / LoadReport", null, buildTask.Exception!.GetBaseException());
+			else
+				LoadReport();
+		});
 	}
 
 	/// <summary>
