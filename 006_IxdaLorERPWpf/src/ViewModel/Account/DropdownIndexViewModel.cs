@@ -28,8 +28,8 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Account
         public IxdaLor.ERP.Wpf.Controls.Pagination.PaginationState Pagination { get; }
         private readonly IxdaLor.ERP.Application.Contracts.ICurrentUser _currentUser = IxdaLor.ERP.Wpf.Service.WpfCurrentUser.Shared;
         /// <summary>
-        /// Acts as a reentrancy guard: while a reload runs it is false, so overlapping page or band
-        /// reloads are dropped.
+        /// Acts as a reentrancy guard: while a reload runs it is false, so overlapping page reloads
+        /// are dropped; a band changed meanwhile is reloaded once the running reload ends.
         /// </summary>
         private bool _isAllowedToGetAccountData = true;
 
@@ -314,6 +314,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Account
         private async Task ReloadAccountsAsync()
         {
             if (SelectedBand == null) return;
+            var band = SelectedBand;
             // Skips the call while another reload is in flight.
             if (IsAllowedToGetAccountData == false) return;
             FilterModel model = new()
@@ -326,12 +327,17 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Account
             {
                 IsAllowedToGetAccountData = false;
                 using var app = await _services.InitializeAsync(false);
-                var response = await app.Account.SearchAsync(SelectedBand.Id, model);
+                var response = await app.Account.SearchAsync(band.Id, model);
                 if (!response.IsValid)
                 {
                     _services.DisplayMessage(response);
                     // The guard is released on every exit path; otherwise all later reloads would
                     // be silently skipped.
+                    IsAllowedToGetAccountData = true;
+                    return;
+                }
+                if (!ReferenceEquals(band, SelectedBand))
+                {
                     IsAllowedToGetAccountData = true;
                     return;
                 }
@@ -347,6 +353,13 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Account
             {
                 _services.LogError("AccountDropdown / ReloadAccountsAsync", model, ex);
                 IsAllowedToGetAccountData = true;
+            }
+            finally
+            {
+                if (IsAllowedToGetAccountData && SelectedBand != null && !ReferenceEquals(band, SelectedBand))
+                {
+                    await ReloadAccountsAsync();
+                }
             }
         }
 
