@@ -514,8 +514,8 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Account
         }
         /// <summary>
         /// Runs fire-and-forget from the SelectedAccountTree setter, so its exceptions must be
-        /// caught here. It does not check or set IsAllowedToGetAccountData, and its filter leaves
-        /// NameOrNumber unset, so the search text is not applied when the tree node changes.
+        /// caught here. It does not check or set IsAllowedToGetAccountData, and its filter applies
+        /// the current search text, as the later pages do.
         /// </summary>
         public async Task OnSelectedAccountTreeChange()
         {
@@ -525,6 +525,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Account
 
             var model = new Core.Models.AccountingModels.AccountModels.FilterModel()
             { 
+                NameOrNumber = SearchNameOrNumber,
                 IsMoreThanZero = IsMoreThanZero,
                 CurrentPage = Pagination.CurrentPage,
                 PageSize = Pagination.PageSize
