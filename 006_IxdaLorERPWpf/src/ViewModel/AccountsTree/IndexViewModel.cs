@@ -332,21 +332,22 @@ public class IndexViewModel : NotifyPropertyChanged
 
             //Remove delete node
             AccountsTreeNode node = new();
-            // The branches here stop one hop short of CreateAsync's walk: the last step finds the
-            // deleted node itself among the parent's children so that Remove gets the instance
+            // The branches here follow CreateAsync's walk down to the parent, then a last step finds
+            // the deleted node itself among the parent's children so that Remove gets the instance
             // held in the tree, not the selected reference.
             if (deletedAccount.ParentAccount!.Level == AccountsTreeLevel.FirstLevel)
             {
                 node = AccountsTreeNodes.Where(a => a.Id == deletedAccount.ParentAccount.Id).FirstOrDefault();
 
-                // The FirstLevel and SecondLevel branches search the children of a root node, so
-                // they only find the account when it hangs directly under that root.
+                // Each branch searches the children of the parent node reached by the walk.
                 deletedAccount = node.Childreens.Where(p => p.Id == deletedAccount.Id).FirstOrDefault();
             }
 
             else if (deletedAccount.ParentAccount!.Level == AccountsTreeLevel.SecondLevel)
             {
                 node = AccountsTreeNodes.Where(a => a.Id == deletedAccount.ParentAccount.ParentAccount.Id).FirstOrDefault();
+
+                node = node.Childreens.Where(a => a.Id == deletedAccount.ParentAccount.Id).FirstOrDefault();
 
                 deletedAccount = node.Childreens.Where(p => p.Id == deletedAccount.Id).FirstOrDefault();
             }
@@ -357,6 +358,8 @@ public class IndexViewModel : NotifyPropertyChanged
 
                 node = node.Childreens.Where(a => a.Id == deletedAccount.ParentAccount.ParentAccount.Id).FirstOrDefault();
 
+                node = node.Childreens.Where(a => a.Id == deletedAccount.ParentAccount.Id).FirstOrDefault();
+
                 deletedAccount = node.Childreens.Where(p => p.Id == deletedAccount.Id).FirstOrDefault();
             }
             else if (deletedAccount.ParentAccount.Level == AccountsTreeLevel.FourthLevel)
@@ -366,6 +369,8 @@ public class IndexViewModel : NotifyPropertyChanged
                 node = node.Childreens.Where(a => a.Id == deletedAccount.ParentAccount.ParentAccount.ParentAccount.Id).FirstOrDefault();
 
                 node = node.Childreens.Where(a => a.Id == deletedAccount.ParentAccount.ParentAccount.Id).FirstOrDefault();
+
+                node = node.Childreens.Where(a => a.Id == deletedAccount.ParentAccount.Id).FirstOrDefault();
 
                 deletedAccount = node.Childreens.Where(p => p.Id == deletedAccount.Id).FirstOrDefault();
             }
@@ -378,6 +383,8 @@ public class IndexViewModel : NotifyPropertyChanged
                 node = node.Childreens.Where(a => a.Id == deletedAccount.ParentAccount.ParentAccount.ParentAccount.Id).FirstOrDefault();
 
                 node = node.Childreens.Where(a => a.Id == deletedAccount.ParentAccount.ParentAccount.Id).FirstOrDefault();
+
+                node = node.Childreens.Where(a => a.Id == deletedAccount.ParentAccount.Id).FirstOrDefault();
 
                 deletedAccount = node.Childreens.Where(p => p.Id == deletedAccount.Id).FirstOrDefault();
             }
@@ -392,6 +399,8 @@ public class IndexViewModel : NotifyPropertyChanged
                 node = node.Childreens.Where(a => a.Id == deletedAccount.ParentAccount.ParentAccount.ParentAccount.Id).FirstOrDefault();
 
                 node = node.Childreens.Where(a => a.Id == deletedAccount.ParentAccount.ParentAccount.Id).FirstOrDefault();
+
+                node = node.Childreens.Where(a => a.Id == deletedAccount.ParentAccount.Id).FirstOrDefault();
 
                 deletedAccount = node.Childreens.Where(p => p.Id == deletedAccount.Id).FirstOrDefault();
             }
