@@ -151,8 +151,8 @@ namespace IxdaLor.ERP.Wpf.ViewModel.BackupRestore
                         new SqlParameter("@marketingMdfPath", dbPath + "\\" + "Marketing" + ".mdf"),
                         new SqlParameter("@marketingLogPath", dbPath + "\\" + "Marketing" + "_log" + ".ldf"));
 
-                    // Multi-user access is turned back on only after a successful restore; the
-                    // inner catch does not do this.
+                    // Multi-user access is turned back on here after a successful restore, and in
+                    // the inner catch after a failed one.
                     await context.Database.ExecuteSqlRawAsync(
                         $"ALTER DATABASE Marketing SET Multi_User WITH ROLLBACK IMMEDIATE ");
 
@@ -164,6 +164,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.BackupRestore
                     _services.StopProgress();
                     _services.DisplayMessage($"Error during database restore: {ex.Message}");
                     _services.LogError("RestoreNorranexAsync - Database Restore Error", null, ex);
+                    if (dbExist)
+                    {
+                        await context.Database.ExecuteSqlRawAsync(
+                            $"ALTER DATABASE Marketing SET Multi_User WITH ROLLBACK IMMEDIATE ");
+                    }
                 }
             }
             catch (Exception ex)
@@ -310,6 +315,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.BackupRestore
             }
             catch (Exception exp)
             {
+                _services.DisplayMessage(TranslationSource.Instance["RestoreDataErrorMessage"] + Environment.NewLine + exp.Message);
                 using var context = NewDbContext();
                 // This runs on any failure, including one before single-user was set; if it throws
                 // as well, the error below is never logged.
