@@ -110,10 +110,10 @@ namespace IxdaLor.ERP.Wpf.ViewModel.BarcodeReader
                 ItemName = response.Model.Item.Value;
 
                 // The piece unit is the one with a quantity of 1; if no unit has quantity 1 this
-                // is null and the next line throws, which ends in the catch below.
-                var firstUnit = response.Model.MeasureUnites.FirstOrDefault(mu => mu.PiceQuantity == 1)!;
-                PicePriceTitel = TranslationSource.Instance["SellingPriceLabelPrefix"] + firstUnit.Name;
-                PicePrice = firstUnit.Price;
+                // is null and the piece price is shown as zero.
+                var firstUnit = response.Model.MeasureUnites.FirstOrDefault(mu => mu.PiceQuantity == 1);
+                PicePriceTitel = TranslationSource.Instance["SellingPriceLabelPrefix"] + firstUnit?.Name;
+                PicePrice = firstUnit?.Price ?? 0.000M;
 
                 // Only the first unit with more than one piece is used; when none exists, the box
                 // fields keep whatever the previous item left in them.
