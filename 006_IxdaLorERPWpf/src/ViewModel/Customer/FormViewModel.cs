@@ -64,7 +64,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Customer
             _services = new ERPServices(window);
             _editId = editId;
 
-            // Permission is checked through CanCreateOrEdit, not per mode.
+            // Permission is checked through CanCreateOrEdit for the form's mode.
             CreateCommand = new RelayCommand(SafeSaveAsync, CanCreateOrEdit);
         }
 
@@ -310,9 +310,14 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Customer
 
             // Create or edit is chosen by Id, not by IsEdit. Only EditLoadAsync sets Id from the
             // loaded model, so an edit form whose load failed or never ran still has an empty Id
-            // and saves as a new customer.
+            // and is not saved.
             if (Id == Guid.Empty)
             {
+                if (IsEdit)
+                {
+                    return;
+                }
+
                 await CreateAsync(model);
             }
             else
@@ -404,13 +409,13 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Customer
         }
 
         /// <summary>
-        /// Either permission enables the command in both modes. A user with only CustomerEdit can
-        /// still save a new customer, and one with only CustomerCreate can save an edit.
+        /// Edit mode requires CustomerEdit, and add mode requires CustomerCreate.
         /// </summary>
         private bool CanCreateOrEdit()
         {
-            return _currentUser.HasPermission(EnumPermission.CustomerCreate) ||
-                   _currentUser.HasPermission(EnumPermission.CustomerEdit);
+            return IsEdit
+                ? _currentUser.HasPermission(EnumPermission.CustomerEdit)
+                : _currentUser.HasPermission(EnumPermission.CustomerCreate);
         }
     }
 }
