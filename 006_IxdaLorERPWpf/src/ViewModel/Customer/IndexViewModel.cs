@@ -308,6 +308,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Customer
             SearchNumber = 0;
             SearchPhoneNumber = null;
             SearchIsCompletedData = true;
+            Pagination.ResetToFirstPage();
             await LoadAsync();
         }
 
