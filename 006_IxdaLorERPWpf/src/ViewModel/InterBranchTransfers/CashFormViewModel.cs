@@ -92,6 +92,7 @@ public class CashFormViewModel : NotifyPropertyChanged
         set
         {
             _selectedTargetDepartment = value; OnPropertyChange();
+            SelectedTargetAccount = null;
             // Clearing the branch skips the reload, so TargetAccounts keeps the previous branch's
             // accounts until ClearAsync empties it.
             if (value != null)
@@ -145,6 +146,8 @@ public class CashFormViewModel : NotifyPropertyChanged
             using var app = await _services.InitializeAsync(false);
 
             var response = await app.TransferVoucher.GetTargetDepartmentAccountsAsync(targetDeptId);
+            if (SelectedTargetDepartment?.Key != targetDeptId)
+                return;
             if (!response.IsValid)
             {
                 _services.DisplayMessage(response);
