@@ -403,6 +403,7 @@ public class FormViewModel : NotifyPropertyChanged
             Area = department.Area;
             RentValue = department.RentValue;
             StartDate = department.StartDate;
+            SelectedDepartment = DepartmentRows.FirstOrDefault(d => d.Key == department.DepartmentId)!;
         }
         catch (Exception ex)
         {
