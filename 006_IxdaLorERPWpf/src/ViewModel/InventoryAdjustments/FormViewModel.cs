@@ -448,9 +448,9 @@ namespace IxdaLor.ERP.Wpf.ViewModel.InventoryAdjustments
                 .FirstOrDefault()
                 ?.SizingBox;
 
-            // Rejected only when both quantities are negative; one negative value with the other
-            // zero or more is accepted, and zero in both passes.
-            if (EditSizingPiece < 0 && EditSizingBox < 0)
+            // Rejected when either quantity is negative; zero in both is a valid count that sets
+            // the stock to zero.
+            if (EditSizingPiece < 0 || EditSizingBox < 0)
             {
                 _services.DisplayMessage(Messages.OneOfEditQuantityMostBeMoreThanZero); return false;
             }
