@@ -194,6 +194,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.InventoryAdjustments
                 InventoryDetailRows = new List<InventoryDetailGridRowV3>();
                 // The null-conditional is needed because this setter can run before the
                 // constructor assigns Pagination.
+                Search?.Invalidate();
                 Pagination?.ResetToFirstPage();
                 Pagination?.UpdateTotal(0);
             }
