@@ -144,11 +144,18 @@ namespace IxdaLor.ERP.Wpf.ViewModel.InventoryAdjustments
 
             try
             {
+                var selectedRow = InventoryAdjustmentSelectedRow;
                 using (var app = await _services.InitializeAsync(false))
                 {
                     Response<IEnumerable<ItemDamageDetailOutputModel>> response = 
                         await app.InventoryAdjustment
-                        .GetInventoryAdjustmentDetailsById(InventoryAdjustmentSelectedRow!.Id);
+                        .GetInventoryAdjustmentDetailsById(selectedRow!.Id);
+
+                    // A newer selection supersedes this response; its own load fills the grid.
+                    if (selectedRow != InventoryAdjustmentSelectedRow)
+                    {
+                        return;
+                    }
 
                     if (!response.IsValid)
                     {
