@@ -448,7 +448,9 @@ namespace IxdaLor.ERP.Wpf.ViewModel.InventoryMovements
             {
                 using (ERPApp app = await _services.InitializeAsync()!)
                 {
-                    Response<IEnumerable<CustomOutputModel>> result = await app.InventoryMovement.GetInventoryDetailsByInventoryId(FromInventorySelectRow.Key);
+                    var selectedInventory = FromInventorySelectRow;
+                    Response<IEnumerable<CustomOutputModel>> result = await app.InventoryMovement.GetInventoryDetailsByInventoryId(selectedInventory.Key);
+                    if (!ReferenceEquals(selectedInventory, FromInventorySelectRow)) { return; }
                     if (!result.IsValid)
                     {
                         _services.DisplayMessage(result);
