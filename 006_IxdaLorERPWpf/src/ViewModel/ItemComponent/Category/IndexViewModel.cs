@@ -858,6 +858,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Category
             }
             catch (Exception ex)
             {
+                IsBusy = false;
                 _services.LogError(nameof(Category) + " / " + nameof(OnThirdGridRowChange) + " ", ThirdCategorySelected, ex);
             }
         }
