@@ -184,8 +184,8 @@ public class BarcodeViewModel : NotifyPropertyChanged
 
             // The first barcode is selected by default; with an empty list this is null.
             SelectedBarcode = Barcodes.FirstOrDefault();
-            // Set after the selection, so it ends up true even when there are no barcodes.
-            CanPrint = true;
+            // Set after the selection, so it is true only when a barcode is selected.
+            CanPrint = SelectedBarcode != null;
 
         }
 
