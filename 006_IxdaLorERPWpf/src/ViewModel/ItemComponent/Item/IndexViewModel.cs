@@ -655,11 +655,15 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.Item
             try
             {
                 await _services.Loading();
-                // If the response is invalid this returns without EndLoading, so the loading
-                // indicator stays up.
+                // If the response is invalid the loading indicator is closed and the response
+                // message is shown before returning.
                 var response = await _mediator.Send(new IndexItemQuery());
                 if (!response.IsValid)
+                {
+                    _services.EndLoading();
+                    _services.DisplayMessage(response);
                     return;
+                }
 
                 ItemGridRow.Replace(response.Model.Items.ToIndexs());
                 Pagination.UpdateTotal(response.Model.Total);
