@@ -42,6 +42,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.PrepareOrders
 				_salesSizingBox = value;
 				OnPropertyChange(this, "SalesSizingBox");
 				OnPropertyChange(this, "SalesQuantityBox");
+				OnPropertyChange(this, "DifferenceSizingBox");
 			}
 		}
 		private decimal _recoverySizingPiece;
@@ -64,6 +65,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.PrepareOrders
 				_recoverySizingBox = value;
 				OnPropertyChange(this, "RecoverySizingBox");
 				OnPropertyChange(this, "SalesQuantityBox");
+				OnPropertyChange(this, "DifferenceSizingBox");
 			}
 		}
 		public decimal SalesQuantityPiece
@@ -84,10 +86,9 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.PrepareOrders
 			{
 				_availableSizingPiece = value;
 				OnPropertyChange(this, "AvailableSizingPiece");
-				// The setter notifies SalesQuantityPiece, but the value that actually depends on
-				// available stock is DifferenceSizingPiece, and no change notice is raised for it
-				// here.
-				OnPropertyChange(this, "SalesQuantityPiece");
+				// The value that depends on available stock is DifferenceSizingPiece, so it is
+				// notified as well.
+				OnPropertyChange(this, "DifferenceSizingPiece");
 			}
 		}
 		private int _availableSizingBox;
@@ -98,7 +99,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemComponent.PrepareOrders
 			{
 				_availableSizingBox = value;
 				OnPropertyChange(this, "AvailableSizingBox");
-				OnPropertyChange(this, "SalesQuantityBox");
+				OnPropertyChange(this, "DifferenceSizingBox");
 			}
 		}
 		public decimal DifferenceSizingPiece
