@@ -122,8 +122,8 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemDamages
             }
         }
         /// <summary>
-        /// Math.Floor rounds toward negative infinity, so a shortfall of -5 at 12 per box gives -1
-        /// box rather than 0.
+        /// Math.Truncate rounds toward zero, so a shortfall of -5 at 12 per box gives 0 boxes
+        /// rather than -1.
         /// </summary>
         public decimal DifferenceBox
         {
@@ -131,17 +131,17 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemDamages
             {
                 var difference = Difference;
                 // With a zero difference this returns 0 early. Otherwise the same 0 would come
-                // from Floor anyway.
+                // from Truncate anyway.
                 if (SizingBoxMeasureUnitQuantity <= 0 || difference == 0)
                 {
                     return 0;
                 }
-                return Math.Floor(difference / SizingBoxMeasureUnitQuantity).TrimDecimal();
+                return Math.Truncate(difference / SizingBoxMeasureUnitQuantity).TrimDecimal();
             }
         }
         /// <summary>
-        /// Decimal % keeps the sign of the dividend, so -5 at 12 per box gives -5. This does not
-        /// pair with the floored box count of -1, because -1 * 12 + -5 is -17, not -5.
+        /// Decimal % keeps the sign of the dividend, so -5 at 12 per box gives -5. This pairs
+        /// with the truncated box count of 0, because 0 * 12 + -5 is -5.
         /// </summary>
         public decimal DifferencePiece
         {
