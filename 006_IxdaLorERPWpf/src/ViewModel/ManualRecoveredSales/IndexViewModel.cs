@@ -195,11 +195,17 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ManualRecoveredSales
             try
             {
                 Response<IEnumerable<DetailOutputModel>> response;
+                var selected = SelectedManualRecoveredSale;
+                if (selected is null)
+                    return;
 
                 using (var app = await _services.InitializeAsync(false))
                 {
-                    response = await app.ManualRecoveredSales.GetDetailsAsync(SelectedManualRecoveredSale.Id);
+                    response = await app.ManualRecoveredSales.GetDetailsAsync(selected.Id);
                 }
+
+                if (!ReferenceEquals(selected, SelectedManualRecoveredSale))
+                    return;
 
                 if (!response.IsValid)
                 {
