@@ -549,13 +549,17 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ManufacturingProcesses
                         MeasureUnitSelectedRow = MeasureUnitRows.FirstOrDefault();
                         Console.WriteLine($"[LoadItemMeasureUnitsAsync] تم تحديد وحدة القياس الافتراضية: {MeasureUnitSelectedRow?.Value}");
                     }
+                    else
+                    {
+                        MeasureUnitSelectedRow = null;
+                    }
                 }
                 else
                 {
                     Console.WriteLine($"[LoadItemMeasureUnitsAsync] تحذير: لم يتم العثور على الصنف أو وحدات القياس");
-                    // The previous item's units are cleared, but MeasureUnitSelectedRow is not
-                    // reset here.
+                    // The previous item's units and MeasureUnitSelectedRow are cleared.
                     MeasureUnitRows.Clear();
+                    MeasureUnitSelectedRow = null;
                 }
                 
                 Console.WriteLine($"[LoadItemMeasureUnitsAsync] ===== انتهى تحميل وحدات القياس =====");
