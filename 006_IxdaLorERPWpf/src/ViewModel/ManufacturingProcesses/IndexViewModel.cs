@@ -298,12 +298,13 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ManufacturingProcesses
         {
             // The selection can change to null before this runs, since the setter does not await
             // it.
-            if (ManufacturingSelectedRow == null) return;
+            var selectedRow = ManufacturingSelectedRow;
+            if (selectedRow == null) return;
 
             try
             {
                 using var app = await _services.InitializeAsync(read: false);
-                var response = await app.Manufacturing.GetByIdAsync(ManufacturingSelectedRow.Id);
+                var response = await app.Manufacturing.GetByIdAsync(selectedRow.Id);
                 if (!response.IsValid)
                 {
                     _services.DisplayMessage(response);
@@ -321,6 +322,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ManufacturingProcesses
                     SourceInventoryDetailId = d.SourceInventoryDetailId
                 }).ToList();
 
+                if (!ReferenceEquals(selectedRow, ManufacturingSelectedRow)) return;
                 ProcessDetailGridRows.Replace(detailRows);
             }
             catch (Exception e)
