@@ -463,6 +463,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Marketers
         /// </summary>
         private async Task SaveAsync()
         {
+            if (!CanCreateOrEdit())
+            {
+                return;
+            }
+
             if (SelectedCity == null)
             {
                 _services.DisplayMessage(Core.Resources.Messages.SelectCity);
@@ -743,12 +748,13 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Marketers
         }
 
         /// <summary>
-        /// Either permission is enough, so a user with only edit rights can also create, and one
-        /// with only create rights can also edit.
+        /// Create mode needs the create permission and edit mode needs the edit permission.
         /// </summary>
         private bool CanCreateOrEdit()
         {
-          return _currentUser.HasPermission(EnumPermission.CreateMarketer) || _currentUser.HasPermission(EnumPermission.EditMarketer);
+          return Id == Guid.Empty
+              ? _currentUser.HasPermission(EnumPermission.CreateMarketer)
+              : _currentUser.HasPermission(EnumPermission.EditMarketer);
         }
 
     }
