@@ -234,19 +234,26 @@ public class IndexViewModel : NotifyPropertyChanged
         if (!_services.Confirm(Messages.ConfirmDelete))
             return;
 
-        Response response;
-        using (var app = await _services.InitializeAsync())
+        try
         {
-            response = await app.Marketers.DeleteAsync(SelectedMarketer.Id);
-        }
-        // The result message is shown whether the deletion succeeded or failed.
-        _services.DisplayMessage(response);
-        if (!response.IsValid)
-            return;
+            Response response;
+            using (var app = await _services.InitializeAsync())
+            {
+                response = await app.Marketers.DeleteAsync(SelectedMarketer.Id);
+            }
+            // The result message is shown whether the deletion succeeded or failed.
+            _services.DisplayMessage(response);
+            if (!response.IsValid)
+                return;
 
-        // Only the local row is removed; the pagination total is not updated until the next
-        // reload.
-        MarketersRows.Remove(SelectedMarketer);
+            // Only the local row is removed; the pagination total is not updated until the next
+            // reload.
+            MarketersRows.Remove(SelectedMarketer);
+        }
+        catch (Exception e)
+        {
+            _services.LogError("Marketer / IndexViewModel / DeleteAsync", null, e);
+        }
     }
 
     private async Task ClearAsync()
@@ -258,6 +265,7 @@ public class IndexViewModel : NotifyPropertyChanged
         PhoneNumber = null;
         IsCompletedData = true;
 
+        Pagination.ResetToFirstPage();
         await LoadAsync();
     }
 
