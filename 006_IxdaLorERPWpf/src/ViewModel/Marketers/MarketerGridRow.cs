@@ -72,11 +72,12 @@ public class MarketerGridRow : NotifyPropertyChanged
     public bool IsCompletedData
     {
         get => _isCompletedData;
-        // No change notification is raised here, so a bound view does not see later changes to
-        // this flag or to StrIsCompletedData.
+        // Changes are raised for this flag and for StrIsCompletedData, which is derived from it.
         set
         {
             _isCompletedData = value;
+            OnPropertyChange(this);
+            OnPropertyChange(this, nameof(StrIsCompletedData));
         }
     }
     /// <summary>
