@@ -185,11 +185,12 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PaymentMehtod
                 _services.DisplayMessage(Messages.SelectBank);
                 return;
             }
-            // DiscountPercentage is not set here, unlike in CreateAsync.
+            // DiscountPercentage is set here, as in CreateAsync.
             InputModel model = new()
             {
                 Name = Name,
                 BankAccountNumber = BankAccountNumber,
+                DiscountPercentage = DiscountPercentage
             };
             try
             {
