@@ -638,6 +638,11 @@ public class FormViewModel : NotifyPropertyChanged
                     item.CountryName = response.Model.Place.Name;
                     item.CityName = response.Model.Name;
                 }
+                foreach (var item in StreetGrids.Where(s => s.CityId == SelectedCity.Id).ToList())
+                {
+                    item.CountryId = response.Model.Place.Id;
+                    item.CountryName = response.Model.Place.Name;
+                }
             }
             // Updated last so the comparison above still sees the original country id.
             SelectedCity.CountryId = response.Model.Place.Id;
@@ -1077,14 +1082,23 @@ public class FormViewModel : NotifyPropertyChanged
 
     }
     /// <summary>
-    /// Only the street and location selections are checked before the model reads the country and
-    /// city combos.
+    /// The street selection and all three combos are checked before the model reads them.
     /// </summary>
     public async Task EditStreetAsync()
     {
         if (SelectedStreet == null)
         {
             _services.DisplayMessage(Core.Resources.Messages.SelectStreet);
+            return;
+        }
+        if (SelectedCountrycmb == null)
+        {
+            _services.DisplayMessage(Core.Resources.Messages.SelectCountry);
+            return;
+        }
+        if (SelectedCitycmb == null)
+        {
+            _services.DisplayMessage(Core.Resources.Messages.SelectCity);
             return;
         }
         if (SelectedLocationcmb == null)
