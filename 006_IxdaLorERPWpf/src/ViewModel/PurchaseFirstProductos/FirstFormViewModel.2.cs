@@ -747,7 +747,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseFirstProductos
 
         #region EditQuantity
         /// <summary>
-        /// The getter trims the decimals on read. The setter raises no change notification.
+        /// The getter trims the decimals on read. The setter raises a change notification.
         /// </summary>
         public decimal EditQuantity
         {
@@ -758,6 +758,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseFirstProductos
             set
             {
                 _editQuantity = value;
+                OnPropertyChange(this, nameof(EditQuantity));
             }
         }
         #endregion
