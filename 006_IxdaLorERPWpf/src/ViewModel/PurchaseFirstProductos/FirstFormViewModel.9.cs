@@ -155,8 +155,8 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseFirstProductos
                     // Quantity above 1, and the two-unit tab order applies.
                     if (ItemRows.Where(i => i.Item.Key == ItemSelectedRow.Item.Key).FirstOrDefault().ItemMeasureUnit.Count > 1)
                     {
-                        MeasureUnitSelectedRow = ItemRows.Where(i => i.Item.Key == ItemSelectedRow.Item.Key)
-                            .FirstOrDefault().ItemMeasureUnit.Where(i=>i.Quantity>1).FirstOrDefault().MeasureUnit;
+                        MeasureUnitSelectedRow = (ItemRows.Where(i => i.Item.Key == ItemSelectedRow.Item.Key)
+                            .FirstOrDefault().ItemMeasureUnit.Where(i=>i.Quantity>1).FirstOrDefault() ?? selectedItem.ItemMeasureUnit.First()).MeasureUnit;
                         IsTwoMeasureUnit = true;
                         OrderTabIndex(true);
                     }
