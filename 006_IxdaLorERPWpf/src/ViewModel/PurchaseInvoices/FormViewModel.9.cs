@@ -34,9 +34,9 @@ public partial class FormViewModel : NotifyPropertyChanged
         MeasureUnitRows.Replace(measureUnits);
         if (itemRow.ItemMeasureUnit.Count > 1)
         {
-            // Picks the first unit whose Quantity is above 1. For example, units of 1 piece and 12
-            // pieces select the 12 unit.
-            MeasureUnitSelectedRow = itemRow.ItemMeasureUnit.Where((ItemMeasureUnitCostom i) => i.Quantity > 1).FirstOrDefault().MeasureUnit;
+            // Picks the first unit whose Quantity is above 1, else the first unit. For example,
+            // units of 1 piece and 12 pieces select the 12 unit.
+            MeasureUnitSelectedRow = (itemRow.ItemMeasureUnit.Where((ItemMeasureUnitCostom i) => i.Quantity > 1).FirstOrDefault() ?? itemRow.ItemMeasureUnit.FirstOrDefault()).MeasureUnit;
             IsTwoMeasureUnit = true;
             // The flag and the tab order always follow the same branch.
             OrderTabIndex(true);
