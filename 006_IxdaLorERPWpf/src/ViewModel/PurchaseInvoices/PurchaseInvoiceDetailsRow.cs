@@ -117,13 +117,13 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
             {
                 _item = value;
                 OnPropertyChange(this, "Item");
+                OnPropertyChange(this, "ItemName");
             }
         }
         public string ItemName
         {
-            // ItemName has no change notice of its own, and the Item setter does not raise one for
-            // it. Replacing Item therefore leaves an already bound ItemName cell unchanged until
-            // the grid reads it again.
+            // ItemName has no change notice of its own, so the Item setter raises one for it.
+            // Replacing Item therefore refreshes an already bound ItemName cell.
             get { return Item.Value; }
         }
         private KeyValuePair _measureUnit;
