@@ -426,8 +426,8 @@ public class FormViewModel : NotifyPropertyChanged
                 }
                 else if (string.IsNullOrWhiteSpace(LocalSearchItemName))
                 {
-                    // Restores the full list only if a filter left it empty.
-                    if (_localSalesDetailRows.Count > 0 && SalesDetailRows.Count == 0)
+                    // Restores the full list after any filter.
+                    if (_localSalesDetailRows.Count > 0)
                     {
                         SalesDetailRows = new ObservableCollection<RecoveredModel>(_localSalesDetailRows);
                     }
@@ -1047,22 +1047,24 @@ public class FormViewModel : NotifyPropertyChanged
             return;
         }
 
-        // The new row starts with the full sold quantity and total even though only one unit was
-        // checked above; quantity edits are validated separately.
+        // The new row starts with the full sold quantity and total, or, when part of this sale
+        // line is already returned, with the whole units still left; quantity edits are validated
+        // separately.
+        var rowQuantity = recoveredQuantity == 0 ? SelectedSalesDetail.Quantity : Math.Floor((newRecoveredQuantity - recoveredQuantity) / piceQty);
         RecoveredDetailRows.Add(new()
         {
             SalesDetailId = SelectedSalesDetail.SalesDetailId,
             Item = SelectedSalesDetail.Item,
             MeasureUnit = SelectedSalesDetail.MeasureUnit,
             Price = SelectedSalesDetail.Price,
-            Quantity = SelectedSalesDetail.Quantity,
-            TotalPrice = SelectedSalesDetail.TotalPrice,
+            Quantity = rowQuantity,
+            TotalPrice = recoveredQuantity == 0 ? SelectedSalesDetail.TotalPrice : SelectedSalesDetail.Price * rowQuantity,
             MeasureUnites = SelectedSalesDetail.MeasureUnites,
         });
 
         // A row re-added after being deleted in edit mode no longer needs to be sent as removed;
-        // matched by item, not by sale line.
-        var removedRD = RecoveredRemovedDetailRows.FirstOrDefault(c => c.Item.Key == SelectedSalesDetail.Item.Key);
+        // matched by sale line.
+        var removedRD = RecoveredRemovedDetailRows.FirstOrDefault(c => c.SalesDetailId == SelectedSalesDetail.SalesDetailId);
         if (removedRD != null)
         {
             RecoveredRemovedDetailRows.Remove(removedRD);
@@ -1154,7 +1156,7 @@ public class FormViewModel : NotifyPropertyChanged
             return;
         }
         
-        var items = SalesDetailRows.Select(sd =>
+        var items = SalesDetailRows.Where(sd => !RecoveredDetailRows.Any(rd => rd.SalesDetailId == sd.SalesDetailId)).Select(sd =>
         {
             return new RecoverdDetailFormRow
             {
@@ -1172,7 +1174,7 @@ public class FormViewModel : NotifyPropertyChanged
         {
             RecoveredDetailRows.Add(item);
 
-            var removedRD = RecoveredRemovedDetailRows.FirstOrDefault(c => c.Item.Key == item.Item.Key);
+            var removedRD = RecoveredRemovedDetailRows.FirstOrDefault(c => c.SalesDetailId == item.SalesDetailId);
             if (removedRD != null)
             {
                 RecoveredRemovedDetailRows.Remove(removedRD);
@@ -1206,7 +1208,7 @@ public class FormViewModel : NotifyPropertyChanged
             return;
         }
 
-        var originalSalesDetail = SalesDetailRows.Where(sd => sd.SalesDetailId == SelectedRecoveredDetail.SalesDetailId).FirstOrDefault()!;
+        var originalSalesDetail = _localSalesDetailRows.Concat(SalesDetailRows).Where(sd => sd.SalesDetailId == SelectedRecoveredDetail.SalesDetailId).FirstOrDefault()!;
         var originalPiceQty = originalSalesDetail.MeasureUnites.Where(mu => mu.Id == originalSalesDetail.MeasureUnit.Key).FirstOrDefault()!.PiceQuantity;
         // Sold quantity converted to pieces using the unit the line was sold in, so limits hold
         // whichever package the return row now uses.
@@ -1257,7 +1259,7 @@ public class FormViewModel : NotifyPropertyChanged
                 return;
             }
 
-            var originalSalesDetail = SalesDetailRows.Where(sd => sd.SalesDetailId == SelectedRecoveredDetail.SalesDetailId).FirstOrDefault()!;
+            var originalSalesDetail = _localSalesDetailRows.Concat(SalesDetailRows).Where(sd => sd.SalesDetailId == SelectedRecoveredDetail.SalesDetailId).FirstOrDefault()!;
             var originalPiceQty = originalSalesDetail.MeasureUnites.Where(mu => mu.Id == originalSalesDetail.MeasureUnit.Key).FirstOrDefault()!.PiceQuantity;
             var newRecoveredQuantity = (originalSalesDetail.Quantity) * (originalPiceQty);
 
@@ -1283,9 +1285,9 @@ public class FormViewModel : NotifyPropertyChanged
                 Value = newMeasureUnit.Name,
             };
             // Uses the sold price for that package when the invoice has a line in it; otherwise
-            // derives a per-piece price from the sold unit. Example: a box of 12 sold at 60 gives
-            // 5.
-            SelectedRecoveredDetail.Price = originalSD?.Price ?? (originalSalesDetail.Price / originalPiceQty);
+            // scales the sold unit's per-piece price by the package's piece count. Example: a box
+            // of 12 sold at 60 gives 5 per piece.
+            SelectedRecoveredDetail.Price = originalSD?.Price ?? (originalSalesDetail.Price / originalPiceQty * newMeasureUnit.PiceQuantity);
             CalculateSelectedRecoveredTotalPrice();
 
             CalculateTotalInvoice();
@@ -1299,17 +1301,14 @@ public class FormViewModel : NotifyPropertyChanged
     }
 
     /// <summary>
-    /// Sums the other package rows of the same sale line, but multiplies each by the piece count of
-    /// the first package that differs from the selected row's current unit, not by each row's own
-    /// unit; falls back to 1 when the line has a single unit. Callers compare the result with the
+    /// Sums the other package rows of the same sale line, multiplying each by the piece count of
+    /// its own unit; falls back to 1 when that unit is missing. Callers compare the result with the
     /// sold quantity in pieces.
     /// </summary>
     private decimal GetRecoveredQuantityWithoutSelectedRow()
     {
-        var mu = SelectedRecoveredDetail.MeasureUnites.Where(mu => mu.Id != SelectedRecoveredDetail.MeasureUnit.Key).FirstOrDefault();
-        var piceQty = mu != null ? mu.PiceQuantity : 1;
         return RecoveredDetailRows.Where(rd => rd.SalesDetailId == SelectedRecoveredDetail.SalesDetailId && rd.MeasureUnit.Key != SelectedRecoveredDetail.MeasureUnit.Key)
-            .Sum(rd => (rd.Quantity) * piceQty);
+            .Sum(rd => (rd.Quantity) * (rd.MeasureUnites.Where(m => m.Id == rd.MeasureUnit.Key).FirstOrDefault()?.PiceQuantity ?? 1));
     }
 
     #endregion @@-Invoce Details
@@ -1391,18 +1390,20 @@ public class FormViewModel : NotifyPropertyChanged
             return;
         }
 
+        // As for a selected line, only the whole units still left are added.
+        var rowQuantity = recoveredQuantity == 0 ? foundItem.Quantity : Math.Floor((newRecoveredQuantity - recoveredQuantity) / piceQty);
         RecoveredDetailRows.Add(new()
         {
             SalesDetailId = foundItem.SalesDetailId,
             Item = foundItem.Item,
             MeasureUnit = foundItem.MeasureUnit,
             Price = foundItem.Price,
-            Quantity = foundItem.Quantity,
-            TotalPrice = foundItem.TotalPrice,
+            Quantity = rowQuantity,
+            TotalPrice = recoveredQuantity == 0 ? foundItem.TotalPrice : foundItem.Price * rowQuantity,
             MeasureUnites = foundItem.MeasureUnites,
         });
 
-        var removedRD = RecoveredRemovedDetailRows.FirstOrDefault(c => c.Item.Key == foundItem.Item.Key);
+        var removedRD = RecoveredRemovedDetailRows.FirstOrDefault(c => c.SalesDetailId == foundItem.SalesDetailId);
         if (removedRD != null)
         {
             RecoveredRemovedDetailRows.Remove(removedRD);
