@@ -230,7 +230,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.RecoveredSales
             }
         }
 
-        private void Clear() { RecoveredSaleRows.Clear(); }
+        private void Clear() { RecoveredSaleRows.Clear(); TotalPaid = 0; }
 
         /// <summary>
         /// Only the number and date filters are reset. The department selection is kept, so the
