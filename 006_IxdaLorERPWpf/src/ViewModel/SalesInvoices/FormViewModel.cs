@@ -882,10 +882,11 @@ namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices
             if (idempotentId != IdempotentId) return;
             if (_treasuryAccountId != Guid.Empty)
             {
-                // Disables the save buttons for the duration of the call. CreateAsync restores
-                // them in its finally.
+                // Disables the save buttons for the duration of the call. They are enabled again
+                // once CreateAsync returns.
                 CanExcute = false;
                 await CreateAsync(_treasuryAccountId);
+                CanExcute = true;
             }
             else
                 _services.DisplayMessage(Messages.NoApprovedTreasury);
@@ -904,6 +905,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices
             if (idempotentId != IdempotentId) return;
             CanExcute = false;
             await CreateAsync(paymentMethodId);
+            CanExcute = true;
             OnCreateInvoiceComplete();
             OnRemoveSalesDetailRowComplete();
         }
@@ -1002,8 +1004,8 @@ namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices
             }
             finally
             {
-                // Runs on every path, including validation returns, so the buttons never stay
-                // disabled.
+                // Runs on every path after validation, so the buttons never stay disabled. The
+                // callers enable them again after validation returns.
                 CanExcute = true;
             }
         }
@@ -1529,6 +1531,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices
                 try
                 {
                     IsSearching = true;
+                    SelectedItem = null;
                     Response<IEnumerable<SalesModel>> response;
 
                     using (ERPApp app = await _services.InitializeAsync())
@@ -1565,8 +1568,8 @@ namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices
                                 return true;
                             }
                         }
-                        // SelectedItem may still hold an earlier item here when nothing matched
-                        // uniquely, and that earlier item is what gets added.
+                        // SelectedItem is null here when nothing matched uniquely, so nothing is
+                        // added.
                         if (SelectedItem is not null)
                         {
                             await OnSelectedItemChange();
@@ -2335,6 +2338,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices
                         {
                             // Puts the removed row back so the invoice is as it was before the
                             // failed change.
+                            _removedInvoiceDetails.Remove(_removedInvoiceDetails.LastOrDefault(r => r.Id == oldSelectedSalesDetail.Id));
                             await AddSalesDetailRowAsync(oldSelectedSalesDetail);
                             _services.DisplayMessage(string.Format(Messages.ItemGroupItemsNotAvailable, currentItemName));
                             return false;
@@ -2361,6 +2365,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices
 
                 if (requiredQuantity > 0)
                 {
+                    _removedInvoiceDetails.Remove(_removedInvoiceDetails.LastOrDefault(r => r.Id == oldSelectedSalesDetail.Id));
                     await AddSalesDetailRowAsync(oldSelectedSalesDetail);
                     _services.DisplayMessage(string.Format(Messages.ItemGroupItemsNotAvailable, currentItemName));
                     return false;
