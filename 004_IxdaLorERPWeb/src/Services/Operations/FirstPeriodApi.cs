@@ -59,7 +59,7 @@ public sealed class FirstPeriodApi : ApiClientBase, IFirstPeriodApi
     public Task<ApiResult<List<PurchaseInvoiceRow>>> ListAsync(DateTime start, DateTime end, CancellationToken ct = default)
         => SendAsync<List<PurchaseInvoiceRow>>(
             new HttpRequestMessage(HttpMethod.Get,
-                $"api/PurchaseInvoice/filter?DateFrom={start:yyyy-MM-dd}&DateTo={end:yyyy-MM-dd}&IsFirstProductos=true"),
+                FormattableString.Invariant($"api/PurchaseInvoice/filter?DateFrom={start:yyyy-MM-dd}&DateTo={end:yyyy-MM-dd}&IsFirstProductos=true")),
             ct, auth: true);
 
     /// <summary>

@@ -81,8 +81,8 @@ public sealed class ManufacturingApi : ApiClientBase, IManufacturingApi
     {
         var parts = new List<string>();
         // Only the date part is sent; a from of 2024-03-05 14:30 becomes DateFrom=2024-03-05.
-        if (from is not null) parts.Add($"DateFrom={from:yyyy-MM-dd}");
-        if (to is not null) parts.Add($"DateTo={to:yyyy-MM-dd}");
+        if (from is not null) parts.Add(FormattableString.Invariant($"DateFrom={from:yyyy-MM-dd}"));
+        if (to is not null) parts.Add(FormattableString.Invariant($"DateTo={to:yyyy-MM-dd}"));
         // With no bounds the query string stays empty rather than a bare "?".
         var qs = parts.Count > 0 ? "?" + string.Join("&", parts) : string.Empty;
         return SendAsync<List<ManufacturingRow>>(new HttpRequestMessage(HttpMethod.Get, Base + qs), ct);

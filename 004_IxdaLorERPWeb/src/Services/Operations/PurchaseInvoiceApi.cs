@@ -29,7 +29,7 @@ public sealed class PurchaseInvoiceApi : ApiClientBase, IPurchaseInvoiceApi
     /// </summary>
     public Task<ApiResult<List<PurchaseInvoiceRow>>> ListAsync(DateTime start, DateTime end, CancellationToken ct = default)
         => SendAsync<List<PurchaseInvoiceRow>>(new HttpRequestMessage(HttpMethod.Get,
-            $"api/PurchaseInvoice/filter?DateFrom={start:yyyy-MM-dd}&DateTo={end:yyyy-MM-dd}"), ct);
+            FormattableString.Invariant($"api/PurchaseInvoice/filter?DateFrom={start:yyyy-MM-dd}&DateTo={end:yyyy-MM-dd}")), ct);
 
     /// <summary>
     /// Returns the lookup data a new purchase invoice form needs.

@@ -28,5 +28,5 @@ public sealed class RecoveredPurchaseApi : ApiClientBase, IRecoveredPurchaseApi
     /// </summary>
     public Task<ApiResult<List<RecoveredPurchaseRow>>> ListAsync(DateTime from, DateTime to, CancellationToken ct = default)
         => SendAsync<List<RecoveredPurchaseRow>>(new HttpRequestMessage(HttpMethod.Get,
-            $"api/RecoveredPurchase?DateFrom={from:yyyy-MM-dd}&DateTo={to:yyyy-MM-dd}"), ct);
+            FormattableString.Invariant($"api/RecoveredPurchase?DateFrom={from:yyyy-MM-dd}&DateTo={to:yyyy-MM-dd}")), ct);
 }

@@ -29,5 +29,5 @@ public sealed class RecoveredSaleApi : ApiClientBase, IRecoveredSaleApi
     /// </summary>
     public Task<ApiResult<List<RecoveredSaleRow>>> ListAsync(DateTime start, DateTime end, CancellationToken ct = default)
         => SendAsync<List<RecoveredSaleRow>>(new HttpRequestMessage(HttpMethod.Get,
-            $"api/RecoveredSale?StartDate={start:yyyy-MM-dd}&EndDate={end:yyyy-MM-dd}"), ct);
+            FormattableString.Invariant($"api/RecoveredSale?StartDate={start:yyyy-MM-dd}&EndDate={end:yyyy-MM-dd}")), ct);
 }

@@ -26,7 +26,7 @@ public sealed class SalesInvoiceApi : ApiClientBase, ISalesInvoiceApi
     /// </summary>
     public Task<ApiResult<List<SalesInvoiceRow>>> ListAsync(DateTime start, DateTime end, CancellationToken ct = default)
         => SendAsync<List<SalesInvoiceRow>>(new HttpRequestMessage(HttpMethod.Get,
-            $"api/SalesInvoice/filter?StartDate={start:yyyy-MM-dd}&EndDate={end:yyyy-MM-dd}"), ct);
+            FormattableString.Invariant($"api/SalesInvoice/filter?StartDate={start:yyyy-MM-dd}&EndDate={end:yyyy-MM-dd}")), ct);
 
     public Task<ApiResult<SalesInvoicePreload>> PreloadAsync(CancellationToken ct = default)
         => SendAsync<SalesInvoicePreload>(new HttpRequestMessage(HttpMethod.Get, "api/SalesInvoice/preload"), ct);

@@ -42,5 +42,5 @@ public sealed class SupplierLedgerApi : ApiClientBase, ISupplierLedgerApi
     /// </summary>
     public Task<ApiResult<SupplierLedgerDto>> GetLedgerAsync(
         Guid supplierId, DateTime start, DateTime end, CancellationToken ct = default)
-        => SendAsync<SupplierLedgerDto>(new HttpRequestMessage(HttpMethod.Get, $"api/Supplier/{supplierId}/ledger?startDate={start:yyyy-MM-dd}&endDate={end:yyyy-MM-dd}"), ct);
+        => SendAsync<SupplierLedgerDto>(new HttpRequestMessage(HttpMethod.Get, FormattableString.Invariant($"api/Supplier/{supplierId}/ledger?startDate={start:yyyy-MM-dd}&endDate={end:yyyy-MM-dd}")), ct);
 }

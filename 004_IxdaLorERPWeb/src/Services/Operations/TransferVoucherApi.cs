@@ -58,7 +58,7 @@ public sealed class TransferVoucherApi : ApiClientBase, ITransferVoucherApi
     /// created.
     /// </summary>
     public Task<ApiResult<List<TransferVoucherRow>>> ListAsync(int type, DateTime start, DateTime end, CancellationToken ct = default)
-        => SendAsync<List<TransferVoucherRow>>(new HttpRequestMessage(HttpMethod.Get, $"api/TransferVoucher?type={type}&StartDate={start:yyyy-MM-dd}&EndDate={end:yyyy-MM-dd}"), ct);
+        => SendAsync<List<TransferVoucherRow>>(new HttpRequestMessage(HttpMethod.Get, FormattableString.Invariant($"api/TransferVoucher?type={type}&StartDate={start:yyyy-MM-dd}&EndDate={end:yyyy-MM-dd}")), ct);
     /// <summary>
     /// Preload is per type, so MaxNumber and PaymentAccounts must be re-fetched when the type
     /// changes.

@@ -70,7 +70,7 @@ public sealed class VoucherApi : ApiClientBase, IVoucherApi
     /// </summary>
     public Task<ApiResult<List<VoucherRow>>> ListAsync(int type, DateTime start, DateTime end, CancellationToken ct = default)
         => SendAsync<List<VoucherRow>>(new HttpRequestMessage(HttpMethod.Get,
-            $"api/Voucher?type={type}&StartDate={start:yyyy-MM-dd}&EndDate={end:yyyy-MM-dd}"), ct);
+            FormattableString.Invariant($"api/Voucher?type={type}&StartDate={start:yyyy-MM-dd}&EndDate={end:yyyy-MM-dd}")), ct);
 
     /// <summary>
     /// Returns MaxNumber and the payment, target and bank lists that the form picks its ids from.
