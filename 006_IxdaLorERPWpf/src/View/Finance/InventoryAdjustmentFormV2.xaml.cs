@@ -49,6 +49,8 @@ namespace IxdaLor.ERP.Wpf.View.Finance
         private void BtnItemViewBarcode_Click(object sender, RoutedEventArgs e)
         {
             // In V2 the item key sits one level deeper than in the first form (Item.Item.Key).
+            if (_viewModel.InventoryDetailSelectedRow == null)
+                return;
             var form = new View.Customer.BarcodeFormView(_viewModel.InventoryDetailSelectedRow.Item.Item.Key);
             form.ShowDialog();
         }

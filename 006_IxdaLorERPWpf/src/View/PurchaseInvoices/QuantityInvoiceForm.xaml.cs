@@ -82,12 +82,19 @@ public partial class QuantityInvoiceForm : Window, IWindow
                 Close();
             }
         }
-        else
+        else if (_viewModelFirstProductos is not null)
         {
-            // This branch runs whenever the invoice view model is null, including for the
-            // FirstFormViewModel constructor, which leaves this field unset.
             await _viewModelFirstProductos.ChangeItemQuantity();
             if (_viewModelFirstProductos.EditQuantity >= 1)
+            {
+                Close();
+            }
+        }
+        else
+        {
+            // The FirstFormViewModel constructor sets only its own view model.
+            await _viewModelProductFirstProductos.ChangeItemQuantity();
+            if (_viewModelProductFirstProductos.EditQuantity >= 1)
             {
                 Close();
             }

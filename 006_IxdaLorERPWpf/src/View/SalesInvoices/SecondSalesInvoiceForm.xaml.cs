@@ -668,11 +668,15 @@ namespace IxdaLor.ERP.Wpf.View.SalesInvoices
 
         private void BtnItemView_Click(object sender, RoutedEventArgs e)
         {
+            if (_viewModel.SelectedItem == null)
+                return;
             OpenViewHelper.OpenAppropriateEditItemView(_viewModel.SelectedItem.Item.Key);
         }
 
         private void BtnItemViewBarcode_Click(object sender, RoutedEventArgs e)
         {
+            if (_viewModel.SelectedItem == null)
+                return;
             var window = new BarcodeFormView(_viewModel.SelectedItem.Item.Key);
             window.ShowDialog();
             FocusCmb();

@@ -702,12 +702,16 @@ namespace IxdaLor.ERP.Wpf.View.SalesInvoices
 
         private void BtnItemView_Click(object sender, RoutedEventArgs e)
         {
+            if (_viewModel.SelectedItem == null)
+                return;
             var itemId = _viewModel.SelectedItem.Item.Key;
             OpenViewHelper.OpenAppropriateEditItemView(itemId);
         }
 
         private void BtnItemViewBarcode_Click(object sender, RoutedEventArgs e)
         {
+            if (_viewModel.SelectedItem == null)
+                return;
             var itemId = _viewModel.SelectedItem.Item.Key;
             var detailsItemCard = new BarcodeFormView(itemId);
             detailsItemCard.ShowDialog();

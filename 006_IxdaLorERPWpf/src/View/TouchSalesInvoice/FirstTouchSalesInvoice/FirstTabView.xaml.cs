@@ -588,7 +588,8 @@ namespace IxdaLor.ERP.Wpf.View.TouchSalesInvoice.FirstTouchSalesInvoice
             {
                 _viewModel.ChangeSelectedItem(false);
             }
-            TxtItemName.Select(TxtItemName.Text.Length, 0);
+            if (e.Key == Key.Down || e.Key == Key.Up)
+                TxtItemName.Select(TxtItemName.Text.Length, 0);
         }
 
         /// <summary>

@@ -162,9 +162,14 @@ namespace IxdaLor.ERP.Wpf.View.TouchSalesInvoice.SecondTouchSalesInvoice
                 // The count is always at least 1 here, because the guard above keeps one tab open.
                 if (_tabs.Count > 0)
                 {
+                    if (SelectedTab != null)
+                    {
+                        SelectedTab.IsActive = false;
+                    }
+
                     SelectedTab = _tabs[tabIndex];
-                    // The old selected tab's flag is not cleared here; if it was closed that does
-                    // not matter, otherwise the view's restyle pass clears it.
+                    // The old selected tab's flag is cleared above, so only the selected tab stays
+                    // active.
                     SelectedTab.IsActive = true;
                 }
                 else
