@@ -545,7 +545,7 @@ public class FormViewModel : NotifyPropertyChanged
         set
         {
             _editQuantity = value;
-
+            OnPropertyChange();
         }
     }
     public bool IsEditPrice

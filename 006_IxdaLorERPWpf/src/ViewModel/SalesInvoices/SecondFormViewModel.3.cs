@@ -181,6 +181,7 @@ public partial class SecondFormViewModel
         try
         {
             IsSearching = true;
+            SelectedItem = null;
 
             using var app = await _services.InitializeAsync();
             var resp = await app.SalesInvoices.GetItemByBarCodeAsync(SearchItemName, SelectedInventory.Id);

@@ -618,6 +618,7 @@ public partial class SecondFormViewModel : NotifyPropertyChanged, IMultiPaymentS
                     {
                         // Puts the removed row back before reporting the shortage, so the invoice
                         // keeps its previous state.
+                        _removedInvoiceDetails.Remove(_removedInvoiceDetails.LastOrDefault(r => r.Id == oldSelectedSalesDetail.Id));
                         await AddSalesDetailRowAsync(oldSelectedSalesDetail);
                         _services.DisplayMessage(string.Format(Core.Resources.Messages.ItemGroupItemsNotAvailable, currentItemName));
                         return false;
@@ -644,6 +645,7 @@ public partial class SecondFormViewModel : NotifyPropertyChanged, IMultiPaymentS
             if (requiredQuantity > decimal.Zero)
             {
                 // Same restore as above for a shortage found after the piece pass.
+                _removedInvoiceDetails.Remove(_removedInvoiceDetails.LastOrDefault(r => r.Id == oldSelectedSalesDetail.Id));
                 await AddSalesDetailRowAsync(oldSelectedSalesDetail);
                 _services.DisplayMessage(string.Format(Core.Resources.Messages.ItemGroupItemsNotAvailable, currentItemName));
                 return false;

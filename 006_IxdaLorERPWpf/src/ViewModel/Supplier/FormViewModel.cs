@@ -479,9 +479,15 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Supplier
                 StreetId = SelectedStreet.Key,
             };
 
-            // Guid.Empty here means no record was loaded, so a new supplier is created.
+            // Guid.Empty here means no record was loaded: an add form creates a new supplier, an
+            // edit form whose load failed is not saved.
             if (Id == Guid.Empty)
             {
+                if (IsEdit)
+                {
+                    return;
+                }
+
                 await CreateAsync(inputModel);
             }
             else
@@ -693,11 +699,13 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Supplier
             }
         }
         /// <summary>
-        /// Either permission enables saving, whether the form is in add or edit mode.
+        /// Edit mode requires SupplierEdit, and add mode requires SupplierCreate.
         /// </summary>
         private bool CanCreateOrEdit()
         {
-            return _currentUser.HasPermission(EnumPermission.SupplierCreate) || _currentUser.HasPermission(EnumPermission.SupplierEdit);
+            return IsEdit
+                ? _currentUser.HasPermission(EnumPermission.SupplierEdit)
+                : _currentUser.HasPermission(EnumPermission.SupplierCreate);
         }
     }
 }

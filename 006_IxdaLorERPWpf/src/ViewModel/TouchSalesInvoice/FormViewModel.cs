@@ -1572,6 +1572,7 @@ public class FormViewModel : NotifyPropertyChanged, IMultiPaymentSource
             try
             {
                 IsSearching = true;
+                SelectedItem = null;
 
                 Response<IEnumerable<SalesModel>> response;
                 using (var app = await _services.InitializeAsync())
@@ -2378,6 +2379,7 @@ public class FormViewModel : NotifyPropertyChanged, IMultiPaymentSource
 
                     if (requiredQuantity > availableQuantity)
                     {
+                        _removedInvoiceDetails.Remove(_removedInvoiceDetails.LastOrDefault(r => r.Id == oldSelectedSalesDetail.Id));
                         await AddSalesDetailRowAsync(oldSelectedSalesDetail);
                         _services.DisplayMessage(string.Format(Messages.ItemGroupItemsNotAvailable, currentItemName));
                         return false;
@@ -2408,6 +2410,7 @@ public class FormViewModel : NotifyPropertyChanged, IMultiPaymentSource
 
             if (requiredQuantity > 0)
             {
+                _removedInvoiceDetails.Remove(_removedInvoiceDetails.LastOrDefault(r => r.Id == oldSelectedSalesDetail.Id));
                 await AddSalesDetailRowAsync(oldSelectedSalesDetail);
                 _services.DisplayMessage(string.Format(Messages.ItemGroupItemsNotAvailable, currentItemName));
                 return false;

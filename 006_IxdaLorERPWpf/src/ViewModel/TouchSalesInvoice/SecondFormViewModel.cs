@@ -1612,6 +1612,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.TouchSalesInvoice
                 try
                 {
                     IsSearching = true;
+                    SelectedItem = null;
                     Response<IEnumerable<SalesModel>> response;
                     using (var app = await _services.InitializeAsync(enableTracking: false))
                     {
