@@ -49,7 +49,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices
         /// <summary>
         /// IsReversed is computed from Status, so a Status change also announces IsReversed.
         /// </summary>
-        public IxdaLor.ERP.Core.Models.Enums.SalesInvoice.SalesInvoiceStatus Status { get => _status; set { _status = value; OnPropertyChange(this); OnPropertyChange(this, nameof(IsReversed)); } }
+        public IxdaLor.ERP.Core.Models.Enums.SalesInvoice.SalesInvoiceStatus Status { get => _status; set { _status = value; OnPropertyChange(this); OnPropertyChange(this, nameof(IsReversed)); OnPropertyChange(this, nameof(StatusText)); } }
         private IxdaLor.ERP.Core.Models.Enums.SalesInvoice.SalesInvoiceStatus _status = IxdaLor.ERP.Core.Models.Enums.SalesInvoice.SalesInvoiceStatus.Active;
         public bool IsReversed => Status == IxdaLor.ERP.Core.Models.Enums.SalesInvoice.SalesInvoiceStatus.Reversed;
         public bool IsCertified { get => _isCertified; set { _isCertified = value; OnPropertyChange(this); OnPropertyChange(this, nameof(IsDraft)); OnPropertyChange(this, nameof(StatusText)); } }
