@@ -210,10 +210,11 @@ public partial class SecondFormViewModel
                 }
                 else
                 {
+                    SelectedItem = null;
                     ItemRows.Replace(resp.Model);
                     OpenItemsSameBarcodeView.Invoke(this, ItemsSameBarcodeExtention.ConverSalesModelToKeyValuePair(resp.Model));
-                    // Returning true here stops the caller from inserting, because the choice is
-                    // deferred to the same-barcode picker.
+                    // The selection is cleared before the picker opens, so only an item chosen in
+                    // the same-barcode picker can be inserted by the caller.
                     return true;
                 }
             }
@@ -264,11 +265,15 @@ public partial class SecondFormViewModel
                 _services.DisplayMessage(resp);
                 return true;
             }
-            // Only a single match selects an item; with several matches SelectedItem keeps
-            // whatever it held before, and the method returns false only when that is null.
+            // Only a single match selects an item; otherwise SelectedItem is cleared and the
+            // method returns false.
             if (resp.Model.Count() == 1)
             {
                 SelectedItem = resp.Model.FirstOrDefault();
+            }
+            else
+            {
+                SelectedItem = null;
             }
             if (SelectedItem is null)
             {
@@ -633,7 +638,7 @@ public partial class SecondFormViewModel
             MeasureUnit = new Core.Shared.KeyValuePair() { Key = measureUnit.Id, Value = measureUnit.Name },
             Quantity = quantity,
             Price = convertedPrice,
-            TotalPrice = convertedPrice,
+            TotalPrice = convertedPrice * quantity,
             Reduction = 0,
             InvoicePercentageReduction = 0,
             NetValue = convertedPrice * quantity,
