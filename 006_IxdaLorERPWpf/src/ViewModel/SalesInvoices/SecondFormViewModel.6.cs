@@ -100,7 +100,8 @@ public partial class SecondFormViewModel : NotifyPropertyChanged, IMultiPaymentS
         }
         catch (Exception ex)
         {
-            // Exceptions are logged together with the request but not shown to the user.
+            // Exceptions are logged together with the request; LogError also shows them to the
+            // user.
             _services.LogError("SalesInvoice / SecondFormViewModel / EditUncertifiedAsync", input, ex);
         }
         finally
