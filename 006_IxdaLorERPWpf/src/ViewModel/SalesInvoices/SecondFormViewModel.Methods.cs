@@ -433,6 +433,7 @@ public partial class SecondFormViewModel : NotifyPropertyChanged, IMultiPaymentS
             OnSelectAndFoucsItemCmb();
             return false;
         }
+        SalesInvoiceDetail.InputDetailGridRow removedSalesDetail = null;
         try
         {
             Response<List<GroupItemSalesModel>> items;
@@ -470,8 +471,10 @@ public partial class SecondFormViewModel : NotifyPropertyChanged, IMultiPaymentS
                 return false;
             }
             // The edited row is removed before redistribution. This keeps its own quantity from
-            // being counted by TryGetExistItemQuantity. Both failure paths below re-add it.
+            // being counted by TryGetExistItemQuantity. Both failure paths below and the catch
+            // re-add it.
             await RemoveSalesDetailRowAsync();
+            removedSalesDetail = oldSelectedSalesDetail;
 
             if (piceQuantity == 1)
             {
@@ -489,6 +492,7 @@ public partial class SecondFormViewModel : NotifyPropertyChanged, IMultiPaymentS
                         await BatchSelectionDialog.TryAttachBatchPicksAsync(
                             _services, SelectedInventory.Id, salesDetailRow, salesDetailRow.Quantity);
                         SalesDetailRows.Add(salesDetailRow);
+                        removedSalesDetail = null;
                         // Order matters: the invoice total must exist before the discount is
                         // distributed, and row and invoice net values depend on that distribution.
                         CalculateRowTotalPrice(salesDetailRow);
@@ -557,6 +561,7 @@ public partial class SecondFormViewModel : NotifyPropertyChanged, IMultiPaymentS
                         await BatchSelectionDialog.TryAttachBatchPicksAsync(
                             _services, SelectedInventory.Id, salesDetailRow, salesDetailRow.Quantity);
                         SalesDetailRows.Add(salesDetailRow);
+                        removedSalesDetail = null;
                         CalculateRowTotalPrice(salesDetailRow);
                         CalculateInvoiceTotalValue();
                         DistributionInvoiceDiscountOnSalesDetailRows();
@@ -588,7 +593,7 @@ public partial class SecondFormViewModel : NotifyPropertyChanged, IMultiPaymentS
                 foreach (var item in itemsv)
                 {
                     // محاسبه موجودی واقعی با کسر کالاهایی که قبلاً در گرید فاکتور درج شده‌اند
-                    var existQuantity = TryGetExistItemQuantity(item.Item.Key);
+                    var existQuantity = item == selectedSaleDetailItem ? decimal.Zero : TryGetExistItemQuantity(item.Item.Key);
                     item.AvailableQuantity = item.AvailableQuantity - existQuantity;
 
                     var detailRow = CreateSalesDetailRowByModelInBoxUnit(item);
@@ -650,6 +655,7 @@ public partial class SecondFormViewModel : NotifyPropertyChanged, IMultiPaymentS
                 _services.DisplayMessage(string.Format(Core.Resources.Messages.ItemGroupItemsNotAvailable, currentItemName));
                 return false;
             }
+            removedSalesDetail = null;
             foreach (var item in temporarySalesDetails)
             {
                 if (IsDetailRowExist(item))
@@ -668,6 +674,11 @@ public partial class SecondFormViewModel : NotifyPropertyChanged, IMultiPaymentS
         catch (Exception e)
         {
             _services.LogError($"SalesInvoice / SecondFormViewModel / GetAllItemsInGroupOnChangeQuantityAsync ", new { SelectedInventory, SelectedItem }, e);
+            if (removedSalesDetail != null && !SalesDetailRows.Contains(removedSalesDetail))
+            {
+                _removedInvoiceDetails.Remove(_removedInvoiceDetails.LastOrDefault(r => r.Id == removedSalesDetail.Id));
+                await AddSalesDetailRowAsync(removedSalesDetail);
+            }
             return false;
         }
     }
@@ -678,7 +689,7 @@ public partial class SecondFormViewModel : NotifyPropertyChanged, IMultiPaymentS
     /// </summary>
     private decimal GetAvailableQuantityInBoxUnit(decimal quantity, decimal piceQuantity)
     {
-        return quantity / piceQuantity;
+        return Math.Floor(quantity / piceQuantity);
     }
 
     public RelayCommand SplitDetailCommand { get; }
