@@ -269,6 +269,13 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Sessions
                 return;
             }
 
+            // If no user is picked, the user is prompted and nothing is requested.
+            if (UserSelected is null)
+            {
+                _services.DisplayMessage(TranslationSource.Instance["SelectUserPrompt"]);
+                return;
+            }
+
             // The filter takes the day from FromDate and the time of day from FromHour, and
             // likewise for ToDate and ToHour. Milliseconds are dropped. For example, FromDate on
             // day D with FromHour 08:30:15.500 gives D 08:30:15.
@@ -470,16 +477,16 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Sessions
         {
 
             UserName = string.Empty;
-            // Clear sets the dates to the current minute and to two hours later, and sets both
-            // hour pickers to the current time. SearchAsync takes the time of day only from
-            // FromHour and ToHour. At 14:37:12, for example, both ends of the searched range get
-            // 14:37:12 on their respective days. If the two hours cross midnight, ToDate moves to
+            // Clear sets the dates to the current minute and to two hours later, and sets the
+            // hour pickers to match them. SearchAsync takes the time of day only from
+            // FromHour and ToHour. At 14:37:12, for example, the searched range runs from
+            // 14:37:00 to 16:37:00. If the two hours cross midnight, ToDate moves to
             // the next day.
             FromDate = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, DateTime.Now.Hour, DateTime.Now.Minute, 0);
             var later = DateTime.Now.AddHours(2);
             ToDate = new DateTime(later.Year, later.Month, later.Day, later.Hour, later.Minute, 0);
-            FromHour = DateTime.Now;
-            ToHour = DateTime.Now;
+            FromHour = FromDate;
+            ToHour = ToDate;
 
             // The search runs straight away with the reset filter. It still honours the
             // IsAllowedToGetData guard.
