@@ -43,7 +43,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Supplier
         private string _secondPhoneNumber;
         private string _email;
         private string _note;
-        private Classification _classification;
+        private Classification _classification = Classification.Manual;
         private bool _isActive = true;
 
         public string Name
@@ -455,9 +455,9 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Supplier
                 return;
             }
 
-            // The check uses StreetId, which is set only after the street lookup succeeds, rather
-            // than the mere presence of SelectedStreet.
-            if (StreetId == default)
+            // The check uses StreetId, which is set only after the street lookup succeeds, together
+            // with the presence of SelectedStreet.
+            if (StreetId == default || SelectedStreet == null)
             {
                 _services.DisplayMessage(Messages.SelectStreet);
                 return;
@@ -471,7 +471,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Supplier
                 Number = Number,
                 PhoneNumber = PhoneNumber,
                 SecondPhoneNumber = SecondPhoneNumber,
-                Classification = Core.Models.Enums.Supplier.Classification.Manual,
+                Classification = Classification,
                 Email = Email,
                 StartDate = StartDate,
                 Note = Note,
