@@ -193,13 +193,14 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Supplier.SupplierReport.V2
         #region Operations
 
         /// <summary>
-        /// Clears the grid and opening balance first, so a failed or rejected query leaves empty
-        /// results rather than the previous supplier's rows.
+        /// Clears the grid, opening balance and totals first, so a failed or rejected query leaves
+        /// empty results rather than the previous supplier's rows.
         /// </summary>
         public async Task SearchAsync()
         {
             Entries.Clear();
             OpeningBalance = decimal.Zero;
+            UpdateTotals();
 
             if (AcountSelectedRow == null)
                 return;
