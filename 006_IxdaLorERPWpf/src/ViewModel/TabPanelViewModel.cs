@@ -940,7 +940,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel
         {
             get
             {
-                Permissions.AddRange(new List<EnumPermission> { EnumPermission.EditRegion, EnumPermission.AddRegion, EnumPermission.ViewRegion, EnumPermission.DeleteRegion });
+                Permissions.AddRange(new List<EnumPermission> { EnumPermission.EditGroup, EnumPermission.AddGroup, EnumPermission.ViewGroup, EnumPermission.DeleteGroup });
                 return HasPermission(Permissions);
             }
         }
@@ -1332,7 +1332,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel
         {
             get
             {
-                Permissions.AddRange(new List<EnumPermission> { EnumPermission.AddCustomerCommission, EnumPermission.ViewCustomerCommission, EnumPermission.AddPayCustomerCommission, EnumPermission.ViewPayCustomerCommission });
+                Permissions.AddRange(new List<EnumPermission> { EnumPermission.EditClaimsMenu, EnumPermission.AddClaimsMenu, EnumPermission.ViewClaimsMenu, EnumPermission.DeleteClaimsMenu });
                 return HasPermission(Permissions);
             }
         }
@@ -1367,7 +1367,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel
             {
                 if (!IxdaLorApp.Activity.Allows(Core.Models.Activity.Capability.Commissions))
                     return false;
-                Permissions.AddRange(new List<EnumPermission> { EnumPermission.AddGeneralSetting, EnumPermission.DeleteGeneralSetting });
+                Permissions.AddRange(new List<EnumPermission> { EnumPermission.AddCustomerCommission, EnumPermission.ViewCustomerCommission });
                 return HasPermission(Permissions);
             }
         }
