@@ -318,8 +318,8 @@ public class FormViewModel : NotifyPropertyChanged, IMultiPaymentSource
         }
     }
     /// <summary>
-    /// Setting NetValue always resets PaidValue to it, including in Debit mode, where PaidValue had
-    /// been set to 0.
+    /// Setting NetValue resets PaidValue to it, except in Delayed mode, where the entered
+    /// PaidValue is kept.
     /// </summary>
     public decimal NetValue
     {
@@ -328,7 +328,10 @@ public class FormViewModel : NotifyPropertyChanged, IMultiPaymentSource
         {
             _netValue = decimal.Round(value, 4);
             OnPropertyChange(nameof(NetValue));
-            PaidValue = NetValue;
+            if (SelectedType != PaymentType.Delayed)
+                PaidValue = NetValue;
+            else
+                OnPropertyChange(nameof(Return));
         }
     }
     public decimal PaidValue
@@ -343,8 +346,8 @@ public class FormViewModel : NotifyPropertyChanged, IMultiPaymentSource
     }
 
     /// <summary>
-    /// What is left of the net value after the paid value. Setting NetValue also sets PaidValue,
-    /// so the notification above covers both.
+    /// What is left of the net value after the paid value. Setting NetValue either sets PaidValue
+    /// or, in Delayed mode, notifies Return itself.
     /// </summary>
     public decimal Return => NetValue - PaidValue;
 
@@ -1024,11 +1027,12 @@ public class FormViewModel : NotifyPropertyChanged, IMultiPaymentSource
         {
             CanExcute = false;
 
-            // In edit mode, EditAsync runs and then CreateAsync also runs with the same treasury
-            // account.
+            // In edit mode, EditAsync runs with the treasury account. Otherwise CreateAsync runs
+            // with it.
             if (IsEditProcess)
                 await EditAsync(idempotentId, _treasuryAccountId);
-            await CreateAsync(_treasuryAccountId);
+            else
+                await CreateAsync(_treasuryAccountId);
         }
         else
             _services.DisplayMessage(Messages.NoApprovedTreasury);
@@ -1654,9 +1658,8 @@ public class FormViewModel : NotifyPropertyChanged, IMultiPaymentSource
             }
 
             // SelectedItem is set only when exactly one item matches. With several matches,
-            // whatever item was selected before is reused.
-            if (response.Model.Count() == 1)
-                SelectedItem = response.Model.FirstOrDefault();
+            // no item is selected.
+            SelectedItem = response.Model.Count() == 1 ? response.Model.FirstOrDefault() : null;
 
             if (SelectedItem == null)
                 return false;
@@ -2669,9 +2672,9 @@ public class FormViewModel : NotifyPropertyChanged, IMultiPaymentSource
                 return;
 
             SelectedSalesDetail.MeasureUnit = new KeyValuePair() { Key = nextSelectedMeasureUnite.Id, Value = nextSelectedMeasureUnite.Name };
-            // This sets the unit's base price without CommissionHelper, unlike the rows created
+            // This sets the unit's sale price through CommissionHelper, like the rows created
             // when an item is added.
-            NewPrice = nextSelectedMeasureUnite.Price;
+            NewPrice = CommissionHelper.CalculateSalePrice(SelectedTargetAccount, nextSelectedMeasureUnite.Price, nextSelectedMeasureUnite);
 
             // Quantities are floored for multi-piece units. Example: 2.5 becomes 2.
             if (nextSelectedMeasureUnite.PiceQuantity > 1)
@@ -2846,6 +2849,8 @@ public class FormViewModel : NotifyPropertyChanged, IMultiPaymentSource
         SearchNameOrBarcode = null;
         ItemBarcode = null!;
         SalesDetailRows.Clear();
+        ClearEditeLists();
+        MultiPayments.Clear();
         CheckCanChangeInventory();
         TotalValue = 0;
         TotalReduction = 0;
