@@ -991,6 +991,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.TouchSalesInvoice
                 // sum of the line reductions. Setting it spreads it across the rows again and
                 // recomputes the totals.
                 InvoiceReduction = TotalReduction - totalSalesDetailReduction;
+                PaidValue = outputModel.PaidValue;
                 // Removals recorded before loading do not belong to this invoice, so they are
                 // cleared.
                 ClearEditeLists();
@@ -2516,6 +2517,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.TouchSalesInvoice
             TotalValue = 0;
             TotalReduction = 0;
             NetValue = 0;
+            ClearEditeLists();
             _services.ClearErrors();
             await Task.CompletedTask;
         }
