@@ -68,8 +68,9 @@ public class IndexViewModel : NotifyPropertyChanged
             _selectedTransferVoucher = value;
             OnPropertyChange();
 
-            // Each non-null selection triggers an unawaited lookup that fills Id; clearing the
-            // selection leaves the previous Id in place.
+            // Each non-null selection triggers an unawaited lookup that fills Id; any selection
+            // change first clears the previous Id.
+            Id = default!;
             if (SelectedTransferVoucher is not null)
             {
                 _ = OnSelectedChangeAsync();
@@ -145,8 +146,13 @@ public class IndexViewModel : NotifyPropertyChanged
     {
         try
         {
+            var row = SelectedTransferVoucher;
             using var app = await _services.InitializeAsync(false);
-            var result = await app.TransferVoucher.FindAsync(SelectedTransferVoucher.Id);
+            var result = await app.TransferVoucher.FindAsync(row.Id);
+            if (!ReferenceEquals(row, SelectedTransferVoucher))
+            {
+                return;
+            }
             if (!result.IsValid)
             {
                 _services.DisplayMessage(result);
