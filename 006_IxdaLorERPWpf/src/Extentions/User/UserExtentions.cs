@@ -17,6 +17,7 @@ public static class UserExtentions
             Number = model.Number,
             GroupId = model.GroupId,
             GroupName = model.GroupName,
+            DepartmentId = model.DepartmentId,
             DepartmentName = model.DepartmentName,
             Email = model.Email,
         };

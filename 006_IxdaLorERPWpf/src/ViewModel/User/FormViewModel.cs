@@ -329,8 +329,10 @@ public class FormViewModel : TalroNex.MVVM.ViewModel.NotifyPropertyChanged
 
                 IxdaLor.ERP.Core.Models.User.OutputModel user = response.Model;
                 // The selected row is updated in place so the grid refreshes through change
-                // notification. Email and DepartmentId are not copied back here.
+                // notification.
                 SelectedUser.UserName = user.Name;
+                SelectedUser.Email = user.Email;
+                SelectedUser.DepartmentId = user.DepartmentId;
                 SelectedUser.Number = user.Number;
                 SelectedUser.GroupName = user.GroupName;
                 SelectedUser.GroupId = user.GroupId;
@@ -471,8 +473,9 @@ public class FormViewModel : TalroNex.MVVM.ViewModel.NotifyPropertyChanged
             Name = SelectedUser.UserName;
             Number = SelectedUser.Number;
             // Yields null when the row's GroupId is not among the loaded groups, and CreateAsync
-            // and EditAsync then ask for a group. SelectedDepartment is not changed here.
+            // and EditAsync then ask for a group. The department is matched the same way.
             SelectedGroup = System.Linq.Enumerable.FirstOrDefault(System.Linq.Enumerable.Where(GroupRows, group => group.Key == SelectedUser.GroupId));
+            SelectedDepartment = System.Linq.Enumerable.FirstOrDefault(System.Linq.Enumerable.Where(DepartmentRows, department => department.Key == SelectedUser.DepartmentId));
             // The password field is always emptied when a row is selected, because the stored
             // password is never shown.
             PassWord = string.Empty;

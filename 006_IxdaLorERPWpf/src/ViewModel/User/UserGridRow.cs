@@ -19,6 +19,8 @@ public class UserGridRow : TalroNex.MVVM.ViewModel.NotifyPropertyChanged
 
     public System.Guid GroupId { get; set; }
 
+    public System.Guid DepartmentId { get; set; }
+
     public string GroupName
     {
         get => _groupName;
