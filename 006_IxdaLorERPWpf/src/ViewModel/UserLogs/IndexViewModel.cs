@@ -102,7 +102,7 @@ public class IndexViewModel : TalroNex.MVVM.ViewModel.NotifyPropertyChanged
     }
 
     /// <summary>
-    /// Unfiltered first page. It ignores IsAllowedToGetData and all filters, so ClearAsync uses it
+    /// Unfiltered first page. It ignores IsAllowedToGetData and all filters, so it can be used
     /// to show the default view.
     /// </summary>
     public async System.Threading.Tasks.Task LoadAsync()
@@ -213,7 +213,8 @@ public class IndexViewModel : TalroNex.MVVM.ViewModel.NotifyPropertyChanged
         UserName = string.Empty;
         // Sets the action type filter back to its default enum value.
         SelectedProcessType = default;
-        await LoadAsync();
+        Pagination.ResetToFirstPage();
+        await ReloadAsync();
     }
 
     private bool CanView()
