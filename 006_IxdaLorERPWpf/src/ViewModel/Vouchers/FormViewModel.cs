@@ -787,6 +787,8 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Vouchers
         {
             // The token is replaced first, so a save that started before this reset is ignored.
             IdempotentId = Guid.NewGuid();
+            Id = Guid.Empty;
+            OnPropertyChange(nameof(IsReserveVisible));
             await GetMaxVoucherNumberAsync();
             Date = DateTime.Now;
             // Value, then Discount, then Paid are zeroed, so Paid ends at 0 whatever the setters
