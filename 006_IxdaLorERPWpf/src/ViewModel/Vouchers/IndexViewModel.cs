@@ -93,15 +93,16 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Vouchers
         /// </summary>
         public VoucherGridRow SelectedVoucher
         {
-            // Selecting a row starts a lookup of the voucher id; Id stays at its previous value
-            // until that lookup completes.
+            // Selecting a row starts a lookup of the voucher id; any selection change first clears
+            // the previous Id, so Id stays Guid.Empty until that lookup completes.
             get => _selectedVoucher; set
             {
                 _selectedVoucher = value; OnPropertyChange(nameof(SelectedVoucher));
+                Id = Guid.Empty;
                 if (SelectedVoucher is not null)
                 {
                     // Fire and forget: the task is not awaited, so a quick action after selecting
-                    // may still see the old Id or Guid.Empty.
+                    // may still see Guid.Empty.
                     OnSelectedChangeAsync().GetAwaiter();
                 }
             }
@@ -179,10 +180,16 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Vouchers
         {
             try
             {
+                VoucherGridRow row = SelectedVoucher!;
                 using ERPApp app = await _services.InitializeAsync(false);
                 // The id used by later actions comes from the server lookup, not straight from the
                 // grid row.
-                Response<Guid> response = await app.Vouchers.FindAsync(SelectedVoucher!.Id);
+                Response<Guid> response = await app.Vouchers.FindAsync(row.Id);
+                // A newer selection has started its own lookup; this result belongs to an older row.
+                if (!ReferenceEquals(row, SelectedVoucher))
+                {
+                    return;
+                }
                 if (!response.IsValid)
                 {
                     _services.DisplayMessage(response);
