@@ -1622,12 +1622,9 @@ namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices
                     return true;
                 }
 
-                // Only an exact single match is accepted. With several matches, SelectedItem keeps
-                // its previous value.
-                if (response.Model.Count() == 1)
-                {
-                    SelectedItem = response.Model.FirstOrDefault();
-                }
+                // Only an exact single match is accepted. With several matches, no item is
+                // selected.
+                SelectedItem = response.Model.Count() == 1 ? response.Model.FirstOrDefault() : null;
                 if (SelectedItem is null)
                 {
                     return false;
@@ -2162,6 +2159,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices
                 OnSelectAndFoucsItemCmb();
                 return false;
             }
+            InputDetailGridRow removedSalesDetail = null;
             try
             {
                 Response<List<GroupItemSalesModel>> response;
@@ -2199,6 +2197,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices
                 }
 
                 await RemoveSalesDetailRowAsync();
+                removedSalesDetail = oldSelectedSalesDetail;
 
                 if (pieceQuantity == 1)
                 {
@@ -2216,6 +2215,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices
                             saleDetailRow.Quantity = requiredQuantity;
                             await BatchSelectionDialog.TryAttachBatchPicksAsync(_services, SelectedInventory.Id, saleDetailRow, saleDetailRow.Quantity);
                             SalesDetailRows.Add(saleDetailRow);
+                            removedSalesDetail = null;
                             CalculateRowTotalPrice(saleDetailRow);
                             CalculateInvoiceTotalValue();
                             DistributionInvoiceDiscountOnSalesDetailRows();
@@ -2272,14 +2272,15 @@ namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices
                         var saleDetailRow = CreateSalesDetailRowByModelInBoxUnit(selectedSaleDetailItem);
                         var existQuatity = TryGetExistItemQuantity(selectedSaleDetailItem.Item.Key);
                         selectedSaleDetailItem.AvailableQuantity -= existQuatity;
-                        // The result may be fractional. For example, 30 pieces in boxes of 12 is
-                        // 2.5, compared with the boxes needed.
+                        // Only whole boxes count. For example, 30 pieces in boxes of 12 is 2; the
+                        // 6 pieces left are used by the piece pass below.
                         var availableQuantityInBoxUnit = GetAvailableQuantityInBoxUnit(selectedSaleDetailItem.AvailableQuantity, pieceQuantity);
                         if (availableQuantityInBoxUnit >= NewQuantity)
                         {
                             saleDetailRow.Quantity = NewQuantity;
                             await BatchSelectionDialog.TryAttachBatchPicksAsync(_services, SelectedInventory.Id, saleDetailRow, saleDetailRow.Quantity);
                             SalesDetailRows.Add(saleDetailRow);
+                            removedSalesDetail = null;
                             CalculateRowTotalPrice(saleDetailRow);
                             CalculateInvoiceTotalValue();
                             DistributionInvoiceDiscountOnSalesDetailRows();
@@ -2308,7 +2309,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices
 
                     foreach (var item in items)
                     {
-                        var existQuatity = TryGetExistItemQuantity(item.Item.Key);
+                        var existQuatity = item == selectedSaleDetailItem ? 0 : TryGetExistItemQuantity(item.Item.Key);
                         item.AvailableQuantity -= existQuatity;
                         var availableQuantityInBoxUnit = GetAvailableQuantityInBoxUnit(item.AvailableQuantity, pieceQuantity);
                         var saleDetailRow = CreateSalesDetailRowByModelInBoxUnit(item);
@@ -2370,6 +2371,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices
                     _services.DisplayMessage(string.Format(Messages.ItemGroupItemsNotAvailable, currentItemName));
                     return false;
                 }
+                removedSalesDetail = null;
                 // The rows are merged only after the whole quantity is covered, so a partial plan
                 // never reaches the grid. A row for an item and unit already present is added to
                 // that row.
@@ -2388,15 +2390,19 @@ namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices
             catch (Exception ex)
             {
                 _services.LogError("SalesInvoice / FormViewModel / GetAllItemsInGroupOnChangeQuantityAsync ", new { SelectedInventory, SelectedItem }, ex);
+                if (removedSalesDetail != null && !SalesDetailRows.Contains(removedSalesDetail))
+                {
+                    _removedInvoiceDetails.Remove(_removedInvoiceDetails.LastOrDefault(r => r.Id == removedSalesDetail.Id));
+                    await AddSalesDetailRowAsync(removedSalesDetail);
+                }
                 return false;
             }
         }
 
         private decimal GetAvailableQuantityInBoxUnit(decimal quantity, decimal piceQuantity)
         {
-            // Plain division, so the result is not rounded to whole boxes. A piece quantity of 0
-            // would throw.
-            return quantity / piceQuantity;
+            // Rounded down to whole boxes. A piece quantity of 0 would throw.
+            return Math.Floor(quantity / piceQuantity);
         }
 
         private bool IsDetailRowExist(InputDetailGridRow salesDetailRow)
@@ -2574,9 +2580,9 @@ namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices
                     return;
 
                 SelectedSalesDetail.MeasureUnit = new KeyValuePair { Key = measureUnit.Id, Value = measureUnit.Name };
-                // Switching units adopts the new unit's list price, not the customer-adjusted
-                // price used when rows are created.
-                NewPrice = decimal.Round(measureUnit.Price, 3);
+                // Switching units adopts the new unit's customer-adjusted price, as used when rows
+                // are created.
+                NewPrice = decimal.Round(IxdaLor.ERP.Wpf.Helpers.CommissionHelper.CalculateSalePrice(SelectedTargetAccount, measureUnit.Price, measureUnit), 3);
                 if (measureUnit.PiceQuantity > 1)
                 {
                     // Box units take whole numbers, so a fractional quantity is truncated. For
@@ -2724,6 +2730,8 @@ namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices
             TotalValue = 0;
             TotalReduction = 0;
             NetValue = 0;
+            ClearEditeLists();
+            MultiPayments.Clear();
             _services.ClearErrors();
             await Task.CompletedTask;
         }

@@ -423,9 +423,9 @@ namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices
 
                 SelectedSalesDetail.QuantityMeasureUnit = itemMeasures.PiceQuantity;
 
-                // The row takes the target unit's price, rounded to 3 decimals. OnNewPriceChange
-                // below applies it and recalculates all totals.
-                NewPrice = Math.Round(itemMeasures.Price, 3);
+                // The row takes the target unit's sale price through CommissionHelper, rounded to 3
+                // decimals. OnNewPriceChange below applies it and recalculates all totals.
+                NewPrice = Math.Round(Helpers.CommissionHelper.CalculateSalePrice(SelectedTargetAccount, itemMeasures.Price, itemMeasures), 3);
 
                 if (itemMeasures.PiceQuantity > 1)
                 {
@@ -660,6 +660,8 @@ namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices
             NetValue = 0;
             TotalPiecesCount = 0;
             TotalBoxesCount = 0;
+            ClearEditeLists();
+            MultiPayments.Clear();
             _services.ClearErrors();
             await Task.CompletedTask;
         }

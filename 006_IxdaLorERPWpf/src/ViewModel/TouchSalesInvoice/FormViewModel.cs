@@ -2174,6 +2174,7 @@ public class FormViewModel : NotifyPropertyChanged, IMultiPaymentSource
             return false;
         }
 
+        InputDetailGridRow removedSalesDetail = null;
         try
         {
             Response<List<GroupItemSalesModel>> response;
@@ -2216,9 +2217,10 @@ public class FormViewModel : NotifyPropertyChanged, IMultiPaymentSource
                 return false;
             }
 
-            // From here on the original row is out of SalesDetailRows. Every failure path below
-            // must put oldSelectedSalesDetail back through AddSalesDetailRowAsync.
+            // From here on the original row is out of SalesDetailRows. Every failure path below,
+            // and the catch, must put oldSelectedSalesDetail back through AddSalesDetailRowAsync.
             await RemoveSalesDetailRowAsync();
+            removedSalesDetail = oldSelectedSalesDetail;
 
             if (piceQuantity == 1)
             {
@@ -2238,6 +2240,7 @@ public class FormViewModel : NotifyPropertyChanged, IMultiPaymentSource
 
                         await BatchSelectionDialog.TryAttachBatchPicksAsync(_services, SelectedInventory.Id, saleDetailRow, saleDetailRow.Quantity);
                         SalesDetailRows.Add(saleDetailRow);
+                        removedSalesDetail = null;
 
                         CalculateRowTotalPrice(saleDetailRow);
                         CalculateInvoiceTotalValue();
@@ -2308,8 +2311,8 @@ public class FormViewModel : NotifyPropertyChanged, IMultiPaymentSource
 
                     selectedSaleDetailItem.AvailableQuantity -= existItemQuantity;
 
-                    // The result is a decimal. Example: 30 pieces with 12 per box gives 2.5 boxes,
-                    // and that fraction can become a row quantity.
+                    // Only whole boxes count. Example: 30 pieces with 12 per box gives 2 boxes; the
+                    // 6 pieces left are used by the piece pass below.
                     var availableQuantityBoxUnit = GetAvailableQuantityInBoxUnit(selectedSaleDetailItem.AvailableQuantity, piceQuantity);
 
                     if (availableQuantityBoxUnit >= NewQuantity)
@@ -2317,6 +2320,7 @@ public class FormViewModel : NotifyPropertyChanged, IMultiPaymentSource
                         saleDetailRow.Quantity = NewQuantity;
                         await BatchSelectionDialog.TryAttachBatchPicksAsync(_services, SelectedInventory.Id, saleDetailRow, saleDetailRow.Quantity);
                         SalesDetailRows.Add(saleDetailRow);
+                        removedSalesDetail = null;
                         CalculateRowTotalPrice(saleDetailRow);
                         CalculateInvoiceTotalValue();
                         DistributionInvoiceDiscountOnSalesDetailRows();
@@ -2347,7 +2351,7 @@ public class FormViewModel : NotifyPropertyChanged, IMultiPaymentSource
 
                 foreach (var item in items)
                 {
-                    var existItemQuantity = TryGetExistItemQuantity(item.Item.Key);
+                    var existItemQuantity = item == selectedSaleDetailItem ? 0 : TryGetExistItemQuantity(item.Item.Key);
                     item.AvailableQuantity -= existItemQuantity;
                     var saleDetailRow = CreateSalesDetailRowByModelInBoxUnit(item);
 
@@ -2419,6 +2423,7 @@ public class FormViewModel : NotifyPropertyChanged, IMultiPaymentSource
                 return false;
             }
 
+            removedSalesDetail = null;
             // Temporary rows are committed only after the full quantity is covered. A row that
             // matches an existing item and unit is merged into it rather than duplicated.
             foreach (var item in temporarySalesDetails)
@@ -2435,6 +2440,11 @@ public class FormViewModel : NotifyPropertyChanged, IMultiPaymentSource
         {
             _services.LogError("SalesInvoice / FormViewModel / GetAllItemsInGroupOnChangeQuantityAsync ",
                  new { Inventory = SelectedInventory, Item = SelectedItem }, er);
+            if (removedSalesDetail != null && !SalesDetailRows.Contains(removedSalesDetail))
+            {
+                _removedInvoiceDetails.Remove(_removedInvoiceDetails.LastOrDefault(r => r.Id == removedSalesDetail.Id));
+                await AddSalesDetailRowAsync(removedSalesDetail);
+            }
             return false;
         }
     }
@@ -2467,11 +2477,11 @@ public class FormViewModel : NotifyPropertyChanged, IMultiPaymentSource
     }
 
     /// <summary>
-    /// No zero check is done, so piceQuantity must be non-zero.
+    /// Whole boxes only, rounded down. No zero check is done, so piceQuantity must be non-zero.
     /// </summary>
     private decimal GetAvailableQuantityInBoxUnit(decimal quantity, decimal piceQuantity)
     {
-        return quantity / piceQuantity;
+        return Math.Floor(quantity / piceQuantity);
     }
 
     private bool IsDetailRowExist(InputDetailGridRow salesDetailRow)

@@ -302,9 +302,10 @@ namespace IxdaLor.ERP.Wpf.ViewModel.TouchSalesInvoice
             {
                 _netValue = decimal.Round(value, 4);
                 OnPropertyChange(this, "NetValue");
-                // Setting NetValue always resets PaidValue to the full net, even on a deferred
-                // invoice. Any custom paid value has to be set after NetValue.
-                PaidValue = NetValue;
+                // Setting NetValue resets PaidValue to the full net, except on a deferred invoice,
+                // where the entered paid value is kept.
+                if (SelectedType != PaymentType.Delayed)
+                    PaidValue = NetValue;
             }
         }
         public decimal PaidValue
@@ -1694,11 +1695,8 @@ namespace IxdaLor.ERP.Wpf.ViewModel.TouchSalesInvoice
                     return true;
                 }
 
-                if (response.Model.Count() == 1)
-                {
-                    // لم بار كود تعمل عندما يكون عندي صنف واحد عند البحث عن صنف عن طريق ال
-                    SelectedItem = response.Model.FirstOrDefault();
-                }
+                // لم بار كود تعمل عندما يكون عندي صنف واحد عند البحث عن صنف عن طريق ال
+                SelectedItem = response.Model.Count() == 1 ? response.Model.FirstOrDefault() : null;
                 if (SelectedItem == null)
                 {
                     return false;
@@ -2302,9 +2300,9 @@ namespace IxdaLor.ERP.Wpf.ViewModel.TouchSalesInvoice
                 }
 
                 SelectedSalesDetail.MeasureUnit = new KeyValuePair { Key = unit.Id, Value = unit.Name };
-                // NewPrice takes the unit's list price without CommissionHelper, and
+                // NewPrice takes the unit's sale price through CommissionHelper, and
                 // OnNewPriceChange then applies it to the row.
-                NewPrice = unit.Price;
+                NewPrice = CommissionHelper.CalculateSalePrice(SelectedTargetAccount, unit.Price, unit);
                 if (unit.PiceQuantity > 1)
                 {
                     // Multi-piece units take whole quantities only, so a fractional quantity is
@@ -2518,6 +2516,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.TouchSalesInvoice
             TotalReduction = 0;
             NetValue = 0;
             ClearEditeLists();
+            MultiPayments.Clear();
             _services.ClearErrors();
             await Task.CompletedTask;
         }
