@@ -729,15 +729,16 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Sessions
         }
         /// <summary>
         /// Resets the filter fields. ToDate is set two hours after FromDate, both cut down to whole
-        /// minutes. The hour pickers both take the current time, and seconds are kept there.
+        /// minutes. The hour pickers take the same times, so the searched range runs from FromDate
+        /// to ToDate.
         /// </summary>
         private async Task ClearAsync()
         {
             UserName = string.Empty;
             FromDate = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, DateTime.Now.Hour, DateTime.Now.Minute, 0);
             ToDate = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, DateTime.Now.Hour, DateTime.Now.Minute, 0).AddHours(2);
-            FromHour = DateTime.Now;
-            ToHour = DateTime.Now;
+            FromHour = FromDate;
+            ToHour = ToDate;
         }
         /// <summary>
         /// Clears the account name and then runs the search again with the current filters.

@@ -212,17 +212,17 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Supplier.SupplierReport
         public RelayCommand DeleteOperationCommand { get; }
 
         /// <summary>
-        /// Clears the grid and the cached rows first, so a failed or rejected request leaves an
-        /// empty statement and not the previous supplier's rows.
+        /// Clears the grid, the cached rows and the totals first, so a failed or rejected request
+        /// leaves an empty statement and not the previous supplier's rows.
         /// </summary>
         public async Task SearchAsync()
         {
             Transactions.Clear();
             _rawTransactions = new List<OutputModel>();
+            UpdateTotals();
 
             if (AcountSelectedRow == null)
             {
-                UpdateTotals();
                 return;
             }
 
