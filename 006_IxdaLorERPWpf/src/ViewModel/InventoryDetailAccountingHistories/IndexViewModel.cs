@@ -207,9 +207,9 @@ public class IndexViewModel : NotifyPropertyChanged
         EndDate = null;
         UserName = string.Empty;
 
-        // Reloads through LoadAsync, which ignores the filters and the current page, although the
-        // page total is still updated.
-        await LoadAsync();
+        // A cleared filter starts again from page one, like a new search.
+        Pagination.ResetToFirstPage();
+        await ReloadAsync();
     }
 
     private bool CanView()

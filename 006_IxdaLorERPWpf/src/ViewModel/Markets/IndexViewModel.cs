@@ -278,6 +278,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Markets
             Number = 0;
             PhoneNumber = null;
             IsCompletedData = true;
+            Pagination.ResetToFirstPage();
             await LoadAsync();
         }
 

@@ -322,11 +322,13 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Supplier
             NameS = null;
             NumberS = 0;
             // Setting the country to null does not fetch cities (see the setter), so the city list
-            // is cleared by hand on the next line. SelectedSearchCity itself is not reset here.
+            // is cleared by hand on the next line, with the selected city.
             SelectedSearchCountry = null;
             SearchCitiesRows.Clear();
-            // LoadAsync uses the unfiltered preload and does not reset the pager's current page;
-            // it only updates the total.
+            SelectedSearchCity = null;
+            // LoadAsync uses the unfiltered preload, which is the first page, so the pager goes
+            // back to page one as well.
+            Pagination.ResetToFirstPage();
             await LoadAsync();
         }
 
