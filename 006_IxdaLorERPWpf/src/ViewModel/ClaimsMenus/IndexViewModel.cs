@@ -706,10 +706,16 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ClaimsMenus
 
             try
             {
+                var row = SelectedRow;
                 Response<OutputModel> response;
                 using (var app = await _services.InitializeAsync(false))
                 {
-                    response = await app.ClaimsMenu.FindAsync(SelectedRow.Id);
+                    response = await app.ClaimsMenu.FindAsync(row.Id);
+                }
+                // A newer selection has started its own lookup; this result belongs to an older row.
+                if (!ReferenceEquals(row, SelectedRow))
+                {
+                    return;
                 }
                 if (!response.IsValid)
                 {

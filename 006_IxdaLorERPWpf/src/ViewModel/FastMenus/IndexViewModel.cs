@@ -440,12 +440,18 @@ public class IndexViewModel: NotifyPropertyChanged
     {
         try
         {            
+            var row = SelectedRow;
             Response<OutputModel> response;
             // The service scope is disposed before the response is handled, so ClearAsync runs
             // without holding it.
             using (var app = await _services.InitializeAsync())
             {
-                response = await app.FastMenu.FindAsync(SelectedRow!.Id);
+                response = await app.FastMenu.FindAsync(row!.Id);
+            }
+            // A newer selection has started its own lookup; this result belongs to an older row.
+            if (!ReferenceEquals(row, SelectedRow))
+            {
+                return;
             }
             if (!response.IsValid)
             {

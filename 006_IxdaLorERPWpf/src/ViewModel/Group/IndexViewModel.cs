@@ -1691,12 +1691,18 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Group
         {
             try
             {
+                var row = SelectedRow;
                 Response<OutputModel> response;
                 // The app scope is disposed before the response is applied, so setting Name and
                 // PermissionsNames does not happen while the service scope is still open.
                 using (var app = await _services.InitializeAsync())
                 {
-                    response = await app.Group.FindAsync(SelectedRow!.Key);
+                    response = await app.Group.FindAsync(row!.Key);
+                }
+                // A newer selection has started its own lookup; this result belongs to an older row.
+                if (!ReferenceEquals(row, SelectedRow))
+                {
+                    return;
                 }
 
                 // When the group cannot be found, the form is cleared so it does not keep showing

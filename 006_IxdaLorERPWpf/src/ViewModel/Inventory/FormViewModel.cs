@@ -378,17 +378,22 @@ public class FormViewModel : NotifyPropertyChanged
 
     /// <summary>
     /// async void because it runs from a property setter. Exceptions are caught and logged here,
-    /// since nothing awaits this method. A fast change of selection can start two lookups, and
-    /// whichever finishes last fills the form.
+    /// since nothing awaits this method. A fast change of selection can start two lookups; only
+    /// the one for the row still selected fills the form.
     /// </summary>
     private async void OnSelectedChange()
     {
         try
         {
+            var row = SelectedInventory;
             Response<OutputModel> response;
 
             using (var app = await _services.InitializeAsync(updateToken: false))
-                response = await app.Inventory.FindAsync(SelectedInventory.Id);
+                response = await app.Inventory.FindAsync(row.Id);
+
+            // A newer selection has started its own lookup; this result belongs to an older row.
+            if (!ReferenceEquals(row, SelectedInventory))
+                return;
 
             if (!response.IsValid)
             {

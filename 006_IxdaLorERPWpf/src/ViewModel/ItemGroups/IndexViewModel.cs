@@ -490,10 +490,16 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ItemGroups
         {
             try
             {
+                ItemGroupGridRow row = SelectedRow;
                 Response<OutputModel> response;
                 using (ERPApp app = await _services.InitializeAsync(false))
                 {
-                    response = await app.ItemGroup.FindAsync(SelectedRow.Id);
+                    response = await app.ItemGroup.FindAsync(row.Id);
+                }
+                // A newer selection has started its own lookup; this result belongs to an older row.
+                if (!ReferenceEquals(row, SelectedRow))
+                {
+                    return;
                 }
 
                 if (!response.IsValid)
