@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using IxdaLor.ERP.Core.Models.ClaimsMenus;
-using G = IxdaLor.ERP.Core.Entities.ClaimsMenus.ClaimsMenu;
+using ClaimsMenu = IxdaLor.ERP.Core.Entities.ClaimsMenus.ClaimsMenu;
 using IxdaLor.ERP.Core.Entities.ClaimsMenuDetails;
 
 namespace IxdaLor.ERP.Core.Extensions.ClaimsMenus
@@ -15,7 +15,7 @@ namespace IxdaLor.ERP.Core.Extensions.ClaimsMenus
     /// </summary>
     public static class AsClaimsMenu
     {
-        public static Expression<Func<G, OutputModel>>
+        public static Expression<Func<ClaimsMenu, OutputModel>>
         Model
         {
             get
@@ -32,9 +32,9 @@ namespace IxdaLor.ERP.Core.Extensions.ClaimsMenus
             }
         }
 
-        public static OutputModel ToModel(this G itemGroup)
+        public static OutputModel ToModel(this ClaimsMenu claimsMenu)
         {
-            return Model.Compile().Invoke(itemGroup);
+            return Model.Compile().Invoke(claimsMenu);
         }
 
         /// <summary>
@@ -58,16 +58,16 @@ namespace IxdaLor.ERP.Core.Extensions.ClaimsMenus
             }
         }
 
-        public static OutputModel ToModelClaimsMenuDetail(this ClaimsMenuDetail itemGroup)
+        public static OutputModel ToModelClaimsMenuDetail(this ClaimsMenuDetail claimsMenuDetail)
         {
-            return ModelClaimsMenuDetail.Compile().Invoke(itemGroup);
+            return ModelClaimsMenuDetail.Compile().Invoke(claimsMenuDetail);
         }
 
         /// <summary>
         /// Number.ToString inside the tree relies on the query provider translating ToString for
         /// the Number type.
         /// </summary>
-        public static Expression<Func<G, KeyValuePair>>
+        public static Expression<Func<ClaimsMenu, KeyValuePair>>
         KeyValuePair
         {
             get
@@ -84,16 +84,16 @@ namespace IxdaLor.ERP.Core.Extensions.ClaimsMenus
         /// <summary>
         /// Compiles the tree on each call; ListKeyPair gives the same pair without that cost.
         /// </summary>
-        public static KeyValuePair ToKeyValuePair(this G itemGroup)
+        public static KeyValuePair ToKeyValuePair(this ClaimsMenu claimsMenu)
         {
-            return KeyValuePair.Compile().Invoke(itemGroup);
+            return KeyValuePair.Compile().Invoke(claimsMenu);
         }
 
         /// <summary>
         /// In-memory copy of Model; keep both in step when fields are added.
         /// </summary>
         public static OutputModel
-        Modele(this G g)
+        Modele(this ClaimsMenu g)
         {
             return new OutputModel
             {
@@ -106,7 +106,7 @@ namespace IxdaLor.ERP.Core.Extensions.ClaimsMenus
             };
         }
         public static ICollection<OutputModel>
-        ToModele(this ICollection<G> items)
+        ToModele(this ICollection<ClaimsMenu> items)
         {
             return items.Select(i => Modele(i)).ToList();
         }
@@ -114,7 +114,7 @@ namespace IxdaLor.ERP.Core.Extensions.ClaimsMenus
         /// <summary>
         /// Same projection as KeyValuePair, so either can be used for menu lists.
         /// </summary>
-        public static Expression<Func<G, KeyValuePair>>
+        public static Expression<Func<ClaimsMenu, KeyValuePair>>
         ModelK
         {
             get
@@ -127,13 +127,13 @@ namespace IxdaLor.ERP.Core.Extensions.ClaimsMenus
             }
         }
 
-        public static KeyValuePair ToModelK(this G itemGroup)
+        public static KeyValuePair ToModelK(this ClaimsMenu claimsMenu)
         {
-            return ModelK.Compile().Invoke(itemGroup);
+            return ModelK.Compile().Invoke(claimsMenu);
         }
 
         public static KeyValuePair
-        ListKeyPair(this G g)
+        ListKeyPair(this ClaimsMenu g)
         {
             return new KeyValuePair
             {
@@ -145,7 +145,7 @@ namespace IxdaLor.ERP.Core.Extensions.ClaimsMenus
         /// Materializes a new list; an empty input gives an empty list.
         /// </summary>
         public static List<KeyValuePair>
-        ToListKeyPair(this IEnumerable<G> items)
+        ToListKeyPair(this IEnumerable<ClaimsMenu> items)
         {
             return items.Select(i => ListKeyPair(i)).ToList();
         }

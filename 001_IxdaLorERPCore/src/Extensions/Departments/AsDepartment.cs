@@ -75,9 +75,9 @@ namespace IxdaLor.ERP.Core.Extensions.Departments
             }
         }
 
-        public static OutputModel ToModel(this D measureUn)
+        public static OutputModel ToModel(this D department)
         {
-            return Model.Compile().Invoke(measureUn);
+            return Model.Compile().Invoke(department);
 
         }
 
@@ -121,9 +121,9 @@ namespace IxdaLor.ERP.Core.Extensions.Departments
             }
         }
 
-        public static KeyValuePair ToModelK(this D measureUn)
+        public static KeyValuePair ToModelK(this D department)
         {
-            return ModelK.Compile().Invoke(measureUn);
+            return ModelK.Compile().Invoke(department);
         }
 
         public static KeyValuePair

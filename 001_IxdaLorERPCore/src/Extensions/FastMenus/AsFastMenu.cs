@@ -26,8 +26,8 @@ namespace IxdaLor.ERP.Core.Extensions.FastMenus
         /// <summary>
         /// Recompiles the expression on every call.
         /// </summary>
-        public static OutputModel ToModel(this FastMenu itemGroup)
-            => Model.Compile()(itemGroup);
+        public static OutputModel ToModel(this FastMenu fastMenu)
+            => Model.Compile()(fastMenu);
 
         public static Expression<Func<FastMenu, KeyValuePair>> KeyValuePair
         {
@@ -41,8 +41,8 @@ namespace IxdaLor.ERP.Core.Extensions.FastMenus
             }
         }
 
-        public static KeyValuePair ToKeyValuePair(this FastMenu itemGroup)
-            => KeyValuePair.Compile()(itemGroup);
+        public static KeyValuePair ToKeyValuePair(this FastMenu fastMenu)
+            => KeyValuePair.Compile()(fastMenu);
 
 
 
@@ -76,8 +76,8 @@ namespace IxdaLor.ERP.Core.Extensions.FastMenus
         }
 
 
-        public static KeyValuePair ToModelK(this FastMenu itemGroup)
-            => ModelK.Compile()(itemGroup);
+        public static KeyValuePair ToModelK(this FastMenu fastMenu)
+            => ModelK.Compile()(fastMenu);
 
 
         /// <summary>

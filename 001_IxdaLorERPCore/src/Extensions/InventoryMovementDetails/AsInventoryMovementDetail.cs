@@ -25,14 +25,14 @@ namespace IxdaLor.ERP.Core.Extensions.InventoryMovementDetails
         /// Each call recompiles the projection; the parameter name does not reflect the element
         /// type, which is a movement detail.
         /// </summary>
-        public static OutputModel ToOutputModel(this InventoryMovementDetail purchaseInvoices)
-            => OutputModel.Compile()(purchaseInvoices);
+        public static OutputModel ToOutputModel(this InventoryMovementDetail inventoryMovementDetail)
+            => OutputModel.Compile()(inventoryMovementDetail);
 
         /// <summary>
         /// Materializes to a list, so the result is evaluated once rather than on every
         /// enumeration.
         /// </summary>
-        public static IEnumerable<OutputModel> ToOutputModel(this IEnumerable<InventoryMovementDetail> purchaseInvoices)
-            => purchaseInvoices.Select(i => i.ToOutputModel()).ToList();
+        public static IEnumerable<OutputModel> ToOutputModel(this IEnumerable<InventoryMovementDetail> inventoryMovementDetails)
+            => inventoryMovementDetails.Select(i => i.ToOutputModel()).ToList();
     }
 }

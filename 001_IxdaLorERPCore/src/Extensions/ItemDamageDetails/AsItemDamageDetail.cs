@@ -34,14 +34,14 @@ public static class AsItemDamageDetail
         }
     }
 
-    public static OutputModel ToOutputModel(this ItemDamageDetail purchaseInvoices)
+    public static OutputModel ToOutputModel(this ItemDamageDetail itemDamageDetail)
     {
         // Compiled per call, like the other mapping methods.
-        return OutputModel.Compile()(purchaseInvoices);
+        return OutputModel.Compile()(itemDamageDetail);
     }
-    public static IEnumerable<OutputModel> ToOutputModel(this IEnumerable<ItemDamageDetail> purchaseInvoices)
+    public static IEnumerable<OutputModel> ToOutputModel(this IEnumerable<ItemDamageDetail> itemDamageDetails)
     {
-        return purchaseInvoices.Select(i => ToOutputModel(i)).ToList();
+        return itemDamageDetails.Select(i => ToOutputModel(i)).ToList();
     }
 
 }

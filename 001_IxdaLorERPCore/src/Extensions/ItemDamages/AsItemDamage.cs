@@ -37,17 +37,17 @@ public static class AsItemDamage
         }
     }
 
-    public static OutputModel ToModel(this ItemDamage inventoryMovement)
+    public static OutputModel ToModel(this ItemDamage itemDamage)
     {
         // The expression is compiled on every call, so mapping a list compiles once per element;
         // reading User on a record with no loaded User throws when run in memory.
-        return Model.Compile()(inventoryMovement);
+        return Model.Compile()(itemDamage);
     }
-    public static ICollection<OutputModel> ToModels(this IEnumerable<ItemDamage> inventoryMovements)
+    public static ICollection<OutputModel> ToModels(this IEnumerable<ItemDamage> itemDamages)
     {
         // The result is materialised into a list, so later changes to the source sequence do not
         // affect it; an empty source yields an empty list.
-        return inventoryMovements.Select(i => ToModel(i)).ToList();
+        return itemDamages.Select(i => ToModel(i)).ToList();
     }
 
 

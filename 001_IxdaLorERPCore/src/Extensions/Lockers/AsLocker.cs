@@ -22,7 +22,7 @@ namespace IxdaLor.ERP.Core.Extensions.Lockers
         /// Compiles the expression again on every call, so in a loop Modele is the cheaper path for
         /// the same two fields.
         /// </summary>
-        public static OutputModel ToModel(this Entities.Lockers.Locker measureUn) => Model.Compile().Invoke(measureUn);
+        public static OutputModel ToModel(this Entities.Lockers.Locker locker) => Model.Compile().Invoke(locker);
 
 
         public static Expression<Func<Entities.Lockers.Locker, KeyValuePair>> KeyValuePair { get => g => new KeyValuePair()
@@ -31,7 +31,7 @@ namespace IxdaLor.ERP.Core.Extensions.Lockers
             Value = g.Name
         }; }
 
-        public static KeyValuePair ToKeyValuePair(this Entities.Lockers.Locker measurUnit) => KeyValuePair.Compile().Invoke(measurUnit);
+        public static KeyValuePair ToKeyValuePair(this Entities.Lockers.Locker locker) => KeyValuePair.Compile().Invoke(locker);
 
         public static OutputModel Modele(this Locker u) => new OutputModel()
         {
@@ -54,7 +54,7 @@ namespace IxdaLor.ERP.Core.Extensions.Lockers
            Value = g.Name
        };
 
-        public static KeyValuePair ToModelK(this Locker measureUn) => ModelK.Compile().Invoke(measureUn);
+        public static KeyValuePair ToModelK(this Locker locker) => ModelK.Compile().Invoke(locker);
 
         public static KeyValuePair ListKeyPair(this Locker model)
         => new KeyValuePair()

@@ -24,7 +24,7 @@ namespace IxdaLor.ERP.Core.Extensions.OrigenNumbers
 		/// <summary>
 		/// In-memory form of Model, compiled on each call.
 		/// </summary>
-		public static OutputModel ToModel(this OrigenNumber measureUn) => Model.Compile()(measureUn);
+		public static OutputModel ToModel(this OrigenNumber origenNumber) => Model.Compile()(origenNumber);
 
 		/// <summary>
 		/// Same id/name pair as ModelK; both produce identical output.
@@ -40,7 +40,7 @@ namespace IxdaLor.ERP.Core.Extensions.OrigenNumbers
 				};
 			}
 		}
-		public static Shared.KeyValuePair ToKeyValuePair(this OrigenNumber measurUnit) => KeyValuePair.Compile()(measurUnit);
+		public static Shared.KeyValuePair ToKeyValuePair(this OrigenNumber origenNumber) => KeyValuePair.Compile()(origenNumber);
 		/// <summary>
 		/// Hand-written copy of Model that needs no expression compile; keep its fields in step
 		/// with Model.
@@ -67,7 +67,7 @@ namespace IxdaLor.ERP.Core.Extensions.OrigenNumbers
 			}
 		}
 
-		public static Shared.KeyValuePair ToModelK(this OrigenNumber measureUn) => ModelK.Compile()(measureUn);
+		public static Shared.KeyValuePair ToModelK(this OrigenNumber origenNumber) => ModelK.Compile()(origenNumber);
 
 		/// <summary>
 		/// Plain method form of the key/value projection, with no compile step.

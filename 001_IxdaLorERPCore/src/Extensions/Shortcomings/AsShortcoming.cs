@@ -30,11 +30,11 @@ namespace IxdaLor.ERP.Core.Extensions.Shortcomings
                 };
             }
         }
-        public static OutputModel ToModel(this Shortcoming itemGroup)
+        public static OutputModel ToModel(this Shortcoming shortcoming)
         {
             // Compiles the expression on every call, which costs far more than the direct mapping
             // in Modele.
-            return Model.Compile().Invoke(itemGroup);
+            return Model.Compile().Invoke(shortcoming);
         }
         #endregion
         #region  keypair
@@ -50,9 +50,9 @@ namespace IxdaLor.ERP.Core.Extensions.Shortcomings
             }
         }
         public static KeyValuePair ToKeyValuePair(this Shortcoming
-        itemGroup)
+        shortcoming)
         {
-            return KeyValuePair.Compile().Invoke(itemGroup);
+            return KeyValuePair.Compile().Invoke(shortcoming);
         }
         #endregion
         #region modelr
@@ -91,9 +91,9 @@ namespace IxdaLor.ERP.Core.Extensions.Shortcomings
                 { Key = g.Id, Value = g.Date.ToString() };
             }
         }
-        public static KeyValuePair ToModelK(this Shortcoming itemGroup)
+        public static KeyValuePair ToModelK(this Shortcoming shortcoming)
         {
-            return ModelK.Compile().Invoke(itemGroup);
+            return ModelK.Compile().Invoke(shortcoming);
         }
         #endregion
         #region  lkp
