@@ -11,9 +11,9 @@ namespace IxdaLor.ERP.Core.Extensions.GeneralExtentions
         /// </summary>
         public static IList<T> AsBindingList<T>(this IList<T> bindList, IList<T> target)
         {
-            var gg = (IList<T>)(new BindingList<T>(target));
-            bindList = gg;
-            return (BindingList<T>)gg;
+            var bindingList = new BindingList<T>(target);
+            bindList = bindingList;
+            return bindingList;
         }
 
         /// <summary>
