@@ -124,7 +124,7 @@ namespace IxdaLor.ERP.Core.Extensions.InventoryDetails
         /// </summary>
         public static Expression<Func<InventoryDetail, bool>> Sellable
             => i =>
-                    (int)i.State == 1
+                    i.State == Models.Enums.InventoryDetails.ItemState.Available
                     &&
                     i.AvailableQuantity > decimal.Zero
                     &&
