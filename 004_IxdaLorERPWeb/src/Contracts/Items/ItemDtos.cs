@@ -5,7 +5,7 @@ using System.Text.Json.Serialization;
 namespace IxdaLor.ERP.Web.Contracts.Items;
 
 /// <summary>
-/// التاريخ 2026-06-06: Phase 6.3-a. DTOs مطابقة للباك (Items/Get).
+/// التاريخ 2026-06-06: DTOs مطابقة للباك (Items/Get).
 /// ItemPreload = Items/Get/ItemsPreload (إجماليات + أصناف رئيسية FirstCategorys).
 /// </summary>
 

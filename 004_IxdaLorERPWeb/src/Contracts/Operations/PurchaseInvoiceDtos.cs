@@ -1,7 +1,7 @@
 namespace IxdaLor.ERP.Web.Contracts.Operations;
 
 /// <summary>
-/// التاريخ 2026-06-13: فاتورة مشتريات بالكامل — نماذج (Phase 2B).
+/// التاريخ 2026-06-13: فاتورة مشتريات بالكامل — نماذج.
 /// يطابق حقول FilterPurchaseInvoicesResponseDto + PurchaseInvoicedetailDto لتعبئة المودال والحفظ.
 /// </summary>
 

@@ -5,7 +5,7 @@ using System.Text.Json.Serialization;
 namespace IxdaLor.ERP.Web.Contracts.Operations;
 
 /// <summary>
-/// التاريخ 2026-06-13: الموردون — Phase 2A. DTOs مطابقة لباك Supplier
+/// التاريخ 2026-06-13: الموردون. DTOs مطابقة لباك Supplier
 /// (AddSupplier + EditSupplier + FilterSupplierDtos + SupplierDto).
 /// </summary>
 

@@ -1,7 +1,7 @@
 namespace IxdaLor.ERP.Web.Contracts.Reference;
 
 /// <summary>
-/// التاريخ: 25/04/2026 — Phase B5 (التصنيفات متعددة المستويات).
+/// التاريخ: 25/04/2026 — التصنيفات متعددة المستويات.
 /// الخطر المتوقع: Children يُحمَّل lazy (Loaded). Level يبدأ 0 (جذري).
 /// </summary>
 public sealed class CategoryNode
