@@ -7,7 +7,7 @@ using IxdaLor.ERP.Web.Services.Auth;
 namespace IxdaLor.ERP.Web.Infrastructure.Auth;
 
 /// <summary>
-/// The client-side session (ARCHITECTURE-WEB.md §2.4): login persists the bearer token and
+/// The client-side session: login persists the bearer token and
 /// refresh token through the <see cref="TokenStore"/> and broadcasts the authentication change
 /// so the guards re-evaluate. The server never refreshes on the client's behalf.
 /// </summary>
@@ -73,7 +73,7 @@ public sealed class AuthSession
     }
 
     /// <summary>
-    /// Re-issues the session token scoped to another granted branch (§3.1) without a password
+    /// Re-issues the session token scoped to another granted branch without a password
     /// prompt. On success the store is updated and the change propagated the same way a login does.
     /// </summary>
     public async Task<ApiResult<LoginResult>> SwitchBranchAsync(Guid branchId, CancellationToken ct = default)

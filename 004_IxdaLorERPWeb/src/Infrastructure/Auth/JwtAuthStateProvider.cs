@@ -6,7 +6,7 @@ namespace IxdaLor.ERP.Web.Infrastructure.Auth;
 
 /// <summary>
 /// Projects the stored token into Blazor's authentication state, which drives
-/// <c>AuthorizeView</c> and <c>AuthorizeRouteView</c> (ARCHITECTURE-WEB.md §2.4). It only
+/// <c>AuthorizeView</c> and <c>AuthorizeRouteView</c>. It only
 /// reflects what the token claims; authorization is decided by the API on every call.
 /// </summary>
 public sealed class JwtAuthStateProvider : AuthenticationStateProvider

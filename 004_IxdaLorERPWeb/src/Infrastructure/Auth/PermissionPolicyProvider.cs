@@ -4,9 +4,9 @@ using Microsoft.Extensions.Options;
 namespace IxdaLor.ERP.Web.Infrastructure.Auth;
 
 /// <summary>
-/// Dynamic policies (ARCHITECTURE-WEB.md §2.4): every permission name is usable as an
+/// Dynamic policies: every permission name is usable as an
 /// <c>[Authorize(Policy = &lt;permission&gt;)]</c> on a page, matching the backend's own
-/// naming (AGENTS.md §1.3) without registering every policy name up front. The API stays
+/// naming without registering every policy name up front. The API stays
 /// the source of truth—a client-side policy only mirrors the grants carried in the JWT for
 /// navigation purposes.
 /// </summary>

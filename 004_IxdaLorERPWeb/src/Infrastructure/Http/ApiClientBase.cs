@@ -9,9 +9,9 @@ using IxdaLor.ERP.Web.Infrastructure.Auth;
 namespace IxdaLor.ERP.Web.Infrastructure.Http;
 
 /// <summary>
-/// The single point where every outbound API call is shaped (ARCHITECTURE-WEB.md §2.2, §4.4).
-/// It serializes/deserializes, attaches the bearer token as a session concern, and—critically
-/// (AGENTS.md §3)—maps the backend's <see cref="ResponseState"/> onto the typed results the
+/// The single point where every outbound API call is shaped.
+/// It serializes/deserializes, attaches the bearer token as a session concern, and—critically—
+/// maps the backend's <see cref="ResponseState"/> onto the typed results the
 /// modules consume, so no module ever branches on HTTP status or an exception. A 401 raises
 /// the session-expired notification; client and server keep mirroring ResponseState by name.
 /// </summary>
@@ -22,7 +22,7 @@ public abstract class ApiClientBase
     // the in-flight latency; an unrenewable session still ends at the forced login below.
     private static readonly TimeSpan RenewalMargin = TimeSpan.FromSeconds(60);
 
-    /// <summary>Options matching the API's camelCase wire contract (MODERN-STACK-DECISION.md).</summary>
+    /// <summary>Options matching the API's camelCase wire contract.</summary>
     protected static readonly JsonSerializerOptions Json = new(JsonSerializerDefaults.Web)
     {
         IncludeFields = true

@@ -4,7 +4,7 @@ using IxdaLor.ERP.Core.Shared;
 
 /// <summary>
 /// Wire model of the backend's ResponseModel&lt;T&gt; envelope. Client and server agree by
-/// name through the published contract (AGENTS.md §3); lists map to arrays on the wire.
+/// name through the published contract; lists map to arrays on the wire.
 /// </summary>
 public sealed class ApiResponse<T>
 {

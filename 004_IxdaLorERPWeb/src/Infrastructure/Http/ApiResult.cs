@@ -3,7 +3,7 @@ using IxdaLor.ERP.Core.Shared;
 namespace IxdaLor.ERP.Web.Infrastructure.Http;
 
 /// <summary>
-/// The single result type of the web layer (AGENTS.md §3): every API call returns either a
+/// The single result type of the web layer: every API call returns either a
 /// value or a <see cref="ResponseState"/>-shaped failure. Modules branch on State; they never
 /// inspect status codes or catch transport exceptions—the transport maps the backend envelope
 /// onto this type exactly once, in <see cref="ApiClientBase"/>.
