@@ -118,7 +118,7 @@ public class AccountTransfersPage : ComponentBase
         b.AddAttribute(1, "Value", _search);
         // Only the search text is stored here. The EventCallback re-renders the page, and the
         // table's filter is applied again on that render.
-        b.AddAttribute(2, "ValueChanged", EventCallback.Factory.Create<string>(this, (Action<string>)(v => _search = v)));
+        b.AddAttribute(2, "ValueChanged", EventCallback.Factory.Create<string>(this, v => _search = v));
         b.CloseComponent();
         b.OpenComponent<MudSpacer>(3);
         b.CloseComponent();

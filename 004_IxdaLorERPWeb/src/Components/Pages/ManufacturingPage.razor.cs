@@ -110,7 +110,7 @@ public class ManufacturingPage : ComponentBase
             toolbar.AddComponentParameter(10, "Value", _search);
             // Only assigns the new text; the event callback created with this component triggers
             // the re-render that reapplies the filter.
-            toolbar.AddComponentParameter(11, "ValueChanged", EventCallback.Factory.Create<string>(this, (Action<string>)(value => _search = value)));
+            toolbar.AddComponentParameter(11, "ValueChanged", EventCallback.Factory.Create<string>(this, value => _search = value));
             toolbar.CloseComponent();
             toolbar.OpenComponent<MudSpacer>(12);
             toolbar.CloseComponent();
