@@ -24,7 +24,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
     public partial class FormViewModel : NotifyPropertyChanged
     {
         private bool _fromIndex;
-        protected ERPServices cxs;
+        protected ERPServices _erpServices;
         private IndexViewModel _indexViewModel;
         private PurchaseInvoiceValidation _validation;
         private KeyValuePair _selectedDepartmentRow;
@@ -214,7 +214,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
             HidenBottenByPurchaseInvoiceViewType();
             _fromIndex = fromIndex;
             IsNotFromNearFinash = isFromNearFinash;
-            cxs = new ERPServices(window);
+            _erpServices = new ERPServices(window);
             _indexViewModel = indexViewModel;
             _exportImportExecl = new ExportImportExecl();
             _validation = new PurchaseInvoiceValidation();
@@ -624,7 +624,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
                 OnPropertyChange(this, nameof(BoxSaleEditPrice));
                 // For view type 1 the box price drives the piece price through the same quarter or
                 // setting rounding as new entries.
-                if (PurchaseInvoiceSelectedRow != null && ERPSettingProperty.PurchaseInvoiceViewType == 1 && QuantityOfBoxOnEdit > 0)
+                if (PurchaseInvoiceSelectedRow != null && ERPSettingProperty.PurchaseInvoiceViewType == (byte)Core.Models.Enums.PurchaseInvoiceViewType.FivetPurchaseInvoiceView && QuantityOfBoxOnEdit > 0)
                 {
                     PiceSaleEditPrice = DerivePicePriceFromBox(BoxSaleEditPrice, QuantityOfBoxOnEdit);
                 }
@@ -641,7 +641,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
                 NotifyProfitPercentage();
                 // Only a positive box price is split, so clearing the box field does not reset the
                 // piece price to 0.
-                if (ERPSettingProperty.PurchaseInvoiceViewType == 1 && QuantityOfPice > 0 && BoxSalePrice > 0m)
+                if (ERPSettingProperty.PurchaseInvoiceViewType == (byte)Core.Models.Enums.PurchaseInvoiceViewType.FivetPurchaseInvoiceView && QuantityOfPice > 0 && BoxSalePrice > 0m)
                 {
                     PiceSalePrice = DerivePicePriceFromBox(BoxSalePrice, QuantityOfPice);
                 }
@@ -656,7 +656,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
                 _secondBoxSalePrice = value;
                 OnPropertyChange(this, nameof(SecondBoxSalePrice));
                 NotifyProfitPercentage();
-                if (ERPSettingProperty.PurchaseInvoiceViewType == 1 && QuantityOfPice > 0 && SecondBoxSalePrice > 0m)
+                if (ERPSettingProperty.PurchaseInvoiceViewType == (byte)Core.Models.Enums.PurchaseInvoiceViewType.FivetPurchaseInvoiceView && QuantityOfPice > 0 && SecondBoxSalePrice > 0m)
                 {
                     SecondPiceSalePrice = DerivePicePriceFromBox(SecondBoxSalePrice, QuantityOfPice);
                 }
@@ -671,7 +671,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
                 _thirdBoxSalePrice = value;
                 OnPropertyChange(this, nameof(ThirdBoxSalePrice));
                 NotifyProfitPercentage();
-                if (ERPSettingProperty.PurchaseInvoiceViewType == 1 && QuantityOfPice > 0 && ThirdBoxSalePrice > 0m)
+                if (ERPSettingProperty.PurchaseInvoiceViewType == (byte)Core.Models.Enums.PurchaseInvoiceViewType.FivetPurchaseInvoiceView && QuantityOfPice > 0 && ThirdBoxSalePrice > 0m)
                 {
                     ThirdPiceSalePrice = DerivePicePriceFromBox(ThirdBoxSalePrice, QuantityOfPice);
                 }

@@ -25,7 +25,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
         {
             // Every entry point first checks the session; with no open session the method does
             // nothing and shows nothing here.
-            if (!cxs.IsSessionOpen())
+            if (!_erpServices.IsSessionOpen())
                 return;
 
             // A call whose token differs from the form's current IdempotentId is dropped, so a
@@ -50,17 +50,17 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
                 // which this check returns before reaching.
                 if (Id != default)
                 {
-                    cxs.DisplayMessage(Resources.Messages.ClearForm);
+                    _erpServices.DisplayMessage(Resources.Messages.ClearForm);
                     return;
                 }
 
                 // Exchange expenses above zero are taken from the payment method, so the user must
                 // agree; declining leaves the form untouched.
-                if (TotelExchangeExpenses > 0 && !cxs.Confirm(Resources.Messages.ExpensesWillBeDeductedFromThePaymentMethod))
+                if (TotelExchangeExpenses > 0 && !_erpServices.Confirm(Resources.Messages.ExpensesWillBeDeductedFromThePaymentMethod))
                     return;
 
                 model = BuildInputModel(true);
-                using var app = await cxs.InitializeAsync(false);
+                using var app = await _erpServices.InitializeAsync(false);
                 Response response;
 
                 if (IsNotFromNearFinash)
@@ -77,7 +77,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
 
                 // The response is shown whether it succeeded or not; only a valid one continues to
                 // the reports.
-                cxs.DisplayMessage(response);
+                _erpServices.DisplayMessage(response);
                 if (!response.IsValid)
                     return;
 
@@ -107,7 +107,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
             }
             catch (Exception ex)
             {
-                cxs.LogError($"PurchaseInvoices / CreatAsync ", model, ex);
+                _erpServices.LogError($"PurchaseInvoices / CreatAsync ", model, ex);
             }
             finally
             {
@@ -121,7 +121,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
         /// </summary>
         public async Task CreateUncertifiedAsync()
         {
-            if (!cxs.IsSessionOpen())
+            if (!_erpServices.IsSessionOpen())
                 return;
 
             if (!EnsureInvoiceHeaderComplete())
@@ -134,20 +134,20 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
 
                 if (Id != default)
                 {
-                    cxs.DisplayMessage(Resources.Messages.ClearForm);
+                    _erpServices.DisplayMessage(Resources.Messages.ClearForm);
                     return;
                 }
 
-                if (TotelExchangeExpenses > 0 && !cxs.Confirm(Resources.Messages.ExpensesWillBeDeductedFromThePaymentMethod))
+                if (TotelExchangeExpenses > 0 && !_erpServices.Confirm(Resources.Messages.ExpensesWillBeDeductedFromThePaymentMethod))
                     return;
 
                 model = BuildInputModel(false);
-                using var app = await cxs.InitializeAsync(false);
+                using var app = await _erpServices.InitializeAsync(false);
                 var response = await app.PurchaseInvoice.CreateUncertifiedAsync(model);
 
                 if (!response.IsValid)
                 {
-                    cxs.DisplayMessage(response);
+                    _erpServices.DisplayMessage(response);
                     return;
                 }
 
@@ -164,7 +164,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
             }
             catch (Exception ex)
             {
-                cxs.LogError($"PurchaseInvoices / CreatAsync ", model, ex);
+                _erpServices.LogError($"PurchaseInvoices / CreatAsync ", model, ex);
             }
             finally
             {
@@ -179,7 +179,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
             int version = AccountSearch.BeginRequest();
             try
             {
-                using var app = await cxs.InitializeAsync(false);
+                using var app = await _erpServices.InitializeAsync(false);
 
                 var response = await app.PurchaseInvoice.FilterAccountMAsync(AccountSeacrchValue);
 
@@ -190,14 +190,14 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
 
                 if (!response.IsValid)
                 {
-                    cxs.DisplayMessage(response);
+                    _erpServices.DisplayMessage(response);
                     return;
                 }
                 AccountRows.Replace(response.Model);
             }
             catch (Exception ex)
             {
-              cxs.LogError($"PurchaseInvoice / FilterAccountAsync ",null, ex);
+              _erpServices.LogError($"PurchaseInvoice / FilterAccountAsync ",null, ex);
             }
         }
 
@@ -205,14 +205,14 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
         {
             try
             {
-                using var app = await cxs.InitializeAsync(false);
+                using var app = await _erpServices.InitializeAsync(false);
 
 
                 var response = await app.PurchaseInvoice.GetAccountBalanceAsync(AcountSelectedRow.Key);
 
                 if (!response.IsValid)
                 {
-                    cxs.DisplayMessage(response);
+                    _erpServices.DisplayMessage(response);
                     return;
                 }
 
@@ -220,7 +220,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
             }
             catch (Exception ex)
             {
-                cxs.LogError($"PurchaseInvoice / FilterAccountAsync ", null, ex);
+                _erpServices.LogError($"PurchaseInvoice / FilterAccountAsync ", null, ex);
             }
         }
 
@@ -253,13 +253,13 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
 
             try
             {
-                using var app = await cxs.InitializeAsync(false);
+                using var app = await _erpServices.InitializeAsync(false);
 
                 var response = await app.PurchaseInvoice.GetNextAccountBalanceAsync(AcountSelectedRow.Key, reminder, AccountNature.Creditor);
 
                 if (!response.IsValid)
                 {
-                    cxs.DisplayMessage(response);
+                    _erpServices.DisplayMessage(response);
                     return;
                 }
 
@@ -272,7 +272,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
             }
             catch (Exception ex)
             {
-                cxs.LogError($"PurchaseInvoice / GetNextAccountBalanceAsync ", null, ex);
+                _erpServices.LogError($"PurchaseInvoice / GetNextAccountBalanceAsync ", null, ex);
             }
         }
 
@@ -280,13 +280,13 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
         {
             try
             {
-                using var app = await cxs.InitializeAsync(false);
+                using var app = await _erpServices.InitializeAsync(false);
 
                 var response = await app.PurchaseInvoice.GetLastInvoiceNumberAsync();
 
                 if (!response.IsValid)
                 {
-                    cxs.DisplayMessage(response);
+                    _erpServices.DisplayMessage(response);
                     return;
                 }
 
@@ -294,7 +294,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
             }
             catch (Exception ex)
             {
-                cxs.LogError($"PurchaseInvoice / GetLastInvoiceNumberAsync ", null, ex);
+                _erpServices.LogError($"PurchaseInvoice / GetLastInvoiceNumberAsync ", null, ex);
             }
         }
 
@@ -309,19 +309,19 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
 
             if (CurrencieSelectedRow == null)
             {
-                cxs.DisplayMessage(Resources.Messages.SelectCurrencies);
+                _erpServices.DisplayMessage(Resources.Messages.SelectCurrencies);
                 return;
             }
 
             if (PaidValue > TotalPurchaseNetLiby)
             {
-                cxs.DisplayMessage(Resources.Messages.TotelPaidValueMustBelessThanItemTotelNet);
+                _erpServices.DisplayMessage(Resources.Messages.TotelPaidValueMustBelessThanItemTotelNet);
                 return;
             }
 
             if (PurchaseInvoiceDetailsRows.Any(p => p.Net < 0) )
             {
-                cxs.DisplayMessage(Resources.Messages.AllOfItemValueMustBeEqulOrMoreThanZero);
+                _erpServices.DisplayMessage(Resources.Messages.AllOfItemValueMustBeEqulOrMoreThanZero);
                 return;
             }
 
@@ -329,24 +329,24 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
             // of the 15.
             if (decimal.Round(TotelPurchasePriceee , 3).ToString().Length > 15) 
             {
-                cxs.DisplayMessage(Resources.Messages.TotalPurshaseShouldLessThan15);
+                _erpServices.DisplayMessage(Resources.Messages.TotalPurshaseShouldLessThan15);
                 return;
             }
             if (ItemSelectedRow == null)
             {
-                cxs.DisplayMessage(Resources.Messages.SelectItem + "-1");
+                _erpServices.DisplayMessage(Resources.Messages.SelectItem + "-1");
                 return;
             }
             if (MeasureUnitSelectedRow == null)
             {
-                cxs.DisplayMessage(Resources.Messages.SelectMeasurUnit);
+                _erpServices.DisplayMessage(Resources.Messages.SelectMeasurUnit);
                 return;
             }
 
             // This message is informational only; the line is still added.
             if (alertInPurchase)
             {
-                cxs.DisplayMessage(Localization.TranslationSource.Instance["SelectedItemMeasureUnitMessage"] + "  '" + MeasureUnitSelectedRow.MeasureUnit.Value + "'");
+                _erpServices.DisplayMessage(Localization.TranslationSource.Instance["SelectedItemMeasureUnitMessage"] + "  '" + MeasureUnitSelectedRow.MeasureUnit.Value + "'");
                 
             }
             var NewPurchaseInvoiceDetailsRow = new PurchaseInvoiceDetailsRow
@@ -356,7 +356,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
               , MeasureUnit = MeasureUnitSelectedRow.MeasureUnit,
                 Barcode = MeasureUnitSelectedRow.Barcode,
                 MeasureUnitSalsePrice = MeasureUnitSelectedRow.SalsePrice,
-                ExpiryDate = (IxdaLorApp.ERPSettingProperty.PurchaseInvoiceViewType == 2 || IxdaLorApp.ERPSettingProperty.PurchaseInvoiceViewType == 4)
+                ExpiryDate = (IxdaLorApp.ERPSettingProperty.PurchaseInvoiceViewType == (byte)Core.Models.Enums.PurchaseInvoiceViewType.SecondPurchaseInvoiceView || IxdaLorApp.ERPSettingProperty.PurchaseInvoiceViewType == (byte)Core.Models.Enums.PurchaseInvoiceViewType.FourdPurchaseInvoiceView)
                                                     ? null : ExpiryDate,
                 Price = Price,
                 Quantity = Quantity,
@@ -369,9 +369,9 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
                 SecondPiceSalePrice = SecondPiceSalePrice,
                 ThirdBoxSalePrice = ThirdBoxSalePrice,
                 ThirdPiceSalePrice = ThirdPiceSalePrice,
-                Month = ExpiryDate == null ? 0 : (int)ExpiryDate.Value.Month,
-                Year = ExpiryDate == null ? 0 : (int)ExpiryDate.Value.Year,
-                Day = ExpiryDate == null ? 0 : (int)ExpiryDate.Value.Day,
+                Month = ExpiryDate == null ? 0 : ExpiryDate.Value.Month,
+                Year = ExpiryDate == null ? 0 : ExpiryDate.Value.Year,
+                Day = ExpiryDate == null ? 0 : ExpiryDate.Value.Day,
                 TimeAdd = DateTime.Now,
                 IsSizing = ItemSelectedRow.IsSizing,
                 QuantityOfBox =
@@ -386,7 +386,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
 
             if (!await _validation.IsCorrectAsync(NewPurchaseInvoiceDetailsRow))
             {
-                cxs.DisplayMessage(_validation.Response);
+                _erpServices.DisplayMessage(_validation.Response);
                 return;
             }
 
@@ -396,7 +396,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
                 ReplaceExisestItemAsync(NewPurchaseInvoiceDetailsRow);
                 return;
             }
-            await cxs.SafeExcuteAsync<PurchaseInvoiceDetailsRow>(AddItemToListAsync, NewPurchaseInvoiceDetailsRow);
+            await _erpServices.SafeExcuteAsync<PurchaseInvoiceDetailsRow>(AddItemToListAsync, NewPurchaseInvoiceDetailsRow);
             await FillSerialNumberAsync();
         }
 
@@ -415,47 +415,47 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
 
                 if (CurrencieSelectedRow == null)
                 {
-                    cxs.DisplayMessage(Resources.Messages.SelectCurrencies);
+                    _erpServices.DisplayMessage(Resources.Messages.SelectCurrencies);
                     return;
                 }
 
                 if (TotelReduction > TotelPurchasePrice - TotelPurchaseReduction)
                 {
-                    cxs.DisplayMessage(Resources.Messages.TotelReductionMustBelessThanTotelPrice);
+                    _erpServices.DisplayMessage(Resources.Messages.TotelReductionMustBelessThanTotelPrice);
                     return;
                 }
 
                 if (PaidValue > TotalPurchaseNetLiby)
                 {
-                    cxs.DisplayMessage(Resources.Messages.TotelPaidValueMustBelessThanItemTotelNet);
+                    _erpServices.DisplayMessage(Resources.Messages.TotelPaidValueMustBelessThanItemTotelNet);
                     return;
                 }
 
                 if (PurchaseInvoiceDetailsRows.Any(p => p.Net < 0))
                 {
-                    cxs.DisplayMessage(Resources.Messages.AllOfItemValueMustBeEqulOrMoreThanZero);
+                    _erpServices.DisplayMessage(Resources.Messages.AllOfItemValueMustBeEqulOrMoreThanZero);
                     return;
                 }
 
                 if (decimal.Round(TotelPurchasePriceee, 3).ToString().Length > 15)
                 {
-                    cxs.DisplayMessage(Resources.Messages.TotalPurshaseShouldLessThan15);
+                    _erpServices.DisplayMessage(Resources.Messages.TotalPurshaseShouldLessThan15);
                     return;
                 }
                 if (ItemRow == null)
                 {
-                    cxs.DisplayMessage(Resources.Messages.SelectItem + "-1");
+                    _erpServices.DisplayMessage(Resources.Messages.SelectItem + "-1");
                     return;
                 }
                 if (MeasureUnitSelectedRow == null)
                 {
-                    cxs.DisplayMessage(Resources.Messages.SelectMeasurUnit);
+                    _erpServices.DisplayMessage(Resources.Messages.SelectMeasurUnit);
                     return;
                 }
 
                 if (alertInPurchase)
                 {
-                    cxs.DisplayMessage(Localization.TranslationSource.Instance["SelectedItemMeasureUnitMessage"] + "  '" + MeasureUnitSelectedRow.MeasureUnit.Value + "'");
+                    _erpServices.DisplayMessage(Localization.TranslationSource.Instance["SelectedItemMeasureUnitMessage"] + "  '" + MeasureUnitSelectedRow.MeasureUnit.Value + "'");
 
                 }
                 var NewPurchaseInvoiceDetailsRow = new PurchaseInvoiceDetailsRow
@@ -465,7 +465,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
                  , MeasureUnit = MeasureUnitSelectedRow.MeasureUnit,
                     Barcode = MeasureUnitSelectedRow.Barcode,
                     MeasureUnitSalsePrice = MeasureUnitSelectedRow.SalsePrice,
-                    ExpiryDate = (IxdaLorApp.ERPSettingProperty.PurchaseInvoiceViewType == 2 || IxdaLorApp.ERPSettingProperty.PurchaseInvoiceViewType == 4)
+                    ExpiryDate = (IxdaLorApp.ERPSettingProperty.PurchaseInvoiceViewType == (byte)Core.Models.Enums.PurchaseInvoiceViewType.SecondPurchaseInvoiceView || IxdaLorApp.ERPSettingProperty.PurchaseInvoiceViewType == (byte)Core.Models.Enums.PurchaseInvoiceViewType.FourdPurchaseInvoiceView)
                                                         ? null : ExpiryDate,
                     Price = Price,
                     Quantity = Quantity,
@@ -478,9 +478,9 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
                     SecondPiceSalePrice = SecondPiceSalePrice,
                     ThirdBoxSalePrice = ThirdBoxSalePrice,
                     ThirdPiceSalePrice = ThirdPiceSalePrice,
-                    Month = ExpiryDate == null ? 0 : (int)ExpiryDate.Value.Month,
-                    Year = ExpiryDate == null ? 0 : (int)ExpiryDate.Value.Year,
-                    Day = ExpiryDate == null ? 0 : (int)ExpiryDate.Value.Day,
+                    Month = ExpiryDate == null ? 0 : ExpiryDate.Value.Month,
+                    Year = ExpiryDate == null ? 0 : ExpiryDate.Value.Year,
+                    Day = ExpiryDate == null ? 0 : ExpiryDate.Value.Day,
                     TimeAdd = DateTime.Now,
                     IsSizing = ItemRow.IsSizing,
                     QuantityOfBox =
@@ -495,7 +495,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
 
                 if (!await _validation.IsCorrectAsync(NewPurchaseInvoiceDetailsRow))
                 {
-                    cxs.DisplayMessage(_validation.Response);
+                    _erpServices.DisplayMessage(_validation.Response);
                     return;
                 }
 
@@ -504,7 +504,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
                     ReplaceExisestItemAsync(NewPurchaseInvoiceDetailsRow);
                     return;
                 }
-                await cxs.SafeExcuteAsync<PurchaseInvoiceDetailsRow>(AddProductToListAsync, NewPurchaseInvoiceDetailsRow);
+                await _erpServices.SafeExcuteAsync<PurchaseInvoiceDetailsRow>(AddProductToListAsync, NewPurchaseInvoiceDetailsRow);
                 await FillSerialNumberAsync();
             }
         }

@@ -48,7 +48,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
                 _filterItemCancellationTokenSource = new CancellationTokenSource();
 
                 Core.Shared.Response<IEnumerable<MeasureUnitWQuntityModelCostom>> response;
-                using (var app = await cxs.InitializeAsync())
+                using (var app = await _erpServices.InitializeAsync())
                 {
                     response = await app.PurchaseInvoice.GetItemsByBarCodeAsync(ItemBarcode);
                 }
@@ -106,7 +106,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
             }
             catch (Exception ex)
             {
-                cxs.LogError("PurchaseInvoice / FormViewModel / GetItemByBarCodeAsync ", ItemBarcode, ex);
+                _erpServices.LogError("PurchaseInvoice / FormViewModel / GetItemByBarCodeAsync ", ItemBarcode, ex);
                 return false;
             }
         }
@@ -126,13 +126,13 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
                     return false;
                 }
                 Core.Shared.Response<ICollection<Core.Models.ItemComponent.Item.MeasureUnitWQuntityModelCostom>> response;
-                using (var app = await cxs.InitializeAsync())
+                using (var app = await _erpServices.InitializeAsync())
                 {
                     response = await app.PurchaseInvoice.GetItemByNameAsync(ItemSeacrchValue.Trim());
 
                     if(!response.IsValid)
                     {
-                        cxs.DisplayMessage(response);
+                        _erpServices.DisplayMessage(response);
                         return false;
                     }
 
@@ -169,7 +169,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
             }
             catch (Exception ex)
             {
-                cxs.LogError("PurchaseInvoice / FilterItemAsync ", null, ex);
+                _erpServices.LogError("PurchaseInvoice / FilterItemAsync ", null, ex);
                 return false;
             }
         }
@@ -245,7 +245,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
             try
             {
                 Core.Shared.Response<ICollection<MeasureUnitWQuntityModelCostom>> response;
-                using (var app = await cxs.InitializeAsync())
+                using (var app = await _erpServices.InitializeAsync())
                 {
                     response = await app.PurchaseInvoice.FilterItemMAsync(ItemSeacrchValue, cancellationToken);
                 }
@@ -259,7 +259,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
                 // requests are not shown to the user.
                 if (!response.IsValid)
                 {
-                    cxs.DisplayMessage(response);
+                    _erpServices.DisplayMessage(response);
                     return false;
                 }
 
@@ -285,7 +285,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
             }
             catch (Exception ex)
             {
-                cxs.LogError("PurchaseInvoice / FilterItemAsync ", null, ex);
+                _erpServices.LogError("PurchaseInvoice / FilterItemAsync ", null, ex);
                 return false;
             }
         }
@@ -303,7 +303,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
             try
             {
                 Core.Shared.Response<IEnumerable<MeasureUnitWQuntityModelCostom>> response;
-                using (var app = await cxs.InitializeAsync())
+                using (var app = await _erpServices.InitializeAsync())
                 {
                     response = await app.PurchaseInvoice.GetItemsByBarCodeAsync(ItemSeacrchValue.Trim());
                 }
@@ -339,7 +339,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
             }
             catch (Exception ex)
             {
-                cxs.LogError("PurchaseInvoice / FilterItemByBarcodeAsync ", null, ex);
+                _erpServices.LogError("PurchaseInvoice / FilterItemByBarcodeAsync ", null, ex);
                 return false;
             }
         }
@@ -358,12 +358,12 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
                 {
                     return false;
                 }
-                using (var app = await cxs.InitializeAsync())
+                using (var app = await _erpServices.InitializeAsync())
                 {
                     var response = await app.PurchaseInvoice.FilterItemMAsync(ItemSeacrchValue.Trim());
                     if (!response.IsValid)
                     {
-                        cxs.DisplayMessage(response);
+                        _erpServices.DisplayMessage(response);
                         return false;
                     }
 
@@ -385,7 +385,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
             }
             catch (Exception ex)
             {
-                cxs.LogError("PurchaseInvoice / FilterItemAsync ", null, ex);
+                _erpServices.LogError("PurchaseInvoice / FilterItemAsync ", null, ex);
                 return false;
             }
         }
@@ -397,13 +397,13 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
         /// </summary>
         private async Task GetItemMeasureUnitOnSelectedRowAsync(Guid id)
         {
-            using (var itemServices = await cxs.InitializeAsync().ConfigureAwait(false))
+            using (var itemServices = await _erpServices.InitializeAsync().ConfigureAwait(false))
             {
 
                 var response = await itemServices.PurchaseInvoice.GetItemMeasureUnitByItemIdAsync(id).ConfigureAwait(false);
                 if (!response.IsValid)
                 {
-                    cxs.DisplayMessage(response);
+                    _erpServices.DisplayMessage(response);
                     return;
 
                 }

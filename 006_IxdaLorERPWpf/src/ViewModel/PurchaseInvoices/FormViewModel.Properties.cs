@@ -238,7 +238,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
                     // View types 2 and 4 have no expiry date, so the date is cleared instead of
                     // being copied from the line. ExpiryDateVisibility hides the field for the
                     // same two types.
-                    ExpiryDate = IxdaLorApp.ERPSettingProperty.PurchaseInvoiceViewType == 2 ? null : IxdaLorApp.ERPSettingProperty.PurchaseInvoiceViewType == 4 ? null : PurchaseInvoiceSelectedRow.ExpiryDate;
+                    ExpiryDate = IxdaLorApp.ERPSettingProperty.PurchaseInvoiceViewType == (byte)PurchaseInvoiceViewType.SecondPurchaseInvoiceView ? null : IxdaLorApp.ERPSettingProperty.PurchaseInvoiceViewType == (byte)PurchaseInvoiceViewType.FourdPurchaseInvoiceView ? null : PurchaseInvoiceSelectedRow.ExpiryDate;
                     PiceSaleEditPrice = decimal.Round(PurchaseInvoiceSelectedRow.PiceSalePrice, 3);
                     BoxSaleEditPrice = decimal.Round(PurchaseInvoiceSelectedRow.BoxSalePrice, 3);
                     if (PurchaseInvoiceSelectedRow.IsTwoMeasureUnit)
@@ -507,7 +507,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
         {
             try
             {
-                using (var erp = await cxs.InitializeAsync())
+                using (var erp = await _erpServices.InitializeAsync())
                 {
 
                     // An empty filter string is passed here.
@@ -516,7 +516,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
                     {
                         // When the response is invalid, the message is shown and LockerRows keeps
                         // its previous contents.
-                        cxs.DisplayMessage(response);
+                        _erpServices.DisplayMessage(response);
                         return;
                     }
 
@@ -528,7 +528,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
             {
                 // Failures are logged and not rethrown, so the form stays open even if the locker
                 // list fails to load.
-                cxs.LogError("Item / FilterLockerAsync ", null, ex);
+                _erpServices.LogError("Item / FilterLockerAsync ", null, ex);
             }
         }
         protected void TotelPriceCalculation()
@@ -1116,7 +1116,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
         {
             // The getter depends only on the view-type setting, so whatever the setter stores has
             // no effect on the value read.
-            get { return !(IxdaLorApp.ERPSettingProperty.PurchaseInvoiceViewType == 2) && !(IxdaLorApp.ERPSettingProperty.PurchaseInvoiceViewType == 4); }
+            get { return !(IxdaLorApp.ERPSettingProperty.PurchaseInvoiceViewType == (byte)PurchaseInvoiceViewType.SecondPurchaseInvoiceView) && !(IxdaLorApp.ERPSettingProperty.PurchaseInvoiceViewType == (byte)PurchaseInvoiceViewType.FourdPurchaseInvoiceView); }
             set
             {
                 _isExpiryDateVisibility = value;

@@ -287,7 +287,7 @@ public partial class FormViewModel : NotifyPropertyChanged
     /// </summary>
     private void OrderTabIndex(bool isTwoMeasureUnit)
     {
-        if (Wpf.IxdaLorApp.ERPSettingProperty.PurchaseInvoiceViewType == 1)
+        if (Wpf.IxdaLorApp.ERPSettingProperty.PurchaseInvoiceViewType == (byte)Core.Models.Enums.PurchaseInvoiceViewType.FivetPurchaseInvoiceView)
         {
             if (isTwoMeasureUnit)
             {
@@ -354,7 +354,7 @@ public partial class FormViewModel : NotifyPropertyChanged
     /// <summary>
     /// View types 0 and 5 share one layout.
     /// </summary>
-    private static bool IsFirstLikeView => Wpf.IxdaLorApp.ERPSettingProperty.PurchaseInvoiceViewType == 0 || Wpf.IxdaLorApp.ERPSettingProperty.PurchaseInvoiceViewType == 5;
+    private static bool IsFirstLikeView => Wpf.IxdaLorApp.ERPSettingProperty.PurchaseInvoiceViewType == (byte)Core.Models.Enums.PurchaseInvoiceViewType.FirstPurchaseInvoiceView || Wpf.IxdaLorApp.ERPSettingProperty.PurchaseInvoiceViewType == (byte)Core.Models.Enums.PurchaseInvoiceViewType.SplitPurchaseInvoiceView;
 
     /// <summary>
     /// Lays out the grid columns for the configured view type. Any value other than 0 to 5 leaves
@@ -366,8 +366,8 @@ public partial class FormViewModel : NotifyPropertyChanged
         {
             default:
                 return;
-            case 0:
-            case 5:
+            case (byte)Core.Models.Enums.PurchaseInvoiceViewType.FirstPurchaseInvoiceView:
+            case (byte)Core.Models.Enums.PurchaseInvoiceViewType.SplitPurchaseInvoiceView:
                 ItemBarcodeColumnSpan = 2;
                 ItemBarcodeColumn = 9;
                 BoxSalePriceColumn = 3;
@@ -377,7 +377,7 @@ public partial class FormViewModel : NotifyPropertyChanged
                 PiceSalePriceTabIndex = 0;
                 FirstPurchaseInvoiceViewGrid = true;
                 break;
-            case 1:
+            case (byte)Core.Models.Enums.PurchaseInvoiceViewType.FivetPurchaseInvoiceView:
                 ItemBarcodeColumnSpan = 2;
                 ItemBarcodeColumn = 9;
                 BoxSalePriceColumn = 2;
@@ -389,7 +389,7 @@ public partial class FormViewModel : NotifyPropertyChanged
                 SecondPurchaseInvoiceViewGrid = true;
                 SecondRowHeight = 3;
                 break;
-            case 2:
+            case (byte)Core.Models.Enums.PurchaseInvoiceViewType.SecondPurchaseInvoiceView:
                 MeasureUnit = false;
                 MeasureUnitColumnSpan = 2;
                 ItemBarcodeColumnSpan = 2;
@@ -399,7 +399,7 @@ public partial class FormViewModel : NotifyPropertyChanged
                 SecondRowHeight = 3;
                 SecondPurchaseInvoiceViewGrid = true;
                 break;
-            case 3:
+            case (byte)Core.Models.Enums.PurchaseInvoiceViewType.TherdPurchaseInvoiceView:
                 ItemBarcodeColumnSpan = 2;
                 ItemBarcodeColumn = 9;
                 BoxSalePriceColumn = 5;
@@ -409,7 +409,7 @@ public partial class FormViewModel : NotifyPropertyChanged
                 IsYearMonthDay = false;
                 FirstPurchaseInvoiceViewGrid = true;
                 break;
-            case 4:
+            case (byte)Core.Models.Enums.PurchaseInvoiceViewType.FourdPurchaseInvoiceView:
                 MeasureUnit = false;
                 MeasureUnitColumnSpan = 2;
                 ItemBarcodeColumnSpan = 2;
@@ -491,14 +491,14 @@ public partial class FormViewModel : NotifyPropertyChanged
             }
             return;
         }
-        foreach (PurchaseInvoiceDetailsRow purchaseInvoiceDetailsRow2 in PurchaseInvoiceDetailsRows)
+        foreach (PurchaseInvoiceDetailsRow purchaseInvoiceDetailsRow in PurchaseInvoiceDetailsRows)
         {
-            purchaseInvoiceDetailsRow2.TotallItemPrice = purchaseInvoiceDetailsRow2.Price * purchaseInvoiceDetailsRow2.Quantity;
+            purchaseInvoiceDetailsRow.TotallItemPrice = purchaseInvoiceDetailsRow.Price * purchaseInvoiceDetailsRow.Quantity;
             // Example: a line worth 40 of a 100 total with a reduction of 10 takes 40 / 100 * 10 =
             // 4.
-            purchaseInvoiceDetailsRow2.TotelSingelReduction = purchaseInvoiceDetailsRow2.TotallItemPrice / TotelPurchasePrice * TotelReduction;
-            purchaseInvoiceDetailsRow2.PriceLiby = purchaseInvoiceDetailsRow2.Price * NewExchangeRate - purchaseInvoiceDetailsRow2.Reduction * ((Core.Models.Currencies.InputModel)CurrencieSelectedRow).ExchangeRate / purchaseInvoiceDetailsRow2.Quantity;
-            purchaseInvoiceDetailsRow2.TotallItemPriceLiby = purchaseInvoiceDetailsRow2.Price * purchaseInvoiceDetailsRow2.Quantity * NewExchangeRate - purchaseInvoiceDetailsRow2.Reduction * ((Core.Models.Currencies.InputModel)CurrencieSelectedRow).ExchangeRate;
+            purchaseInvoiceDetailsRow.TotelSingelReduction = purchaseInvoiceDetailsRow.TotallItemPrice / TotelPurchasePrice * TotelReduction;
+            purchaseInvoiceDetailsRow.PriceLiby = purchaseInvoiceDetailsRow.Price * NewExchangeRate - purchaseInvoiceDetailsRow.Reduction * ((Core.Models.Currencies.InputModel)CurrencieSelectedRow).ExchangeRate / purchaseInvoiceDetailsRow.Quantity;
+            purchaseInvoiceDetailsRow.TotallItemPriceLiby = purchaseInvoiceDetailsRow.Price * purchaseInvoiceDetailsRow.Quantity * NewExchangeRate - purchaseInvoiceDetailsRow.Reduction * ((Core.Models.Currencies.InputModel)CurrencieSelectedRow).ExchangeRate;
         }
     }
 
@@ -523,13 +523,13 @@ public partial class FormViewModel : NotifyPropertyChanged
             }
             return;
         }
-        foreach (PurchaseInvoiceDetailsRow purchaseInvoiceDetailsRow2 in PurchaseInvoiceDetailsRows)
+        foreach (PurchaseInvoiceDetailsRow purchaseInvoiceDetailsRow in PurchaseInvoiceDetailsRows)
         {
-            purchaseInvoiceDetailsRow2.TotallItemPrice = purchaseInvoiceDetailsRow2.Price * purchaseInvoiceDetailsRow2.Quantity;
+            purchaseInvoiceDetailsRow.TotallItemPrice = purchaseInvoiceDetailsRow.Price * purchaseInvoiceDetailsRow.Quantity;
             // Example: 40 / 100 * 30 = 12 of expenses on a 40 line.
-            purchaseInvoiceDetailsRow2.Expenses = purchaseInvoiceDetailsRow2.TotallItemPrice / TotelPurchasePrice * TotelExchangeExpenses;
-            purchaseInvoiceDetailsRow2.PriceLiby = purchaseInvoiceDetailsRow2.Price * NewExchangeRate - purchaseInvoiceDetailsRow2.Reduction * ((Core.Models.Currencies.InputModel)CurrencieSelectedRow).ExchangeRate / purchaseInvoiceDetailsRow2.Quantity;
-            purchaseInvoiceDetailsRow2.TotallItemPriceLiby = purchaseInvoiceDetailsRow2.Price * purchaseInvoiceDetailsRow2.Quantity * NewExchangeRate - purchaseInvoiceDetailsRow2.Reduction * ((Core.Models.Currencies.InputModel)CurrencieSelectedRow).ExchangeRate;
+            purchaseInvoiceDetailsRow.Expenses = purchaseInvoiceDetailsRow.TotallItemPrice / TotelPurchasePrice * TotelExchangeExpenses;
+            purchaseInvoiceDetailsRow.PriceLiby = purchaseInvoiceDetailsRow.Price * NewExchangeRate - purchaseInvoiceDetailsRow.Reduction * ((Core.Models.Currencies.InputModel)CurrencieSelectedRow).ExchangeRate / purchaseInvoiceDetailsRow.Quantity;
+            purchaseInvoiceDetailsRow.TotallItemPriceLiby = purchaseInvoiceDetailsRow.Price * purchaseInvoiceDetailsRow.Quantity * NewExchangeRate - purchaseInvoiceDetailsRow.Reduction * ((Core.Models.Currencies.InputModel)CurrencieSelectedRow).ExchangeRate;
         }
     }
 
@@ -554,14 +554,14 @@ public partial class FormViewModel : NotifyPropertyChanged
             }
             return;
         }
-        foreach (PurchaseInvoiceDetailsRow purchaseInvoiceDetailsRow2 in PurchaseInvoiceDetailsRows)
+        foreach (PurchaseInvoiceDetailsRow purchaseInvoiceDetailsRow in PurchaseInvoiceDetailsRows)
         {
-            purchaseInvoiceDetailsRow2.TotallItemPrice = purchaseInvoiceDetailsRow2.Price * purchaseInvoiceDetailsRow2.Quantity;
+            purchaseInvoiceDetailsRow.TotallItemPrice = purchaseInvoiceDetailsRow.Price * purchaseInvoiceDetailsRow.Quantity;
             // Unlike the spread, this branch leaves the line's own Reduction out of the subtracted
             // amount.
-            purchaseInvoiceDetailsRow2.TotelSingelReduction -= purchaseInvoiceDetailsRow2.TotallItemPrice / TotelPurchasePrice * TotelReduction;
-            purchaseInvoiceDetailsRow2.PriceLiby = purchaseInvoiceDetailsRow2.Price * NewExchangeRate - purchaseInvoiceDetailsRow2.Reduction * ((Core.Models.Currencies.InputModel)CurrencieSelectedRow).ExchangeRate / purchaseInvoiceDetailsRow2.Quantity;
-            purchaseInvoiceDetailsRow2.TotallItemPriceLiby = purchaseInvoiceDetailsRow2.Price * purchaseInvoiceDetailsRow2.Quantity * NewExchangeRate - purchaseInvoiceDetailsRow2.Reduction * ((Core.Models.Currencies.InputModel)CurrencieSelectedRow).ExchangeRate;
+            purchaseInvoiceDetailsRow.TotelSingelReduction -= purchaseInvoiceDetailsRow.TotallItemPrice / TotelPurchasePrice * TotelReduction;
+            purchaseInvoiceDetailsRow.PriceLiby = purchaseInvoiceDetailsRow.Price * NewExchangeRate - purchaseInvoiceDetailsRow.Reduction * ((Core.Models.Currencies.InputModel)CurrencieSelectedRow).ExchangeRate / purchaseInvoiceDetailsRow.Quantity;
+            purchaseInvoiceDetailsRow.TotallItemPriceLiby = purchaseInvoiceDetailsRow.Price * purchaseInvoiceDetailsRow.Quantity * NewExchangeRate - purchaseInvoiceDetailsRow.Reduction * ((Core.Models.Currencies.InputModel)CurrencieSelectedRow).ExchangeRate;
         }
     }
 
@@ -586,12 +586,12 @@ public partial class FormViewModel : NotifyPropertyChanged
             }
             return;
         }
-        foreach (PurchaseInvoiceDetailsRow purchaseInvoiceDetailsRow2 in PurchaseInvoiceDetailsRows)
+        foreach (PurchaseInvoiceDetailsRow purchaseInvoiceDetailsRow in PurchaseInvoiceDetailsRows)
         {
-            purchaseInvoiceDetailsRow2.TotallItemPrice = purchaseInvoiceDetailsRow2.Price * purchaseInvoiceDetailsRow2.Quantity;
-            purchaseInvoiceDetailsRow2.Expenses = purchaseInvoiceDetailsRow2.TotallItemPrice / TotelPurchasePrice * TotelExchangeExpenses;
-            purchaseInvoiceDetailsRow2.PriceLiby = purchaseInvoiceDetailsRow2.Price * NewExchangeRate - purchaseInvoiceDetailsRow2.Reduction * ((Core.Models.Currencies.InputModel)CurrencieSelectedRow).ExchangeRate / purchaseInvoiceDetailsRow2.Quantity;
-            purchaseInvoiceDetailsRow2.TotallItemPriceLiby = purchaseInvoiceDetailsRow2.Price * purchaseInvoiceDetailsRow2.Quantity * NewExchangeRate - purchaseInvoiceDetailsRow2.Reduction * ((Core.Models.Currencies.InputModel)CurrencieSelectedRow).ExchangeRate;
+            purchaseInvoiceDetailsRow.TotallItemPrice = purchaseInvoiceDetailsRow.Price * purchaseInvoiceDetailsRow.Quantity;
+            purchaseInvoiceDetailsRow.Expenses = purchaseInvoiceDetailsRow.TotallItemPrice / TotelPurchasePrice * TotelExchangeExpenses;
+            purchaseInvoiceDetailsRow.PriceLiby = purchaseInvoiceDetailsRow.Price * NewExchangeRate - purchaseInvoiceDetailsRow.Reduction * ((Core.Models.Currencies.InputModel)CurrencieSelectedRow).ExchangeRate / purchaseInvoiceDetailsRow.Quantity;
+            purchaseInvoiceDetailsRow.TotallItemPriceLiby = purchaseInvoiceDetailsRow.Price * purchaseInvoiceDetailsRow.Quantity * NewExchangeRate - purchaseInvoiceDetailsRow.Reduction * ((Core.Models.Currencies.InputModel)CurrencieSelectedRow).ExchangeRate;
         }
     }
 
@@ -656,18 +656,18 @@ public partial class FormViewModel : NotifyPropertyChanged
     public async Task LoadAsync()
     {
         await FilterLockerAsync();
-        if (!cxs.IsSessionOpen())
+        if (!_erpServices.IsSessionOpen())
         {
             return;
         }
         try
         {
-            using Wpf.IxdaLorApp.ERPApp app = await cxs.InitializeAsync(doBaseChecks: false);
+            using Wpf.IxdaLorApp.ERPApp app = await _erpServices.InitializeAsync(doBaseChecks: false);
             Response<PreloadModel> preloadResponse = await app.PurchaseInvoice.PreloadAsync();
             // On a failed preload the lists keep whatever they held before.
             if (!preloadResponse.IsValid)
             {
-                cxs.DisplayMessage(preloadResponse);
+                _erpServices.DisplayMessage(preloadResponse);
                 return;
             }
             PaymentMethodsRows.Replace(preloadResponse.Model.PaymentMethods.ToCustomGrids());
@@ -697,7 +697,7 @@ public partial class FormViewModel : NotifyPropertyChanged
         catch (Exception ex)
         {
             // Exceptions are logged only. No message is shown to the user.
-            cxs.LogError("PurchaseInvoice / LoadAsync ", null, ex);
+            _erpServices.LogError("PurchaseInvoice / LoadAsync ", null, ex);
         }
     }
 
@@ -705,18 +705,18 @@ public partial class FormViewModel : NotifyPropertyChanged
     {
         try
         {
-            using Wpf.IxdaLorApp.ERPApp app = await cxs.InitializeAsync(doBaseChecks: false);
+            using Wpf.IxdaLorApp.ERPApp app = await _erpServices.InitializeAsync(doBaseChecks: false);
             Response<IEnumerable<KeyValuePair>> keyValuePairs = await app.PurchaseExpense.GetExpensesAsync();
             if (!keyValuePairs.IsValid)
             {
-                cxs.DisplayMessage(keyValuePairs);
+                _erpServices.DisplayMessage(keyValuePairs);
                 return;
             }
             ExpenseRows.Replace(keyValuePairs.Model);
         }
         catch (Exception ex)
         {
-            cxs.LogError("PurchaseInvoice / GetExpensesByClassification ", null, ex);
+            _erpServices.LogError("PurchaseInvoice / GetExpensesByClassification ", null, ex);
         }
     }
 
@@ -728,22 +728,22 @@ public partial class FormViewModel : NotifyPropertyChanged
     {
         if (AcountSelectedRow == null)
         {
-            cxs.DisplayMessage(Messages.SelectAccount);
+            _erpServices.DisplayMessage(Messages.SelectAccount);
             return false;
         }
         if (CurrencieSelectedRow == null)
         {
-            cxs.DisplayMessage(Messages.SelectCurrencies);
+            _erpServices.DisplayMessage(Messages.SelectCurrencies);
             return false;
         }
         if (InventorySelectedRow == null)
         {
-            cxs.DisplayMessage(Messages.SelectInventory);
+            _erpServices.DisplayMessage(Messages.SelectInventory);
             return false;
         }
         if (PaymentMethodSelectedRow == null)
         {
-            cxs.DisplayMessage(Messages.SelectPaymentMethod);
+            _erpServices.DisplayMessage(Messages.SelectPaymentMethod);
             return false;
         }
         return true;
@@ -829,15 +829,15 @@ public partial class FormViewModel : NotifyPropertyChanged
         var id = IdempotentId;
         if (Id == default(Guid))
         {
-            await cxs.SafeExcuteAsync(CreateAsync, id);
+            await _erpServices.SafeExcuteAsync(CreateAsync, id);
         }
         else if (Id != default(Guid) && Certified)
         {
-            await cxs.SafeExcuteAsync(EditAsync, id);
+            await _erpServices.SafeExcuteAsync(EditAsync, id);
         }
         else if (Id != default(Guid) && !Certified)
         {
-            await cxs.SafeExcuteAsync(EditSaveUnCertifiedAsync, id);
+            await _erpServices.SafeExcuteAsync(EditSaveUnCertifiedAsync, id);
         }
     }
 }

@@ -46,7 +46,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
         public async Task GetPriceByMeasureUnitIdAndItemId()
         {
             if (ItemSelectedRow is null) return;
-            using (ERPApp app = await cxs.InitializeAsync(isDisplayModal: false))
+            using (ERPApp app = await _erpServices.InitializeAsync(isDisplayModal: false))
             {
                 // The selection is checked again after the await because it can be cleared while
                 // the app context is being initialised.
@@ -60,7 +60,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
                     var response = await app.PurchaseInvoice.GetPricesMeasureUnitsByItemId(ItemSelectedRow.Item.Key);
                     if (!response.IsValid)
                     {
-                        cxs.DisplayMessage(response);
+                        _erpServices.DisplayMessage(response);
                         return;
                     }
 
@@ -83,7 +83,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
                         }
                         if (!response.IsValid)
                         {
-                            cxs.DisplayMessage(response);
+                            _erpServices.DisplayMessage(response);
                             return;
                         }
                         this.BoxSalePrice = response.Model.BoxSalePrice;
@@ -185,13 +185,13 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
                 await this.LoadAsync();
 
                 Response<Core.Models.PurchaseInvoices.CustemExtendOutputModel> response;
-                using (ERPApp app = await cxs.InitializeAsync(isDisplayModal: false))
+                using (ERPApp app = await _erpServices.InitializeAsync(isDisplayModal: false))
                 {
                     response = await app.PurchaseInvoice.GetExtendPurchaseWithDetailsById(id);
                 }
                 if (!response.IsValid)
                 {
-                    cxs.DisplayMessage(response);
+                    _erpServices.DisplayMessage(response);
                     return;
                 }
                 // If the saved account is not in the loaded list, it is added, so the selection
@@ -253,7 +253,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
             catch (Exception ex)
             {
 
-                cxs.LogError("PurchaseInvoice / FormViewModel / GetExtendPurchaseWithDetailsById ", ItemSelectedRow, ex);
+                _erpServices.LogError("PurchaseInvoice / FormViewModel / GetExtendPurchaseWithDetailsById ", ItemSelectedRow, ex);
             }
         }
 
@@ -306,7 +306,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
         /// </summary>
         protected async Task ImportInvoiceAsync()
         {
-            string filePath = cxs.ShowEmportDiloge();
+            string filePath = _erpServices.ShowEmportDiloge();
             ExcelWorksheet workSheet = _exportImportExecl.UploadExcel(filePath);
             if (workSheet is null) return;
 
@@ -357,7 +357,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
             // Reports how many detail rows the invoice now holds against the number of sheet rows
             // read. Rows that were already in the list before the import are included in that
             // count.
-            cxs.DisplayMessage(string.Format(Core.Resources.Messages.VlidQuantityRow, PurchaseInvoiceDetailsRows.Count().ToString(), totalRows.ToString()));
+            _erpServices.DisplayMessage(string.Format(Core.Resources.Messages.VlidQuantityRow, PurchaseInvoiceDetailsRows.Count().ToString(), totalRows.ToString()));
         }
 
         /// <summary>
@@ -397,7 +397,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
                 {
                     // Declining the replacement skips only this line and leaves the existing one
                     // unchanged.
-                    if (!cxs.Confirm(Messages.ReplaceItemInList))
+                    if (!_erpServices.Confirm(Messages.ReplaceItemInList))
                     {
                         return;
                     }
@@ -443,7 +443,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
             try
             {
                 Response<MeasureUnitWQuntityModel> response;
-                using (ERPApp app = await cxs.InitializeAsync(isDisplayModal: false))
+                using (ERPApp app = await _erpServices.InitializeAsync(isDisplayModal: false))
                 {
                     response = await app.PurchaseInvoice.GetItemByBarCodeAsync(itemBarcode);
                 }
@@ -463,7 +463,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
             catch (Exception ex)
             {
 
-                cxs.LogError("PurchaseInvoice / FormViewModel / GetItemByBarCodeFromExcelAsync ", ItemBarcode, ex);
+                _erpServices.LogError("PurchaseInvoice / FormViewModel / GetItemByBarCodeFromExcelAsync ", ItemBarcode, ex);
                 return false;
             }
         }
@@ -472,7 +472,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
         {
             try
             {
-                using (ERPApp app = await cxs.InitializeAsync(isDisplayModal: false))
+                using (ERPApp app = await _erpServices.InitializeAsync(isDisplayModal: false))
                 {
                     var response = await app.PurchaseInvoice.GetItemMeasureUnitsByItemIdAsync(id);
                     if (!response.IsValid)
@@ -499,7 +499,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
             catch (Exception ex)
             {
 
-                cxs.LogError("PurchaseInvoice / GetItemMeasureUnitFromExcelAsync ", null, ex);
+                _erpServices.LogError("PurchaseInvoice / GetItemMeasureUnitFromExcelAsync ", null, ex);
 
                 return false;
             }
@@ -557,7 +557,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
             alertInPurchase = false;
             // The number is set to 0 above and then refreshed from the last saved invoice number.
             await GetLastInvoiceNumberAsync();
-            cxs.ClearErrors();
+            _erpServices.ClearErrors();
         }
 
         /// <summary>

@@ -62,7 +62,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
                 // new row replaces the matching one, and declining leaves the list unchanged.
                 if (IsSameDetailRow(purchaseInvoiceDetailsRow, NewPurchaseInvoiceDetailsRow))
                 {
-                    if (!cxs.Confirm(Messages.ReplaceItemInList))
+                    if (!_erpServices.Confirm(Messages.ReplaceItemInList))
                         return;
                     // The new row is added at the end in place of the removed one, which moves it
                     // to the end of the list.
@@ -112,9 +112,9 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
             // Serial numbers start at 1 and follow the current order of the list, so removing or
             // replacing rows calls for numbering them again.
             int count = 1;
-            foreach (PurchaseInvoiceDetailsRow pidr in PurchaseInvoiceDetailsRows)
+            foreach (PurchaseInvoiceDetailsRow detailRow in PurchaseInvoiceDetailsRows)
             {
-                pidr.SerialNumber = count++;
+                detailRow.SerialNumber = count++;
             }
             // Nothing here awaits real work; the method only keeps the async signature its callers
             // expect.
@@ -135,15 +135,15 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
                 // 1000; each attempt opens its own app scope for the existence check.
                 for (int Count = 1; Count < maxAttempts; Count++)
                 {
-                    string barcode = cxs.GenerateUniqueRandomNumbers();
-                    using (ERPApp app = await cxs.InitializeAsync())
+                    string barcode = _erpServices.GenerateUniqueRandomNumbers();
+                    using (ERPApp app = await _erpServices.InitializeAsync())
                     {
                         Response<bool> IsBarcodeExist = await app.Item.IsBarcodeExistAsync(barcode);
                         // A failed lookup ends the search at once, as it cannot prove the barcode
                         // is unused.
                         if (!IsBarcodeExist.IsValid)
                         {
-                            cxs.DisplayMessage(IsBarcodeExist);
+                            _erpServices.DisplayMessage(IsBarcodeExist);
 
                             return;
 
@@ -161,12 +161,12 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
 
                 // Every attempt hit an existing barcode, so the field is cleared to keep a used
                 // barcode out of it.
-                cxs.DisplayMessage(Messages.PleaseTryAgainOrChangeNumberOfBarcode);
+                _erpServices.DisplayMessage(Messages.PleaseTryAgainOrChangeNumberOfBarcode);
                 this.ItemBarcode = "";
             }
             catch (Exception ex)
             {
-                cxs.LogError($"PurchaseInvoice / GenerateBarcodeCommandAsync ", null, ex);
+                _erpServices.LogError($"PurchaseInvoice / GenerateBarcodeCommandAsync ", null, ex);
 
             }
 
@@ -188,20 +188,20 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
                 CanExcute = false;
                 if (Id == default)
                 {
-                    cxs.DisplayMessage(Messages.SelectPurchaseInvoice);
+                    _erpServices.DisplayMessage(Messages.SelectPurchaseInvoice);
                     return;
                 }
                 if (!EnsureInvoiceHeaderComplete())
                     return;
 
                 if (TotelExchangeExpenses > decimal.Zero)
-                    if (!cxs.Confirm(Messages.ExpensesWillBeDeductedFromThePaymentMethod)) return;
+                    if (!_erpServices.Confirm(Messages.ExpensesWillBeDeductedFromThePaymentMethod)) return;
                 model = BuildEditModel(true);
 
-                using (ERPApp app = await cxs.InitializeAsync())
+                using (ERPApp app = await _erpServices.InitializeAsync())
                 {
                     Response response = await app.PurchaseInvoice.Update(Id, model);
-                    cxs.DisplayMessage(response);
+                    _erpServices.DisplayMessage(response);
                     if (!response.IsValid)
                         return;
                     if (IsPrint)
@@ -223,7 +223,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
 
                 // The model is logged with the error; it is still empty if the failure happened
                 // before it was built.
-                cxs.LogError($"PurchaseInvoices / EditAsync ", model, ex);
+                _erpServices.LogError($"PurchaseInvoices / EditAsync ", model, ex);
             }
             finally
             {
@@ -243,20 +243,20 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
                 CanExcute = false;
                 if (Id == default)
                 {
-                    cxs.DisplayMessage(Messages.SelectPurchaseInvoice);
+                    _erpServices.DisplayMessage(Messages.SelectPurchaseInvoice);
                     return;
                 }
                 if (!EnsureInvoiceHeaderComplete())
                     return;
 
                 if (TotelExchangeExpenses > decimal.Zero)
-                    if (!cxs.Confirm(Messages.ExpensesWillBeDeductedFromThePaymentMethod)) return;
+                    if (!_erpServices.Confirm(Messages.ExpensesWillBeDeductedFromThePaymentMethod)) return;
                 model = BuildEditModel(true);
 
-                using (ERPApp app = await cxs.InitializeAsync())
+                using (ERPApp app = await _erpServices.InitializeAsync())
                 {
                     Response response = await app.PurchaseInvoice.EditSaveUnCertifiedAsync(Id, model);
-                    cxs.DisplayMessage(response);
+                    _erpServices.DisplayMessage(response);
                     if (!response.IsValid)
                         return;
                     if (IsPrint)
@@ -275,7 +275,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
             catch (Exception ex)
             {
 
-                cxs.LogError($"PurchaseInvoices / EditSaveUnCertifiedAsync ", model, ex);
+                _erpServices.LogError($"PurchaseInvoices / EditSaveUnCertifiedAsync ", model, ex);
             }
             finally
             {
@@ -296,56 +296,56 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
                 CanExcute = false;
                 if (Id == default)
                 {
-                    cxs.DisplayMessage(Messages.SelectPurchaseInvoice);
+                    _erpServices.DisplayMessage(Messages.SelectPurchaseInvoice);
                     return;
                 }
                 if (AcountSelectedRow == null)
                 {
-                    cxs.DisplayMessage(Messages.SelecteSupplierAccounts);
+                    _erpServices.DisplayMessage(Messages.SelecteSupplierAccounts);
                     return;
                 }
                 if (CurrencieSelectedRow == null)
                 {
-                    cxs.DisplayMessage(Messages.SelectCurrencies);
+                    _erpServices.DisplayMessage(Messages.SelectCurrencies);
                     return;
                 }
                 if (InventorySelectedRow == null)
                 {
-                    cxs.DisplayMessage(Messages.SelectInventory);
+                    _erpServices.DisplayMessage(Messages.SelectInventory);
                     return;
                 }
                 if (PaymentMethodSelectedRow == null)
                 {
-                    cxs.DisplayMessage(Messages.SelectPaymentMethod);
+                    _erpServices.DisplayMessage(Messages.SelectPaymentMethod);
                     return;
                 }
                 // The invoice-level reduction may not exceed what is left after the line
                 // reductions, e.g. a price of 1000 with 200 of line reductions allows at most 800.
                 if (TotelReduction > TotelPurchasePrice - TotelPurchaseReduction)
                 {
-                    cxs.DisplayMessage(Messages.TotelReductionMustBelessThanTotelPrice);
+                    _erpServices.DisplayMessage(Messages.TotelReductionMustBelessThanTotelPrice);
                     return;
                 }
                 if (PurchaseInvoiceDetailsRows.Count < 1)
                 {
-                    cxs.DisplayMessage(Messages.TheInvoiceWasEmpty);
+                    _erpServices.DisplayMessage(Messages.TheInvoiceWasEmpty);
                     return;
                 }
                 if (PaidValue > TotalPurchaseNetLiby)
                 {
-                    cxs.DisplayMessage(Messages.TotelPaidValueMustBelessThanItemTotelNet);
+                    _erpServices.DisplayMessage(Messages.TotelPaidValueMustBelessThanItemTotelNet);
                     return;
                 }
                 // A deferred invoice that is fully paid is refused; the paid value must be below
                 // the net total for that payment type.
                 if (PaidValue > decimal.Zero && PaidValue == TotalPurchaseNetLiby && Type == PaymentType.Delayed)
                 {
-                    cxs.DisplayMessage(Messages.PaidvalueEqualTotelPriceAndClassificationDeleaed);
+                    _erpServices.DisplayMessage(Messages.PaidvalueEqualTotelPriceAndClassificationDeleaed);
                     return;
                 }
                 if (PurchaseInvoiceDetailsRows.Any(p => p.Net < decimal.Zero))
                 {
-                    cxs.DisplayMessage(Messages.AllOfItemValueMustBeEqulOrMoreThanZero);
+                    _erpServices.DisplayMessage(Messages.AllOfItemValueMustBeEqulOrMoreThanZero);
                     return;
                 }
                 // The total is rounded to three decimals and its text length capped at 15
@@ -353,14 +353,14 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
                 // characters and is rejected.
                 if (decimal.Round(TotelPurchasePriceee, 3).ToString().Length > 15)
                 {
-                    cxs.DisplayMessage(Messages.TotalPurshaseShouldLessThan15);
+                    _erpServices.DisplayMessage(Messages.TotalPurshaseShouldLessThan15);
                     return;
                 }
                 #region EditModel
                 // The user must confirm that exchange expenses will be charged to the payment
                 // method; declining ends the save with nothing sent.
                 if (TotelExchangeExpenses > decimal.Zero)
-                    if (!cxs.Confirm(Messages.ExpensesWillBeDeductedFromThePaymentMethod)) return;
+                    if (!_erpServices.Confirm(Messages.ExpensesWillBeDeductedFromThePaymentMethod)) return;
 
 
                 model.AccountId = AcountSelectedRow.Key;
@@ -398,7 +398,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
                 model.Date = combined;
                 #endregion
                 Response<(Guid, List<IxdaLor.ERP.Core.Models.PurchaseInvoicedetails.CustemExtendOutputModel>)> response;
-                using (ERPApp app = await cxs.InitializeAsync())
+                using (ERPApp app = await _erpServices.InitializeAsync())
                 {
 
                     // The lines are replaced with the ones the server returns, so they carry the
@@ -412,7 +412,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
             catch (Exception ex)
             {
 
-                cxs.LogError($"PurchaseInvoices / EditUncertifiedAsync ", model, ex);
+                _erpServices.LogError($"PurchaseInvoices / EditUncertifiedAsync ", model, ex);
             }
             finally
             {
@@ -430,13 +430,13 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
                 // end; if an exception is thrown part way, it stays set.
                 erditLoded = true;
                 await LoadAsync();
-                using (ERPApp app = await cxs.InitializeAsync())
+                using (ERPApp app = await _erpServices.InitializeAsync())
                 {
                     response = await app.PurchaseInvoice.GetExtendPurchaseWithDetailsById(id);
                 }
                 if (!response.IsValid)
                 {
-                    cxs.DisplayMessage(response);
+                    _erpServices.DisplayMessage(response);
                     return;
                 }
                 // A certified invoice already posted its unpaid remainder, e.g. total 1000 and
@@ -510,7 +510,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
             catch (Exception ex)
             {
 
-                cxs.LogError($"PurchaseInvoice / FormViewModel / GetEditExtendPurchaseWithDetailsById ", ItemSelectedRow, ex);
+                _erpServices.LogError($"PurchaseInvoice / FormViewModel / GetEditExtendPurchaseWithDetailsById ", ItemSelectedRow, ex);
             }
 
         }

@@ -21,11 +21,11 @@ public partial class FormViewModel : NotifyPropertyChanged
 
         try
         {
-            using var cxsApp = await cxs.InitializeAsync();
+            using var cxsApp = await _erpServices.InitializeAsync();
             var Responce = await cxsApp.PurchaseInvoice.AddDetailLineForCertifiedInvoiceAsync(Id, row.ToModelInvoce());
             if (!Responce.IsValid)
             {
-                cxs.DisplayMessage(Responce);
+                _erpServices.DisplayMessage(Responce);
                 // When the add is rejected or throws, the row is taken out of the grid and the
                 // totals are worked out again, so the screen matches the saved invoice.
                 await RollbackAddedDetailUiStateAsync(row);
@@ -39,7 +39,7 @@ public partial class FormViewModel : NotifyPropertyChanged
         }
         catch (Exception e)
         {
-            cxs.LogError("PurchaseInvoice / AddDetailLineForCertifiedInvoiceAsync ", row, e);
+            _erpServices.LogError("PurchaseInvoice / AddDetailLineForCertifiedInvoiceAsync ", row, e);
             await RollbackAddedDetailUiStateAsync(row);
             return false;
         }
@@ -83,7 +83,7 @@ public partial class FormViewModel : NotifyPropertyChanged
     {
         if (PurchaseInvoiceSelectedRow == null)
         {
-            cxs.DisplayMessage(Messages.SelectRowToSplit);
+            _erpServices.DisplayMessage(Messages.SelectRowToSplit);
             return false;
         }
 
@@ -98,7 +98,7 @@ public partial class FormViewModel : NotifyPropertyChanged
         var row = PurchaseInvoiceSelectedRow;
         if (row == null)
         {
-            cxs.DisplayMessage(Messages.SelectRowToSplit);
+            _erpServices.DisplayMessage(Messages.SelectRowToSplit);
             return;
         }
 
@@ -107,13 +107,13 @@ public partial class FormViewModel : NotifyPropertyChanged
         // is not zero before the division.
         if (SplitQuantity <= decimal.Zero || SplitQuantity >= row.Quantity)
         {
-            cxs.DisplayMessage(Messages.SplitQuantityMustBeLessThanRow);
+            _erpServices.DisplayMessage(Messages.SplitQuantityMustBeLessThanRow);
             return;
         }
 
         if (SplitPrice <= decimal.Zero)
         {
-            cxs.DisplayMessage(Messages.SplitPriceMustBeGreaterThanZero);
+            _erpServices.DisplayMessage(Messages.SplitPriceMustBeGreaterThanZero);
             return;
         }
 
@@ -121,7 +121,7 @@ public partial class FormViewModel : NotifyPropertyChanged
         // new price has to differ.
         if (SplitPrice == row.Price)
         {
-            cxs.DisplayMessage(Messages.SplitPriceMustDifferFromRow);
+            _erpServices.DisplayMessage(Messages.SplitPriceMustDifferFromRow);
             return;
         }
 
@@ -246,13 +246,13 @@ public partial class FormViewModel : NotifyPropertyChanged
     {
         if (PurchaseInvoiceSelectedRow == null)
         {
-            cxs.DisplayMessage(Messages.SelectItem);
+            _erpServices.DisplayMessage(Messages.SelectItem);
             return;
         }
 
         // When the user declines, the selection is reset to the last row instead of staying on the
         // row that was offered for removal.
-        if (!cxs.Confirm(Messages.RemoveItemInList))
+        if (!_erpServices.Confirm(Messages.RemoveItemInList))
         {
             SetSelectedRow();
             return;
@@ -281,18 +281,17 @@ public partial class FormViewModel : NotifyPropertyChanged
     {
         if (PurchaseExpenseSelectedRow == null)
         {
-            cxs.DisplayMessage(Messages.SelectExpense);
+            _erpServices.DisplayMessage(Messages.SelectExpense);
             return;
         }
 
-        if (!cxs.Confirm(Messages.RemoveExpenseList))
+        if (!_erpServices.Confirm(Messages.RemoveExpenseList))
             return;
 
         // The running expense total is lowered before the row is removed, while the selected row
         // is still available to read.
         TotelExchangeExpenses -= PurchaseExpenseSelectedRow.Value;
-        var removePurchaseExpenseSelectedRow = PurchaseExpenseSelectedRow;
-        PurchaseExpenseGridRows.Remove(removePurchaseExpenseSelectedRow);
+        PurchaseExpenseGridRows.Remove(PurchaseExpenseSelectedRow);
         await ClearNewPurchaseExpenseAsync();
     }
 
@@ -309,7 +308,7 @@ public partial class FormViewModel : NotifyPropertyChanged
     {
         if (PurchaseInvoiceSelectedRow == null)
         {
-            cxs.DisplayMessage(Messages.SelectItem);
+            _erpServices.DisplayMessage(Messages.SelectItem);
             return;
         }
 
@@ -322,7 +321,7 @@ public partial class FormViewModel : NotifyPropertyChanged
     {
         if (PurchaseInvoiceSelectedRow == null)
         {
-            cxs.DisplayMessage(Messages.SelectItem);
+            _erpServices.DisplayMessage(Messages.SelectItem);
             return;
         }
 
@@ -339,14 +338,14 @@ public partial class FormViewModel : NotifyPropertyChanged
     {
         if (PurchaseInvoiceSelectedRow == null)
         {
-            cxs.DisplayMessage(Messages.SelectItem);
+            _erpServices.DisplayMessage(Messages.SelectItem);
             return;
         }
 
         // A price of zero is accepted here. Only a negative price is refused.
         if (EditPrice < decimal.Zero)
         {
-            cxs.DisplayMessage(Messages.EditPriceMostBeMoreThanZero);
+            _erpServices.DisplayMessage(Messages.EditPriceMostBeMoreThanZero);
             IsEditPrice = false;
             return;
         }
@@ -365,14 +364,14 @@ public partial class FormViewModel : NotifyPropertyChanged
     {
         if (PurchaseInvoiceSelectedRow == null)
         {
-            cxs.DisplayMessage(Messages.SelectItem);
+            _erpServices.DisplayMessage(Messages.SelectItem);
             return;
         }
 
         // The quantity must be strictly positive, unlike the price check, which allows zero.
         if (EditQuantity <= decimal.Zero)
         {
-            cxs.DisplayMessage(Messages.EditQuantityMostBeMoreThanZero);
+            _erpServices.DisplayMessage(Messages.EditQuantityMostBeMoreThanZero);
             IsEditQuantity = false;
             return;
         }
@@ -391,13 +390,13 @@ public partial class FormViewModel : NotifyPropertyChanged
     {
         if (ExpenseCurrencieSelectedRow == null)
         {
-            cxs.DisplayMessage(Messages.SelectCurrencies);
+            _erpServices.DisplayMessage(Messages.SelectCurrencies);
             return;
         }
 
         if (ExpenseSelectedRow == null)
         {
-            cxs.DisplayMessage(Messages.SelectExpense);
+            _erpServices.DisplayMessage(Messages.SelectExpense);
             return;
         }
 
@@ -409,7 +408,7 @@ public partial class FormViewModel : NotifyPropertyChanged
 
         if (!await _validation.IsCorrectAsync(NewPurchaseExpenseGridRow))
         {
-            cxs.DisplayMessage(_validation.Response);
+            _erpServices.DisplayMessage(_validation.Response);
             return;
         }
 
@@ -419,7 +418,7 @@ public partial class FormViewModel : NotifyPropertyChanged
         {
             if (existItem.Expense.Key == NewPurchaseExpenseGridRow.Expense.Key)
             {
-                if (!cxs.Confirm(Messages.ReplaceExpenseInList))
+                if (!_erpServices.Confirm(Messages.ReplaceExpenseInList))
                     return;
 
                 TotelExchangeExpenses -= existItem.Value;
@@ -452,7 +451,7 @@ public partial class FormViewModel : NotifyPropertyChanged
         try
         {
             Response<IEnumerable<MeasureUnitWQuntityModelCostom>> ModelResponce;
-            using (var App = await cxs.InitializeAsync())
+            using (var App = await _erpServices.InitializeAsync())
             {
                 ModelResponce = await App.PurchaseInvoice.GetItemByIdAsync(ItemId);
             }
@@ -501,7 +500,7 @@ public partial class FormViewModel : NotifyPropertyChanged
         }
         catch (Exception e)
         {
-            cxs.LogError("PurchaseInvoice / FormViewModel / GetItemByBarCodeAsync ", ItemBarcode, e);
+            _erpServices.LogError("PurchaseInvoice / FormViewModel / GetItemByBarCodeAsync ", ItemBarcode, e);
             return false;
         }
     }
@@ -518,7 +517,7 @@ public partial class FormViewModel : NotifyPropertyChanged
         try
         {
             Response<IEnumerable<MeasureUnitWQuntityModelCostom>> ModelResponce;
-            using (var App = await cxs.InitializeAsync())
+            using (var App = await _erpServices.InitializeAsync())
             {
                 ModelResponce = await App.PurchaseInvoice.GetProductByIdAsync(ItemId);
             }
@@ -553,7 +552,7 @@ public partial class FormViewModel : NotifyPropertyChanged
         }
         catch (Exception e)
         {
-            cxs.LogError("PurchaseInvoice / FormViewModel / GetItemByBarCodeAsync ", ItemBarcode, e);
+            _erpServices.LogError("PurchaseInvoice / FormViewModel / GetItemByBarCodeAsync ", ItemBarcode, e);
             return false;
         }
     }
