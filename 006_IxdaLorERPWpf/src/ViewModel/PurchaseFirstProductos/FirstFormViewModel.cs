@@ -478,7 +478,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseFirstProductos
                 NotifyProfitPercentage();
                 // In view type 0 the piece price drives the box price. The product is not rounded
                 // here.
-                if (ERPSettingProperty.PurchaseInvoiceViewType == 0 && QuantityOfPice > 0)
+                if (ERPSettingProperty.PurchaseInvoiceViewType == (byte)Core.Models.Enums.PurchaseInvoiceViewType.FirstPurchaseInvoiceView && QuantityOfPice > 0)
                 {
                     BoxSalePrice = PiceSalePrice * QuantityOfPice;
                 }
@@ -493,7 +493,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseFirstProductos
                 NotifyProfitPercentage();
                 // In view type 1 the box price drives the piece price. A box price of zero leaves
                 // the piece price as it is.
-                if (ERPSettingProperty.PurchaseInvoiceViewType == 1 && QuantityOfPice > 0 && BoxSalePrice > 0)
+                if (ERPSettingProperty.PurchaseInvoiceViewType == (byte)Core.Models.Enums.PurchaseInvoiceViewType.FivetPurchaseInvoiceView && QuantityOfPice > 0 && BoxSalePrice > 0)
                 {
                     PiceSalePrice = DerivePicePriceFromBox(BoxSalePrice, QuantityOfPice);
                 }

@@ -1047,7 +1047,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseFirstProductos
         {
             get
             {
-                return IxdaLorApp.ERPSettingProperty.PurchaseInvoiceViewType != 2 && IxdaLorApp.ERPSettingProperty.PurchaseInvoiceViewType != 4;
+                return IxdaLorApp.ERPSettingProperty.PurchaseInvoiceViewType != (byte)Core.Models.Enums.PurchaseInvoiceViewType.SecondPurchaseInvoiceView && IxdaLorApp.ERPSettingProperty.PurchaseInvoiceViewType != (byte)Core.Models.Enums.PurchaseInvoiceViewType.FourdPurchaseInvoiceView;
             }
             set
             {
@@ -1382,7 +1382,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseFirstProductos
         /// </summary>
         private void OrderTabIndex(bool isTwoMeasureUnit)
         {
-            if (IxdaLorApp.ERPSettingProperty.PurchaseInvoiceViewType == 1)
+            if (IxdaLorApp.ERPSettingProperty.PurchaseInvoiceViewType == (byte)Core.Models.Enums.PurchaseInvoiceViewType.FivetPurchaseInvoiceView)
             {
                 if (isTwoMeasureUnit)
                 {
@@ -1406,7 +1406,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseFirstProductos
         {
             switch (IxdaLorApp.ERPSettingProperty.PurchaseInvoiceViewType)
             {
-                case 0:
+                case (byte)Core.Models.Enums.PurchaseInvoiceViewType.FirstPurchaseInvoiceView:
 
                     ItemBarcodeColumnSpan = 2;
                     ItemBarcodeColumn = 8;
@@ -1417,7 +1417,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseFirstProductos
                     PiceSalePriceTabIndex = 0;
                     FirstPurchaseInvoiceViewGrid = true;
                     break;
-                case 1:
+                case (byte)Core.Models.Enums.PurchaseInvoiceViewType.FivetPurchaseInvoiceView:
 
                     ItemBarcodeColumnSpan = 2;
                     ItemBarcodeColumn = 8;
@@ -1430,7 +1430,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseFirstProductos
                     SecondRowHeight = 3;
                     break;
                 // View types 2 and 4 turn MeasureUnit off, so UnMeasureUnit becomes true.
-                case 2:
+                case (byte)Core.Models.Enums.PurchaseInvoiceViewType.SecondPurchaseInvoiceView:
                     MeasureUnit = false;
                     MeasureUnitColumnSpan = 2;
                     ItemBarcodeColumnSpan = 2;
@@ -1442,7 +1442,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseFirstProductos
                     break;
                 // Only view type 3 shows the separate expiry date field instead of the year, month
                 // and day inputs.
-                case 3:
+                case (byte)Core.Models.Enums.PurchaseInvoiceViewType.TherdPurchaseInvoiceView:
                     ItemBarcodeColumnSpan = 2;
                     ItemBarcodeColumn = 8;
                     BoxSalePriceColumn = 5;
@@ -1454,7 +1454,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseFirstProductos
                     break;
                 // Only view type 4 places the barcode at column 3 and moves the net totals to rows
                 // 2 and 3.
-                case 4:
+                case (byte)Core.Models.Enums.PurchaseInvoiceViewType.FourdPurchaseInvoiceView:
                     MeasureUnit = false;
                     MeasureUnitColumnSpan = 2;
                     ItemBarcodeColumnSpan = 2;

@@ -232,7 +232,7 @@ public partial class FirstFormViewModel : NotifyPropertyChanged
         // selected.
         PurchaseInvoiceSelectedRow.ExpiryDate = ERPSettingProperty.PurchaseInvoiceViewType switch
         {
-            2 or 4 => null,
+            (byte)Core.Models.Enums.PurchaseInvoiceViewType.SecondPurchaseInvoiceView or (byte)Core.Models.Enums.PurchaseInvoiceViewType.FourdPurchaseInvoiceView => null,
             _ => ExpiryDate,
         };
 

@@ -100,7 +100,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseFirstProductos
                     QuantityOfPice = response.Model.QuantityOfPice;
                     // Only view type 1 shows a locker, so only that view looks it up. Other views
                     // clear both the locker selection and its text.
-                    if (Wpf.IxdaLorApp.ERPSettingProperty.PurchaseInvoiceViewType == 1)
+                    if (Wpf.IxdaLorApp.ERPSettingProperty.PurchaseInvoiceViewType == (byte)Core.Models.Enums.PurchaseInvoiceViewType.FivetPurchaseInvoiceView)
                     {
                         if (response.Model.LockerId != null)
                         {
