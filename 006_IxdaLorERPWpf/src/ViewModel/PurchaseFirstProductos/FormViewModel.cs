@@ -718,7 +718,7 @@ public class FormViewModel : NotifyPropertyChanged
     {
         // View type 2 shows the split expiry date fields, and any other view type shows the date
         // picker.
-        if (ERPSettingProperty.PurchaseInvoiceViewType == 2)
+        if (ERPSettingProperty.PurchaseInvoiceViewType == (byte)Core.Models.Enums.PurchaseInvoiceViewType.SecondPurchaseInvoiceView)
         {
             ExpiryDateVisibility = true;
         }
@@ -788,7 +788,7 @@ public class FormViewModel : NotifyPropertyChanged
         // Each rename finishes synchronously, so ToList runs all of them before the import
         // continues.
         repeatedItemNames.Select(i => RenameSameItemsAlshelSystemAsync(i)).ToList();
-        await ImportAlshelSystemAsync1();
+        await CreateImportedAlshelItemsAsync();
     }
     private async Task RenameSameItemsAlshelSystemAsync(string itemName)
     {
@@ -814,7 +814,7 @@ public class FormViewModel : NotifyPropertyChanged
         // therefore mix their numbers.
         count = 0;
     }
-    private async Task ImportAlshelSystemAsync1()
+    private async Task CreateImportedAlshelItemsAsync()
     {
         try
         {
@@ -829,7 +829,7 @@ public class FormViewModel : NotifyPropertyChanged
 
                 if (response.Model.Count > 0)
                 {
-                    await Importfor(response.Model);
+                    await AddCreatedAlshelItemsToListAsync(response.Model);
 
                 }
                 ImportAlShelPurshaseInvoices.Clear();
@@ -847,7 +847,7 @@ public class FormViewModel : NotifyPropertyChanged
             CanExcute = true;
         }
     }
-    private async Task Importfor(List<ImportAlShelPurshaseInvoice> imports)
+    private async Task AddCreatedAlshelItemsToListAsync(List<ImportAlShelPurshaseInvoice> imports)
     {
         foreach (var item in imports)
         {
@@ -1307,7 +1307,7 @@ public class FormViewModel : NotifyPropertyChanged
 
                 if (response.Model.Count > 0)
                 {
-                    await ImportforJalnolix(response.Model);
+                    await AddCreatedJalnolixItemsToListAsync(response.Model);
 
                 }
                 ImportJalnolixPurshaseInvoice.Clear();
@@ -1323,7 +1323,7 @@ public class FormViewModel : NotifyPropertyChanged
             CanExcute = true;
         }
     }
-    private async Task ImportforJalnolix(List<ImportJalnolixPurshaseInvoice> imports)
+    private async Task AddCreatedJalnolixItemsToListAsync(List<ImportJalnolixPurshaseInvoice> imports)
     {
         var itemsToImport = imports.ToList();
 
@@ -1481,8 +1481,8 @@ public class FormViewModel : NotifyPropertyChanged
 
         // View types 2 and 4 store no expiry date on the row. Every other view type uses the
         // ExpiryDate picker.
-        DateTime? expiryDate = ERPSettingProperty.PurchaseInvoiceViewType != 2
-            ? ERPSettingProperty.PurchaseInvoiceViewType != 4
+        DateTime? expiryDate = ERPSettingProperty.PurchaseInvoiceViewType != (byte)Core.Models.Enums.PurchaseInvoiceViewType.SecondPurchaseInvoiceView
+            ? ERPSettingProperty.PurchaseInvoiceViewType != (byte)Core.Models.Enums.PurchaseInvoiceViewType.FourdPurchaseInvoiceView
                 ? ExpiryDate
                 : null
             : null;
