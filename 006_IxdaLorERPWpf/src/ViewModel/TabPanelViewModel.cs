@@ -588,19 +588,19 @@ namespace IxdaLor.ERP.Wpf.ViewModel
             // standard form.
             switch (salesInvoiceType)
             {
-                case 1:
+                case (byte)Core.Models.Enums.SalesInvoiceViewType.BigSizeInvoice:
                     {
                         var content = Wpf.Helpers.OpenViews.SalesFormFactory.CreateNew();
                         AddContentTab(nameof(EnumTabName.SalesInvoicesForm), content, Localization.TranslationSource.Instance["SalesInvoiceTabTitle"], hideSideMenu: true);
                         break;
                     }
-                case 2:
+                case (byte)Core.Models.Enums.SalesInvoiceViewType.SmallSizeTouchInvoice:
                     {
 
                         AddContentTab(nameof(EnumTabName.SalesInvoicesForm), new View.TouchSalesInvoice.FirstTouchSalesInvoice.FirstTabView(null), Localization.TranslationSource.Instance["SalesInvoiceTabTitle"], hideSideMenu: true);
                         break;
                     }
-                case 3:
+                case (byte)Core.Models.Enums.SalesInvoiceViewType.BigSizeTouchInvoice:
                     {
 
                         AddContentTab(nameof(EnumTabName.SalesInvoicesForm), new View.TouchSalesInvoice.SecondTouchSalesInvoice.SecondTabView(null), Localization.TranslationSource.Instance["SalesInvoiceTabTitle"], hideSideMenu: true);
