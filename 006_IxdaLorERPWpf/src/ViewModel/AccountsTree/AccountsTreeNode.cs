@@ -2,7 +2,7 @@ using IxdaLor.ERP.Core.Models.Enums.BonodAccount;
 using TalroNex.MVVM.ViewModel;
 using System;
 using System.Collections.ObjectModel;
-using diplomado = IxdaLor.ERP.Core.Resources.Titles;
+using Titles = IxdaLor.ERP.Core.Resources.Titles;
 
 namespace IxdaLor.ERP.Wpf.ViewModel.AccountsTree
 {
@@ -55,8 +55,8 @@ namespace IxdaLor.ERP.Wpf.ViewModel.AccountsTree
         {
             get => Nature switch
             {
-                AccountNature.Debtor => diplomado.Debtor,
-                AccountNature.Creditor => diplomado.Creditor,
+                AccountNature.Debtor => Titles.Debtor,
+                AccountNature.Creditor => Titles.Creditor,
                 _ => null,
             };
         }
@@ -76,9 +76,9 @@ namespace IxdaLor.ERP.Wpf.ViewModel.AccountsTree
         {
             get => Level switch
             {
-                AccountsTreeLevel.FirstLevel => diplomado.FirstLevel,
-                AccountsTreeLevel.SecondLevel => diplomado.SecondLevel,
-                AccountsTreeLevel.ThirdLevel => diplomado.ThirdLevel,
+                AccountsTreeLevel.FirstLevel => Titles.FirstLevel,
+                AccountsTreeLevel.SecondLevel => Titles.SecondLevel,
+                AccountsTreeLevel.ThirdLevel => Titles.ThirdLevel,
                 _ => null,
             };
         }

@@ -438,8 +438,8 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Customer
                 var importedCount = importResponse.Model;
                 // Shows the number of customers the server created next to the number that were
                 // sent. For example, 95 of 100 means 5 were not created by the server.
-                var size = string.Format(TranslationSource.Instance["CustomerImportedCountOfTotal"], importedCount, importModels.Count);
-                _services.DisplayMessage(size);
+                var message = string.Format(TranslationSource.Instance["CustomerImportedCountOfTotal"], importedCount, importModels.Count);
+                _services.DisplayMessage(message);
 
                 _services.DisplayMessage(TranslationSource.Instance["OpeningBalanceEntryInProgress"]);
                 var userId = _currentUser.Id;
@@ -552,8 +552,8 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Customer
                 }
 
                 var importedCount = importResponse.Model;
-                var size = string.Format(TranslationSource.Instance["CustomerImportedCountOfTotal"], importedCount, importModels.Count);
-                _services.DisplayMessage(size);
+                var message = string.Format(TranslationSource.Instance["CustomerImportedCountOfTotal"], importedCount, importModels.Count);
+                _services.DisplayMessage(message);
 
                 _services.DisplayMessage(TranslationSource.Instance["OpeningBalanceEntryInProgress"]);
                 var userId = _currentUser.Id;

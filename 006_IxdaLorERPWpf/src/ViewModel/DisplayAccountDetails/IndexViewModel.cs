@@ -186,41 +186,41 @@ namespace IxdaLor.ERP.Wpf.ViewModel.DisplayAccountDetails
                     switch (SelectedAccountDetail.OperationType)
                     {
                         case Core.Models.Enums.BonodAccount.OperationType.SaleBill:
-                            var s1 = await app.AccountTreeReport.GetSalesInvoiceAsync(operationNumber);
-                            if (s1.Model != null)
-                                new SalesInvoiceReport(s1.Model).Show();
+                            var salesInvoiceResponse = await app.AccountTreeReport.GetSalesInvoiceAsync(operationNumber);
+                            if (salesInvoiceResponse.Model != null)
+                                new SalesInvoiceReport(salesInvoiceResponse.Model).Show();
                             break;
 
                         case Core.Models.Enums.BonodAccount.OperationType.PurchaseBill:
-                            var s2 = await app.AccountTreeReport.GetPurchaseWithDetailsByNumber(operationNumber);
-                            if (s2.Model != null)
-                                new PurchasInvoiceReport(s2.Model).Show();
+                            var purchaseInvoiceResponse = await app.AccountTreeReport.GetPurchaseWithDetailsByNumber(operationNumber);
+                            if (purchaseInvoiceResponse.Model != null)
+                                new PurchasInvoiceReport(purchaseInvoiceResponse.Model).Show();
                             break;
 
                         case Core.Models.Enums.BonodAccount.OperationType.ReceiptVoucher:
                             // Receipt and payment vouchers share one lookup and report and differ
                             // only in the voucher type passed.
-                            var s3 = await app.AccountTreeReport.GetVoucherAsync(Core.Models.Enums.Vouchers.VoucherType.Receive, operationNumber);
-                            if (s3.Model != null)
-                                new VoucherReport(s3.Model).Show();
+                            var receiptVoucherResponse = await app.AccountTreeReport.GetVoucherAsync(Core.Models.Enums.Vouchers.VoucherType.Receive, operationNumber);
+                            if (receiptVoucherResponse.Model != null)
+                                new VoucherReport(receiptVoucherResponse.Model).Show();
                             break;
 
                         case Core.Models.Enums.BonodAccount.OperationType.ExchangeVoucher:
-                            var s4 = await app.AccountTreeReport.GetVoucherAsync(Core.Models.Enums.Vouchers.VoucherType.Exchange, operationNumber);
-                            if (s4.Model != null)
-                                new VoucherReport(s4.Model).Show();
+                            var exchangeVoucherResponse = await app.AccountTreeReport.GetVoucherAsync(Core.Models.Enums.Vouchers.VoucherType.Exchange, operationNumber);
+                            if (exchangeVoucherResponse.Model != null)
+                                new VoucherReport(exchangeVoucherResponse.Model).Show();
                             break;
 
                         case Core.Models.Enums.BonodAccount.OperationType.RecoveredPurchase:
-                            var s5 = await app.AccountTreeReport.GetRecoveredPurchaseWithDetailsByNumber(operationNumber);
-                            if (s5.Model != null)
-                                new RecoveredPurchaseReport(s5.Model).Show();
+                            var recoveredPurchaseResponse = await app.AccountTreeReport.GetRecoveredPurchaseWithDetailsByNumber(operationNumber);
+                            if (recoveredPurchaseResponse.Model != null)
+                                new RecoveredPurchaseReport(recoveredPurchaseResponse.Model).Show();
                             break;
 
                         case Core.Models.Enums.BonodAccount.OperationType.RecoveredSale:
-                            var s6 = await app.AccountTreeReport.GetRecoveredSalesInvoiceAsync(operationNumber);
-                            if (s6.Model != null)
-                                new RecoveredSaleReport(s6.Model).Show();
+                            var recoveredSaleResponse = await app.AccountTreeReport.GetRecoveredSalesInvoiceAsync(operationNumber);
+                            if (recoveredSaleResponse.Model != null)
+                                new RecoveredSaleReport(recoveredSaleResponse.Model).Show();
                             break;
                     }
 

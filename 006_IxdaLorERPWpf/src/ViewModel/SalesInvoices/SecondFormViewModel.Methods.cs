@@ -139,12 +139,12 @@ public partial class SecondFormViewModel : NotifyPropertyChanged, IMultiPaymentS
             }
 
             var temporarySalesDetails = new List<InputDetailGridRow>();
-            var itemsv = items.Model;
+            var groupItems = items.Model;
             var piceQuantity = SelectedItemUnit.PiceQuantity;
             // Converts the entered quantity to pieces. For example, 3 boxes of 12 pieces each
             // gives 36 pieces, and every stock figure below is compared in pieces.
             decimal quantity = InsertQuantity * piceQuantity;
-            var sumItemsAvailableQuantity = itemsv.Sum(i => i.AvailableQuantity);
+            var sumItemsAvailableQuantity = groupItems.Sum(i => i.AvailableQuantity);
             // This first check uses the server's raw totals, before rows already on the invoice
             // are subtracted. The final check after the loops catches a shortfall that shows up
             // only after that subtraction.
@@ -155,7 +155,7 @@ public partial class SecondFormViewModel : NotifyPropertyChanged, IMultiPaymentS
             }
             if (piceQuantity == 1)
             {
-                foreach (var item in itemsv)
+                foreach (var item in groupItems)
                 {
                     // محاسبه موجودی واقعی با کسر کالاهایی که قبلاً در گرید فاکتور درج شده‌اند
                     var existQuantity = TryGetExistItemQuantity(item.Item.Key);
@@ -182,7 +182,7 @@ public partial class SecondFormViewModel : NotifyPropertyChanged, IMultiPaymentS
             }
             else
             {
-                foreach (var item in itemsv)
+                foreach (var item in groupItems)
                 {
                     // محاسبه موجودی واقعی با کسر کالاهایی که قبلاً در گرید فاکتور درج شده‌اند
                     var existQuantity = TryGetExistItemQuantity(item.Item.Key);
@@ -222,13 +222,13 @@ public partial class SecondFormViewModel : NotifyPropertyChanged, IMultiPaymentS
                 {
                     // This sum is taken after the subtractions above. It reflects the stock left
                     // for the piece pass, not the server totals.
-                    var sumItemsAvailQuantity = itemsv.Sum(i => i.AvailableQuantity);
+                    var sumItemsAvailQuantity = groupItems.Sum(i => i.AvailableQuantity);
                     if (quantity > sumItemsAvailQuantity)
                     {
                         _services.DisplayMessage(string.Format(CultureInfo.InvariantCulture, Core.Resources.Messages.ItemGroupItemsNotAvailable, SelectedItem.Item.Value));
                         return;
                     }
-                    foreach (var item in itemsv)
+                    foreach (var item in groupItems)
                     {
                         var salesDetailRow = CreateSalesDetailRowByModel(item);
                         if (item.AvailableQuantity >= quantity)
@@ -306,10 +306,10 @@ public partial class SecondFormViewModel : NotifyPropertyChanged, IMultiPaymentS
             }
 
             var temporarySalesDetails = new List<InputDetailGridRow>();
-            var itemsv = items.Model;
+            var groupItems = items.Model;
             var piceQuantity = SelectedItemUnit.PiceQuantity;
             decimal quantity = InsertQuantity * piceQuantity;
-            var sumItemsAvailableQuantity = itemsv.Sum(i => i.AvailableQuantity);
+            var sumItemsAvailableQuantity = groupItems.Sum(i => i.AvailableQuantity);
             if (quantity > sumItemsAvailableQuantity)
             {
                 _services.DisplayMessage(string.Format(Core.Resources.Messages.ItemGroupItemsNotAvailable, SelectedItem.Item.Value));
@@ -317,7 +317,7 @@ public partial class SecondFormViewModel : NotifyPropertyChanged, IMultiPaymentS
             }
             if (piceQuantity == 1)
             {
-                foreach (var item in itemsv)
+                foreach (var item in groupItems)
                 {
                     // محاسبه موجودی واقعی با کسر کالاهایی که قبلاً در گرید فاکتور درج شده‌اند
                     var existQuantity = TryGetExistItemQuantity(item.Item.Key);
@@ -341,7 +341,7 @@ public partial class SecondFormViewModel : NotifyPropertyChanged, IMultiPaymentS
             }
             else
             {
-                foreach (var item in itemsv)
+                foreach (var item in groupItems)
                 {
                     // محاسبه موجودی واقعی با کسر کالاهایی که قبلاً در گرید فاکتور درج شده‌اند
                     var existQuantity = TryGetExistItemQuantity(item.Item.Key);
@@ -370,13 +370,13 @@ public partial class SecondFormViewModel : NotifyPropertyChanged, IMultiPaymentS
 
                 if (quantity > decimal.Zero)
                 {
-                    var sumItemsAvailQuantity = itemsv.Sum(i => i.AvailableQuantity);
+                    var sumItemsAvailQuantity = groupItems.Sum(i => i.AvailableQuantity);
                     if (quantity > sumItemsAvailQuantity)
                     {
                         _services.DisplayMessage(string.Format(Core.Resources.Messages.ItemGroupItemsNotAvailable, SelectedItem.Item.Value));
                         return;
                     }
-                    foreach (var item in itemsv)
+                    foreach (var item in groupItems)
                     {
                         var salesDetailRow = CreateSalesDetailRowByModel(item);
                         if (item.AvailableQuantity >= quantity)
@@ -449,7 +449,7 @@ public partial class SecondFormViewModel : NotifyPropertyChanged, IMultiPaymentS
             }
 
             var temporarySalesDetails = new List<InputDetailGridRow>();
-            var itemsv = items.Model;
+            var groupItems = items.Model;
             // Pieces per unit for the row's current measure unit. It is 0 when that unit is not in
             // the row's list.
             var piceQuantity = SelectedSalesDetail.MeasureUnites.Where(mu => mu.Id == SelectedSalesDetail.MeasureUnit.Key).Select(mu => mu.PiceQuantity).FirstOrDefault();
@@ -457,14 +457,14 @@ public partial class SecondFormViewModel : NotifyPropertyChanged, IMultiPaymentS
 
             // The row's own product is looked up so it is used first, before other products in the
             // group.
-            var selectedSaleDetailItem = itemsv.Where(p => p.Item.Key == SelectedSalesDetail.Item.Key).FirstOrDefault();
+            var selectedSaleDetailItem = groupItems.Where(p => p.Item.Key == SelectedSalesDetail.Item.Key).FirstOrDefault();
             var currentItemName = SelectedSalesDetail.Item.Value;
             // The original row and quantity are kept so the row can be put back when stock turns
             // out to be short.
             var oldSelectedSalesDetail = SelectedSalesDetail;
             var oldNewQuantity = NewQuantity;
             
-            var sumItemsAvailableQuantity = itemsv.Sum(i => i.AvailableQuantity);
+            var sumItemsAvailableQuantity = groupItems.Sum(i => i.AvailableQuantity);
             if (requiredQuantity > sumItemsAvailableQuantity)
             {
                 _services.DisplayMessage(string.Format(Core.Resources.Messages.ItemGroupItemsNotAvailable, currentItemName));
@@ -512,15 +512,15 @@ public partial class SecondFormViewModel : NotifyPropertyChanged, IMultiPaymentS
                         requiredQuantity = requiredQuantity - selectedSaleDetailItem.AvailableQuantity;
                         // Removed so the loop over the remaining group items does not use this
                         // product a second time.
-                        itemsv.Remove(selectedSaleDetailItem);
+                        groupItems.Remove(selectedSaleDetailItem);
                     }
                     else if(selectedSaleDetailItem.AvailableQuantity <= decimal.Zero)
                     {
-                        itemsv.Remove(selectedSaleDetailItem);
+                        groupItems.Remove(selectedSaleDetailItem);
                     }
                 }
 
-                foreach (var item in itemsv)
+                foreach (var item in groupItems)
                 {
                     // محاسبه موجودی واقعی با کسر کالاهایی که قبلاً در گرید فاکتور درج شده‌اند
                     var existQuantity = TryGetExistItemQuantity(item.Item.Key);
@@ -586,11 +586,11 @@ public partial class SecondFormViewModel : NotifyPropertyChanged, IMultiPaymentS
                     else if (selectedSaleDetailItem.AvailableQuantity <= decimal.Zero)
                     {
                         // Only an item with no stock left is dropped here.
-                        itemsv.Remove(selectedSaleDetailItem);
+                        groupItems.Remove(selectedSaleDetailItem);
                     }
                 }
 
-                foreach (var item in itemsv)
+                foreach (var item in groupItems)
                 {
                     // محاسبه موجودی واقعی با کسر کالاهایی که قبلاً در گرید فاکتور درج شده‌اند
                     var existQuantity = item == selectedSaleDetailItem ? decimal.Zero : TryGetExistItemQuantity(item.Item.Key);
@@ -618,7 +618,7 @@ public partial class SecondFormViewModel : NotifyPropertyChanged, IMultiPaymentS
 
                 if (requiredQuantity > decimal.Zero)
                 {
-                    var sumItemsAvailQuantity = itemsv.Sum(i => i.AvailableQuantity);
+                    var sumItemsAvailQuantity = groupItems.Sum(i => i.AvailableQuantity);
                     if (requiredQuantity > sumItemsAvailQuantity)
                     {
                         // Puts the removed row back before reporting the shortage, so the invoice
@@ -628,7 +628,7 @@ public partial class SecondFormViewModel : NotifyPropertyChanged, IMultiPaymentS
                         _services.DisplayMessage(string.Format(Core.Resources.Messages.ItemGroupItemsNotAvailable, currentItemName));
                         return false;
                     }
-                    foreach (var item in itemsv)
+                    foreach (var item in groupItems)
                     {
                         var detailRow = CreateSalesDetailRowByModel(item);
                         if (item.AvailableQuantity >= requiredQuantity)

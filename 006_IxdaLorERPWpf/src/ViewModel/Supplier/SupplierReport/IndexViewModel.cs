@@ -446,10 +446,10 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Supplier.SupplierReport
                             }
                         case OperationType.PurchaseBill:
                             {
-                                var response2 = await app.AccountTreeReport.GetPurchaseWithDetailsByNumber(operationNumber);
-                                if (response2.Model is not null)
+                                var purchaseInvoiceResponse = await app.AccountTreeReport.GetPurchaseWithDetailsByNumber(operationNumber);
+                                if (purchaseInvoiceResponse.Model is not null)
                                 {
-                                    PurchasInvoiceReport purchaseInvoiceReport = new(response2.Model);
+                                    PurchasInvoiceReport purchaseInvoiceReport = new(purchaseInvoiceResponse.Model);
                                     purchaseInvoiceReport.Show();
                                 }
                                 break;
@@ -459,40 +459,40 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Supplier.SupplierReport
                         // both places must change together.
                         case OperationType.CreditorVoucher:
                             {
-                                var response3 = await app.AccountTreeReport.GetVoucherAsync(VoucherType.Debit, operationNumber);
-                                if (response3.Model is not null)
+                                var debitVoucherResponse = await app.AccountTreeReport.GetVoucherAsync(VoucherType.Debit, operationNumber);
+                                if (debitVoucherResponse.Model is not null)
                                 {
-                                    VoucherReport voucherReport = new(response3.Model);
+                                    VoucherReport voucherReport = new(debitVoucherResponse.Model);
                                     voucherReport.Show();
                                 }
                                 break;
                             }
                         case OperationType.DebitVoucher:
                             {
-                                var response4 = await app.AccountTreeReport.GetVoucherAsync(VoucherType.Credit, operationNumber);
-                                if (response4.Model is not null)
+                                var creditVoucherResponse = await app.AccountTreeReport.GetVoucherAsync(VoucherType.Credit, operationNumber);
+                                if (creditVoucherResponse.Model is not null)
                                 {
-                                    VoucherReport voucherReport2 = new(response4.Model);
-                                    voucherReport2.Show();
+                                    VoucherReport creditVoucherReport = new(creditVoucherResponse.Model);
+                                    creditVoucherReport.Show();
                                 }
                                 break;
                             }
                         case OperationType.RecoveredPurchase:
                             {
-                                var response5 = await app.AccountTreeReport.GetRecoveredPurchaseWithDetailsByNumber(operationNumber);
-                                if (response5.Model is not null)
+                                var recoveredPurchaseResponse = await app.AccountTreeReport.GetRecoveredPurchaseWithDetailsByNumber(operationNumber);
+                                if (recoveredPurchaseResponse.Model is not null)
                                 {
-                                    RecoveredPurchaseReport recoveredPurchaseReport = new(response5.Model);
+                                    RecoveredPurchaseReport recoveredPurchaseReport = new(recoveredPurchaseResponse.Model);
                                     recoveredPurchaseReport.Show();
                                 }
                                 break;
                             }
                         case OperationType.RecoveredSale:
                             {
-                                var response6 = await app.AccountTreeReport.GetRecoveredSalesInvoiceAsync(operationNumber);
-                                if (response6.Model is not null)
+                                var recoveredSaleResponse = await app.AccountTreeReport.GetRecoveredSalesInvoiceAsync(operationNumber);
+                                if (recoveredSaleResponse.Model is not null)
                                 {
-                                    RecoveredSaleReport recoveredSaleReport = new(response6.Model);
+                                    RecoveredSaleReport recoveredSaleReport = new(recoveredSaleResponse.Model);
                                     recoveredSaleReport.Show();
                                 }
                                 break;
@@ -544,9 +544,9 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Supplier.SupplierReport
                     }
                 }
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                _services.LogError("SupplierReport / GetOperationDetailsAsync", SelectedTransaction, ex2);
+                _services.LogError("SupplierReport / GetOperationDetailsAsync", SelectedTransaction, ex);
             }
         }
         public async Task EditOperationAsync()
