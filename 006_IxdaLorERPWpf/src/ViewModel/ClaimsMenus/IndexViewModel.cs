@@ -561,8 +561,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ClaimsMenus
             // if the selet row is null
             if (ClaimInClaimsSelect == null)
             {
-                var m1 = Messages.SelecteSupplier;
-                _services.DisplayMessage(m1);
+                _services.DisplayMessage(Messages.SelecteSupplier);
                 return;
             }
 
@@ -604,8 +603,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ClaimsMenus
             // if the selet row is null
             if (ClaimInClaimsSelect == null)
             {
-                var m1 = Messages.SelecteSupplier;
-                _services.DisplayMessage(m1);
+                _services.DisplayMessage(Messages.SelecteSupplier);
                 return;
             }
             try
@@ -634,8 +632,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ClaimsMenus
             // if the selet row is null
             if (ClaimInClaimsSelect == null)
             {
-                var m1 = Messages.SelecteSupplier;
-                _services.DisplayMessage(m1);
+                _services.DisplayMessage(Messages.SelecteSupplier);
                 return;
             }
             if (!_services.Confirm(Messages.TransfareConfirm))
@@ -667,8 +664,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ClaimsMenus
             {
                 if (SelectedRow is null)
                 {
-                    var v = Messages.SelecteSupplier;
-                    _services.DisplayMessage(v);
+                    _services.DisplayMessage(Messages.SelecteSupplier);
                     return;
                 }
                 if (!_services.Confirm(Core.Resources.Messages.ConfirmDelete))
@@ -752,8 +748,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ClaimsMenus
             {
                 if (SelectedRow is null)
                 {
-                    var m = Messages.SelectClaimsMenus;
-                    _services.DisplayMessage(m);
+                    _services.DisplayMessage(Messages.SelectClaimsMenus);
                     return;
                 }
                 Response<List<Core.Models.ClaimsMenuDetails.OutputModel>> response;
@@ -788,8 +783,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ClaimsMenus
             {
                 if (ClaimInClaimsSelect is null)
                 {
-                    var m = Messages.SelecteSupplier;
-                    _services.DisplayMessage(m);
+                    _services.DisplayMessage(Messages.SelecteSupplier);
                     return;
                 }
                 if (!_services.Confirm(IxdaLor.ERP.Core.Resources.Messages.ConfirmDelete))
@@ -826,14 +820,12 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ClaimsMenus
         {
             if (AcountSelectedRow == null)
             {
-                var m1 = Messages.SelecteSupplier;
-                _services.DisplayMessage(m1);
+                _services.DisplayMessage(Messages.SelecteSupplier);
                 return;
             }
             if (ClimsValue <= 0)
             {
-                var m1 = Messages.ValueMustBeGreatherThanZero;
-                _services.DisplayMessage(m1);
+                _services.DisplayMessage(Messages.ValueMustBeGreatherThanZero);
                 return;
             }
          
@@ -928,8 +920,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ClaimsMenus
         {
             if (ClaimSelect is null)
             {
-                var v = Messages.SelecteSupplier;
-                _services.DisplayMessage(v);
+                _services.DisplayMessage(Messages.SelecteSupplier);
                 return;
             }
             Claims.Remove(ClaimSelect);

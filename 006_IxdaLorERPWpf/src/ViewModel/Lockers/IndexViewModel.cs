@@ -249,24 +249,20 @@ public class IndexViewModel : NotifyPropertyChanged
     }
     private bool CanCreate()
     {
-        var value = _currentUser.HasPermission(Core.EnumPermission.CreateLocker);
-        return value;
+        return _currentUser.HasPermission(Core.EnumPermission.CreateLocker);
 
     }
     private bool CanEdit()
     {
-        var value = _currentUser.HasPermission(Core.EnumPermission.UpdateLocker);
-        return value;
+        return _currentUser.HasPermission(Core.EnumPermission.UpdateLocker);
     }
 
     private bool CanDelete()
     {
-        var value = _currentUser.HasPermission(Core.EnumPermission.DeleteLocker);
-        return value;
+        return _currentUser.HasPermission(Core.EnumPermission.DeleteLocker);
     }
     private bool CanView()
     {
-        var value = _currentUser.HasPermission(Core.EnumPermission.ViewLocker);
-        return value;
+        return _currentUser.HasPermission(Core.EnumPermission.ViewLocker);
     }
 }

@@ -236,8 +236,7 @@ public class IndexViewModel : NotifyPropertyChanged
     }
     private bool CanView()
     {
-        var value = _currentUser.HasPermission(Core.EnumPermission.ViewManualRecoveredPurchase);
-        return value;
+        return _currentUser.HasPermission(Core.EnumPermission.ViewManualRecoveredPurchase);
     }
 
 

@@ -548,8 +548,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ProfitReport
                     return;
                 }
 
-                var items = response.Model;
-                this.PurchaseInvoiceRows.Replace(items);
+                this.PurchaseInvoiceRows.Replace(response.Model);
             }
             catch (Exception ex)
             {

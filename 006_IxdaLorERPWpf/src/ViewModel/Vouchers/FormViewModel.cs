@@ -754,7 +754,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Vouchers
                     _services.DisplayMessage(response);
                     return;
                 }
-                Number = (int)response.Model;
+                Number = response.Model;
             }
             catch (Exception ex)
             {
