@@ -220,7 +220,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.InventoryMovements
             set
             {
                 _itemName = value; OnPropertyChange(this, nameof(ItemName));
-                SearchItemAsync();
+                SearchItem();
             }
         }
 
@@ -405,7 +405,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.InventoryMovements
             Date = DateTime.Now.Date;
             FromInventoryMovementDetailRows.Clear();
             ToInventoryMovementDetailRows.Clear();
-            // Emptied so SearchItemAsync returns early and does not refill the source grid with
+            // Emptied so SearchItem returns early and does not refill the source grid with
             // the old warehouse's items while ItemName is reset.
             _fromInventoryMovementDetailRowsAll = new List<InventoryMovementDetailGridRow>();
             ItemName = null;
@@ -456,12 +456,12 @@ namespace IxdaLor.ERP.Wpf.ViewModel.InventoryMovements
                         _services.DisplayMessage(result);
                         return;
                     }
-                    // Keeps the full list for searching and shows it as well; SearchItemAsync then
+                    // Keeps the full list for searching and shows it as well; SearchItem then
                     // applies any search text already typed.
                     var rows = result.Model.ToGridRows();
                     _fromInventoryMovementDetailRowsAll = rows;
                     FromInventoryMovementDetailRows.Replace(rows);
-                    SearchItemAsync();
+                    SearchItem();
                 }
             }
             catch (Exception ex)
@@ -474,7 +474,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.InventoryMovements
         /// Runs synchronously despite its name. It filters the full source list into the visible
         /// grid and never changes the full list.
         /// </summary>
-        private void SearchItemAsync()
+        private void SearchItem()
         {
             // Returns early when nothing is loaded, so typing before a source is chosen leaves the
             // grid as it is.

@@ -50,7 +50,7 @@ public class IndexViewModel : NotifyPropertyChanged
         DepartmentFilter.LoadAsync();
 
         SearchCommand = new RelayCommand(SearchAsync , CanView);
-        ClearSearchCommand = new RelayCommand(ClearAsync , CanView);
+        ClearSearchCommand = new RelayCommand(Clear , CanView);
     }
 
     #endregion
@@ -130,7 +130,7 @@ public class IndexViewModel : NotifyPropertyChanged
     /// <summary>
     /// Empties both grids on the screen only; no request is sent.
     /// </summary>
-    private void ClearAsync()
+    private void Clear()
     {
         ItemDamageGridRows.Clear();
         ItemDamageDetailGridRows.Clear();
