@@ -74,7 +74,7 @@ public class ApiAuthenticator : IApiAuthenticator
     private int RefreshTokenDays =>
         _configuration.GetValue("Security:RefreshTokenDays", DefaultRefreshTokenDays);
 
-    // ── أصل الحقيقة #1: الدخول واشتقاق الهوية ────────────────────────────
+    // ── الدخول واشتقاق الهوية ────────────────────────────
     public async Task<IUserLogin?> LoginAsync(LoginRequest request, CancellationToken ct)
     {
         User? user = await _unitOfWork.Users.LoginAsync(new InputModel
@@ -115,7 +115,7 @@ public class ApiAuthenticator : IApiAuthenticator
         return _currentUser;
     }
 
-    // ── أصل الحقيقة #4: توكن صغير الحجم (<4KB) ────────────────────────────
+    // ── توكن صغير الحجم (<4KB) ────────────────────────────
     // Claims = الصلاحيات (مصدر واحد) + الهوية + الفرع + الجلسة. لا مصفوفات
     // لانهائية، لا حجم الفروع.
     public Task<string> GenerateTokenAsync(IUserLogin user)
