@@ -70,7 +70,7 @@ public class OutboxController : ApiController
         catch (Exception ex)
         {
             _logger.LogError(ex, "Error during replay for {AggregateType}/{AggregateId}", aggregateType, aggregateId);
-            return StatusCode(500, "An error occurred during replay");
+            return StatusCode(StatusCodes.Status500InternalServerError, "An error occurred during replay");
         }
     }
 
@@ -111,7 +111,7 @@ public class OutboxController : ApiController
         catch (Exception ex)
         {
             _logger.LogError(ex, "Error during full replay for {AggregateType}/{AggregateId}", aggregateType, aggregateId);
-            return StatusCode(500, "An error occurred during replay");
+            return StatusCode(StatusCodes.Status500InternalServerError, "An error occurred during replay");
         }
     }
 
@@ -156,7 +156,7 @@ public class OutboxController : ApiController
         catch (Exception ex)
         {
             _logger.LogError(ex, "Error during bulk replay for {AggregateType}", aggregateType);
-            return StatusCode(500, "An error occurred during replay");
+            return StatusCode(StatusCodes.Status500InternalServerError, "An error occurred during replay");
         }
     }
 
@@ -180,7 +180,7 @@ public class OutboxController : ApiController
         catch (Exception ex)
         {
             _logger.LogError(ex, "Error getting last sequence for {AggregateType}", aggregateType);
-            return StatusCode(500, "An error occurred");
+            return StatusCode(StatusCodes.Status500InternalServerError, "An error occurred");
         }
     }
 
@@ -206,7 +206,7 @@ public class OutboxController : ApiController
         {
             _logger.LogError(ex, "Error getting last sequence for {AggregateType}/{AggregateId}",
                 aggregateType, aggregateId);
-            return StatusCode(500, "An error occurred");
+            return StatusCode(StatusCodes.Status500InternalServerError, "An error occurred");
         }
     }
 
@@ -242,7 +242,7 @@ public class OutboxController : ApiController
         catch (Exception ex)
         {
             _logger.LogError(ex, "Error retrying failed messages");
-            return StatusCode(500, "An error occurred");
+            return StatusCode(StatusCodes.Status500InternalServerError, "An error occurred");
         }
     }
 }
