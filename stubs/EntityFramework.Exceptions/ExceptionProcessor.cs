@@ -8,6 +8,7 @@ using Microsoft.Data.SqlClient;
 using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Diagnostics;
+using SQLitePCL;
 
 namespace EntityFramework.Exceptions.SqlServer;
 
@@ -57,12 +58,12 @@ internal sealed class ExceptionProcessorInterceptor : SaveChangesInterceptor
             case SqliteException sqlite:
                 switch (sqlite.SqliteExtendedErrorCode)
                 {
-                    case 2067: // SQLITE_CONSTRAINT_UNIQUE
-                    case 1555: // SQLITE_CONSTRAINT_PRIMARYKEY
+                    case raw.SQLITE_CONSTRAINT_UNIQUE:
+                    case raw.SQLITE_CONSTRAINT_PRIMARYKEY:
                         return new UniqueConstraintException(sqlite.Message, sqlite, entries, Find(sqlite.Message, @"constraint failed: ([^']+)"));
-                    case 787: // SQLITE_CONSTRAINT_FOREIGNKEY
+                    case raw.SQLITE_CONSTRAINT_FOREIGNKEY:
                         return new ReferenceConstraintException(sqlite.Message, sqlite, entries, string.Empty);
-                    case 1299: // SQLITE_CONSTRAINT_NOTNULL
+                    case raw.SQLITE_CONSTRAINT_NOTNULL:
                         return new CannotInsertNullException(sqlite.Message, sqlite, entries);
                 }
                 break;
