@@ -170,7 +170,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
 
             // No empty-term guard: a null itemName fails when ToLower is called on it, and an
             // empty one matches every item. No row limit is applied.
-            var request = _context.Items.AsNoTracking()
+            return await _context.Items.AsNoTracking()
                 .Where(i => i.Name.ToLower().Contains(itemName.ToLower()))
                 .Include(item => item.ItemMeasureUnits)
                 .ThenInclude(itemMeasureUnits => itemMeasureUnits.MeasureUnit)
@@ -208,7 +208,6 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
                         LastPurchasePrice = itemUnit.LastPurchasePrice,
                     }).ToList(),
                 }).ToListAsync();
-            return await request;
         }
 
         public async Task<ICollection<MeasureUnitWQuntityModelCostom>> GetPurchaseItem(string itemName, ItemStatus? itemStatus, CancellationToken cancellationToken = default)
@@ -297,7 +296,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
                 OrigenNumber = item.OrigenNumber.Name,
                 ItemColor = item.ItemColor,
                 ItemSize = item.ItemSize,
-                DisplayText = (int)productSearch == (int)ProductSearch.ByName ? item.Name : item.OrigenNumber.Name,
+                DisplayText = productSearch == ProductSearch.ByName ? item.Name : item.OrigenNumber.Name,
                 
                 ItemMeasureUnit = item.ItemMeasureUnits.Select(itemUnit => new Core.Models.ItemComponent.ItemMeasureUnit.ItemMeasureUnitCostom
                 {
