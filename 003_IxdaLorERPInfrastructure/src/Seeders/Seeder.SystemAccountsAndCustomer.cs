@@ -10,6 +10,7 @@ using IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Infrastructure.Services;
 using IxdaLor.ERP.Infrastructure;
+using IxdaLor.ERP.Resource;
 using UserModel = IxdaLor.ERP.Core.Entities.User;
 
 namespace IxdaLor.ERP.Infrastructure.Seeders
@@ -122,36 +123,36 @@ namespace IxdaLor.ERP.Infrastructure.Seeders
         {
             List<Account> accounts = new List<Account>();
 
-            accounts.Add(new Account(Titles.EarnedDiscount, "30100001", AccountType.Revenues, true,
+            accounts.Add(new Account(Titles.EarnedDiscount, AccountsNumbers.EarnedDiscount, AccountType.Revenues, true,
                 context.AccountsTrees.FirstOrDefault(at => at.Name == Titles.DiscountPayments), Guid.Empty, null));
-            accounts.Add(new Account(Titles.AllowableDiscount, "40300001", AccountType.Expenses, true,
+            accounts.Add(new Account(Titles.AllowableDiscount, AccountsNumbers.AllowableDiscount, AccountType.Expenses, true,
                 context.AccountsTrees.FirstOrDefault(at => at.Name == Titles.DiscountReceipts), Guid.Empty, null));
-            accounts.Add(new Account(Titles.Sales, "30200001", AccountType.Revenues, true,
+            accounts.Add(new Account(Titles.Sales, AccountsNumbers.Sales, AccountType.Revenues, true,
                 context.AccountsTrees.FirstOrDefault(at => at.Name == Titles.SalesRevenue), Guid.Empty, null));
-            accounts.Add(new Account(Titles.Commission, "40500001", AccountType.Expenses, true,
+            accounts.Add(new Account(Titles.Commission, AccountsNumbers.Commission, AccountType.Expenses, true,
                 context.AccountsTrees.FirstOrDefault(at => at.Name == Titles.WagesAndSalaries), Guid.Empty, null));
-            accounts.Add(new Account(Titles.PurchasesForSale, "40400001", AccountType.Expenses, true,
+            accounts.Add(new Account(Titles.PurchasesForSale, AccountsNumbers.PurchasesForSale, AccountType.Expenses, true,
                 context.AccountsTrees.FirstOrDefault(at => at.Name == Titles.Purchases), Guid.Empty, null));
-            accounts.Add(new Account(Titles.RecoveredPurchase1, "30300001", AccountType.Revenues, true,
+            accounts.Add(new Account(Titles.RecoveredPurchase1, AccountsNumbers.RecoveredPurchase, AccountType.Revenues, true,
                 context.AccountsTrees.FirstOrDefault(at => at.Name == Titles.RecoveredPurchases), Guid.Empty, null));
-            accounts.Add(new Account(Titles.RecoveredSaleAccount, "40600001", AccountType.Expenses, true,
+            accounts.Add(new Account(Titles.RecoveredSaleAccount, AccountsNumbers.RecoveredSales, AccountType.Expenses, true,
                 context.AccountsTrees.FirstOrDefault(at => at.Name == Titles.RecoveredSales), Guid.Empty, null));
-            accounts.Add(new Account(Titles.LaborExpenses, "40100001", AccountType.Expenses, true,
+            accounts.Add(new Account(Titles.LaborExpenses, AccountsNumbers.LaborExpenses, AccountType.Expenses, true,
                 context.AccountsTrees.FirstOrDefault(at => at.Name == Titles.GeneralExpenses1), Guid.Empty, null));
-            accounts.Add(new Account(Titles.TransportationExpenses, "40200001", AccountType.Expenses, true,
+            accounts.Add(new Account(Titles.TransportationExpenses, AccountsNumbers.TransportationExpenses, AccountType.Expenses, true,
                 context.AccountsTrees.FirstOrDefault(at => at.Name == Titles.ShippingExpenses), Guid.Empty, null));
             // Matches either of two stored names for the opening-stock tree.
-            accounts.Add(new Account(Titles.firstPeriodProductos, "50100001", AccountType.Productos, true,
+            accounts.Add(new Account(Titles.firstPeriodProductos, AccountsNumbers.FirstPeriodProductos, AccountType.Productos, true,
                 context.AccountsTrees.FirstOrDefault(at => at.Name == Titles.firstPeriodProductos || at.Name == Titles.firstPeriodProductos1), Guid.Empty, null));
-            accounts.Add(new Account(Titles.lastPeriodProducts, "50200001", AccountType.Productos, true,
+            accounts.Add(new Account(Titles.lastPeriodProducts, AccountsNumbers.LastPeriodProducts, AccountType.Productos, true,
                 context.AccountsTrees.FirstOrDefault(at => at.Name == Titles.lastPeriodProducts), Guid.Empty, null));
-            accounts.Add(new Account(Titles.ShareCapital, "20200001", AccountType.Liabilities, true,
+            accounts.Add(new Account(Titles.ShareCapital, AccountsNumbers.ShareCapital, AccountType.Liabilities, true,
                 context.AccountsTrees.FirstOrDefault(at => at.Name == Titles.ShareCapital), Guid.Empty, null));
-            accounts.Add(new Account(Titles.Profit, "20300001", AccountType.Liabilities, true,
+            accounts.Add(new Account(Titles.Profit, AccountsNumbers.Profit, AccountType.Liabilities, true,
                 context.AccountsTrees.FirstOrDefault(at => at.Name == Titles.Profit), Guid.Empty, null));
-            accounts.Add(new Account(Titles.ChequesUnderCollection, "1020300001", AccountType.PaymentMethod, true,
+            accounts.Add(new Account(Titles.ChequesUnderCollection, AccountsNumbers.ChequesUnderCollection, AccountType.PaymentMethod, true,
                 context.AccountsTrees.FirstOrDefault(at => at.Name == Titles.ChequesUnderCollection), Guid.Empty, null));
-            accounts.Add(new Account(Titles.ExchangeRateDifference, "40700001", AccountType.Expenses, true,
+            accounts.Add(new Account(Titles.ExchangeRateDifference, AccountsNumbers.ExchangeRateDifference, AccountType.Expenses, true,
                 context.AccountsTrees.FirstOrDefault(at => at.Name == Titles.ExchangeRateDifference), Guid.Empty, null));
 
             return accounts;
@@ -181,7 +182,7 @@ namespace IxdaLor.ERP.Infrastructure.Seeders
 
             // Get AccountsTree for number 10301 (customers account tree)
             var customersAccountTree = await context.AccountsTrees
-                .Where(a => a.Number == "10301")
+                .Where(a => a.Number == AccountTreeNumbers.Customers)
                 .FirstOrDefaultAsync();
 
             var mainDepartmentId = await GetMainDepartmentIdAsync(context);
@@ -193,7 +194,7 @@ namespace IxdaLor.ERP.Infrastructure.Seeders
             {
                 cashCustomerAccount = new Account(
                     Titles.CashCustomer,
-                    "1030100001",
+                    AccountsNumbers.CashCustomer,
                     AccountType.Customer,
                     true,
                     customersAccountTree,

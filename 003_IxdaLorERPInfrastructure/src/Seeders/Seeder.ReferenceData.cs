@@ -12,6 +12,7 @@ using IxdaLor.ERP.Core.Entities.Treasuries;
 using IxdaLor.ERP.Core.Entities;
 using IxdaLor.ERP.Core.Entities.Lockers;
 using IxdaLor.ERP.Core.Entities.CompanyInfos;
+using IxdaLor.ERP.Resource;
 
 namespace IxdaLor.ERP.Infrastructure.Seeders
 {
@@ -43,7 +44,7 @@ namespace IxdaLor.ERP.Infrastructure.Seeders
 
             // Get the cash account tree (10201 is the "Cash in Safe - General" account)
             var cashAccountTree = await context.AccountsTrees
-                .Where(a => a.Number == "10201")
+                .Where(a => a.Number == AccountTreeNumbers.Cash)
                 .FirstOrDefaultAsync();
 
             // The main department is looked up before the account is built because both the new
@@ -57,7 +58,7 @@ namespace IxdaLor.ERP.Infrastructure.Seeders
             // and department are not overwritten.
             if (account is null)
             {
-                account = new Account(Titles.MainTreasury, "1020100001", AccountType.Treasury,
+                account = new Account(Titles.MainTreasury, AccountsNumbers.CashTreasury, AccountType.Treasury,
                     true, cashAccountTree, Guid.Empty, null);
 
                 // Set department on account if found
@@ -119,7 +120,7 @@ namespace IxdaLor.ERP.Infrastructure.Seeders
             }
 
             var bankAccountTree = await context.AccountsTrees
-                .Where(a => a.Number == "10202")
+                .Where(a => a.Number == AccountTreeNumbers.Bank)
                 .FirstOrDefaultAsync();
 
             // The bank is looked up by its default title. If SeedBank has not run first, bank

@@ -37,14 +37,14 @@ namespace IxdaLor.ERP.Infrastructure.Seeders
         {
             var transportExpense = await context.Expenses
                 .Include(e => e.Account)
-                .FirstOrDefaultAsync(e => e.Account.Number == "40200001");
+                .FirstOrDefaultAsync(e => e.Account.Number == AccountsNumbers.TransportationExpenses);
 
             // The expense is found through its account number, so re-running never adds a second
             // transport expense for the same account.
             if (transportExpense is null)
             {
                 var transportAccount = await context.Accounts
-                    .FirstOrDefaultAsync(a => a.Number == "40200001");
+                    .FirstOrDefaultAsync(a => a.Number == AccountsNumbers.TransportationExpenses);
 
                 // If account 40200001 does not exist yet, nothing is seeded; the method must run
                 // after the accounts are created to have any effect.
