@@ -42,7 +42,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.InventoryDetails
                 return sum;
         }
 
-        private async Task<decimal> Newmethod()
+        private async Task<decimal> GetInventoryCostByBoxesAsync()
         {
             var query = _context.InventoryDetails.AsNoTracking();
             query = query.Where(i => i.AvailableQuantity > 0);

@@ -397,7 +397,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.InventoryDetails
                 items = items.Where(i => i.Inventory.Key == inventoryId);
             if (lockerId != null)
                 items = items.Where(i => i.Locker != null && i.Locker.Key == lockerId);
-            var temp = await items
+            var pageRows = await items
                 .Skip(skip)
                 .Take(take).ToListAsync();
 
@@ -405,7 +405,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.InventoryDetails
             // Count is main count
             var count = items.Count();
 
-            return (count, temp);
+            return (count, pageRows);
         }
 
         public async Task<(int, IReadOnlyCollection<CustomDamageModelV3>)> ExpiredReport(int skip, int take, Guid? inventoryId, Guid? lockerId, int? availableQuantity, int numberOfDays)
