@@ -1,9 +1,0 @@
-using Microsoft.EntityFrameworkCore.Migrations;
-
-namespace IxdaLor.ERP.Infrastructure.Persistence.Migrations
-{
-    /// <inheritdoc />
-    public partial class ChangeDeviceActivationFkToCascade : Migration
-    {
-    }
-}
