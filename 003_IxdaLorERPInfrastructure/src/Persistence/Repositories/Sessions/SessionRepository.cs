@@ -25,14 +25,12 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.Sessions
         public async Task<Guid?> GetOpenSessionIdAsync(Guid userId)
         {
             // نحصل على آخر جلسة مفتوحة (EndDate == null) لهذا المستخدم
-            var sessionId = await _context.Sessions
+            return await _context.Sessions
                 .AsNoTracking()
                 .Where(s => s.UserId == userId && s.EndDate == null)
                 .OrderByDescending(s => s.StartDate)
                 .Select(s => (Guid?)s.Id)
                 .FirstOrDefaultAsync();
-
-            return sessionId;
         }
 
 
