@@ -95,7 +95,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
             return ids.ToHashSet();
         }
 
-        #region CASE-Delta-1.0-REQ-#1947 Event Browser Phase 2
+        #region Event Browser
 
         public async Task<(List<StoredEvent> Rows, int TotalCount)> BrowseAsync(
             string? search, string? aggregateType, string? eventType,
