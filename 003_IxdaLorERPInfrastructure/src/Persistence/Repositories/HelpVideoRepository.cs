@@ -37,7 +37,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
             {
                 // Videos whose domain is 0 are shared by all domains and stay in the list
                 // alongside those of the requested domain.
-                qry = qry.Where(v => (int)v.Domain == (int)activityDomain.Value || (int)v.Domain == 0);
+                qry = qry.Where(v => v.Domain == activityDomain.Value || v.Domain == ActivityDomain.General);
             }
 
             // The order is category, then sort order within it, then title to break ties.
@@ -68,13 +68,13 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
 
             if (model.Category.HasValue)
             {
-                qry = qry.Where(v => (int)v.Category == (int)model.Category.Value);
+                qry = qry.Where(v => v.Category == model.Category.Value);
             }
 
 
             if (model.Domain.HasValue)
             {
-                qry = qry.Where(v => (int)v.Domain == (int)model.Domain.Value);
+                qry = qry.Where(v => v.Domain == model.Domain.Value);
             }
 
             var data = await qry
@@ -110,7 +110,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
             CancellationToken cancellationToken = default)
             => await _context.HelpVideos
                 .AnyAsync(v => !v.IsDeleted
-                            && (int)v.Domain == (int)domain
+                            && v.Domain == domain
                             && v.ScreenKey == screenKey
                             && v.FileName == fileName,
                           cancellationToken);
@@ -128,7 +128,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
             => await _context.HelpVideos
                 .AnyAsync(v => !v.IsDeleted
                             && v.Id != id
-                            && (int)v.Domain == (int)domain
+                            && v.Domain == domain
                             && v.ScreenKey == screenKey
                             && v.FileName == fileName,
                           cancellationToken);

@@ -64,7 +64,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
                     CurrencyName = i.Currency != null ? i.Currency.Name : null,
                     ExchangeRate = i.ExchangeRate,
                     BankReference = i.BankReference,
-                    CustomerInvoiceLanguage = _context.Customers.Where(c => c.AccountId == i.TargetAccountId).Select(c => (IxdaLor.ERP.Core.Models.Enum.DocumentLanguage?)c.InvoiceLanguage).FirstOrDefault()
+                    CustomerInvoiceLanguage = _context.Customers.Where(c => c.AccountId == i.TargetAccountId).Select(c => c.InvoiceLanguage).FirstOrDefault()
                 })
                 .ToListAsync(cancellationToken);
         }

@@ -304,7 +304,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.AccountingReposito
         public async Task<AccountDetail?> GetSpecificAccountDetailAsync(Guid accounttId, OperationType operationType, int OperationNumber, DateTime date)
         {
             return await _context.AccountDetails.Where(ad => ad.AccountId == accounttId
-            && (int)ad.OperationType == (int)operationType
+            && ad.OperationType == operationType
             && ad.OperationNumber.Value == OperationNumber && ad.Date.Date == date.Date).FirstOrDefaultAsync();
         }
 
@@ -320,7 +320,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.AccountingReposito
         {
             return await _context.AccountDetails
                 .AnyAsync(ad => ad.AccountId == accountId
-                             && (int)ad.OperationType == (int)OperationType.StartedBalance);
+                             && ad.OperationType == OperationType.StartedBalance);
         }
 
         /// <summary>

@@ -47,7 +47,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.Expenses
         {
             // Only accounts of the expense type are checked, compared case-insensitively, so an
             // expense may share a name with another kind of account.
-            return await _context.Accounts.AnyAsync(a => a.Name.ToLower() == name.ToLower() && (int)a.Type == (int)AccountType.Expenses);
+            return await _context.Accounts.AnyAsync(a => a.Name.ToLower() == name.ToLower() && a.Type == AccountType.Expenses);
         }
 
         public async Task<bool> IsExistAsync(Guid id, string name)

@@ -3,6 +3,7 @@ using IxdaLor.ERP.Application.IRepositories.ItemGroupItems;
 using IxdaLor.ERP.Core.Entities.ItemComponent;
 using IxdaLor.ERP.Core.Entities.ItemGroupItems;
 using IxdaLor.ERP.Core.Models.ItemComponent.Item;
+using IxdaLor.ERP.Core.Models.Enums.InventoryDetails;
 using IxdaLor.ERP.Core.Shared;
 
 namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.IItemGroupItems
@@ -47,7 +48,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.IItemGroupItems
                 .Where(ig => ig.ItemGroupId == groupId&&ig.ItemId!=itemId &&
                     ig.Item.InventoryDetails.Any(id =>
                             id.InventoryId == inventoryId &&
-                            (int)id.State == 1 &&
+                            id.State == ItemState.Available &&
                             id.AvailableQuantity > 0 &&
                             (id.ItemExpiryDate != null ? id.ItemExpiryDate.Value.Date > DateTime.Now.Date : true)))
             .Select(ig => new GroupItemSalesModel
@@ -68,7 +69,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.IItemGroupItems
                 }).ToList(),
                 AvailableQuantity = ig.Item.InventoryDetails.Where(id =>
                             id.InventoryId == inventoryId &&
-                            (int)id.State == 1 &&
+                            id.State == ItemState.Available &&
                             id.AvailableQuantity > 0 &&
                             (id.ItemExpiryDate != null ? id.ItemExpiryDate.Value.Date > DateTime.Now.Date : true))
                             .Sum(id =>
@@ -84,7 +85,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.IItemGroupItems
                 .Where(ig => ig.ItemGroupId == groupId &&
                     ig.Item.InventoryDetails.Any(id =>
                             id.InventoryId == inventoryId &&
-                            (int)id.State == 1 &&
+                            id.State == ItemState.Available &&
                             id.AvailableQuantity > 0 &&
                             (id.ItemExpiryDate != null ? id.ItemExpiryDate.Value.Date > DateTime.Now.Date : true)))
             .Select(ig => new GroupItemSalesModel
@@ -105,7 +106,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.IItemGroupItems
                 }).ToList(),
                 AvailableQuantity = ig.Item.InventoryDetails.Where(id =>
                             id.InventoryId == inventoryId &&
-                            (int)id.State == 1 &&
+                            id.State == ItemState.Available &&
                             id.AvailableQuantity > 0 &&
                             (id.ItemExpiryDate != null ? id.ItemExpiryDate.Value.Date > DateTime.Now.Date : true))
                             .Sum(id =>

@@ -93,7 +93,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.SalesInvoices
 
             // Only invoices whose Status has the underlying value 1 are ever returned, whatever
             // the other filters say.
-            query = query.Where(s => (int)s.Status == 1);
+            query = query.Where(s => s.Status == SalesInvoiceStatus.Active);
 
             return await query.Select(target).ToListAsync();
         }
