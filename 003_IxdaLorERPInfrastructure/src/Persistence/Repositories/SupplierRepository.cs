@@ -179,7 +179,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
             // forward; the end day is included whole.
             var endExclusive = model.EndDate.Date.AddDays(1);
 
-            var result = await _context.AccountDetails.AsNoTracking()
+            return await _context.AccountDetails.AsNoTracking()
                 .Where(ad => ad.AccountId == model.SupplierId && ad.Date < endExclusive)
                 .Select(ad => new Core.Models.Supplier.SupplierReport.OutputModel
                 {
@@ -194,9 +194,6 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
                     Remain = ad.Creditor - ad.Debtor,
                     ActualValue = ad.Creditor - ad.Debtor
                 }).ToListAsync();
-
-
-            return result;
         }
 
 
@@ -207,13 +204,11 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
         /// </summary>
         public async Task<bool> IsExistAsync(string name)
         {
-            var query = await _context.Suppliers
+            return await _context.Suppliers
                 .Include(s=>s.Account)
                 .AnyAsync(s => !s.IsDeleted
                 && s.Account.Type == AccountType.SupplierCompany
                 && s.Account.Name == name);
-
-            return query;
         }
 
         /// <summary>
@@ -232,13 +227,11 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
         /// </summary>
         public async Task<bool> IsExistAsync(Guid id, string name)
         {
-            var query = await _context.Suppliers
+            return await _context.Suppliers
                 .Include(s=>s.Account)
                 .AnyAsync(s => !s.IsDeleted
                 && s.Account.Type == AccountType.SupplierCompany
                 && s.Account.Name == name && s.Id!=id);
-
-            return query;
         }
 
         public async Task<bool> IsExistAsync(Guid id, int number)

@@ -26,7 +26,7 @@ public class ClaimsMenuDetailRepository : Repository<ClaimsMenuDetail>, IClaimsM
         // Balance is the sum of debit minus credit over all the supplier account's entries. For
         // example, entries 500/0 and 0/200 give 300. The last voucher date is the latest
         // exchange-voucher date, or the fixed placeholder text when there is none.
-        var details = await _context.ClaimsMenuDetails.Include(x => x.ClaimsMenu).Include(u => u.SupplierAccount).Where(i => i.ClaimsMenuId == claimsMenuId).Select(i => new OutputModel
+        return await _context.ClaimsMenuDetails.Include(x => x.ClaimsMenu).Include(u => u.SupplierAccount).Where(i => i.ClaimsMenuId == claimsMenuId).Select(i => new OutputModel
         {
             Id = i.Id,
             Number = i.Number,
@@ -45,7 +45,6 @@ public class ClaimsMenuDetailRepository : Repository<ClaimsMenuDetail>, IClaimsM
             Value = i.Value,
             Status = i.Status
         }).OrderBy(i => i.Number).ToListAsync();
-        return details;
     }
 
     public async Task<int> GetLastClaimsMenuDetailNumberAsync()

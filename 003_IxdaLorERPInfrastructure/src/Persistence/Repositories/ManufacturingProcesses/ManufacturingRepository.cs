@@ -25,7 +25,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.ManufacturingProce
                 return await base.FindAsync(id, includeRelated);
             }
 
-            var model = await _context.Manufacturings
+            return await _context.Manufacturings
                 .Where(p=>p.Id== id)
                 .Include(p => p.User)
                 .Include(p=> p.Inventory)
@@ -47,7 +47,6 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.ManufacturingProce
                 .Include(p => p.ManufacturingExpenses)
                 .ThenInclude(e => e.TargetAccount)
                 .FirstOrDefaultAsync();
-            return model;
         }
         public async Task<int> GetLastProcessNumberAsync()
         {
@@ -100,7 +99,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.ManufacturingProce
             }
             if(model.Status != null)
             {
-                 query = query.Where(p => (int)p.Status == (int)model.Status.Value);
+                 query = query.Where(p => p.Status == model.Status.Value);
             }
            if (model.Number != null)
             {

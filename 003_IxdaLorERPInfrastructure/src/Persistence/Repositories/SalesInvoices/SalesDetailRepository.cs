@@ -154,7 +154,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.SalesInvoices
             // places. A piece line at 2.000 and a box of 12 at 24.000 both give 2.000 and merge
             // into one row. A box at 25.000 gives 2.083 and becomes a separate row. A unit
             // quantity of 0 is treated as 1, so the division never fails.
-            var result = detailData
+            return detailData
                 .GroupBy(sd => new
                 {
                     sd.ItemMeasureUnit.Item,
@@ -253,7 +253,6 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.SalesInvoices
                                      .FirstOrDefault()
                 })
                 .ToList();
-            return result;
         }
 
     }

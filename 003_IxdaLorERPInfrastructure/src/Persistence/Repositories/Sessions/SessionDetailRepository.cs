@@ -120,11 +120,10 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.Sessions
                             })
                             .ToListAsync();
 
-            var sessionReport = new SessionDetailReportModel
+            return new SessionDetailReportModel
             {
                 PaymentAccounts = PaymentAccounts
             };
-            return sessionReport;
         }
 
         public async Task<SessionDetailReportModel> GetSessionReportV3Async(SessionDetailFilterModelV2 modelV2)
@@ -147,11 +146,10 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.Sessions
                         OperationType = gr.OperationType
                     }).ToListAsync();
 
-            var sessionReport = new SessionDetailReportModel
+            return new SessionDetailReportModel
             {
                 PaymentAccounts = PaymentAccounts
             };
-            return sessionReport;
         }
 
         public async Task<decimal> GetSessionValueAsync(Guid sessionId)
@@ -171,9 +169,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.Sessions
                                     .SumAsync(sd => sd.Value);
 
             // The two sums come from separate queries and are added here.
-            var sessionValue = saleBillValue + receiptVoucherValue;
-
-            return sessionValue;
+            return saleBillValue + receiptVoucherValue;
         }
 
         public async Task<IReadOnlyDictionary<Guid, decimal>> GetSessionValuesByCurrencyAsync(Guid sessionId)

@@ -74,7 +74,7 @@ public class UserLogRepository : Repository<UserLog>, IUserLogRepository
     public async Task<List<OutputModel>> GetInvoiceLogAsync(Guid invoiceId, int invoiceNumber)
     {
         // A log names its invoice by the entity id it was written for.
-        var logs = await _context.UserLogs
+        return await _context.UserLogs
             .AsNoTracking()
             .Where(l => l.EntityId == invoiceId)
             .OrderBy(ul => ul.Date)
@@ -85,15 +85,13 @@ public class UserLogRepository : Repository<UserLog>, IUserLogRepository
                 Description = ul.Description
             })
             .ToListAsync();
-
-        return logs;
     }
     /// <summary>
     /// Returns null when the entity has no logs.
     /// </summary>
     public async Task<OutputModel?> GetLastEntityLogAsync(Guid entityId)
     {
-        var lastLog = await _context.UserLogs
+        return await _context.UserLogs
             .AsNoTracking()
             .Where(ul => ul.EntityId == entityId)
             .OrderByDescending(ul => ul.Date)
@@ -104,7 +102,5 @@ public class UserLogRepository : Repository<UserLog>, IUserLogRepository
                 Description = ul.Description
             })
             .FirstOrDefaultAsync();
-
-        return lastLog;
     }
 }
