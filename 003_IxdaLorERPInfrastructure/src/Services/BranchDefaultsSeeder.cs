@@ -9,6 +9,7 @@ using IxdaLor.ERP.Core.Models.Enums.BonodAccount;
 using IxdaLor.ERP.Core.Models.Enums.Customers;
 using IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice;
 using IxdaLor.ERP.Core.Resources;
+using IxdaLor.ERP.Resource;
 
 namespace IxdaLor.ERP.Infrastructure.Services
 {
@@ -51,7 +52,7 @@ namespace IxdaLor.ERP.Infrastructure.Services
             // number is reused instead of creating a duplicate.
             var existingAccount = await _context.Accounts
                 .IgnoreQueryFilters()
-                .FirstOrDefaultAsync(a => a.DepartmentId == department.Id && a.Number == "1030100001", cancellationToken);
+                .FirstOrDefaultAsync(a => a.DepartmentId == department.Id && a.Number == AccountsNumbers.CashCustomer, cancellationToken);
 
             // When the account exists but no customer is linked, the existing account is reused
             // and only the customer is added.
@@ -68,12 +69,12 @@ namespace IxdaLor.ERP.Infrastructure.Services
             // This runs synchronously and without IgnoreQueryFilters. If no tree "10301" exists,
             // null is passed on through the null-forgiving operator.
             var clientsTree = _context.AccountsTrees
-                .FirstOrDefault(at => at.Number == "10301");
+                .FirstOrDefault(at => at.Number == AccountTreeNumbers.Customers);
 
             var account = existingAccount
                 ?? new Account(
                     Titles.CashCustomer,
-                    "1030100001",
+                    AccountsNumbers.CashCustomer,
                     AccountType.Customer,
                     true,
                     clientsTree!,
@@ -128,7 +129,7 @@ namespace IxdaLor.ERP.Infrastructure.Services
                 return;
 
             var bankTree = _context.AccountsTrees
-                .FirstOrDefault(at => at.Number == "10202");
+                .FirstOrDefault(at => at.Number == AccountTreeNumbers.Bank);
 
             var account = existingAccount
                 ?? new Account(
@@ -180,7 +181,7 @@ namespace IxdaLor.ERP.Infrastructure.Services
         {
             var existingAccount = await _context.Accounts
                 .IgnoreQueryFilters()
-                .FirstOrDefaultAsync(a => a.DepartmentId == department.Id && a.Number == "1020100001" && a.Type == AccountType.Treasury, cancellationToken);
+                .FirstOrDefaultAsync(a => a.DepartmentId == department.Id && a.Number == AccountsNumbers.CashTreasury && a.Type == AccountType.Treasury, cancellationToken);
 
             if (existingAccount != null)
             {
@@ -195,12 +196,12 @@ namespace IxdaLor.ERP.Infrastructure.Services
             }
 
             var treasuriesTree = _context.AccountsTrees
-                .FirstOrDefault(at => at.Number == "10201");
+                .FirstOrDefault(at => at.Number == AccountTreeNumbers.Cash);
 
             var account = existingAccount
                 ?? new Account(
                     Titles.MainTreasury,
-                    "1020100001",
+                    AccountsNumbers.CashTreasury,
                     AccountType.Treasury,
                     true,
                     treasuriesTree!,

@@ -10,6 +10,7 @@ using IxdaLor.ERP.Core.Models.Pagination;
 using IxdaLor.ERP.Core.Resources;
 using IxdaLor.ERP.Core.Shared;
 using System.Linq.Expressions;
+using IxdaLor.ERP.Resource;
 
 namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.AccountingRepositories
 {
@@ -290,7 +291,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.AccountingReposito
                 .FirstOrDefaultAsync(a =>
                     a.DepartmentId == departmentId &&
                     a.Type == AccountType.Treasury &&
-                    a.Number == "1020100001");
+                    a.Number == AccountsNumbers.CashTreasury);
         }
 
         public async Task<List<KeyValuePair>> GetTreasuryAndPaymentAccountsForDepartmentAsync(Guid departmentId)

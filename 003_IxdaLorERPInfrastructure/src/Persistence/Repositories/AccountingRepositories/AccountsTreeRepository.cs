@@ -5,6 +5,7 @@ using IxdaLor.ERP.Core.Models.AccountingModels.AccountsTreeModels;
 using IxdaLor.ERP.Core.Models.Enums.BonodAccount;
 using IxdaLor.ERP.Infrastructure.Persistence.Repositories;
 using System.Linq.Expressions;
+using IxdaLor.ERP.Resource;
 
 namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.AccountingRepositories
 {
@@ -25,14 +26,13 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.AccountingReposito
 
             // Four ancestor levels are loaded eagerly, so Parent chains deeper than that come back
             // with a null Parent at the top.
-            var accountTree = _context.AccountsTrees
+            return _context.AccountsTrees
                                         .Include(a => a.Parent)
                                             .ThenInclude(parent => parent!.Parent)
                                                 .ThenInclude(parent => parent!.Parent)
                                                     .ThenInclude(parent => parent!.Parent)
                                       .Where(a => a.Id == id)
                                       .FirstOrDefaultAsync();
-            return accountTree;
         }
 
         /// <summary>
@@ -311,7 +311,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.AccountingReposito
                 : _context.AccountDetails;
             var elim = BuildInternalEliminationPredicate(excludeInternal);
             return await _context.AccountsTrees
-                                 .Where(a => a.Number.StartsWith("3") || a.Number.StartsWith("4"))
+                                 .Where(a => a.Number.StartsWith(AccountTreeNumbers.Revenues) || a.Number.StartsWith(AccountTreeNumbers.Expenses))
                                  .OrderBy(at => at.Number)
                                  .Select(at => new TrialBalanceModel
                                  {
@@ -341,7 +341,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.AccountingReposito
                 : _context.AccountDetails;
             var elim = BuildInternalEliminationPredicate(excludeInternal);
             return await _context.AccountsTrees
-                                 .Where(a => a.Number.StartsWith("5"))
+                                 .Where(a => a.Number.StartsWith(AccountTreeNumbers.Productos))
                                  .OrderBy(at => at.Number)
                                  .Select(at => new TrialBalanceModel
                                  {

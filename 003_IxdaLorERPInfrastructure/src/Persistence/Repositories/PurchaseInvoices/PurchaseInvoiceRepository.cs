@@ -7,6 +7,7 @@ using IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice;
 using IxdaLor.ERP.Core.Models.PurchaseInvoices;
 using System.Linq;
 using System.Linq.Expressions;
+using IxdaLor.ERP.Resource;
 
 namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.PurchaseInvoices;
 
@@ -130,9 +131,9 @@ public class PurchaseInvoiceRepository : Repository<PurchaseInvoice>, IPurchaseI
         // One fixed account number separates two groups: when IsFirstProductos is set only
         // invoices with that target account are returned, otherwise they are excluded.
         if (!model.IsFirstProductos)
-            query = query.Where(p => p.TargetAccount.Number != "50100001");
+            query = query.Where(p => p.TargetAccount.Number != AccountsNumbers.FirstPeriodProductos);
         else
-            query = query.Where(p => p.TargetAccount.Number == "50100001");
+            query = query.Where(p => p.TargetAccount.Number == AccountsNumbers.FirstPeriodProductos);
 
         // The projection runs on the database; the Includes above only affect the result when
         // target returns entity objects.
@@ -284,12 +285,10 @@ public class PurchaseInvoiceRepository : Repository<PurchaseInvoice>, IPurchaseI
     /// </summary>
     public Task<bool> GetDetailsByIdItemIdMeasureUnitId(Guid purchaseInvoiceDetailsId)
     {
-        var purchaseDetail = _context.PurchaseInvoicedetails
+        return _context.PurchaseInvoicedetails
             .Where(p => p.Id == purchaseInvoiceDetailsId)
             .Select(v => v.InventoryDetails.Any())
             .FirstOrDefaultAsync();
-
-        return purchaseDetail;
     }
 
     public Task<bool> IsExistAsync(int number)
@@ -421,11 +420,10 @@ public class PurchaseInvoiceRepository : Repository<PurchaseInvoice>, IPurchaseI
     /// </summary>
     public async Task<DateTime?> GetFirstInvoiceDateAsync()
     {
-        var firstInvoice = await _context.PurchaseInvoices
+        return await _context.PurchaseInvoices
             .OrderBy(x => x.Date)
             .Select(x => x.Date)
             .FirstOrDefaultAsync();
-        return firstInvoice;
     }
 
     public async Task<List<PurchaseInvoice>> GetAllWithDetailsAsync()
