@@ -53,7 +53,7 @@ public static class AsGroup
     /// <summary>
     /// Matches only deleted groups, not deleted and active together.
     /// </summary>
-    public static Expression<Func<Group, bool>> IncludeDeleted
+    public static Expression<Func<Group, bool>> OnlyDeleted
     {
         get
         {

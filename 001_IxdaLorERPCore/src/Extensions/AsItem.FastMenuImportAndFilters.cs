@@ -77,7 +77,7 @@ namespace IxdaLor.ERP.Core.Extensions
         public static Expression<Func<Item, bool>> IgnoreDeleted =>
             s => !s.IsDeleted;
 
-        public static Expression<Func<Item, bool>> IncludeDeleted =>
+        public static Expression<Func<Item, bool>> OnlyDeleted =>
             s => s.IsDeleted;
 
         /// <summary>

@@ -50,7 +50,7 @@ public static class AsPaymentMethod
     #region Where Deleted
 
     public static Expression<Func<PaymentMethod, bool>> IgnoreDeleted => p => !p.IsDeleted;
-    public static Expression<Func<PaymentMethod, bool>> IncludeDeleted => p => p.IsDeleted;
+    public static Expression<Func<PaymentMethod, bool>> OnlyDeleted => p => p.IsDeleted;
     /// <summary>
     /// Always true for a non-null flag, so it returns deleted and live rows alike.
     /// </summary>

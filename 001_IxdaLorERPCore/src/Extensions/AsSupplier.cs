@@ -47,7 +47,7 @@ public static class AsSupplier
     #endregion
     #region Where Deleted
     public static Expression<Func<Supplier, bool>> IgnoreDeleted => s => !s.IsDeleted;
-    public static Expression<Func<Supplier, bool>> IncludeDeleted => s => s.IsDeleted;
+    public static Expression<Func<Supplier, bool>> OnlyDeleted => s => s.IsDeleted;
     /// <summary>
     /// Always true for a non-null flag, so deleted and live suppliers both pass.
     /// </summary>
