@@ -100,7 +100,7 @@ namespace IxdaLor.ERP.Wpf.IxdaLorApp
         {
             // A key missing from the designer-generated settings would throw on assignment. Keys
             // held only in the settings service, such as ActivityDomain, are skipped here instead.
-            if (((SettingsBase)IxdaLor.ERP.Wpf.Properties.Settings.Default).Properties[key] == null) return;
+            if (IxdaLor.ERP.Wpf.Properties.Settings.Default.Properties[key] == null) return;
             ((SettingsBase)IxdaLor.ERP.Wpf.Properties.Settings.Default)[key] = value;
             SaveChange();
         }

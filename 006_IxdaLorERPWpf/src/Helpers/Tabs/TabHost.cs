@@ -101,7 +101,7 @@ namespace IxdaLor.ERP.Wpf.Helpers.Tabs
                 {
                     // Walk up from the view to find which tab's Content holds it. Views nested
                     // inside the content must still close their own tab.
-                    var dep = view as DependencyObject;
+                    var dep = view;
                     while (dep != null)
                     {
                         if (ReferenceEquals(dep, tab.Content))

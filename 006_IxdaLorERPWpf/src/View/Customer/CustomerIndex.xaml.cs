@@ -93,7 +93,7 @@ namespace IxdaLor.ERP.Wpf.View.Customer
             var display = new CustomerDetail(_viewModel.SelectedCustomer)
             {
                 WindowStartupLocation = WindowStartupLocation.CenterScreen,
-                Background = (Brush)_service.GetImageBrush()
+                Background = _service.GetImageBrush()
             };
             display.ShowDialog();
 

@@ -50,7 +50,7 @@ namespace IxdaLor.ERP.Wpf.View.DisplayAccounts
                     Key = _viewModel.SelectedAccount.Id,
                     Value = _viewModel.SelectedAccount.Name
                 });
-                display.Background = (Brush)BackgroundHelper.GetImageBrush();
+                display.Background = BackgroundHelper.GetImageBrush();
                 // Modal, so this window stays blocked until the details dialog closes.
                 display.ShowDialog();
             }
@@ -76,7 +76,7 @@ namespace IxdaLor.ERP.Wpf.View.DisplayAccounts
                 {
                     Title = TranslationSource.Instance["ExchangeVoucherWindowTitle"],
                     Content = new VoucherForm(VoucherType.Exchange, currentAccount,_viewModel.SelectedAccount.Type),
-                    Background = (Brush)BackgroundHelper.GetImageBrush(),
+                    Background = BackgroundHelper.GetImageBrush(),
                     WindowStartupLocation = WindowStartupLocation.CenterScreen
                 };
                 parentWindow.ShowDialog();
@@ -103,7 +103,7 @@ namespace IxdaLor.ERP.Wpf.View.DisplayAccounts
                 {
                     Title = TranslationSource.Instance["ReceiptVoucherWindowTitle"],
                     Content = new VoucherForm(VoucherType.Receive, currentAccount, _viewModel.SelectedAccount.Type),
-                    Background = (Brush)BackgroundHelper.GetImageBrush(),
+                    Background = BackgroundHelper.GetImageBrush(),
                     WindowStartupLocation = WindowStartupLocation.CenterScreen
                 };
                 parentWindow.ShowDialog();

@@ -95,9 +95,9 @@ namespace IxdaLor.ERP.Wpf.View.ItemsSameBarcod
         /// </summary>
         public static T FindVisualChild<T>(DependencyObject obj) where T : DependencyObject
         {
-            for (int this_i = 0; this_i < VisualTreeHelper.GetChildrenCount(obj); this_i++)
+            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(obj); i++)
             {
-                DependencyObject child = VisualTreeHelper.GetChild(obj, this_i) as DependencyObject;
+                DependencyObject child = VisualTreeHelper.GetChild(obj, i);
                 if (child != null && child is T)
                     return (T)child;
                 else

@@ -22,7 +22,7 @@ public partial class RecoveredSalesEditForm : UserControl, IWindow
     public RecoveredSalesEditForm(Guid id)
     {
         InitializeComponent();
-        _viewModel = new FormViewModel((IWindow)this, id);
+        _viewModel = new FormViewModel(this, id);
         DataContext = _viewModel;
         _service = new ERPServices();
         _viewModel.SearchItemChange += _viewModel_SearchItemChange;

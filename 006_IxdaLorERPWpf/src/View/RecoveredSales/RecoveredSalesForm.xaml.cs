@@ -23,7 +23,7 @@ public partial class RecoveredSalesForm : UserControl, IWindow
     public RecoveredSalesForm()
     {
         InitializeComponent();
-        _viewModel = new FormViewModel((IWindow)this);
+        _viewModel = new FormViewModel(this);
         DataContext = _viewModel;
         _service = new ERPServices();
         _viewModel.SearchItemChange += _viewModel_SearchItemChange;
