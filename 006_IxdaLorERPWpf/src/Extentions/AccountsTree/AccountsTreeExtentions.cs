@@ -22,9 +22,7 @@ namespace IxdaLor.ERP.Wpf.Extentions.AccountsTree
             // Clearing first keeps roots from an earlier build from being returned again. The
             // parentId argument is not passed on, so building always starts from the top.
             _accountsTrees.Clear();
-            var result = await BuildTreeAsync(accountsTrees);
-            
-            return result;
+            return await BuildTreeAsync(accountsTrees);
         }
         /// <summary>
         /// Recursive depth-first pass. Each account is attached under the node already built for

@@ -57,9 +57,7 @@ namespace IxdaLor.ERP.Wpf.View.Inventory
         #region Methods
         public List<object> GetControles()
         {
-            var controles = new List<object>();
-
-            return controles;
+            return new List<object>();
         }
         /// <summary>
         /// Enter saves the new expiry date and closes the window, the same path as the button; the

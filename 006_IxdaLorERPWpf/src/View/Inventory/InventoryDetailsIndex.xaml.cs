@@ -51,9 +51,7 @@ namespace IxdaLor.ERP.Wpf.View.Inventory
 
         public List<object> GetControles()
         {
-            var controles = new List<object>();
-
-            return controles;
+            return new List<object>();
 
         }
 

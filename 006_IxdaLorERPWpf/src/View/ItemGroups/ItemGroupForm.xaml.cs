@@ -42,9 +42,7 @@ namespace IxdaLor.ERP.Wpf.View.ItemGroups
         #region Methods
         public List<object> GetControles()
         {
-            var controles = new List<object>();
-
-            return controles;
+            return new List<object>();
 
         }
 

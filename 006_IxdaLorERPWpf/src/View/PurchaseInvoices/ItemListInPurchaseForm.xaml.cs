@@ -38,8 +38,7 @@ public partial class ItemListInPurchaseForm : System.Windows.Window, IWindow
 
     public List<object> GetControles()
     {
-        var list = new List<object>();
-        return list;
+        return new List<object>();
     }
 
     /// <summary>

@@ -32,8 +32,7 @@ public partial class PurchaseInvoiceList : System.Windows.Controls.UserControl, 
 
     public List<object> GetControles()
     {
-        var list = new List<object>();
-        return list;
+        return new List<object>();
     }
 
     private void Button_Click(object sender, RoutedEventArgs e)

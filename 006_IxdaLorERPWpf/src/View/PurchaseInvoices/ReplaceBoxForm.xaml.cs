@@ -53,8 +53,7 @@ namespace IxdaLor.ERP.Wpf.View.PurchaseInvoices
         }
         public List<object> GetControles()
         {
-            List<object> list = new List<object>();
-            return list;
+            return new List<object>();
         }
 
         private async void Window_Closing_1(object sender, System.ComponentModel.CancelEventArgs e)

@@ -312,8 +312,7 @@ namespace IxdaLor.ERP.Wpf.View.SalesInvoices
         }
         public List<object> GetControles()
         {
-            List<object> controles = new();
-            return controles;
+            return new();
         }
 
         private void Button_Click(object sender, RoutedEventArgs e)

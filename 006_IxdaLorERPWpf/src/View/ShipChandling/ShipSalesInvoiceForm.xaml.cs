@@ -327,9 +327,7 @@ namespace IxdaLor.ERP.Wpf.View.ShipChandling
         #region PublicMethodes
         public List<object> GetControles()
         {
-            var result = new List<object>();
-
-            return result;
+            return new List<object>();
         }
 
         #endregion PublicMethodes
