@@ -48,7 +48,7 @@ namespace IxdaLor.ERP.Wpf.Helpers.Reports
         private static IList<Stream>? m_streams;
         private static string _reportExtension = ".rdlc";
 
-        public static void Print3(this LocalReport report, int count, int width = 80, int height = 80)
+        public static void PrintInMillimetres(this LocalReport report, int count, int width = 80, int height = 80)
         {
             PageSettings settings = new PageSettings();
             // Millimetres are converted to hundredths of an inch. The default 80 mm gives
@@ -56,7 +56,7 @@ namespace IxdaLor.ERP.Wpf.Helpers.Reports
             PaperSize paperSize = new PaperSize("Custom", (int)(width * 3.93701), (int)(height * 3.93701));
             settings.PaperSize = paperSize;
             // count is not used here. The size comes only from width and height.
-            report.Print2(settings);
+            report.PrintAtReportPageSize(settings);
         }
 
         public static void Print(this LocalReport report, int count, int Legnth = 300)
@@ -174,7 +174,6 @@ namespace IxdaLor.ERP.Wpf.Helpers.Reports
             int currentPageIndex = 0;
             m_streams = new List<Stream>();
             Warning[] warnings;
-            LocalReport localReport = report;
 
             PrintDocument _printDocument = new PrintDocument();
 
@@ -185,7 +184,7 @@ namespace IxdaLor.ERP.Wpf.Helpers.Reports
                 _printDocument.PrinterSettings.Copies = copies;
             // Rendering fills m_streams through CreateStream. The reset to Position 0 below lets
             // Metafile read each page from the start.
-            localReport.Render("Image", _deviceInfo.ToString(), CreateStream, out warnings);
+            report.Render("Image", _deviceInfo.ToString(), CreateStream, out warnings);
             foreach (Stream stream in m_streams)
                 stream.Position = 0;
 
@@ -237,7 +236,7 @@ namespace IxdaLor.ERP.Wpf.Helpers.Reports
             _printDocument.Print();
         }
 
-        public static void Print1(this LocalReport report, PageSettings pageSettings)
+        public static void PrintWithoutMargins(this LocalReport report, PageSettings pageSettings)
         {
             // Get the PaperSize from PageSettings and convert it to inches
             string _deviceInfo = $@"<DeviceInfo>
@@ -252,12 +251,11 @@ namespace IxdaLor.ERP.Wpf.Helpers.Reports
             int currentPageIndex = 0;
             m_streams = new List<Stream>();
             Warning[] warnings;
-            LocalReport localReport = report;
 
             PrintDocument _printDocument = new PrintDocument();
 
             _printDocument.DefaultPageSettings = pageSettings;
-            localReport.Render("Image", _deviceInfo, CreateStream, out warnings);
+            report.Render("Image", _deviceInfo, CreateStream, out warnings);
             foreach (Stream stream in m_streams)
                 stream.Position = 0;
 
@@ -274,7 +272,7 @@ namespace IxdaLor.ERP.Wpf.Helpers.Reports
             _printDocument.PrintPage += (sender, e) =>
             {
                 Metafile pageImage = new Metafile(m_streams[currentPageIndex]);
-                // This starts at 0,0 and ignores the hard margins, unlike Print and Print2. The
+                // This starts at 0,0 and ignores the hard margins, unlike Print and PrintAtReportPageSize. The
                 // DeviceInfo also sets zero margins and takes its size from PaperSize.
                 Rectangle adjustedRect = new Rectangle(
                     0,
@@ -308,7 +306,7 @@ namespace IxdaLor.ERP.Wpf.Helpers.Reports
 
 
 
-        public static void Print2(this LocalReport report, PageSettings pageSettings, short copies = 1)
+        public static void PrintAtReportPageSize(this LocalReport report, PageSettings pageSettings, short copies = 1)
         {
             // 1. Let PageSettings drive the size — DO NOT override it with DeviceInfo
             StringBuilder _deviceInfo = new StringBuilder();

@@ -1292,8 +1292,8 @@ public partial class SalesInvoiceReport : MetroWindow
                     Landscape = ReportViewer.LocalReport.GetDefaultPageSettings().IsLandscape,
                     Margins = ReportViewer.LocalReport.GetDefaultPageSettings().Margins,
                 };
-                // A5 and ship prints use Print2 instead of Print.
-                ReportsHelper.Print2(ReportViewer.LocalReport, pg,
+                // A5 and ship prints use PrintAtReportPageSize instead of Print.
+                ReportsHelper.PrintAtReportPageSize(ReportViewer.LocalReport, pg,
                     copies: (short)ERPSettingProperty.SalesInvoicePrintCopies);
 
                 PrintWarehouseCopy();
@@ -1345,7 +1345,7 @@ public partial class SalesInvoiceReport : MetroWindow
                 Margins = report.GetDefaultPageSettings().Margins
             };
             // Always one warehouse copy, whatever the customer copy count.
-            ReportsHelper.Print2(report, pg, copies: 1);
+            ReportsHelper.PrintAtReportPageSize(report, pg, copies: 1);
         }
         catch (Exception ex)
         {
