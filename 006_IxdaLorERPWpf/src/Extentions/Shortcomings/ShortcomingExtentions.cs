@@ -28,7 +28,7 @@ public static class ShortcomingExtentions
     /// <summary>
     /// Grid row to model, copying only SupplierName and ItemName.
     /// </summary>
-    public static ItemWithSupplierModel AddToGrid(this ItemWithSupplierGridRow model)
+    public static ItemWithSupplierModel ToModel(this ItemWithSupplierGridRow model)
     {
         return new ItemWithSupplierModel
         {
@@ -40,15 +40,15 @@ public static class ShortcomingExtentions
     /// <summary>
     /// Materialised into a list, so the result is a snapshot of the rows at call time.
     /// </summary>
-    public static List<ItemWithSupplierModel> ToAddGrid(this ICollection<ItemWithSupplierGridRow> items)
+    public static List<ItemWithSupplierModel> ToModels(this ICollection<ItemWithSupplierGridRow> items)
     {
-        return items.Select(i => i.AddToGrid()).ToList();
+        return items.Select(i => i.ToModel()).ToList();
     }
 
     /// <summary>
-    /// Model to grid row, the reverse of AddToGrid.
+    /// Model to grid row, the reverse of ToModel.
     /// </summary>
-    public static ItemWithSupplierGridRow AddToGrid1(this ItemWithSupplierModel model)
+    public static ItemWithSupplierGridRow ToGridRow(this ItemWithSupplierModel model)
     {
         return new ItemWithSupplierGridRow
         {
@@ -59,7 +59,7 @@ public static class ShortcomingExtentions
 
     public static ICollection<ItemWithSupplierGridRow> ToAddGrid1(this ICollection<ItemWithSupplierModel> items)
     {
-        return items.Select(i => i.AddToGrid1()).ToList();
+        return items.Select(i => i.ToGridRow()).ToList();
     }
 
 }
