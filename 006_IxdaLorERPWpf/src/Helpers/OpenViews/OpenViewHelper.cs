@@ -68,7 +68,7 @@ namespace IxdaLor.ERP.Wpf.Helpers.OpenViews
             {
                 // Layout 0 hosts SalesInvoicesForm2 in a plain window rather than going through
                 // SalesFormFactory.
-                case 0:
+                case (byte)Core.Models.Enums.SalesInvoiceViewType.SmallSizeInvoice:
                     // Original view
                     var salesInvoicesForm = new SalesInvoicesForm2(items);
                     var test = new Window
@@ -85,7 +85,7 @@ namespace IxdaLor.ERP.Wpf.Helpers.OpenViews
 
                 // The touch layouts are windows of their own. The tab view is built first because
                 // its Content is moved into the window's SalesContent.
-                case 2:
+                case (byte)Core.Models.Enums.SalesInvoiceViewType.SmallSizeTouchInvoice:
                     // First touch view
                     var firstTabView = new FirstTabView(items);
                     var firstTouchWindow = new FirstTouch(firstTabView)
@@ -102,7 +102,7 @@ namespace IxdaLor.ERP.Wpf.Helpers.OpenViews
 
                 // Layout 3 follows the same pattern as layout 2, with the second touch tab view
                 // and window.
-                case 3:
+                case (byte)Core.Models.Enums.SalesInvoiceViewType.BigSizeTouchInvoice:
                     // Second touch view
                     var secondTabView = new SecondTabView(items);
                     var secondTouchWindow = new SecoundTouch(secondTabView)
@@ -146,11 +146,11 @@ namespace IxdaLor.ERP.Wpf.Helpers.OpenViews
         {
             return IxdaLorApp.ERPSettingProperty.PurchaseInvoiceViewType switch
             {
-                5 => new PurchaseInvoicesFormSplit(),
-                0 => new PurchaseInvoicesFormFirst(),
-                1 => new PurchaseInvoicesFormFivet(),
-                2 => new PurchaseInvoicesFormSecond(),
-                3 => new PurchaseInvoicesFormTherd(),
+                (byte)Core.Models.Enums.PurchaseInvoiceViewType.SplitPurchaseInvoiceView => new PurchaseInvoicesFormSplit(),
+                (byte)Core.Models.Enums.PurchaseInvoiceViewType.FirstPurchaseInvoiceView => new PurchaseInvoicesFormFirst(),
+                (byte)Core.Models.Enums.PurchaseInvoiceViewType.FivetPurchaseInvoiceView => new PurchaseInvoicesFormFivet(),
+                (byte)Core.Models.Enums.PurchaseInvoiceViewType.SecondPurchaseInvoiceView => new PurchaseInvoicesFormSecond(),
+                (byte)Core.Models.Enums.PurchaseInvoiceViewType.TherdPurchaseInvoiceView => new PurchaseInvoicesFormTherd(),
                 _ => new PurchaseInvoicesFormFourd(),
             };
         }
@@ -163,11 +163,11 @@ namespace IxdaLor.ERP.Wpf.Helpers.OpenViews
         {
             return IxdaLorApp.ERPSettingProperty.PurchaseInvoiceViewType switch
             {
-                5 => new PurchaseInvoicesFormSplit(id, isCreate, indexViewModel),
-                0 => new PurchaseInvoicesFormFirst(id, isCreate, indexViewModel),
-                1 => new PurchaseInvoicesFormFivet(id, isCreate, indexViewModel),
-                2 => new PurchaseInvoicesFormSecond(id, isCreate, indexViewModel),
-                3 => new PurchaseInvoicesFormTherd(id, isCreate, indexViewModel),
+                (byte)Core.Models.Enums.PurchaseInvoiceViewType.SplitPurchaseInvoiceView => new PurchaseInvoicesFormSplit(id, isCreate, indexViewModel),
+                (byte)Core.Models.Enums.PurchaseInvoiceViewType.FirstPurchaseInvoiceView => new PurchaseInvoicesFormFirst(id, isCreate, indexViewModel),
+                (byte)Core.Models.Enums.PurchaseInvoiceViewType.FivetPurchaseInvoiceView => new PurchaseInvoicesFormFivet(id, isCreate, indexViewModel),
+                (byte)Core.Models.Enums.PurchaseInvoiceViewType.SecondPurchaseInvoiceView => new PurchaseInvoicesFormSecond(id, isCreate, indexViewModel),
+                (byte)Core.Models.Enums.PurchaseInvoiceViewType.TherdPurchaseInvoiceView => new PurchaseInvoicesFormTherd(id, isCreate, indexViewModel),
                 _ => new PurchaseInvoicesFormFourd(id, isCreate, indexViewModel),
             };
         }
@@ -179,11 +179,11 @@ namespace IxdaLor.ERP.Wpf.Helpers.OpenViews
         {
             return IxdaLorApp.ERPSettingProperty.PurchaseInvoiceViewType switch
             {
-                5 => new PurchaseInvoicesFormSplit(itemNearFinishGridRows),
-                0 => new PurchaseInvoicesFormFirst(itemNearFinishGridRows),
-                1 => new PurchaseInvoicesFormFivet(itemNearFinishGridRows),
-                2 => new PurchaseInvoicesFormSecond(itemNearFinishGridRows),
-                3 => new PurchaseInvoicesFormTherd(itemNearFinishGridRows),
+                (byte)Core.Models.Enums.PurchaseInvoiceViewType.SplitPurchaseInvoiceView => new PurchaseInvoicesFormSplit(itemNearFinishGridRows),
+                (byte)Core.Models.Enums.PurchaseInvoiceViewType.FirstPurchaseInvoiceView => new PurchaseInvoicesFormFirst(itemNearFinishGridRows),
+                (byte)Core.Models.Enums.PurchaseInvoiceViewType.FivetPurchaseInvoiceView => new PurchaseInvoicesFormFivet(itemNearFinishGridRows),
+                (byte)Core.Models.Enums.PurchaseInvoiceViewType.SecondPurchaseInvoiceView => new PurchaseInvoicesFormSecond(itemNearFinishGridRows),
+                (byte)Core.Models.Enums.PurchaseInvoiceViewType.TherdPurchaseInvoiceView => new PurchaseInvoicesFormTherd(itemNearFinishGridRows),
                 _ => new PurchaseInvoicesFormFourd(itemNearFinishGridRows),
             };
         }

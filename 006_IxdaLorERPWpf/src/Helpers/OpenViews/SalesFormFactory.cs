@@ -23,7 +23,7 @@ namespace IxdaLor.ERP.Wpf.Helpers.OpenViews
         /// <summary>
         /// Returns true if SplitView content type is active.
         /// </summary>
-        private static bool IsSplitView => IxdaLorApp.ERPSettingProperty.SalesInvoiceType == 4;
+        private static bool IsSplitView => IxdaLorApp.ERPSettingProperty.SalesInvoiceType == (int)Core.Models.Enums.SalesInvoiceViewType.SplitInvoice;
 
         /// <summary>
         /// Builds the form for a new invoice, pre-filled with items, which may be null.

@@ -25,7 +25,7 @@ namespace IxdaLor.ERP.Wpf.Validations.PurchaseFirstProductos
             // Order matters: the date check runs first because it sets ExpiryDate from Day, Month
             // and Year, which the expiry test further down reads. View type 2 skips both date
             // steps.
-            if (ERPSettingProperty.PurchaseInvoiceViewType != 2)
+            if (ERPSettingProperty.PurchaseInvoiceViewType != (byte)Core.Models.Enums.PurchaseInvoiceViewType.SecondPurchaseInvoiceView)
                 if (!await TrueDate(model))
                     return await Task.FromResult(false);
 
@@ -35,7 +35,7 @@ namespace IxdaLor.ERP.Wpf.Validations.PurchaseFirstProductos
             }
             // Only an expiry strictly after today passes; a date equal to today counts as expired.
             // An empty ExpiryDate skips the test.
-            if (ERPSettingProperty.PurchaseInvoiceViewType != 2)
+            if (ERPSettingProperty.PurchaseInvoiceViewType != (byte)Core.Models.Enums.PurchaseInvoiceViewType.SecondPurchaseInvoiceView)
 
                 if (model.ExpiryDate.HasValue)
                     if (model.ExpiryDate.Value.Date <= DateTime.Now.Date)
@@ -52,7 +52,7 @@ namespace IxdaLor.ERP.Wpf.Validations.PurchaseFirstProductos
         /// </summary>
         public async Task<bool> IsCorrectRalvonixAsync(PurchaseFirstProductosRow model)
         {
-            if (ERPSettingProperty.PurchaseInvoiceViewType != 2)
+            if (ERPSettingProperty.PurchaseInvoiceViewType != (byte)Core.Models.Enums.PurchaseInvoiceViewType.SecondPurchaseInvoiceView)
                 if (!await TrueDate(model))
                     return await Task.FromResult(false);
 
@@ -416,9 +416,9 @@ namespace IxdaLor.ERP.Wpf.Validations.PurchaseFirstProductos
                 "d/M/yyyy hh:mm:ss tt", "d/M/yyyy HH:mm:ss", "d/M/yyyy"
             };
 
-            if (DateTime.TryParseExact(s, formats, CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AllowWhiteSpaces, out DateTime dt2))
+            if (DateTime.TryParseExact(s, formats, CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AllowWhiteSpaces, out DateTime parsedDate))
             {
-                return dt2;
+                return parsedDate;
             }
 
             return default;

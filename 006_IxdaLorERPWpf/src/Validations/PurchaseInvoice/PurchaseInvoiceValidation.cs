@@ -18,9 +18,9 @@ namespace IxdaLor.ERP.Wpf.Validations.PurchaseInvoice
         {
             // Under view types 2 and 4 neither the split date fields nor the expiry date are
             // checked here. Under 0 and 1 the fields are parsed into ExpiryDate first.
-            if (ERPSettingProperty.PurchaseInvoiceViewType != 2 && ERPSettingProperty.PurchaseInvoiceViewType != 4)
+            if (ERPSettingProperty.PurchaseInvoiceViewType != (byte)Core.Models.Enums.PurchaseInvoiceViewType.SecondPurchaseInvoiceView && ERPSettingProperty.PurchaseInvoiceViewType != (byte)Core.Models.Enums.PurchaseInvoiceViewType.FourdPurchaseInvoiceView)
             {
-                if (ERPSettingProperty.PurchaseInvoiceViewType == 0 || ERPSettingProperty.PurchaseInvoiceViewType == 1)
+                if (ERPSettingProperty.PurchaseInvoiceViewType == (byte)Core.Models.Enums.PurchaseInvoiceViewType.FirstPurchaseInvoiceView || ERPSettingProperty.PurchaseInvoiceViewType == (byte)Core.Models.Enums.PurchaseInvoiceViewType.FivetPurchaseInvoiceView)
                     if (!await TrueDate(model))
                         return await Task.FromResult(false);
                 if(model.ExpiryDate != null){
@@ -161,7 +161,7 @@ namespace IxdaLor.ERP.Wpf.Validations.PurchaseInvoice
             await Validator.ZeroOrMore(model.Expenses, nameof(model.Expenses), Core.Resources.Titles.Expenses);
 
             // Expiry date validation applies only under view types 0, 1 and 3.
-            if (ERPSettingProperty.PurchaseInvoiceViewType == 0 || ERPSettingProperty.PurchaseInvoiceViewType == 3 || ERPSettingProperty.PurchaseInvoiceViewType == 1)
+            if (ERPSettingProperty.PurchaseInvoiceViewType == (byte)Core.Models.Enums.PurchaseInvoiceViewType.FirstPurchaseInvoiceView || ERPSettingProperty.PurchaseInvoiceViewType == (byte)Core.Models.Enums.PurchaseInvoiceViewType.TherdPurchaseInvoiceView || ERPSettingProperty.PurchaseInvoiceViewType == (byte)Core.Models.Enums.PurchaseInvoiceViewType.FivetPurchaseInvoiceView)
                 await Validator.TrueDate(model.ExpiryDate, nameof(model.ExpiryDate),
                     Core.Resources.Titles.ExpiryDate);
             await Validator.MoreThanZero(model.Price, nameof(model.Price), Core.Resources.Titles.Price);

@@ -690,9 +690,9 @@ namespace IxdaLor.ERP.Wpf.View.PurchaseInvoices.Report
                     // The two flags follow PurchaseInvoiceViewType, but the else branch below
                     // resets both flags whenever the type is not 4. So both parameters are "1"
                     // only for type 4, and both are "0" for every other value, including 2.
-                    if (((ERPSettingProperty.PurchaseInvoiceViewType == 2) || (ERPSettingProperty.PurchaseInvoiceViewType == 4)))
+                    if (((ERPSettingProperty.PurchaseInvoiceViewType == (byte)Core.Models.Enums.PurchaseInvoiceViewType.SecondPurchaseInvoiceView) || (ERPSettingProperty.PurchaseInvoiceViewType == (byte)Core.Models.Enums.PurchaseInvoiceViewType.FourdPurchaseInvoiceView)))
                         param = 1;
-                    if ((ERPSettingProperty.PurchaseInvoiceViewType == 4))
+                    if ((ERPSettingProperty.PurchaseInvoiceViewType == (byte)Core.Models.Enums.PurchaseInvoiceViewType.FourdPurchaseInvoiceView))
                         param1 = 1;
                     else
                     {
@@ -747,9 +747,9 @@ namespace IxdaLor.ERP.Wpf.View.PurchaseInvoices.Report
                     int param1 = 0;
                     // This uses the same flag rule as LoadReport: only view type 4 yields "1" for
                     // both parameters, and every other type yields "0" for both.
-                    if (((ERPSettingProperty.PurchaseInvoiceViewType == 2) || (ERPSettingProperty.PurchaseInvoiceViewType == 4)))
+                    if (((ERPSettingProperty.PurchaseInvoiceViewType == (byte)Core.Models.Enums.PurchaseInvoiceViewType.SecondPurchaseInvoiceView) || (ERPSettingProperty.PurchaseInvoiceViewType == (byte)Core.Models.Enums.PurchaseInvoiceViewType.FourdPurchaseInvoiceView)))
                         param = 1;
-                    if ((ERPSettingProperty.PurchaseInvoiceViewType == 4))
+                    if ((ERPSettingProperty.PurchaseInvoiceViewType == (byte)Core.Models.Enums.PurchaseInvoiceViewType.FourdPurchaseInvoiceView))
                         param1 = 1;
                     else
                     {

@@ -196,7 +196,7 @@ namespace IxdaLor.ERP.Wpf.View.TouchSalesInvoice.FirstTouchSalesInvoice
         /// </summary>
         private void _viewModel_FastMenuLoaded()
         {
-            if (ERPSettingProperty.SelectedFastMenuType == 1)
+            if (ERPSettingProperty.SelectedFastMenuType == (int)Core.Models.Enums.FastMenuDisplayType.Separate)
             {
                 return;
             }

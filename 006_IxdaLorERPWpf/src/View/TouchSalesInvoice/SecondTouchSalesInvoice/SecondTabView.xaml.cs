@@ -148,7 +148,7 @@ namespace IxdaLor.ERP.Wpf.View.TouchSalesInvoice.SecondTouchSalesInvoice
         /// </summary>
         private void ViewModel_FastMenuLoaded()
         {
-            if (IxdaLorApp.ERPSettingProperty.SelectedFastMenuType == 1) return;
+            if (IxdaLorApp.ERPSettingProperty.SelectedFastMenuType == (int)Core.Models.Enums.FastMenuDisplayType.Separate) return;
 
             var colors = new[]
             {
@@ -340,9 +340,7 @@ namespace IxdaLor.ERP.Wpf.View.TouchSalesInvoice.SecondTouchSalesInvoice
 
         public List<object> GetControles()
         {
-            var values = new List<object>();
-
-            return values;
+            return new List<object>();
         }
 
         private void Button_Click(object sender, RoutedEventArgs e)
