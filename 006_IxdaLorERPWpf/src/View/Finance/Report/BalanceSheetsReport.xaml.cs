@@ -49,12 +49,11 @@ namespace IxdaLor.ERP.Wpf.View.Finance.Report
             //adding Item to DataTable 
             DataRow dr = Accounting.NewRow();
 
-            // rl and sl are the asset and liability counts; the row count becomes the larger of
-            // the two.
-            int rl = _indexViewModel.Assets.Count;
-            int sl = _indexViewModel.Liabilities.Count;
+            // The row count becomes the larger of assetCount and liabilityCount.
+            int assetCount = _indexViewModel.Assets.Count;
+            int liabilityCount = _indexViewModel.Liabilities.Count;
             bool first = true;
-            for (int i = 0; i < rl; i++)
+            for (int i = 0; i < assetCount; i++)
             {
                 if (first)
                 {
@@ -80,12 +79,12 @@ namespace IxdaLor.ERP.Wpf.View.Finance.Report
                 }
 
             }
-            for (int i = 0; i < sl; i++)
+            for (int i = 0; i < liabilityCount; i++)
             {
                 // When liabilities outnumber assets, an empty row is added for each extra one. For
                 // example, with 2 assets and 5 liabilities, rows 2 to 4 are new and hold only
                 // liability columns.
-                if (i >= rl)
+                if (i >= assetCount)
                     Accounting.Rows.Add();
                 if (first)
                 {

@@ -50,12 +50,12 @@ namespace IxdaLor.ERP.Wpf.View.Finance.Report
             //adding Item to DataTable 
             DataRow dr = Accounting.NewRow();
 
-            // The row count is the larger of rl and sl. With 3 incomes and 1 expense, rows 1 and 2
+            // The row count is the larger of incomeCount and expenseCount. With 3 incomes and 1 expense, rows 1 and 2
             // leave the expense columns empty.
-            int rl = _indexViewModel.IncomeAccounts.Count;
-            int sl = _indexViewModel.ExpenseAccount.Count;
+            int incomeCount = _indexViewModel.IncomeAccounts.Count;
+            int expenseCount = _indexViewModel.ExpenseAccount.Count;
             bool first = true;
-            for (int i = 0; i < rl; i++)
+            for (int i = 0; i < incomeCount; i++)
             {
                 if (first)
                 {
@@ -90,7 +90,7 @@ namespace IxdaLor.ERP.Wpf.View.Finance.Report
                 dr[9] = _indexViewModel.StrDate.ToString();
                 Accounting.Rows.Add(dr);
             }
-            for (int i = 0; i < sl; i++)
+            for (int i = 0; i < expenseCount; i++)
             {
                 // Extra expenses beyond the income count get a new empty row first, so Rows[i]
                 // exists when it is filled.

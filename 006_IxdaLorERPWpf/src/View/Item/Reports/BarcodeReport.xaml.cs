@@ -120,19 +120,19 @@ namespace IxdaLor.ERP.Wpf.View.Item.Reports
             var columns = _viewModel.ColumnStart; //ستون الشروع
             var rows = _viewModel.RowStart - 1;// سطر الشروع
             var startCol = columns;
-            var mixint = 0;
-            var z = 0;
+            var blankCellCount = 0;
+            var cellIndex = 0;
             var mod = columns % 5; //باقي عدد الاغمدة على 5
-            // Example: ColumnStart 3, RowStart 2 gives rows 1 and mixint 8; the loop adds two rows
+            // Example: ColumnStart 3, RowStart 2 gives rows 1 and blankCellCount 8; the loop adds two rows
             // and one is removed below, leaving one blank row, then filling starts at the third
             // column.
-            mixint = columns + 5 * rows;//عدد الاغمدة الفارغة
+            blankCellCount = columns + 5 * rows;//عدد الاغمدة الفارغة
             int j = 1;
             // A row is added every five cells and on the last one, so blank rows are in place
             // before the first barcode.
-            for (int i = 1; i <= mixint; i++)
+            for (int i = 1; i <= blankCellCount; i++)
             {
-                if (j == 5 || i == mixint)
+                if (j == 5 || i == blankCellCount)
                 {
                     items.Rows.Add(dr);
                     dr = items.NewRow();
@@ -146,19 +146,19 @@ namespace IxdaLor.ERP.Wpf.View.Item.Reports
             // blank row at all.
             items.Rows.RemoveAt(0);
             // Zero-based index of the first column to fill on the current row.
-            z = startCol - 1;
+            cellIndex = startCol - 1;
             for (int i = 0; i < _viewModel.Quntity; i++)
             {
-                dr[z] = imageBarcodeTemp;
-                z = z + 1;
+                dr[cellIndex] = imageBarcodeTemp;
+                cellIndex = cellIndex + 1;
 
                 // A row is added when it is full or after the last copy, so a partly filled last
                 // row still prints.
-                if (z == 5 || (z > 0 && i >= _viewModel.Quntity - 1))
+                if (cellIndex == 5 || (cellIndex > 0 && i >= _viewModel.Quntity - 1))
                 {
                     items.Rows.Add(dr);
                     dr = items.NewRow();
-                    z = 0;
+                    cellIndex = 0;
                 }
 
             }

@@ -116,17 +116,17 @@ namespace IxdaLor.ERP.Wpf.View.RecoveredPurchases.Report
 
             DataRow row = recoveredPurchase.NewRow();
             bool isTrue = true;
-            foreach (var row1 in _viewModel.RecoveredInvoicedetails)
+            foreach (var detail in _viewModel.RecoveredInvoicedetails)
             {
                 if (isTrue)
                 {
                     row = recoveredPurchase.NewRow();
-                    row[0] = row1.Item.Value;
-                    row[1] = row1.Quantity;
-                    row[2] = row1.MeasureUnit.MeasureUnit.Value;
-                    row[3] = row1.Price;
-                    row[4] = row1.TotelPriceLiby;
-                    row[5] = row1.TotelPrice;
+                    row[0] = detail.Item.Value;
+                    row[1] = detail.Quantity;
+                    row[2] = detail.MeasureUnit.MeasureUnit.Value;
+                    row[3] = detail.Price;
+                    row[4] = detail.TotelPriceLiby;
+                    row[5] = detail.TotelPrice;
                     row[6] = _viewModel.PurchaseInvoiceNumber;
                     row[7] = _viewModel.Number;
                     row[8] = _viewModel.Date.ToShortDateString();
@@ -138,12 +138,12 @@ namespace IxdaLor.ERP.Wpf.View.RecoveredPurchases.Report
                 else
                 {
                     row = recoveredPurchase.NewRow();
-                    row[0] = row1.Item.Value;
-                    row[1] = row1.Quantity;
-                    row[2] = row1.MeasureUnit.MeasureUnit.Value;
-                    row[3] = row1.Price;
-                    row[4] = row1.TotelPriceLiby;
-                    row[5] = row1.TotelPrice;
+                    row[0] = detail.Item.Value;
+                    row[1] = detail.Quantity;
+                    row[2] = detail.MeasureUnit.MeasureUnit.Value;
+                    row[3] = detail.Price;
+                    row[4] = detail.TotelPriceLiby;
+                    row[5] = detail.TotelPrice;
                     recoveredPurchase.Rows.Add(row);
                 }
             }
@@ -173,19 +173,19 @@ namespace IxdaLor.ERP.Wpf.View.RecoveredPurchases.Report
 
             DataRow row = recoveredPurchase.NewRow();
             bool isTrue = true;
-            foreach (var row1 in _indexViewModel.RecoveredPurchaseDetailGridRows)
+            foreach (var detail in _indexViewModel.RecoveredPurchaseDetailGridRows)
             {
                 if (isTrue)
                 {
                     row = recoveredPurchase.NewRow();
-                    row[0] = row1.ItemName;
-                    row[1] = row1.Quantity;
-                    row[2] = row1.MeasureUnitName;
-                    row[3] = row1.Price;
+                    row[0] = detail.ItemName;
+                    row[1] = detail.Quantity;
+                    row[2] = detail.MeasureUnitName;
+                    row[3] = detail.Price;
                     // The grid row has no separate local total, so TotalPrice fills both the
                     // TotelPriceLiby and TotelPrice columns.
-                    row[4] = row1.TotalPrice;
-                    row[5] = row1.TotalPrice;
+                    row[4] = detail.TotalPrice;
+                    row[5] = detail.TotalPrice;
                     row[6] = _indexViewModel.RecoveredPurchaseSelectedRow.PurchaseInvoiceNumber;
                     row[7] = _indexViewModel.RecoveredPurchaseSelectedRow.Number;
                     row[8] = _indexViewModel.RecoveredPurchaseSelectedRow.Date.ToShortDateString();
@@ -197,12 +197,12 @@ namespace IxdaLor.ERP.Wpf.View.RecoveredPurchases.Report
                 else
                 {
                     row = recoveredPurchase.NewRow();
-                    row[0] = row1.ItemName;
-                    row[1] = row1.Quantity;
-                    row[2] = row1.MeasureUnitName;
-                    row[3] = row1.Price;
-                    row[4] = row1.TotalPrice;
-                    row[5] = row1.TotalPrice;
+                    row[0] = detail.ItemName;
+                    row[1] = detail.Quantity;
+                    row[2] = detail.MeasureUnitName;
+                    row[3] = detail.Price;
+                    row[4] = detail.TotalPrice;
+                    row[5] = detail.TotalPrice;
                     recoveredPurchase.Rows.Add(row);
                 }
             }
@@ -229,20 +229,20 @@ namespace IxdaLor.ERP.Wpf.View.RecoveredPurchases.Report
 
             DataRow row = recoveredPurchase.NewRow();
             bool isTrue = true;
-            foreach (var row1 in _extendOutputModel.RecoveredPurchaseDetails)
+            foreach (var detail in _extendOutputModel.RecoveredPurchaseDetails)
             {
                 if (isTrue)
                 {
                     row = recoveredPurchase.NewRow();
-                    row[0] = row1.ItemName;
-                    row[1] = row1.Quantity;
-                    row[2] = row1.MeasureUnitName;
+                    row[0] = detail.ItemName;
+                    row[1] = detail.Quantity;
+                    row[2] = detail.MeasureUnitName;
                     // Rounding to three places: a price of 12.34567 is shown as 12.346, while
                     // Math.Round's default banker's rounding gives 12.3455 as 12.346 and 12.3445
                     // as 12.344.
-                    row[3] = Math.Round(row1.Price, 3);
-                    row[4] = Math.Round(row1.TotalPrice, 3);
-                    row[5] = Math.Round(row1.TotalPrice, 3);
+                    row[3] = Math.Round(detail.Price, 3);
+                    row[4] = Math.Round(detail.TotalPrice, 3);
+                    row[5] = Math.Round(detail.TotalPrice, 3);
                     row[6] = _extendOutputModel.PurchaseInvoiceNumber;
                     row[7] = _extendOutputModel.Number;
                     row[8] = _extendOutputModel.Date.ToShortDateString();
@@ -254,12 +254,12 @@ namespace IxdaLor.ERP.Wpf.View.RecoveredPurchases.Report
                 else
                 {
                     row = recoveredPurchase.NewRow();
-                    row[0] = row1.ItemName;
-                    row[1] = row1.Quantity;
-                    row[2] = row1.MeasureUnitName;
-                    row[3] = Math.Round(row1.Price, 3);
-                    row[4] = Math.Round(row1.TotalPrice, 3);
-                    row[5] = Math.Round(row1.TotalPrice, 3);
+                    row[0] = detail.ItemName;
+                    row[1] = detail.Quantity;
+                    row[2] = detail.MeasureUnitName;
+                    row[3] = Math.Round(detail.Price, 3);
+                    row[4] = Math.Round(detail.TotalPrice, 3);
+                    row[5] = Math.Round(detail.TotalPrice, 3);
                     recoveredPurchase.Rows.Add(row);
                 }
             }

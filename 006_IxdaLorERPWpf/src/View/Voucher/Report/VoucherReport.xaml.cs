@@ -159,25 +159,25 @@ public partial class VoucherReport
 		_transferVoucherReport.Columns.Add("CompanyImagePath", Type.GetType("System.String"));
 
 
-		var row1 = _transferVoucherReport.NewRow();
-		row1 = _transferVoucherReport.NewRow();
+		var row = _transferVoucherReport.NewRow();
+		row = _transferVoucherReport.NewRow();
 		// Requires a view model with a current user and both accounts selected; a null here throws
 		// before the table is filled.
-		row1[0] = _viewModel.Number;
-		row1[1] = _viewModel._currentUser.Name;
-		row1[2] = _viewModel.Value;
-		row1[3] = _viewModel.Note;
-		row1[4] = _viewModel.Paid;
-		row1[5] = _viewModel.SelectedPaymentAccount.Name;
-		row1[6] = _viewModel.SelectedTargetAccount.Name;
-		row1[7] = _type.DisplayName();
-		row1[8] = _viewModel.Date.ToShortDateString();
+		row[0] = _viewModel.Number;
+		row[1] = _viewModel._currentUser.Name;
+		row[2] = _viewModel.Value;
+		row[3] = _viewModel.Note;
+		row[4] = _viewModel.Paid;
+		row[5] = _viewModel.SelectedPaymentAccount.Name;
+		row[6] = _viewModel.SelectedTargetAccount.Name;
+		row[7] = _type.DisplayName();
+		row[8] = _viewModel.Date.ToShortDateString();
 		// Decimal is converted to the column's string type using the current culture.
-		row1[9] = _balnce;
-		row1[10] = ERPSettingProperty.CompanyName;
-		row1[11] = ERPSettingProperty.CompanyImage;
+		row[9] = _balnce;
+		row[10] = ERPSettingProperty.CompanyName;
+		row[11] = ERPSettingProperty.CompanyImage;
 
-		_transferVoucherReport.Rows.Add(row1);
+		_transferVoucherReport.Rows.Add(row);
 		// Adding to the dataset attaches the table to it; the report itself reads
 		// _transferVoucherReport directly.
 		dataSet.Tables.Add(_transferVoucherReport);
@@ -208,23 +208,23 @@ public partial class VoucherReport
 		_transferVoucherReport.Columns.Add("CompanyName", Type.GetType("System.String"));
 		_transferVoucherReport.Columns.Add("CompanyImagePath", Type.GetType("System.String"));
 
-		var row1 = _transferVoucherReport.NewRow();
-		row1 = _transferVoucherReport.NewRow();
-		row1[0] = _indexViewModel.SelectedVoucher.Number;
-		row1[1] = _indexViewModel.SelectedVoucher.UserName;
-		row1[2] = _indexViewModel.SelectedVoucher.Value;
-		row1[3] = _indexViewModel.SelectedVoucher.Note;
-		row1[4] = _indexViewModel.SelectedVoucher.Paid;
-		row1[5] = _indexViewModel.SelectedVoucher.PaymentAccountName;
-		row1[6] = _indexViewModel.SelectedVoucher.TargetAccountName;
-		row1[7] = _indexViewModel.SelectedVoucher.Type.DisplayName();
-		row1[8] = _indexViewModel.SelectedVoucher.Date.ToShortDateString();
-		row1[9] = _indexViewModel.SelectedVoucher.Balance;
-		row1[10] = _indexViewModel.SelectedVoucher.IsCancel;
-		row1[11] = ERPSettingProperty.CompanyName;
-		row1[12] = ERPSettingProperty.CompanyImage;
+		var row = _transferVoucherReport.NewRow();
+		row = _transferVoucherReport.NewRow();
+		row[0] = _indexViewModel.SelectedVoucher.Number;
+		row[1] = _indexViewModel.SelectedVoucher.UserName;
+		row[2] = _indexViewModel.SelectedVoucher.Value;
+		row[3] = _indexViewModel.SelectedVoucher.Note;
+		row[4] = _indexViewModel.SelectedVoucher.Paid;
+		row[5] = _indexViewModel.SelectedVoucher.PaymentAccountName;
+		row[6] = _indexViewModel.SelectedVoucher.TargetAccountName;
+		row[7] = _indexViewModel.SelectedVoucher.Type.DisplayName();
+		row[8] = _indexViewModel.SelectedVoucher.Date.ToShortDateString();
+		row[9] = _indexViewModel.SelectedVoucher.Balance;
+		row[10] = _indexViewModel.SelectedVoucher.IsCancel;
+		row[11] = ERPSettingProperty.CompanyName;
+		row[12] = ERPSettingProperty.CompanyImage;
 
-		_transferVoucherReport.Rows.Add(row1);
+		_transferVoucherReport.Rows.Add(row);
 		dataSet.Tables.Add(_transferVoucherReport);
 		await Task.CompletedTask;
 	}
@@ -250,22 +250,22 @@ public partial class VoucherReport
 		_transferVoucherReport.Columns.Add("CompanyImagePath", Type.GetType("System.String"));
 
 
-		var row1 = _transferVoucherReport.NewRow();
-		row1 = _transferVoucherReport.NewRow();
-		row1[0] = _voucherModel!.Number;
-		row1[1] = _voucherModel.UserName;
-		row1[2] = _voucherModel.Value;
-		row1[3] = _voucherModel.Note;
-		row1[4] = _voucherModel.Paid;
-		row1[5] = _voucherModel.PaymentAccountName;
-		row1[6] = _voucherModel.TargetAccountName;
-		row1[7] = _type.DisplayName();
-		row1[8] = _voucherModel.Date.ToShortDateString();
-		row1[9] = _balnce;
-		row1[10] = ERPSettingProperty.CompanyName;
-		row1[11] = ERPSettingProperty.CompanyImage;
+		var row = _transferVoucherReport.NewRow();
+		row = _transferVoucherReport.NewRow();
+		row[0] = _voucherModel!.Number;
+		row[1] = _voucherModel.UserName;
+		row[2] = _voucherModel.Value;
+		row[3] = _voucherModel.Note;
+		row[4] = _voucherModel.Paid;
+		row[5] = _voucherModel.PaymentAccountName;
+		row[6] = _voucherModel.TargetAccountName;
+		row[7] = _type.DisplayName();
+		row[8] = _voucherModel.Date.ToShortDateString();
+		row[9] = _balnce;
+		row[10] = ERPSettingProperty.CompanyName;
+		row[11] = ERPSettingProperty.CompanyImage;
 
-		_transferVoucherReport.Rows.Add(row1);
+		_transferVoucherReport.Rows.Add(row);
 
 		dataSet.Tables.Add(_transferVoucherReport);
 
