@@ -541,10 +541,10 @@ public class NumericTextBox : System.Windows.Controls.TextBox
                                                   out double num);
                 double.TryParse(str, NumberStyles.AllowDecimalPoint,
                                                   CultureInfo.CreateSpecificCulture("en-US"),
-                                                  out double num2);
+                                                  out double typedNum);
                 // A zero typed into a zero value first rewrites the text as "0.000", then the
                 // digit goes through.
-                if (num == 0 && num2 == 0)
+                if (num == 0 && typedNum == 0)
                 {
                     string outString = "{0:0.000}";
                     var outText = string.Format(CultureInfo.InvariantCulture, outString, num);

@@ -77,7 +77,7 @@ namespace IxdaLor.ERP.Wpf.View.Item
             _viewModel.SuccessCreateItem += _viewModel_SuccessCreateItem;
             _viewModel.BarcodeGenerated += ViewModel_BarcodeGenerated;
             _viewModel.SuccessCreateProduct += _viewModel_SuccessCreateProduct;
-            Loaded += BoxForm_Loaded1;
+            Loaded += BoxForm_LoadedEmpty;
 
         }
 
@@ -100,7 +100,7 @@ namespace IxdaLor.ERP.Wpf.View.Item
             _viewModel.SuccessCreateItem += _viewModel_SuccessCreateItem;
             _viewModel.BarcodeGenerated += ViewModel_BarcodeGenerated;
             _viewModel.SuccessCreateProduct += _viewModel_SuccessCreateProduct;
-            Loaded += BoxForm_Loaded1;
+            Loaded += BoxForm_LoadedEmpty;
 
         }
         /// <summary>
@@ -119,7 +119,7 @@ namespace IxdaLor.ERP.Wpf.View.Item
             _services = new ERPServices();
             DataContext = _viewModel;
             _viewModel.SuccessCreateItemInList += _viewModel_SuccessCreateItemList;
-            Loaded += BoxForm_Loaded2;
+            Loaded += BoxForm_LoadedFromImportRow;
         }
 
         public BoxForm(Guid Id, IndexViewModel indexView, IxdaLor.ERP.Wpf.ViewModel.SalesInvoices.SecondFormViewModel formViewModel, bool isBarcodeNotName, bool isOregienOrNot)
@@ -141,7 +141,7 @@ namespace IxdaLor.ERP.Wpf.View.Item
             _viewModel.SuccessCreateItem += _viewModel_SuccessCreateItem;
             _viewModel.BarcodeGenerated += ViewModel_BarcodeGenerated;
             _viewModel.SuccessCreateProduct += _viewModel_SuccessCreateProduct;
-            Loaded += BoxForm_Loaded1;
+            Loaded += BoxForm_LoadedEmpty;
 
         }
 
@@ -168,7 +168,7 @@ namespace IxdaLor.ERP.Wpf.View.Item
         /// the constructor has already put the caller's barcode and search text into the view
         /// model.
         /// </summary>
-        private async void BoxForm_Loaded1(object sender, System.Windows.RoutedEventArgs e)
+        private async void BoxForm_LoadedEmpty(object sender, System.Windows.RoutedEventArgs e)
         {
             await _viewModel.LoadAsync();
             SetTextNameFocus();
@@ -178,7 +178,7 @@ namespace IxdaLor.ERP.Wpf.View.Item
         /// <summary>
         /// Loads the form from the row selected in the import list.
         /// </summary>
-        private async void BoxForm_Loaded2(object sender, System.Windows.RoutedEventArgs e)
+        private async void BoxForm_LoadedFromImportRow(object sender, System.Windows.RoutedEventArgs e)
         {
             await _viewModel.LoadAsync(_importViewModel.ItemListSelectedRow);
             SetTextNameFocus();

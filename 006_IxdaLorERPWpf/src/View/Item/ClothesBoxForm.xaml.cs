@@ -78,7 +78,7 @@ namespace IxdaLor.ERP.Wpf.View.Item
             _services = new ERPServices();
             DataContext = _viewModel;
             _viewModel.SuccessCreateProduct += _viewModel_SuccessCreateProduct;
-            Loaded += BoxForm_Loaded1;
+            Loaded += BoxForm_LoadedEmpty;
         }
         public ClothesBoxForm(Guid Id, IndexViewModel indexView, FirstFormViewModel formViewModel, bool isBarcodeNotName)
         {
@@ -101,7 +101,7 @@ namespace IxdaLor.ERP.Wpf.View.Item
             // The purchase-first and sales variants share one success handler, which writes only
             // to _formProductViewModel; for the sales variant that field is null here.
             _viewModel.SuccessCreateProduct += _viewModel_SuccessPurchaseFirstCreateProduct;
-            Loaded += BoxForm_Loaded1;
+            Loaded += BoxForm_LoadedEmpty;
         }
         public ClothesBoxForm(FormImportViewModel importViewModel)
         {
@@ -121,7 +121,7 @@ namespace IxdaLor.ERP.Wpf.View.Item
             // Import creation reports through SuccessCreateItemInList with the created output
             // model rather than through SuccessCreateProduct with an id.
             _viewModel.SuccessCreateItemInList += _viewModel_SuccessCreateItemList;
-            Loaded += BoxForm_Loaded2;
+            Loaded += BoxForm_LoadedFromImportRow;
         }
 
         public ClothesBoxForm(Guid Id, IndexViewModel indexView, SecondFormViewModel formViewModel, bool isBarcodeNotName)
@@ -143,14 +143,14 @@ namespace IxdaLor.ERP.Wpf.View.Item
             _services = new ERPServices();
             DataContext = _viewModel;
             _viewModel.SuccessCreateProduct += _viewModel_SuccessPurchaseFirstCreateProduct;
-            Loaded += BoxForm_Loaded1;
+            Loaded += BoxForm_LoadedEmpty;
         }
 
         /// <summary>
         /// The purchase-style variants always load an empty form and focus the name only after
         /// loading, so loaded values do not land under the user's typing.
         /// </summary>
-        private async void BoxForm_Loaded1(object sender, RoutedEventArgs e)
+        private async void BoxForm_LoadedEmpty(object sender, RoutedEventArgs e)
         {
 
             await _viewModel.LoadAsync();
@@ -174,7 +174,7 @@ namespace IxdaLor.ERP.Wpf.View.Item
                 await _viewModel.EditLoadAsync(_id);
             }
         }
-        private async void BoxForm_Loaded2(object sender, RoutedEventArgs e)
+        private async void BoxForm_LoadedFromImportRow(object sender, RoutedEventArgs e)
         {
             // The import variant pre-fills the form from the import row currently selected.
             await _viewModel.LoadAsync(_importViewModel.ItemListSelectedRow);

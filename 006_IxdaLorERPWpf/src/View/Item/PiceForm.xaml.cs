@@ -105,7 +105,7 @@ namespace IxdaLor.ERP.Wpf.View.Item
             _viewModel.BarcodeGenerated += ViewModel_BarcodeGenerated;
             _viewModel.SuccessCreateProduct += _viewModel_SuccessCreateProduct;
             // This path always loads a blank new item, never an existing one, even when Id is set.
-            Loaded += PiceForm_Loaded1;
+            Loaded += PiceForm_LoadedEmpty;
         }
         /// <summary>
         /// Same as the purchase constructor, but for the opening-stock invoice.
@@ -134,7 +134,7 @@ namespace IxdaLor.ERP.Wpf.View.Item
             _viewModel.SuccessCreateItem += _viewModel_SuccessCreateItem;
             _viewModel.BarcodeGenerated += ViewModel_BarcodeGenerated;
             _viewModel.SuccessCreateProduct += _viewModel_SuccessCreateProduct;
-            Loaded += PiceForm_Loaded1;
+            Loaded += PiceForm_LoadedEmpty;
         }
         /// <summary>
         /// Opened from an import invoice. Only SuccessCreateItemInList is subscribed, so the other
@@ -152,7 +152,7 @@ namespace IxdaLor.ERP.Wpf.View.Item
             _services = new ERPServices();
             DataContext = _viewModel;
             _viewModel.SuccessCreateItemInList += _viewModel_SuccessCreateItemList;
-            Loaded += PiceForm_Loaded2;
+            Loaded += PiceForm_LoadedFromImportRow;
         }
         /// <summary>
         /// Same as the purchase constructor, but for a sales invoice, whose search text is
@@ -182,7 +182,7 @@ namespace IxdaLor.ERP.Wpf.View.Item
             _viewModel.SuccessCreateItem += _viewModel_SuccessCreateItem;
             _viewModel.BarcodeGenerated += ViewModel_BarcodeGenerated;
             _viewModel.SuccessCreateProduct += _viewModel_SuccessCreateProduct;
-            Loaded += PiceForm_Loaded1;
+            Loaded += PiceForm_LoadedEmpty;
         }
         #endregion
         #region *** Event handlers  ***
@@ -206,12 +206,12 @@ namespace IxdaLor.ERP.Wpf.View.Item
         /// <summary>
         /// Load finishes before focusing, so focus lands after the bindings are filled.
         /// </summary>
-        private async void PiceForm_Loaded1(object sender, RoutedEventArgs e)
+        private async void PiceForm_LoadedEmpty(object sender, RoutedEventArgs e)
         {
             await _viewModel.LoadAsync();
             SetTextNameFocus();
         }
-        private async void PiceForm_Loaded2(object sender, RoutedEventArgs e)
+        private async void PiceForm_LoadedFromImportRow(object sender, RoutedEventArgs e)
         {
             // Prefills the new item from the row selected in the import list.
             await _viewModel.LoadAsync(_importViewModel.ItemListSelectedRow);

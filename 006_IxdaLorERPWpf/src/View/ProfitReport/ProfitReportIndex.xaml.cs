@@ -86,13 +86,13 @@ namespace IxdaLor.ERP.Wpf.View.ProfitReport
             var treasury= ERPSettingProperty.TreasuryId;
             if (useLegacy)
             {
-                ProfitReportPurchaseInvoiceV2 fo2 = new ProfitReportPurchaseInvoiceV2(_viewModel);
-                fo2.ShowDialog();
+                ProfitReportPurchaseInvoiceV2 formV2 = new ProfitReportPurchaseInvoiceV2(_viewModel);
+                formV2.ShowDialog();
             }
             else
             {
-                ProfitReportPurchaseInvoice fo = new ProfitReportPurchaseInvoice(_viewModel);
-                fo.ShowDialog();
+                ProfitReportPurchaseInvoice form = new ProfitReportPurchaseInvoice(_viewModel);
+                form.ShowDialog();
 
             }
 

@@ -49,20 +49,20 @@ namespace IxdaLor.ERP.Wpf.View.PurchaseInvoices
                         frm.ShowDialog();
                         break;
                     case Key.F2:
-                        var frm1 = new ChangePurchasePriceImportForm(_viewModel);
-                        frm1.ShowDialog();
+                        var purchasePriceForm = new ChangePurchasePriceImportForm(_viewModel);
+                        purchasePriceForm.ShowDialog();
                         break;
                     case Key.F3:
-                        var frm2 = new ChangeQuantityImportForm(_viewModel);
-                        frm2.ShowDialog();
+                        var quantityForm = new ChangeQuantityImportForm(_viewModel);
+                        quantityForm.ShowDialog();
                         break;
                     case Key.F4:
-                        var frm3 = new ChangeExpiryDateImportForm(_viewModel);
-                        frm3.ShowDialog();
+                        var expiryDateForm = new ChangeExpiryDateImportForm(_viewModel);
+                        expiryDateForm.ShowDialog();
                         break;
                     case Key.F5:
-                        var frm4 = new ChangeReductionmportForm(_viewModel);
-                        frm4.ShowDialog();
+                        var reductionForm = new ChangeReductionmportForm(_viewModel);
+                        reductionForm.ShowDialog();
                         break;
                     default:
                         break;

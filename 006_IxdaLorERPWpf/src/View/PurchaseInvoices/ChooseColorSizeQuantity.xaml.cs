@@ -42,11 +42,11 @@ public partial class ChooseColorSizeQuantity : System.Windows.Window, IWindow
     /// The panels are built here in the constructor rather than on Loaded, so the check boxes exist
     /// before the window is shown.
     /// </summary>
-    public ChooseColorSizeQuantity(FirstFormViewModel viewModel1, ProductInfoModel viewModel)
+    public ChooseColorSizeQuantity(FirstFormViewModel firstFormViewModel, ProductInfoModel viewModel)
     {
 
         InitializeComponent();
-        _firstFormViewModel = viewModel1;
+        _firstFormViewModel = firstFormViewModel;
         ViewModel = viewModel;
         DataContext = viewModel;
         QuantityInvoiceForm_Loaded();
@@ -178,8 +178,7 @@ public partial class ChooseColorSizeQuantity : System.Windows.Window, IWindow
 
     public List<object> GetControles()
     {
-        var list = new List<object>();
-        return list;
+        return new List<object>();
     }
 
 

@@ -317,20 +317,20 @@ namespace IxdaLor.ERP.Wpf.View.PurchaseInvoices
                 try
                 {
 
-                    var hi = OpenViewHelper.GetAppropriateItemViewFromOtherWindow(Guid.Empty, _itemIndexViewModel, _viewModel, true);
-                    var uc = hi.Content;
+                    var itemTab = OpenViewHelper.GetAppropriateItemViewFromOtherWindow(Guid.Empty, _itemIndexViewModel, _viewModel, true);
+                    var uc = itemTab.Content;
                     // Which item form is returned is only known from its header text. Each form
                     // type exposes its own sections, so each header needs its own cast.
-                    if (hi.Header == "ClothesBoxForm")
+                    if (itemTab.Header == "ClothesBoxForm")
                     {
                         (uc as ClothesBoxForm).grdCorespondance.Visibility = Visibility.Visible;
                     }
-                    else if (hi.Header == "BoxForm")
+                    else if (itemTab.Header == "BoxForm")
                     {
                         (uc as BoxForm).grdCorespondance.Visibility = Visibility.Visible;
                         (uc as BoxForm).grdExpiryDate.Visibility = Visibility.Visible;
                     }
-                    else if (hi.Header == "PiceForm")
+                    else if (itemTab.Header == "PiceForm")
                     {
                         (uc as PiceForm).grdCorespondance.Visibility = Visibility.Visible;
                         (uc as PiceForm).grdExpiryDate.Visibility = Visibility.Visible;
@@ -339,7 +339,7 @@ namespace IxdaLor.ERP.Wpf.View.PurchaseInvoices
                     // This sets the same flag that blocks CmbProductName_KeyDown, but this
                     // callback never clears it. After this path, Enter in the product box stays
                     // ignored until another path resets the flag.
-                    flag = true;
+                    isProductEnterBlocked = true;
                     TabHost.OpenThen(
                                                "ItemForm",
                                                uc,
@@ -386,24 +386,24 @@ namespace IxdaLor.ERP.Wpf.View.PurchaseInvoices
                 try
                 {
 
-                    var hi = OpenViewHelper.GetAppropriateItemViewFromOtherWindow(Guid.Empty, _itemIndexViewModel, _viewModel, true);
-                    var uc = hi.Content;
-                    if (hi.Header == "ClothesBoxForm")
+                    var itemTab = OpenViewHelper.GetAppropriateItemViewFromOtherWindow(Guid.Empty, _itemIndexViewModel, _viewModel, true);
+                    var uc = itemTab.Content;
+                    if (itemTab.Header == "ClothesBoxForm")
                     {
                         (uc as ClothesBoxForm).grdCorespondance.Visibility = Visibility.Visible;
                     }
-                    else if (hi.Header == "BoxForm")
+                    else if (itemTab.Header == "BoxForm")
                     {
                         (uc as BoxForm).grdCorespondance.Visibility = Visibility.Visible;
                         (uc as BoxForm).grdExpiryDate.Visibility = Visibility.Visible;
                     }
-                    else if (hi.Header == "PiceForm")
+                    else if (itemTab.Header == "PiceForm")
                     {
                         (uc as PiceForm).grdCorespondance.Visibility = Visibility.Visible;
                         (uc as PiceForm).grdExpiryDate.Visibility = Visibility.Visible;
                     }
 
-                    flag = true;
+                    isProductEnterBlocked = true;
                     TabHost.OpenThen(
                                                          "ItemForm",
                                                          uc,
@@ -436,7 +436,7 @@ namespace IxdaLor.ERP.Wpf.View.PurchaseInvoices
 
             }
         }
-        protected bool flag = false;
+        protected bool isProductEnterBlocked = false;
         protected async void CmbProductName_KeyDown(object sender, KeyEventArgs e)
         {
 
@@ -444,7 +444,7 @@ namespace IxdaLor.ERP.Wpf.View.PurchaseInvoices
                 return;
             // While flag is set, Enter in the product box is ignored so a second new-item tab
             // cannot be opened; it is cleared only when the tab's callback runs or opening throws.
-            if (flag)
+            if (isProductEnterBlocked)
                 return;
             _viewModel.CanSearch = true;
             e.Handled = true;
@@ -477,7 +477,7 @@ namespace IxdaLor.ERP.Wpf.View.PurchaseInvoices
             {
                 try
                 {
-                    flag = true;
+                    isProductEnterBlocked = true;
                     // An all-digit search is taken as a barcode: the name is cleared and the
                     // barcode kept for the new item. Any other text keeps the name and clears the
                     // barcode. For example, "6251234567890" starts a new item with that barcode,
@@ -491,18 +491,18 @@ namespace IxdaLor.ERP.Wpf.View.PurchaseInvoices
                         _viewModel.ItemBarcode = string.Empty;
                     }
 
-                    var hi = OpenViewHelper.GetAppropriateItemViewFromOtherWindow(Guid.Empty, _itemIndexViewModel, _viewModel, false);
-                    var uc = hi.Content;
-                    if (hi.Header == "ClothesBoxForm")
+                    var itemTab = OpenViewHelper.GetAppropriateItemViewFromOtherWindow(Guid.Empty, _itemIndexViewModel, _viewModel, false);
+                    var uc = itemTab.Content;
+                    if (itemTab.Header == "ClothesBoxForm")
                     {
                         (uc as ClothesBoxForm).grdCorespondance.Visibility = Visibility.Visible;
                     }
-                    else if (hi.Header == "BoxForm")
+                    else if (itemTab.Header == "BoxForm")
                     {
                         (uc as BoxForm).grdCorespondance.Visibility = Visibility.Visible;
                         (uc as BoxForm).grdExpiryDate.Visibility = Visibility.Visible;
                     }
-                    else if (hi.Header == "PiceForm")
+                    else if (itemTab.Header == "PiceForm")
                     {
                         (uc as PiceForm).grdCorespondance.Visibility = Visibility.Visible;
                         (uc as PiceForm).grdExpiryDate.Visibility = Visibility.Visible;
@@ -516,7 +516,7 @@ namespace IxdaLor.ERP.Wpf.View.PurchaseInvoices
                         TranslationSource.Instance["AddItemTabTitle"],
                         onClosed: () =>
                         {
-                            flag = false;
+                            isProductEnterBlocked = false;
                             TxtPicePriceControl.Focus();
                             Keyboard.Focus(BtnAddItemControl);
                             _viewModel.CanSearch = false;
@@ -529,7 +529,7 @@ namespace IxdaLor.ERP.Wpf.View.PurchaseInvoices
                 {
                     // The flag must be released before rethrowing. Otherwise Enter in the product
                     // box would stay ignored for the rest of this form's life.
-                    this.flag = false;
+                    this.isProductEnterBlocked = false;
                     throw;
                 }
             }
@@ -553,8 +553,8 @@ namespace IxdaLor.ERP.Wpf.View.PurchaseInvoices
             if (e.Key != Key.Enter || string.IsNullOrWhiteSpace(_viewModel.ItemBarcode))
                 return;
             e.Handled = true;
-            bool flagx = await _viewModel.GetItemByBarCodeAsync(false);
-            if (flagx)
+            bool found = await _viewModel.GetItemByBarCodeAsync(false);
+            if (found)
             {
                 Keyboard.Focus(TxtTwoMeasureUnitQuantityControl);
 
@@ -562,25 +562,25 @@ namespace IxdaLor.ERP.Wpf.View.PurchaseInvoices
 
             else
             {
-                var hi = OpenViewHelper.GetAppropriateItemViewFromOtherWindow(Guid.Empty, _itemIndexViewModel, _viewModel, true);
-                var uc = hi.Content;
-                if (hi.Header == "ClothesBoxForm")
+                var itemTab = OpenViewHelper.GetAppropriateItemViewFromOtherWindow(Guid.Empty, _itemIndexViewModel, _viewModel, true);
+                var uc = itemTab.Content;
+                if (itemTab.Header == "ClothesBoxForm")
                 {
                     (uc as ClothesBoxForm).grdCorespondance.Visibility = Visibility.Visible;
                 }
-                else if (hi.Header == "BoxForm")
+                else if (itemTab.Header == "BoxForm")
                 {
                     (uc as BoxForm).grdCorespondance.Visibility = Visibility.Visible;
                     (uc as BoxForm).grdExpiryDate.Visibility = Visibility.Visible;
                 }
-                else if (hi.Header == "PiceForm")
+                else if (itemTab.Header == "PiceForm")
                 {
                     (uc as PiceForm).grdCorespondance.Visibility = Visibility.Visible;
                     (uc as PiceForm).grdExpiryDate.Visibility = Visibility.Visible;
                 }
                 // The flag is set but this callback does not clear it, so the product box's Enter
                 // handler stays blocked afterwards.
-                this.flag = true;
+                this.isProductEnterBlocked = true;
                 TabHost.OpenThen(
                     "ItemForm",
                     uc,

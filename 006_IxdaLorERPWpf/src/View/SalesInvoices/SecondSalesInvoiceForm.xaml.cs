@@ -64,7 +64,7 @@ namespace IxdaLor.ERP.Wpf.View.SalesInvoices
             _services = new ERPServices();
             _viewModel = new SecondFormViewModel(this);
             DataContext = _viewModel;
-            flage = false;
+            searchRefocused = false;
             AutoCompleter.Setting = new Controls.AutoCompleteComboBoxSetting(s => _viewModel.SearchTargetAccount = s);
             MarketerAutoCompleter.Setting = new Controls.AutoCompleteComboBoxSetting(s => _viewModel.SearchMarketerAccount = s);
             Loaded += SecondSalesInvoiceForm_Loaded;
@@ -97,7 +97,7 @@ namespace IxdaLor.ERP.Wpf.View.SalesInvoices
             _services = new ERPServices();
             _viewModel = new SecondFormViewModel(salesInvoiceId, this) { IsEditProcess = isEditProcess };
             DataContext = _viewModel;
-            flage = false;
+            searchRefocused = false;
             AutoCompleter.Setting = new Controls.AutoCompleteComboBoxSetting(s => _viewModel.SearchTargetAccount = s);
             MarketerAutoCompleter.Setting = new Controls.AutoCompleteComboBoxSetting(s => _viewModel.SearchMarketerAccount = s);
             Loaded += SecondSalesInvoiceForm_OpenSalesInvoiceLoaded;
@@ -707,7 +707,7 @@ namespace IxdaLor.ERP.Wpf.View.SalesInvoices
 
         private void Button_SalesInvoicesIndex(object sender, RoutedEventArgs e)
         {
-            flage = false;
+            searchRefocused = false;
             TabHost.Open("SalesInvoicesIndex", new SalesInvoicesIndex(), TranslationSource.Instance["SalesWindowTitle"]);
         }
 
@@ -741,7 +741,7 @@ namespace IxdaLor.ERP.Wpf.View.SalesInvoices
         }
         private void Button_recovarySalesInvoice(object sender, RoutedEventArgs e)
         {
-            flage = false;
+            searchRefocused = false;
             OpenViewHelper.OpenAppropriateRecoveredSaleView();
         }
         private void TxtItemName_TextChanged(object sender, TextChangedEventArgs e)
@@ -775,13 +775,13 @@ namespace IxdaLor.ERP.Wpf.View.SalesInvoices
         /// Set back to false whenever another view is opened from this form. The next activation
         /// then moves focus back to the item search box, once.
         /// </summary>
-        private bool flage = false;
+        private bool searchRefocused = false;
         private void Window_Activated(object sender, EventArgs e)
         {
-            if (flage == false)
+            if (searchRefocused == false)
             {
                 FocusCmb();
-                flage = true;
+                searchRefocused = true;
             }
         }
 
