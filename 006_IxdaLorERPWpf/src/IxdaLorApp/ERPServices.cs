@@ -434,10 +434,10 @@ namespace IxdaLor.ERP.Wpf.IxdaLorApp
                 // The drive letter is taken from the URI's local path and joined to the text after
                 // the last ':'. A file: URI and a plain path both become a drive-rooted path this
                 // way.
-                var extra = new Uri(sourcePath).LocalPath[0];
+                var driveLetter = new Uri(sourcePath).LocalPath[0];
                 source = sourcePath.Split(':').Last();
 
-                source = extra + ":" + source;
+                source = driveLetter + ":" + source;
                 // A missing source is skipped silently. File.Copy throws if destPath already
                 // exists, and that error is logged and shown.
                 if (File.Exists(source))
@@ -574,17 +574,17 @@ namespace IxdaLor.ERP.Wpf.IxdaLorApp
         }
         public string ShowExportDiloge()
         {
-            SaveFileDialog saveFileDialog1 = new SaveFileDialog();
+            SaveFileDialog saveFileDialog = new SaveFileDialog();
 
             //Set the Initial path and filter
-            saveFileDialog1.InitialDirectory = Convert.ToString(Environment.SpecialFolder.MyDocuments);
-            saveFileDialog1.Filter = "(*.Xlsx)|*.Xlsx";
-            saveFileDialog1.FilterIndex = 1;
+            saveFileDialog.InitialDirectory = Convert.ToString(Environment.SpecialFolder.MyDocuments);
+            saveFileDialog.Filter = "(*.Xlsx)|*.Xlsx";
+            saveFileDialog.FilterIndex = 1;
 
             //Check for dialog closing state
-            if (saveFileDialog1.ShowDialog() == true)
+            if (saveFileDialog.ShowDialog() == true)
             {
-                _path = saveFileDialog1.FileName;
+                _path = saveFileDialog.FileName;
                 return _path;
             }
             // If the dialog is cancelled, an empty string is returned.
@@ -592,21 +592,21 @@ namespace IxdaLor.ERP.Wpf.IxdaLorApp
         }
         public string ShowBackupDiloge()
         {
-            SaveFileDialog saveFileDialog1 = new SaveFileDialog();
+            SaveFileDialog saveFileDialog = new SaveFileDialog();
 
             //Set the Initial path and filter
-            saveFileDialog1.InitialDirectory = Convert.ToString(Environment.SpecialFolder.MyDocuments);
-            saveFileDialog1.Filter = "(*.bak)|*.bak";
-            saveFileDialog1.FilterIndex = 1;
+            saveFileDialog.InitialDirectory = Convert.ToString(Environment.SpecialFolder.MyDocuments);
+            saveFileDialog.Filter = "(*.bak)|*.bak";
+            saveFileDialog.FilterIndex = 1;
 
             //Check for dialog closing state
-            if (saveFileDialog1.ShowDialog() == true)
+            if (saveFileDialog.ShowDialog() == true)
             {
-                var path1 = new Uri(saveFileDialog1.FileName).LocalPath;
+                var selectedPath = new Uri(saveFileDialog.FileName).LocalPath;
                 // A timestamp is added to the chosen name, so each save gets its own file name.
                 // For example, db.bak becomes db_2024_01_31_14_05_09.bak.
-                _path = Path.Combine(Path.GetDirectoryName(path1),
-                Path.GetFileNameWithoutExtension(path1) + DateTime.Now.ToString("_yyyy_MM_dd_HH_mm_ss") + Path.GetExtension(path1));
+                _path = Path.Combine(Path.GetDirectoryName(selectedPath),
+                Path.GetFileNameWithoutExtension(selectedPath) + DateTime.Now.ToString("_yyyy_MM_dd_HH_mm_ss") + Path.GetExtension(selectedPath));
                 return _path;
             }
             return "";
@@ -627,19 +627,19 @@ namespace IxdaLor.ERP.Wpf.IxdaLorApp
         }
         public string ShowExcelPathDiloge()
         {
-            SaveFileDialog saveFileDialog1 = new SaveFileDialog();
+            SaveFileDialog saveFileDialog = new SaveFileDialog();
 
             //Set the Initial path and filter
-            saveFileDialog1.InitialDirectory = Convert.ToString(Environment.SpecialFolder.MyDocuments);
-            saveFileDialog1.Filter = "(*.Xlsx)|*.Xlsx";
-            saveFileDialog1.FilterIndex = 1;
+            saveFileDialog.InitialDirectory = Convert.ToString(Environment.SpecialFolder.MyDocuments);
+            saveFileDialog.Filter = "(*.Xlsx)|*.Xlsx";
+            saveFileDialog.FilterIndex = 1;
 
             //Check for dialog closing state
-            if (saveFileDialog1.ShowDialog() == true)
+            if (saveFileDialog.ShowDialog() == true)
             {
-                var path1 = new Uri(saveFileDialog1.FileName).LocalPath;
-                _path = Path.Combine(Path.GetDirectoryName(path1),
-                Path.GetFileNameWithoutExtension(path1) + DateTime.Now.ToString("_yyyy_MM_dd_HH_mm_ss") + Path.GetExtension(path1));
+                var selectedPath = new Uri(saveFileDialog.FileName).LocalPath;
+                _path = Path.Combine(Path.GetDirectoryName(selectedPath),
+                Path.GetFileNameWithoutExtension(selectedPath) + DateTime.Now.ToString("_yyyy_MM_dd_HH_mm_ss") + Path.GetExtension(selectedPath));
 
                 return _path;
             }
@@ -695,11 +695,11 @@ namespace IxdaLor.ERP.Wpf.IxdaLorApp
             // This is a plain split on ';', not a connection string parser. The first segment that
             // contains "database" in any case wins, and its value is everything after the first
             // '='. Spaces around it are kept.
-            var arr = _connectionString.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
-            foreach (var arry in arr)
+            var segments = _connectionString.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+            foreach (var segment in segments)
             {
-                if (arry.ToLower().Contains("database"))
-                    return arry.Substring(arry.IndexOf("=") + 1);
+                if (segment.ToLower().Contains("database"))
+                    return segment.Substring(segment.IndexOf("=") + 1);
             }
             // An empty result here becomes the quoted name [] in TakeBackup.
             return string.Empty;
@@ -707,12 +707,12 @@ namespace IxdaLor.ERP.Wpf.IxdaLorApp
         public string GetDataSource()
         {
 
-            var arr = _connectionString.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
-            foreach (var arry in arr)
+            var segments = _connectionString.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+            foreach (var segment in segments)
             {
                 // The first segment that contains "server" or "data source" in any case is taken.
-                if (arry.ToLower().Contains("server") || arry.ToLower().Contains("data source"))
-                    return arry.Substring(arry.IndexOf("=") + 1);
+                if (segment.ToLower().Contains("server") || segment.ToLower().Contains("data source"))
+                    return segment.Substring(segment.IndexOf("=") + 1);
             }
             return string.Empty;
         }
@@ -935,11 +935,10 @@ namespace IxdaLor.ERP.Wpf.IxdaLorApp
             // The file name uses a 12-hour clock (hh) with no AM/PM, so two images saved 12 hours
             // apart on the same day get the same name. The name is only produced when imagePath is
             // already non-empty.
-            var dotExtention = "\\" + DateTime.Now.ToString("yyyy_MM_dd_hh_mm_ss");
+            var timestampName = "\\" + DateTime.Now.ToString("yyyy_MM_dd_hh_mm_ss");
             var extention = Path.GetExtension(sourcePath);
             //Destination file name concatenation
-            var ImageDesPath = _imagePath + dotExtention + extention;
-            imagePath = ImageDesPath;
+            imagePath = _imagePath + timestampName + extention;
         }
 
         public string GenerateUniqueRandomNumbers()

@@ -10,28 +10,28 @@ namespace IxdaLor.ERP.Wpf.Helpers.Numeric
     {
         /// <summary>
         /// Rounds down to a quarter and also returns the leftover. For example, 2.6 gives d = 0.6,
-        /// snaps to 2.5 and returns (0.1, 2.5). A negative value matches no band, so value2 stays
+        /// snaps to 2.5 and returns (0.1, 2.5). A negative value matches no band, so quarter stays
         /// 0.
         /// </summary>
         public static (decimal, decimal) ToSmallCorrectDecimalNumber(decimal value)
         {
             // The fraction is rounded to 3 places, so all comparisons work on thousandths.
             decimal d = Math.Round((value - (int)value), 3);
-            decimal value2 = 0.000M;
+            decimal quarter = 0.000M;
             if (d >= 0.250M && d < 0.500M)
             {
-                value2 = 0.250M;
+                quarter = 0.250M;
             }
             else if (d >= 0.500M && d < 0.750M)
             {
-                value2 = 0.500M;
+                quarter = 0.500M;
             }
             else if (d >= 0.750M && d < 1.000M)
             {
-                value2 = 0.750M;
+                quarter = 0.750M;
             }
 
-            return ((d - value2), ((int)value + value2));
+            return ((d - quarter), ((int)value + quarter));
         }
 
         /// <summary>
@@ -41,26 +41,26 @@ namespace IxdaLor.ERP.Wpf.Helpers.Numeric
         public static decimal ToBigCorrectDecimalValue(decimal value)
         {
             decimal d = Math.Round((value - (int)value), 3);
-            decimal value2 = 0.000M;
+            decimal quarter = 0.000M;
             if (d > 0.000M && d <= 0.250M)
             {
-                value2 = 0.250M;
+                quarter = 0.250M;
             }
 
             if (d > 0.250M && d <= 0.500M)
             {
-                value2 = 0.500M;
+                quarter = 0.500M;
             }
             else if (d > 0.500M && d <= 0.750M)
             {
-                value2 = 0.750M;
+                quarter = 0.750M;
             }
             else if (d > 0.750M && d <= 1.000M)
             {
-                value2 = 1.000M;
+                quarter = 1.000M;
             }
 
-            return ((int)value + value2);
+            return ((int)value + quarter);
         }
 
         /// <summary>
