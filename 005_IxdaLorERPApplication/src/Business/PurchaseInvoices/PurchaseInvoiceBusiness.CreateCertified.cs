@@ -213,7 +213,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                 {
                     invoiceStatus = InvoiceStatus.Received;
 
-                    decimal quantity = (decimal)(newItemMeasureUnit.Quantity)
+                    decimal quantity = newItemMeasureUnit.Quantity
                         * newInvoicedetail.Quantity;
 
                     decimal purchasePrice = 0;

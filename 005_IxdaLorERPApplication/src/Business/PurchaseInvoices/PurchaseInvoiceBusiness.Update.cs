@@ -93,7 +93,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                     .Where(p => p.Id == item.PurchaseInvoiceDetailsId).FirstOrDefault();
                 // This converts the line quantity to base units. For example, 3 boxes of a unit
                 // with quantity 12 gives 36.
-                var quantity = ((decimal)purchaseInvoiceDetail.ItemMeasureUnit.Quantity * purchaseInvoiceDetail.Quantity);
+                var quantity = (purchaseInvoiceDetail.ItemMeasureUnit.Quantity * purchaseInvoiceDetail.Quantity);
                 // A line can only be removed while its stock batch still holds the full base-unit
                 // quantity it brought in. If any of it was sold, the whole update is rejected.
                 if (avli.AvailableQuantity < quantity)
@@ -139,7 +139,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                     // The last purchase price of the piece unit is always stored per piece. For
                     // example, a box price of 120 at quantity 12 gives 10.
                     firstDefaultItemMeasureUnit.ModifyLastPurchasePrice(
-                        addedItemMeasureUnit.Quantity > 1 ? updateInvoice.Price / (decimal)addedItemMeasureUnit.Quantity
+                        addedItemMeasureUnit.Quantity > 1 ? updateInvoice.Price / addedItemMeasureUnit.Quantity
                         : updateInvoice.Price);
 
                     lastItemMeasureUnit.ModifyPrice(updateInvoice.BoxSalePrice == 0 ? lastItemMeasureUnit.Price : updateInvoice.BoxSalePrice,
@@ -148,7 +148,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                     // The last purchase price of the box unit is always stored per box. For
                     // example, a piece price of 10 with a box quantity of 12 gives 120.
                     lastItemMeasureUnit.ModifyLastPurchasePrice(
-                            addedItemMeasureUnit.Quantity == 1 ? updateInvoice.Price * (decimal)lastItemMeasureUnit.Quantity
+                            addedItemMeasureUnit.Quantity == 1 ? updateInvoice.Price * lastItemMeasureUnit.Quantity
                                 : updateInvoice.Price);
                 }
                 else
@@ -157,14 +157,14 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                                 updateInvoice.SecondPiceSalePrice == 0 ? firstDefaultItemMeasureUnit.SecondPrice : updateInvoice.SecondPiceSalePrice,
                                 updateInvoice.ThirdPiceSalePrice == 0 ? firstDefaultItemMeasureUnit.ThirdPrice : updateInvoice.ThirdPiceSalePrice);
                     firstDefaultItemMeasureUnit.ModifyLastPurchasePrice(addedItemMeasureUnit.Quantity > 1 ?
-                        updateInvoice.Price / (decimal)addedItemMeasureUnit.Quantity :
+                        updateInvoice.Price / addedItemMeasureUnit.Quantity :
                         updateInvoice.Price);
                 }
                 var measureUnit = await UnitOfWork.ItemMeasureUnit
                     .GetItemMeasureUnitByMeasureUnitIdItemId(updateInvoice.MeasureUnitId, updateInvoice.ItemId);
                 if (measureUnit == null)
                     return Response.Fail(Core.Shared.ResponseState.NotFound, Messages.ItemMeasureunitnotfound);
-                var quantity = (decimal)measureUnit.Quantity *
+                var quantity = measureUnit.Quantity *
                            updateInvoice.Quantity;
                 // This is the line's net value after its own discount and its share of the invoice
                 // discount, in the invoice currency.
@@ -242,7 +242,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                     // avli is the increase in base units: old base quantity minus new. For
                     // example, an old 10 and a new 6 reduce stock by 4. A negative value adds
                     // stock.
-                    var avli = purchaseInvoiceDetail.Quantity * (decimal)measureUnit.Quantity - quantity;
+                    var avli = purchaseInvoiceDetail.Quantity * measureUnit.Quantity - quantity;
                     var avliq = existingInventoryDetail.AvailableQuantity - avli;
                     // Stock cannot be reduced below zero. Lowering a line by more than is still
                     // available is rejected.

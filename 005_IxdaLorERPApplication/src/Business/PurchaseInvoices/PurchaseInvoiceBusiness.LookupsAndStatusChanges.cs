@@ -156,27 +156,27 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                 return guardResp.Value;
             // The invoice is loaded with true here, unlike the read-only status lookup, because it
             // is modified and saved below.
-            var fyear = await UnitOfWork.PurchaseInvoice.FindAsync(model.Id, true);
-            if (fyear is null)
+            var purchaseInvoice = await UnitOfWork.PurchaseInvoice.FindAsync(model.Id, true);
+            if (purchaseInvoice is null)
                 return Response.Fail(ResponseState.NotFound, Core.Resources.Messages.PurchaseInvoiceNotFound);
           
             // Ownership is checked only after the invoice is loaded, because it needs the
             // invoice's DepartmentId; a user outside that department gets the guard's response and
             // nothing is changed.
-            if (!WriteGuard.CheckOwnership(fyear.DepartmentId, out var noAccouNtResp))
-                return noAccouNtResp;
+            if (!WriteGuard.CheckOwnership(purchaseInvoice.DepartmentId, out var ownershipError))
+                return ownershipError;
 
             // Once the invoice is already Shipped, a second call is rejected as a conflict, so the
             // update event is written only on a real change.
-            if (fyear.Status == InvoiceStatus.Shipped)
+            if (purchaseInvoice.Status == InvoiceStatus.Shipped)
                 return Response.Fail(ResponseState.Conflict, Core.Resources.Messages.InvoiceStatusItWasChanged);
-            fyear.Modify(model.ExpectedArravalDate, model.PolicyNumber);
+            purchaseInvoice.Modify(model.ExpectedArravalDate, model.PolicyNumber);
 
-            var v1 = fyear.Number;
+            var oldNumber = purchaseInvoice.Number;
             // The event is built from the modified invoice and takes the next sequence from it, so
             // Modify must run first; it is only staged here and is saved by CompleteAsync together
             // with the invoice change.
-            await EventPersistenceExtensions.PersistAsync(PurchaseInvoiceDtoExtensions.ToUpdatedDto(fyear, v1), fyear.Id, fyear.NextSequence(), CurrentUser, UnitOfWork);
+            await EventPersistenceExtensions.PersistAsync(PurchaseInvoiceDtoExtensions.ToUpdatedDto(purchaseInvoice, oldNumber), purchaseInvoice.Id, purchaseInvoice.NextSequence(), CurrentUser, UnitOfWork);
 
 
             // This single save commits both the invoice change and its event; if it fails, neither
@@ -189,27 +189,27 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
             var guardResp = await EnsurePreconditionsAsync(EnumPermission.ViewPurchaseInvoice);
             if (guardResp is not null) 
                 return guardResp.Value;
-            var fyear = await UnitOfWork.PurchaseInvoice.FindAsync(model.Id, true);
-            if (fyear is null)
+            var purchaseInvoice = await UnitOfWork.PurchaseInvoice.FindAsync(model.Id, true);
+            if (purchaseInvoice is null)
                 return Response.Fail(ResponseState.NotFound, Core.Resources.Messages.PurchaseInvoiceNotFound);
           
             // Ownership is checked only after the invoice is loaded, because it needs the
             // invoice's DepartmentId; a user outside that department gets the guard's response and
             // nothing is changed.
-            if (!WriteGuard.CheckOwnership(fyear.DepartmentId, out var noAccouNtResp))
-                return noAccouNtResp;
+            if (!WriteGuard.CheckOwnership(purchaseInvoice.DepartmentId, out var ownershipError))
+                return ownershipError;
 
             // Once the invoice is already Portworking, a repeated call ends in a conflict before
             // Modify, so no duplicate update event is stored.
-            if (fyear.Status == InvoiceStatus.PortProcedure)
+            if (purchaseInvoice.Status == InvoiceStatus.PortProcedure)
                 return Response.Fail(ResponseState.Conflict, Core.Resources.Messages.InvoiceStatusItWasChanged);
-            fyear.Modify(model.ExpectedExitDate);
+            purchaseInvoice.Modify(model.ExpectedExitDate);
 
-            var v1 = fyear.Number;
+            var oldNumber = purchaseInvoice.Number;
             // The event is built from the modified invoice and takes the next sequence from it, so
             // Modify must run first; it is only staged here and is saved by CompleteAsync together
             // with the invoice change.
-            await EventPersistenceExtensions.PersistAsync(PurchaseInvoiceDtoExtensions.ToUpdatedDto(fyear, v1), fyear.Id, fyear.NextSequence(), CurrentUser, UnitOfWork);
+            await EventPersistenceExtensions.PersistAsync(PurchaseInvoiceDtoExtensions.ToUpdatedDto(purchaseInvoice, oldNumber), purchaseInvoice.Id, purchaseInvoice.NextSequence(), CurrentUser, UnitOfWork);
 
 
             await UnitOfWork.CompleteAsync();

@@ -313,9 +313,9 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                     // this loop are only collected in a list, so reading them does not advance
                     // this number.
                     var VoucherNumber = await UnitOfWork.Vouchers.GetMaxNumberAsync(VoucherType.Exchange);
-                    var voucher = new Voucher((int)VoucherNumber, VoucherType.Exchange, DateTime.Now, newPurchaseExpense.Value, newPurchaseExpense.Value, 0, null, newExpenseBalance, null, null, earnedDiscountAccount, paymentAccount, user, null, OperationType.ExchangeVoucher, model.Number.ToString(), CurrentUser.CurrentBranchId!.Value!, false);
+                    var voucher = new Voucher(VoucherNumber, VoucherType.Exchange, DateTime.Now, newPurchaseExpense.Value, newPurchaseExpense.Value, 0, null, newExpenseBalance, null, null, earnedDiscountAccount, paymentAccount, user, null, OperationType.ExchangeVoucher, model.Number.ToString(), CurrentUser.CurrentBranchId!.Value!, false);
                     vouchers.Add(voucher);
-                    var earnedExpenseAccountDetail = new AccountDetail(await UnitOfWork.AccountDetails.GetMaxNumber(earnedDiscountAccount.Id), newPurchaseExpense.Value, 0, Messages.PurchaseExpenseNote + model.Number, OperationType.ExchangeVoucher, (int)VoucherNumber, newExpenseBalance, earnedDiscountAccount, user, CurrentUser.CurrentBranchId!.Value, model.Date);
+                    var earnedExpenseAccountDetail = new AccountDetail(await UnitOfWork.AccountDetails.GetMaxNumber(earnedDiscountAccount.Id), newPurchaseExpense.Value, 0, Messages.PurchaseExpenseNote + model.Number, OperationType.ExchangeVoucher, VoucherNumber, newExpenseBalance, earnedDiscountAccount, user, CurrentUser.CurrentBranchId!.Value, model.Date);
                     await AddWalletStampedDetailAsync(earnedExpenseAccountDetail);
 
 

@@ -142,7 +142,7 @@ public partial class PurchaseInvoiceBusiness
 			if (model.Classification == InvoiceClassification.Actual)
 			{
 				invoiceStatus = InvoiceStatus.Received;
-				var pShare = (decimal)itemMeasureUnit.Quantity * detail.Quantity;
+				var pShare = itemMeasureUnit.Quantity * detail.Quantity;
 				var pValue = detail.Price * detail.Quantity - purchaseInvoiceDetail.Reduction - detail.TotelReduction;
 				var mainUnitPrice = pValue / pShare;
 				if (pShare > 0)

@@ -81,7 +81,7 @@ public partial class PurchaseInvoiceBusiness : Business
                 .FirstOrDefault(p => p.Id == item.PurchaseInvoiceDetailsId);
             if (existing is not null)
             {
-                var stockHolder = (decimal)existing.ItemMeasureUnit.Quantity * existing.Quantity;
+                var stockHolder = existing.ItemMeasureUnit.Quantity * existing.Quantity;
                 purchaseInvoice.PurchaseInvoicedetails.Remove(existing);
             }
         }
@@ -109,9 +109,9 @@ public partial class PurchaseInvoiceBusiness : Business
             if (itemMeasureUnit is null)
                 return Response.Fail(ResponseState.NotFound, Core.Resources.Messages.ItemMeasureunitnotfound);
 
-            var stockHolder1 = (decimal)itemMeasureUnit.Quantity * purchaseInvoiceDetail.Quantity;
-            var itmes = (purchaseInvoiceDetail.Price * purchaseInvoiceDetail.Quantity - purchaseInvoiceDetail.Reduction - purchaseInvoiceDetail.TotelReduction) / stockHolder1;
-            var itmes1 = purchaseInvoiceDetail.Price * purchaseInvoiceDetail.Quantity / stockHolder1;
+            var stockHolder1 = itemMeasureUnit.Quantity * purchaseInvoiceDetail.Quantity;
+            var netCostPerBaseUnit = (purchaseInvoiceDetail.Price * purchaseInvoiceDetail.Quantity - purchaseInvoiceDetail.Reduction - purchaseInvoiceDetail.TotelReduction) / stockHolder1;
+            var grossCostPerBaseUnit = purchaseInvoiceDetail.Price * purchaseInvoiceDetail.Quantity / stockHolder1;
 
             // A detail with a non-default PurchaseInvoiceDetailsId takes the modify path. A
             // default id adds a new line.

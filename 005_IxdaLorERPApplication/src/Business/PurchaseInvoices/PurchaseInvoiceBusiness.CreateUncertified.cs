@@ -52,8 +52,8 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
             if (bypassPermission)
             {
                 // System actor: skip permission + validation, keep security and lifecycle guards.
-                if (!WriteGuard.CanPerformFinancialOperation(out var wm))
-                    return (Response<(Guid, List<CustemExtendOutputModel>)>)wm;
+                if (!WriteGuard.CanPerformFinancialOperation(out var writeError))
+                    return (Response<(Guid, List<CustemExtendOutputModel>)>)writeError;
                 if (await DateGuard.ValidateAsync(model.Date) is { } dateFail)
                     return (Response<(Guid, List<CustemExtendOutputModel>)>)dateFail;
             }

@@ -284,7 +284,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                     modele.ImportInputModel.IsExsist = true;
                     modele.ImportInputModel.Id = result.Item.Key;
                     modele.ImportPurshaseInvoice.Id = result.Item.Key;
-                    modele.ImportPurshaseInvoice.ItemNumber = (int)result.ItemNumber;
+                    modele.ImportPurshaseInvoice.ItemNumber = result.ItemNumber;
                     modele.ImportPurshaseInvoice.Name = result.Item.Value;
                     modele.ImportPurshaseInvoice.Barcode = smallBarcode!;
 
