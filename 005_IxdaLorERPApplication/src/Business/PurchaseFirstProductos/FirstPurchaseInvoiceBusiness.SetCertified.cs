@@ -121,7 +121,7 @@ public partial class FirstPurchaseInvoiceBusiness : Business
 
                 // Stock is held in base units: line quantity times the unit's pack size, such as 5
                 // cartons × 12 = 60.
-                var actualQuantity = (decimal)itemMeasureUnit.Quantity * purchaseInvoicedetail.Quantity;
+                var actualQuantity = itemMeasureUnit.Quantity * purchaseInvoicedetail.Quantity;
                 var price = 0m;
                 var unitExpenses = 0m;
                 

@@ -96,7 +96,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
 
                 // This is the removed line's quantity in the smallest unit. For example, 3 boxes
                 // of 12 give 3 × 12 = 36 pieces to take out of stock.
-                var totalQuantity = (decimal)purchaseInvoiceDetail!.ItemMeasureUnit.Quantity * purchaseInvoiceDetail.Quantity;
+                var totalQuantity = purchaseInvoiceDetail!.ItemMeasureUnit.Quantity * purchaseInvoiceDetail.Quantity;
 
                 // The line can only be dropped while its whole quantity is still in stock. If part
                 // of it has already left the inventory, the edit fails with a conflict and nothing
