@@ -24,7 +24,7 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
             return _validation.Response.To<KeyValuePair<int, Guid>>();
         var targetAccount = await UnitOfWork.Accounts.FindAsync(model.TargetAccount.AccountId);
         if (targetAccount is null) return Response.Fail(ResponseState.BadRequest, Messages.AccountsNotFound);
-        if (!WriteGuard.CheckOwnership(targetAccount.DepartmentId, out var sOwnT)) return sOwnT.To<KeyValuePair<int, Guid>>();
+        if (!WriteGuard.CheckOwnership(targetAccount.DepartmentId, out var targetOwnership)) return targetOwnership.To<KeyValuePair<int, Guid>>();
         var resolvedPayments = new List<(Core.Entities.AccountingComponent.BonodAccount.Account, decimal)>();
         Core.Entities.AccountingComponent.BonodAccount.Account paymentAccount;
         if (model.Payments?.Count > 0)
@@ -38,7 +38,7 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
             {
                 var acc = await UnitOfWork.Accounts.FindAsync(p.PaymentAccountId);
                 if (acc is null) return Response.Fail(ResponseState.BadRequest, Messages.PaymentMethodNotFound);
-                if (!WriteGuard.CheckOwnership(acc.DepartmentId, out var s2)) return s2.To<KeyValuePair<int, Guid>>();
+                if (!WriteGuard.CheckOwnership(acc.DepartmentId, out var paymentOwnership)) return paymentOwnership.To<KeyValuePair<int, Guid>>();
                 resolvedPayments.Add((acc, p.Value));
             }
 
@@ -52,19 +52,19 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
         {
             paymentAccount = await UnitOfWork.Accounts.FindAsync(model.PaymentAccountId);
             if (paymentAccount is null) return Response.Fail(ResponseState.BadRequest, Messages.PaymentMethodNotFound);
-            if (!WriteGuard.CheckOwnership(paymentAccount.DepartmentId, out var s3)) return s3.To<KeyValuePair<int, Guid>>();
+            if (!WriteGuard.CheckOwnership(paymentAccount.DepartmentId, out var paymentAccountOwnership)) return paymentAccountOwnership.To<KeyValuePair<int, Guid>>();
             if (model.PaidValue > 0) resolvedPayments.Add((paymentAccount, model.PaidValue));
         }
         var inventory = await UnitOfWork.Inventory.FindAsync(model.InventoryId);
         if (inventory is null) return Response.Fail(ResponseState.BadRequest, Messages.InventoryNotFound);
-        if (!WriteGuard.CheckOwnership(inventory.DepartmentId, out var s5)) return s5.To<KeyValuePair<int, Guid>>();
+        if (!WriteGuard.CheckOwnership(inventory.DepartmentId, out var inventoryOwnership)) return inventoryOwnership.To<KeyValuePair<int, Guid>>();
 
         Core.Entities.AccountingComponent.BonodAccount.Account? marketerAccount = null;
         if (model.MarketerAccount is not null)
         {
             marketerAccount = await UnitOfWork.Accounts.FindAsync(model.MarketerAccount.AccountId);
             if (marketerAccount is null) return Response.Fail(ResponseState.BadRequest, Messages.MarketerNotFound);
-            if (!WriteGuard.CheckOwnership(marketerAccount.DepartmentId, out var s6)) return s6.To<KeyValuePair<int, Guid>>();
+            if (!WriteGuard.CheckOwnership(marketerAccount.DepartmentId, out var marketerOwnership)) return marketerOwnership.To<KeyValuePair<int, Guid>>();
         }
 
         var user = await UnitOfWork.Users.FindAsync(model.UserId);

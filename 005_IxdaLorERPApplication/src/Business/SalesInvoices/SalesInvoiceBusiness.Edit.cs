@@ -192,8 +192,8 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
             var oldItemMeasureUnit = itemMeasureUnits.Where(s => s.Id == salesDetail.ItemMeasureUnitId).FirstOrDefault();
             var newItemMeasureUnit = itemMeasureUnits.Where(s => s.MeasureUnitId == model.InvoiceDetails.Where(sd => sd.Id.Equals(salesDetail.Id)).SingleOrDefault()!.MeasureUnitId).FirstOrDefault();
 
-            decimal theOldSalesDetailValue = ((decimal)oldItemMeasureUnit!.Quantity * salesDetail.Quantity);    //multiply quantity and old measuerUnit quantity
-            decimal theEditedSalesDetailValue = ((decimal)newItemMeasureUnit!.Quantity * model.InvoiceDetails.Where(sd => sd.Id.Equals(salesDetail.Id)).SingleOrDefault()!.Quantity); // edited quantity and theEditedQunatity
+            decimal theOldSalesDetailValue = (oldItemMeasureUnit!.Quantity * salesDetail.Quantity);    //multiply quantity and old measuerUnit quantity
+            decimal theEditedSalesDetailValue = (newItemMeasureUnit!.Quantity * model.InvoiceDetails.Where(sd => sd.Id.Equals(salesDetail.Id)).SingleOrDefault()!.Quantity); // edited quantity and theEditedQunatity
 
             if (theOldSalesDetailValue > theEditedSalesDetailValue) //when old quantaty is more than edited quantity
             {
@@ -264,7 +264,7 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
             if (itemMeasureUnits.Count() < 1) return (Response<string>)Response.Fail(ResponseState.NotFound, Messages.ItemMeasureunitnotfound + newSalesDetail.ItemName);
             if (newItemMeasureUnit == null) return (Response<string>)Response.Fail(ResponseState.NotFound, Messages.ItemMeasureunitnotfound + newSalesDetail.ItemName);
 
-            var quantityLeftToConsume = newSalesDetail.Quantity * (decimal)newItemMeasureUnit.Quantity;
+            var quantityLeftToConsume = newSalesDetail.Quantity * newItemMeasureUnit.Quantity;
             var availableInventoryDetail = await UnitOfWork.InventoryDetails.GetByItemIdForConsumption(
                 model.InventoryId,
                 newSalesDetail.ItemId,
@@ -601,10 +601,10 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
         await invoice.ToUpdatedDto(invoiceNumber).PersistAsync(invoice.Id, invoice.NextSequence(), CurrentUser, UnitOfWork);
         await UnitOfWork.CompleteAsync();
 
-        var invoiceStatus = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.RealPrice);
+        var totalInventoryPrice = await UnitOfWork.InventoryDetails.GetInventoriesPriceAsync(CalculationType.RealPrice);
 
-        var vmg = new Core.Entities.InventoryDetailAccountingHistories.InventoryDetailAccountingHistory(OperationType.UpdateSaleBill, invoice.Number, invoiceStatus);
-        await UnitOfWork.InventoryDetailAccountingHistories.AddAsync(vmg);
+        var history = new Core.Entities.InventoryDetailAccountingHistories.InventoryDetailAccountingHistory(OperationType.UpdateSaleBill, invoice.Number, totalInventoryPrice);
+        await UnitOfWork.InventoryDetailAccountingHistories.AddAsync(history);
 
         await UnitOfWork.CompleteAsync();
 
