@@ -1,6 +1,0 @@
-using IxdaLor.ERP.Application.Abstractions.Messaging;
-using IxdaLor.ERP.Core.Models.PurchaseInvoices;
-
-namespace IxdaLor.ERP.Application.Handlers.PurchaseInvoice.Queries.GetPurchaseInvoice;
-
-public record GetPurchaseInvoiceQuery(Guid Id) : IQuery<ExtendOutputModel>;
