@@ -53,7 +53,7 @@ public interface IAccountRepository : IRepository<Account>
     /// </summary>
     Task<Account?> FindDefaultTreasuryAsync(Guid departmentId);
     /// <summary>
-    /// Treasury + payment accounts of one branch (1010203 + 101020 subtrees), flat. QO-170.
+    /// Treasury + payment accounts of one branch (1010203 + 101020 subtrees), flat.
     /// </summary>
     Task<List<IxdaLor.ERP.Core.Shared.KeyValuePair>> GetTreasuryAndPaymentAccountsForDepartmentAsync(Guid departmentId);
 }
