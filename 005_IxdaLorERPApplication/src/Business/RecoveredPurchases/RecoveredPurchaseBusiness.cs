@@ -299,8 +299,8 @@ namespace IxdaLor.ERP.Application.Business.RecoveredPurchases
 
             if (model.PaidValue > decimal.Zero)
             {
-                var plinfo1 = new CalculateBalanceModel() { AccountId = paymentAccount.Id, ProcessType = AccountNature.Debtor, Value = model.PaidValue };
-                var paymentNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(plinfo1);
+                var paymentBalanceModel = new CalculateBalanceModel() { AccountId = paymentAccount.Id, ProcessType = AccountNature.Debtor, Value = model.PaidValue };
+                var paymentNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(paymentBalanceModel);
                 var paymentWallet = await UnitOfWork.WalletResolver.EnsureDenarWalletAsync(paymentAccount);
 
                 var paymentAccountDetail = new AccountDetail
@@ -325,8 +325,8 @@ namespace IxdaLor.ERP.Application.Business.RecoveredPurchases
 
 
             var recoveredPurchasAccount = await UnitOfWork.Accounts.GetByNumberAsync("30300001");
-            var rlinfo2 = new CalculateBalanceModel() { AccountId = recoveredPurchasAccount.Id, ProcessType = AccountNature.Creditor, Value = model.TotelPrice };
-            var recoveredPurchasNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(rlinfo2);
+            var recoveredPurchaseBalanceModel = new CalculateBalanceModel() { AccountId = recoveredPurchasAccount.Id, ProcessType = AccountNature.Creditor, Value = model.TotelPrice };
+            var recoveredPurchasNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(recoveredPurchaseBalanceModel);
             var recoveredPurchaseWallet = await UnitOfWork.WalletResolver.EnsureDenarWalletAsync(recoveredPurchasAccount);
 
             var recoveredPurchaseAccountDetail = new AccountDetail
@@ -352,8 +352,8 @@ namespace IxdaLor.ERP.Application.Business.RecoveredPurchases
             var reminder = model.TotelPrice - model.PaidValue;// supplier account to complete price
             if (reminder > decimal.Zero)
             {
-                var plinfo = new CalculateBalanceModel() { AccountId = purchaseInvoice.TargetAccountId, ProcessType = AccountNature.Debtor, Value = reminder };
-                var supplierNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(plinfo);
+                var supplierBalanceModel = new CalculateBalanceModel() { AccountId = purchaseInvoice.TargetAccountId, ProcessType = AccountNature.Debtor, Value = reminder };
+                var supplierNewBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(supplierBalanceModel);
                 var supplierWallet = await UnitOfWork.WalletResolver.EnsureDenarWalletAsync(targetAccount);
 
                 var supplierAccountDetail = new AccountDetail
@@ -501,8 +501,8 @@ namespace IxdaLor.ERP.Application.Business.RecoveredPurchases
                 if (oldMeasureUnit is null || newMeasureUnit is null)
                     return Response.Fail(ResponseState.NotFound, Messages.ItemMeasureunitnotfound + editedRow.ItemName);
 
-                var oldBase = (decimal)(detail.Quantity * oldMeasureUnit.Quantity);
-                var newBase = (decimal)(editedRow.Quantity * newMeasureUnit.Quantity);
+                var oldBase = detail.Quantity * oldMeasureUnit.Quantity;
+                var newBase = editedRow.Quantity * newMeasureUnit.Quantity;
                 var purchaseDetailId = editedRow.PurchaseInvoiceDetailId != Guid.Empty
                     ? editedRow.PurchaseInvoiceDetailId
                     : detail.PurchaseInvoiceDetailId;

@@ -109,8 +109,8 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
     }
     public async Task<Response<int>> CreateAsync(InputModel model)
     {
-        var guardResult1 = await EnsurePreconditionsAsync(EnumPermission.AddRecoveredSales, model.Date);
-        if (guardResult1.HasValue) return guardResult1.Value;
+        var precondition = await EnsurePreconditionsAsync(EnumPermission.AddRecoveredSales, model.Date);
+        if (precondition.HasValue) return precondition.Value;
 
         // Reject when the manual recovered-sale mode is enabled.
         if (_settings?.Get<bool>("ManualRecoveredSale.Enabled") == true)
@@ -125,7 +125,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
         if (salesInvoice == null)
             return Response.Fail(ResponseState.NotFound, Messages.SalesInvoiceNotFound);
 
-        if (!WriteGuard.CheckOwnership(salesInvoice.DepartmentId, out var guardResult2)) return guardResult2;
+        if (!WriteGuard.CheckOwnership(salesInvoice.DepartmentId, out var invoiceOwnership)) return invoiceOwnership;
 
         if (salesInvoice.IsInternalBranchInvoice)
             return Response.Fail(ResponseState.Unacceptable, Messages.CannotModifyInternalBranchInvoice);
@@ -134,13 +134,13 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
         if (paymentAccount == null)
             return Response.Fail(ResponseState.NotFound, Messages.PaymentMethodNotFound);
 
-        if (!WriteGuard.CheckOwnership(paymentAccount.DepartmentId, out var guardResult3)) return guardResult3;
+        if (!WriteGuard.CheckOwnership(paymentAccount.DepartmentId, out var paymentOwnership)) return paymentOwnership;
 
         var targetAccount = await UnitOfWork.Accounts.FindAsync(salesInvoice.TargetAccountId);
         if (targetAccount == null)
             return Response.Fail(ResponseState.NotFound, Messages.CustomerNotFound);
 
-        if (!WriteGuard.CheckOwnership(targetAccount.DepartmentId, out var guardResult4)) return guardResult4;
+        if (!WriteGuard.CheckOwnership(targetAccount.DepartmentId, out var targetOwnership)) return targetOwnership;
 
         var user = await UnitOfWork.Users.FindAsync(CurrentUser.Id);
         if (user == null)
@@ -414,7 +414,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
         if (salesInvoice == null)
             return Response.Fail(ResponseState.NotFound, Messages.SalesInvoiceNotFound);
 
-        if (!WriteGuard.CheckOwnership(salesInvoice.DepartmentId, out var guardResult1)) return guardResult1;
+        if (!WriteGuard.CheckOwnership(salesInvoice.DepartmentId, out var invoiceOwnership)) return invoiceOwnership;
 
         if (salesInvoice.IsInternalBranchInvoice)
             return Response.Fail(ResponseState.Unacceptable, Messages.CannotModifyInternalBranchInvoice);
@@ -471,7 +471,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
 
                     }
                 }
-                var newItemMeasureUnitQuantity = (decimal)recoveredQuantity / itemMeasureUnit.Quantity;
+                var newItemMeasureUnitQuantity = recoveredQuantity / itemMeasureUnit.Quantity;
                 var itemDetailPrice = decimal.Round(itemDetail.NetValue / itemDetail.Quantity, 3);
                 var newItemDetailPrice = itemDetailPrice * newItemMeasureUnitQuantity;
                 recoveredDetails.Add(new RecoveredSaleDetail(
@@ -695,7 +695,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
         if (invoice == null)
             return Response.Fail(ResponseState.NotFound, Messages.RecoveredSalesInvoiceNotFound);
 
-        if (!WriteGuard.CheckOwnership(invoice.DepartmentId, out var guardResult1)) return guardResult1;
+        if (!WriteGuard.CheckOwnership(invoice.DepartmentId, out var invoiceOwnership)) return invoiceOwnership;
 
         if (invoice.SalesInvoice.IsInternalBranchInvoice)
             return Response.Fail(ResponseState.Unacceptable, Messages.CannotModifyInternalBranchInvoice);
@@ -709,13 +709,13 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
         if (targetAccount == null)
             return Response.Fail(ResponseState.NotFound, Messages.CustomerNotFound);
 
-        if (!WriteGuard.CheckOwnership(targetAccount.DepartmentId, out var guardResult2)) return guardResult2;
+        if (!WriteGuard.CheckOwnership(targetAccount.DepartmentId, out var targetOwnership)) return targetOwnership;
 
         var newPaymentAccount = await UnitOfWork.Accounts.FindAsync(model.PaymentAccountId);
         if (newPaymentAccount == null)
             return Response.Fail(ResponseState.NotFound, Messages.PaymentMethodNotFound);
 
-        if (!WriteGuard.CheckOwnership(newPaymentAccount.DepartmentId, out var guardResult3)) return guardResult3;
+        if (!WriteGuard.CheckOwnership(newPaymentAccount.DepartmentId, out var paymentOwnership)) return paymentOwnership;
 
         // Recover old refund account — snapshot stamped at creation, fallback to new if null (legacy rows)
         var oldPaymentAccount = invoice.PaymentAccountId.HasValue
@@ -793,7 +793,7 @@ public class RecoveredSaleBusiness(ApplicationParameters parameters, IDepartment
                         return Response.Fail(ResponseState.NotFound, Messages.SalesDetailNotFound);
 
                     var unrecoverGuard = UnrecoverQuantity(itemDetail,
-                        removedDetail.Quantity * (decimal)removedDetail.ItemMeasureUnit.Quantity,
+                        removedDetail.Quantity * removedDetail.ItemMeasureUnit.Quantity,
                         removedRow.Item.Value);
                     if (unrecoverGuard.HasValue)
                         return unrecoverGuard.Value;
