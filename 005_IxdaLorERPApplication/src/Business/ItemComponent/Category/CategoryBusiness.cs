@@ -79,13 +79,13 @@ public class CategoryBusiness : Business
             // Every non-primary create, secondary or tertiary, goes through this block;
             // ParentId.Value throws if ParentId is null, so validation must guarantee a parent for
             // these levels.
-            var d = await UnitOfWork.Category.FindAsync(model.ParentId.Value);
-            if (d is null)
+            var parentCategory = await UnitOfWork.Category.FindAsync(model.ParentId.Value);
+            if (parentCategory is null)
             {
                 return Response.Fail(ResponseState.NotFound, Messages.CategoryNotFound);
 
             }
-            categore = new Core.Entities.ItemComponent.Category(model.Name, d, _userId);
+            categore = new Core.Entities.ItemComponent.Category(model.Name, parentCategory, _userId);
         }
         // Tertiary categories reach this shared path too, so their audit label reads as
         // second-level, the same as a secondary category.
@@ -245,8 +245,8 @@ public class CategoryBusiness : Business
         }
         // The loaded category fills the name, id and detail of the preload model, next to the full
         // three-level lists, so one response can fill an edit form.
-        var d = await UnitOfWork.Category.FindAsync(id);
-        if (d is null)
+        var category = await UnitOfWork.Category.FindAsync(id);
+        if (category is null)
         {
             return Response.Fail(ResponseState.NotFound, Messages.CategoryNotFound);
 
@@ -254,7 +254,7 @@ public class CategoryBusiness : Business
         var Firstcategory = await UnitOfWork.Category.GetAllAsync(Core.Models.Enum.CategoryLevel.levelOne, AsCategory.Model);
         var Secondcategory = await UnitOfWork.Category.GetAllAsync(Core.Models.Enum.CategoryLevel.SecondLevel, AsCategory.Model);
         var Thirdcategory = await UnitOfWork.Category.GetAllAsync(Core.Models.Enum.CategoryLevel.Thirdlevel, AsCategory.Model);
-        var categoryy = new PreloadModel
+        var preload = new PreloadModel
         {
             FirstCategores = AsCategory.ToOutputModel(Firstcategory),
             ScondCategores = AsCategory.ToOutputModel(Secondcategory),
@@ -262,12 +262,12 @@ public class CategoryBusiness : Business
             categories = AsCategory.ToListKeyPair(Firstcategory),
             Secondcategories = AsCategory.ToListKeyPair(Secondcategory)
         };
-        categoryy.Name = d.Name;
-        categoryy.Id = d.Id;
-        categoryy.Categores = d.OutputModel();
+        preload.Name = category.Name;
+        preload.Id = category.Id;
+        preload.Categores = category.OutputModel();
         // Returns the create-style success response even though nothing is created here.
         return Response.SuccessCreate(
-            categoryy
+            preload
             );
     }
 }

@@ -40,9 +40,9 @@ namespace IxdaLor.ERP.Application.Handlers.Category.Queries.GetCategoriesPreload
             if (!_currentUser.HasPermission(EnumPermission.ViewCategory))
                 return Response.Fail(ResponseState.Forbidden);
 
-            var params1 = new ApplicationParameters(_unitOfWork, _currentUser, _mediator);
+            var parameters = new ApplicationParameters(_unitOfWork, _currentUser, _mediator);
 
-            var business = new CategoryBusiness(params1);
+            var business = new CategoryBusiness(parameters);
 
             // The result of IndexAsync is returned as is, with no filtering here.
             return await business.IndexAsync();

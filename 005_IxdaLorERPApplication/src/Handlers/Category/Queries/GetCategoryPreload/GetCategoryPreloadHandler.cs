@@ -40,9 +40,9 @@ namespace IxdaLor.ERP.Application.Handlers.Category.Queries.GetCategoryPreload
             if (!_currentUser.HasPermission(EnumPermission.ViewCategory))
                 return Response.Fail(ResponseState.Forbidden);
 
-            var params1 = new ApplicationParameters(_unitOfWork, _currentUser, _mediator);
+            var parameters = new ApplicationParameters(_unitOfWork, _currentUser, _mediator);
 
-            var business = new CategoryBusiness(params1);
+            var business = new CategoryBusiness(parameters);
 
             // What happens for an unknown id depends on CategoryBusiness.FindAsync and is passed
             // back unchanged.

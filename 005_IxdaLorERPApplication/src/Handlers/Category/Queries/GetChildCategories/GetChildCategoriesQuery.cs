@@ -42,9 +42,9 @@ namespace IxdaLor.ERP.Application.Handlers.Category.Queries.GetChildCategories
 
             // The business object gets the same unit of work, user and mediator as this handler,
             // so it works within the same request.
-            var params1 = new ApplicationParameters(_unitOfWork, _currentUser, _mediator);
+            var parameters = new ApplicationParameters(_unitOfWork, _currentUser, _mediator);
 
-            var business = new CategoryBusiness(params1);
+            var business = new CategoryBusiness(parameters);
 
             return await business.GetChildCategoryAsync(request.ParentId);
         }

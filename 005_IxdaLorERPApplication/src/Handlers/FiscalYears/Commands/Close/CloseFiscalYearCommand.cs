@@ -105,7 +105,7 @@ public class CloseFiscalYearCommandHandler : ICommandHandler<CloseFiscalYearComm
     {
         // Only revenue (3) and expense (4) accounts are closed; accounts with a null number are
         // skipped.
-        var revenueOrExpenseAccounts = (await _unitOfWork.Accounts.GetAllAsync(square => square))
+        var revenueOrExpenseAccounts = (await _unitOfWork.Accounts.GetAllAsync(account => account))
             .Where(a => a.Number is not null
                      && (a.Number.StartsWith("3") || a.Number.StartsWith("4"))
                      && a.Number != "20300001"
