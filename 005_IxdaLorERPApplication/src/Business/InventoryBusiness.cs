@@ -272,7 +272,7 @@ namespace IxdaLor.ERP.Application.Business
                     averageCost = details.Sum(d => d.PurchasePrice * d.AvailableQuantity) / totalQuantity;
             }
 
-            return Response.Success(Math.Round(averageCost > decimal.Zero ? averageCost * (decimal)imu.Quantity : imu.LastPurchasePrice, 4));
+            return Response.Success(Math.Round(averageCost > decimal.Zero ? averageCost * imu.Quantity : imu.LastPurchasePrice, 4));
         }
 
         public async Task<Response<bool>> SetAsDefaultAsync(Guid inventoryId)

@@ -136,7 +136,7 @@ public class AutoReorderService : IAutoReorderService
 
                 // Reorders when available stock is at or below the minimum, e.g. minimum 5 with 5
                 // on hand still drafts.
-                if (available > (decimal)item.MinimumQuantity)
+                if (available > item.MinimumQuantity)
                     continue;
 
                 // One open auto-draft per item and suspense account keeps repeated sales from
@@ -162,7 +162,7 @@ public class AutoReorderService : IAutoReorderService
                 // A per-item setting wins; otherwise minimum times multiplier, e.g. minimum 10 ×
                 // default 2 = 20.
                 var reorderQuantity = _settings.Get<decimal?>(AutoReorderSettings.ItemQuantityOverrideKey(itemId))
-                    ?? (decimal)item.MinimumQuantity * defaultMultiplier;
+                    ?? item.MinimumQuantity * defaultMultiplier;
 
                 // A zero or negative override disables reordering for that item.
                 if (reorderQuantity <= 0) continue;

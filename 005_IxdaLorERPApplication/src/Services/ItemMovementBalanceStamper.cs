@@ -58,7 +58,7 @@ public static class ItemMovementBalanceStamper
 
             // Balances are in base units: selling 3 boxes of 12 from 100 gives 100 − 36 = 64.
             decimal globalAfter = globalBefore
-                + sign * movement.Quantity * (decimal)movement.ItemMeasureUnit.Quantity;
+                + sign * movement.Quantity * movement.ItemMeasureUnit.Quantity;
 
             movement.SetBalances(globalBefore, globalAfter);
             livePerItem[itemId] = globalAfter;

@@ -36,7 +36,7 @@ namespace IxdaLor.ERP.Application.Business.ItemGroups
 
         public async Task<Response<OutputModel>> CreateAsync(InputModel model)
         {
-            if (!await _validation.IsCorrectAsync((IItemGroup)model, EnumPermission.AddItemGroup)) return _validation.Response;
+            if (!await _validation.IsCorrectAsync(model, EnumPermission.AddItemGroup)) return _validation.Response;
 
 
             var dto = new ItemGroup
@@ -60,7 +60,7 @@ namespace IxdaLor.ERP.Application.Business.ItemGroups
 
         public async Task<Response<OutputModel>> EditAsync(Guid id, InputModel model)
         {
-            if (!await _validation.IsCorrectAsync(id, (IItemGroup)model, EnumPermission.EditItemGroup)) return _validation.Response;
+            if (!await _validation.IsCorrectAsync(id, model, EnumPermission.EditItemGroup)) return _validation.Response;
 
             var dto = await UnitOfWork.ItemGroups.FindAsync(id);
 

@@ -28,7 +28,7 @@ namespace IxdaLor.ERP.Application.Business.Lockers
         {
             // Creation is refused before anything is written if the caller lacks CreateLocker or
             // the model fails the locker checks.
-            if (!await _validation.IsCorrectAsync((ILocker)model, EnumPermission.AddLocker)) return _validation.Response;
+            if (!await _validation.IsCorrectAsync(model, EnumPermission.AddLocker)) return _validation.Response;
 
 
             var dto = new Locker

@@ -513,8 +513,8 @@ public class ManualRecoveredPurchaseBusiness : Business
             {
                 x.Detail,
                 x.Row,
-                OldBase = x.Detail.Quantity * (decimal)x.Detail.ItemMeasureUnit.Quantity,
-                NewBase = x.Row!.Quantity * (decimal)x.Detail.ItemMeasureUnit.Quantity
+                OldBase = x.Detail.Quantity * x.Detail.ItemMeasureUnit.Quantity,
+                NewBase = x.Row!.Quantity * x.Detail.ItemMeasureUnit.Quantity
             })
             .ToList();
 
@@ -797,7 +797,7 @@ public class ManualRecoveredPurchaseBusiness : Business
         if (itemMeasureUnit is null)
             return Response.Fail(ResponseState.NotFound, Messages.ItemMeasureunitnotfound);
 
-        var convertUnitMeasureByQuantity = row.Quantity * (decimal)itemMeasureUnit.Quantity;
+        var convertUnitMeasureByQuantity = row.Quantity * itemMeasureUnit.Quantity;
 
         if (convertUnitMeasureByQuantity <= 0)
             return Response.Fail(ResponseState.BadRequest, Messages.QuantityShouldBeMoreThanZero);

@@ -157,7 +157,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
                 return Response.Fail(ResponseState.NotFound, $"وحدة القياس غير موجودة");
 
             // حساب الكمية المطلوبة بعد التحويل
-            var requiredQuantity = detailModel.Quantity * (decimal)itemMeasureUnit.Quantity;
+            var requiredQuantity = detailModel.Quantity * itemMeasureUnit.Quantity;
 
             // جلب أكثر من مفردة جرد لإدارة FIFO
             var rawMaterialLocations = new List<ManufacturingDetailLocation>();
@@ -283,7 +283,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
                 if (inventoryDetail != null)
                 {
                     // حساب التكلفة الفعلية للمواد الخام
-                    var requiredQuantity = processDetail.Quantity * (decimal)processDetail.ItemMeasureUnit.Quantity;
+                    var requiredQuantity = processDetail.Quantity * processDetail.ItemMeasureUnit.Quantity;
                     var usedQuantity = inventoryDetail.PurchasePrice * requiredQuantity;
                     totalRawMaterialCost += usedQuantity;
                 }
@@ -296,7 +296,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
             var finishedItemMeasureUnit = await UnitOfWork.ItemMeasureUnit.GetItemMeasureUnitByMeasureUnitIdItemId(detailModel.ItemMeasureUnitId, detailModel.ItemId);
             if (finishedItemMeasureUnit != null)
             {
-                totalFinishedQuantity += detailModel.Quantity * (decimal)finishedItemMeasureUnit.Quantity;
+                totalFinishedQuantity += detailModel.Quantity * finishedItemMeasureUnit.Quantity;
             }
         }
 
@@ -528,7 +528,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
                 return Response.Fail(ResponseState.NotFound, $"وحدة القياس غير موجودة");
 
             // حساب الكمية المنتجة بعد التحويل
-            var producedQuantity = detailModel.Quantity * (decimal)itemMeasureUnit.Quantity;
+            var producedQuantity = detailModel.Quantity * itemMeasureUnit.Quantity;
 
             // إعادة إضافة المنتج النهائي إلى المخزن - طبقة مفردة واحدة
             // إنشاء InventoryDetail جديد للمنتج النهائي
@@ -681,7 +681,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
                 var inventoryDetail = await UnitOfWork.InventoryDetails.FindAsync(processDetail.SourceInventoryDetailId.Value);
                 if (inventoryDetail != null)
                 {
-                    var requiredQuantity = processDetail.Quantity * (decimal)processDetail.ItemMeasureUnit.Quantity;
+                    var requiredQuantity = processDetail.Quantity * processDetail.ItemMeasureUnit.Quantity;
                     inventoryDetail.InecrementQuantity(requiredQuantity);
                     inventoryDetailsToUpdate.Add(inventoryDetail);
                 }
@@ -955,7 +955,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
                 return Response.Fail(ResponseState.NotFound, $"وحدة القياس غير موجودة");
 
             // حساب الكمية المطلوبة بعد التحويل
-            var requiredQuantity = detailModel.Quantity * (decimal)itemMeasureUnit.Quantity;
+            var requiredQuantity = detailModel.Quantity * itemMeasureUnit.Quantity;
 
             // جلب أكثر من مفردة جرد لإدارة FIFO
             var rawMaterialLocations = new List<ManufacturingDetailLocation>();
@@ -1064,7 +1064,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
             var finishedItemMeasureUnit = await UnitOfWork.ItemMeasureUnit.GetItemMeasureUnitByMeasureUnitIdItemId(detailModel.ItemMeasureUnitId, detailModel.ItemId);
             if (finishedItemMeasureUnit != null)
             {
-                totalFinishedQuantity += detailModel.Quantity * (decimal)finishedItemMeasureUnit.Quantity;
+                totalFinishedQuantity += detailModel.Quantity * finishedItemMeasureUnit.Quantity;
             }
         }
 
@@ -1277,7 +1277,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
                 return Response.Fail(ResponseState.NotFound, $"وحدة القياس غير موجودة");
 
             // حساب الكمية المنتجة بعد التحويل
-            var producedQuantity = detailModel.Quantity * (decimal)itemMeasureUnit.Quantity;
+            var producedQuantity = detailModel.Quantity * itemMeasureUnit.Quantity;
 
             // إعادة إضافة المنتج النهائي إلى المخزن - طبقة مفردة واحدة
             // إنشاء InventoryDetail جديد للمنتج النهائي
@@ -1439,7 +1439,7 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
                 var inventoryDetail = await UnitOfWork.InventoryDetails.FindAsync(processDetail.SourceInventoryDetailId.Value);
                 if (inventoryDetail != null)
                 {
-                    var requiredQuantity = processDetail.Quantity * (decimal)processDetail.ItemMeasureUnit.Quantity;
+                    var requiredQuantity = processDetail.Quantity * processDetail.ItemMeasureUnit.Quantity;
                     inventoryDetail.InecrementQuantity(requiredQuantity);
                     inventoryDetailsToUpdate.Add(inventoryDetail);
                 }

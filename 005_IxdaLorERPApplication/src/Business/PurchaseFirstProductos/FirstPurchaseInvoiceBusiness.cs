@@ -157,7 +157,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos;
                     // smallest-unit, so divide line price by its conversion factor.
                     itemMeasureUnit.ModifyLastPurchasePrice(
                         itemMeasureUnitForSelected.Quantity > 1
-                            ? purchaseInvoiceDetail.Price / (decimal)itemMeasureUnitForSelected.Quantity
+                            ? purchaseInvoiceDetail.Price / itemMeasureUnitForSelected.Quantity
                             : purchaseInvoiceDetail.Price);
 
                     multiItemMeasureUnit.ModifyPrice(
@@ -167,7 +167,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos;
                     // Bulk-unit purchase price is the whole package price; write it raw.
                     multiItemMeasureUnit.ModifyLastPurchasePrice(
                         itemMeasureUnitForSelected.Quantity == 1
-                            ? purchaseInvoiceDetail.Price * (decimal)itemMeasureUnitForSelected.Quantity
+                            ? purchaseInvoiceDetail.Price * itemMeasureUnitForSelected.Quantity
                             : purchaseInvoiceDetail.Price);
                 }
                 else
@@ -178,7 +178,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos;
                         purchaseInvoiceDetail.ThirdPiceSalePrice == 0 ? itemMeasureUnit.ThirdPrice : purchaseInvoiceDetail.ThirdPiceSalePrice);
                     itemMeasureUnit.ModifyLastPurchasePrice(
                         itemMeasureUnitForSelected.Quantity > 1
-                            ? purchaseInvoiceDetail.Price / (decimal)itemMeasureUnitForSelected.Quantity
+                            ? purchaseInvoiceDetail.Price / itemMeasureUnitForSelected.Quantity
                             : purchaseInvoiceDetail.Price);
                 }
 
@@ -204,7 +204,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos;
                     // At a box price of 120, a line reduction of 10 and a total reduction of 20,
                     // the cost per piece is (600 - 10 - 20) / 60 = 9.5, and the public cost is 600
                     // / 60 = 10.
-                    var invoiceQuantity = (decimal)invoicedetail.Quantity * invoicedetailRecord.Quantity;
+                    var invoiceQuantity = invoicedetail.Quantity * invoicedetailRecord.Quantity;
                     var itemPriceAfterRedactions = default(decimal);
                     // A lot is only created when the base quantity is positive. Zero or negative
                     // quantities add no inventory detail, and the per-piece price then stays 0.
@@ -219,7 +219,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos;
                         // quantity. With an exchange rate of 5 and expenses of 30 over 60 pieces,
                         // that is 9.5 * 5 + 0.5 = 48.
                         inventoryDetails.Add(new InventoryDetail(inventory: inventory,itemId:invoicedetail.ItemId,purchaseInvoicedetail:invoicedetailRecord,
-                            (decimal)invoicedetail.Quantity * invoicedetailRecord.Quantity, itemPriceAfterRedactions*currencePrice+invoicedetailRecord.TotalExpenses/invoiceQuantity,
+                            invoicedetail.Quantity * invoicedetailRecord.Quantity, itemPriceAfterRedactions*currencePrice+invoicedetailRecord.TotalExpenses/invoiceQuantity,
                             invoicedetailRecord.TotalExpenses/invoiceQuantity, invoicedetailRecord.ExpiryDate, ItemState.Available,itemPublicCost));
                     }
                     // The movement value uses the same per-piece cost as the lot, times the line

@@ -155,7 +155,7 @@ public class PurchaseFirstProductosBusiness(
             {
                 invoiceStatus = InvoiceStatus.Received;
 
-                var quantity = (decimal)im.Quantity * piView.Quantity;
+                var quantity = im.Quantity * piView.Quantity;
                 decimal purchasePrice = 0;
                 if (quantity > 0)
                 {
@@ -174,7 +174,7 @@ public class PurchaseFirstProductosBusiness(
                         purchaseOutReduction
                     )
                     );
-                    itemMovements.Add(new ItemMovement(im, piView.Quantity, targetAccount.Name.ToString(), Core.Models.Enum.ItemMovements.ItemMovementType.FirstPeriodProductos, invoiceNumber, (purchasePrice * exchangeRate + (piView.TotalExpenses / quantity)) * ((decimal)im.Quantity * piView.Quantity * -1),CurrentUser.CurrentBranchId!.Value));
+                    itemMovements.Add(new ItemMovement(im, piView.Quantity, targetAccount.Name.ToString(), Core.Models.Enum.ItemMovements.ItemMovementType.FirstPeriodProductos, invoiceNumber, (purchasePrice * exchangeRate + (piView.TotalExpenses / quantity)) * (im.Quantity * piView.Quantity * -1),CurrentUser.CurrentBranchId!.Value));
                 }
             }
             else
@@ -363,7 +363,7 @@ public class PurchaseFirstProductosBusiness(
             var inventoryDetail = purchaseInvoice.PurchaseInvoicedetails.Where(p => p.Id == removedDetail.PurchaseInvoiceDetailsId).Select(v => v.InventoryDetails.FirstOrDefault()).FirstOrDefault();
             var purchaseInvoiceDetails = purchaseInvoice.PurchaseInvoicedetails;
             var purchaseInvoiceDetail = purchaseInvoice.PurchaseInvoicedetails.Where(p => p.Id == removedDetail.PurchaseInvoiceDetailsId).FirstOrDefault()!;
-            var quantity = (decimal)purchaseInvoiceDetail.ItemMeasureUnit.Quantity * purchaseInvoiceDetail.Quantity;
+            var quantity = purchaseInvoiceDetail.ItemMeasureUnit.Quantity * purchaseInvoiceDetail.Quantity;
             if (inventoryDetail!.AvailableQuantity < quantity)
                 return Response.Fail(ResponseState.Conflict, string.Format(Messages.saledfromItem, inventoryDetail.Item.Name));
 
@@ -403,7 +403,7 @@ public class PurchaseFirstProductosBusiness(
             if (itemMeasureUnit is null)
                 return Response.Fail(ResponseState.BadRequest, Messages.ItemMeasureunitnotfound);
 
-            var quantity = (decimal)itemMeasureUnit.Quantity * purchaseInvoiceDetail.Quantity;
+            var quantity = itemMeasureUnit.Quantity * purchaseInvoiceDetail.Quantity;
             var purchasePrice = ((purchaseInvoiceDetail.Price * purchaseInvoiceDetail.Quantity) - purchaseInvoiceDetail.Reduction - purchaseInvoiceDetail.TotelReduction) / quantity;
             var purchaseOutReduction = (purchaseInvoiceDetail.Price * purchaseInvoiceDetail.Quantity) / quantity;
 
@@ -899,9 +899,9 @@ public class PurchaseFirstProductosBusiness(
                         
                         // الكمية الصغيرة ثانياً - استخدام decimal لتحسين الدقة
                         // حساب السعر الصحيح (سعر الصنف الواحد = السعر الإجمالي / الكمية)
-                        decimal unitPriceFromBulk = heavyItem.Price / (decimal)actualBulkQuantity;
-                        decimal unitSecondPriceFromBulk = heavyItem.SecondPrice / (decimal)actualBulkQuantity;
-                        decimal unitThirdPriceFromBulk = heavyItem.ThirdPrice / (decimal)actualBulkQuantity;
+                        decimal unitPriceFromBulk = heavyItem.Price / actualBulkQuantity;
+                        decimal unitSecondPriceFromBulk = heavyItem.SecondPrice / actualBulkQuantity;
+                        decimal unitThirdPriceFromBulk = heavyItem.ThirdPrice / actualBulkQuantity;
                         
                         // تقريب السعر الصحيح
                         var correctedPrice = decimal.Ceiling(unitPriceFromBulk * 4) / 4m;

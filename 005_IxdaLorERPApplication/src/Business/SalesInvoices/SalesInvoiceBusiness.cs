@@ -110,7 +110,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
             var itemMovements = new List<ItemMovement>();
             Account? marketerAccount = null;
 
-            var totalReduction = decimal.Round((decimal)model.TotalReduction, 3);
+            var totalReduction = decimal.Round(model.TotalReduction, 3);
 
             if (model.MarketerAccount != null)
             {
