@@ -45,31 +45,26 @@ namespace IxdaLor.ERP.Application.Business
         public async Task<Response<ICollection<SalesInvoiceModel>>> GetProfitOfEverySalesInvoicesAsync(FilterModel model)
         {
             await ApplyDepartmentFilterAsync(model);
-            var result = Response.Success(await UnitOfWork.ProfitReports.GetProfitOfEverySalesInvoicesAsync(model));
-            return result;
+            return Response.Success(await UnitOfWork.ProfitReports.GetProfitOfEverySalesInvoicesAsync(model));
         }
         public async Task<Response<SalesInvoiceGroupingModel>> GetProfitGroupingAsync(FilterModel model)
         {
             await ApplyDepartmentFilterAsync(model);
-            var result = Response.Success(await UnitOfWork.ProfitReports.GetProfitGroupingAsync(model));
-            return result;
+            return Response.Success(await UnitOfWork.ProfitReports.GetProfitGroupingAsync(model));
         }
 
         public async Task<Response<ICollection<SalesInvoiceModel>>> GetProfitOfEverySalesInvoicesLegacyAsync(FilterModel model)
         {
-            var result = Response.Success(await UnitOfWork.ProfitReports.GetProfitOfEverySalesInvoicesAsync(model));
-            return result;
+            return Response.Success(await UnitOfWork.ProfitReports.GetProfitOfEverySalesInvoicesAsync(model));
         }
         public async Task<Response<SalesInvoiceGroupingModel>> GetProfitGroupingLegacyAsync(FilterModel model)
         {
-            var result = Response.Success(await UnitOfWork.ProfitReports.GetProfitGroupingAsync(model));
-            return result;
+            return Response.Success(await UnitOfWork.ProfitReports.GetProfitGroupingAsync(model));
         }
 
         public async Task<Response<SalesInvoiceGroupingModel>> GetProfitGroupingByItemLegacyAsync(FilterModel model)
         {
-            var result = Response.Success(await UnitOfWork.ProfitReports.GetProfitGroupingByItemAsync(model));
-            return result;
+            return Response.Success(await UnitOfWork.ProfitReports.GetProfitGroupingByItemAsync(model));
         }
 
         // -----------------------------------------------------------------

@@ -32,7 +32,6 @@ public class GetFastMenuQueryHandler(
         // A new business object is built per request from this handler's own unit of work, user
         // and mediator.
         var fastMenuBusiness = new Business.FastMenus.FastMenuBusiness(new(_unitOfWork, _currentUser, _mediator));
-        var response = await fastMenuBusiness.FindAsync(request.Id);
-        return response;
+        return await fastMenuBusiness.FindAsync(request.Id);
     }
 }

@@ -30,7 +30,6 @@ public class GetFastMenusQueryHandler(
         }
 
         var fastMenuBusiness = new Business.FastMenus.FastMenuBusiness(new(_unitOfWork, _currentUser, _mediator));
-        var response = await fastMenuBusiness.IndexAsync();
-        return response;
+        return await fastMenuBusiness.IndexAsync();
     }
 }

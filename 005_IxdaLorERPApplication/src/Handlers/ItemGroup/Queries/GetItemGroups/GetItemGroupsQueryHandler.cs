@@ -49,8 +49,7 @@ namespace IxdaLor.ERP.Application.Handlers.ItemGroup.Queries.GetItemGroups
             var parameters = new ApplicationParameters(_unitOfWork, _currentUser, _mediator);
             var _itemGroupBusiness = new ItemGroupBusiness(parameters);
 
-            var response = await _itemGroupBusiness.IndexAsync();
-            return response;
+            return await _itemGroupBusiness.IndexAsync();
         }
     }
 }
