@@ -1,5 +1,6 @@
 using IxdaLor.ERP.Application.Events;
 using IxdaLor.ERP.Core.Models.Enums.UserLogs;
+using IxdaLor.ERP.Core.Models.Enums.Vouchers;
 using Messages = IxdaLor.ERP.Core.Resources.Messages;
 
 namespace IxdaLor.ERP.Application.Dtos.Send.TransferVouchers.V1;
@@ -34,6 +35,6 @@ public class TransferVoucherCreatedDto : IAuditableEvent
     /// </summary>
     public string BuildAuditDescription()
         => string.Format(Messages.InsertMessageNumber,
-            (byte)Type == 1 ? "واصل صرف مناقلة" : "واصل قبض مناقلة",
+            (VoucherType)Type == VoucherType.Exchange ? "واصل صرف مناقلة" : "واصل قبض مناقلة",
             Number);
 }

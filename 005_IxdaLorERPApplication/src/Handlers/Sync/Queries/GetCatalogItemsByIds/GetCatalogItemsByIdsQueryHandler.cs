@@ -31,8 +31,8 @@ namespace IxdaLor.ERP.Application.Handlers.Sync.Queries.GetCatalogItemsByIds
 
             // The limit is tested on the raw list, before duplicates and empty ids are removed.
             // Two hundred copies of one id pass, while 201 ids fail even if many of them repeat.
-            if (request.Ids.Count > 200)
-                return Response.Fail<List<CatalogSyncItemModel>>(ResponseState.BadRequest, $"الحدّ {200} معرّفاً في الدفعة");
+            if (request.Ids.Count > GetCatalogItemsByIdsQuery.MaxIds)
+                return Response.Fail<List<CatalogSyncItemModel>>(ResponseState.BadRequest, $"الحدّ {GetCatalogItemsByIdsQuery.MaxIds} معرّفاً في الدفعة");
 
             // إزالة التكرار والمعرّفات الفارغة
             var ids = request.Ids.Where(id => id != Guid.Empty).Distinct().ToList();
