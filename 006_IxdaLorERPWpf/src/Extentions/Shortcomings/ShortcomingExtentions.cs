@@ -57,7 +57,7 @@ public static class ShortcomingExtentions
         };
     }
 
-    public static ICollection<ItemWithSupplierGridRow> ToAddGrid1(this ICollection<ItemWithSupplierModel> items)
+    public static ICollection<ItemWithSupplierGridRow> ToGridRows(this ICollection<ItemWithSupplierModel> items)
     {
         return items.Select(i => i.ToGridRow()).ToList();
     }

@@ -539,7 +539,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Shortcomings
                     return;
                 }
 
-                ItemsInGroupRow.Replace(result.Model.ToAddGrid1());
+                ItemsInGroupRow.Replace(result.Model.ToGridRows());
             }
             catch (Exception ex)
             {
