@@ -25,7 +25,7 @@ namespace IxdaLor.ERP.Wpf.View.SalesInvoices
             DataContext = _viewModel;
             // The async call is not awaited, so the visibility may change after the window has
             // already appeared.
-            _viewModel.SetVisibiltyEditQuantityAsync();
+            _viewModel.SetVisibiltyEditQuantity();
 
             Loaded += ChangeDetailsQuantity_Loaded;
         }
@@ -34,7 +34,7 @@ namespace IxdaLor.ERP.Wpf.View.SalesInvoices
             InitializeComponent();
             _secondViewModel = secondViewModel;
             DataContext = _secondViewModel;
-            _secondViewModel.SetVisibiltyEditQuantityAsync();
+            _secondViewModel.SetVisibiltyEditQuantity();
 
             Loaded += ChangeDetailsQuantity_Loaded;
         }

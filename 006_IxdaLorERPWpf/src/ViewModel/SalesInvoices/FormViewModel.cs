@@ -1968,7 +1968,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices
             await GetItemAvailableQuantityAsync();
         }
 
-        public void SetVisibiltyEditQuantityAsync()
+        public void SetVisibiltyEditQuantity()
         {
             // The box quantity editor is shown when the row's current unit holds more than one
             // piece.

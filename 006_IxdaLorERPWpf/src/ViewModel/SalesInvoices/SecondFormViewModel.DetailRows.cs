@@ -435,7 +435,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.SalesInvoices
                     NewQuantity = SelectedSalesDetail.Quantity;
                 }
 
-                SetVisibiltyEditQuantityAsync();
+                SetVisibiltyEditQuantity();
                 OnNewPriceChange();
             }
         }

@@ -717,7 +717,7 @@ public partial class SecondFormViewModel
         await GetItemAvailableQuantityAsync();
     }
 
-    public void SetVisibiltyEditQuantityAsync()
+    public void SetVisibiltyEditQuantity()
     {
         // Assumes the row's unit is among its MeasureUnites; otherwise measureUnit is null and the
         // next line throws.
