@@ -197,7 +197,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
                 // If the line is not already stored on the invoice, it is added as a new line with
                 // its own stock row and purchase movement. Otherwise the existing ones are changed
                 // in place.
-                if (!await UnitOfWork.PurchaseInvoice.GetDetailsByIdItemIdMeasureUnitId(purchaseInvoiceDetail.PurchaseInvoiceDetailsId))
+                if (!await UnitOfWork.PurchaseInvoice.HasInventoryDetails(purchaseInvoiceDetail.PurchaseInvoiceDetailsId))
                 {
                     inventoryDetails.Add(new InventoryDetail
                     (

@@ -195,8 +195,8 @@ namespace IxdaLor.ERP.Application.Business.PurchaseFirstProductos
                 // False sends the line down the path that builds fresh stock, creates or rebuilds
                 // the detail and queues a new movement. True adjusts the existing detail and its
                 // movement in place.
-                var presentPurchaseInvoiceDetailHaveNotInventoryDetails = await UnitOfWork.PurchaseInvoice.GetDetailsByIdItemIdMeasureUnitId(purchaseInvoiceDetail.PurchaseInvoiceDetailsId);
-                if (!presentPurchaseInvoiceDetailHaveNotInventoryDetails)
+                var detailHasInventoryDetails = await UnitOfWork.PurchaseInvoice.HasInventoryDetails(purchaseInvoiceDetail.PurchaseInvoiceDetailsId);
+                if (!detailHasInventoryDetails)
                 {
                     // Stock cost is stored in local currency through the invoice's own exchange
                     // rate. Example: 0.75 at a rate of 5 gives 3.75 per unit.

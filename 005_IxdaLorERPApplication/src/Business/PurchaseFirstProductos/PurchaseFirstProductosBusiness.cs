@@ -407,7 +407,7 @@ public class PurchaseFirstProductosBusiness(
             var purchasePrice = ((purchaseInvoiceDetail.Price * purchaseInvoiceDetail.Quantity) - purchaseInvoiceDetail.Reduction - purchaseInvoiceDetail.TotelReduction) / quantity;
             var purchaseOutReduction = (purchaseInvoiceDetail.Price * purchaseInvoiceDetail.Quantity) / quantity;
 
-            if (!await UnitOfWork.PurchaseInvoice.GetDetailsByIdItemIdMeasureUnitId(purchaseInvoiceDetail.PurchaseInvoiceDetailsId))
+            if (!await UnitOfWork.PurchaseInvoice.HasInventoryDetails(purchaseInvoiceDetail.PurchaseInvoiceDetailsId))
             {
                 var im = new PurchaseInvoicedetail(
                     itemMeasureUnit,

@@ -176,7 +176,7 @@ namespace IxdaLor.ERP.Application.Business.PurchaseInvoices
                 // A false result means the incoming line takes the path that builds a fresh
                 // inventory record and either updates the matched line or adds a new one. A true
                 // result takes the quantity-change path further down.
-                if (!await UnitOfWork.PurchaseInvoice.GetDetailsByIdItemIdMeasureUnitId(purchaseInvoiceDetail.PurchaseInvoiceDetailsId))
+                if (!await UnitOfWork.PurchaseInvoice.HasInventoryDetails(purchaseInvoiceDetail.PurchaseInvoiceDetailsId))
                 {
                     // The stored cost is converted with the invoice's own exchange rate, not the
                     // currency's current rate that the postings below use.

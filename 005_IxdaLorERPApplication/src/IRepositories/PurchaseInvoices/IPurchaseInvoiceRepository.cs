@@ -32,7 +32,7 @@ public interface IPurchaseInvoiceRepository : IRepository<PurchaseInvoice>
 
     Task<CustemExtendOutputModel?> GetExtendPurchaseWithDetailsById(Guid id);
 
-    Task<bool> GetDetailsByIdItemIdMeasureUnitId(Guid purchaseInvoiceDetailsId);
+    Task<bool> HasInventoryDetails(Guid purchaseInvoiceDetailsId);
 
     /// <summary>
     /// A yes or no answer on whether the invoice count passes one hundred.

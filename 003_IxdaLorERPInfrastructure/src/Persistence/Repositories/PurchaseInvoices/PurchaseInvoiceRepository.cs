@@ -283,7 +283,7 @@ public class PurchaseInvoiceRepository : Repository<PurchaseInvoice>, IPurchaseI
     /// True when the detail line already has inventory details, and also false when no line has
     /// that id.
     /// </summary>
-    public Task<bool> GetDetailsByIdItemIdMeasureUnitId(Guid purchaseInvoiceDetailsId)
+    public Task<bool> HasInventoryDetails(Guid purchaseInvoiceDetailsId)
     {
         return _context.PurchaseInvoicedetails
             .Where(p => p.Id == purchaseInvoiceDetailsId)
