@@ -31,7 +31,7 @@ namespace IxdaLor.ERP.Core.Extensions
                 Sku = i.ItemNumber == 0? null: i.ItemNumber.ToString(),
                 Barcode = i.ItemMeasureUnits.Where(mu => mu.Quantity == 1).OrderBy(mu => mu.Id).SelectMany(mu => mu.BarcodesV2).Where(b => b.IsDefault).Select( b => b.Value).FirstOrDefault(),
                 StockQuantity = sellable.Where(d => d.ItemId == i.Id).Sum(d => (decimal?)d.AvailableQuantity) ?? 0,
-                MinStockThreshold = (decimal?)(decimal)i.MinimumQuantity,
+                MinStockThreshold = i.MinimumQuantity,
                 PurchasePrice = i.ItemMeasureUnits.Where(mu => mu.Quantity == 1).OrderBy(mu => mu.Id).Select(mu => mu.LastPurchasePrice).FirstOrDefault(),
                 Price = i.ItemMeasureUnits.Where(mu => mu.Quantity == 1).OrderBy(mu => mu.Id).Select(mu => mu.Price).FirstOrDefault(),
                 Price2 = i.ItemMeasureUnits.Where(mu => mu.Quantity == 1).OrderBy(mu => mu.Id).Select(mu => mu.SecondPrice).FirstOrDefault(),
@@ -59,8 +59,8 @@ namespace IxdaLor.ERP.Core.Extensions
                 SecondPackagingQuantity = i.ItemMeasureUnits.Where(mu => mu.Quantity > 1).OrderBy(mu => mu.Quantity).Skip(1).Select(mu => (int?)mu.Quantity).FirstOrDefault(),
                 SecondPackagingBarcode = i.ItemMeasureUnits.Where(mu => mu.Quantity > 1).OrderBy(mu => mu.Quantity).Skip(1).SelectMany(mu => mu.BarcodesV2).Where(b => b.IsDefault).Select( b => b.Value).FirstOrDefault(),
                 HasExpiry = sellable.Any(d => d.ItemId == i.Id && d.ItemExpiryDate != null),
-                ExpiryDate = sellable.Where(d => d.ItemId == i.Id && d.ItemExpiryDate != null).Min(d => (DateTime?)d.ItemExpiryDate),              
-                ExpiryAlertDays = (int?)i.NumberAlarmDays,
+                ExpiryDate = sellable.Where(d => d.ItemId == i.Id && d.ItemExpiryDate != null).Min(d => d.ItemExpiryDate),              
+                ExpiryAlertDays = i.NumberAlarmDays,
 
                 AlertOnPurchase = i.AlertInPurchase,
                 AlertOnSale = i.AlertInSales,
@@ -68,9 +68,9 @@ namespace IxdaLor.ERP.Core.Extensions
                 // hierarchy paths
                 Category1 = new Shared.KeyValuePair { Key = i.Category.Id, Value = i.Category.Name },
                 // root or within a segment, the closest one to the Category1 I call it cat2
-                Category2 = (i.Category.Parent == null) ? (Shared.KeyValuePair?)null : new Shared.KeyValuePair { Key = i.Category.Parent.Id, Value = i.Category.Parent.Name },
+                Category2 = (i.Category.Parent == null) ? null : new Shared.KeyValuePair { Key = i.Category.Parent.Id, Value = i.Category.Parent.Name },
                 // the top one I call it cat3
-                Category3 = (i.Category.Parent == null || i.Category.Parent.Parent == null) ? (Shared.KeyValuePair?)null : new Shared.KeyValuePair { Key = i.Category.Parent.Parent.Id, Value = i.Category.Parent.Parent.Name },
+                Category3 = (i.Category.Parent == null || i.Category.Parent.Parent == null) ? null : new Shared.KeyValuePair { Key = i.Category.Parent.Parent.Id, Value = i.Category.Parent.Parent.Name },
                 // Image flag           
                 HasImage = i.Image != null,
             };

@@ -235,7 +235,7 @@ namespace IxdaLor.ERP.Core.Extensions
                             Id = itemUnit.MeasureUnit.Id,
                             Barcode = itemUnit.BarcodesV2.Where(C => C.IsDefault).Select(C => C.Value).FirstOrDefault()!,
                             Price = itemUnit.Price,
-                            Quantity = (int)itemUnit.Quantity,
+                            Quantity = itemUnit.Quantity,
                             SecondPrice = itemUnit.SecondPrice,
                             ThirdPrice = itemUnit.ThirdPrice,
                         }).ToList()
@@ -347,7 +347,7 @@ namespace IxdaLor.ERP.Core.Extensions
                                 },
                                 Barcode = itemUnit.BarcodesV2.Where(C => C.IsDefault).Select(C => C.Value).FirstOrDefault()!,
                             SalsePrice = itemUnit.Price,
-                            QuantityOfBox = (int)itemUnit.Quantity,
+                            QuantityOfBox = itemUnit.Quantity,
                             SecondPrice = itemUnit.SecondPrice,
                             ThirdPrice = itemUnit.ThirdPrice,
                             },

@@ -85,7 +85,7 @@ namespace IxdaLor.ERP.Core.Extensions.ItemMovements
             ItemMovementType type,
             decimal movementQuantity,
             decimal piecesPerUnit)
-            => (decimal)Sign(type) * movementQuantity * piecesPerUnit;
+            => Sign(type) * movementQuantity * piecesPerUnit;
 
         /// <summary>
         /// Explicit-sign overload of <see cref="SignedBaseQuantity(ItemMovementType, decimal, decimal)"/>:
@@ -99,6 +99,6 @@ namespace IxdaLor.ERP.Core.Extensions.ItemMovements
             int explicitSign,
             decimal movementQuantity,
             decimal piecesPerUnit)
-            => (decimal)explicitSign * movementQuantity * piecesPerUnit;
+            => explicitSign * movementQuantity * piecesPerUnit;
     }
 }

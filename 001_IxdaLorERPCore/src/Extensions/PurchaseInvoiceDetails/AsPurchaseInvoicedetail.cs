@@ -70,7 +70,7 @@ namespace IxdaLor.ERP.Core.Extensions.PurchaseInvoiceDetails
                 {
                     ItemName= u.ItemMeasureUnit.Item.Name,
                     MeasureUnitName= u.ItemMeasureUnit.MeasureUnit.Name,
-                    ExpiryDate=u.ExpiryDate== default(DateTime) ?(DateTime?)null: u.ExpiryDate,
+                    ExpiryDate=u.ExpiryDate== default(DateTime) ? null : u.ExpiryDate,
                     Price= u.Price,
                     Quantity = u.Quantity,
                     TotalExpenses=u.TotalExpenses,
