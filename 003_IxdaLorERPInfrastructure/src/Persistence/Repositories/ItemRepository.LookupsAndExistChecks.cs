@@ -26,9 +26,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
             if (ss > 0)
             {
                 // Exact match after trimming and lower-casing both sides, capped at 25 items. Each
-                // measure unit reports its default barcode, or null if it has none. QuantityOfBox
-                // is the quantity cast to int, so a fractional quantity is truncated; for example,
-                // 2.9 becomes 2.
+                // measure unit reports its default barcode, or null if it has none.
                 return await _context.Items.Where(i => i.ItemMeasureUnits.Any(iu => iu.BarcodesV2.Any(b => b.Value.ToLower().Trim() == barcode.ToLower().Trim())) && !i.IsDeleted && (inventoryId != Guid.Empty ? i.InventoryDetails.Any(inv => inv.InventoryId == inventoryId) : true)).Select(item => new ItemModels.MeasureUnitWQuntityModelCostom
                 {
                     Item = new KeyValuePair { Key = item.Id, Value = item.Name },
@@ -45,7 +43,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
                             SalsePrice = itemUnit.Price,
                             SecondPrice = itemUnit.SecondPrice,
                             ThirdPrice = itemUnit.ThirdPrice,
-                            QuantityOfBox = (int)itemUnit.Quantity
+                            QuantityOfBox = itemUnit.Quantity
                         },
                         Quantity = itemUnit.Quantity,
                         Price = itemUnit.Price,
@@ -74,7 +72,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
                         MeasureUnit = new KeyValuePair { Key = itemUnit.MeasureUnit.Id, Value = itemUnit.MeasureUnit.Name },
                         Barcode = itemUnit.BarcodesV2.Where(c => c.IsDefault).Select(c => c.Value).SingleOrDefault(),
                         SalsePrice = itemUnit.Price,
-                        QuantityOfBox = (int)itemUnit.Quantity
+                        QuantityOfBox = itemUnit.Quantity
                     },
                     Quantity = itemUnit.Quantity,
                     Price = itemUnit.Price,
@@ -104,7 +102,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
                         MeasureUnit = new KeyValuePair { Key = itemUnit.MeasureUnit.Id, Value = itemUnit.MeasureUnit.Name },
                         Barcode = itemUnit.BarcodesV2.Where(c => c.IsDefault).Select(c => c.Value).SingleOrDefault(),
                         SalsePrice = itemUnit.Price,
-                        QuantityOfBox = (int)itemUnit.Quantity
+                        QuantityOfBox = itemUnit.Quantity
                     },
                     Quantity = itemUnit.Quantity,
                     Price = itemUnit.Price,
@@ -132,7 +130,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
                             MeasureUnit = new KeyValuePair { Key = itemUnit.MeasureUnit.Id, Value = itemUnit.MeasureUnit.Name },
                             Barcode = itemUnit.BarcodesV2.Where(c => c.IsDefault).Select(c => c.Value).FirstOrDefault(),
                             SalsePrice = itemUnit.Price,
-                            QuantityOfBox = (int)itemUnit.Quantity
+                            QuantityOfBox = itemUnit.Quantity
                         },
                         Quantity = itemUnit.Quantity,
                         Price = itemUnit.Price,
@@ -161,7 +159,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
                             MeasureUnit = new KeyValuePair { Key = itemUnit.MeasureUnit.Id, Value = itemUnit.MeasureUnit.Name },
                             Barcode = itemUnit.BarcodesV2.Where(c => c.IsDefault).Select(c => c.Value).FirstOrDefault(),
                             SalsePrice = itemUnit.Price,
-                            QuantityOfBox = (int)itemUnit.Quantity
+                            QuantityOfBox = itemUnit.Quantity
                         },
                         Quantity = itemUnit.Quantity,
                         Price = itemUnit.Price,

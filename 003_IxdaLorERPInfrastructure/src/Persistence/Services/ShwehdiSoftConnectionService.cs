@@ -216,12 +216,12 @@ public class ShwehdiSoftConnectionService : IShwehdiSoftConnectionService
                         SecondPhoneNumber = reader["SecondPhoneNumber"] != DBNull.Value ? reader["SecondPhoneNumber"].ToString() : string.Empty,
                         Email = reader["Email"] != DBNull.Value ? reader["Email"].ToString() : string.Empty,
                         Address = reader["Address"] != DBNull.Value ? reader["Address"].ToString() : string.Empty,
-                        AllowedValue = reader["AllowedValue"] != DBNull.Value ? Convert.ToDecimal(reader["AllowedValue"]) : (decimal?)null,
-                        StartDate = reader["StartDate"] != DBNull.Value ? Convert.ToDateTime(reader["StartDate"]) : (DateTime?)null,
-                        TotalDebit = reader["TotalDebit"] != DBNull.Value ? Convert.ToDecimal(reader["TotalDebit"]) : (decimal?)null,
-                        TotalCredit = reader["TotalCredit"] != DBNull.Value ? Convert.ToDecimal(reader["TotalCredit"]) : (decimal?)null,
-                        Balance = reader["Balance"] != DBNull.Value ? Convert.ToDecimal(reader["Balance"]) : (decimal?)null,
-                        BalanceEdit = reader["BalanceEdit"] != DBNull.Value ? Convert.ToDecimal(reader["BalanceEdit"]) : (decimal?)null
+                        AllowedValue = reader["AllowedValue"] != DBNull.Value ? Convert.ToDecimal(reader["AllowedValue"]) : null,
+                        StartDate = reader["StartDate"] != DBNull.Value ? Convert.ToDateTime(reader["StartDate"]) : null,
+                        TotalDebit = reader["TotalDebit"] != DBNull.Value ? Convert.ToDecimal(reader["TotalDebit"]) : null,
+                        TotalCredit = reader["TotalCredit"] != DBNull.Value ? Convert.ToDecimal(reader["TotalCredit"]) : null,
+                        Balance = reader["Balance"] != DBNull.Value ? Convert.ToDecimal(reader["Balance"]) : null,
+                        BalanceEdit = reader["BalanceEdit"] != DBNull.Value ? Convert.ToDecimal(reader["BalanceEdit"]) : null
                     };
                     customers.Add(customer);
                 }
@@ -379,7 +379,7 @@ public class ShwehdiSoftConnectionService : IShwehdiSoftConnectionService
                         QuantityOfBox = reader["QuantityOfBox"] != DBNull.Value ? Convert.ToInt32(reader["QuantityOfBox"]) : 0,
                         ExpiryDate = reader["ExpiryDate"] != DBNull.Value && reader["ExpiryDate"] != null
                             ? Convert.ToDateTime(reader["ExpiryDate"])
-                            : (DateTime?)null
+                            : null
                     };
                     invoices.Add(invoice);
                 }
