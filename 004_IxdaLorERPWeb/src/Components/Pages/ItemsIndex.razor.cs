@@ -264,7 +264,7 @@ public class ItemsIndex : ComponentBase
     {
         builder.OpenComponent<MudTable<ItemRow>>(0);
         builder.AddAttribute(1, "ServerData",
-            (Func<TableState, CancellationToken, Task<TableData<ItemRow>>>)LoadAsync);
+            LoadAsync);
         builder.AddAttribute(2, "Hover", true);
         builder.AddAttribute(3, "Dense", true);
         builder.AddAttribute(4, "Striped", true);

@@ -133,11 +133,11 @@ public class RecoveredSalesPage : ComponentBase
     {
         b.OpenComponent<MudTd>(53);
         // Boxed to object so the AddContent overload renders the value as text.
-        b.AddAttribute(54, "ChildContent", (RenderFragment)(cb => cb.AddContent(55, (object)row.Number)));
+        b.AddAttribute(54, "ChildContent", (RenderFragment)(cb => cb.AddContent(55, row.Number)));
         b.CloseComponent();
 
         b.OpenComponent<MudTd>(57);
-        b.AddAttribute(58, "ChildContent", (RenderFragment)(cb => cb.AddContent(59, (object)row.SalesInvoiceNumber)));
+        b.AddAttribute(58, "ChildContent", (RenderFragment)(cb => cb.AddContent(59, row.SalesInvoiceNumber)));
         b.CloseComponent();
 
         b.OpenComponent<MudTd>(61);

@@ -97,7 +97,7 @@ public class ReferenceCrudPage : ComponentBase
         builder.AddComponentParameter(6, "LoadingProgressColor", Color.Primary);
         // Filtering is already done by _filtered before the items reach the table, so the table's
         // own filter is left null.
-        builder.AddComponentParameter(7, "Filter", (Func<NameRow, bool>?)null);
+        builder.AddComponentParameter(7, "Filter", null);
         builder.AddComponentParameter(8, "RowsPerPage", 10);
         builder.AddComponentParameter(9, "ToolBarContent", (RenderFragment)RenderToolBar);
         builder.AddComponentParameter(10, "HeaderContent", (RenderFragment)RenderHeader);
