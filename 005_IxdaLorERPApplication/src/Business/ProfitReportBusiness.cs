@@ -152,7 +152,7 @@ namespace IxdaLor.ERP.Application.Business
                 {
                     Name = g.Key,
                     Total = Math.Round(g.Sum(x => x.Value), 3),
-                    Quantity = g.Any(x => x.Quantity.HasValue) ? g.Sum(x => x.Quantity ?? 0) : (decimal?)null,
+                    Quantity = g.Any(x => x.Quantity.HasValue) ? g.Sum(x => x.Quantity ?? 0) : null,
                 })
                 .OrderByDescending(g => g.Total)
                 .ToList();

@@ -60,7 +60,7 @@ namespace IxdaLor.ERP.Application.Business.ManualRecoveredSales
             if (!await _validation.IsCorrectAsync(EnumPermission.AddRecoveredSales)) return _validation.Response;
 
             var maxNumber = await UnitOfWork.ManualRecoveredSales.GetMaxNumber();
-            var paymentAccounts = await UnitOfWork.Accounts.GetAccountsAsync((string?)null, AsAccount.KeyVal,
+            var paymentAccounts = await UnitOfWork.Accounts.GetAccountsAsync(null, AsAccount.KeyVal,
                 AsAccount.GetPaymentAndTreasuryAccounts);
 
             var inventories = await UnitOfWork.Inventory

@@ -101,7 +101,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
             {
                 AvailableQuantity = result,
                 PiceQuantity = GetBoxQuantity > 0 ? result % GetBoxQuantity : result,
-                BoxQuantity = (int)(GetBoxQuantity > 0 ? result / GetBoxQuantity : (decimal)0)
+                BoxQuantity = (int)(GetBoxQuantity > 0 ? result / GetBoxQuantity : 0)
             };
 
             return Success(ava);
@@ -252,7 +252,7 @@ namespace IxdaLor.ERP.Application.Business.SalesInvoices
 
             // Matches by reference, so two loaded copies of the same stock row count as different
             // batches.
-            var existing = list.FirstOrDefault(b => (object)b.Batch == batch);
+            var existing = list.FirstOrDefault(b => b.Batch == batch);
             if (existing is null)
                 list.Add(existing = new ReturnedBatch(batch));
 

@@ -55,7 +55,7 @@ namespace IxdaLor.ERP.Application.Validations.Place
                 // The error is keyed under CountryName, not CountryId, so the message shows on the
                 // field the user sees. The cast to object selects a different IsSelected overload
                 // than the one the district branch uses.
-                await Validator.IsSelected((object)model.CountryId, nameof(model.CountryName), Titles.Contry);
+                await Validator.IsSelected(model.CountryId, nameof(model.CountryName), Titles.Contry);
                 await Validator.IsRequired(model.CityName, nameof(model.CityName), Titles.City);
             }
             else if (model.PlaceType == PlaceType.Location)
