@@ -81,8 +81,7 @@ namespace IxdaLor.ERP.Wpf.IxdaLorApp
             if (!enableTracking || disableTracking)
                 _context.ChangeTracker.QueryTrackingBehavior = QueryTrackingBehavior.NoTracking;
             var currentUser = login
-                ? IxdaLor.ERP.Application.Contracts.AnonymousCurrentUser.Instance as
-                    IxdaLor.ERP.Application.Contracts.ICurrentUser
+                ? Application.Contracts.AnonymousCurrentUser.Instance
                 : IxdaLor.ERP.Application.Contracts.UserLoginCurrentUserExtensions.AsCurrentUserFromSessionObject(ERPSettingProperty.UserLogin);
             var config = ServiceProviderHelper.ServiceProvider?.GetService<IConfiguration>();
             var settingsService = ServiceProviderHelper.ServiceProvider?.GetService<IxdaLor.ERP.Application.Contracts.ISettingsService>();

@@ -41,7 +41,7 @@ namespace IxdaLor.ERP.Wpf.IxdaLorApp
         /// or null when no Treasury is set.
         /// </summary>
         private static Guid? CurrentTreasuryScopeId =>
-            TreasuryId != Guid.Empty ? TreasuryId : (Guid?)null;
+            TreasuryId != Guid.Empty ? TreasuryId : null;
 
         /// <summary>
         /// Reads a per-Treasury setting: the Treasury-scoped row first, then the Global row,

@@ -557,7 +557,7 @@ namespace IxdaLor.ERP.Wpf.Tools
         {
             // Guid.Empty means no signed-in user. Reads then see only the Global seed, and writes
             // are skipped.
-            get { try { Guid id = IxdaLor.ERP.Wpf.Service.WpfCurrentUser.Shared.Id; return id == Guid.Empty ? (Guid?)null : id; } catch { return null; } }
+            get { try { Guid id = IxdaLor.ERP.Wpf.Service.WpfCurrentUser.Shared.Id; return id == Guid.Empty ? null : id; } catch { return null; } }
         }
 
         private static bool HasGlobalSeed(string key)

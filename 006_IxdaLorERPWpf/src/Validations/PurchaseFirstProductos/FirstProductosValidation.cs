@@ -199,7 +199,7 @@ namespace IxdaLor.ERP.Wpf.Validations.PurchaseFirstProductos
                     ExpiryDate = ReplaceDateOrEmpty(excelWorksheet.Cells[i, 12].Value) != default ? ReplaceDateOrEmpty(excelWorksheet.Cells[i, 12].Value) : ReplaceDateOrDoubel(excelWorksheet.Cells[i, 12].Value) != default ? ReplaceDateOrDoubel(excelWorksheet.Cells[i, 12].Value.ToString()) : default(DateTime),
                     ItemName = ReplaceStringEmpty(excelWorksheet.Cells[i, 6].Value) == null ? null : Convert.ToString(excelWorksheet.Cells[i, 6].Value.ToString().Trim()),
                     Barcode = ReplaceStringEmpty(excelWorksheet.Cells[i, 3].Value) == "" ? null : Convert.ToString(excelWorksheet.Cells[i, 3].Value.ToString()),
-                    PiceQuantity = (decimal)(ReplaceDecimalOrEmpty(excelWorksheet.Cells[i, 9].Value) == 0 ? 0 : Convert.ToInt32(excelWorksheet.Cells[i, 9].Value.ToString())),
+                    PiceQuantity = ReplaceDecimalOrEmpty(excelWorksheet.Cells[i, 9].Value) == 0 ? 0 : Convert.ToInt32(excelWorksheet.Cells[i, 9].Value.ToString()),
                     PurshasePicePrice = ReplaceDecimalOrEmpty(excelWorksheet.Cells[i, 14].Value) == 0 ? 0 : Convert.ToDecimal(excelWorksheet.Cells[i, 14].Value.ToString()),
                     QuantityOfBox = ReplaceIntOrEmpty(excelWorksheet.Cells[i, 21].Value) == 0 ? 0 : Convert.ToInt32(excelWorksheet.Cells[i, 21].Value.ToString()),
                     SalesPicePrice = ReplaceDecimalOrEmpty(excelWorksheet.Cells[i, 5].Value) == 0 ? 0 : Convert.ToDecimal(excelWorksheet.Cells[i, 5].Value.ToString()),
@@ -615,7 +615,7 @@ namespace IxdaLor.ERP.Wpf.Validations.PurchaseFirstProductos
                 purchaseFirstProductosRow.Id = Guid.Parse(excelWorksheet.Cells[i, 1].Value.ToString());
                 purchaseFirstProductosRow.ItemName1 = ReplaceStringEmpty(excelWorksheet.Cells[i, 2].Value) == "" ? null : Convert.ToString(excelWorksheet.Cells[i, 2].Value.ToString());
                 purchaseFirstProductosRow.PriceLiby = ReplaceDecimalOrEmpty(excelWorksheet.Cells[i, 3].Value) == 0 ? 0 : Convert.ToDecimal(excelWorksheet.Cells[i, 3].Value.ToString());
-                purchaseFirstProductosRow.Quantity = (decimal)(ReplaceIntOrEmpty(excelWorksheet.Cells[i, 4].Value) == 0 ? 0 : Convert.ToInt32(excelWorksheet.Cells[i, 4].Value.ToString()));
+                purchaseFirstProductosRow.Quantity = ReplaceIntOrEmpty(excelWorksheet.Cells[i, 4].Value) == 0 ? 0 : Convert.ToInt32(excelWorksheet.Cells[i, 4].Value.ToString());
                 purchaseFirstProductosRow.ExpiryDate = (ReplaceDateOrNull(excelWorksheet.Cells[i, 5].Value) != null) ? Convert.ToDateTime(excelWorksheet.Cells[i, 5].Value.ToString()) : null;
 
                 await Task.CompletedTask;

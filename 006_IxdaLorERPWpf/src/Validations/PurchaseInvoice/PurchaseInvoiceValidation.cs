@@ -368,7 +368,7 @@ namespace IxdaLor.ERP.Wpf.Validations.PurchaseInvoice
                         ? null
                         : Convert.ToString(excelWorksheet.Cells[i, 2].Value.ToString()),
                     Weightbox = (ReplaceFloatOrEmpty(excelWorksheet.Cells[i, 3].Value) == 0)
-                        ? (float)0
+                        ? 0
                         : float.Parse(excelWorksheet.Cells[i, 3].Value.ToString()),
                     Boxescontainer20 = (ReplaceIntOrEmpty(excelWorksheet.Cells[i, 4].Value) == 0)
                         ? 0

@@ -51,7 +51,7 @@ namespace IxdaLor.ERP.Wpf.View.Finance
             // decimal.
             this.DataContext = _viewModelV3;
             _viewModelV3.EditSizingPiece = _viewModelV3.InventoryDetailSelectedRow.SizingPiece;
-            _viewModelV3.EditSizingBox = (decimal)_viewModelV3.InventoryDetailSelectedRow.SizingBox;
+            _viewModelV3.EditSizingBox = _viewModelV3.InventoryDetailSelectedRow.SizingBox;
         }
 
         /// <summary>

@@ -193,7 +193,7 @@ namespace IxdaLor.ERP.Wpf.View.Item
         {
             // The cast converts BuyQuantity to the decimal type the calling form's Quantity
             // expects.
-            _formViewModel.Quantity = (decimal)_viewModel.BuyQuantity;
+            _formViewModel.Quantity = _viewModel.BuyQuantity;
             _formViewModel.ExpiryDate = _viewModel.dtudExpiryDate;
             _formViewModel.Price = _viewModel.UnitCost;
             _formViewModel.ItemId = itemId;
@@ -212,7 +212,7 @@ namespace IxdaLor.ERP.Wpf.View.Item
         {
             if (_formProductViewModel != null)
             {
-                _formProductViewModel.Quantity = (decimal)_viewModel.BuyQuantity;
+                _formProductViewModel.Quantity = _viewModel.BuyQuantity;
                 _formProductViewModel.ExpiryDate = _viewModel.dtudExpiryDate;
                 _formProductViewModel.Price = _viewModel.UnitCost;
                 _formProductViewModel.ItemId = itemId;
@@ -221,7 +221,7 @@ namespace IxdaLor.ERP.Wpf.View.Item
                 _formProductViewModel.SetCmbProduct_KeyDown(true);
                 return;
             }
-            _formViewModel.Quantity = (decimal)_viewModel.BuyQuantity;
+            _formViewModel.Quantity = _viewModel.BuyQuantity;
             _formViewModel.ExpiryDate = _viewModel.dtudExpiryDate;
             _formViewModel.Price = _viewModel.UnitCost;
             _formViewModel.ItemId = itemId;

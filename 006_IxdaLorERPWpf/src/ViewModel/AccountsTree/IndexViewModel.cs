@@ -296,7 +296,7 @@ public class IndexViewModel : NotifyPropertyChanged
             if (!response.IsValid) return;
 
             //Apply new changes
-            SelectedAccountTree.Name = ((InputModel)response.Model).Name;
+            SelectedAccountTree.Name = response.Model.Name;
             await ClearAsync();
         }
         catch (Exception ex)
@@ -439,14 +439,14 @@ public class IndexViewModel : NotifyPropertyChanged
 
             // The name comes from the InputModel view of the result, the same cast EditAsync uses
             // when applying the renamed value.
-            EditedName = ((InputModel)account).Name;
+            EditedName = account.Name;
             Number = account.Number;
             Level = account.Level;
             Nature = account.Nature;
 
             // Root accounts have no parent; both parent fields then show the "there is no" title
             // instead of staying empty.
-            ParentName = account.ParentAccount != null ? ((InputModel)account.ParentAccount).Name : Titles.ThereIsNo;
+            ParentName = account.ParentAccount != null ? account.ParentAccount.Name : Titles.ThereIsNo;
             ParentNumber = account.ParentAccount != null ? account.ParentAccount.Number : Titles.ThereIsNo;
 
             IsEditable = account.IsEditable;

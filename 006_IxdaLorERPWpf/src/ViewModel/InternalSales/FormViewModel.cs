@@ -501,7 +501,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.InternalSales
                         var list = new System.Collections.Generic.List<Core.Shared.KeyValuePair>();
                         // Currencies are shown as "Name (Code)", with the currency Id as the key.
                         foreach (var c in currencyResponse.Model.Currencies)
-                            list.Add(new Core.Shared.KeyValuePair { Key = c.Id, Value = $"{((Core.Models.Currencies.InputModel)c).Name} ({((Core.Models.Currencies.InputModel)c).Code})" });
+                            list.Add(new Core.Shared.KeyValuePair { Key = c.Id, Value = $"{c.Name} ({c.Code})" });
                         Currencies.Replace(list);
                     }
                 }

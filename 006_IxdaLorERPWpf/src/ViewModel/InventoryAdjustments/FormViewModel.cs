@@ -407,7 +407,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.InventoryAdjustments
                 {
                     Item = InventoryDetailSelectedRow.Item,
                     MeasureUnits = InventoryDetailSelectedRow.MeasureUnits,
-                    SizingBox = (decimal)InventoryDetailSelectedRow.SizingBox,
+                    SizingBox = InventoryDetailSelectedRow.SizingBox,
                     SizingPiece = InventoryDetailSelectedRow.SizingPiece,
                     Inventory = InventoryDetailSelectedRow.Inventory,
                     InventoryDetailId = InventoryDetailSelectedRow.InventoryDetailId,

@@ -469,7 +469,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.InventoryAdjustments
                 // replacing anything the user typed before.
                 if (InventoryDetailSelectedRow is not null)
                 {
-                    EditSizingBox = (decimal)InventoryDetailSelectedRow.SizingBox;
+                    EditSizingBox = InventoryDetailSelectedRow.SizingBox;
                     EditSizingPiece = InventoryDetailSelectedRow.SizingPiece;
                     // A row with exactly one measure unit sets IsOneSize to false, and any other
                     // count sets it to true.

@@ -230,7 +230,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.InventoryAdjustments
                 {
                     // SizingBox is cast to decimal to seed the editable box quantity. The piece
                     // quantity needs no cast.
-                    EditSizingBox = (decimal)InventoryDetailSelectedRow.SizingBox;
+                    EditSizingBox = InventoryDetailSelectedRow.SizingBox;
                     EditSizingPiece = InventoryDetailSelectedRow.SizingPiece;
                     // A row with exactly one measure unit sets IsOneSize to false. Any other count
                     // sets it to true.

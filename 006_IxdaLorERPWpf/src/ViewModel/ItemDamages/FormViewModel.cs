@@ -476,7 +476,7 @@ public class FormViewModel : NotifyPropertyChanged
         {
             Item = InventoryDetailSelectedRow.Item,
             MeasureUnits = InventoryDetailSelectedRow.MeasureUnits,
-            SizingBox = (decimal)InventoryDetailSelectedRow.SizingBox,
+            SizingBox = InventoryDetailSelectedRow.SizingBox,
             SizingPiece = InventoryDetailSelectedRow.SizingPiece,
             Inventory = InventoryDetailSelectedRow.Inventory,
             InventoryDetailId = InventoryDetailSelectedRow.InventoryDetailId

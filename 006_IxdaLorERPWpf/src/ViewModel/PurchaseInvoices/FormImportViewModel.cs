@@ -482,7 +482,7 @@ public class FormImportViewModel : FormViewModel
                         // piece price when it is above 0; otherwise it uses box price divided by
                         // box quantity.
                         boxAllReductionForEachUnit = item.Reduction / item.BoxQuantity;
-                        boxReduction = boxAllReductionForEachUnit / (decimal)itemMeasureUnitModeleBox.PiceQuantity;
+                        boxReduction = boxAllReductionForEachUnit / itemMeasureUnitModeleBox.PiceQuantity;
                         picePurchasePriceAfterReduction = item.PicePrice > 0 ? item.PicePrice - boxReduction : (item.BoxPrice / item.BoxQuantity) - boxReduction;
                         boxPurchasePriceAfterReduction = item.BoxPrice - boxAllReductionForEachUnit;
                         // Profit is a markup on cost in percent: sale / cost × 100 − 100. A sale

@@ -375,10 +375,10 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
                 TimeAdd = DateTime.Now,
                 IsSizing = ItemSelectedRow.IsSizing,
                 QuantityOfBox =
-                    (decimal)(ItemSelectedRow.ItemMeasureUnit
+                    ItemSelectedRow.ItemMeasureUnit
                                  .Where(i => i.Quantity > 1)
                                  .Select(i => i.Quantity)
-                                 .FirstOrDefault()),
+                                 .FirstOrDefault(),
                 IsTwoMeasureUnit = (MeasureUnitSelectedRow.QuantityOfBox > 1),
                 LockerId = LockerSelectedRow?.Key ?? new Guid(),
                 MeasureUnits = MeasureUnitRows.ToList(),
@@ -484,10 +484,10 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
                     TimeAdd = DateTime.Now,
                     IsSizing = ItemRow.IsSizing,
                     QuantityOfBox =
-                    (decimal)(ItemRow.ItemMeasureUnit
+                    ItemRow.ItemMeasureUnit
                                  .Where(i => i.Quantity > 1)
                                  .Select(i => i.Quantity)
-                                 .FirstOrDefault()),
+                                 .FirstOrDefault(),
                     IsTwoMeasureUnit = (MeasureUnitSelectedRow.QuantityOfBox > 1),
                     LockerId = LockerSelectedRow?.Key ?? new Guid(),
                     MeasureUnits = MeasureUnitRows.ToList(),

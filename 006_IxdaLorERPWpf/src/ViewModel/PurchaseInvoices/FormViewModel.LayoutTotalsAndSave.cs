@@ -443,7 +443,7 @@ public partial class FormViewModel : NotifyPropertyChanged
     {
         // Net foreign total converted at the selected currency rate, plus expenses already held in
         // local currency. Example: (100 - 10) * 5 + 30 = 480.
-        TotelPriceWithExpenses = (TotelPurchasePrice - TotelReduction) * ((Core.Models.Currencies.InputModel)CurrencieSelectedRow).ExchangeRate + TotelExchangeExpenses;
+        TotelPriceWithExpenses = (TotelPurchasePrice - TotelReduction) * CurrencieSelectedRow.ExchangeRate + TotelExchangeExpenses;
     }
 
     /// <summary>
@@ -486,8 +486,8 @@ public partial class FormViewModel : NotifyPropertyChanged
                 // Unit local price is the foreign price at the effective rate, less the line's
                 // per-unit reduction at the plain currency rate. Quantity must be nonzero here,
                 // because decimal division by zero throws.
-                purchaseInvoiceDetailsRow.PriceLiby = purchaseInvoiceDetailsRow.Price * NewExchangeRate - purchaseInvoiceDetailsRow.Reduction * ((Core.Models.Currencies.InputModel)CurrencieSelectedRow).ExchangeRate / purchaseInvoiceDetailsRow.Quantity;
-                purchaseInvoiceDetailsRow.TotallItemPriceLiby = purchaseInvoiceDetailsRow.Price * purchaseInvoiceDetailsRow.Quantity * NewExchangeRate - purchaseInvoiceDetailsRow.Reduction * ((Core.Models.Currencies.InputModel)CurrencieSelectedRow).ExchangeRate;
+                purchaseInvoiceDetailsRow.PriceLiby = purchaseInvoiceDetailsRow.Price * NewExchangeRate - purchaseInvoiceDetailsRow.Reduction * CurrencieSelectedRow.ExchangeRate / purchaseInvoiceDetailsRow.Quantity;
+                purchaseInvoiceDetailsRow.TotallItemPriceLiby = purchaseInvoiceDetailsRow.Price * purchaseInvoiceDetailsRow.Quantity * NewExchangeRate - purchaseInvoiceDetailsRow.Reduction * CurrencieSelectedRow.ExchangeRate;
             }
             return;
         }
@@ -497,8 +497,8 @@ public partial class FormViewModel : NotifyPropertyChanged
             // Example: a line worth 40 of a 100 total with a reduction of 10 takes 40 / 100 * 10 =
             // 4.
             purchaseInvoiceDetailsRow.TotelSingelReduction = purchaseInvoiceDetailsRow.TotallItemPrice / TotelPurchasePrice * TotelReduction;
-            purchaseInvoiceDetailsRow.PriceLiby = purchaseInvoiceDetailsRow.Price * NewExchangeRate - purchaseInvoiceDetailsRow.Reduction * ((Core.Models.Currencies.InputModel)CurrencieSelectedRow).ExchangeRate / purchaseInvoiceDetailsRow.Quantity;
-            purchaseInvoiceDetailsRow.TotallItemPriceLiby = purchaseInvoiceDetailsRow.Price * purchaseInvoiceDetailsRow.Quantity * NewExchangeRate - purchaseInvoiceDetailsRow.Reduction * ((Core.Models.Currencies.InputModel)CurrencieSelectedRow).ExchangeRate;
+            purchaseInvoiceDetailsRow.PriceLiby = purchaseInvoiceDetailsRow.Price * NewExchangeRate - purchaseInvoiceDetailsRow.Reduction * CurrencieSelectedRow.ExchangeRate / purchaseInvoiceDetailsRow.Quantity;
+            purchaseInvoiceDetailsRow.TotallItemPriceLiby = purchaseInvoiceDetailsRow.Price * purchaseInvoiceDetailsRow.Quantity * NewExchangeRate - purchaseInvoiceDetailsRow.Reduction * CurrencieSelectedRow.ExchangeRate;
         }
     }
 
@@ -518,8 +518,8 @@ public partial class FormViewModel : NotifyPropertyChanged
             {
                 purchaseInvoiceDetailsRow.TotallItemPrice = purchaseInvoiceDetailsRow.Price * purchaseInvoiceDetailsRow.Quantity;
                 purchaseInvoiceDetailsRow.Expenses = purchaseInvoiceDetailsRow.TotallItemPrice / decimal.One * TotelExchangeExpenses;
-                purchaseInvoiceDetailsRow.PriceLiby = purchaseInvoiceDetailsRow.Price * NewExchangeRate - purchaseInvoiceDetailsRow.Reduction * ((Core.Models.Currencies.InputModel)CurrencieSelectedRow).ExchangeRate / purchaseInvoiceDetailsRow.Quantity;
-                purchaseInvoiceDetailsRow.TotallItemPriceLiby = purchaseInvoiceDetailsRow.Price * purchaseInvoiceDetailsRow.Quantity * NewExchangeRate - purchaseInvoiceDetailsRow.Reduction * ((Core.Models.Currencies.InputModel)CurrencieSelectedRow).ExchangeRate;
+                purchaseInvoiceDetailsRow.PriceLiby = purchaseInvoiceDetailsRow.Price * NewExchangeRate - purchaseInvoiceDetailsRow.Reduction * CurrencieSelectedRow.ExchangeRate / purchaseInvoiceDetailsRow.Quantity;
+                purchaseInvoiceDetailsRow.TotallItemPriceLiby = purchaseInvoiceDetailsRow.Price * purchaseInvoiceDetailsRow.Quantity * NewExchangeRate - purchaseInvoiceDetailsRow.Reduction * CurrencieSelectedRow.ExchangeRate;
             }
             return;
         }
@@ -528,8 +528,8 @@ public partial class FormViewModel : NotifyPropertyChanged
             purchaseInvoiceDetailsRow.TotallItemPrice = purchaseInvoiceDetailsRow.Price * purchaseInvoiceDetailsRow.Quantity;
             // Example: 40 / 100 * 30 = 12 of expenses on a 40 line.
             purchaseInvoiceDetailsRow.Expenses = purchaseInvoiceDetailsRow.TotallItemPrice / TotelPurchasePrice * TotelExchangeExpenses;
-            purchaseInvoiceDetailsRow.PriceLiby = purchaseInvoiceDetailsRow.Price * NewExchangeRate - purchaseInvoiceDetailsRow.Reduction * ((Core.Models.Currencies.InputModel)CurrencieSelectedRow).ExchangeRate / purchaseInvoiceDetailsRow.Quantity;
-            purchaseInvoiceDetailsRow.TotallItemPriceLiby = purchaseInvoiceDetailsRow.Price * purchaseInvoiceDetailsRow.Quantity * NewExchangeRate - purchaseInvoiceDetailsRow.Reduction * ((Core.Models.Currencies.InputModel)CurrencieSelectedRow).ExchangeRate;
+            purchaseInvoiceDetailsRow.PriceLiby = purchaseInvoiceDetailsRow.Price * NewExchangeRate - purchaseInvoiceDetailsRow.Reduction * CurrencieSelectedRow.ExchangeRate / purchaseInvoiceDetailsRow.Quantity;
+            purchaseInvoiceDetailsRow.TotallItemPriceLiby = purchaseInvoiceDetailsRow.Price * purchaseInvoiceDetailsRow.Quantity * NewExchangeRate - purchaseInvoiceDetailsRow.Reduction * CurrencieSelectedRow.ExchangeRate;
         }
     }
 
@@ -549,8 +549,8 @@ public partial class FormViewModel : NotifyPropertyChanged
             {
                 purchaseInvoiceDetailsRow.TotallItemPrice = purchaseInvoiceDetailsRow.Price * purchaseInvoiceDetailsRow.Quantity;
                 purchaseInvoiceDetailsRow.TotelSingelReduction -= purchaseInvoiceDetailsRow.TotallItemPrice / decimal.One * TotelReduction;
-                purchaseInvoiceDetailsRow.PriceLiby = purchaseInvoiceDetailsRow.Price * NewExchangeRate - purchaseInvoiceDetailsRow.Reduction * ((Core.Models.Currencies.InputModel)CurrencieSelectedRow).ExchangeRate / purchaseInvoiceDetailsRow.Quantity;
-                purchaseInvoiceDetailsRow.TotallItemPriceLiby = purchaseInvoiceDetailsRow.Price * purchaseInvoiceDetailsRow.Quantity * NewExchangeRate - purchaseInvoiceDetailsRow.Reduction * ((Core.Models.Currencies.InputModel)CurrencieSelectedRow).ExchangeRate;
+                purchaseInvoiceDetailsRow.PriceLiby = purchaseInvoiceDetailsRow.Price * NewExchangeRate - purchaseInvoiceDetailsRow.Reduction * CurrencieSelectedRow.ExchangeRate / purchaseInvoiceDetailsRow.Quantity;
+                purchaseInvoiceDetailsRow.TotallItemPriceLiby = purchaseInvoiceDetailsRow.Price * purchaseInvoiceDetailsRow.Quantity * NewExchangeRate - purchaseInvoiceDetailsRow.Reduction * CurrencieSelectedRow.ExchangeRate;
             }
             return;
         }
@@ -560,8 +560,8 @@ public partial class FormViewModel : NotifyPropertyChanged
             // Unlike the spread, this branch leaves the line's own Reduction out of the subtracted
             // amount.
             purchaseInvoiceDetailsRow.TotelSingelReduction -= purchaseInvoiceDetailsRow.TotallItemPrice / TotelPurchasePrice * TotelReduction;
-            purchaseInvoiceDetailsRow.PriceLiby = purchaseInvoiceDetailsRow.Price * NewExchangeRate - purchaseInvoiceDetailsRow.Reduction * ((Core.Models.Currencies.InputModel)CurrencieSelectedRow).ExchangeRate / purchaseInvoiceDetailsRow.Quantity;
-            purchaseInvoiceDetailsRow.TotallItemPriceLiby = purchaseInvoiceDetailsRow.Price * purchaseInvoiceDetailsRow.Quantity * NewExchangeRate - purchaseInvoiceDetailsRow.Reduction * ((Core.Models.Currencies.InputModel)CurrencieSelectedRow).ExchangeRate;
+            purchaseInvoiceDetailsRow.PriceLiby = purchaseInvoiceDetailsRow.Price * NewExchangeRate - purchaseInvoiceDetailsRow.Reduction * CurrencieSelectedRow.ExchangeRate / purchaseInvoiceDetailsRow.Quantity;
+            purchaseInvoiceDetailsRow.TotallItemPriceLiby = purchaseInvoiceDetailsRow.Price * purchaseInvoiceDetailsRow.Quantity * NewExchangeRate - purchaseInvoiceDetailsRow.Reduction * CurrencieSelectedRow.ExchangeRate;
         }
     }
 
@@ -581,8 +581,8 @@ public partial class FormViewModel : NotifyPropertyChanged
             {
                 purchaseInvoiceDetailsRow.TotallItemPrice = purchaseInvoiceDetailsRow.Price * purchaseInvoiceDetailsRow.Quantity;
                 purchaseInvoiceDetailsRow.Expenses = purchaseInvoiceDetailsRow.TotallItemPrice / decimal.One * TotelExchangeExpenses;
-                purchaseInvoiceDetailsRow.PriceLiby = purchaseInvoiceDetailsRow.Price * NewExchangeRate - purchaseInvoiceDetailsRow.Reduction * ((Core.Models.Currencies.InputModel)CurrencieSelectedRow).ExchangeRate / purchaseInvoiceDetailsRow.Quantity;
-                purchaseInvoiceDetailsRow.TotallItemPriceLiby = purchaseInvoiceDetailsRow.Price * purchaseInvoiceDetailsRow.Quantity * NewExchangeRate - purchaseInvoiceDetailsRow.Reduction * ((Core.Models.Currencies.InputModel)CurrencieSelectedRow).ExchangeRate;
+                purchaseInvoiceDetailsRow.PriceLiby = purchaseInvoiceDetailsRow.Price * NewExchangeRate - purchaseInvoiceDetailsRow.Reduction * CurrencieSelectedRow.ExchangeRate / purchaseInvoiceDetailsRow.Quantity;
+                purchaseInvoiceDetailsRow.TotallItemPriceLiby = purchaseInvoiceDetailsRow.Price * purchaseInvoiceDetailsRow.Quantity * NewExchangeRate - purchaseInvoiceDetailsRow.Reduction * CurrencieSelectedRow.ExchangeRate;
             }
             return;
         }
@@ -590,8 +590,8 @@ public partial class FormViewModel : NotifyPropertyChanged
         {
             purchaseInvoiceDetailsRow.TotallItemPrice = purchaseInvoiceDetailsRow.Price * purchaseInvoiceDetailsRow.Quantity;
             purchaseInvoiceDetailsRow.Expenses = purchaseInvoiceDetailsRow.TotallItemPrice / TotelPurchasePrice * TotelExchangeExpenses;
-            purchaseInvoiceDetailsRow.PriceLiby = purchaseInvoiceDetailsRow.Price * NewExchangeRate - purchaseInvoiceDetailsRow.Reduction * ((Core.Models.Currencies.InputModel)CurrencieSelectedRow).ExchangeRate / purchaseInvoiceDetailsRow.Quantity;
-            purchaseInvoiceDetailsRow.TotallItemPriceLiby = purchaseInvoiceDetailsRow.Price * purchaseInvoiceDetailsRow.Quantity * NewExchangeRate - purchaseInvoiceDetailsRow.Reduction * ((Core.Models.Currencies.InputModel)CurrencieSelectedRow).ExchangeRate;
+            purchaseInvoiceDetailsRow.PriceLiby = purchaseInvoiceDetailsRow.Price * NewExchangeRate - purchaseInvoiceDetailsRow.Reduction * CurrencieSelectedRow.ExchangeRate / purchaseInvoiceDetailsRow.Quantity;
+            purchaseInvoiceDetailsRow.TotallItemPriceLiby = purchaseInvoiceDetailsRow.Price * purchaseInvoiceDetailsRow.Quantity * NewExchangeRate - purchaseInvoiceDetailsRow.Reduction * CurrencieSelectedRow.ExchangeRate;
         }
     }
 
@@ -677,8 +677,8 @@ public partial class FormViewModel : NotifyPropertyChanged
             Number = preloadResponse.Model.LastInvoiceNumber;
             // Both currency selectors default to the row whose name matches this exact text. If
             // none matches they stay null, and saving is blocked by EnsureInvoiceHeaderComplete.
-            CurrencieSelectedRow = ExpenseCurrencieRows.Where((Core.Models.Currencies.OutputModel i) => ((Core.Models.Currencies.InputModel)i).Name == "دينار").FirstOrDefault();
-            ExpenseCurrencieSelectedRow = ExpenseCurrencieRows.Where((Core.Models.Currencies.OutputModel i) => ((Core.Models.Currencies.InputModel)i).Name == "دينار").FirstOrDefault();
+            CurrencieSelectedRow = ExpenseCurrencieRows.Where((Core.Models.Currencies.OutputModel i) => i.Name == "دينار").FirstOrDefault();
+            ExpenseCurrencieSelectedRow = ExpenseCurrencieRows.Where((Core.Models.Currencies.OutputModel i) => i.Name == "دينار").FirstOrDefault();
             // The supplier account is cleared so one is chosen for each new invoice.
             AcountSelectedRow = null;
             CmbNameVisibility = true;

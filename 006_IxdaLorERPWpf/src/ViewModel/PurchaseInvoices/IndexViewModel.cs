@@ -462,7 +462,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.PurchaseInvoices
                         {
                             Item = details.Item,
                             MeasureUnit = details.MeasureUnit,
-                            MeasureUnitPiceQuantity = (decimal)(salesUnit?.PiceQuantity ?? 1),
+                            MeasureUnitPiceQuantity = salesUnit?.PiceQuantity ?? 1,
                             MeasureUnites = salesUnits,
                             Quantity = details.Quantity,
                             Price = unitPrice,

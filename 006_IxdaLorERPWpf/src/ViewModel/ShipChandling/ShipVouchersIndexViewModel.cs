@@ -167,7 +167,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.ShipChandling
             {
                 StartDate = StartDate,
                 EndDate = EndDate,
-                CurrencyId = (FilterCurrency == null || FilterCurrency.Id == Guid.Empty) ? (Guid?)null : FilterCurrency.Id
+                CurrencyId = (FilterCurrency == null || FilterCurrency.Id == Guid.Empty) ? null : FilterCurrency.Id
             };
 
             var services = await _services.InitializeAsync(isLogin: false);

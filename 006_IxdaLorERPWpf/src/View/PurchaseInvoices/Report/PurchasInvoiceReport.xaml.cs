@@ -239,7 +239,7 @@ namespace IxdaLor.ERP.Wpf.View.PurchaseInvoices.Report
                     PurchaseInvoicedetailRows[11] = _viewModel.Classification.DisplayName();
                     // The selected currency is cast to the currency InputModel, which throws if
                     // the selected row is of another type.
-                    PurchaseInvoicedetailRows[12] = ((IxdaLor.ERP.Core.Models.Currencies.InputModel)_viewModel.CurrencieSelectedRow).Name;
+                    PurchaseInvoicedetailRows[12] = _viewModel.CurrencieSelectedRow.Name;
                     PurchaseInvoicedetailRows[13] = _viewModel.Date.ToShortDateString();
                     PurchaseInvoicedetailRows[14] = _viewModel.InventorySelectedRow.Value;
                     // The payment method's Name goes into the PaymentMethod column. The other
