@@ -85,7 +85,9 @@ public class ApiFactory : WebApplicationFactory<Program>
     protected override void Dispose(bool disposing)
     {
         base.Dispose(disposing);
-        SqliteConnection.ClearAllPools();
+        // Only this factory's pool: clearing all of them disposes connections that other factories,
+        // running in parallel, have just taken from theirs.
+        SqliteConnection.ClearPool(new SqliteConnection("Data Source=" + _database));
         File.Delete(_database);
     }
 }

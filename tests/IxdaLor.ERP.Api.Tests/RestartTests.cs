@@ -40,7 +40,7 @@ public class RestartTests
         }
         finally
         {
-            SqliteConnection.ClearAllPools();
+            SqliteConnection.ClearPool(new SqliteConnection("Data Source=" + database));
             File.Delete(database);
         }
     }
