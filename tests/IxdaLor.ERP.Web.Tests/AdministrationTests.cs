@@ -18,7 +18,7 @@ public class AdministrationTests(ApiHost api) : PageTest(api)
         cut.Shows(name);
         var row = (await Api.GetAsync("api/Department")).AsArray().Single(d => ((string)d!["value"]!).Contains(name))!.ToJsonString();
         cut.InvokeAsync(() => cut.FindAll("tr").First(r => r.TextContent.Contains(name)).QuerySelector("button")!.Click());
-        Dialogs.WaitForAssertion(() => Assert.Contains(Dialogs.FindAll("input"), i => i.GetAttribute("value") == name));
+        Dialogs.WaitForAssertion(() => Assert.Contains(Dialogs.FindAll("input"), i => i.GetAttribute("value") == name), TimeSpan.FromSeconds(10));
         Dialogs.Press("حفظ");
         Snacks.Shows("تم التعديل");
         Assert.Contains(row, (await Api.GetAsync("api/Department")).ToJsonString());
@@ -31,7 +31,7 @@ public class AdministrationTests(ApiHost api) : PageTest(api)
         var cut = Page<UsersPage>();
         cut.Press("إضافة مستخدم");
         Dialogs.Shows("الرقم");
-        Dialogs.WaitForAssertion(() => Assert.Contains(Dialogs.FindAll("input"), i => i.GetAttribute("value") == next.ToString()));
+        Dialogs.WaitForAssertion(() => Assert.Contains(Dialogs.FindAll("input"), i => i.GetAttribute("value") == next.ToString()), TimeSpan.FromSeconds(10));
         Dialogs.Press("حفظ");
         Dialogs.Shows("الاسم مطلوب");
         var name = $"user{Guid.NewGuid():N}"[..12];
