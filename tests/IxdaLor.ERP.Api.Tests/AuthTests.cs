@@ -2,7 +2,10 @@ using System.IdentityModel.Tokens.Jwt;
 using System.Net;
 using System.Net.Http.Json;
 using System.Text.Json.Nodes;
+using IxdaLor.ERP.Application.Service;
+using IxdaLor.ERP.Core;
 using IxdaLor.ERP.Core.Resources;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace IxdaLor.ERP.Api.Tests;
 
@@ -87,6 +90,16 @@ public class SessionTests(ApiFactory api) : IClassFixture<ApiFactory>
 
         var refreshed = await ApiFactory.ReadAsync(await RefreshAsync(client, refreshToken));
         Assert.Equal(branchId, SelectedBranch((string)refreshed["model"]!["token"]!));
+    }
+
+    [Fact]
+    public async Task Permission_check_after_logout_is_refused()
+    {
+        using var scope = api.Services.CreateScope();
+        var authenticator = scope.ServiceProvider.GetRequiredService<IAuthenticator>();
+        authenticator.Logout();
+
+        Assert.False(await authenticator.HasPermission(EnumPermission.Search));
     }
 
     [Theory]

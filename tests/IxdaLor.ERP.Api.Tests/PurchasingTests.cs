@@ -7,6 +7,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
 using IxdaLor.ERP.Application.Application;
 using IxdaLor.ERP.Application.Business.PurchaseInvoices;
+using IxdaLor.ERP.Application.IRepositories;
 using IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice;
 using IxdaLor.ERP.Core.Models.PurchaseInvoices;
 using IxdaLor.ERP.Core.Resources;
@@ -248,5 +249,19 @@ public class PurchasingTests(ApiFactory api) : IClassFixture<ApiFactory>
 
         Assert.Equal((0m, 0m, treasuryBought + 50m, purchasesBought - 200m),
             (await client.RunningBalanceAsync(account), await client.RunningBalanceAsync(discount), await client.RunningBalanceAsync(treasury), await client.RunningBalanceAsync(purchases)));
+    }
+
+    [Fact]
+    public async Task Inventory_value_history_of_a_period_before_a_purchase_is_empty()
+    {
+        var client = await api.SignedInClientAsync();
+        var (_, account) = await client.SupplierAsync("مورد الهيل");
+        var (item, piece, _) = await client.BoxedItemAsync("هيل", "650");
+        await client.PurchaseAsync(account, item, piece, 5m, 4m, 0m);
+
+        using var scope = api.Services.CreateScope();
+        var yesterday = DateTime.Today.AddDays(-1);
+        Assert.Equal((0m, 0m), await scope.ServiceProvider.GetRequiredService<IUnitOfWork>().InventoryDetailAccountingHistories
+            .GetInventoryDetailAccountingHistoryAsync(new Core.Models.ProfitReports.FilterModel { StartDate = yesterday, EndDate = yesterday }));
     }
 }

@@ -304,7 +304,7 @@ WITH(ROWLOCK) JOIN
 
         // A missing or unparsable cursor returns no items, only a fresh cursor and a baseline
         // flag. The client is expected to load the full list and then poll from that cursor.
-        if (!TryParseCursor(filter.Cursor, out var since))
+        if (!TryParseCursor(filter.Cursor, out var since, out var afterItemId))
         {
             return new StockDeltaResultModel { Cursor = FormatCursor(upperBound), BaselineRequired = true };
         }
@@ -313,14 +313,14 @@ WITH(ROWLOCK) JOIN
         // Ordering by that time lets the cursor advance monotonically. Movements with no CreatedAt
         // can never fall in a window, so they are never reported.
         var changeQuery = _context.ItemMovements.AsNoTracking()
-            .Where(m => m.CreatedAt != null && m.CreatedAt > since && m.CreatedAt <= upperBound)
+            .Where(m => m.CreatedAt != null && (m.CreatedAt > since || afterItemId != null && m.CreatedAt == since && m.ItemMeasureUnit.ItemId.CompareTo(afterItemId.Value) > 0) && m.CreatedAt <= upperBound)
             .GroupBy(m => m.ItemMeasureUnit.ItemId)
             .Select(g => new
             {
                 ItemId = g.Key,
                 LastMovedAt = g.Max(m => m.CreatedAt!.Value)
             })
-            .OrderBy(x => x.LastMovedAt);
+            .OrderBy(x => x.LastMovedAt).ThenBy(x => x.ItemId);
 
         // One row beyond MaxItems is fetched only to learn whether more remain. The extra row is
         // dropped before it is returned.
@@ -331,13 +331,11 @@ WITH(ROWLOCK) JOIN
             changed = changed.Take(filter.MaxItems).ToList();
         }
 
-        // When the page is full, the cursor steps back one second before the newest timestamp
-        // returned. Items that share that second but were cut off by MaxItems are then read again
-        // next time. Already-sent items in that second may also repeat, so clients must treat rows
-        // as idempotent upserts.
+        // When the page is full, the cursor names the newest timestamp returned and its item, so
+        // the next call resumes after that row and each changed item is reached once.
         var nextCursor = hasMore && changed.Count > 0
-            ? changed[^1].LastMovedAt.AddSeconds(-1)
-            : upperBound;
+            ? FormatCursor(changed[^1].LastMovedAt, changed[^1].ItemId)
+            : FormatCursor(upperBound);
 
         var ids = changed.Select(x => x.ItemId).ToList();
         // This decides once, outside the query, whether stock is summed from saleable inventory or
@@ -361,7 +359,7 @@ WITH(ROWLOCK) JOIN
         return new StockDeltaResultModel
         {
             Items = rows,
-            Cursor = FormatCursor(nextCursor),
+            Cursor = nextCursor,
             HasMore = hasMore
         };
     }

@@ -27,6 +27,6 @@ public class ManufacturingDetailLocationConfiguration :SharedConfigurations, IEn
         builder.HasOne(l => l.ManufacturingDetail)
             .WithMany(d => d.RawMaterialLocations)
             .HasForeignKey(l => l.ManufacturingDetailId)
-            .OnDelete(DeleteBehavior.ClientCascade);
+            .OnDelete(DeleteBehavior.Cascade);
     }
 }

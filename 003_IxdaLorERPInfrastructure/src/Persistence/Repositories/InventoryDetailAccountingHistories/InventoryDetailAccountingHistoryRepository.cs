@@ -57,7 +57,7 @@ public class InventoryDetailAccountingHistoryRepository(ERPDbContext context) : 
     /// </summary>
     public async Task<(decimal TotalCost, decimal TotalExpenses)> GetInventoryDetailAccountingHistoryAsync(ProfitReportFilterModel model)
     {
-        var inventoryDetailAccountings = _context.InventoryDetailAccountingHistories.AsNoTracking().OrderByDescending(ul => ul.Date).ThenByDescending(ul => ul.Id);
+        var inventoryDetailAccountings = _context.InventoryDetailAccountingHistories.AsNoTracking().Where(ul => ul.Date.Date >= model.StartDate.Date && ul.Date.Date <= model.EndDate.Date).OrderByDescending(ul => ul.Date).ThenByDescending(ul => ul.Id);
 
         // With no history rows, both values are zero.
         if (inventoryDetailAccountings.Any())

@@ -21,7 +21,7 @@ public partial class InventoryDetailRepository(ERPDbContext context) : Repositor
 
         // Id breaks ties between rows sharing a Date, so paging stays stable and no row repeats or
         // drops between pages.
-        var inventoryDetails = _context.InventoryDetails.AsNoTracking().OrderByDescending(inudet => inudet.Date).ThenByDescending(invdet => invdet.Id).AsQueryable();
+        var inventoryDetails = _context.InventoryDetails.AsNoTracking().Where(inudet => inudet.InventoryTypeId == 2).OrderByDescending(inudet => inudet.Date).ThenByDescending(invdet => invdet.Id).AsQueryable();
 
         #region --- مدیریت فیلترها ---
 

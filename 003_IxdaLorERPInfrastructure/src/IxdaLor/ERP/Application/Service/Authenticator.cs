@@ -115,7 +115,7 @@ namespace IxdaLor.ERP.Application.Service
         {
             await Task.CompletedTask;
             var strPermission = permissionName.ToString();
-            return CurrentAccount.Permissions.Any(p => p == strPermission);
+            return CurrentAccount?.Permissions.Any(p => p == strPermission) ?? false;
         }
         public Response Response { get; protected set; }
 
