@@ -68,6 +68,19 @@ public class PartiesTests(ApiFactory api) : IClassFixture<ApiFactory>
     }
 
     [Fact]
+    public async Task Supplier_list_filtered_by_its_country_and_city_counts_it()
+    {
+        var client = await api.SignedInClientAsync();
+        var id = Id(await client.PostOkAsync("api/Supplier", new
+        {
+            Name = "مورد البلد", Number = 8, PhoneNumber = "0911111113", Classification = 1, StartDate = Books.Today, IsActive = true, StreetId = await StreetAsync(client)
+        }));
+        var read = await client.GetOkAsync($"api/Supplier/{id}");
+        var page = await client.GetOkAsync($"api/Supplier?Search={Uri.EscapeDataString("مورد البلد")}&Country.Key={read["country"]!["key"]}&City.Key={read["city"]!["key"]}");
+        Assert.Equal((1, id), ((int)page["count"]!, Id(page["suppliers"]![0]!)));
+    }
+
+    [Fact]
     public async Task Market_opens_its_account_and_customer_is_numbered_filtered_read_updated_and_deleted()
     {
         var client = await api.SignedInClientAsync();

@@ -16,7 +16,7 @@ namespace IxdaLor.ERP.Infrastructure.Migrations
     public class ChangeQuantitytoDicemal : Migration
     {
         /// <summary>
-        /// Widens eleven stored quantity columns to decimal(18, 9): precision 18 with 9 digits
+        /// Widens twelve stored quantity columns to decimal(18, 9): precision 18 with 9 digits
         /// after the point. Only the column types change. No table, key, index or foreign key is
         /// added or dropped here.
         /// </summary>
@@ -51,6 +51,13 @@ namespace IxdaLor.ERP.Infrastructure.Migrations
             migrationBuilder.AlterColumn<decimal>(
                 name: "Quantity",
                 table: "SalesDetailLocation",
+                type: "decimal(18, 9)",
+                nullable: false,
+                oldClrType: typeof(decimal));
+
+            migrationBuilder.AlterColumn<decimal>(
+                name: "Quantity",
+                table: "RecoveredSaleDetails",
                 type: "decimal(18, 9)",
                 nullable: false,
                 oldClrType: typeof(decimal));
@@ -131,7 +138,7 @@ namespace IxdaLor.ERP.Infrastructure.Migrations
         }
 
         /// <summary>
-        /// Reverts the same eleven columns in the same order as Up. No type is given, so each
+        /// Reverts the same twelve columns in the same order as Up. No type is given, so each
         /// column goes back to the provider default for decimal, which is decimal(18, 2) on SQL
         /// Server. Digits beyond the second decimal place are rounded away and cannot be restored
         /// by running Up again. For example, 0.333333333 becomes 0.33.
@@ -162,6 +169,13 @@ namespace IxdaLor.ERP.Infrastructure.Migrations
             migrationBuilder.AlterColumn<decimal>(
                 name: "Quantity",
                 table: "SalesDetailLocation",
+                nullable: false,
+                oldClrType: typeof(decimal),
+                oldType: "decimal(18, 9)");
+
+            migrationBuilder.AlterColumn<decimal>(
+                name: "Quantity",
+                table: "RecoveredSaleDetails",
                 nullable: false,
                 oldClrType: typeof(decimal),
                 oldType: "decimal(18, 9)");
@@ -1450,9 +1464,9 @@ namespace IxdaLor.ERP.Infrastructure.Migrations
                     b.ToTable("RecoveredSales");
                 });
 
-            // The decimals here set no column type, so they use the provider default of two
-            // decimal places. That is fewer than the nine used by the sales quantities they are
-            // returned against, so a fractional quantity is rounded when stored in this table.
+            // Price and TotalPrice set no column type, so they use the provider default of two
+            // decimal places. Quantity uses the nine places of the sales quantities it is
+            // returned against.
             modelBuilder.Entity("IxdaLor.ERP.Core.Domains.RecoveredSales.RecoveredSaleDetail", b =>
                 {
                     b.Property<System.Guid>("Id")
@@ -1462,7 +1476,8 @@ namespace IxdaLor.ERP.Infrastructure.Migrations
 
                     b.Property<decimal>("Price");
 
-                    b.Property<decimal>("Quantity");
+                    b.Property<decimal>("Quantity")
+                        .HasColumnType("decimal(18, 9)");
 
                     b.Property<System.Guid>("RecoveredSaleId");
 

@@ -69,10 +69,10 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
             }
 
             if (model.Country is not null)
-                query = query.Where(i => i.Place.Parent.Parent.Id == model.Country.Key);
+                query = query.Where(i => i.Place.Parent.Parent.Parent.Id == model.Country.Key);
 
             if (model.City is not null)
-                query = query.Where(i => i.Place.Parent.Id == model.City.Key);
+                query = query.Where(i => i.Place.Parent.Parent.Id == model.City.Key);
 
             // Zero or a negative number means no number filter.
             if (model.Number > 0)
@@ -161,10 +161,10 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories
             }
 
             if (model.Country is not null)
-                query = query.Where(i => i.Place.Parent.Parent.Id == model.Country.Key);
+                query = query.Where(i => i.Place.Parent.Parent.Parent.Id == model.Country.Key);
 
             if (model.City is not null)
-                query = query.Where(i => i.Place.Parent.Id == model.City.Key);
+                query = query.Where(i => i.Place.Parent.Parent.Id == model.City.Key);
 
             if (model.Number > 0)
                 query = query.Where(i => i.Number == model.Number);

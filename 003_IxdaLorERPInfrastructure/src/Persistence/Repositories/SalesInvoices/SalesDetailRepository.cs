@@ -137,7 +137,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.SalesInvoices
         public async Task<IEnumerable<SaleDetailExportModel>> GetByInvoiceIdAsync(Guid invoiceId)
         {
             var detailData = await _context.SalesInvoiceDetails
-                .AsNoTracking()
+                .AsNoTrackingWithIdentityResolution()
                 .Include(sd => sd.ItemMeasureUnit)
                 .ThenInclude(im => im.Item)
                 .ThenInclude(i => i.Category)
@@ -145,6 +145,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.SalesInvoices
                 .ThenInclude(im => im.Item)
                 .ThenInclude(i => i.ItemMeasureUnits)
                 .Include(sd => sd.ItemMeasureUnit.BarcodesV2)
+                .Include(sd => sd.ItemMeasureUnit.MeasureUnit)
                 .Include(sd => sd.SalesDetailLocations)
                 .ThenInclude(dl => dl.InventoryDetail)
                 .Where(sd => sd.SalesInvoiceId == invoiceId)
