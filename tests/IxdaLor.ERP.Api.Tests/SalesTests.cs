@@ -209,6 +209,29 @@ public class SalesTests(ApiFactory api) : IClassFixture<ApiFactory>
     }
 
     [Fact]
+    public async Task Draft_of_a_sales_rep_certified_gives_the_rep_the_commission()
+    {
+        var client = await api.SignedInClientAsync();
+        var (customer, item, piece, _, inventory, treasury) = await ShopAsync(client, "زبون المندوب", "كمون");
+        var preload = await client.GetOkAsync("api/Marketer/preload");
+        await client.PostOkAsync("api/Marketer", new
+        {
+            Name = "مندوب خالد", Number = (int)preload["number"]!, PhoneNumber = "0922222224", IsActive = true, StartDate = Books.Today,
+            StreetId = (string)(await client.GetOkAsync("api/Place?type=4")).AsArray()[0]!["id"]!, MarketingAreaId = (string)preload["cities"]![0]!["key"]!, Classification = 1
+        });
+        var rep = await client.AccountNamedAsync("مندوب خالد");
+        var invoice = System.Text.Json.JsonSerializer.SerializeToNode(Invoice(customer, item, piece, 5m, 10m, 50m, inventory, treasury, client.UserId()))!;
+        invoice["MarketerAccount"] = new JsonObject { ["AccountId"] = rep, ["Name"] = "مندوب خالد", ["Type"] = 2 };
+        invoice["OrdersCommission"] = 10m;
+        var id = (string)(await client.PostOkAsync("api/SalesInvoice/draft", invoice))["value"]!;
+
+        await client.PostOkAsync($"api/SalesInvoice/{id}/certify", invoice);
+
+        var commission = (await client.GetOkAsync("api/CustomerCommission"))["commissions"]!.AsArray().Single(c => (string)c!["account"]!["key"]! == rep)!;
+        Assert.Equal(5m, (decimal)commission["commissionValue"]!);
+    }
+
+    [Fact]
     public async Task Cart_becomes_a_cash_customer_draft_at_the_items_prices_once_per_client_request()
     {
         var client = await api.SignedInClientAsync();

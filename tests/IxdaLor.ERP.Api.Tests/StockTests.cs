@@ -161,11 +161,13 @@ public class StockTests(ApiFactory api) : IClassFixture<ApiFactory>
     }
 
     [Fact]
-    public async Task Manufacturing_takes_raw_materials_out_of_stock_and_puts_the_product_in_at_their_cost()
+    public async Task Manufacturing_takes_raw_materials_out_of_stock_puts_the_product_in_at_their_cost_and_an_update_posts_its_expense_once()
     {
         var client = await api.SignedInClientAsync();
         var (rice, piece, box, inventory) = await BoughtAsync(client, "أرز", "400");
         var (bag, _, _) = await client.BoxedItemAsync("أرز معبأ", "500");
+        var expense = (string)(await client.PostOkAsync("api/Expense", new { Name = "كهرباء المصنع", Classification = 1 }))["id"]!;
+        var (expenseAccount, treasury) = (await client.AccountNamedAsync("كهرباء المصنع"), await client.AccountNamedAsync("الخزينة الرئيسية"));
         const string route = "api/client/v1/Manufacturing/Manufacturing";
         var preload = await client.GetOkAsync($"{route}/Preload");
         Assert.Contains(preload["items"]!.AsArray(), i => (string)i!["key"]! == bag);
@@ -176,14 +178,15 @@ public class StockTests(ApiFactory api) : IClassFixture<ApiFactory>
             {
                 new { ItemId = rice, ItemMeasureUnitId = box, Quantity = boxes, DetailType = 1 },
                 new { ItemId = bag, ItemMeasureUnitId = piece, Quantity = bags, DetailType = 2 }
-            }
+            },
+            ManufacturingExpenses = new[] { new { Expense = new { Key = expense }, Value = 12m * boxes, PaymentType = 1, PaymentMethod = new { Key = treasury }, PaidValue = 12m * boxes } }
         };
         async Task<(decimal, decimal)> Stock() => (await client.QuantityAsync(inventory, rice), await client.QuantityAsync(inventory, bag));
 
         await client.PostOkAsync(route, Process(2m, 24m));
 
         Assert.Equal((96m, 24m), await Stock());
-        Assert.Equal(200m / 24, (decimal)(await BatchAsync(client, inventory, bag))["purchasePrice"]!, 10);
+        Assert.Equal(224m / 24, (decimal)(await BatchAsync(client, inventory, bag))["purchasePrice"]!, 10);
         var id = (string)(await client.GetOkAsync(route)).AsArray().Single()!["id"]!;
         var read = await client.GetOkAsync($"{route}/{id}");
         Assert.Equal(new[] { ("أرز", 2m, 1), ("أرز معبأ", 24m, 2) },
@@ -191,6 +194,9 @@ public class StockTests(ApiFactory api) : IClassFixture<ApiFactory>
 
         await Books.OkAsync(client.PutAsJsonAsync($"{route}/{id}", Process(1m, 12m, id)));
         Assert.Equal((108m, 12m), await Stock());
+        async Task<decimal> Net(string account) => (await client.GetOkAsync($"api/Account/{account}/ledger?startDate={Books.Today}&endDate={Books.Today}"))["entries"]!.AsArray()
+            .Where(e => ((string)e!["note"]!).Contains("عملية تصنيع")).Sum(e => (decimal)e!["debtor"]! - (decimal)e["creditor"]!);
+        Assert.Equal((12m, -12m), (await Net(expenseAccount), await Net(treasury)));
         await Books.OkAsync(client.DeleteAsync($"{route}/{id}"));
         Assert.Equal((120m, 0m), await Stock());
         Assert.Empty((await client.GetOkAsync(route)).AsArray());

@@ -103,7 +103,7 @@ namespace IxdaLor.ERP.Application.Business.IncomeStatements
                 {
                     AccountId = profitAccount!.Id,
                     ProcessType = profit > 0 ? AccountNature.Debtor : AccountNature.Creditor,
-                    Value = profit
+                    Value = Math.Abs(profit)
                 };
 
                 // The new balance is computed before the entry is added, so it reflects only
@@ -112,11 +112,11 @@ namespace IxdaLor.ERP.Application.Business.IncomeStatements
 
                 var wallet = await UnitOfWork.WalletResolver.EnsureDenarWalletAsync(profitAccount);
 
-                // A loss keeps its negative sign in the credit part. For example, profit -500
-                // gives credit -500 and debit 0.
+                // A loss is credited as a positive amount. For example, profit -500 gives
+                // credit 500 and debit 0.
                 var detail = new Core.Entities.AccountingComponent.BonodAccount.AccountDetail(
                     number: await UnitOfWork.AccountDetails.GetMaxNumber(profitAccount.Id),
-                    creditor: profit < 0 ? profit : 0,
+                    creditor: profit < 0 ? -profit : 0,
                     debtor: profit > 0 ? profit : 0,
                     note: Messages.TotalProfit,
                     operationType: OperationType.PrepareIncomeStatement,

@@ -929,7 +929,8 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
             // حذف السندات المرتبطة
             if (relatedVouchers.Any())
             {
-                await UnitOfWork.Vouchers.RemoveRangeAsync(relatedVouchers);
+                foreach (var relatedVoucher in relatedVouchers)
+                    await UnitOfWork.Vouchers.RemoveAsync(await UnitOfWork.Vouchers.FindAsync(relatedVoucher.Id));
             }
         }
 

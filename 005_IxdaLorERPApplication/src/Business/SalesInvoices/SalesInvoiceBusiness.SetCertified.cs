@@ -103,7 +103,7 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
             return Response.Fail(ResponseState.NotFound, Messages.InventoryNotFound);
         if (!WriteGuard.CheckOwnership(inventory.DepartmentId, out preducted))
             return preducted;
-        var customerCommissions = new List<CustomerCommission>();
+        var customerCommissions = invoice.CustomerCommissions;
         var totalReduction = decimal.Round(model.TotalReduction, 3);
 
         if (model.MarketerAccount != null)
