@@ -221,6 +221,8 @@ public class AdministrationTests(ApiFactory api) : IClassFixture<ApiFactory>
         await Books.OkAsync(client.PutAsJsonAsync($"api/HelpVideo/{add}", new { ScreenKey = "Items", Title = "إضافة سند قبض", FileName = "add.mp4", Category = 1 }));
         Assert.Equal("إضافة سند قبض", (string)(await Books.OkAsync(client.GetAsync($"api/HelpVideo/{add}")))["title"]!);
         await Books.OkAsync(client.DeleteAsync($"api/HelpVideo/{pharmacy}"));
+        var deleted = (await Books.OkAsync(client.GetAsync("api/EventStore/browse?aggregateType=HelpVideo&eventType=Deleted")))["items"]![0]!;
+        Assert.Equal(pharmacy, (string)JsonNode.Parse((string)deleted["payload"]!)!["data"]!["id"]!);
         Assert.Empty(await AdminCalls.ListAsync(client.GetAsync("api/HelpVideo/screen/Vouchers")));
         Assert.Equal(Messages.HelpVideoNotFound, await Books.RefusedAsync(client.GetAsync($"api/HelpVideo/{pharmacy}")));
         await Books.OkAsync(client.PutAsJsonAsync("api/Setting", new { Key = "ActivityDomain", Value = "0", Scope = 0 }));

@@ -41,6 +41,20 @@ public class SalesTests(ApiFactory api) : IClassFixture<ApiFactory>
         };
 
     [Fact]
+    public async Task Account_search_is_refused_to_a_user_without_a_sales_permission()
+    {
+        var client = await api.SignedInClientAsync();
+        var group = await client.PostOkAsync("api/Group", new { Name = "أمناء المخزن", PermissionNames = new[] { "ViewUser" } });
+        var branch = AdminCalls.KeyOf(await AdminCalls.ListAsync(client.GetAsync("api/Department")), "01 - الادارة الرئيسية");
+        await client.PostOkAsync("api/User", new { Name = "أمين مخزن", Number = 80, Password = "Store-123", GroupId = group["id"], DepartmentId = branch });
+        var clerk = api.CreateClient();
+        ApiFactory.Authorize(clerk, (string)(await ApiFactory.LoginAsync(clerk, "أمين مخزن", "Store-123"))["model"]!["token"]!);
+        ApiFactory.Authorize(clerk, (string)(await ApiFactory.ChangePasswordAsync(clerk, "Store-123", "Store-456"))["model"]!);
+
+        await Books.RefusedAsync(clerk.GetAsync("api/SalesInvoice/search-accounts?name="));
+    }
+
+    [Fact]
     public async Task Certified_sale_lowers_the_stock_takes_the_payment_and_charges_the_customer_the_rest()
     {
         var client = await api.SignedInClientAsync();

@@ -328,19 +328,6 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
             // Reverse the remaining balance on the old target account.
             if (balanceDifference > 0)
             {
-                var oldBalanceForCredit = await UnitOfWork.AccountDetails.GetBalanceByAccountIdAsync(origninalTargetAccount.Id);
-
-                switch (origninalTargetAccount.Type)
-                {
-                    case AccountType.Customer:
-                    case AccountType.Market:
-                    case AccountType.Marketer:
-                        var customer = await UnitOfWork.Customers.GetByAccountIdAsync<AccountModel>(origninalTargetAccount.Id, AsCustomer.AccountModel);
-                        if (!customer!.IsVIP && (customer.AllowedValue - oldBalanceForCredit < balanceDifference))
-                            return (Response<string>)Response.Fail(ResponseState.Unacceptable, Messages.AllowedValueNotEnough);
-                        break;
-                }
-
                 var valueToCalculate =
                     new CalculateBalanceModel()
                     {

@@ -6,8 +6,7 @@ using System.Text.Json.Serialization;
 namespace IxdaLor.ERP.Application.Dtos.Send.HelpVideos.V1
 {
     /// <summary>
-    /// Holds no id at all, only a title that is not serialized, so the serialized payload carries
-    /// just the fixed type, event and version members.
+    /// Carries the deleted video's id; the title is not serialized, it only fills the description.
     /// </summary>
     public class HelpVideoDeletedDto: IAuditableEvent
     {
@@ -16,6 +15,8 @@ namespace IxdaLor.ERP.Application.Dtos.Send.HelpVideos.V1
         public string EventType => "Deleted";
 
         public int Version => 1;
+
+        public Guid Id { get; set; }
 
         [JsonIgnore]
         public string? DeletedTitle { get; set; }

@@ -44,10 +44,11 @@ namespace IxdaLor.ERP.Application.Dtos.Send.HelpVideos.V1
         };
 
         /// <summary>
-        /// Only the title is copied, and only for the description.
+        /// The id names the deleted video; the title is copied only for the description.
         /// </summary>
         public static HelpVideoDeletedDto ToDeletedDto(this HelpVideo v) => new()
         {
+            Id = v.Id,
             DeletedTitle = v.Title
         };
     }
