@@ -280,10 +280,10 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Settings.AutoReorder
         #region Private Methods
 
         private bool CanView() =>
-            _currentUser.HasPermission(EnumPermission.ViewSalesAgentsSettings) ||
-            _currentUser.HasPermission(EnumPermission.ViewEventSourcingSetting);
+            _currentUser.HasPermission(EnumPermission.ViewSetting) ||
+            _currentUser.HasPermission(EnumPermission.ManageAutoReorder);
 
-        private bool CanEdit() => _currentUser.HasPermission(EnumPermission.ViewSalesAgentsSettings);
+        private bool CanEdit() => _currentUser.HasPermission(EnumPermission.ManageAutoReorder);
 
         #endregion Private Methods
     }

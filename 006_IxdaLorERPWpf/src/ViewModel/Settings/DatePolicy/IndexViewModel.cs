@@ -150,10 +150,10 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Settings.DatePolicy
         #region Private Methods
 
         private bool CanView() =>
-            _currentUser.HasPermission(EnumPermission.ViewEventSourcingSetting) ||
-            _currentUser.HasPermission(EnumPermission.EditEventSourcingSetting);
+            _currentUser.HasPermission(EnumPermission.ViewSetting) ||
+            _currentUser.HasPermission(EnumPermission.EditSetting);
 
-        private bool CanEdit() => _currentUser.HasPermission(EnumPermission.EditEventSourcingSetting);
+        private bool CanEdit() => _currentUser.HasPermission(EnumPermission.EditSetting);
 
         #endregion Private Methods
     }
