@@ -1,9 +1,14 @@
+using System.IdentityModel.Tokens.Jwt;
 using System.Net.Http.Headers;
 using System.Net.Http.Json;
+using System.Security.Claims;
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Data.Sqlite;
+using Microsoft.Extensions.DependencyInjection;
+using IxdaLor.ERP.Application.Application;
 using SqlServerStandIn;
 
 namespace IxdaLor.ERP.Api.Tests;
@@ -52,6 +57,17 @@ public class ApiFactory : WebApplicationFactory<Program>
             _signIn.Release();
         }
         return Authorize(CreateClient(), _token);
+    }
+
+    /// <summary>
+    /// The parameters the Wpf hands its business classes, in the scope, as the client's user: for
+    /// the jobs the Wpf alone runs, with no Api route.
+    /// </summary>
+    public static ApplicationParameters WpfParameters(IServiceScope scope, HttpClient client)
+    {
+        var token = new JwtSecurityTokenHandler().ReadJwtToken(client.DefaultRequestHeaders.Authorization!.Parameter);
+        scope.ServiceProvider.GetRequiredService<IHttpContextAccessor>().HttpContext = new DefaultHttpContext { User = new(new ClaimsIdentity(token.Claims, "Bearer")) };
+        return scope.ServiceProvider.GetRequiredService<ApplicationParameters>();
     }
 
     public static HttpClient Authorize(HttpClient client, string token)

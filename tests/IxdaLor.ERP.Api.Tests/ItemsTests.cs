@@ -2,7 +2,11 @@ using System.Net.Http.Json;
 using System.Text.Json.Nodes;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
+using IxdaLor.ERP.Application.Business.ItemComponent.Category;
+using IxdaLor.ERP.Core.Models.Enum;
+using IxdaLor.ERP.Core.Models.ItemComponent.Categories;
 using IxdaLor.ERP.Core.Resources;
+using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Infrastructure;
 
 namespace IxdaLor.ERP.Api.Tests;
@@ -53,6 +57,18 @@ public class ItemsTests(ApiFactory api) : IClassFixture<ApiFactory>
         await Books.OkAsync(client.DeleteAsync($"api/Item/{other}"));
         Assert.Equal(Messages.ItemNotFound, await Books.RefusedAsync(client.GetAsync($"api/Item/{other}")));
         Assert.Empty(await NamesAsync(client, "Barcode=80012"));
+    }
+
+    [Fact]
+    public async Task Category_of_the_second_or_third_level_without_a_parent_is_refused_on_the_Wpf_form()
+    {
+        var client = await api.SignedInClientAsync();
+        using var scope = api.Services.CreateScope();
+        var created = await new CategoryBusiness(ApiFactory.WpfParameters(scope, client)).CreateAsync(new InputModel { Name = "خضار", CategoryLevel = CategoryLevel.SecondLevel });
+        var edited = await new CategoryBusiness(ApiFactory.WpfParameters(scope, client)).EditAsync(Guid.NewGuid(), new EditModel { Name = "فواكه", CategoryLevel = CategoryLevel.Thirdlevel });
+
+        Assert.Equal((ResponseState.BadRequest, ResponseState.BadRequest), (created.State, edited.State));
+        Assert.Contains(nameof(InputModel.Name), created.Errors.Keys);
     }
 
     [Fact]

@@ -1,5 +1,7 @@
 using System.Net.Http.Json;
 using System.Text.Json.Nodes;
+using Microsoft.Extensions.DependencyInjection;
+using IxdaLor.ERP.Application.Business.Markets;
 using IxdaLor.ERP.Core.Resources;
 
 namespace IxdaLor.ERP.Api.Tests;
@@ -38,6 +40,8 @@ public class PartiesTests(ApiFactory api) : IClassFixture<ApiFactory>
 
         await Books.OkAsync(client.DeleteAsync($"api/Customer/{id}"));
         Assert.Equal(0, (int)(await client.GetOkAsync("api/Customer?Search=" + Uri.EscapeDataString("خالد")))["total"]!);
+        var deleted = (await client.GetOkAsync($"api/EventStore/browse?eventType=Deleted&search={id}"))["items"]![0]!;
+        Assert.Equal(id, (string)JsonNode.Parse((string)deleted["payload"]!)!["data"]!["customerId"]!);
         Assert.Empty(await AccountsNamedAsync(client, "زبون خالد"));
     }
 
@@ -95,6 +99,8 @@ public class PartiesTests(ApiFactory api) : IClassFixture<ApiFactory>
         var id = Id(market);
         Assert.Equal((street, (string)(await client.GetOkAsync("api/Market/preload"))["cities"]![0]!["key"]!), ((string)market["streetId"]!, (string)market["cityId"]!));
         Assert.Equal(number + 1, (int)(await client.GetOkAsync("api/Market/preload"))["number"]!);
+        using (var scope = api.Services.CreateScope())
+            Assert.Equal(number + 1, (await new MarketBusiness(ApiFactory.WpfParameters(scope, client)).LoadAsync()).Model.Number);
         Assert.Equal("رقم السوق موجود مسبقاً", await Books.RefusedAsync(client.PostAsJsonAsync("api/Market", Market("سوق آخر", 2))));
         var account = (string)(await AccountsNamedAsync(client, "سوق الثلاثاء")).Single()!["key"]!;
         Assert.StartsWith("10301", (string)(await client.GetOkAsync($"api/Account/{account}"))["number"]!);

@@ -1,11 +1,8 @@
 using System.IdentityModel.Tokens.Jwt;
 using System.Net;
 using System.Net.Http.Json;
-using System.Security.Claims;
 using System.Text.Json.Nodes;
-using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
-using IxdaLor.ERP.Application.Application;
 using IxdaLor.ERP.Application.Business.PurchaseInvoices;
 using IxdaLor.ERP.Application.IRepositories;
 using IxdaLor.ERP.Core.Models.Enums.PurchaseInvoice;
@@ -232,9 +229,7 @@ public class PurchasingTests(ApiFactory api) : IClassFixture<ApiFactory>
         // The Wpf's invoice form edits through Update, which has no Api route: a discount of 20 lowers the supplier's due by 20.
         using (var scope = api.Services.CreateScope())
         {
-            var token = new JwtSecurityTokenHandler().ReadJwtToken(client.DefaultRequestHeaders.Authorization!.Parameter);
-            scope.ServiceProvider.GetRequiredService<IHttpContextAccessor>().HttpContext = new DefaultHttpContext { User = new(new ClaimsIdentity(token.Claims, "Bearer")) };
-            var edited = await new PurchaseInvoiceBusiness(scope.ServiceProvider.GetRequiredService<ApplicationParameters>()).Update(Guid.Parse(id), new EditModel
+            var edited = await new PurchaseInvoiceBusiness(ApiFactory.WpfParameters(scope, client)).Update(Guid.Parse(id), new EditModel
             {
                 AccountId = Guid.Parse(account), CurrencyId = Guid.Parse((string)preload["currencies"]![0]!["id"]!), PaymentMethodId = Guid.Parse(treasury), InventoryId = Guid.Parse(inventory),
                 Number = number, Date = DateTime.Now, SupplierInvoiceDate = DateTime.Today, Type = PaymentType.Delayed, Classification = InvoiceClassification.Actual, NewExchangeRate = 1m,

@@ -2,8 +2,10 @@ using System.Net.Http.Json;
 using System.Text.Json.Nodes;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
+using IxdaLor.ERP.Application.Business;
 using IxdaLor.ERP.Core.Models.Enums.BonodAccount;
 using IxdaLor.ERP.Core.Resources;
+using IxdaLor.ERP.Core.Shared;
 using IxdaLor.ERP.Infrastructure;
 
 namespace IxdaLor.ERP.Api.Tests;
@@ -291,6 +293,17 @@ public class SalesTests(ApiFactory api) : IClassFixture<ApiFactory>
         Assert.Equal((sale, lines[1m], box, 1m), ((string)line["salesInvoiceId"]!, (string)line["salesDetailId"]!, (string)line["measureUnit"]!["key"]!, (decimal)line["quantity"]!));
         Assert.Equal(new[] { box, piece }.Order(), line["measureUnites"]!.AsArray().Select(u => (string)u!["id"]!).Order());
         Assert.Equal(new[] { (lines[1m], 1m), (lines[5m], 5m) }.Order(), read["salesDetails"]!.AsArray().Select(d => ((string)d!["salesDetailId"]!, (decimal)d["quantity"]!)).Order());
+    }
+
+    [Fact]
+    public async Task Session_report_of_a_session_that_does_not_exist_is_not_found()
+    {
+        var client = await api.SignedInClientAsync();
+        using var scope = api.Services.CreateScope();
+
+        var report = await new SessionBusiness(ApiFactory.WpfParameters(scope, client)).GetSessionReportAsync(Guid.NewGuid());
+
+        Assert.Equal((ResponseState.NotFound, Messages.SessionNotFound), (report.State, report.Message));
     }
 
     [Fact]

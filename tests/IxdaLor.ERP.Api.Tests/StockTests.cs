@@ -169,11 +169,12 @@ public class StockTests(ApiFactory api) : IClassFixture<ApiFactory>
         var expense = (string)(await client.PostOkAsync("api/Expense", new { Name = "كهرباء المصنع", Classification = 1 }))["id"]!;
         var (expenseAccount, treasury) = (await client.AccountNamedAsync("كهرباء المصنع"), await client.AccountNamedAsync("الخزينة الرئيسية"));
         const string route = "api/client/v1/Manufacturing/Manufacturing";
+        var date = DateTime.Now.AddDays(-2);
         var preload = await client.GetOkAsync($"{route}/Preload");
         Assert.Contains(preload["items"]!.AsArray(), i => (string)i!["key"]! == bag);
         object Process(decimal boxes, decimal bags, string? id = null) => new
         {
-            Id = id, InventoryId = inventory, Number = (int)preload["lastProcessNumber"]!, Date = Books.Now, Note = "تعبئة", Status = 3,
+            Id = id, InventoryId = inventory, Number = (int)preload["lastProcessNumber"]!, Date = date.ToString("s"), Note = "تعبئة", Status = 3,
             ProcessDetails = new[]
             {
                 new { ItemId = rice, ItemMeasureUnitId = box, Quantity = boxes, DetailType = 1 },
@@ -194,7 +195,7 @@ public class StockTests(ApiFactory api) : IClassFixture<ApiFactory>
 
         await Books.OkAsync(client.PutAsJsonAsync($"{route}/{id}", Process(1m, 12m, id)));
         Assert.Equal((108m, 12m), await Stock());
-        async Task<decimal> Net(string account) => (await client.GetOkAsync($"api/Account/{account}/ledger?startDate={Books.Today}&endDate={Books.Today}"))["entries"]!.AsArray()
+        async Task<decimal> Net(string account) => (await client.GetOkAsync($"api/Account/{account}/ledger?startDate={date:yyyy-MM-dd}&endDate={Books.Today}"))["entries"]!.AsArray()
             .Where(e => ((string)e!["note"]!).Contains("عملية تصنيع")).Sum(e => (decimal)e!["debtor"]! - (decimal)e["creditor"]!);
         Assert.Equal((12m, -12m), (await Net(expenseAccount), await Net(treasury)));
         await Books.OkAsync(client.DeleteAsync($"{route}/{id}"));

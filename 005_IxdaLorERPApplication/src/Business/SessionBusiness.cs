@@ -87,7 +87,11 @@ namespace IxdaLor.ERP.Application.Business
             if (!await _validation.IsCorrectAsync(EnumPermission.ViewSession))
                 return _validation.Response;
 
-            return Response.Success(await UnitOfWork.SessionDetails.GetSessionReportAsync(sessionId));
+            var report = await UnitOfWork.SessionDetails.GetSessionReportAsync(sessionId);
+            if (report is null)
+                return Response.Fail(ResponseState.NotFound, Core.Resources.Messages.SessionNotFound);
+
+            return Response.Success(report);
         }
         public async Task<Response<SessionDetailReportModel>> GetSessionReportV2Async(SessionDetailFilterModelV2 modelV2)
         {

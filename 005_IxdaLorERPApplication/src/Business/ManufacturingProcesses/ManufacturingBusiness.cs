@@ -745,15 +745,16 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
         if (process.ManufacturingExpenses != null && process.ManufacturingExpenses.Any())
         {
             var processNumberStr = process.Number.ToString();
-            // Candidate vouchers are only general journal vouchers dated on the process's own day.
-            // They are then narrowed to manufacturing-expense vouchers that reference this process
+            // Candidate vouchers are only general journal vouchers dated on the day of the process's
+            // last save, its creation or last update, which wrote them with the clock's date. They
+            // are then narrowed to manufacturing-expense vouchers that reference this process
             // number as text.
             var vouchersEnumerable = await UnitOfWork.Vouchers.SearchAsync(
                 VoucherType.Exchange,
                 new Core.Models.Voucher.FilterModel
                 {
-                    StartDate = process.Date.Date,
-                    EndDate = process.Date.Date.AddDays(1)
+                    StartDate = (process.UpdatedAt ?? process.CreatedAt).Date,
+                    EndDate = (process.UpdatedAt ?? process.CreatedAt).Date.AddDays(1)
                 }, 
                 v => v
             );

@@ -40,15 +40,14 @@ namespace IxdaLor.ERP.Application.Business.Markets
         }
 
         /// <summary>
-        /// Prepares the add form with the current maximum marketer customer number and the list of
-        /// cities.
+        /// Prepares the add form with the next market customer number and the list of cities.
         /// </summary>
         public async Task<Response<PreLoadModel>> LoadAsync()
         {
             if (!await _validation.IsCorrectAsync(EnumPermission.AddMarket))
                 return _validation.Response;
 
-            var number = await UnitOfWork.Customers.GetMaxNumberAsync(CustomerType.Marketer);
+            var number = await UnitOfWork.Customers.GetMaxNumberAsync(CustomerType.Market);
 
             var cities = await UnitOfWork.Places.GetAllAsync(PlaceType.City, AsPlace.KeyValuePair);
 
@@ -130,7 +129,7 @@ namespace IxdaLor.ERP.Application.Business.Markets
 
             var customer = new Customer(
                 account: account,
-                type: CustomerType.Marketer,
+                type: CustomerType.Market,
                 number: model.Number,
                 phoneNumber: model.PhoneNumber,
                 isVIP: model.IsVIP,
@@ -270,15 +269,14 @@ namespace IxdaLor.ERP.Application.Business.Markets
         }
 
         /// <summary>
-        /// Returns the current maximum customer number among marketers, which the form can use to
-        /// suggest the next number.
+        /// Returns the next customer number among markets, which the form can use to suggest.
         /// </summary>
         public async Task<Response<int>> GetMaxNumberAsync()
         {
             if (!await _validation.IsCorrectAsync(EnumPermission.AddMarket))
                 return _validation.Response;
 
-            return Response.Success(await UnitOfWork.Customers.GetMaxNumberAsync(CustomerType.Marketer));
+            return Response.Success(await UnitOfWork.Customers.GetMaxNumberAsync(CustomerType.Market));
         }
 
         public async Task<Response<ExtendOutputModel>> FindAsync(Guid id)

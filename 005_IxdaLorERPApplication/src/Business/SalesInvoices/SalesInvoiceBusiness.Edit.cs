@@ -515,10 +515,10 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
 
         if (invoice.NetValue > 0 && model.CommissionCalculationType == CommissionCalculationType.UnDirect && !model.IsCommissionCalculater)
         {
-            if (invoice.TargetAccount.Type == AccountType.Marketer)
+            if (targetAccount.Type == AccountType.Marketer)
             {
                 var targetMarketerClassification = await UnitOfWork.Marketers.GetClassificationById(model.TargetAccount.AccountId);
-                var targetCommission = invoice.CustomerCommissions.Where(x => Equals(x.Account, invoice.TargetAccount)).FirstOrDefault();
+                var targetCommission = invoice.CustomerCommissions.Where(x => Equals(x.Account, targetAccount)).FirstOrDefault();
 
                 switch (targetMarketerClassification)
                 {
@@ -536,10 +536,10 @@ public partial class SalesInvoiceBusiness : Business, ISalesInvoiceBusiness
                         throw new InvalidOperationException("InvalidOperationException / calculate targetAccount Commission (Marketer)");
                 }
             }
-            else if (invoice.TargetAccount.Type == AccountType.Market)
+            else if (targetAccount.Type == AccountType.Market)
             {
                 var marketClassification = await UnitOfWork.Markets.GetClassificationById(model.TargetAccount.MarketId);
-                var marketCommission = invoice.CustomerCommissions.Where(x => Equals(x.Account, invoice.TargetAccount)).FirstOrDefault();
+                var marketCommission = invoice.CustomerCommissions.Where(x => Equals(x.Account, targetAccount)).FirstOrDefault();
 
                 switch (marketClassification)
                 {

@@ -60,15 +60,13 @@ namespace IxdaLor.ERP.Application.Validations.Item
             else if (model.CategoryLevel == CategoryLevel.SecondLevel)
             {
                 await Validator.IsRequired(model.Name, nameof(model.Name), Titles.CategoryName);
-                // ParentId is nullable and read with .Value, so a Domestic or Secondery model
-                // without a parent throws instead of recording an error. The error is filed under
-                // the Name key.
-                await Validator.IsSelected(model.ParentId.Value, nameof(model.Name), Titles.CategoryName);
+                // A model without a parent records an error, filed under the Name key.
+                await Validator.IsSelected(model.ParentId, nameof(model.Name), Titles.CategoryName);
             }
-            else if (model.CategoryLevel == CategoryLevel.SecondLevel)
+            else if (model.CategoryLevel == CategoryLevel.Thirdlevel)
             {
                 await Validator.IsRequired(model.Name, nameof(model.Name), Titles.CategoryName);
-                await Validator.IsSelected(model.ParentId.Value, nameof(model.Name), Titles.CategoryName);
+                await Validator.IsSelected(model.ParentId, nameof(model.Name), Titles.CategoryName);
             }
 
             // Errors accumulate on the shared Validator and are not cleared here, so any error
@@ -117,12 +115,12 @@ namespace IxdaLor.ERP.Application.Validations.Item
             else if (model.CategoryLevel == CategoryLevel.SecondLevel)
             {
                 await Validator.IsRequired(model.Name, nameof(model.Name), Titles.CategoryName);
-                await Validator.IsSelected(model.ParentId.Value, nameof(model.Name), Titles.CategoryName);
+                await Validator.IsSelected(model.ParentId, nameof(model.Name), Titles.CategoryName);
             }
-            else if (model.CategoryLevel == CategoryLevel.SecondLevel)
+            else if (model.CategoryLevel == CategoryLevel.Thirdlevel)
             {
                 await Validator.IsRequired(model.Name, nameof(model.Name), Titles.CategoryName);
-                await Validator.IsSelected(model.ParentId.Value, nameof(model.Name), Titles.CategoryName);
+                await Validator.IsSelected(model.ParentId, nameof(model.Name), Titles.CategoryName);
             }
 
             if (Validator.Errors.Keys.Count > 0)

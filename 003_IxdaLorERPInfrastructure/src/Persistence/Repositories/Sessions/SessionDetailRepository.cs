@@ -66,6 +66,8 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.Sessions
                 .ThenInclude(sd => sd.PaymentAccount)
                 .Include(s => s.User)
                 .FirstOrDefaultAsync();
+            if (session is null)
+                return null;
 
             var report = new SessionDetailReportModel
             {

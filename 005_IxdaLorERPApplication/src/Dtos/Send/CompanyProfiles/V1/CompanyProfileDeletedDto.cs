@@ -6,14 +6,15 @@ using System.Text.Json.Serialization;
 namespace IxdaLor.ERP.Application.Dtos.Send.CompanyProfiles.V1
 {
     /// <summary>
-    /// The payload has no serialized fields of its own beyond the event identity, because the only
-    /// data member is ignored in JSON.
+    /// Carries the deleted profile's id; the name is not serialized, it only fills the description.
     /// </summary>
     public class CompanyProfileDeletedDto : IAuditableEvent, IEventPayload
     {
         public string AggregateType => "CompanyProfile";
         public string EventType => "Deleted";
         public int Version => 1;
+
+        public Guid Id { get; set; }
 
         [JsonIgnore]
         public string DeletedName { get; set; }

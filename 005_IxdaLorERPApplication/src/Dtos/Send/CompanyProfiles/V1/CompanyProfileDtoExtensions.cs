@@ -45,12 +45,12 @@ namespace IxdaLor.ERP.Application.Dtos.Send.CompanyProfiles.V1
             };
 
         /// <summary>
-        /// No id is set, so consumers receive a delete event that does not name which profile was
-        /// removed.
+        /// The id names the deleted profile; the name is copied only for the description.
         /// </summary>
         public static CompanyProfileDeletedDto ToDeletedDto(this CompanyProfile c)
             => new()
             {
+                Id = c.Id,
                 DeletedName = c.Name
             };
     }

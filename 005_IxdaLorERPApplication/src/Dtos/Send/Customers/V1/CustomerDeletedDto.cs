@@ -6,8 +6,8 @@ using System.Text.Json.Serialization;
 namespace IxdaLor.ERP.Application.Dtos.Send.Customers.V1
 {
     /// <summary>
-    /// Only the department id is serialized, while the ignored members serve just the local audit
-    /// sentence.
+    /// The customer and department ids are serialized, while the ignored members serve just the
+    /// local audit sentence.
     /// </summary>
     public class CustomerDeletedDto : IAuditableEvent, IEventPayload
     {
@@ -17,10 +17,9 @@ namespace IxdaLor.ERP.Application.Dtos.Send.Customers.V1
         public Guid? DepartmentId { get; set; }
 
         /// <summary>
-        /// JsonIgnore keeps the id, account and name out of the outgoing payload, though they stay
+        /// JsonIgnore keeps the account and name out of the outgoing payload, though they stay
         /// readable in memory.
         /// </summary>
-        [JsonIgnore]
         public Guid CustomerId { get; set; }
         [JsonIgnore]
         public Guid AccountId { get; set; }

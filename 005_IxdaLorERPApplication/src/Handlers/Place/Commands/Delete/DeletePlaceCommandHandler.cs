@@ -59,8 +59,8 @@ public class DeletePlaceCommandHandler(IUnitOfWork unitOfWork,
         // The removal is only staged here; nothing is written until CompleteAsync.
         await _unitOfWork.Places.RemoveAsync(place);
 
-        // The event is built from the removed place and published before the save, so it is sent
-        // even if the save later fails.
+        // The event is built from the removed place and stored by the same save as the removal, so
+        // a failed save stores neither.
         await _eventPublisher.PublishAsync(place.ToDeletedDto(), 
                                           place.Id,
                                           place.NextSequence(),

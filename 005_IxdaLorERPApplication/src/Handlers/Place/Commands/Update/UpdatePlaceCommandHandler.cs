@@ -80,8 +80,8 @@ public class UpdatePlaceCommandHandler(IUnitOfWork unitOfWork,
             place.Modify(name, parent);
         }
 
-        // The event is published before saving; if the save then fails, the event has already gone
-        // out.
+        // The event is stored in the same unit of work as the change; if the save fails, neither is
+        // stored.
         await _eventPublisher.PublishAsync(place.ToUpdatedDto(oldName),
                                           place.Id,
                                           place.NextSequence(),
