@@ -64,11 +64,11 @@ namespace IxdaLor.ERP.Wpf.View
                 AnimateShow = false,
                 AnimateHide = false
             };
+            // The window is shown first, so the dialog opens on a loaded window.
+            Show();
             controller = await this.ShowProgressAsync("Please wait...", message, false, settings);
 
             controller.SetIndeterminate();
-
-            Show();
 
 
         }

@@ -138,9 +138,10 @@ namespace IxdaLor.ERP.Wpf.View.Item
             dtudExpiryDate.Text = DateTime.Now.ToString();
             _services = new ERPServices();
             DataContext = _viewModel;
-            _viewModel.SuccessCreateItem += _viewModel_SuccessCreateItem;
+            // The sales form takes no item back from here: the saved item closes the tab.
+            _viewModel.SuccessCreateItem += _ => Helpers.Tabs.TabHost.CloseHost(this);
             _viewModel.BarcodeGenerated += ViewModel_BarcodeGenerated;
-            _viewModel.SuccessCreateProduct += _viewModel_SuccessCreateProduct;
+            _viewModel.SuccessCreateProduct += _ => Helpers.Tabs.TabHost.CloseHost(this);
             Loaded += BoxForm_LoadedEmpty;
 
         }

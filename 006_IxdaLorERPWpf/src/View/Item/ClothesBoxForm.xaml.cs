@@ -98,8 +98,6 @@ namespace IxdaLor.ERP.Wpf.View.Item
             };
             _services = new ERPServices();
             DataContext = _viewModel;
-            // The purchase-first and sales variants share one success handler, which writes only
-            // to _formProductViewModel; for the sales variant that field is null here.
             _viewModel.SuccessCreateProduct += _viewModel_SuccessPurchaseFirstCreateProduct;
             Loaded += BoxForm_LoadedEmpty;
         }
@@ -142,7 +140,8 @@ namespace IxdaLor.ERP.Wpf.View.Item
             };
             _services = new ERPServices();
             DataContext = _viewModel;
-            _viewModel.SuccessCreateProduct += _viewModel_SuccessPurchaseFirstCreateProduct;
+            // The sales form takes no item back from here: the saved item closes the tab.
+            _viewModel.SuccessCreateProduct += _ => TabHost.CloseHost(this);
             Loaded += BoxForm_LoadedEmpty;
         }
 

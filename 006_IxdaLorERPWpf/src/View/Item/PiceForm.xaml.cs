@@ -179,9 +179,10 @@ namespace IxdaLor.ERP.Wpf.View.Item
 
             DataContext = _viewModel;
 
-            _viewModel.SuccessCreateItem += _viewModel_SuccessCreateItem;
+            // The sales form takes no item back from here: the saved item closes the tab.
+            _viewModel.SuccessCreateItem += _ => TabHost.CloseHost(this);
             _viewModel.BarcodeGenerated += ViewModel_BarcodeGenerated;
-            _viewModel.SuccessCreateProduct += _viewModel_SuccessCreateProduct;
+            _viewModel.SuccessCreateProduct += _ => TabHost.CloseHost(this);
             Loaded += PiceForm_LoadedEmpty;
         }
         #endregion

@@ -148,9 +148,8 @@ namespace IxdaLor.ERP.Wpf.View.Voucher
         private void InitVoucherIndexButton(VoucherType type)
         {
             _voucherType = type;
-            // The button names the opposite voucher list: a payment form offers receipt vouchers
-            // and vice versa.
-            BtnVoucherIndex.Content = type == VoucherType.Exchange ? TranslationSource.Instance["ShowReceiptVouchersButton"] : TranslationSource.Instance["ShowPaymentVouchersButton"];
+            // The button names the list it opens, the vouchers of the form's own type.
+            BtnVoucherIndex.Content = type == VoucherType.Exchange ? TranslationSource.Instance["ShowPaymentVouchersButton"] : TranslationSource.Instance["ShowReceiptVouchersButton"];
         }
 
         private void BtnVoucherIndex_Click(object sender, RoutedEventArgs e)

@@ -143,10 +143,10 @@ namespace IxdaLor.ERP.Wpf.ViewModel.CompanyProfiles
 
         private async System.Threading.Tasks.Task ReloadAsync()
         {
-            // A fresh services instance is awaited for each call; on an invalid response the
-            // current list stays as it was.
-            var response = await (await _services.InitializeAsync())
-                .CompanyProfile.IndexAsync();
+            // A fresh services instance is used for each call and disposed after it; on an
+            // invalid response the current list stays as it was.
+            using var app = await _services.InitializeAsync();
+            var response = await app.CompanyProfile.IndexAsync();
 
             if (!response.IsValid)
             {
@@ -177,7 +177,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.CompanyProfiles
                 BankAccount = BankAccount
             };
 
-            var app = await _services.InitializeAsync();
+            using var app = await _services.InitializeAsync();
             // The choice between create and edit rests only on _editingId, not on SelectedProfile,
             // so changing the selection after pressing Edit still saves to the profile that was
             // loaded.
@@ -205,8 +205,8 @@ namespace IxdaLor.ERP.Wpf.ViewModel.CompanyProfiles
             if (!_services.Confirm(string.Format(TranslationSource.Instance["DeleteCompanyConfirm"], SelectedProfile.Name)))
                 return;
 
-            var response = await (await _services.InitializeAsync())
-                .CompanyProfile.DeleteAsync(SelectedProfile.Id);
+            using var app = await _services.InitializeAsync();
+            var response = await app.CompanyProfile.DeleteAsync(SelectedProfile.Id);
 
             _services.DisplayMessage(response);
             if (!response.IsValid) return;

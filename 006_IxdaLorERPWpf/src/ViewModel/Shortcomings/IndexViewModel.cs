@@ -359,16 +359,13 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Shortcomings
             try
             {
                 // Unfiltered load with no date range or page. ClearAsync calls this after every
-                // save and reset.
+                // save and reset, so a failed load shows its message and leaves the list as it was.
                 using var app = await _services.InitializeAsync(false);
                 var result = await app.Shortcoming.IndexAsync();
 
                 if (!result.IsValid)
                 {
                     _services.DisplayMessage(result);
-                    // ClearAsync calls LoadAsync again, so a server that keeps failing triggers a
-                    // new request and message each time round.
-                    await ClearAsync();
                     return;
                 }
 

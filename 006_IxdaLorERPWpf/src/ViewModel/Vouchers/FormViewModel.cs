@@ -343,8 +343,10 @@ namespace IxdaLor.ERP.Wpf.ViewModel.Vouchers
                     Banks.Add(new ERP.Core.Shared.KeyValuePair() { Key = response.Model.BankId.Value, Value = response.Model.BankName });
                 }
 
-                // If the stored payment account is not in the list, the selection becomes null.
-                // The same applies to the target account and the bank.
+                // The voucher's own target account is appended, as the list holds only searched
+                // accounts. If the stored payment account is not in its list, the selection becomes
+                // null; the same applies to the bank.
+                TargetAccounts.Add(new CustomModel() { Id = response.Model.TargetAccountId, Name = response.Model.TargetAccountName });
                 SelectedPaymentAccount = PaymentAccounts.FirstOrDefault(p => p.Id == response.Model.PaymentAccountId);
                 SelectedTargetAccount = TargetAccounts.FirstOrDefault(p => p.Id == response.Model.TargetAccountId);
                 SelectedBank = Banks.FirstOrDefault(p => p.Key == response.Model.BankId);

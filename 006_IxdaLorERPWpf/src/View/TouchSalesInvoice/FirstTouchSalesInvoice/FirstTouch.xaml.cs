@@ -343,9 +343,9 @@ namespace IxdaLor.ERP.Wpf.View.TouchSalesInvoice.FirstTouchSalesInvoice
                 var currentIndex = _viewModel.Tabs.ToList().IndexOf(_viewModel.SelectedTab);
                 if (currentIndex >= 0)
                 {
-                    // Despite the method name, this moves to the next higher index and wraps to 0
-                    // after the last tab. With 3 tabs: 0→1, 1→2, 2→0.
-                    var previousIndex = currentIndex < _viewModel.Tabs.Count - 1 ? currentIndex + 1 : 0; // Wrap to the first one after the last one
+                    // Moves to the next lower index and wraps from 0 to the last tab. With 3 tabs:
+                    // 2→1, 1→0, 0→2.
+                    var previousIndex = currentIndex > 0 ? currentIndex - 1 : _viewModel.Tabs.Count - 1; // Wrap to the last one before the first one
                     await _viewModel.SelectTabAsync(previousIndex);
 
                     // Update the displayed content
@@ -368,9 +368,9 @@ namespace IxdaLor.ERP.Wpf.View.TouchSalesInvoice.FirstTouchSalesInvoice
                 var currentIndex = _viewModel.Tabs.ToList().IndexOf(_viewModel.SelectedTab);
                 if (currentIndex >= 0)
                 {
-                    // Despite the method name, this moves to the next lower index and wraps from 0
-                    // to the last tab. With 3 tabs: 0→2, 2→1.
-                    var nextIndex = currentIndex > 0 ? currentIndex - 1 : _viewModel.Tabs.Count - 1; // Wrap to the last one before the first one
+                    // Moves to the next higher index and wraps to 0 after the last tab. With 3
+                    // tabs: 0→1, 1→2, 2→0.
+                    var nextIndex = currentIndex < _viewModel.Tabs.Count - 1 ? currentIndex + 1 : 0; // Wrap to the first one after the last one
                     await _viewModel.SelectTabAsync(nextIndex);
 
                     // Update the displayed content

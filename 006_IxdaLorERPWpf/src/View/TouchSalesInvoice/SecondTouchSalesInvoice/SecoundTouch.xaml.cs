@@ -360,9 +360,9 @@ namespace IxdaLor.ERP.Wpf.View.TouchSalesInvoice.SecondTouchSalesInvoice
                 var currentIndex = _viewModel.Tabs.ToList().IndexOf(_viewModel.SelectedTab);
                 if (currentIndex >= 0)
                 {
-                    // Moves to the next higher index and wraps to 0 after the last; with 3 tabs, 2
-                    // goes to 0.
-                    var newIndex = currentIndex < _viewModel.Tabs.Count - 1 ? currentIndex + 1 : 0;
+                    // Moves to the next lower index and wraps to the last; with 3 tabs, 0 goes to
+                    // 2.
+                    var newIndex = currentIndex > 0 ? currentIndex - 1 : _viewModel.Tabs.Count - 1;
                     await _viewModel.SelectTabAsync(newIndex);
 
                     if (SalesContent != null)
@@ -383,9 +383,9 @@ namespace IxdaLor.ERP.Wpf.View.TouchSalesInvoice.SecondTouchSalesInvoice
                 var currentIndex = _viewModel.Tabs.ToList().IndexOf(_viewModel.SelectedTab);
                 if (currentIndex >= 0)
                 {
-                    // Moves to the next lower index and wraps to the last; with 3 tabs, 0 goes to
-                    // 2.
-                    var newIndex = currentIndex > 0 ? currentIndex - 1 : _viewModel.Tabs.Count - 1;
+                    // Moves to the next higher index and wraps to 0 after the last; with 3 tabs, 2
+                    // goes to 0.
+                    var newIndex = currentIndex < _viewModel.Tabs.Count - 1 ? currentIndex + 1 : 0;
                     await _viewModel.SelectTabAsync(newIndex);
 
                     if (SalesContent != null)
