@@ -100,6 +100,8 @@ public class SessionTests(ApiFactory api) : IClassFixture<ApiFactory>
         authenticator.Logout();
 
         Assert.False(await authenticator.HasPermission(EnumPermission.Search));
+        Assert.False(await authenticator.IsCorrectAsync(EnumPermission.Search, fromController: true));
+        Assert.Equal(Core.Shared.ResponseState.Unauthorized, authenticator.Response.State);
     }
 
     [Theory]

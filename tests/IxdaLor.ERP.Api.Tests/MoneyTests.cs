@@ -1,7 +1,11 @@
 using System.IdentityModel.Tokens.Jwt;
 using System.Net.Http.Json;
 using System.Text.Json.Nodes;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
+using IxdaLor.ERP.Core.Models.Enums.BonodAccount;
 using IxdaLor.ERP.Core.Resources;
+using IxdaLor.ERP.Infrastructure;
 
 namespace IxdaLor.ERP.Api.Tests;
 
@@ -87,9 +91,10 @@ public class MoneyTests(ApiFactory api) : IClassFixture<ApiFactory>
         var client = await api.SignedInClientAsync();
         var (number, customer, treasury) = await VoucherPreloadAsync(client, Receive);
         var (customerBefore, treasuryBefore) = (await client.BalanceAsync(customer), await client.BalanceAsync(treasury));
-        object Voucher(decimal value) => new
+        var second = (string)(await Books.OkAsync(client.PostAsJsonAsync("api/Treasury", new { Name = "خزينة السندات" })))["accountId"]!;
+        object Voucher(decimal value, string? payment = null) => new
         {
-            Number = number, Type = Receive, Date = Books.Now, Value = value, Paid = value, Note = "دفعة", TargetAccountId = customer, PaymentAccountId = treasury
+            Number = number, Type = Receive, Date = Books.Now, Value = value, Paid = value, Note = "دفعة", TargetAccountId = customer, PaymentAccountId = payment ?? treasury
         };
         await client.PostOkAsync("api/Voucher", Voucher(500m));
         var filter = $"api/Voucher/filter?type={Receive}&StartDate={Books.Today}&EndDate={Books.Today}";
@@ -103,6 +108,11 @@ public class MoneyTests(ApiFactory api) : IClassFixture<ApiFactory>
         Assert.Equal((customerBefore - 300m, treasuryBefore + 300m), (await client.BalanceAsync(customer), await client.BalanceAsync(treasury)));
         var ledger = (await client.GetOkAsync($"api/Account/{treasury}/ledger?startDate={Books.Today}&endDate={Books.Today}"))["entries"]!.AsArray();
         Assert.Equal((200m, treasuryBefore + 300m), ((decimal)ledger.Last()!["creditor"]!, (decimal)ledger.Last()!["balance"]!));
+        await Books.OkAsync(client.PutAsJsonAsync($"api/Voucher/{id}", Voucher(300m, second)));
+        using var scope = api.Services.CreateScope();
+        var session = await scope.ServiceProvider.GetRequiredService<ERPDbContext>().SessionDetails.Where(d => d.OperationNumber == number && d.OperationType == OperationType.ExchangeVoucher)
+            .GroupBy(d => d.PaymentAccountId).ToDictionaryAsync(g => g.Key.ToString(), g => g.Sum(d => d.Value));
+        Assert.Equal((0m, 300m), (session[treasury], session[second]));
 
         await Books.OkAsync(client.PostAsync($"api/Voucher/{id}/cancel", null));
         Assert.Equal((customerBefore, treasuryBefore), (await client.BalanceAsync(customer), await client.BalanceAsync(treasury)));

@@ -80,6 +80,12 @@ public class SalesTests(ApiFactory api) : IClassFixture<ApiFactory>
         var after = await client.TrialBalanceAsync();
         Assert.Equal((before.GetValueOrDefault("10201") + 100m, before.GetValueOrDefault("10301") + 75m, before.GetValueOrDefault("302") - 175m), (after["10201"], after["10301"], after["302"]));
         Assert.Equal(75m, await client.BalanceAsync((string)customer["accountId"]!));
+        using (var scope = api.Services.CreateScope())
+        {
+            var daily = await new SalesReportBusiness(ApiFactory.WpfParameters(scope, client))
+                .GetDailySalesReportAsync(new Core.Models.SalesInvoiceDetail.FilterModel { StartDate = DateTime.Today, EndDate = DateTime.Today });
+            Assert.Contains(daily.Model.Single(r => r.ItemName == "أرز").ItemBarcode, new[] { "3551", "35512" });
+        }
 
         var listed = (await client.GetOkAsync($"api/SalesInvoice/filter?StartDate={Books.Today}&EndDate={Books.Today}")).AsArray()
             .Single(i => (string)i!["targetAccountName"]! == "زبون سالم")!;

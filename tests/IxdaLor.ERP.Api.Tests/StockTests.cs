@@ -161,7 +161,7 @@ public class StockTests(ApiFactory api) : IClassFixture<ApiFactory>
     }
 
     [Fact]
-    public async Task Manufacturing_takes_raw_materials_out_of_stock_puts_the_product_in_at_their_cost_and_an_update_posts_its_expense_once()
+    public async Task Manufacturing_takes_raw_materials_out_of_stock_puts_the_product_in_at_their_cost_and_an_update_or_delete_posts_its_expenses_once()
     {
         var client = await api.SignedInClientAsync();
         var (rice, piece, box, inventory) = await BoughtAsync(client, "أرز", "400");
@@ -180,14 +180,19 @@ public class StockTests(ApiFactory api) : IClassFixture<ApiFactory>
                 new { ItemId = rice, ItemMeasureUnitId = box, Quantity = boxes, DetailType = 1 },
                 new { ItemId = bag, ItemMeasureUnitId = piece, Quantity = bags, DetailType = 2 }
             },
-            ManufacturingExpenses = new[] { new { Expense = new { Key = expense }, Value = 12m * boxes, PaymentType = 1, PaymentMethod = new { Key = treasury }, PaidValue = 12m * boxes } }
+            ManufacturingExpenses = new[] { 12m * boxes, 3m }.Select(value => new { Expense = new { Key = expense }, Value = value, PaymentType = 1, PaymentMethod = new { Key = treasury }, PaidValue = value })
         };
         async Task<(decimal, decimal)> Stock() => (await client.QuantityAsync(inventory, rice), await client.QuantityAsync(inventory, bag));
 
+        var vouchers = await client.GetOkAsync("api/Voucher/preload?type=1");
+        await client.PostOkAsync("api/Voucher", new
+        {
+            Number = (int)vouchers["maxNumber"]!, Type = 2, Date = Books.Now, Value = 50m, Paid = 50m, TargetAccountId = Books.IdOf(vouchers["targetAccounts"]!, Books.CashCustomer), PaymentAccountId = treasury
+        });
         await client.PostOkAsync(route, Process(2m, 24m));
 
         Assert.Equal((96m, 24m), await Stock());
-        Assert.Equal(224m / 24, (decimal)(await BatchAsync(client, inventory, bag))["purchasePrice"]!, 10);
+        Assert.Equal(227m / 24, (decimal)(await BatchAsync(client, inventory, bag))["purchasePrice"]!, 10);
         var id = (string)(await client.GetOkAsync(route)).AsArray().Single()!["id"]!;
         var read = await client.GetOkAsync($"{route}/{id}");
         Assert.Equal(new[] { ("أرز", 2m, 1), ("أرز معبأ", 24m, 2) },
@@ -197,9 +202,10 @@ public class StockTests(ApiFactory api) : IClassFixture<ApiFactory>
         Assert.Equal((108m, 12m), await Stock());
         async Task<decimal> Net(string account) => (await client.GetOkAsync($"api/Account/{account}/ledger?startDate={date:yyyy-MM-dd}&endDate={Books.Today}"))["entries"]!.AsArray()
             .Where(e => ((string)e!["note"]!).Contains("عملية تصنيع")).Sum(e => (decimal)e!["debtor"]! - (decimal)e["creditor"]!);
-        Assert.Equal((12m, -12m), (await Net(expenseAccount), await Net(treasury)));
+        Assert.Equal((15m, -15m), (await Net(expenseAccount), await Net(treasury)));
         await Books.OkAsync(client.DeleteAsync($"{route}/{id}"));
         Assert.Equal((120m, 0m), await Stock());
+        Assert.Equal((0m, 0m), (await Net(expenseAccount), await Net(treasury)));
         Assert.Empty((await client.GetOkAsync(route)).AsArray());
     }
 

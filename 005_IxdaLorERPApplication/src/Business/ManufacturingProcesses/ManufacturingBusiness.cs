@@ -370,7 +370,9 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
             var newBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(mainAccountData);
             
             // حفظ حركة الحساب الرئيسي
-            var mainVoucherNumber = await UnitOfWork.Vouchers.GetMaxNumberAsync(VoucherType.Exchange);
+            // The vouchers of the earlier expenses are saved with the process, so they are not in
+            // the table yet and their numbers are counted here.
+            var mainVoucherNumber = await UnitOfWork.Vouchers.GetMaxNumberAsync(VoucherType.Exchange) + vouchers.Count;
             // في حالة الدفع الأجل مع حساب مستهدف: نضرب المصروف في الحساب المستهدف
             var debitAccount = manufacturingExpenseModel.PaymentType == PaymentType.Delayed && targetAccount != null 
                 ? targetAccount 
@@ -821,8 +823,12 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
                         // عكس قيد الحساب الدائن (حساب الدفع/الخزينة)
                         if (oldExpense.PaidValue > 0)
                         {
-                            var paymentReverseDetail = await UnitOfWork.AccountDetails.GetSpecificAccountDetailAsync(
-                                oldExpense.PaymentAccount.Id, OperationType.ExchangeVoucher, voucher.Number,voucher.Date);
+                            // The note tells this process's line from a receipt voucher's line of the
+                            // same number on the payment account.
+                            var paymentReverseDetail = (await UnitOfWork.AccountDetails.GetAccountDetailsByAccountIdAndDate(oldExpense.PaymentAccount.Id,
+                                    new Core.Models.AccountingModels.AccountDetailModels.FilterModel { StartDate = voucher.Date.Date, EndDate = voucher.Date.Date.AddDays(1) }))
+                                .FirstOrDefault(ad => ad.OperationType == OperationType.ExchangeVoucher && ad.OperationNumber == voucher.Number
+                                                      && ad.Note != null && ad.Note.EndsWith("عملية تصنيع رقم " + process.Number));
                             
                             if (paymentReverseDetail != null && paymentReverseDetail.Creditor > 0)
                             {
@@ -1135,7 +1141,9 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
             var newBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(mainAccountData);
             
             // حفظ حركة الحساب الرئيسي
-            var mainVoucherNumber = await UnitOfWork.Vouchers.GetMaxNumberAsync(VoucherType.Exchange);
+            // The vouchers of the earlier expenses are saved with the process, so they are not in
+            // the table yet and their numbers are counted here.
+            var mainVoucherNumber = await UnitOfWork.Vouchers.GetMaxNumberAsync(VoucherType.Exchange) + newVouchers.Count;
             // في حالة الدفع الأجل مع حساب مستهدف: نضرب المصروف في الحساب المستهدف
             var debitAccount = manufacturingExpenseModel.PaymentType == PaymentType.Delayed && targetAccount != null 
                 ? targetAccount 
@@ -1491,6 +1499,61 @@ public class ManufacturingBusiness : Business, IBusiness.ManufacturingProcesses.
         // حذف المصاريف المرتبطة
         if (process.ManufacturingExpenses != null && process.ManufacturingExpenses.Any())
         {
+            // The expense vouchers are found as Update finds them. Each account line that a voucher
+            // wrote for this process is reversed, and the voucher is removed. The note tells these
+            // lines from a receipt voucher's line of the same number.
+            var processNumberStr = process.Number.ToString();
+            var relatedVouchers = (await UnitOfWork.Vouchers.SearchAsync(
+                VoucherType.Exchange,
+                new Core.Models.Voucher.FilterModel
+                {
+                    StartDate = (process.UpdatedAt ?? process.CreatedAt).Date,
+                    EndDate = (process.UpdatedAt ?? process.CreatedAt).Date.AddDays(1)
+                },
+                v => v
+            )).Where(v => v.OperationType == OperationType.ExchangeVoucher && v.OperationRefrence == processNumberStr).ToList();
+            var user = await UnitOfWork.Users.FindAsync(_user.Id);
+            var accountIds = process.ManufacturingExpenses
+                .SelectMany(e => new[] { e.Expense.AccountId, e.PaymentAccountId, e.TargetAccountId ?? e.PaymentAccountId })
+                .Distinct()
+                .ToList();
+            foreach (var voucher in relatedVouchers)
+            {
+                foreach (var accountId in accountIds)
+                foreach (var line in (await UnitOfWork.AccountDetails.GetAccountDetailsByAccountIdAndDate(accountId,
+                             new Core.Models.AccountingModels.AccountDetailModels.FilterModel { StartDate = voucher.Date.Date, EndDate = voucher.Date.Date.AddDays(1) }))
+                         .Where(ad => ad.OperationType == OperationType.ExchangeVoucher && ad.OperationNumber == voucher.Number
+                                      && ad.Note != null && ad.Note.EndsWith("عملية تصنيع رقم " + process.Number)).ToList())
+                {
+                    var account = await UnitOfWork.Accounts.FindAsync(accountId);
+                    var reverseBalance = await UnitOfWork.AccountDetails.CalculateNewBalance(new CalculateBalanceModel
+                    {
+                        AccountId = accountId,
+                        ProcessType = line.Debtor > 0 ? AccountNature.Creditor : AccountNature.Debtor,
+                        Value = line.Debtor + line.Creditor
+                    });
+                    var reverseWallet = await UnitOfWork.WalletResolver.EnsureDenarWalletAsync(account!, CancellationToken.None);
+                    var reverseDetail = new AccountDetail(
+                        await UnitOfWork.AccountDetails.GetMaxNumber(accountId),
+                        line.Creditor,
+                        line.Debtor,
+                        "تسوية عكسية - حذف عملية تصنيع رقم " + process.Number,
+                        OperationType.ExchangeVoucher,
+                        voucher.Number,
+                        reverseBalance,
+                        account!,
+                        user,
+                        CurrentUser.CurrentBranchId!.Value,
+                        process.Date
+                    );
+                    reverseDetail.SetWalletId(reverseWallet.Id);
+                    await UnitOfWork.AccountDetails.AddAsync(reverseDetail);
+                    if (UnitOfWork.IsEventSourcingEnabled)
+                        await WalletTransactionPublisher.PublishTransactionAsync(reverseDetail, reverseWallet, CurrentUser, UnitOfWork);
+                }
+                await UnitOfWork.Vouchers.RemoveAsync(await UnitOfWork.Vouchers.FindAsync(voucher.Id));
+            }
+
             await UnitOfWork.ManufacturingExpenses.RemoveRangeAsync(process.ManufacturingExpenses.ToList());
         }
 

@@ -1072,7 +1072,7 @@ public class VoucherBusiness : Business
                 CurrentUser.CurrentBranchId!.Value,
                 model.Date));
 
-            sessionId = await AddVoucherToSessionAsync(model, oldPaymentAccount);
+            sessionId = await AddVoucherToSessionAsync(model, oldPaymentAccount, -voucher.Paid);
 
             var newPaymentBalanceModel = new CalculateBalanceModel
             {
@@ -1133,7 +1133,7 @@ public class VoucherBusiness : Business
                     CurrentUser.CurrentBranchId!.Value,
                     model.Date));
 
-                sessionId = await AddVoucherToSessionAsync(model, newPaymentAccount);
+                sessionId = await AddVoucherToSessionAsync(model, newPaymentAccount, difference);
             }
 
         }
@@ -1352,7 +1352,7 @@ public class VoucherBusiness : Business
                 CurrentUser.CurrentBranchId!.Value,
                 model.Date));
 
-            sessionId = await AddVoucherToSessionAsync(model, oldPaymentAccount);
+            sessionId = await AddVoucherToSessionAsync(model, oldPaymentAccount, -voucher.Paid);
 
             var newPaymentBalanceModel = new CalculateBalanceModel
             {
@@ -1413,7 +1413,7 @@ public class VoucherBusiness : Business
                     CurrentUser.CurrentBranchId!.Value,
                     model.Date));
 
-                sessionId = await AddVoucherToSessionAsync(model, newPaymentAccount);
+                sessionId = await AddVoucherToSessionAsync(model, newPaymentAccount, difference);
             }
 
         }
@@ -1594,7 +1594,7 @@ public class VoucherBusiness : Business
     }
 
 
-    private async Task<Guid> AddVoucherToSessionAsync(InputModel model, IxdaLor.ERP.Core.Entities.AccountingComponent.BonodAccount.Account paymentAccount)
+    private async Task<Guid> AddVoucherToSessionAsync(InputModel model, IxdaLor.ERP.Core.Entities.AccountingComponent.BonodAccount.Account paymentAccount, decimal? value = null)
     {
         if (model.SessionId != Guid.Empty)
         {
@@ -1602,7 +1602,7 @@ public class VoucherBusiness : Business
                 model.SessionId,
                 paymentAccount.Id,
                 model.Type == VoucherType.Exchange ? OperationType.ReceiptVoucher : OperationType.ExchangeVoucher,
-                model.Paid,
+                value ?? model.Paid,
                 model.Number));
             return model.SessionId;
         }
@@ -1613,7 +1613,7 @@ public class VoucherBusiness : Business
             session.Id,
             paymentAccount.Id,
             model.Type == VoucherType.Exchange ? OperationType.ReceiptVoucher : OperationType.ExchangeVoucher,
-            model.Paid,
+            value ?? model.Paid,
             model.Number));
 
         await UnitOfWork.Sessions.AddAsync(session);

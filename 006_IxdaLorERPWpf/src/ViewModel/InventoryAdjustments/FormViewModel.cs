@@ -411,7 +411,7 @@ namespace IxdaLor.ERP.Wpf.ViewModel.InventoryAdjustments
                     SizingPiece = InventoryDetailSelectedRow.SizingPiece,
                     Inventory = InventoryDetailSelectedRow.Inventory,
                     InventoryDetailId = InventoryDetailSelectedRow.InventoryDetailId,
-                    IsOneSize = InventoryDetailSelectedRow.MeasureUnits.Count() == 2,
+                    IsOneSize = InventoryDetailSelectedRow.MeasureUnits.Count() == 1,
                 });
             await Task.CompletedTask;
         }

@@ -471,15 +471,15 @@ namespace IxdaLor.ERP.Wpf.ViewModel.InventoryAdjustments
                 {
                     EditSizingBox = InventoryDetailSelectedRow.SizingBox;
                     EditSizingPiece = InventoryDetailSelectedRow.SizingPiece;
-                    // A row with exactly one measure unit sets IsOneSize to false, and any other
-                    // count sets it to true.
+                    // A row with exactly one measure unit sets IsOneSize to true, and any other
+                    // count sets it to false.
                     if (InventoryDetailSelectedRow.MeasureUnits.Count() == 1)
                     {
-                        IsOneSize = false;
+                        IsOneSize = true;
                         return;
                     }
 
-                    IsOneSize = true;
+                    IsOneSize = false;
                 }
             }
         }

@@ -232,14 +232,14 @@ namespace IxdaLor.ERP.Wpf.ViewModel.InventoryAdjustments
                     // quantity needs no cast.
                     EditSizingBox = InventoryDetailSelectedRow.SizingBox;
                     EditSizingPiece = InventoryDetailSelectedRow.SizingPiece;
-                    // A row with exactly one measure unit sets IsOneSize to false. Any other count
-                    // sets it to true.
+                    // A row with exactly one measure unit sets IsOneSize to true. Any other count
+                    // sets it to false.
                     if (InventoryDetailSelectedRow.MeasureUnits.Count() == 1)
                     {
-                        IsOneSize = false;
+                        IsOneSize = true;
                         return;
                     }
-                    IsOneSize = true;
+                    IsOneSize = false;
                 }
             }
         }

@@ -97,6 +97,7 @@ namespace IxdaLor.ERP.Infrastructure.Persistence.Repositories.SalesInvoices
             // report comes out in name order.
             var salesInvoicesList = (await salesInvoices.Include(sd => sd.ItemMeasureUnit.Item.ItemMeasureUnits)
                                                                .Include(sd => sd.ItemMeasureUnit)
+                                                               .Include(sd => sd.ItemMeasureUnit.BarcodesV2)
                                                                .Include(c => c.ItemMeasureUnit.Item.InventoryDetails)
                                                                .OrderBy(sd => sd.ItemMeasureUnit.Item.Name)
                                                                .ToListAsync())

@@ -126,7 +126,7 @@ namespace IxdaLor.ERP.Application.Service
                
             if (CurrentAccount is null || !CurrentAccount.HasPermission(permission))
             {
-                Response.Fail(CurrentAccount is null ? ResponseState.Unauthorized : ResponseState.Forbidden);
+                Response = Response.Fail(CurrentAccount is null ? ResponseState.Unauthorized : ResponseState.Forbidden);
                 return Task.FromResult(false);
             }
 
